@@ -1,0 +1,43 @@
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9Logging.Contracts;
+using MineTra.Contracts;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
+using QuabeVia.Components.DialBoard.ConnectionStrategy;
+
+namespace C9CallTypes.Intercom.Connection
+{
+    /// <summary>
+    /// Strategy for SIP dynamic intercom requests; execution logic lives in the base class.
+    /// </summary>
+    public class SipDynamicIntercomConnectionStrategy : ConnectionStrategyBase<SipDynamicIntercomConnectionRequest, SipDynamicIntercomConnectionResult>
+    {
+        private readonly IConnectionStore _connectionStore;
+        private readonly IAudioDeviceManager _audioDeviceManager;
+        private readonly IUserPreferenceCacheService _userPreferenceCacheService;
+
+        public SipDynamicIntercomConnectionStrategy(IConnectionStore connectionStore,
+            IAudioDeviceManager audioDeviceManager,
+            IUserPreferenceCacheService userPreferenceCacheService)
+            : base(audioDeviceManager)
+        {
+            _connectionStore = connectionStore;
+            _audioDeviceManager = audioDeviceManager;
+            _userPreferenceCacheService = userPreferenceCacheService;
+        }
+
+        /// <summary>
+        /// Must equal the request's StrategyType so the two are paired.
+        /// </summary>
+        public override ConnectionStrategyType StrategyType
+        {
+            get
+            {
+                return ConnectionStrategyType.SipDynamicIntercomRequest;
+            }
+        }
+    }
+}

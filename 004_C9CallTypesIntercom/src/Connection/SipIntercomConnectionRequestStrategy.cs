@@ -1,0 +1,44 @@
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9Logging.Contracts;
+using MineTra.Contracts;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
+using C9StateMachine;
+using QuabeVia.Components.DialBoard.ConnectionStrategy;
+
+namespace C9CallTypes.Intercom.Connection
+{
+    /// <summary>
+    /// Strategy for SIP intercom call requests; execution logic lives in the base class.
+    /// </summary>
+    public class SipIntercomConnectionRequestStrategy : ConnectionStrategyBase<SipIntercomConnectionRequestRequest, SipIntercomConnectionRequestResult>
+    {
+        private readonly IConnectionStore _connectionStore;
+        private readonly IAudioDeviceManager _audioDeviceManager;
+        private readonly IUserPreferenceCacheService _userPreferenceCacheService;
+
+        public SipIntercomConnectionRequestStrategy(IConnectionStore connectionStore,
+            IAudioDeviceManager audioDeviceManager,
+            IUserPreferenceCacheService userPreferenceCacheService)
+            : base(audioDeviceManager)
+        {
+            _connectionStore = connectionStore;
+            _audioDeviceManager = audioDeviceManager;
+            _userPreferenceCacheService = userPreferenceCacheService;
+        }
+
+        /// <summary>
+        /// Must equal the request's StrategyType so the two are paired.
+        /// </summary>
+        public override ConnectionStrategyType StrategyType
+        {
+            get
+            {
+                return ConnectionStrategyType.SipIntercomRequestRequest;
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace C9CallTypes.CloudDialTone.Contracts.Connection
+{
+    /// <summary>
+    /// Invoke modes for a boxed-on button. ReleaseBoxOn ends the box-on, while Release ends the
+    /// call.
+    /// </summary>
+    public enum CloudDialToneBoxedOnInvokeMode
+    {
+        Automatic,
+
+        Connect,
+
+        Release,
+
+        ReleaseBoxOn,
+    }
+}

@@ -1,0 +1,9 @@
+using C9CallTypes.CloudDialTone.Contracts;
+
+namespace C9CallTypes.CloudDialTone.Connection
+{
+    public class CdtConferenceChangeRequest : CdtConferenceRequestBase
+    {
+        public ICdtExtensionAppearanceModel LegToChangeModel { get; set; }
+    }
+}

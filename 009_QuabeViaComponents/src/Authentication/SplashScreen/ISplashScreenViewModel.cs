@@ -1,0 +1,11 @@
+namespace QuabeVia.Components.Authentication.SplashScreen
+{
+    public interface ISplashScreenViewModel
+    {
+        /// <summary>
+        /// Set when the VDI check has finished.
+        /// </summary>
+        bool CheckVdiModeComplete { get; set; }
+        bool IsLoading { get; set; }
+    }
+}

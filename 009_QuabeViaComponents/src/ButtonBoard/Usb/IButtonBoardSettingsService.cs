@@ -1,0 +1,13 @@
+using C9UsbLibrary.Universal;
+
+namespace QuabeVia.Components.ButtonBoard.Usb
+{
+    public interface IButtonBoardSettingsService
+    {
+        /// <summary>
+        /// Saves raw device data together with its device info.
+        /// </summary>
+        void SaveInfo(byte[] data, DeviceInfo deviceInfo);
+        bool IsFirstInstall { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using C9ButtonBoard.Contracts;
+using System;
+
+namespace QuabeVia.Components.ButtonBoard.UsbNew
+{
+    /// <summary>
+    /// New USB board contract; InitializeContext is given the board service, and Open reports
+    /// success.
+    /// </summary>
+    public interface IUsbServiceNew : IButtonBoardContext, IDisposable, IDevice
+    {
+        void InitializeContext(IButtonBoardService buttonBoardService);
+        bool Open();
+    }
+}

@@ -1,0 +1,23 @@
+using DrameNix.Common.CallWell;
+using DrameNix.Common.Components.Pagination;
+using QuabeVia.Components.Community.CallWell;
+using QuabeVia.Components.Community.CallWell.ButtonPad;
+using QuabeVia.Components.DialBoard.Button.SpeedDial;
+using QuabeVia.Components.ProfileModel;
+
+namespace QuabeVia.Components.Community.Pagination.Adapters
+{
+    /// <summary>
+    /// Result of evaluating a drag-drop on a page. Invalid rejects the drop; Undecided waits for
+    /// more input.
+    /// </summary>
+    public enum DropResult
+    {
+        Invalid,
+        Undecided,
+        Insert,
+        Replace,
+        Move,
+        Swap
+    }
+}

@@ -1,0 +1,907 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.Pagination;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
+using DrameNix.Common.DialPadState.CloudHub;
+using DrameNix.Common.DynamicIntercom;
+using DrameNix.Common.Events;
+using DrameNix.Common.Models;
+using C9StateMachine;
+using QuabeVia.Components.DialBoard.Button;
+using QuabeVia.Components.Settings;
+using QuabeVia.Components.Cdt;
+using QuabeVia.Components.Authentication.LoginServices;
+using MineTra.Contracts;
+using QuabeVia.Components.DialBoard;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Common.Components.CallHistory;
+using DalbeDex.Common.Models;
+using DrameNix.Common.Components.ButtonFunctions;
+using DrameNix.Contracts;
+
+namespace QuabeVia.Components.DialBoard
+{
+    public interface IButtonPadViewModel : ISelectableViewModel
+    {
+        string AutoConnectButtonLabel { get; }
+
+        bool AutoConnectTest();
+
+        IPaginationService PaginationService { get; }
+
+        IPaginationLayoutEditService PaginationLayoutEditService { get; }
+
+        IUserPreferenceCacheService UserPreferenceCacheService { get; }
+
+        ICdtManager CdtManager { get; }
+
+        ICommand RefreshDefaultDeviceCommand { get; }
+    }
+
+    public interface IMainViewModel : IDisposable, IMasterVolumeController
+    {
+        ICommand ToggleMasterVolumeCommand { get; }
+
+        ICommand ToggleDndCommand { get; }
+
+        void RegisterLoginManager(ILoginManager loginManager);
+
+        void OnGlobalRelease(bool fromBB = false);
+
+        void CloseOpenInterfacesAndChangeView(ISelectableViewModel viewModel);
+
+        /// <summary>
+        /// Declared directly rather than through INotifyPropertyChanged, so code holding only
+        /// IMainViewModel can subscribe without casting.
+        /// </summary>
+        event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The outer task yields a TaskCompletionSource. Callers must await the task and then await
+        /// that source's Task separately to wait for whatever it signals.
+        /// </summary>
+        Task<TaskCompletionSource<object>> OnLogOff();
+
+        Task ShutDown();
+
+        ICommand ToggleSearchCommand { get; }
+
+        IPaginationLayoutEditService PaginationLayoutEditService { get; }
+        ISettingsViewModel SettingsViewModel { get; }
+
+        IButtonPadViewModel ButtonPadViewModel { get; }
+    }
+
+    public interface IRingdownAttributeService
+    {
+        void Setup();
+
+        Dictionary<string, string> RingTones { get; set; }
+
+        string DefaultRingTone { get; }
+
+        string DefaultRingCadence { get; }
+    }
+
+    public interface IShoutDownStateService
+    {
+        /// <summary>
+        /// Derives a new ShoutDownState from the current state together with the other-party,
+        /// own-microphone, remote-microphone and ringing flags.
+        /// </summary>
+        ShoutDownState GetState(ShoutDownState state, bool others, bool iMic, bool uMic, bool isRinging);
+    }
+}
+
+namespace QuabeVia.Components.DialBoard.Button
+{
+    /// <summary>
+    /// Unknown is first, so it is value 0 and therefore default(CallEnder).
+    /// </summary>
+    public enum CallEnder
+    {
+        Unknown,
+        User,
+        FarEnd,
+    }
+
+    public interface IButtonFactory
+    {
+        void CreateAndSetupButtons();
+
+        ButtonViewModel CreateAndSetupButton(ButtonArr button);
+
+        /// <summary>
+        /// Only the button, direction and note are required. When omitted, users is null, device is
+        /// AudioDeviceTarget.None and rejoinMode is None, which is the plain non-rejoin case.
+        /// </summary>
+        DynamicGroupIntercomViewModel CreateGroupDynamicIntercom(
+            ButtonArr button, bool isOutgoing, string note,
+            ICollection<IDynamicIntercomUser> users = null, AudioDeviceTarget device = AudioDeviceTarget.None,
+            RejoinDynamicGroupIntercomMode rejoinMode = RejoinDynamicGroupIntercomMode.None);
+
+        SipDynamicIntercomViewModel CreateSipDynamicIntercom(ButtonArr button, bool isOutgoing,
+            ISipIntercomCallInfo callInfo);
+    }
+
+    public interface IDynamicIntercom : IDisposable
+    {
+        bool IsOutgoing { get; set; }
+
+        void BeginSelfDestruct();
+    }
+
+    public interface IDynamicIntercomService
+    {
+        bool Registered { get; set; }
+
+        string DialPlan { get; }
+
+        IUserPreferenceCacheService UserPreferenceCacheService { get; }
+
+        IAudioDeviceManager AudioDeviceManager { get; }
+
+        ICommand ReleaseCommand { get; }
+
+        /// <summary>
+        /// passedDeviceTarget is nullable, so null ("not supplied") is distinct from an explicit
+        /// AudioDeviceTarget.None. The other optional arguments default to null.
+        /// </summary>
+        Task RequestSipIntercom(IDynamicIntercomUser farend, InvokeSource invokeSource,
+            ISipDynamicIntercomSpeedDialModel speedDial = null, AudioDeviceTarget? passedDeviceTarget = null,
+            System.Threading.CancellationTokenSource cancellationTokenSource = null,
+            ICallHistoryEntry redialFrom = null);
+
+        IList<ISipDynamicIntercomSpeedDialModel> SipSpeedDials { get; }
+
+        Task<StatusResponse<SipDynamicIntercomStaticButton>> LoadSipButtons();
+
+        Task<StatusResponse<SipDynamicIntercomDialPlanDto>> LoadDialPlan();
+
+        void OnLogin();
+
+        void OnLogOff();
+
+        Task AddSipIntercomFromCallHistory(IntercomRecentInviteItem inviteItem, string buttonLabel, bool isLatching,
+            IPage page);
+
+        Task<bool> DeleteSpeedDial(ISipDynamicIntercomSpeedDialModel speedDial);
+
+        void RegisterInstantMessage();
+
+        void UnRegisterInstantMessage();
+
+        /// <summary>
+        /// Overloaded on argument type, so the compile-time type of the argument decides which set
+        /// of data is loaded: static buttons or the dial plan.
+        /// </summary>
+        void InitData(IEnumerable<SipDynamicIntercomStaticButton> data);
+
+        void InitData(SipDynamicIntercomDialPlanDto data);
+
+        Task<bool> InitiateOutgoingGroupDynamicIntercom(IList<IDynamicIntercomUser> users, AudioDeviceTarget device,
+            string note, ICallHistoryEntry historyEntry);
+
+        void RemoveUserFromDynamicGroupIntercomCall(DynamicGroupCallMember user, string c9RefNum);
+
+        bool SendDynamicIntercomMessage(IDynamicIntercomUser user, string c9RefNum, string note);
+
+        void SetupRejoin();
+
+        void ClearRejoinForButton(string c9RefNum);
+
+        void UpdateRejoinStatus(IntercomState state, AudioDeviceTarget device, string c9RefNum, string note);
+    }
+
+    public interface IIgnorable
+    {
+        void IgnoreCallFromPopup(string c9Ref);
+    }
+
+    public interface IPendingButton : IPendingAware, IUiButtonPressAware, IMultiActionSearchToggle, ISearchResult,
+        IIdSpecific, IDisposable, INotifiable, ICallType, IDialPadItem, INotifyPropertyChanged
+    {
+        IConnectionViewModel Connection { get; }
+
+        Task<ButtonArr> MakeButton(UserInfo userInfo, IPage page);
+    }
+
+    public interface ISipDynamicIntercom : IConnectionUnderlying, IIdSpecific, ICallType
+    {
+        ISipIntercomCallInfo Request { get; set; }
+    }
+
+    public interface ISipDynamicIntercomSpeedDialModel : IPendingAware, IUiButtonPressAware, IMultiActionSearchToggle,
+        ISearchResult, IIdSpecific, IDisposable, INotifiable, ICallType, IDialPadItem, INotifyPropertyChanged
+    {
+        DynamicIntercomUser User { get; }
+
+        string Number { get; set; }
+
+        SipDynamicIntercomViewModel Linked { get; set; }
+
+        IAudioDeviceManager AudioDeviceManager { get; }
+
+        bool IsRequesting { get; set; }
+
+        IDynamicIntercomService DynamicIntercomService { get; }
+
+        ISipIntercomCallInfo Request { get; set; }
+
+        void Link(SipDynamicIntercomViewModel sipIntercomViewModel);
+
+        void UnLink();
+    }
+
+    /// <summary>
+    /// Declared order gives LeftSpeaker = 0, CenterSpeaker = 1 and RightSpeaker = 2. Reordering
+    /// would change any stored numeric values.
+    /// </summary>
+    public enum PositionalAudio
+    {
+        LeftSpeaker,
+        CenterSpeaker,
+        RightSpeaker,
+    }
+
+    /// <summary>
+    /// None is value 0, the default. Incoming and Connected name the state a group intercom is
+    /// rejoined in.
+    /// </summary>
+    public enum RejoinDynamicGroupIntercomMode
+    {
+        None,
+        Incoming,
+        Connected,
+    }
+}
+
+namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
+{
+    public interface ISettings
+    {
+        bool CanSave { get; }
+
+        bool CanClose { get; }
+
+        Task Save();
+
+        void RevertLabel();
+    }
+
+    /// <summary>
+    /// Order fixes the numeric values, AlphaNumeric = 0 through AlphaNumericWhiteSpaceSpecialChars
+    /// = 3.
+    /// </summary>
+    public enum ValidationType
+    {
+        AlphaNumeric,
+        AlphaNumericWhiteSpace,
+        AllowedSpecialChars,
+        AlphaNumericWhiteSpaceSpecialChars
+    }
+}
+
+namespace QuabeVia.Components.DialBoard.SoParsing
+{
+    using MineTra.Contracts;
+    using MineTra.Contracts.Gateway.Models;
+    using DrameNix.Common.DispatcherProvider;
+    using DrameNix.Common.DialPadState.Models;
+    using C9StateMachine;
+    using ButtonViewModel = DialBoard.Button.ButtonViewModel;
+
+    /// <summary>
+    /// T, M and S are contravariant, so a generator written for a base state, recordable or change
+    /// type can be assigned where a more derived one is expected.
+    /// </summary>
+    public interface IActivityRecordGenerator<in T, in M, in S> where T : IConnectionState
+        where M : IActivityRecordable
+    {
+        void GenerateActivityRecord(AudioDeviceTarget currentDevice, AudioDeviceTarget previousDevice,
+            SocketObject currentSocketObject, SocketObject previousSocketObject, T previousState,
+            string recordingFileName, S stateChange, M activityRecordable);
+
+        void WaveFileRollOver(M activityRecordable, T state, AudioDeviceTarget audioDeviceTarget,
+            string recordingFile, SocketObject socketObject, bool isMultiChannelRecording);
+
+        void GlobalReleased(M activityRecordable);
+    }
+
+    public interface ISoParsingService
+    {
+        void Parse(SocketObject socketObject, IDialPadItem item);
+    }
+
+    /// <summary>
+    /// T is covariant and M contravariant, so a generator that yields a derived preconditions type
+    /// from a base view model fits a variable typed for a base result and a derived model.
+    /// </summary>
+    public interface IStateMachinePreconditionsGenerator<out T, in M> : IStateMachinePreconditionsGenerator
+    {
+        T GeneratePreconditions(SocketObject so, M viewModel);
+    }
+
+    /// <summary>
+    /// T is contravariant but must still be a ButtonViewModel, so a handler for ButtonViewModel can
+    /// stand in for one typed to any subclass of it.
+    /// </summary>
+    public interface IStateMachineResultHandler<in T, in M> where T : ButtonViewModel
+    {
+        IDispatcherProvider DispatcherProvider { get; }
+
+        void HandleStateMachineResult(T viewModel, M stateMachineResult, SocketObject socketObject);
+    }
+}
+
+namespace QuabeVia.Components.ErrorHandling
+{
+    using DrameNix.Common.Components.Core;
+
+    public interface ILogMonitorViewModel : IChildWindowViewModel, INotifyPropertyChanged
+    {
+        bool DisplayTrace { get; set; }
+        bool DisplayDebug { get; set; }
+        bool DisplayInfo { get; set; }
+        bool DisplayWarn { get; set; }
+        bool DisplayError { get; set; }
+        bool DisplayFatal { get; set; }
+        DrameNix.Contracts.ILogHistoryService LogHistory { get; }
+        System.Windows.Input.ICommand ClearCommand { get; }
+
+        System.Windows.Input.ICommand CloseCommand { get; }
+        System.Windows.Input.ICommand HideCommand { get; }
+        System.Windows.Input.ICommand OpenVirtualButtonBoardCommand { get; }
+        System.Windows.Input.ICommand OpenCloudHubCommand { get; }
+        System.Windows.Input.ICommand OpenVirtualCtiRemoteControlCommand { get; }
+        System.Windows.Input.ICommand OpenSocketObjectMonitorCommand { get; }
+    }
+}
+
+namespace QuabeVia.Components.ExtensionAppearances
+{
+    using DrameNix.Common.CallWell;
+    using Neighbor;
+    using MineTra.Contracts;
+    using DalbeDex.Common.Components.Services.DirectoryServices;
+    using DrameNix.Common.DialPadState;
+    using Settings.ClickToCall;
+    using Settings.CloudDialtone;
+
+    /// <summary>
+    /// None is value 0, so a newly created manager reads as having no extension mode until one is
+    /// set.
+    /// </summary>
+    public enum ExtensionMode
+    {
+        None,
+        CloudDialTone,
+        ClickToCall
+    }
+
+    public interface IRegistrable
+    {
+        bool IsRegistered { get; }
+    }
+
+    public interface ISpeedDialExtensionManagerFactory
+    {
+        IRegistrable RegistrableService { get; }
+
+        void OnLogin(IClickToCallSettingsViewModel clickToCallSettingsViewModel,
+            ICloudDialtoneSettingsViewModel cloudDialtoneSettingsViewModel);
+
+        void OnLogoff(IClickToCallSettingsViewModel clickToCallSettingsViewModel,
+            ICloudDialtoneSettingsViewModel cloudDialtoneSettingsViewModel);
+
+        IEnumerable<ISpeedDialViewModel> SpeedDials { get; }
+
+        IEnumerable<IAppearanceExtension<IAppearance>> Extensions { get; }
+
+        IEnumerable<IAppearanceExtension<IAppearance>> OutboundExtensions { get; }
+
+        void RemoveSpeedDial(string c9RefNum);
+
+        ISpeedDialViewModel AddSpeedDial(long id);
+
+        ExtensionMode ExtensionMode { get; set; }
+
+        IEnumerable<string> GetOutBoundExtensions();
+
+        void CompleteConference(IConnectionUnderlying underlying);
+
+        void InvokeSpeedDial(ISpeedDialViewModel speedDial, AudioDeviceTarget deviceTarget,
+            ICallWellDialPadButtonPad buttonpad);
+
+        /// <summary>
+        /// Unlike the other overload, device and button pad are optional here. A null deviceTarget
+        /// leaves the device unspecified, which is not the same as passing None.
+        /// </summary>
+        void InvokeSpeedDial(ContactInfo contact, AudioDeviceTarget? deviceTarget = null,
+            ICallWellDialPadButtonPad buttonpad = null);
+
+        IAppearanceExtension<IAppearance> GetDefaultRegisteredExtension();
+
+        /// <summary>
+        /// privacy and recordingOnDemand are nullable, so null can be passed as a third state apart
+        /// from true or false. boxOn defaults to false.
+        /// </summary>
+        void InvokeNumber(AudioDeviceTarget deviceTarget, IAppearanceExtension<IAppearance> extension,
+            string phoneNumber,
+            string preferredAppearance, bool? privacy, bool? recordingOnDemand, bool boxOn = false);
+
+        void SendTone(IConnectionUnderlying underlying, string toneString);
+
+        IConnectionUnderlying GetConnectionForDialToneOnDevice(AudioDeviceTarget deviceTarget);
+
+        DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService OutlookService { get; }
+
+        System.Collections.ObjectModel.ObservableCollection<DrameNix.Common.DialPadState.CallConnections.IConnection>
+            GetDialPadConnections(
+                IList<DrameNix.Common.DialPadState.CallConnections.IConnection> connections,
+                AudioDeviceTarget target);
+
+        void AcceptCallAsync(string callId);
+        void SilenceCall(string callId);
+    }
+
+    public interface ISpeedDialExtensionManager<TM, TN> : IRegistrable
+        where TM : ISpeedDialViewModel
+        where TN : IAppearanceExtension<IAppearance>
+    {
+        /// <summary>
+        /// ObservableCollection, so bound views are notified when speed dials are added or removed.
+        /// </summary>
+        System.Collections.ObjectModel.ObservableCollection<TM> SpeedDials { get; }
+
+        IList<TN> Extensions { get; }
+
+        IEnumerable<TN> OutboundExtensions { get; }
+
+        void OnLogin();
+
+        void OnLogoff();
+
+        void RemoveSpeedDial(string c9RefNum);
+    }
+
+    public interface ISpeedDialViewModel : IActivityDialPadItem
+    {
+        ContactInfo Contact { get; }
+
+        void ApplySettings(ContactInfo contact);
+
+        bool IsBoxedOn { get; set; }
+    }
+}
+
+namespace QuabeVia.Components.FeatureAnnouncement
+{
+    using DrameNix.Common.Components.Core;
+
+    public interface IFeatureAnnouncementService
+    {
+        void Init();
+
+        void SaveFeatureAnnouncement(bool saveJson = false);
+
+        bool DisplayFeatureAnnouncement { get; }
+        bool ValidFeatureAnnouncement { get; }
+
+        bool AllowAuthority(string pathUriAuthority);
+
+        FeatureAnnouncements FeatureAnnouncements { get; }
+    }
+
+    public interface IFeatureAnnouncementViewModel : INotifyPropertyChanged, IChildWindowViewModel
+    {
+        ICommand CloseCommand { get; }
+
+        ICommand GotoCommand { get; }
+
+        /// <summary>
+        /// Exposed as Prism DelegateCommand rather than ICommand, so callers can call
+        /// RaiseCanExecuteChanged on these three.
+        /// </summary>
+        Prism.Commands.DelegateCommand DoneCommand { get; }
+
+        Prism.Commands.DelegateCommand NextCommand { get; }
+
+        Prism.Commands.DelegateCommand PreviousCommand { get; }
+
+        ICommand TryItNowCommand { get; }
+        
+        ICommand LearnMoreCommand { get; }
+        
+        IList<FeatureAnnouncementPage> Pages { get; }
+
+        FeatureAnnouncementPage CurrentPage { get; }
+
+        /// <summary>
+        /// The TaskCompletionSource is passed in, so the caller keeps the Task it awaits for the
+        /// BoxOnInfo result.
+        /// </summary>
+        void Init(TaskCompletionSource<DrameNix.Common.Components.Pagination.BoxOnInfo> completeSource,
+            string buttonLabel);
+
+        void Logout();
+    }
+
+    /// <summary>
+    /// Combinable flags, so Bold | Italic = 3 means both; Nothing = 0 is the value when no bit is
+    /// set and is what default(TextFormatSection) yields.
+    /// </summary>
+    [Flags]
+    public enum TextFormatSection
+    {
+        Nothing = 0,
+        Bold = 1,
+        Italic = 2
+    }
+}
+
+namespace QuabeVia.Components.GlobalSearch
+{
+    using System;
+    using System.Collections.ObjectModel;
+    using System.Threading;
+    using DalbeDex.Common.Models;
+    using DrameNix.Common.Components.Pagination;
+    using DrameNix.Common.Controls.Dialog;
+    using DrameNix.Common.DynamicIntercom;
+    using DrameNix.Common.Models.Groups;
+    using DrameNix.Contracts;
+
+    public enum GlobalSearchBannerType
+    {
+        Info,
+        Warning,
+        Error
+    }
+
+    /// <summary>
+    /// Header and Banner sit alongside the result kinds, so a single result list can hold section
+    /// headers and banners mixed with results. IGlobalSearchItem.Selectable tells the ones that can
+    /// be selected apart from the rest.
+    /// </summary>
+    public enum GlobalSearchItemType
+    {
+        Header,
+        Recent,
+        Banner,
+        ShoutDown,
+        RingDown,
+        Intercom,
+        BroadcastGroup,
+        Hoot,
+        TvAudio,
+        SpeedDial,
+        Extension,
+        BoxOn,
+        Connection,
+        DynamicIntercom,
+        Contact,
+        CommunityUser,
+        CommunityGroup
+    }
+
+    public enum GlobalSearchOpenSource
+    {
+        KeyboardShortcut,
+        SearchIcon,
+        FunctionKey
+    }
+
+    public interface IGlobalSearchButtonItem : IGlobalSearchItem
+    {
+        string Header { get; }
+        string Footer { get; }
+        ICommand ExecuteActionCommand { get; }
+        bool CanExecuteAction { get; }
+        bool ShouldDisplayActionButton { get; }
+        bool AppearOffLine { get; }
+        string ActionButtonText { get; }
+        string C9Ref { get; }
+    }
+
+    public interface IGlobalSearchCommunityItem : IGlobalSearchItem
+    {
+        string FirmName { get; }
+        string Location { get; }
+        string Initials { get; }
+        bool IsInternal { get; }
+        string Footer { get; }
+        string ActionText { get; }
+        bool CanExecuteAction { get; }
+        ICommand ExecuteActionCommand { get; }
+    }
+
+    public interface IGlobalSearchItem
+    {
+        bool Selectable { get; }
+
+        bool IsSelected { get; set; }
+
+        GlobalSearchItemType ItemType { get; }
+    }
+
+    public interface IGlobalSearchItemFactory
+    {
+        IGlobalSearchItem CreateGlobalSearchButtonItem(object underlying,
+            IPage page,
+            IClosable closable,
+            ILogService logService,
+            CancellationTokenSource cancellationTokenSource);
+
+        IGlobalSearchItem CreateGlobalSearchDynamicIntercomItem(
+            IDynamicIntercomUser user,
+            IClosable closable,
+            CancellationTokenSource cancellationTokenSource);
+
+        IGlobalSearchItem CreateGlobalSearchContactItem(ContactInfo contact, IClosable closable);
+
+        IGlobalSearchItem CreateGlobalSearchCommunityUserItem(CommunitySearchModels.CommunityUserDto underlying,
+            IClosable closable, List<Group> selfGroups, LoginInfo userInfo);
+
+        IGlobalSearchItem CreateGlobalSearchCommunityGroupItem(LoginInfo userInfo, IClosable closable,
+            List<Group> selfGroups, CommunitySearchModels.CommunityGroupDto underlying);
+    }
+
+    /// <summary>
+    /// T is covariant, so an item over a derived underlying type can be used as
+    /// IGlobalSearchItem&lt;object&gt; or any other base of T.
+    /// </summary>
+    public interface IGlobalSearchItem<out T> : IGlobalSearchItem
+    {
+        T Underlying { get; }
+    }
+
+    public interface IGlobalSearchViewModel : IMessageDialogViewModel, IClosable
+    {
+        ObservableCollection<IGlobalSearchItem> SearchResults { get; }
+        string FilterText { get; set; }
+        IGlobalSearchItem SelectedItem { get; set; }
+        ICommand SearchCommand { get; }
+        ICommand LocateButtonCommand { get; }
+        ICommand RecentSearchClickCommand { get; }
+        ICommand RemoveRecentSearchCommand { get; }
+
+        string Title { get; }
+        bool Notified { get; set; }
+
+        ICommand ChangeSelectionCommand { get; }
+        ICommand InvokeSelectedItemActionCommand { get; }
+
+        bool IsSearchOngoing { get; }
+
+        void OnLogOff();
+    }
+
+    /// <summary>
+    /// A separate type from the enum of the same name in AdvancedSettings. Values of the two do not
+    /// convert to each other implicitly, and only this one has MaxCharacters.
+    /// </summary>
+    public enum ValidationType
+    {
+        AlphaNumeric,
+        AlphaNumericWhiteSpace,
+        AllowedSpecialChars,
+        AlphaNumericWhiteSpaceSpecialChars,
+        MaxCharacters
+    }
+}
+
+namespace QuabeVia.Components.GlobalSearch.ButtonCreation
+{
+    using System.Collections.Generic;
+    using System.Windows.Input;
+    using MineTra.Contracts;
+    using DrameNix.Common.Controls.Dialog;
+
+    public interface IButtonCreationChooseCallTypeViewModel : IMessageDialogViewModel, IClosable
+    {
+        ButtonCreationFirmGroup SelfGroup { get; }
+
+        ButtonCreationFirmGroup TargetGroup { get; }
+
+        IList<ButtonCreationCallType> CallTypes { get; }
+
+        ButtonCreationCallType SelectedCallType { get; set; }
+
+        ICommand NextCommand { get; }
+
+        ICommand BackCommand { get; }
+    }
+
+    public interface IButtonCreationChooseSelfGroupViewModel : IMessageDialogViewModel, IClosable
+    {
+        ButtonCreationUser User { get; }
+
+        ButtonCreationFirmGroup TargetGroup { get; }
+
+        ButtonCreationFirmGroup SelectedGroup { get; set; }
+
+        ICommand NextCommand { get; }
+
+        ICommand BackCommand { get; }
+    }
+
+    public interface IButtonCreationChooseTargetGroupViewModel : IMessageDialogViewModel, IClosable
+    {
+        ButtonCreationUser User { get; }
+
+        ButtonCreationFirmGroup SelectedGroup { get; set; }
+
+        ICommand NextCommand { get; }
+    }
+
+    public interface IButtonCreationConfirmationViewModel : IMessageDialogViewModel, IClosable
+    {
+        ButtonCreationFirmGroup SelfGroup { get; }
+
+        ButtonCreationFirmGroup TargetGroup { get; }
+
+        CallType TargetCallType { get; }
+
+        string ButtonLabelForSelf { get; set; }
+
+        string ButtonLabelForCounterParty { get; set; }
+
+        IConnectionPage TargetPage { get; set; }
+
+        IList<IConnectionPage> Pages { get; set; }
+
+        ICommand CreateCommand { get; }
+
+        ICommand BackCommand { get; }
+    }
+}
+
+namespace QuabeVia.Components.GlobalSearch.ButtonCreation
+{
+    using System;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Steps form a doubly linked list through Next and Previous. Both links have setters, so
+    /// whoever builds the chain must keep them in step with each other.
+    /// </summary>
+    public interface IChainable
+    {
+        Type View { get; }
+        Type ViewModel { get; }
+
+        IChainable Next { get; set; }
+        IChainable Previous { get; set; }
+
+        /// <summary>
+        /// Reports through its bool whether the parameter was taken.
+        /// </summary>
+        bool SetParameter(object parameter);
+        /// <summary>
+        /// When this is true, GetParamForNextViewWhenCurrentIsSkipped provides what is handed to
+        /// the following step in place of this step's own result.
+        /// </summary>
+        bool ShouldSkip();
+        object GetParamForNextViewWhenCurrentIsSkipped();
+        object GetParameter();
+    }
+
+    public interface IChainable<out T> : IChainable
+    {
+        T Parameter { get; }
+    }
+
+    public interface IChainableService
+    {
+        /// <summary>
+        /// Returns the service so calls can be chained, as in AddStep(a).AddStep(b).
+        /// </summary>
+        IChainableService AddStep(IChainable step);
+        void Launch(object parameter);
+        void MoveNext(object parameter);
+        void MovePrevious();
+
+        IChainable Current { get; }
+
+        /// <summary>
+        /// Returns the service to a state where Launch can start the chain again.
+        /// </summary>
+        void Reset();
+    }
+
+    public interface IChainableWithQuery
+    {
+        Task<bool> StartQueryAsync(CancellationTokenSource cancellationTokenSource);
+
+        string Description { get; }
+    }
+}
+
+namespace QuabeVia.Components.NamedPipeManager
+{
+    public interface INamedPipeManager
+    {
+        void Start();
+
+        void Stop();
+    }
+}
+
+namespace QuabeVia.Components.Neighbor
+{
+    using System.Collections.ObjectModel;
+    using System.Windows.Input;
+    using DrameNix.Common.Components.Core;
+    using DrameNix.Common.Neighbor;
+
+    public interface IDynamicNeighborsViewModel : ISelectableViewModel
+    {
+        bool AnyNeighborSettingOn { get; set; }
+        bool CanSubmit { get; set; }
+        ICommand SubmitCommand { get; set; }
+        ICommand SearchCommand { get; set; }
+        ICommand SelectItemCommand { get; set; }
+        ICommand RemoveItemCommand { get; set; }
+        ICommand ToggleAnyNeighborSettingCommand { get; set; }
+        ICommand ToggleNeighborCommand { get; set; }
+        ICommand DeleteNeighborCommand { get; set; }
+        ICommand AddNeighborCommand { get; set; }
+        IDynamicNeighborService DynamicNeighborService { get; set; }
+
+        ObservableCollection<DynamicNeighborUser> SelectedNeighbors { get; set; }
+
+        ISoftLoginService SoftLoginService { get; }
+    }
+}
+
+namespace QuabeVia.Components.Pbx
+{
+    using System.Windows.Input;
+    using DalbeDex.Common.Components.CallManager;
+    using DrameNix.Common.DialPadState;
+    using DrameNix.Common.Pbx;
+
+    public interface IPbxDialPadItem : IDialPadItem
+    {
+        IPbxManager PbxManager { get; }
+        ICallModel CallModel { get; set; }
+        ICommand VolumeRefreshedCommand { get; }
+        ICommand TogglePrivacyCommand { get; }
+    }
+
+    public interface IPbxExtensionAppearanceViewModel : IAppearance<IPbxExtensionViewModel>, IPbxDialPadItem,
+        IActivityDialPadItem, IPaginationAware
+    {
+        bool DeviceNotified { get; }
+        int RingVolumeBuffer { get; set; }
+
+        int AppearanceVolume { get; set; }
+
+        void UpdateAppearanceVolume(int value);
+
+        ICommand MuteRingVolume { get; }
+
+        ICommand MaxRingVolume { get; }
+
+        ICommand ShowAdvancedSettingsCommand { get; }
+
+        ICommand SaveVolumeCommand { get; }
+
+        void RefreshState();
+
+        void UpdateActivitiesOnFloat();
+
+        bool IsPrivacyOn { get; }
+        bool OwnAppearance { get; }
+
+        IPbxStartManager PbxStartManager { get; }
+    }
+}

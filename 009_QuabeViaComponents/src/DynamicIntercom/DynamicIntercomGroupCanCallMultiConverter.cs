@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+using DrameNix.Common.Converters;
+using DrameNix.Common.DynamicIntercom;
+
+namespace QuabeVia.Components.DynamicIntercom
+{
+    public class DynamicIntercomGroupCanCallMultiConverter : CachedMarkupExtension, IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            // This is a hard cast, so a value that is not an IList of users throws instead of
+            // returning false.
+            var users = (IList<IDynamicIntercomUser>)values[0];
+
+            if (users == null)
+            {
+                return false;
+            }
+
+            // 49 listed users plus the local user reaches the 50 limit shown by the count
+            // converter; at least one user must also be selectable.
+            return users.Count <= 49 && users.Any(u => u.IsSelectable);
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using QuabeVia.Components.Cdt;
+using DrameNix.Common.Components.Pagination;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace QuabeVia.Components.Pagination
+{
+    public static class PaginationExtensions
+    {
+        public static int ToProvisionedCdtAppearances(this IPaginationService paginationService, string extension)
+        {
+            // Counts placed appearances for the extension on every page plus the favorite page,
+            // skipping float slots.
+            return ToPages(paginationService)
+                .SelectMany(p => p.Items)
+                .Where(p => !p.IsFloat)
+                .Select(p => p.Item)
+                .OfType<ICdtExtensionAppearanceModel>()
+                .Count(p => p.ExtensionViewModel.ExtensionNumber == extension);
+        }
+
+        public static bool CanAddPage(this IPaginationService paginationService)
+        {
+            // True while the page count is below the size service's maximum; the favorite page is
+            // not counted.
+            return paginationService.ApplicationSizeService.MaximumPages > paginationService.Pages.Count();
+        }
+
+        private static IEnumerable<IPage> ToPages(IPaginationService paginationService)
+        {
+            // The favorite page is appended to a copy, so the service's page list stays unchanged.
+            return new List<IPage>(paginationService.Pages) { paginationService.FavoritePage };
+        }
+    }
+}

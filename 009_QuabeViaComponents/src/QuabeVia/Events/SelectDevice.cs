@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace QuabeVia.Events
+{
+    /// <summary>
+    /// The payload is an integer.
+    /// </summary>
+    public class SelectDevice : PubSubEvent<int>
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using DrariRia.Dto;
+using C9RemoteContracts;
+using DrameNix.Common.DispatcherProvider;
+using QuabeVia.Components.Cdt;
+using System.Threading;
+
+namespace QuabeVia.Components.RemoteControl.MessageHandlers
+{
+    /// <summary>
+    /// Passes divert management updates straight to the line manager; the dispatcher is held but
+    /// not used here.
+    /// </summary>
+    public class CdtExtensionDivertManangementRemoteMessageHandler : RemoteMessageHandlerBase<CdtUserExtensionDiverManagement>
+    {
+        private readonly IDispatcherProvider _dispatcherProvider;
+        private readonly ICdtManager _cdtManager;
+        
+        public CdtExtensionDivertManangementRemoteMessageHandler(
+            IDispatcherProvider dispatcherProvider,
+            ICdtManager cdtManager)
+        {
+            _dispatcherProvider = dispatcherProvider;
+            _cdtManager = cdtManager;
+        }
+        
+        public override void Execute(CdtUserExtensionDiverManagement remoteEventReceived, CancellationToken ct)
+        {
+            _cdtManager.OnReceiveRealTimeUpdate(remoteEventReceived);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using DrariRia.Dto;
+using C9RemoteContracts;
+using DrameNix.Common.DispatcherProvider;
+using QuabeVia.Components.Cdt;
+using System.Threading;
+
+namespace QuabeVia.Components.RemoteControl.MessageHandlers
+{
+    /// <summary>
+    /// Passes divert status notifications straight to the line manager; the dispatcher is held but
+    /// not used here.
+    /// </summary>
+    public class CdtExtensionDivertStatusRemoteMessageHandler : RemoteMessageHandlerBase<DivertNotification>
+    {
+        private readonly IDispatcherProvider _dispatcherProvider;
+        private readonly ICdtManager _cdtManager;
+        
+        public CdtExtensionDivertStatusRemoteMessageHandler(
+            IDispatcherProvider dispatcherProvider,
+            ICdtManager cdtManager)
+        {
+            _dispatcherProvider = dispatcherProvider;
+            _cdtManager = cdtManager;
+        }
+        
+        public override void Execute(DivertNotification remoteEventReceived, CancellationToken ct)
+        {
+            _cdtManager.OnReceiveRealTimeUpdate(remoteEventReceived);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using DrameNix.Contracts;
+using System.Collections.Generic;
+
+namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
+{
+    /// <summary>
+    /// Replay key that latches rather than acting momentarily. Adding keeps it selectable; removing
+    /// keeps it selectable only when nothing remains attached.
+    /// </summary>
+    public class PlaybackCallButton : CallButtonBase
+    {
+        public PlaybackCallButton(ILogService logService) 
+            : base(logService, "REPLAY", "REPLAY", CallButtonTypes.Function, ButtonBoardButtonClickMode.Latch)
+        {
+
+        }
+
+        public override void OnSelected(BoardButton button, ICallButton previousSelectedItem)
+        {
+            if (button != null)
+            {
+                AttachedToButtons.Add(button);
+                IsSelectable = true;
+            }
+        }
+
+        public override void OnUnselected(BoardButton button)
+        {
+            if (button != null)
+            {
+                AttachedToButtons.Remove(button);
+                IsSelectable = AttachedToButtons.Count == 0;
+            }
+        }
+
+        public override bool IsPinable => true;
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace QuabeVia.Components.Settings.ButtonBoard
+{
+    /// <summary>
+    /// Abstracts the button board view so the presenter can set its DataContext.
+    /// </summary>
+    public interface IButtonBoardView
+    {
+        object DataContext { get; set; }
+
+        ContentControl ContentControl { get;}
+    }
+}

@@ -1,0 +1,11 @@
+namespace MineTra.Components.Gateway
+{
+    /// <summary>
+    /// Payload that sets output volume for the channel named in Vcname.
+    /// </summary>
+    public class SetChannelOutputVolumeParams
+    {
+        public string Vcname { get; set; }
+        public int Volume { get; set; }
+    }
+}

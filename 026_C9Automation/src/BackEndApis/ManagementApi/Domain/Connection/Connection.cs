@@ -1,0 +1,24 @@
+using Newtonsoft.Json;
+using System;
+
+namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
+{
+    /// <summary>
+    /// The converter attribute is inherited, so deserializing any subclass also goes through
+    /// ConnectionConverter.
+    /// </summary>
+    [JsonConverter(typeof(ConnectionConverter))]
+    public class Connection
+    {
+        [JsonProperty("connectionType")]
+        public string ConnectionType { get; set; }
+
+        /// <summary>
+        /// The converter reads this as a non-null DateTime, so a JSON null fails even though the
+        /// property is nullable.
+        /// </summary>
+        [JsonProperty("createdOn")]
+        public DateTime? CreatedOn { get; set; }
+
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+using Newtonsoft.Json;
+
+using C9Automation.BackEndApis.Domain.User;
+
+namespace C9Automation.BackEndApis.ManagementApi.Domain.User
+{
+    /// <summary>
+    /// Response holding a version string and the user's button attributes.
+    /// </summary>
+    public class ButtonResponse
+    {
+        [JsonProperty("version")]
+        private string Version { get; set; }
+
+        [JsonProperty("buttons")]
+        private List<UserMgtButtonAttr> Buttons { get; set; }
+    }
+
+}

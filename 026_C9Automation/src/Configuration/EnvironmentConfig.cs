@@ -1,0 +1,25 @@
+namespace C9Automation.Configuration
+{
+    /// <summary>
+    /// Bound from the EnvironmentConfig section. RestUrl drives the client's -r URL, and ApiUrl
+    /// supplies the default OAuth region.
+    /// </summary>
+    public class EnvironmentConfig
+    {
+        public Environment Environment { get; set; }
+
+        public BlueGreenRegionConfig RestUrl { get; set; } = new BlueGreenRegionConfig();
+
+        public BlueGreenRegionConfig ApiUrl { get; set; } = new BlueGreenRegionConfig();
+    }
+
+    public class BlueGreenRegionConfig
+    {
+        /// <summary>
+        /// Null leaves the blue/green suffix out of the built host name.
+        /// </summary>
+        public string BlueGreen { get; set; }
+
+        public Region? Region { get; set; }
+    }
+}

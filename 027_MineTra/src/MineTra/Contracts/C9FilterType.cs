@@ -1,0 +1,15 @@
+namespace MineTra.Contracts
+{
+    public enum C9FilterType
+    {
+        /// <summary>
+        /// Values follow declaration order, starting with C9_Lowpass at 0.
+        /// </summary>
+        C9_Lowpass,
+        C9_Highpass,
+        C9_Bandpass,
+        C9_Peaking,
+        C9_Lowshelf,
+        C9_Highshelf,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MineTra.Contracts
+{
+    public enum C9LoopbackTestType
+    {
+        /// <summary>
+        /// C9_ConnectionOnly is 0, the default when no test type is set.
+        /// </summary>
+        C9_ConnectionOnly,
+        C9_FullQos,
+    }
+}

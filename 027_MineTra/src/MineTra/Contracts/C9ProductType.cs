@@ -1,0 +1,12 @@
+namespace MineTra.Contracts
+{
+    public enum C9ProductType
+    {
+        /// <summary>
+        /// Values follow declaration order, so new product types go at the end.
+        /// </summary>
+        Desktop,        // Electron (Windows/Macos/Linux).
+        MobileHeadless, // iOS, Android, ChromeOs.
+        Other,
+    }
+}

@@ -1,0 +1,14 @@
+namespace MineTra.Contracts.Gateway.Models
+{
+    public enum RecordedWhen
+    {
+        /// <summary>
+        /// Explicit numbers from 0 to 4; add new entries with new values only.
+        /// </summary>
+        SocketObjectReceived = 0,
+        StateMachineResult = 1,
+        IdleOfflineIgnore = 2,
+        ActivityRecordGenerate = 3,
+        UserLogin = 4
+    }
+}

@@ -1,0 +1,14 @@
+namespace MineTra.Contracts
+{
+    public enum HoldTypeEnum
+    {
+        /// <summary>
+        /// Hold is 0 and HoldOff is last, so new hold kinds go before HoldOff only if every stored
+        /// value is remapped.
+        /// </summary>
+        Hold,
+        TransferHold,
+        ConferenceHold,
+        HoldOff
+    }
+}

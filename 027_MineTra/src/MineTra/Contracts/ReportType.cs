@@ -1,0 +1,11 @@
+namespace MineTra.Contracts
+{
+    /// <summary>
+    /// IceOnly restricts the report to ICE data.
+    /// </summary>
+    public enum ReportType
+    {
+        Normal,
+        IceOnly
+    }
+}

@@ -1,0 +1,38 @@
+using C9Logging.Contracts;
+
+namespace C9ButtonBoard.Wpf.Settings.CallButtons
+{
+    /// <summary>
+    /// Pinnable dial pad launcher that records every key it is attached to.
+    /// </summary>
+    class LaunchDialPadCallButton : CallButtonBase
+    {
+        public LaunchDialPadCallButton(ILogService logService) : 
+            base(logService, ConstantNames.DialPad, ConstantNames.DialPad, DrameNix.Common.CallButtonType.ControlButton)
+        {
+        }
+
+
+        public override void OnSelected(BoardButton button, ICallButton previousSelectedItem)
+        {
+            if (button != null)
+            {
+                AttachedToButtons.Add(button);
+                IsSelectable = true;
+            }
+        }
+
+        public override void OnUnselected(BoardButton button)
+        {
+            if (button != null)
+            {
+                AttachedToButtons.Remove(button);
+                // After a removal it is selectable only when no keys remain; a null button changes
+                // nothing.
+                IsSelectable = AttachedToButtons.Count == 0;
+            }
+        }
+
+        public override bool IsPinable => true;
+    }
+}

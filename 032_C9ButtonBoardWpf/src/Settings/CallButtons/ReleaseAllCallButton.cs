@@ -1,0 +1,36 @@
+using C9Logging.Contracts;
+
+namespace C9ButtonBoard.Wpf.Settings.CallButtons
+{
+    /// <summary>
+    /// Call release button that cannot be pinned and tracks every key it is attached to.
+    /// </summary>
+    public class ReleaseAllCallButton : CallButtonBase
+    {
+        public ReleaseAllCallButton(ILogService logService) : 
+            base(logService, ConstantNames.CallRelease, ConstantNames.CallRelease, DrameNix.Common.CallButtonType.ControlButton)
+        {
+        }
+
+        public override void OnSelected(BoardButton button, ICallButton previousSelectedItem)
+        {
+            if (button != null)
+            {
+                AttachedToButtons.Add(button);
+                IsSelectable = true;
+            }
+        }
+
+        public override void OnUnselected(BoardButton button)
+        {
+            if (button != null)
+            {
+                AttachedToButtons.Remove(button);
+                // It becomes selectable again only once the last attached key is removed.
+                IsSelectable = AttachedToButtons.Count == 0;
+            }
+        }
+
+        public override bool IsPinable => false;
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using DrameNix.Common.Converters;
+
+namespace QuabeVia.Components.CallHistory
+{
+    /// <summary>
+    /// Formats a whole number of seconds as m:ss, so 125 becomes "2:05". The value must be a boxed
+    /// int, or the cast throws.
+    /// </summary>
+    public class SecondToMinsPlusSecondsConverter : CachedMarkupExtension, IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var num = (int)value;
+            // For negative input the remainder is negative and Floor rounds down, so -5 gives
+            // "-1:-5".
+            var r1 = num % 60;
+            var r2 = Math.Floor((double)num / 60);
+            var r1Str = (r1 < 10 ? "0" : "") + r1;
+            return r2 + ":" + r1Str;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Binding.DoNothing;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace QuabeVia.Components.GlobalSearch.ButtonCreation
+{
+    public partial class ButtonCreationChooseSelfGroupView : UserControl, IButtonCreationChooseSelfGroupView
+    {
+        /// <summary>
+        /// The visual tree comes from the XAML. There is no code-behind logic.
+        /// </summary>
+        public ButtonCreationChooseSelfGroupView()
+        {
+            InitializeComponent();
+        }
+        
+       
+    }
+}

@@ -1,0 +1,48 @@
+using Prism.Ioc;
+using Prism.Modularity;
+using Prism.Regions;
+using DrameNix.Common;
+using QuabeVia.Components.CallHistory;
+using QuabeVia.Components.Community;
+using QuabeVia.Components.DialBoard;
+using QuabeVia.Components.Settings;
+using QuabeVia.Components.Transcription;
+using C9CallTypes.AudioBroadcast.Wpf;
+
+namespace QuabeVia
+{
+    public class QuabeViaPrismModule : IModule
+    {
+        private readonly IContainerProvider _container;
+        private readonly IRegionManager _regionManager;
+
+        /// <summary>
+        /// OnInitialized is called from the constructor, so the views are registered as soon as the
+        /// module is built and again if Prism calls it.
+        /// </summary>
+        public QuabeViaPrismModule(IRegionManager regionManager, IContainerProvider container)
+        {
+            _regionManager = regionManager;
+            _container = container;
+            OnInitialized(container);
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+        }
+
+        public void OnInitialized(IContainerProvider container)
+        {
+            // Views in each region are registered in this order; each factory resolves a new
+            // instance from the container.
+            _regionManager.RegisterViewWithRegion(RegionName.MainRegion, () => _container.Resolve<BlankView>());
+            _regionManager.RegisterViewWithRegion(RegionName.MainRegion, () => _container.Resolve<MainView>());
+            _regionManager.RegisterViewWithRegion(RegionName.WorkingRegion, () => _container.Resolve<ButtonPad>());
+            _regionManager.RegisterViewWithRegion(RegionName.WorkingRegion, () => _container.Resolve<SettingsView>());
+            _regionManager.RegisterViewWithRegion(RegionName.WorkingRegion, () => _container.Resolve<Community>());
+            _regionManager.RegisterViewWithRegion(RegionName.WorkingRegion, () => _container.Resolve<CallHistoryView>());
+            _regionManager.RegisterViewWithRegion(RegionName.RightFlyoutRegion, () => _container.Resolve<BroadcastView>());
+            _regionManager.RegisterViewWithRegion(RegionName.RightFlyoutRegion, () => _container.Resolve<TranscriptionView>());
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CloudHub.Contracts.Enum;
+using DrameNix.Common;
+using DrameNix.Common.BusyLight;
+using DrameNix.Common.CallWell;
+using DrameNix.Common.HomeControlService;
+using DrameNix.Common.Services;
+using DrameNix.Common.UserInterfaceControl;
+using DrameNix.Contracts;
+using DrameNix.Contracts.Constants;
+using DrameNix.Contracts.Model;
+using DrameNix.Contracts.Services;
+using DrameNix.Contracts.Status;
+using QuabeVia.Components.CallWell;
+using QuabeVia.Extensions;
+using QuabeVia.Services;
+using C9CallTypes.CloudDialTone.Contracts.Services;
+
+namespace QuabeVia.Wpf.Components.CallWell
+{
+    /// <summary>
+    /// Registers the call-well and dial-pad strategies and services, each as one shared instance.
+    /// </summary>
+    public class CallWellModuleWpf : IC9ServiceModule
+    {
+        public void Load(C9DependencyBuilderHost builder)
+        {
+            // The strategy factories below are single instances too, so every caller uses the same
+            // factory.
+            builder.RegisterType<DialPadStrategy>().As<IDialPadStrategy>().SingleInstance();
+            builder.RegisterType<TraderDialPadService>().As<ITraderDialPadService>().SingleInstance();
+            builder.RegisterType<ButtonDisplayService>().As<IButtonDisplayService>().SingleInstance();
+            builder.RegisterType<CallWellStrategyFactory>().As<ICallWellStrategyFactory>().SingleInstance();
+            builder.RegisterType<CallWellDialPadButtonPadStrategyFactory>().As<ICallWellDialPadButtonPadStrategyFactory>().SingleInstance();
+        }
+    }
+}

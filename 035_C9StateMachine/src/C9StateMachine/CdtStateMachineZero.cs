@@ -1,0 +1,1991 @@
+using System;
+
+namespace C9StateMachine {
+  /// <summary>
+  /// Holds only static members and keeps no state between calls, so concurrent calls to GetState do
+  /// not affect each other.
+  /// </summary>
+  [Serializable]
+  public class CdtStateMachineZero {
+    /// <summary>
+    /// Maps one set of preconditions to one state change. The tag of dm picks a branch, then the
+    /// boolean fields are tested in a fixed nested order until a rule number is reached. Any
+    /// combination the tree does not accept ends in Transition(0), which yields CdtState.Invalid
+    /// with rule 0. Callers should treat that result as "no transition for this input", not as a
+    /// real state. The result depends only on the fields read here, so the same preconditions
+    /// always give the same rule.
+    /// </summary>
+    public static CdtStateChange GetState(CdtStatePreconditions state) {
+      // Only tags 1, 2, 3, 4, 6, 7, 8, 9 and 11 through 21 have branches. Tags 5 and 10, zero,
+      // negative tags and anything above 21 drop to the default case and give the Invalid result.
+      // Adding a tag needs a new case here, or its events will be rejected silently.
+      switch (state.dm.Tag) {
+        // Under this tag, dn, dr, dt and du are tested first and pick a sub-tree; the later flags
+        // refine it. Within a sub-tree the nesting order decides precedence. For example, with du
+        // set, dw is tested before dx, so dw and dx both true gives the dw outcome.
+        case 1:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  // With dw set in this sub-tree, every combination is rejected; the other flags
+                  // are never read.
+                  if (state.dw) {
+                    return Transition(0);
+                  }
+                  if (state.dx) {
+                    if (state.dy) {
+                      // Several guards require ef to be true and others to be false. A rule is
+                      // returned only when the exact expected pattern holds, so one extra flag
+                      // turns an otherwise valid input into Invalid.
+                      if (state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                        return Transition(0);
+                      }
+                      // Rules 175 and 195 below are among those whose fifth constructor value is
+                      // non-zero (2 and 4), unlike the plain rules, which pass 0.
+                      return Transition(175);
+                    }
+                    if (state.dz || state.ea || !state.ec || state.ed || state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(195);
+                  }
+                  if (state.dy) {
+                    return Transition(0);
+                  }
+                  if (state.dz) {
+                    if (state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(85);
+                  }
+                  if (state.ea || state.eb || !state.ec || state.ed) {
+                    return Transition(0);
+                  }
+                  // ee set with ef clear is rejected, while ee and ef both set give rule 83. With
+                  // ee clear, ef chooses between rules 91 and 84, so ef is read on both paths.
+                  if (state.ee) {
+                    return state.ef ? Transition(83) : Transition(0);
+                  }
+                  return state.ef ? Transition(91) : Transition(84);
+                }
+                // When dt is set but du is not, the same guard and rule 95 recur across several
+                // sub-trees. Rule 95 is therefore reachable from many flag combinations, and
+                // changing that rule changes all of them at once.
+                if (state.dw || state.dx || state.dy || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(95);
+              }
+              if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(95);
+            }
+            if (state.dt) {
+              if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(95);
+            }
+            // With dn set and only du set among dr, dt and du, the outcome is rule 94 (Initiated)
+            // rather than rule 95 (Offline). This is the one spot where du alone changes the
+            // target in this sub-tree.
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.ed || state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(94);
+            }
+            if (state.dw || state.dx || state.dy || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(95);
+          }
+          // This is the dn-clear branch. It mirrors the dn-set branch above, but once dr, dt and
+          // du are all set it checks more flags (eb, ec, ed) and so reaches more distinct rules.
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  // dw set needs eb and ec true with every other listed flag false except ef; only
+                  // then is rule 185 returned.
+                  if (state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(185);
+                }
+                if (state.dx) {
+                  if (state.dy) {
+                    if (state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(175);
+                  }
+                  if (state.dz || state.ea || !state.ec || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(195);
+                }
+                if (state.dy) {
+                  return Transition(0);
+                }
+                // Here dz is tested before ea. With dz set, ea set is rejected at once, so a
+                // combination with both dz and ea true never reaches rule 88 further down.
+                if (state.dz) {
+                  if (state.ea) {
+                    return Transition(0);
+                  }
+                  // With dz set, eb decides between rule 86 (which also requires ec) and rule 85
+                  // (which does not test ec).
+                  if (state.eb) {
+                    if (!state.ec || state.ed || state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(86);
+                  }
+                  if (state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(85);
+                }
+                if (state.ea) {
+                  if (state.eb || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(88);
+                }
+                if (state.eb) {
+                  if (!state.ec || state.ed) {
+                    return Transition(0);
+                  }
+                  if (state.ee) {
+                    return state.ef ? Transition(81) : Transition(0);
+                  }
+                  return state.ef ? Transition(92) : Transition(87);
+                }
+                // ec with ed set and ee clear chooses rule 89 or rule 90 by ef. Both ef values are
+                // accepted here, unlike most leaves.
+                if (state.ec) {
+                  if (state.ed) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(89) : Transition(90);
+                  }
+                  if (state.ee) {
+                    return state.ef ? Transition(81) : Transition(0);
+                  }
+                  return state.ef ? Transition(91) : Transition(79);
+                }
+                // By this point ea, eb and ec are all false. ed set is rejected; otherwise ee and
+                // ef choose among rules 82, 80 and 93.
+                if (state.ed) {
+                  return Transition(0);
+                }
+                if (state.ee) {
+                  return state.ef ? Transition(82) : Transition(0);
+                }
+                return state.ef ? Transition(93) : Transition(80);
+              }
+              if (state.dw || state.dx || state.dy || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(95);
+            }
+            if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(95);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(95);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(94);
+          }
+          if (state.dw || state.dx || state.dy || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(95);
+
+        // Under this tag, most leaves need ef false. `state.ef ? Transition(0) : ...` rejects the
+        // ef-true case outright.
+        case 2:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw) {
+                    return Transition(0);
+                  }
+                  if (state.dx) {
+                    if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    // ef true is rejected, so rule 199 is taken only when ef is false.
+                    return state.ef ? Transition(0) : Transition(199);
+                  }
+                  if (state.dy || state.dz || state.ea || state.eb) {
+                    return Transition(0);
+                  }
+                  if (state.ec) {
+                    if (state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    // Here both ef values are accepted: rule 126 when ef is true, rule 125 when it
+                    // is false.
+                    return state.ef ? Transition(126) : Transition(125);
+                  }
+                  if (state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(126);
+                }
+                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(129);
+              }
+              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(129);
+            }
+            if (state.dt) {
+              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(129);
+            }
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(128);
+            }
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(129);
+          }
+          // When dn is clear, dr, dt and du must all be set; otherwise the input is rejected
+          // before any other flag is read.
+          if (!state.dr || !state.dt || !state.du) {
+            return Transition(0);
+          }
+          // dw, dx and dy each lead to the same guard and the same rule 130. They are tested in
+          // order, so only the first one set is checked.
+          if (state.dw) {
+            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(130);
+          }
+          if (state.dx) {
+            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(130);
+          }
+          if (state.dy) {
+            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(130);
+          }
+          // If none of dw, dx or dy is set, ef true gives rule 126 whatever ec is. ec is read only
+          // when ef is false: rule 127 when ec is set, otherwise rule 130.
+          if (state.dz || state.ea || state.eb || state.ed || state.ee) {
+            return Transition(0);
+          }
+          if (state.ef) {
+            return Transition(126);
+          }
+          return state.ec ? Transition(127) : Transition(130);
+
+        // Most leaves under this tag require ee and ef both true. The fall-through rules 113 and
+        // 114 share one long guard that rejects any other flag.
+        case 3:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw) {
+                    return Transition(0);
+                  }
+                  if (state.dx) {
+                    if (state.dy) {
+                      // The dy and not-dy arms use the same guard but return different rules (179
+                      // and 197). Their fifth values differ (2 and 4).
+                      if (state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                        return Transition(0);
+                      }
+                      return Transition(179);
+                    }
+                    if (state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(197);
+                  }
+                  if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed) {
+                    return Transition(0);
+                  }
+                  if (state.ee) {
+                    return state.ef ? Transition(109) : Transition(0);
+                  }
+                  return state.ef ? Transition(111) : Transition(108);
+                }
+                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(114);
+              }
+              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(114);
+            }
+            if (state.dt) {
+              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(114);
+            }
+            // When du is the only one set among dr, dt and du, this gives rule 113 (Initiated)
+            // instead of rule 114 (Offline), as in the other tags.
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(113);
+            }
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(114);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  return Transition(0);
+                }
+                if (state.dx) {
+                  // Here dy must be set, which is the reverse of its sibling paths. ec must be
+                  // clear, where many other paths require it to be set.
+                  if (!state.dy || state.dz || state.ea || state.eb || state.ec || state.ed || !state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(178);
+                }
+                if (state.dy || state.dz || state.ea || state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed || !state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(110);
+                }
+                if (state.ed) {
+                  return Transition(0);
+                }
+                if (state.ee) {
+                  return state.ef ? Transition(106) : Transition(0);
+                }
+                return state.ef ? Transition(112) : Transition(107);
+              }
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(114);
+            }
+            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(114);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(114);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(113);
+          }
+          if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(114);
+
+        // This tag never reads dn, and ds is read only when dr is set. dw through eb, ed and ee
+        // matter only where the code names them.
+        case 4:
+          if (state.dr) {
+            // With dr and ds both set, dt and du choose between rule 61 (which also needs ee
+            // clear) and rule 63.
+            if (state.ds) {
+              if (state.dt) {
+                if (state.du) {
+                  if (!state.ec || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(61);
+                }
+                if (!state.ec || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(63);
+              }
+              if (state.du || !state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(63);
+            }
+            // With ds clear and dt and du set, ec and ef map to four outcomes: 58, 60, 59, or
+            // reject. This is the only all-cases leaf under this tag.
+            if (state.dt) {
+              if (state.du) {
+                if (state.ec) {
+                  return state.ef ? Transition(58) : Transition(60);
+                }
+                return state.ef ? Transition(59) : Transition(0);
+              }
+              if (!state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(63);
+            }
+            if (state.du || !state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(63);
+          }
+          if (state.dt) {
+            if (state.du || !state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(63);
+          }
+          if (state.du) {
+            if (!state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(62);
+          }
+          if (!state.ec || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(63);
+
+        // This tag never reads dn until dr, dt and du are all set with none of dw, dx, dy or dz.
+        // It then uses dn to choose between two parallel sub-trees.
+        case 6:
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  // dw set needs dy and dz set with dx clear, the reverse of the dw pattern under
+                  // tag 1.
+                  if (state.dx || !state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(171);
+                }
+                if (state.dx) {
+                  if (!state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(180);
+                }
+                if (state.dy) {
+                  return Transition(0);
+                }
+                if (state.dz) {
+                  if (state.ea) {
+                    return Transition(0);
+                  }
+                  if (state.eb) {
+                    if (!state.ec || state.ed || state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(152);
+                  }
+                  if (state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(151);
+                }
+                // The dn-set and dn-clear sub-trees that follow give the same rules 156 and 157
+                // for ef true. They differ only in the ef-false and ee outcomes.
+                if (state.dn) {
+                  if (state.ea || state.eb) {
+                    return Transition(0);
+                  }
+                  if (state.ec) {
+                    if (state.ed) {
+                      return Transition(0);
+                    }
+                    if (state.ee) {
+                      return state.ef ? Transition(155) : Transition(0);
+                    }
+                    return state.ef ? Transition(156) : Transition(160);
+                  }
+                  if (state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(157);
+                }
+                if (state.ea || state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed) {
+                    return Transition(0);
+                  }
+                  if (state.ee) {
+                    return state.ef ? Transition(153) : Transition(0);
+                  }
+                  return state.ef ? Transition(156) : Transition(159);
+                }
+                if (state.ed) {
+                  return Transition(0);
+                }
+                if (state.ee) {
+                  return state.ef ? Transition(154) : Transition(0);
+                }
+                return state.ef ? Transition(157) : Transition(158);
+              }
+              // The fall-through guards under this tag require dz to be set (!state.dz rejects),
+              // which is the opposite of most other tags.
+              if (state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(162);
+            }
+            if (state.du || state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(162);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(162);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(161);
+          }
+          if (state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(162);
+
+        // Under this tag every accepted rule except 14 needs ef false. dn set short-circuits
+        // everything else and needs only du and ec clear.
+        case 7:
+          if (state.dn) {
+            if (state.du || state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(18);
+          }
+          if (state.dr) {
+            // ds is read only when dr is set and before dt, so ds overrides dt on this path.
+            if (state.ds) {
+              if (state.du || state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(18);
+            }
+            if (state.dt) {
+              if (state.du) {
+                if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(16);
+              }
+              if (state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(18);
+            }
+            if (state.du) {
+              if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(15);
+            }
+            if (state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(18);
+          }
+          if (state.dt) {
+            if (state.du || state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(18);
+          }
+          if (state.du) {
+            if (state.dz || state.ea || state.eb) {
+              return Transition(0);
+            }
+            if (state.ec) {
+              if (state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(17);
+            }
+            if (state.ed || state.ee) {
+              return Transition(0);
+            }
+            // Only with dn, dr and dt clear and du set does ef true give a valid rule (14,
+            // Initiated, which starts a call reference and creates the UCID). ef false gives rule
+            // 13.
+            return state.ef ? Transition(14) : Transition(13);
+          }
+          if (state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(18);
+
+        // Tag 8 accepts mostly combinations where ee and ef are both true. With dn set, dr, dt and
+        // du must all be set.
+        case 8:
+          if (state.dn) {
+            if (!state.dr || !state.dt || !state.du) {
+              return Transition(0);
+            }
+            if (state.dw) {
+              // dw set with dn set gives rule 188, but only when eb and ec are both set.
+              if (state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(188);
+            }
+            if (state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(119);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  if (state.dx || state.dy || state.dz || state.ea || !state.eb) {
+                    return Transition(0);
+                  }
+                  // Both arms need ed clear and ee and ef set. ec only chooses between rules 190
+                  // and 189.
+                  if (state.ec) {
+                    if (state.ed || !state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(190);
+                  }
+                  if (state.ed || !state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(189);
+                }
+                if (state.dx) {
+                  if (state.dy) {
+                    if (state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(177);
+                  }
+                  if (state.dz || state.ea || !state.ec || state.ed || !state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(196);
+                }
+                if (state.dy || state.dz || state.ea) {
+                  return Transition(0);
+                }
+                // With ec set and ee clear, rules 121, 118 and 117 follow. ef true gives 121
+                // whether or not eb is set; ef false uses eb to pick 118 or 117.
+                if (state.ec) {
+                  if (state.ed) {
+                    return Transition(0);
+                  }
+                  if (state.ee) {
+                    return state.ef ? Transition(116) : Transition(0);
+                  }
+                  if (state.eb) {
+                    return state.ef ? Transition(121) : Transition(118);
+                  }
+                  return state.ef ? Transition(121) : Transition(117);
+                }
+                if (state.eb || state.ed || !state.ee || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(120);
+              }
+              // Unlike tags 1 to 6, the fall-through guard here does not test dz, ea, ec or ed, so
+              // those flags are ignored on these paths.
+              if (state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(123);
+            }
+            if (state.du || state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(123);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(123);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.ec || state.ed || !state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(122);
+          }
+          if (state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(123);
+
+        // Tag 9 reads only dr, dt, du, ec and ef. All other preconditions have no effect on its
+        // result.
+        case 9:
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du || state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(25);
+            }
+            if (state.du) {
+              if (state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(21);
+            }
+            if (state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(25);
+          }
+          if (state.dt) {
+            if (state.du || state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(25);
+          }
+          // This is the only place under tag 9 that accepts ec set or ef false. Here all four
+          // combinations map to rules 22, 23, 20 and 24.
+          if (state.du) {
+            if (state.ec) {
+              return state.ef ? Transition(23) : Transition(22);
+            }
+            return state.ef ? Transition(24) : Transition(20);
+          }
+          if (state.ec || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(25);
+
+        // Tag 11 reads dn, dw, dx and dy only on the single path that leads to rule 176.
+        case 11:
+          if (state.dr) {
+            if (state.ds) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.ec) {
+                    // Rule 176 needs an exact pattern: dx and dy set, dn and dw clear, ef set. It
+                    // is the only rule whose ring list has two entries, played in array order.
+                    if (state.dn || state.dw || !state.dx || !state.dy || state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                      return Transition(0);
+                    }
+                    return Transition(176);
+                  }
+                  if (state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(54);
+                }
+                if (state.ec || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(56);
+              }
+              if (state.du || state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(56);
+            }
+            if (state.dt) {
+              // With ds clear and dt and du set, ec set with ef clear is rejected. The other three
+              // combinations map to rules 52, 51 and 53.
+              if (state.du) {
+                if (state.ec) {
+                  return state.ef ? Transition(52) : Transition(0);
+                }
+                return state.ef ? Transition(51) : Transition(53);
+              }
+              if (state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(56);
+            }
+            if (state.du || state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(56);
+          }
+          if (state.dt) {
+            if (state.du || state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(56);
+          }
+          if (state.du) {
+            if (state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(55);
+          }
+          if (state.ec || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(56);
+
+        // Tag 12 mirrors tag 6 in shape, with ea taking the role that dz plays there. Its
+        // fall-through guards require ea set.
+        case 12:
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  if (state.dx || !state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(173);
+                }
+                if (state.dx || state.dy || state.dz) {
+                  return Transition(0);
+                }
+                if (state.ea) {
+                  if (state.eb || state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(132);
+                }
+                // With dn set, ec clear and ef true gives rule 136; with dn clear, the same case
+                // splits on ee into rules 134 and 136.
+                if (state.dn) {
+                  if (state.eb) {
+                    return Transition(0);
+                  }
+                  if (state.ec) {
+                    if (state.ed) {
+                      return Transition(0);
+                    }
+                    if (state.ee) {
+                      return state.ef ? Transition(135) : Transition(0);
+                    }
+                    return state.ef ? Transition(136) : Transition(139);
+                  }
+                  if (state.ed || state.ee || !state.ef) {
+                    return Transition(0);
+                  }
+                  return Transition(136);
+                }
+                if (state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed) {
+                    return Transition(0);
+                  }
+                  if (state.ee) {
+                    return state.ef ? Transition(133) : Transition(0);
+                  }
+                  return state.ef ? Transition(136) : Transition(138);
+                }
+                if (state.ed) {
+                  return Transition(0);
+                }
+                if (state.ee) {
+                  return state.ef ? Transition(134) : Transition(0);
+                }
+                return state.ef ? Transition(136) : Transition(137);
+              }
+              if (state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(141);
+            }
+            if (state.du || state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(141);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(141);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(140);
+          }
+          if (state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(141);
+
+        // Tag 13 is the densest tag. Under it, every accepted rule needs ef false except the
+        // dy-based rule-11 leaves, which never read ef.
+        case 13:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw) {
+                    if (state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(184);
+                  }
+                  if (state.dx) {
+                    if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(194);
+                  }
+                  if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(2);
+                }
+                if (state.dw || state.dx) {
+                  return Transition(0);
+                }
+                // dy alone decides here: when it is set the input is rejected, otherwise rule 11
+                // applies. No flag after dy is checked, so ec, ee and ef have no effect on this
+                // result.
+                return state.dy ? Transition(0) : Transition(11);
+              }
+              if (state.du || state.dw || state.dx) {
+                return Transition(0);
+              }
+              return state.dy ? Transition(0) : Transition(11);
+            }
+            if (state.du || state.dw || state.dx) {
+              return Transition(0);
+            }
+            return state.dy ? Transition(0) : Transition(11);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  if (state.dx || state.dy || state.dz || state.ea) {
+                    return Transition(0);
+                  }
+                  if (state.eb) {
+                    if (!state.ec || state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(183);
+                  }
+                  if (!state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(182);
+                }
+                if (state.dx) {
+                  if (state.dy || state.dz || state.ea) {
+                    return Transition(0);
+                  }
+                  if (state.eb) {
+                    if (!state.ec || state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(193);
+                  }
+                  if (!state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(192);
+                }
+                if (state.dy || state.dz || state.ea) {
+                  return Transition(0);
+                }
+                if (state.eb) {
+                  if (!state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(3);
+                }
+                if (state.ec) {
+                  if (state.ed) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(4);
+                  }
+                  // ds is read only deep inside this path. It picks rule 9 over rule 8 and, just
+                  // below, rejects the ec-clear case before rule 10.
+                  if (state.ds) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(9);
+                  }
+                  if (state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(8);
+                }
+                if (state.ds || state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(10);
+              }
+              if (state.dw || state.dx) {
+                return Transition(0);
+              }
+              return state.dy ? Transition(0) : Transition(11);
+            }
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(7);
+            }
+            if (state.dw || state.dx) {
+              return Transition(0);
+            }
+            return state.dy ? Transition(0) : Transition(11);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx) {
+              return Transition(0);
+            }
+            return state.dy ? Transition(0) : Transition(11);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+              return Transition(0);
+            }
+            if (state.ec) {
+              if (state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(6);
+            }
+            if (state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(5);
+          }
+          if (state.dw || state.dx) {
+            return Transition(0);
+          }
+          return state.dy ? Transition(0) : Transition(11);
+
+        // Tag 14 reads only dr, dt, du, ec and ef. Apart from rule 30, every accepted rule needs
+        // ef false.
+        case 14:
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(31);
+            }
+            if (state.du) {
+              if (!state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(29);
+            }
+            if (!state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(31);
+          }
+          if (state.dt) {
+            if (state.du || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(31);
+          }
+          if (state.du) {
+            // The only tag-14 leaf that accepts ef true is rule 30: ec set gives 30 or 27, and ec
+            // clear gives 28 only when ef is false.
+            if (state.ec) {
+              return state.ef ? Transition(30) : Transition(27);
+            }
+            return state.ef ? Transition(0) : Transition(28);
+          }
+          if (!state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(31);
+
+        // Tag 15 checks dn first, so dn set ignores dr, dt and ds entirely.
+        case 15:
+          if (state.dn) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(49);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              // With dr and dt set, ds picks between rule 43 and rule 47 for the du-and-ec case.
+              // Both share rule 48 when ec is clear.
+              if (state.ds) {
+                if (state.du) {
+                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+                    return Transition(0);
+                  }
+                  if (state.ec) {
+                    if (state.ed || state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(43);
+                  }
+                  if (state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(48);
+                }
+                if (state.dw || state.dx || state.dy || !state.ec) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(49);
+              }
+              if (state.du) {
+                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(47);
+                }
+                if (state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(48);
+              }
+              if (state.dw || state.dx || state.dy || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(49);
+            }
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+                return Transition(0);
+              }
+              if (state.ec) {
+                if (state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(42);
+              }
+              if (state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(45);
+            }
+            if (state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(49);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(49);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+              return Transition(0);
+            }
+            if (state.ec) {
+              if (state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(46);
+            }
+            if (state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(44);
+          }
+          if (state.dw || state.dx || state.dy || !state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(49);
+
+        // Tag 16 follows the same layout as tag 15. It differs in the rules returned and in
+        // requiring ec on the ds-set du path.
+        case 16:
+          if (state.dn) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(70);
+          }
+          if (state.dr) {
+            if (state.ds) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(68);
+                }
+                if (state.dw || state.dx || state.dy || !state.ec) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(70);
+              }
+              if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(70);
+            }
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  // This is the one tag-16 leaf that accepts ef true: it gives rule 66, which
+                  // starts a call reference.
+                  return state.ef ? Transition(66) : Transition(65);
+                }
+                if (state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(67);
+              }
+              if (state.dw || state.dx || state.dy || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(70);
+            }
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(70);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(70);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(69);
+          }
+          if (state.dw || state.dx || state.dy || !state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(70);
+
+        // With dn set, tag 17 accepts the du path only when ef is false, and the fall-through
+        // paths only when ef is true.
+        case 17:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.ec || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(39);
+                }
+                if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(40);
+              }
+              if (state.du || state.dw || state.dx || state.dy || state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(40);
+            }
+            if (state.du || state.dw || state.dx || state.dy || state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(40);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              // The ds-set and ds-clear arms are identical except for the final ef-true rule (34
+              // versus 38).
+              if (state.ds) {
+                if (state.du) {
+                  if (state.dw || state.dx || state.dy || state.dz || state.ea) {
+                    return Transition(0);
+                  }
+                  if (state.eb) {
+                    if (state.ec || state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(39);
+                  }
+                  if (state.ec) {
+                    return Transition(0);
+                  }
+                  if (state.ed) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(39);
+                  }
+                  if (state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(34) : Transition(39);
+                }
+                if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+                  return Transition(0);
+                }
+                return Transition(40);
+              }
+              if (state.du) {
+                if (state.dw || state.dx || state.dy || state.dz || state.ea) {
+                  return Transition(0);
+                }
+                if (state.eb) {
+                  if (state.ec || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(39);
+                }
+                if (state.ec) {
+                  return Transition(0);
+                }
+                if (state.ed) {
+                  if (state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(39);
+                }
+                if (state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(38) : Transition(39);
+              }
+              if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+                return Transition(0);
+              }
+              return Transition(40);
+            }
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(33) : Transition(36);
+            }
+            if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(40);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || state.ec || !state.ef) {
+              return Transition(0);
+            }
+            return Transition(40);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(37) : Transition(35);
+          }
+          if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+            return Transition(0);
+          }
+          return Transition(40);
+
+        // Under tag 18, every accepted rule except 98 needs ef false.
+        case 18:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(99);
+                }
+                if (state.dw || state.dx || state.dy || !state.ec) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(104);
+              }
+              if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(104);
+            }
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(104);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  return Transition(0);
+                }
+                if (state.dx) {
+                  if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(198);
+                }
+                if (state.dy || state.dz || state.ea) {
+                  return Transition(0);
+                }
+                if (state.eb) {
+                  if (!state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(100);
+                }
+                if (state.ec) {
+                  if (state.ed) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(101);
+                  }
+                  if (state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(98) : Transition(97);
+                }
+                if (state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(102);
+              }
+              if (state.dw || state.dx || state.dy || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(104);
+            }
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(104);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(104);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(103);
+          }
+          if (state.dw || state.dx || state.dy || !state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(104);
+
+        // Tag 19's fall-through guards require eb and ec both set, with everything else except ef
+        // clear.
+        case 19:
+          if (state.dn) {
+            if (state.dr) {
+              if (state.dt) {
+                if (state.du) {
+                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(166);
+                }
+                if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(169);
+              }
+              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(169);
+            }
+            if (state.dt) {
+              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(169);
+            }
+            if (state.du) {
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(168);
+            }
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(169);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  if (state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(186);
+                }
+                if (state.dx) {
+                  if (state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(200);
+                }
+                if (state.dy || state.dz || state.ea) {
+                  return Transition(0);
+                }
+                if (state.eb) {
+                  if (!state.ec || state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(164);
+                }
+                if (state.ec) {
+                  if (state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(165);
+                }
+                if (state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(167);
+              }
+              if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(169);
+            }
+            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(169);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(169);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(168);
+          }
+          if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(169);
+
+        // Tag 20 checks dn first. Under dr, dt is tested before ds, so with dt set the ds flag is
+        // never read.
+        case 20:
+          if (state.dn) {
+            if (state.du || state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(77);
+          }
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dz || state.ea || state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(76);
+                }
+                if (state.ed || state.ee) {
+                  return Transition(0);
+                }
+                // This is the only tag-20 leaf where ef true is accepted: it gives rule 75, which
+                // starts a call reference and creates the UCID.
+                return state.ef ? Transition(75) : Transition(72);
+              }
+              if (state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(77);
+            }
+            if (state.ds) {
+              if (state.du || state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(77);
+            }
+            if (state.du) {
+              if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(74);
+            }
+            if (state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(77);
+          }
+          if (state.dt) {
+            if (state.du || state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(77);
+          }
+          if (state.du) {
+            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(73);
+          }
+          if (state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(77);
+
+        // Tag 21 never tests dn at the top. It is read only inside the dr, dt and du path and in
+        // the dw guard.
+        case 21:
+          if (state.dr) {
+            if (state.dt) {
+              if (state.du) {
+                if (state.dw) {
+                  // Here dn must be clear and ed must be set, a pattern used only for rule 187.
+                  if (state.dn || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || !state.ed || state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(187);
+                }
+                if (state.dx || state.dy || state.dz || state.ea || state.eb) {
+                  return Transition(0);
+                }
+                if (state.ec) {
+                  if (state.ed) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    // ec and ed set with ee clear accept both ef values, giving rule 143 or rule
+                    // 144.
+                    return state.ef ? Transition(143) : Transition(144);
+                  }
+                  if (state.dn) {
+                    if (state.ee) {
+                      return Transition(0);
+                    }
+                    return state.ef ? Transition(0) : Transition(145);
+                  }
+                  if (state.ee) {
+                    return Transition(0);
+                  }
+                  return state.ef ? Transition(0) : Transition(146);
+                }
+                if (state.dn || state.ed || state.ee) {
+                  return Transition(0);
+                }
+                return state.ef ? Transition(0) : Transition(148);
+              }
+              if (state.dw || state.dx || state.dy || !state.ec) {
+                return Transition(0);
+              }
+              return state.ef ? Transition(0) : Transition(149);
+            }
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(149);
+          }
+          if (state.dt) {
+            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(149);
+          }
+          if (state.du) {
+            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || !state.ed || state.ee) {
+              return Transition(0);
+            }
+            return state.ef ? Transition(0) : Transition(147);
+          }
+          if (state.dw || state.dx || state.dy || !state.ec) {
+            return Transition(0);
+          }
+          return state.ef ? Transition(0) : Transition(149);
+
+        // Tags with no case return the same Invalid result as a rejected combination, so callers
+        // cannot tell them apart from the value alone.
+        default:
+          return Transition(0);
+      }
+    }
+
+    /// <summary>
+    /// Builds the change for a rule number. It allocates a new CdtStateChange, a new CrAction and
+    /// any non-empty arrays on every call; only the empty arrays come from Array.Empty. The sixth
+    /// argument always equals the rule number, so a result shows which rule produced it. The fifth
+    /// argument is 0 for rules up to 169, 1 for 171 and 173, 2 for 175 to 180, 3 for 182 to 190,
+    /// and 4 for 192 to 200. Numbers with no case, such as 0, 1, 12 or 19, fall to the Invalid
+    /// default.
+    /// </summary>
+    private static CdtStateChange Transition(int rule) {
+      switch (rule) {
+        // Rules whose target state or actions coincide (for example 82 and 83, or 151 and 152) are
+        // still kept separate. The rule number carried in the result tells them apart.
+        case 2: return new CdtStateChange(CdtState.AllHeld, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 2, ClickHandlerMode.Standard);
+        case 3: return new CdtStateChange(CdtState.UConferenceHold, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 3, ClickHandlerMode.Disabled);
+        case 4: return new CdtStateChange(CdtState.UTransferHold, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 4, ClickHandlerMode.Disabled);
+        case 5: return new CdtStateChange(CdtState.Idle, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 5, ClickHandlerMode.Standard);
+        case 6: return new CdtStateChange(CdtState.PeerInitiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 6, ClickHandlerMode.Disabled);
+        case 7: return new CdtStateChange(CdtState.PeerPreRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 7, ClickHandlerMode.Disabled);
+        case 8: return new CdtStateChange(CdtState.PeerRing, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 8, ClickHandlerMode.Standard);
+        case 9: return new CdtStateChange(CdtState.UBusy, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 9, ClickHandlerMode.Standard);
+        case 10: return new CdtStateChange(CdtState.URing, new CdtTransitionAction[] { CdtTransitionAction.HsReceived }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), new RingAction[] { RingAction.PlayRung }, 0, 10, ClickHandlerMode.Standard);
+        case 11: return new CdtStateChange(CdtState.Offline, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 11, ClickHandlerMode.Disabled);
+        case 13: return new CdtStateChange(CdtState.Idle, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 13, ClickHandlerMode.Standard);
+        case 14: return new CdtStateChange(CdtState.Initiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Start, CrEvent.Initiated, CrUcid.Create), Array.Empty<RingAction>(), 0, 14, ClickHandlerMode.Standard);
+        case 15: return new CdtStateChange(CdtState.Idle, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 15, ClickHandlerMode.Standard);
+        case 16: return new CdtStateChange(CdtState.URing, new CdtTransitionAction[] { CdtTransitionAction.HsReceived }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), new RingAction[] { RingAction.PlayRung }, 0, 16, ClickHandlerMode.Standard);
+        case 17: return new CdtStateChange(CdtState.PeerInitiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 17, ClickHandlerMode.Disabled);
+        case 18: return new CdtStateChange(CdtState.Offline, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 18, ClickHandlerMode.Disabled);
+        case 20: return new CdtStateChange(CdtState.Idle, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 20, ClickHandlerMode.Standard);
+        case 21: return new CdtStateChange(CdtState.PreRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), new RingAction[] { RingAction.PlayRing }, 0, 21, ClickHandlerMode.Standard);
+        case 22: return new CdtStateChange(CdtState.PeerInitiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 22, ClickHandlerMode.Disabled);
+        case 23: return new CdtStateChange(CdtState.Initiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 23, ClickHandlerMode.Inherit);
+        case 24: return new CdtStateChange(CdtState.Initiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 24, ClickHandlerMode.Inherit);
+        // The order within an action array follows the listing, for example AutoDrop before
+        // HsStop. Any consumer that runs actions in array order depends on this order.
+        case 25: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 25, ClickHandlerMode.Disabled);
+        case 27: return new CdtStateChange(CdtState.PeerInitiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 27, ClickHandlerMode.Disabled);
+        case 28: return new CdtStateChange(CdtState.Idle, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 28, ClickHandlerMode.Standard);
+        case 29: return new CdtStateChange(CdtState.PeerPreRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 29, ClickHandlerMode.Disabled);
+        case 30: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 30, ClickHandlerMode.Disabled);
+        case 31: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 31, ClickHandlerMode.Disabled);
+        case 33: return new CdtStateChange(CdtState.PreRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 33, ClickHandlerMode.Standard);
+        // Rule 34 and rule 54 differ only in the ring list: 34 adds StopRing.
+        case 34: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Event, CrEvent.Connect, CrUcid.None), new RingAction[] { RingAction.StopRing }, 0, 34, ClickHandlerMode.Standard);
+        case 35: return new CdtStateChange(CdtState.Idle, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), new RingAction[] { RingAction.StopRing }, 0, 35, ClickHandlerMode.Disabled);
+        case 36: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), new RingAction[] { RingAction.StopRing }, 0, 36, ClickHandlerMode.Disabled);
+        // DisplayError comes first here, ahead of AutoDrop and HsStop. The same three-action order
+        // is used by rules 55 and 62.
+        case 37: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.DisplayError, CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), new RingAction[] { RingAction.StopRing }, 0, 37, ClickHandlerMode.Disabled);
+        case 38: return new CdtStateChange(CdtState.IRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), new RingAction[] { RingAction.StopRing }, 0, 38, ClickHandlerMode.Standard);
+        case 39: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), new RingAction[] { RingAction.StopRing }, 0, 39, ClickHandlerMode.Inherit);
+        case 40: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), new RingAction[] { RingAction.StopRing }, 0, 40, ClickHandlerMode.Disabled);
+        case 42: return new CdtStateChange(CdtState.PeerPreRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 42, ClickHandlerMode.Disabled);
+        case 43: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 43, ClickHandlerMode.Standard);
+        case 44: return new CdtStateChange(CdtState.Idle, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 44, ClickHandlerMode.Disabled);
+        case 45: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 45, ClickHandlerMode.Disabled);
+        case 46: return new CdtStateChange(CdtState.PeerInitiated, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 46, ClickHandlerMode.Disabled);
+        case 47: return new CdtStateChange(CdtState.PeerRing, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 47, ClickHandlerMode.Standard);
+        case 48: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 48, ClickHandlerMode.Inherit);
+        case 49: return new CdtStateChange(CdtState.Offline, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 49, ClickHandlerMode.Disabled);
+        case 51: return new CdtStateChange(CdtState.IRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 51, ClickHandlerMode.Standard);
+        case 52: return new CdtStateChange(CdtState.GRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 52, ClickHandlerMode.Inherit);
+        case 53: return new CdtStateChange(CdtState.URing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 53, ClickHandlerMode.Inherit);
+        case 54: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Event, CrEvent.Connect, CrUcid.None), Array.Empty<RingAction>(), 0, 54, ClickHandlerMode.Standard);
+        case 55: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.DisplayError, CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 55, ClickHandlerMode.Disabled);
+        case 56: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 56, ClickHandlerMode.Disabled);
+        case 58: return new CdtStateChange(CdtState.GRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 58, ClickHandlerMode.Standard);
+        case 59: return new CdtStateChange(CdtState.IRing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 59, ClickHandlerMode.Standard);
+        case 60: return new CdtStateChange(CdtState.PeerRing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.GroupRingRelease, CrUcid.None), Array.Empty<RingAction>(), 0, 60, ClickHandlerMode.Inherit);
+        case 61: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Event, CrEvent.Connect, CrUcid.None), Array.Empty<RingAction>(), 0, 61, ClickHandlerMode.Standard);
+        case 62: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.DisplayError, CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 62, ClickHandlerMode.Disabled);
+        case 63: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.IncompleteRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 63, ClickHandlerMode.Disabled);
+        case 65: return new CdtStateChange(CdtState.PeerRing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 65, ClickHandlerMode.Standard);
+        case 66: return new CdtStateChange(CdtState.GRing, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.Start, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 66, ClickHandlerMode.Standard);
+        case 67: return new CdtStateChange(CdtState.URing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 67, ClickHandlerMode.Disabled);
+        case 68: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 68, ClickHandlerMode.Standard);
+        case 69: return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 69, ClickHandlerMode.Disabled);
+        case 70: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 70, ClickHandlerMode.Disabled);
+        case 72: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 72, ClickHandlerMode.Inherit);
+        case 73: return new CdtStateChange(CdtState.Idle, new CdtTransitionAction[] { CdtTransitionAction.HsMissed }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), new RingAction[] { RingAction.StopRung }, 0, 73, ClickHandlerMode.Standard);
+        case 74: return new CdtStateChange(CdtState.Idle, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), new RingAction[] { RingAction.StopRung }, 0, 74, ClickHandlerMode.Standard);
+        // Rule 75 is the one AllBusy rule that adds HsAnswered to the three Can* actions. It also
+        // starts the call reference and creates the UCID.
+        case 75: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold, CdtTransitionAction.HsAnswered }, new CrAction(CallReference.Start, CrEvent.Answered, CrUcid.Create), new RingAction[] { RingAction.StopRung }, 0, 75, ClickHandlerMode.Standard);
+        case 76: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), new RingAction[] { RingAction.StopRung }, 0, 76, ClickHandlerMode.Standard);
+        case 77: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), new RingAction[] { RingAction.StopRung }, 0, 77, ClickHandlerMode.Disabled);
+        case 79: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 79, ClickHandlerMode.Standard);
+        case 80: return new CdtStateChange(CdtState.URing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 80, ClickHandlerMode.Disabled);
+        case 81: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 0, 81, ClickHandlerMode.Standard);
+        case 82: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 0, 82, ClickHandlerMode.Standard);
+        case 83: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 0, 83, ClickHandlerMode.Standard);
+        case 84: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 84, ClickHandlerMode.Standard);
+        case 85: return new CdtStateChange(CdtState.IConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.ConfHold, CrUcid.None), Array.Empty<RingAction>(), 0, 85, ClickHandlerMode.Standard);
+        case 86: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.AutoDropConfHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 86, ClickHandlerMode.Inherit);
+        case 87: return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 87, ClickHandlerMode.Disabled);
+        case 88: return new CdtStateChange(CdtState.ITransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.TranHold, CrUcid.None), Array.Empty<RingAction>(), 0, 88, ClickHandlerMode.Inherit);
+        case 89: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 89, ClickHandlerMode.Disabled);
+        case 90: return new CdtStateChange(CdtState.UTransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 90, ClickHandlerMode.Disabled);
+        case 91: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 91, ClickHandlerMode.Standard);
+        case 92: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 92, ClickHandlerMode.Standard);
+        case 93: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 0, 93, ClickHandlerMode.Standard);
+        case 94: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 94, ClickHandlerMode.Disabled);
+        case 95: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 95, ClickHandlerMode.Disabled);
+        case 97: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 97, ClickHandlerMode.Standard);
+        case 98: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Start, CrEvent.Barge, CrUcid.Create), Array.Empty<RingAction>(), 0, 98, ClickHandlerMode.Standard);
+        case 99: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 99, ClickHandlerMode.Standard);
+        case 100: return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 100, ClickHandlerMode.Disabled);
+        case 101: return new CdtStateChange(CdtState.UTransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 101, ClickHandlerMode.Disabled);
+        case 102: return new CdtStateChange(CdtState.URing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 102, ClickHandlerMode.Disabled);
+        case 103: return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 103, ClickHandlerMode.Disabled);
+        case 104: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 104, ClickHandlerMode.Disabled);
+        case 106: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 106, ClickHandlerMode.Standard);
+        case 107: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 107, ClickHandlerMode.Disabled);
+        case 108: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 108, ClickHandlerMode.Inherit);
+        case 109: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 109, ClickHandlerMode.Standard);
+        case 110: return new CdtStateChange(CdtState.IHold, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 110, ClickHandlerMode.Standard);
+        case 111: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Start, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 0, 111, ClickHandlerMode.Standard);
+        case 112: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Start, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 0, 112, ClickHandlerMode.Standard);
+        case 113: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 113, ClickHandlerMode.Disabled);
+        case 114: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 114, ClickHandlerMode.Disabled);
+        case 116: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 116, ClickHandlerMode.Standard);
+        case 117: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 117, ClickHandlerMode.Inherit);
+        case 118: return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 118, ClickHandlerMode.Disabled);
+        case 119: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 119, ClickHandlerMode.Inherit);
+        case 120: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 120, ClickHandlerMode.Standard);
+        case 121: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Start, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 0, 121, ClickHandlerMode.Standard);
+        case 122: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 122, ClickHandlerMode.Disabled);
+        case 123: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 123, ClickHandlerMode.Disabled);
+        case 125: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 125, ClickHandlerMode.Standard);
+        case 126: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Start, CrEvent.Hold, CrUcid.Create), Array.Empty<RingAction>(), 0, 126, ClickHandlerMode.Standard);
+        case 127: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 127, ClickHandlerMode.Standard);
+        case 128: return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 128, ClickHandlerMode.Disabled);
+        case 129: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 129, ClickHandlerMode.Disabled);
+        case 130: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 130, ClickHandlerMode.Disabled);
+        case 132: return new CdtStateChange(CdtState.ITransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 132, ClickHandlerMode.Standard);
+        case 133: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 133, ClickHandlerMode.Standard);
+        case 134: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 134, ClickHandlerMode.Standard);
+        case 135: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 135, ClickHandlerMode.Standard);
+        case 136: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Start, CrEvent.TranHold, CrUcid.None), Array.Empty<RingAction>(), 0, 136, ClickHandlerMode.Standard);
+        case 137: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 137, ClickHandlerMode.Disabled);
+        case 138: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 138, ClickHandlerMode.Inherit);
+        case 139: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 139, ClickHandlerMode.Inherit);
+        case 140: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 140, ClickHandlerMode.Disabled);
+        case 141: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 141, ClickHandlerMode.Disabled);
+        case 143: return new CdtStateChange(CdtState.UTransferHold, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 143, ClickHandlerMode.Disabled);
+        case 144: return new CdtStateChange(CdtState.UTransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 144, ClickHandlerMode.Disabled);
+        case 145: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 145, ClickHandlerMode.Standard);
+        case 146: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 146, ClickHandlerMode.Standard);
+        case 147: return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 147, ClickHandlerMode.Disabled);
+        case 148: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 148, ClickHandlerMode.Disabled);
+        case 149: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 149, ClickHandlerMode.Disabled);
+        case 151: return new CdtStateChange(CdtState.IConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 151, ClickHandlerMode.Standard);
+        case 152: return new CdtStateChange(CdtState.IConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 152, ClickHandlerMode.Standard);
+        case 153: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 153, ClickHandlerMode.Standard);
+        case 154: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 154, ClickHandlerMode.Standard);
+        case 155: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 155, ClickHandlerMode.Standard);
+        case 156: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Start, CrEvent.ConfHold, CrUcid.None), Array.Empty<RingAction>(), 0, 156, ClickHandlerMode.Standard);
+        case 157: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Start, CrEvent.ConfHold, CrUcid.None), Array.Empty<RingAction>(), 0, 157, ClickHandlerMode.Standard);
+        case 158: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 158, ClickHandlerMode.Disabled);
+        case 159: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 159, ClickHandlerMode.Inherit);
+        case 160: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 160, ClickHandlerMode.Inherit);
+        case 161: return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 161, ClickHandlerMode.Disabled);
+        case 162: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 162, ClickHandlerMode.Disabled);
+        case 164: return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 164, ClickHandlerMode.Disabled);
+        case 165: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 165, ClickHandlerMode.Standard);
+        case 166: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 166, ClickHandlerMode.Standard);
+        case 167: return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 167, ClickHandlerMode.Disabled);
+        case 168: return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 168, ClickHandlerMode.Disabled);
+        case 169: return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 169, ClickHandlerMode.Disabled);
+        // From this rule on, the fifth constructor value is non-zero, which sets these rules apart
+        // from the 0-valued rules above.
+        case 171: return new CdtStateChange(CdtState.IConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 1, 171, ClickHandlerMode.Standard);
+        case 173: return new CdtStateChange(CdtState.ITransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 1, 173, ClickHandlerMode.Standard);
+        case 175: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.None), Array.Empty<RingAction>(), 2, 175, ClickHandlerMode.Standard);
+        case 176: return new CdtStateChange(CdtState.IRing, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.None), new RingAction[] { RingAction.StopRung, RingAction.PlayRingConfLeg1 }, 2, 176, ClickHandlerMode.Standard);
+        case 177: return new CdtStateChange(CdtState.IHold, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 2, 177, ClickHandlerMode.Standard);
+        case 178: return new CdtStateChange(CdtState.IHold, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 2, 178, ClickHandlerMode.Standard);
+        case 179: return new CdtStateChange(CdtState.IHold, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 2, 179, ClickHandlerMode.Standard);
+        case 180: return new CdtStateChange(CdtState.IConferenceHold, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 2, 180, ClickHandlerMode.Standard);
+        case 182: return new CdtStateChange(CdtState.UBusy, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 182, ClickHandlerMode.Standard);
+        case 183: return new CdtStateChange(CdtState.UConferenceHold, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 183, ClickHandlerMode.Disabled);
+        case 184: return new CdtStateChange(CdtState.AllHeld, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 184, ClickHandlerMode.Standard);
+        case 185: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 3, 185, ClickHandlerMode.Standard);
+        case 186: return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 186, ClickHandlerMode.Disabled);
+        case 187: return new CdtStateChange(CdtState.UTransferHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 187, ClickHandlerMode.Disabled);
+        case 188: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 188, ClickHandlerMode.Standard);
+        case 189: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 189, ClickHandlerMode.Standard);
+        case 190: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 3, 190, ClickHandlerMode.Standard);
+        case 192: return new CdtStateChange(CdtState.UBusy, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 192, ClickHandlerMode.Standard);
+        case 193: return new CdtStateChange(CdtState.UConferenceHold, new CdtTransitionAction[] { CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 193, ClickHandlerMode.Disabled);
+        case 194: return new CdtStateChange(CdtState.AllHeld, new CdtTransitionAction[] { CdtTransitionAction.CanHold, CdtTransitionAction.HsStart }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 194, ClickHandlerMode.Standard);
+        case 195: return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 4, 195, ClickHandlerMode.Standard);
+        case 196: return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 196, ClickHandlerMode.Standard);
+        case 197: return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 197, ClickHandlerMode.Standard);
+        case 198: return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 198, ClickHandlerMode.Standard);
+        case 199: return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 199, ClickHandlerMode.Standard);
+        case 200: return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 200, ClickHandlerMode.Standard);
+        // Returned for rule 0 and for any number without a case: the Invalid state, no actions, no
+        // call-record entry, no ring action, zero in both numeric fields and a disabled click
+        // handler. Rule number 0 in the result therefore always means no rule matched.
+        default:
+          return new CdtStateChange(
+            CdtState.Invalid,
+            Array.Empty<CdtTransitionAction>(),
+            new CrAction(CallReference.None, CrEvent.None, CrUcid.None),
+            Array.Empty<RingAction>(),
+            0,
+            0,
+            ClickHandlerMode.Disabled
+            );
+      }
+    }
+  }
+}

@@ -1,0 +1,14 @@
+namespace DrameNix.Common.Automation
+{
+    /// <summary>
+    /// Values are implicit and do not match the CallWell numbering.
+    /// </summary>
+    public enum DeviceType
+    {
+        Microphone,
+
+        RightHandset,
+
+        LeftHandset
+    }
+}

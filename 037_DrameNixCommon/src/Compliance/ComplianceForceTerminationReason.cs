@@ -1,0 +1,20 @@
+namespace DrameNix.Common.Compliance
+{
+    /// <summary>
+    /// Why a compliance call or call record was force terminated. None means no forced termination
+    /// is needed.
+    /// </summary>
+    public enum ComplianceForceTerminationReason
+    {
+        None,
+        NoCallRecord,
+        EmptyCallRecord,
+        AlreadyEnd,
+        TerminateAsUnexpectedRecordingChange,
+        TerminateAsRecordingRotation,
+        TerminateAsDeviceChange,
+        TerminateAsLoggingOff,
+        TerminateAsUnsubscribe,
+        TerminateAsAnsweredOnNonDefaultDevice
+    }
+}

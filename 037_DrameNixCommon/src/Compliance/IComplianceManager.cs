@@ -1,0 +1,7 @@
+namespace DrameNix.Common.Compliance
+{
+    public interface IComplianceManager
+    {
+        void LogOn();
+    }
+}

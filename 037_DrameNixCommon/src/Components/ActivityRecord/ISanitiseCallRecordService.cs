@@ -1,0 +1,7 @@
+namespace DrameNix.Common.Components.ActivityRecord
+{
+    public interface ISanitiseCallRecordService
+    {
+        void Sanitise();
+    }
+}

@@ -1,0 +1,12 @@
+namespace DrameNix.Common.Components.ActivityRecord
+{
+    /// <summary>
+    /// What caused an upload: the call record itself, a recording, or a forced recording upload.
+    /// </summary>
+    public enum UploadSource
+    {
+        CallRecord,
+        Recording,
+        ForceRecording
+    }
+}

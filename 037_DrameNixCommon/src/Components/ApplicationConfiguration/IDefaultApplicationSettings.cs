@@ -1,0 +1,3 @@
+namespace DrameNix.Common.Components.ApplicationConfiguration
+{
+}

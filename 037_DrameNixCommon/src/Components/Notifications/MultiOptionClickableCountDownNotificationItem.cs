@@ -1,0 +1,24 @@
+using System.Windows.Input;
+using DrameNix.Common.Concurrency;
+using DrameNix.Common.DispatcherProvider;
+using Prism.Commands;
+
+namespace DrameNix.Common.Components.Notifications;
+
+/// <summary>
+/// Countdown banner; CountDown raises change notifications so the view can show each tick.
+/// </summary>
+public class MultiOptionClickableCountDownNotificationItem : NotificationItem, IMultiOptionClickableCountDownNotificationItem
+{
+    private int? _countDown;
+    public string Title { get; }
+    public string OptionText { get; }
+    public string CloseText { get; }
+    public ICommand OptionCommand { get; }
+    public ICommand CloseCommand { get; }
+    public int? CountDown
+    {
+        get { return _countDown; }
+        set { SetProperty(ref _countDown, value); }
+    }
+}

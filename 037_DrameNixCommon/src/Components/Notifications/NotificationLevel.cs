@@ -1,0 +1,12 @@
+namespace DrameNix.Common.Components.Notifications
+{
+    /// <summary>
+    /// Severity of a user notification, from lowest to highest.
+    /// </summary>
+    public enum NotificationLevel
+    {
+        Success,
+        Warning,
+        Error,
+    }
+}

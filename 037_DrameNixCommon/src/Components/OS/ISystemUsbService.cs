@@ -1,0 +1,12 @@
+using C9CloudHub.Contracts.Device;
+
+namespace DrameNix.Common.Components.OS
+{
+    /// <summary>
+    /// Checks USB presence against the given device list.
+    /// </summary>
+    public interface ISystemUsbService
+    {
+        bool UsbDevicePresent(IList<ICloudHubDevice> devices);
+    }
+}

@@ -1,0 +1,11 @@
+namespace DrameNix.Common.Components.Performance
+{
+    /// <summary>
+    /// Two-level state used to flag low memory.
+    /// </summary>
+    public enum AvailableMemoryState
+    {
+        Normal,
+        Low
+    }
+}

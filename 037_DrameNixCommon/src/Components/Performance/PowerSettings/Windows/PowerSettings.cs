@@ -1,0 +1,78 @@
+namespace DrameNix.Common.Components.Performance.PowerSettings.Windows
+{
+    /// <summary>
+    /// Named power settings; the ordinal of each entry depends on its position, so add new entries
+    /// at the end.
+    /// </summary>
+    public enum PowerSettings
+    {
+        BatActionCrit,          // Critical battery action
+        BatLevelCrit,           // Critial battery level
+        BatActionLow,           // Low battery action
+        BatLevelLow,            // Low battery level
+        BatFlagsLow,            // Low battery flags
+
+        // this policy is not configurable via the UI
+        BatLevelReserve,        // Reserved battery level
+
+        LidOpenWake,            // Lid open wake
+        LidAction,              // Lid close action
+
+        PButtonAction,          // Power button action	
+        Shutdown,               // Shutdown setting index for Off only
+
+        SleepButtonAction,      // Sleep button action	
+
+        VideoAdapt,             // Adaptive video
+
+        AdvancedColorQualityBias, // Advanced color quality bias.
+        AllowDisplay,           // Allows or disallows on power shortage.
+
+        VideoAdaptInc,          // Amount of video decrease in percent.
+
+        VideoDimLevel,          // Video dim display percentage (overrides BrightnessDimLevel).
+        VideoNormalLevel,       // Video normal level.
+        VideoIdle,              // Idle timeout.
+
+        DiskBurstIgnoreTime,    // Disk burst ignore time.
+        DiskIdle,               // Idle timeout.
+
+        LinkPowerManagementModeAdaptive, // Adaptive power management mode for PCI-E link.
+        LinkPowerManagementModeHipmDipm, // HIPM DIPM power management mode for SATA link.
+
+        EsBattThreshold,        // Battery saver activation threshold.
+        EsBrightness,           // Auto brightness threshold.
+
+        Aspm,                   // ASPM
+
+        AwayMode,
+        AllowRemoteOpenSleep,
+        AllowStandBy,
+        SystemRequired,
+        RtcWake,
+        HibernateIdle,
+        HybridSleep,
+        StandByIdle,
+        UnattendedTimeOut,
+        DeviceIdlePolicy,
+        ConsoleLock,
+        AllowNetworkingDuringStandBy
+    }
+
+
+    /// <summary>
+    /// Groups used with PowerSettings; None means no subgroup.
+    /// </summary>
+    public enum PowerSettingsSubgroups
+    {
+        ProcessorSettings,      // Processor power settings
+        Battery,                // Battery settings
+        SystemButton,	        // System button sttings
+        Video,	                // Video settings
+        Disk,		            // Disk settings
+        EnergySaver,            // Energy Saver settings
+        PciExpressSettings,     // PCI Express Settings
+        Sleep,
+        None
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace DrameNix.Common.Components.Ringer
+{
+	/// <summary>
+	/// None means nothing plays, Single plays the tone once and Continuous repeats it until
+	/// stopped.
+	/// </summary>
+	public enum RingCadence
+	{
+		None,
+
+		Single,
+
+		Continuous
+	}
+}

@@ -1,0 +1,7 @@
+namespace DrameNix.Common.Controls.Notification
+{
+    /// <summary>
+    /// Result of a save shown in a notification; None means nothing was saved yet.
+    /// </summary>
+    public enum SaveStatus { None, Saved, Failed}
+}

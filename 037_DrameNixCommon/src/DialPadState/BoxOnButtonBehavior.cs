@@ -1,0 +1,7 @@
+namespace DrameNix.Common.DialPadState
+{
+    /// <summary>
+    /// Momentary holds box-on only while pressed; Latching keeps it on until pressed again.
+    /// </summary>
+    public enum BoxOnButtonBehavior { Momentary, Latching }
+}

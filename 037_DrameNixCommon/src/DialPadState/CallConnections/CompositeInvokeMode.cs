@@ -1,0 +1,12 @@
+namespace DrameNix.Common.DialPadState.CallConnections
+{
+    /// <summary>
+    /// Invoke modes of a composite connection.
+    /// </summary>
+    public enum CompositeInvokeMode
+    {
+        Automatic,
+        Connect,
+        Release
+    }
+}

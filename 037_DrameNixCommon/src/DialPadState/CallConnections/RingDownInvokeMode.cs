@@ -1,0 +1,13 @@
+namespace DrameNix.Common.DialPadState.CallConnections
+{
+    /// <summary>
+    /// How a ring-down request is invoked; it fills the TK type argument of IConnectionRequest.
+    /// </summary>
+    public enum RingDownInvokeMode
+    {
+        Automatic,
+        Connect,
+        Release,
+        Hold
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.ComponentModel;
+using DrameNix.Common.Components.CallHistory;
+using DrameNix.Common.Components.Directory;
+using DrameNix.Common.DialPadState.CloudHub.DirectoryDialPadItem;
+
+namespace DrameNix.Common.DialPadState.CloudHub
+{
+    /// <summary>
+    /// A call history entry shown on the hub, with a short display label and a direction flag.
+    /// </summary>
+    public interface ICloudHubCallHistoryEntry : IDialPadItem,
+        INotifyPropertyChanged,
+        INotifiable,
+        IDisposable,
+        IIdSpecific,
+        ISearchResult,
+        ICallType,
+        IMultiActionSearchToggle,
+        IUiButtonPressAware,
+        IPendingAware
+    {
+        ICallHistoryEntry originalEntry { get; set; }
+        string CloudHubDisplayLabel { get; }
+        bool IsOutgoing { get; set; }
+    }
+}

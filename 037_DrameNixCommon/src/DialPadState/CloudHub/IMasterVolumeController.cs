@@ -1,0 +1,9 @@
+namespace DrameNix.Common.DialPadState.CloudHub {
+    /// <summary>
+    /// Sets the master volume and mutes output through one controller.
+    /// </summary>
+    public interface IMasterVolumeController {
+        int MasterVolume { get; set; }
+        void MasterVolumeMute();
+    }
+}

@@ -1,0 +1,8 @@
+namespace DrameNix.Common.DialPadState.CloudHub {
+    /// <summary>
+    /// Gives access to the view model behind the on-screen console.
+    /// </summary>
+    public interface IVirtualCloudHubView {
+        IVirtualCloudHubViewModel ViewModel { get; }
+    }
+}

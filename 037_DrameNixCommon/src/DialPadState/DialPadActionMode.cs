@@ -1,0 +1,7 @@
+namespace DrameNix.Common.DialPadState
+{
+    /// <summary>
+    /// Whether an action opens or closes the dial pad, or does neither.
+    /// </summary>
+    public enum DialPadActionMode { None, Open, Close }
+}

@@ -1,0 +1,17 @@
+namespace DrameNix.Common.DialPadState
+{
+    /// <summary>
+    /// Ways an intercom button can be invoked.
+    /// </summary>
+    public enum IntercomInvokeMode
+    { 
+        Automatic,
+        AutoDial, 
+        Connect,
+        Request,
+        Release,
+        IntercomAutoAnswer,
+        IntercomAutoSpeaker,
+        IntercomForceDrop
+    }
+}

@@ -1,0 +1,17 @@
+namespace DrameNix.Common.DialPadState
+{
+    /// <summary>
+    /// Where an invoke came from.
+    /// </summary>
+    public enum InvokeSource
+    {
+        Ui,
+        Hardware,
+        Auto,
+        Remote,
+        DiagnosticProcessor,
+        Symphony,
+        GatewayInstantMessageResponse,
+        UnsupervisedConferencePeerRequest
+    }
+}

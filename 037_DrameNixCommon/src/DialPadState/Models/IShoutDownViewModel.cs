@@ -1,0 +1,26 @@
+namespace DrameNix.Common.DialPadState.Models {
+    using DrameNix.Common.DialPadState.CallConnections;
+    using DrameNix.Common.DialPadState.CloudHub.Packet;
+    using DrameNix.Common.SymphonyStreaming.Models;
+    using C9StateMachine;
+
+    /// <summary>
+    /// Shout-down button model with state, recording, remote invocation and status tracking. It
+    /// also takes part in activity handling at log-off.
+    /// </summary>
+    public interface IShoutDownViewModel
+        : IButtonDialPadItem,
+        IStateAware,
+        IActivityDialPadItem,
+        IForceLatchable,
+        IInvokable<CompositeInvokeMode>,
+        IHardwareButtonPressAware,
+        IRecordingChannelizeable,
+        IRemoteInvokable<CompositeInvokeMode>,
+        IRemoteStatusTracker,
+        ISymphonyRemoteInvokable<CompositeInvokeMode>,
+        ILogOffActivityAwareButton,
+        IButtonState<ShoutDownState>{
+        bool IsListenOnly { get; }
+    }
+}

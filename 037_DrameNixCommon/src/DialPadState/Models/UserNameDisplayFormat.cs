@@ -1,0 +1,12 @@
+namespace DrameNix.Common.DialPadState.Models {
+    /// <summary>
+    /// Ways a user's name can be shown on screen.
+    /// </summary>
+    public enum UserNameDisplayFormat {
+        UserName,
+        LastName,
+        LastNameAndUserName,
+        FirmName,
+        LastNameAndUserId
+    }
+}

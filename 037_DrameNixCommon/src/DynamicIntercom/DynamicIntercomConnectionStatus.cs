@@ -1,0 +1,11 @@
+namespace DrameNix.Common.DynamicIntercom {
+    /// <summary>
+    /// Progress of an ad hoc intercom call, with None as the default.
+    /// </summary>
+    public enum DynamicIntercomConnectionStatus {
+        None,
+        Connecting,
+        Ringing,
+        Connected
+    }
+}

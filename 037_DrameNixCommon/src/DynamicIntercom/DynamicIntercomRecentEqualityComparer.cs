@@ -1,0 +1,25 @@
+namespace DrameNix.Common.DynamicIntercom
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Two users are equal when their UserName matches, using ordinal, case-sensitive comparison.
+    /// </summary>
+    public class DynamicIntercomRecentEqualityComparer : IEqualityComparer<IDynamicIntercomUser>
+    {
+        public bool Equals(IDynamicIntercomUser x, IDynamicIntercomUser y)
+        {
+            if (!object.Equals(x.UserName, y.UserName))
+                return false;
+
+            return true;
+        }
+
+        public int GetHashCode(IDynamicIntercomUser obj)
+        {
+            // Throws NullReferenceException when UserName is null, even though Equals allows null
+            // names.
+            return obj.UserName.GetHashCode();
+        }
+    }
+}

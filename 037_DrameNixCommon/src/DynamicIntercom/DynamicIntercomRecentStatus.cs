@@ -1,0 +1,9 @@
+namespace DrameNix.Common.DynamicIntercom {
+    /// <summary>
+    /// Whether a recent intercom entry is still in progress or has finished.
+    /// </summary>
+    public enum DynamicIntercomRecentStatus {
+        Ongoing,
+        Finished
+    }
+}

@@ -1,0 +1,13 @@
+namespace DrameNix.Common.DynamicIntercom {
+    /// <summary>
+    /// Presence status of an ad hoc intercom user, with None as the default.
+    /// </summary>
+    public enum DynamicIntercomUserStatus {
+        None,
+        Offline,
+        Available,
+        DnD,
+        Requesting,
+        Error,
+    }
+}

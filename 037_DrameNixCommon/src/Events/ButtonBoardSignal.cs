@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// Signal carrying an integer to the button board.
+    /// </summary>
+    public class ButtonBoardSignal : PubSubEvent<int>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// Sealed and payload-free.
+    /// </summary>
+    public sealed class CloseVirtualKeyboardEvent : PubSubEvent { }
+}

@@ -1,0 +1,13 @@
+namespace DrameNix.Common.Events
+{
+	/// <summary>
+	/// Edge of the window where a flyout opens.
+	/// </summary>
+	public enum FlyoutLocation
+	{
+		Left,
+		Right,
+		Top,
+		Bottom
+	}
+}

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// Raised with no payload.
+    /// </summary>
+    public class GatewayDisconnectEvent : PubSubEvent
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// String payload.
+    /// </summary>
+    public class GlobalRelease : PubSubEvent<string>
+    {
+
+    }
+}

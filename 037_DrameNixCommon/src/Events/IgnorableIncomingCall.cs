@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// Carries the same payload as IncomingCall.
+    /// </summary>
+    public class IgnorableIncomingCall : PubSubEvent<IncomingCallInfo>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+	/// <summary>
+	/// String payload.
+	/// </summary>
+	public class RestUnauthorized : PubSubEvent<string> { }
+}

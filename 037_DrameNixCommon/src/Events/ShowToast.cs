@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// Payload is the toast text.
+    /// </summary>
+    public class ShowToast : PubSubEvent<string> { }
+}

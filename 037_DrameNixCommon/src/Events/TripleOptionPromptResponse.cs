@@ -1,0 +1,10 @@
+namespace DrameNix.Common.Events {
+    /// <summary>
+    /// Answer from the three-option clear prompt.
+    /// </summary>
+    public enum TripleOptionPromptResponse {
+        Cancel,
+        ClearOnThisPage,
+        ClearOnAllPages
+    }
+}

@@ -1,0 +1,12 @@
+using Prism.Events;
+
+namespace DrameNix.Common.Events
+{
+	/// <summary>
+	/// Raised with no payload.
+	/// </summary>
+	public class VdiClientDisconnectEvent : PubSubEvent
+	{
+
+	}
+}

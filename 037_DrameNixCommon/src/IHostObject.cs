@@ -1,0 +1,7 @@
+namespace DrameNix.Common
+{
+    public interface IHostObject
+    {
+        string Name { get; }
+    }
+}

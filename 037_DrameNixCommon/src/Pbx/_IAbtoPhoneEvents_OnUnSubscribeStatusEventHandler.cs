@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace DrameNix.Common.Pbx
+{
+    /// <summary>
+    /// Native callback giving the unsubscribe status code and message for a subscription id.
+    /// </summary>
+    public delegate void _IAbtoPhoneEvents_OnUnSubscribeStatusEventHandler(
+    int subscriptionId, int statusCode, [MarshalAs(UnmanagedType.BStr)] string statusMsg);
+}

@@ -1,0 +1,11 @@
+using DrameNix.Common.Components.Pagination;
+using Prism.Events;
+
+namespace QuabeVia.Events;
+
+/// <summary>
+/// Published with the created button as its payload.
+/// </summary>
+public class ButtonCreated : PubSubEvent<CreatedButton>
+{
+}

@@ -1,0 +1,183 @@
+using System;
+using QuabeVia.Components.Authentication.LoginServices.Context;
+using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
+using Newtonsoft.Json;
+using Protocol = C9LocalController.Protocol;
+
+namespace C9SymphonyIntegration.Login
+{
+    /// <summary>
+    /// Every setter publishes immediately unless a batch opened by WithBuilder is in progress; then
+    /// PublishAll sends once at the end.
+    /// </summary>
+    public class SymphonyLoginStateContextPublisher : LoginStateContextPublisher, ISymphonyLoginStateContextPublisher
+    {
+        private readonly ISymphonyNamedPipeSender _pipeSender;
+        private readonly ISymphonyCache _cache;
+
+        public SymphonyLoginStateContextPublisher(ISymphonyNamedPipeSender pipeSender, ISymphonyCache cache)
+        {
+            _pipeSender = pipeSender;
+            _cache = cache;
+        }
+
+        protected bool UsingBuilder { get; set; }
+        protected string SerializedData { get; set; }
+
+        public override ILoginStateContextPublisher Publish(string displayMessage, bool isDisplayMessageError)
+        {
+            // Publishing happens only when the setter reports a real change, so repeating the same
+            // value sends nothing.
+            if (StateContext.SetDisplayMessage(displayMessage, isDisplayMessageError) && !UsingBuilder)
+            {
+                Publish();
+            }
+            return this;
+        }
+
+        public override ILoginStateContextPublisher Publish(LoginProgressState loginProgressState)
+        {
+            if (StateContext.SetLoginProgressState(loginProgressState) && !UsingBuilder)
+            {
+                Publish();
+            }
+            return this;
+        }
+
+        public override ILoginStateContextPublisher Publish(LoginStatus loginStatus, bool append = false)
+        {
+            // With append the new flags are OR-ed onto the current status instead of replacing it.
+            if (append)
+            {
+                if (StateContext.SetLoginStatus(loginStatus | StateContext.LoginStatus) && !UsingBuilder)
+                {
+                    Publish();
+                }
+            }
+            else if (StateContext.SetLoginStatus(loginStatus) && !UsingBuilder)
+            {
+                Publish();
+            }
+            return this;
+        }
+
+        /// <summary>
+        /// Starts a batch by snapshotting the current context as JSON. Calling it again mid-batch
+        /// replaces the snapshot, so changes made before the second call are no longer compared.
+        /// </summary>
+        public override ILoginStateContextPublisher WithBuilder()
+        {
+            SerializedData = JsonConvert.SerializeObject(StateContext);
+            UsingBuilder = true;
+            return this;
+        }
+
+        public ILoginStateContextPublisher Publish(SymphonyLoginStatusCode statusCode)
+        {
+            // A context that is not the Symphony type ignores the status code and publishes
+            // nothing.
+            if (StateContext is ISymphonyLoginStateContext symphonyStateContext 
+                && symphonyStateContext.SetSymphonyStatusCode(statusCode)
+                && !UsingBuilder)
+            {
+                Publish();
+            }
+            return this;
+        }
+
+        /// <summary>
+        /// Does nothing outside a batch. Inside one it sends at most one message and always ends
+        /// the batch.
+        /// </summary>
+        public override void PublishAll()
+        {
+            if (UsingBuilder)
+            {
+                // check if the context has changed
+                string newSerializedData = JsonConvert.SerializeObject(StateContext);
+                // The comparison sees only what JsonConvert serializes from the context, so a
+                // change to a member it leaves out is not published.
+                if (!String.Equals(SerializedData, newSerializedData))
+                {
+                    Publish();
+                }
+                // Clearing the snapshot and the flag returns later setters to publishing
+                // immediately.
+                SerializedData = String.Empty;
+                UsingBuilder = false;
+            }
+        }
+
+        private void Publish()
+        {
+            // Only a Symphony context is mapped and sent. Any other context type is silently
+            // skipped.
+            if (StateContext is ISymphonyLoginStateContext symphonyStateContext)
+            {
+                Protocol.LoginStateContext loginStateContext = 
+                    new Protocol.LoginStateContext
+                    {
+                        DisplayMessage = symphonyStateContext.DisplayMessage,
+                        IsDisplayMessageError = symphonyStateContext.IsDisplayMessageError,
+                        CanCancel = symphonyStateContext.CanCancel,
+                        CanLogin = symphonyStateContext.CanLogin,
+                        CanAutoLogin = symphonyStateContext.CanAutoLogin,
+                        ShowLoginOption = symphonyStateContext.ShowLoginOption,
+                        ShowCancelOption = symphonyStateContext.ShowCancelOption,
+                        LoginStatus = ConvertLoginStatus(symphonyStateContext.LoginStatus),
+                        LoginProgressState = ConvertLoginProgressState(symphonyStateContext.LoginProgressState),
+                        SymphonyLoginStatusCode = ConvertSymphonyLoginStatusCode(symphonyStateContext.StatusCode)
+                    };
+                // The cache is updated before sending, so it holds the latest state even if the
+                // pipe send fails.
+                _cache.LoginStateContext = loginStateContext;
+                // send it through the named pipe
+                _pipeSender.SendLoginProcess(loginStateContext);
+            }
+        }
+
+        private Protocol.SymphonyLoginStatusCode ConvertSymphonyLoginStatusCode(Login.SymphonyLoginStatusCode statusCode)
+        {
+            switch(statusCode)
+            {
+                case Login.SymphonyLoginStatusCode.None: return Protocol.SymphonyLoginStatusCode.None;
+                case Login.SymphonyLoginStatusCode.TransientError: return Protocol.SymphonyLoginStatusCode.TransientError;
+                case Login.SymphonyLoginStatusCode.FatalError: return Protocol.SymphonyLoginStatusCode.FatalError;
+                case Login.SymphonyLoginStatusCode.AllRetryFailed: return Protocol.SymphonyLoginStatusCode.AllRetryFailed;
+                case Login.SymphonyLoginStatusCode.LoginProcessCancelled: return Protocol.SymphonyLoginStatusCode.LoginProcessCancelled;
+                case Login.SymphonyLoginStatusCode.Success: return Protocol.SymphonyLoginStatusCode.Success;
+                // Any value without a case here maps to Unspecified rather than throwing.
+                default: return Protocol.SymphonyLoginStatusCode.Unspecified;
+            }
+        }
+
+        private Protocol.LoginProgressState ConvertLoginProgressState(QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState loginProgress)
+        {
+            switch(loginProgress)
+            {
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.None: return Protocol.LoginProgressState.None;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Initial: return Protocol.LoginProgressState.Initial;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Login: return Protocol.LoginProgressState.Login;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Authenticate: return Protocol.LoginProgressState.Authenticate;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Authorize: return Protocol.LoginProgressState.Authorize;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Retrieving: return Protocol.LoginProgressState.Retrieving;
+                // Any value without a case here maps to Unspecified.
+                default: return Protocol.LoginProgressState.Unspecified;
+            }
+        }
+
+        private Protocol.LoginStatus ConvertLoginStatus(QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus loginStatus)
+        {
+            // Matching is on exact values, so a combined status built by append that equals no
+            // single case maps to None.
+            switch(loginStatus)
+            {
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.Success: return Protocol.LoginStatus.Success;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.Failed: return Protocol.LoginStatus.Failed;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.Cancelled: return Protocol.LoginStatus.Cancelled;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.CancelFailed: return Protocol.LoginStatus.CancelFailed;
+                default: return Protocol.LoginStatus.None;
+            }
+        }
+    }
+}

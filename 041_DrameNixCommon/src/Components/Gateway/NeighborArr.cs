@@ -1,0 +1,19 @@
+using MineTra.Contracts.Gateway.Models;
+
+namespace DrameNix.Common.Components.Gateway
+{
+    /// <summary>
+    /// Neighbour entry for the logged-in user, as received from the gateway; it holds data only.
+    /// </summary>
+    public class NeighborArr
+    {
+        public string Id { get; set; }
+        public string Username { get; set; }
+        public string NbrUsername { get; set; }
+        public int AttenVal { get; set; }
+        public string LastUpdated { get; set; }
+        public int UserId { get; set; }
+        public string UserFirstName { get; set; }
+        public string UserLastName { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+namespace DrameNix.Contracts
+{
+    /// <summary>
+    /// Keys for integer settings; names give the unit where it applies.
+    /// </summary>
+    public enum IntegerAppSetting
+    {
+        TempMaxRpcPort,
+        TempMinRpcPort,
+        TransferHoldToHoldInSeconds,
+        RtpStartPort,
+        LocalRecordingFileUploadInterval,
+        LocalRecordingFileUploadRetries,
+        MaxArchiveFiles,
+        RecordingFileExpiryInSeconds,
+        CrJanitorSleepIntervalMinutes,
+        CrJanitorOldRecordAgeInDays,
+    }
+}

@@ -1,0 +1,34 @@
+namespace DrameNix.Common.Events
+{
+    /// <summary>
+    /// Selects the buttons shown by the dialog service.
+    /// </summary>
+    public enum DialogType
+    {
+        Ok,
+        OkCancel,
+        YesNoCancel,
+        NowLater,
+        Exit,
+        Warning,
+        /// <summary>
+        /// Answered through ShowDialogTripleOption.
+        /// </summary>
+        CancelClearOnThisPageClearOnAllPages,
+        CancelClear,
+        CancelLeave,
+        CancelDelete,
+        CancelRemove,
+        YesNo,
+        Shutdown,
+        ReloadDismiss,
+        Dismiss,
+        Cancel,
+        CustomTextSingle,
+        DeleteCdt,
+        InputSubmit,
+        View,
+        ReLoginBeDisconnect,
+        ExitBeDisconnect
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Automation;
+using C9UIAutomation.Elements.ElementsHasPatterns;
+
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Tab control whose items are found with the class name "TabItem".
+    /// </summary>
+    public class TabControlElement : ElementList<ITabItemElement>, ITabControlElement
+    {
+        public TabControlElement(
+          Locator locator,
+          int timeOutMilliSeconds = 10000
+        )
+          : base(locator, Locate.ByClassName("TabItem"), timeOutMilliSeconds)
+        {
+        }
+    }
+}

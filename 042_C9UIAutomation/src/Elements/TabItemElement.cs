@@ -1,0 +1,18 @@
+using C9UIAutomation.Elements.ElementsHasPatterns;
+
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Tab item with no behaviour beyond the base element.
+    /// </summary>
+    public class TabItemElement : Element, ITabItemElement
+    {
+        public TabItemElement(
+          Locator locator,
+          int timeOutMilliSeconds = 10000
+        )
+          : base(locator, timeOutMilliSeconds)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using C9UIAutomation.Elements.ElementsHasPatterns;
+
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Text box with no behaviour beyond the base element.
+    /// </summary>
+    public class TextBoxElement : Element, ITextBoxElement
+    {
+        public TextBoxElement(
+          Locator locator,
+          int timeOutMilliSeconds = 10000
+        )
+          : base(locator, timeOutMilliSeconds)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Text element with only the base element behaviour.
+    /// </summary>
+    public class TextElement : Element, ITextElement
+    {
+        public TextElement(Locator locator, int timeOutMilliSeconds = 10000)
+          : base(locator, timeOutMilliSeconds)
+        {
+        }
+    }
+}

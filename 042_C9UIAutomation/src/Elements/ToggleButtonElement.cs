@@ -1,0 +1,18 @@
+using C9UIAutomation.Elements.ElementsHasPatterns;
+
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Toggle button with no behaviour beyond the base element.
+    /// </summary>
+    public class ToggleButtonElement : Element, IToggleButtonElement
+    {
+        public ToggleButtonElement(
+          Locator locator,
+          int timeOutMilliSeconds = 10000
+        )
+          : base(locator, timeOutMilliSeconds)
+        {
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Windows.Automation;
+using C9UIAutomation.Elements.ElementsHasPatterns;
+
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Tree node that is also a list of its own direct "TreeViewItem" children, which allows
+    /// recursive navigation.
+    /// </summary>
+    public class TreeViewItemElement : ElementList<ITreeViewItemElement>, ITreeViewItemElement
+    {
+        public TreeViewItemElement(
+          Locator locator,
+          int timeOutMilliSeconds = 10000
+        )
+          : base(locator, Locate.ByClassName("TreeViewItem"), timeOutMilliSeconds)
+        {
+        }
+
+        /// <summary>
+        /// Searches children only, so this returns one level below the node.
+        /// </summary>
+        protected override IEnumerable<AutomationElement> FindListElements()
+        {
+            return this.FindChildElements(ItemLocator);
+        }
+    }
+}

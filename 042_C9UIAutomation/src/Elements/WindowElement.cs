@@ -1,0 +1,25 @@
+using System.Windows.Automation;
+
+using C9UIAutomation.Elements.ElementsHasPatterns;
+
+namespace C9UIAutomation.Elements
+{
+    /// <summary>
+    /// Window element that supports the transform and window patterns.
+    /// </summary>
+    public class WindowElement : Element, IElementHasTransformPattern, IElementHasWindowPattern, IWindowElement
+    {
+        /// <summary>
+        /// The timeout is passed to the base as milliseconds, with a default of 10000.
+        /// </summary>
+        public WindowElement(Locator locator, int timeoutSeconds = 10000)
+            : base(locator, timeoutSeconds)
+        {
+        }
+
+        public WindowElement(AutomationElement automationElement, InputMode inputMode)
+            : base(automationElement, inputMode)
+        {
+        }
+    }
+}

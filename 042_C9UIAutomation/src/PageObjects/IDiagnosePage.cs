@@ -1,0 +1,13 @@
+namespace C9UIAutomation.PageObjects
+{
+    /// <summary>
+    /// Diagnostics screen, leading to the virtual hardware pages.
+    /// </summary>
+    public interface IDiagnosePage
+    {
+        IVirtualButtonBoardPage OpenVirtualButtonBoardPage();
+        IVirtualCloudHubPage OpenVirtualCloudHubPage();
+        string RecordingIndicatorTooltip();
+        void Close();
+    }
+}

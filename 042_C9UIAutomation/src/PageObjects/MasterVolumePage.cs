@@ -1,0 +1,69 @@
+using System;
+using DrameNix.Common.Automation;
+using C9UIAutomation.Elements;
+namespace C9UIAutomation.PageObjects
+{
+	public class MasterVolumePage : MasterVolumePageBase, IMasterVolumePage, IPageBase
+	{
+		public MasterVolumePage(IWindowElement windowElement)
+			: base(windowElement)
+		{
+		}
+		/// <summary>
+		/// The mute state is read from the button's ItemStatus string, compared against true's
+		/// string form, "True".
+		/// </summary>
+		public bool IsMuted()
+		{
+			return GetMuteMasterVolumeButton().ItemStatus == Convert.ToBoolean(true).ToString();
+		}
+		/// <summary>
+		/// Mute and UnMute click only when the state has to change, because the button toggles.
+		/// </summary>
+		public void Mute()
+		{
+			if (!IsMuted())
+			{
+				GetMuteMasterVolumeButton().Click();
+			}
+		}
+		public void UnMute()
+		{
+			if (IsMuted())
+			{
+				GetMuteMasterVolumeButton().Click();
+			}
+		}
+		/// <summary>
+		/// Same as SetVolume with its default, mouse scroll.
+		/// </summary>
+		public void AdjustVolume(int level)
+		{
+			SetVolume(level, SliderControlType.MouseScroll);
+		}
+		public void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.MouseScroll)
+		{
+			GetVolumeSlider().SetValue(level, sliderControlType);
+		}
+		public void SetVolumeWithMouseClick(int level)
+		{
+			SetVolume(level, SliderControlType.MouseClick);
+		}
+		public void SetVolumeWithMouseDrag(int level)
+		{
+			SetVolume(level, SliderControlType.MouseDrag);
+		}
+		public int GetVolume()
+		{
+			return GetVolumeSlider().Value;
+		}
+		public int GetMinimumVolume()
+		{
+			return GetVolumeSlider().MinimumValue;
+		}
+		public int GetMaximumVolume()
+		{
+			return GetVolumeSlider().MaximumValue;
+		}
+	}
+}
