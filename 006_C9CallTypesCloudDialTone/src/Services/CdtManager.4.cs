@@ -47,7 +47,7 @@ namespace C9CallTypes.CloudDialTone.Services
     using QuabeVia.Preferences.User.AudioDevice;
     using QuabeVia.Shell.Dispatcher;
     using Microsoft.AspNet.SignalR.Client;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Newtonsoft.Json;
     using Prism.Events;
     using Prism.Mvvm;

@@ -1,5 +1,4 @@
 using Win32Input;
-using Win32Input.ExtensionMethods;
 
 namespace C9UIAutomation.Elements
 {

@@ -1,5 +1,4 @@
 using C9UIAutomation.PageObjects;
-using Win32Input.ExtensionMethods;
 
 namespace C9UIAutomation.Elements
 {

@@ -1,4 +1,3 @@
-using BusylightSDK;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.Settings.ButtonBoard.CallButtons;
 using Prism.Commands;

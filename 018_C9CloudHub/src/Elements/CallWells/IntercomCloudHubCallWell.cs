@@ -17,7 +17,6 @@ using C9CallTypes.Intercom.Utility;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
-using ExhaustiveMatching;
 
 namespace C9CloudHub.Elements.CallWells
 {

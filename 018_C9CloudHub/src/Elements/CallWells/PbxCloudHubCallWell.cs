@@ -24,7 +24,6 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
-using ExhaustiveMatching;
 
 namespace C9CloudHub.Elements.CallWells
 {

@@ -9,7 +9,7 @@ using DrameNix.Common.Wpf.Components;
 using DrameNix.Common.Wpf.Components.TabbedContent;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.OnlineState;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Events;
 using System;
 using System.Collections.Generic;
