@@ -66,6 +66,51 @@ public static class StateDisplayModeExtensions
         return state is { IsConnectionStateUBusy: true };
     }
 
+    public static bool IsInActivities(this ShoutDownState state, bool isPressedDown)
+    {
+        if (state is object)
+        {
+            // Another user being busy counts regardless of the press. The user's own busy
+            // states count only while the button is held down.
+            if (state.IsUBusy) return true;
+            if (isPressedDown) return state.IsAllBusy || state.IsIBusy;
+        }
+        return false;
+    }
+
+    public static bool IsInActivities(this IntercomState state, bool isPressedDown)
+    {
+        if (state is object)
+        {
+            if (state.IsUBusy || state.IsURing) return true;
+            if (isPressedDown) return state.IsAllBusy || state.IsIBusy || state.IsIRing;
+        }
+
+        return false;
+    }
+
+    public static bool IsInActivities(this HootState state, bool isPressedDown)
+    {
+        if (state is object)
+        {
+            if (state.IsUBusy) return true;
+            if (isPressedDown) return state.IsAllBusy || state.IsIBusy;
+        }
+
+        return false;
+    }
+
+    public static bool IsCdtBoxOnInActivities(this CdtState state, bool isPressedDown)
+    {
+        if (state is object)
+        {
+            if (state.IsUBusy) return true;
+            if (isPressedDown) return state.IsAllBusy || state.IsIBusy;
+        }
+
+        return false;
+    }
+
     public static bool IsInActivities(this CdtState state, bool remoteFloat)
     {
         // A busy state shown for another user counts as activity only when the line floats

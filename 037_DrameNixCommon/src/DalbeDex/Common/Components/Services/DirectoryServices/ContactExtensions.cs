@@ -22,6 +22,15 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
         }
 
         /// <summary>
+        /// True when any contact in the filter matches this contact's preferred number. Results
+        /// that are not ContactInfo are ignored.
+        /// </summary>
+        public static bool ShouldBeFilteredOut(this DalbeDex.Common.Models.ContactInfo contact, IEnumerable<ISearchResult> filter)
+        {
+            return filter.OfType<DalbeDex.Common.Models.ContactInfo>().Any(f => f.IsMatchingPhoneNumber(contact.PreferredNumber));
+        }
+
+        /// <summary>
         /// Returns false when the contact has no phone at all. Otherwise, only a Business
         /// preference is moved, to Mobile and then Home, when the business number is blank.
         /// </summary>
