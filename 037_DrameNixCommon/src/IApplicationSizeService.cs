@@ -122,5 +122,7 @@ namespace DrameNix.Common{
         double ScreenWidth { get; set; }
 
         double ScreenHeight { get; set; }
+
+        void FocusTrader();
     }
 }

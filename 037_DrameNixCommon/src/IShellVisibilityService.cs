@@ -37,6 +37,8 @@ namespace DrameNix.Common{
 
         Task ExitApplicationAsync();
 
+        Task ExitApplicationAsync(QuabeVia.Components.Authentication.LoginServices.ExitFrom exitLocation);
+
         void OpenCurrentWindow();
 
         void SetShellWindowVisible();

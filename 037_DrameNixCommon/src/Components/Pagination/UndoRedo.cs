@@ -19,5 +19,10 @@ namespace DrameNix.Common.Components.Pagination
         {
             paginationLayoutEditService.UndoRedos.Remove(this);
         }
+
+        public void ExecuteRedo(IPaginationLayoutEditService paginationLayoutEditService)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

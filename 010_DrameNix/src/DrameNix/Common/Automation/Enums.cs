@@ -199,7 +199,10 @@ namespace DrameNix.Common.Automation
     {
         LeftButton = 1,
         MiddleButton = 2,
-        RightButton = 3
+        RightButton = 3,
+        Left = 1,
+        Middle = 2,
+        Right = 3
     }
 
     /// <summary>

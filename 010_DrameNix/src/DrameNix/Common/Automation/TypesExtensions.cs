@@ -445,6 +445,11 @@ namespace DrameNix.Common.Automation
             return ToEnum<VirtualCloudHubDisplayButtonType>(text);
         }
 
+        public static VirtualCloudHubButtonType ToVirtualCloudHubButtonType(this string text)
+        {
+            return ToEnum<VirtualCloudHubButtonType>(text);
+        }
+
         public static DynamicIntercomUserStatus ToDynamicIntercomUserStatus(this string text)
         {
             return ToEnum<DynamicIntercomUserStatus>(text);

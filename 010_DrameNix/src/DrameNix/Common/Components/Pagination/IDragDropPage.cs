@@ -18,15 +18,4 @@ namespace DrameNix.Common.Components.Pagination
         /// </summary>
         PageDropMode PageDropMode { get; set; }
     }
-
-    /// <summary>
-    /// Tells whether a dragged page lands before or after the target page. None means there is no
-    /// valid drop position.
-    /// </summary>
-    public enum PageDropMode
-    {
-        None,
-        Before,
-        After
-    }
 }
