@@ -588,7 +588,8 @@ namespace QuabeVia.Components.GlobalSearch
         DynamicIntercom,
         Contact,
         CommunityUser,
-        CommunityGroup
+        CommunityGroup,
+        OpenEnhancedDirectorySearch
     }
 
     public enum GlobalSearchOpenSource

@@ -58,6 +58,7 @@ namespace QuabeVia.Components.Pagination
     private IDragDropHandler _handler;
     private PageDragDropHandler _pageHandler;
     private PaginationItemDragDropHandler _itemHandler;
+    public static PaginationLayoutEditService Instance;
     private bool _isEditingMode;
     private ObservableCollection<IUndoRedo> _undoRedos;
     private string _originalJson;
@@ -107,6 +108,7 @@ namespace QuabeVia.Components.Pagination
       // IButtonConnectionManager is resolved on first use, which happens only when connections are
       // deleted on save.
       this._buttonConnectionManager = new Lazy<IButtonConnectionManager>((Func<IButtonConnectionManager>) (() => container.Resolve<IButtonConnectionManager>()));
+      PaginationLayoutEditService.Instance = this;
     }
 
     public ObservableCollection<IUndoRedo> UndoRedos

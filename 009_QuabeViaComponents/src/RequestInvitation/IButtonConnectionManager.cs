@@ -38,6 +38,7 @@ namespace QuabeVia.Components.RequestInvitation
         /// </summary>
         List<ConnectionViewModel> StartupPendingConnections { get; }
         void OnLogOff();
+        void LogOff();
         /// <summary>
         /// Lighter load that returns connections instead of filling AllConnections.
         /// </summary>
