@@ -19,8 +19,6 @@ namespace Prism.Ioc
 
         IContainerRegistry RegisterSingleton(Type from, Type to, string name);
 
-        IContainerRegistry Register(Type from, Type to);
-
         IContainerRegistry Register(Type from, Type to, string name);
     }
 
@@ -62,11 +60,6 @@ namespace Prism.Ioc
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry containerRegistry, string name) where TTo : TFrom
         {
             return containerRegistry.RegisterSingleton(typeof(TFrom), typeof(TTo), name);
-        }
-
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry containerRegistry) where TTo : TFrom
-        {
-            return containerRegistry.Register(typeof(TFrom), typeof(TTo));
         }
     }
 }

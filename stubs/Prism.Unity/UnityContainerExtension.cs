@@ -46,12 +46,6 @@ namespace Prism.Unity
             return this;
         }
 
-        public IContainerRegistry Register(Type from, Type to)
-        {
-            Instance.RegisterType(from, to);
-            return this;
-        }
-
         public IContainerRegistry Register(Type from, Type to, string name)
         {
             Instance.RegisterType(from, to, name);
