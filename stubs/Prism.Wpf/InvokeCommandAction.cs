@@ -1,11 +1,12 @@
-// Stands in for Prism.Interactivity.InvokeCommandAction of the Prism.Wpf package: runs its Command with the parameter
-// it is invoked with, or with CommandParameter when that is set.
+// Stands in for Prism.Interactivity.InvokeCommandAction of the Prism.Wpf package: a trigger action that runs its Command
+// with the parameter it is invoked with, or with CommandParameter when that is set.
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Interactivity;
 
 namespace Prism.Interactivity
 {
-    public class InvokeCommandAction : DependencyObject
+    public class InvokeCommandAction : TriggerAction<UIElement>
     {
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(
             nameof(Command), typeof(ICommand), typeof(InvokeCommandAction));
@@ -25,7 +26,7 @@ namespace Prism.Interactivity
             set => SetValue(CommandParameterProperty, value);
         }
 
-        protected virtual void Invoke(object parameter)
+        protected override void Invoke(object parameter)
         {
             var command = Command;
             if (command == null)
