@@ -1,6 +1,7 @@
 using DrameNix.Common.Components.Logging;
 using System.Collections.Generic;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace C9ButtonBoard.Contracts
 {

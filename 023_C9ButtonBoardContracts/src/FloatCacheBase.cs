@@ -3,6 +3,7 @@ namespace C9ButtonBoard.Contracts
     using System.Diagnostics.Contracts;
     using MineTra.Contracts;
     using DrameNix.Contracts;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// base class for FloatCaches to enforce default behaviours

@@ -2,6 +2,7 @@ namespace C9ButtonBoard.Contracts
 {
     using DrameNix.Common.Pbx.Models;
     using DrameNix.Contracts;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// button board float start state cache for extensions

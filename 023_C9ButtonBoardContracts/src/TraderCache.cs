@@ -4,6 +4,7 @@ namespace C9ButtonBoard.Contracts
     using System.Diagnostics.Contracts;
     using C9StateMachine;
     using MineTra.Contracts;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Used to store the state of a button press effect

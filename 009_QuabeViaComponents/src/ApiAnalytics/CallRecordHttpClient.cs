@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.RestCall;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

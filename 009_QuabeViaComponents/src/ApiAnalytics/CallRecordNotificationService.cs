@@ -14,6 +14,7 @@ using DrameNix.Contracts;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
 using Prism.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -17,6 +17,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.RequestInvitation;
 using Newtonsoft.Json;
 using Prism.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -24,6 +24,7 @@ using Polly.Wrap;
 using System.Data.SQLite;
 using NLog.Filters;
 using DrameNix.Common.Components.ApplicationConfiguration;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -13,6 +13,7 @@ using Prism.Events;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

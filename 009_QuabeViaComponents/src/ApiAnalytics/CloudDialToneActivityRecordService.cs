@@ -13,6 +13,7 @@ using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.Cdt;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -8,6 +8,7 @@ using MineTra.Contracts.Gateway.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using QuabeVia.Components.ApiAnalytics;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

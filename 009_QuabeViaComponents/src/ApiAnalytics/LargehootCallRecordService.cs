@@ -12,6 +12,7 @@ using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Common.Models;
 using Prism.Events;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

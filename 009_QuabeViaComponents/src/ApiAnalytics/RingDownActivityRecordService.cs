@@ -19,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DrameNix.Common.Components.Core;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

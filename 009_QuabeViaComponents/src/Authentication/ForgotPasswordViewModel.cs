@@ -6,6 +6,7 @@ using Prism.Mvvm;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication
 {

@@ -21,6 +21,7 @@ using System.Threading.Tasks;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.DialPadState.CloudHub;
 using QuabeVia.Components.Authentication.LoginServices;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Broadcast
 {

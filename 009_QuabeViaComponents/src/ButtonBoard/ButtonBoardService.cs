@@ -32,6 +32,7 @@ using Prism.Events;
 using Prism.Ioc;
 using NuGet;
 using QuabeVia.Components.ButtonBoard.Usb;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard
 {

@@ -25,6 +25,7 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.Pbx;
 using QuabeVia.Components.VoiceRecording;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallHistory
 {

@@ -19,6 +19,7 @@ using Prism.Commands;
 using Prism.Mvvm;
 using QuabeVia.Components.ExtensionAppearances;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -7,6 +7,7 @@ using DrameNix.Contracts;
 using DrameNix.Common.CallWell;
 using QuabeVia.Components.ExtensionAppearances;
 using DrameNix.Common.Components.UserPreferences;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

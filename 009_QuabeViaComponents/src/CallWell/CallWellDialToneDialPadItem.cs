@@ -22,6 +22,7 @@ using System.Windows.Input;
 using DrameNix.Common;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.Pbx;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -28,6 +28,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using QuabeVia.ViewModels;
 using QuabeVia.Components.DialBoard;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

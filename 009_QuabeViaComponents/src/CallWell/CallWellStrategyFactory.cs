@@ -15,6 +15,7 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
 using Prism.Ioc;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

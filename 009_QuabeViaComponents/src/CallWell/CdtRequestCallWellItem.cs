@@ -9,6 +9,7 @@ using QuabeVia.Common.DialPadState;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using Prism.Ioc;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -6,7 +6,8 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
-using Loggers = DrameNix.Contracts.Loggers;
+using C9Logging.Contracts;
+using Loggers = C9Logging.Contracts.Loggers;
 
 namespace QuabeVia.Components.CallWell
 {

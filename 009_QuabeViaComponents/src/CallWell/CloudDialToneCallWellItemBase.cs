@@ -7,6 +7,7 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using Prism.Commands;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

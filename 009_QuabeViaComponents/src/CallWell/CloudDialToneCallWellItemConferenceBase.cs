@@ -6,6 +6,7 @@ using QuabeVia.Components.Cdt;
 using Prism.Commands;
 using System.Windows.Input;
 using DrameNix.Common.Concurrency;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -8,6 +8,7 @@ using Prism.Ioc;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

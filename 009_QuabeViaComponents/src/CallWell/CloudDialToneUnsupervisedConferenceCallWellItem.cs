@@ -7,6 +7,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

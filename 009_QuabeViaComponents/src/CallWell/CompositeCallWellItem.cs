@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Contracts;
 using DrameNix.Common.Concurrency;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

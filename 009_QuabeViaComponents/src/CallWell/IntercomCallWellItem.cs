@@ -11,6 +11,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Common.DialPadState.Models;
     using DrameNix.Contracts;
     using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Call well slot for an intercom connection. It keeps the connection and, where the underlying

@@ -10,6 +10,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Contracts;
     using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
     using QuabeVia.Components.DialBoard.Button;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Call well slot for an incoming SIP intercom request. It is ready as soon as it is built.

@@ -13,6 +13,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.DispatcherProvider;
     using DrameNix.Common.DialPadState.UIClickMode;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Dial-pad strategy that dials typed digits as a new call once the user stops typing for the

@@ -11,6 +11,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Contracts;
     using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
     using QuabeVia.Components.Pbx;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Call well slot for a phone-system call on one device.

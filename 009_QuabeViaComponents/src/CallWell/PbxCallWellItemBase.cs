@@ -9,6 +9,7 @@ namespace QuabeVia.Components.CallWell
     using QuabeVia.Components.Pbx;
     using Prism.Commands;
     using DrameNix.Contracts;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Base for phone-system call wells. It exposes the call actions as commands that take the call

@@ -8,6 +8,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using QuabeVia.Components.Pbx;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

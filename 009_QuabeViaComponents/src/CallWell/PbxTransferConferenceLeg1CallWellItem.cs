@@ -8,6 +8,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Pbx;
 using System.Windows;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -4,6 +4,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using System;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

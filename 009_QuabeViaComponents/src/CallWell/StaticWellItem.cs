@@ -5,6 +5,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -24,6 +24,7 @@ using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using DrameNix.Common;
 using QuabeVia.Components.DialBoard.Button;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -29,6 +29,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

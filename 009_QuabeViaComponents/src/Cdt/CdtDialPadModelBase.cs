@@ -12,6 +12,7 @@ using DrameNix.Common.EagleMqMessages.Presence;
 using DrameNix.Contracts;
 using QuabeVia.Components.Chat;
 using System.Windows;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -51,6 +51,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Services.Dialogs;
+using C9Logging.Contracts;
 using DialToneURingTone = DrameNix.Common.Components.Ringer.DialToneURingTone;
 using CallConnectionState = QuabeVia.Components.ButtonBoard.CloudHub.CallConnectionState;
 

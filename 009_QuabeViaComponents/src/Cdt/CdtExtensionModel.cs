@@ -31,6 +31,7 @@ using DrameNix.Contracts;
 using C9StateMachine;
 using Prism.Commands;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt;
 

@@ -4,6 +4,7 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Gateway.CdtJson;
 using DrameNix.Common.Components.Gateway.RtcJson;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -25,6 +25,7 @@ using C9StateMachine;
 using System.Security.Authentication;
 using C9Media.Endpoints;
 using DrameNix.Common.CallWell;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -56,6 +56,7 @@ using Newtonsoft.Json;
 using DrameNix.Common.Components.Install;
 using DrameNix.Common.DialPadState.Cti;
 using DrameNix.Common.Components.UserFacingSettings.Preferences;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

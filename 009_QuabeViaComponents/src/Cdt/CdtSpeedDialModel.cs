@@ -21,6 +21,7 @@ using Prism.Services.Dialogs;
 using System;
 using System.Linq;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Prism.Commands;
 using System;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

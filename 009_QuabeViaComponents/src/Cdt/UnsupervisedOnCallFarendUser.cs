@@ -4,6 +4,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -5,6 +5,7 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using Prism.Commands;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

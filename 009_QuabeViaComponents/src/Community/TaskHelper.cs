@@ -6,6 +6,7 @@ using System.Threading;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Community
 {

@@ -36,6 +36,7 @@ using Prism.Unity;
 using IButtonStore = DrameNix.Common.DialPadState.IButtonStore;
 using C9ButtonBoard.Contracts;
 using System.Threading;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard
 {

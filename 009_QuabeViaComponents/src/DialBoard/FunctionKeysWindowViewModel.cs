@@ -6,6 +6,7 @@ using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard
 {

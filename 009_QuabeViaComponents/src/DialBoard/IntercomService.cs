@@ -17,6 +17,7 @@ using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
 using Prism.Events;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard
 {

@@ -24,6 +24,7 @@ using DrameNix.Common.Components.CallHistory;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Components.ButtonFunctions;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard
 {
@@ -352,7 +353,7 @@ namespace QuabeVia.Components.ErrorHandling
         bool DisplayWarn { get; set; }
         bool DisplayError { get; set; }
         bool DisplayFatal { get; set; }
-        DrameNix.Contracts.ILogHistoryService LogHistory { get; }
+        C9Logging.Contracts.ILogHistoryService LogHistory { get; }
         System.Windows.Input.ICommand ClearCommand { get; }
 
         System.Windows.Input.ICommand CloseCommand { get; }

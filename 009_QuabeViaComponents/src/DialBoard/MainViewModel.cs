@@ -74,6 +74,7 @@ using QuabeVia.Components.SettingsMessageDialog.DialogViews;
 using Prism.Services.Dialogs;
 using QuabeVia.Components.RequestInvitation;
 using DrameNix.Common.Components;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard
 {

@@ -9,6 +9,7 @@ using DrameNix.Common.DynamicIntercom;
 using DrameNix.Contracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DynamicIntercom
 {

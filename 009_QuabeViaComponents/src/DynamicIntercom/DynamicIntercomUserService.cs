@@ -33,6 +33,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DynamicIntercomUser = DrameNix.Common.DynamicIntercom.DynamicIntercomUser;
 using MineTra.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DynamicIntercom
 {

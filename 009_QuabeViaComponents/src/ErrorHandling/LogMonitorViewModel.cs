@@ -26,6 +26,7 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ErrorHandling
 {

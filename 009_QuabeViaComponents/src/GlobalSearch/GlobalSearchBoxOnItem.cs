@@ -12,7 +12,7 @@ namespace QuabeVia.Components.GlobalSearch
     /// </summary>
     public class GlobalSearchBoxOnItem : GlobalSearchButtonItem<QuabeVia.Components.Cdt.CdtBoxOnExtensionAppearanceModel>
     {
-        public GlobalSearchBoxOnItem(QuabeVia.Components.Cdt.CdtBoxOnExtensionAppearanceModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, DrameNix.Contracts.ILogService logService)
+        public GlobalSearchBoxOnItem(QuabeVia.Components.Cdt.CdtBoxOnExtensionAppearanceModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             this.C9Ref = underlying.C9RefNum;

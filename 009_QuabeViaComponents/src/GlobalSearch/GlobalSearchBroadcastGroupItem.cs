@@ -14,7 +14,7 @@ namespace QuabeVia.Components.GlobalSearch
     /// </summary>
     public class GlobalSearchBroadcastGroupItem : GlobalSearchButtonItem<Group>
     {
-        public GlobalSearchBroadcastGroupItem(Group underlying, DrameNix.Common.Components.Pagination.IPage page, DrameNix.Common.Components.UserPreferences.IUserPreferenceCacheService userPreferenceCacheService, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, DrameNix.Contracts.ILogService logService)
+        public GlobalSearchBroadcastGroupItem(Group underlying, DrameNix.Common.Components.Pagination.IPage page, DrameNix.Common.Components.UserPreferences.IUserPreferenceCacheService userPreferenceCacheService, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             var isPushToTalk = underlying.PushToTalk;

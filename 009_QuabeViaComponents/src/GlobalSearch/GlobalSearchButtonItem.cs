@@ -22,11 +22,11 @@ namespace QuabeVia.Components.GlobalSearch
         private string _header = string.Empty;
         private readonly QuabeVia.Components.Authentication.LoginServices.ILoginDataManager _loginDataManager;
         private bool _canExecuteAction;
-        private readonly DrameNix.Contracts.ILogService _logService;
+        private readonly C9Logging.Contracts.ILogService _logService;
 
         public abstract string ActionButtonText { get; }
 
-        protected GlobalSearchButtonItem(T underlying, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, DrameNix.Contracts.ILogService logService)
+        protected GlobalSearchButtonItem(T underlying, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
          : base(underlying)
         {
             this.Closable = closable;

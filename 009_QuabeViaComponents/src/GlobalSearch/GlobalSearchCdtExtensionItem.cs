@@ -17,7 +17,7 @@ namespace QuabeVia.Components.GlobalSearch
         private readonly DrameNix.Common.DialPadState.IButtonStore _buttonStore;
         private readonly DrameNix.Common.Components.Audio.IAudioDeviceManager _audioDeviceManager;
 
-        public GlobalSearchCdtExtensionItem(QuabeVia.Components.Cdt.ICdtExtensionViewModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, DrameNix.Common.DialPadState.IButtonStore buttonStore, DrameNix.Common.Components.Audio.IAudioDeviceManager audioDeviceManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, DrameNix.Contracts.ILogService logService)
+        public GlobalSearchCdtExtensionItem(QuabeVia.Components.Cdt.ICdtExtensionViewModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, DrameNix.Common.DialPadState.IButtonStore buttonStore, DrameNix.Common.Components.Audio.IAudioDeviceManager audioDeviceManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             _buttonStore = buttonStore;

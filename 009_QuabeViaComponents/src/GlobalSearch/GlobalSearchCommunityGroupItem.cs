@@ -9,6 +9,7 @@ using QuabeVia.Components.GlobalSearch.ButtonCreation;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

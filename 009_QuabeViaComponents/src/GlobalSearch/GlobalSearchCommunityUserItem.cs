@@ -8,6 +8,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.GlobalSearch.ButtonCreation;
 using System.Collections.Generic;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

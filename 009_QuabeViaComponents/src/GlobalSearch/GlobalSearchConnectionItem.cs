@@ -16,7 +16,7 @@ namespace QuabeVia.Components.GlobalSearch
     {
         private readonly QuabeVia.Components.RequestInvitation.IButtonConnectionManager _buttonConnectionManager;
 
-        public GlobalSearchConnectionItem(QuabeVia.Components.Community.ConnectionViewModel underlying, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, QuabeVia.Components.RequestInvitation.IInvitationService invitationService, System.Threading.CancellationTokenSource cancellationTokenSource, QuabeVia.Components.RequestInvitation.IButtonConnectionManager buttonConnectionManager, DrameNix.Common.Controls.Dialog.IClosable closable, DrameNix.Contracts.ILogService logService)
+        public GlobalSearchConnectionItem(QuabeVia.Components.Community.ConnectionViewModel underlying, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, QuabeVia.Components.RequestInvitation.IInvitationService invitationService, System.Threading.CancellationTokenSource cancellationTokenSource, QuabeVia.Components.RequestInvitation.IButtonConnectionManager buttonConnectionManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             this._buttonConnectionManager = buttonConnectionManager;

@@ -13,6 +13,7 @@ using QuabeVia.Components.Community.Contacts;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.RequestInvitation;
 using Prism.Commands;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

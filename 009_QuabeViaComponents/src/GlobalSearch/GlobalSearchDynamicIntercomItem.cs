@@ -10,6 +10,7 @@ using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using QuabeVia.Components.DynamicIntercom;
 using Prism.Commands;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -26,6 +26,7 @@ using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.GlobalSearch.ButtonCreation;
 using QuabeVia.Components.Pbx;
 using QuabeVia.Components.RequestInvitation;
+using C9Logging.Contracts;
 using CommunitySearchModels = QuabeVia.Components.GlobalSearch.ButtonCreation.Models;
 using Group = DrameNix.Common.Models.Groups.Group;
 

@@ -4,6 +4,7 @@ using DrameNix.Common.Controls.Dialog;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Broadcast;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

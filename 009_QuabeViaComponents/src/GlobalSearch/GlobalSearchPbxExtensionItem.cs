@@ -6,6 +6,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Pbx;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.Pbx.Models;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Pbx;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -5,6 +5,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.RequestInvitation;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

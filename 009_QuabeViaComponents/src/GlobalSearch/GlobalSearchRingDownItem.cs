@@ -8,6 +8,7 @@ using C9StateMachine;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.RequestInvitation;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -5,6 +5,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -6,6 +6,7 @@ using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -27,6 +27,7 @@ using DrameNix.Common.Components.Pagination;
 
 using CommunitySearchModels = DrameNix.Common.Components.EdmService.Models.CommunitySearch;
 using DrameNix.Common.Components.Gateway;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -10,6 +10,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
 using QuabeVia.Components.ExtensionAppearances;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.NamedPipeManager
 {

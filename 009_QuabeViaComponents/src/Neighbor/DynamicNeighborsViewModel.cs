@@ -15,6 +15,7 @@ using DrameNix.Contracts;
 using QuabeVia.Search;
 using Newtonsoft.Json;
 using Prism.Commands;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Neighbor
 {

@@ -30,6 +30,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 #nullable disable
 namespace QuabeVia.Components.Pagination

@@ -37,6 +37,7 @@ using Prism.Mvvm;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.CloudSFU;
 using System.Runtime.Serialization;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Pagination
 {

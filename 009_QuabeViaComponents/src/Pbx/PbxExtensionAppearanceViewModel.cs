@@ -26,7 +26,7 @@ using DalbeDex.Common;
 using DalbeDex.Common.Components.CallManager;
 using DalbeDex.Common.Components.CloudHub;
 using DalbeDex.Common.Components.CloudHub.Buttons;
-using ILogService = DrameNix.Contracts.ILogService;
+using ILogService = C9Logging.Contracts.ILogService;
 
 
 namespace QuabeVia.Components.Pbx

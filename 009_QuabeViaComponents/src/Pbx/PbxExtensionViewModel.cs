@@ -18,6 +18,7 @@ using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.Pbx;
 using DrameNix.Common.DialPadState.Transfer;
 using DrameNix.Common.DialPadState.UIClickMode;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Pbx
 {

@@ -39,6 +39,7 @@ using Prism.Mvvm;
 using QuabeVia.Components.Pbx;
 using Prism.Events;
 using Prism.Services.Dialogs;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Pbx
 {

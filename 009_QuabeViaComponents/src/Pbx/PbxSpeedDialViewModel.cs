@@ -20,6 +20,7 @@ using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 using QuabeVia.Components.ExtensionAppearances;
 using Prism.Commands;
 using Prism.Services.Dialogs;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Pbx
 {

@@ -25,6 +25,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using DrameNix.Common.Concurrency;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Pbx
 {

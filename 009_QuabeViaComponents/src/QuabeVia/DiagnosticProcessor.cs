@@ -38,6 +38,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
 using DrameNix.Common.Events.Audio;
+using C9Logging.Contracts;
 
 namespace QuabeVia
 {

@@ -34,6 +34,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.RequestInvitation
 {

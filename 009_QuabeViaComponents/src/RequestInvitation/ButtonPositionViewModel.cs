@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using QuabeVia.Components.Community;
 using QuabeVia.Components.Community.Contacts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.RequestInvitation
 {

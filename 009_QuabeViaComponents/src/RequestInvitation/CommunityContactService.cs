@@ -20,6 +20,7 @@ using QuabeVia.Search;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.RequestInvitation
 {

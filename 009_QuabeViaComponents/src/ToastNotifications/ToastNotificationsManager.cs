@@ -29,6 +29,7 @@ using System.Reactive.Subjects;
 using System.Reactive.Concurrency;
 using System.Reactive;
 using System.Reactive.Disposables;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ToastNotifications
 {

@@ -32,6 +32,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Data;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 /// <summary>
 /// Collects call transcripts: items wait in the processing map until their recording is uploaded,

@@ -10,6 +10,7 @@ using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.VoiceRecording
 {

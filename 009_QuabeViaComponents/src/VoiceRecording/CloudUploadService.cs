@@ -11,6 +11,7 @@ using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using Newtonsoft.Json;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.VoiceRecording
 {

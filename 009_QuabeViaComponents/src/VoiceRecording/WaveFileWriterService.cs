@@ -5,6 +5,7 @@ using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Contracts;
 using NAudio.Wave;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.VoiceRecording
 {

@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using DrameNix.Common.Components;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace MineTra.Components.Gateway
 {

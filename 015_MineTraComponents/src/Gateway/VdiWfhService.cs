@@ -17,6 +17,7 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using DrameNix.Contracts;
 using DrameNix.Common.Components.ApplicationConfiguration;
+using C9Logging.Contracts;
 using Ctx = MineTra.Components.Gateway.CtxC9Media;
 
 namespace MineTra.Components.Gateway

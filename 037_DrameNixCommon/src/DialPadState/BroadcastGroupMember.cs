@@ -1,6 +1,7 @@
 using DrameNix.Common.Components.Logging;
 using DrameNix.Contracts;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.DialPadState
 {

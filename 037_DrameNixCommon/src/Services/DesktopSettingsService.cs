@@ -2,6 +2,7 @@
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Contracts;
 using Microsoft.Win32;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Services
 {

@@ -1,6 +1,7 @@
 using System.Reflection;
 using DrameNix.Contracts;
 using Microsoft.Win32;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Services
 {

@@ -21,6 +21,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using System.Xml;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication.SAMLSso
 {

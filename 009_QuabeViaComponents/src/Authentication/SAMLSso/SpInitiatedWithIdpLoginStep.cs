@@ -12,6 +12,7 @@ using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
 using QuabeVia.Components.Authentication.SAMLSso.ViewModels;
 using Prism.Ioc;
 using CefSharp.Wpf;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication.SAMLSso
 {

@@ -12,6 +12,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
 using CefSharp.Handler;
 using Prism.Ioc;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication.SAMLSso
 {

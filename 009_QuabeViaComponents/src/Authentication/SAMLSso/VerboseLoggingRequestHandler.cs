@@ -6,6 +6,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Web;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication.SAMLSso
 {

@@ -5,6 +5,7 @@ using DrameNix.Contracts;
 using MineTra.Contracts;
 using System.Linq;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -3,6 +3,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

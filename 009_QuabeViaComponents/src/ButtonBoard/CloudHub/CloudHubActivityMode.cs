@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -10,6 +10,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
     using DrameNix.Common.DialPadState.CloudHub.Packet;
     using DrameNix.Common.Concurrency;
     using DrameNix.Contracts;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Common state for a hub USB device: its IDs, connection and USB presence flags, event

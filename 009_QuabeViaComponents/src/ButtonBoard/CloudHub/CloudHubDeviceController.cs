@@ -36,6 +36,7 @@ using DrameNix.Common.Components.Gateway.Responses.Vdi;
 using DrameNix.Common.Components.OsProcess;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models.Badger;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

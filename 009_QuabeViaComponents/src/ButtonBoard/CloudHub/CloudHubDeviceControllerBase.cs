@@ -26,6 +26,7 @@ using C9UsbLibrary.Events;
 using C9UsbLibrary.Universal;
 using FirmwareVersionCheckResult = DrameNix.Common.DialPadState.CloudHub.FirmwareVersionCheckResult;
 using Prism.Events;
+using C9Logging.Contracts;
 using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub

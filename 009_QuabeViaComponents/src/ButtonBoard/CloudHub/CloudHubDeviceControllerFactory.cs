@@ -13,6 +13,7 @@ using QuabeVia.Components.Settings.FunctionKeys;
 using DrameNix.Common.Models;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.UserPreferences;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

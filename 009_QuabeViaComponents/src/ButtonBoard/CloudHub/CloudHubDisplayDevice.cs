@@ -6,6 +6,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Concurrency;
 using DataReceivedArgs = C9UsbLibrary.Events.DataReceivedArgs;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

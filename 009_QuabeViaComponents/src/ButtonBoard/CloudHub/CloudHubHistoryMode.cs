@@ -2,6 +2,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Contracts;
 using C9UsbLibrary;
 using C9UsbLibrary.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -17,6 +17,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VM.Common.Resources;
+using C9Logging.Contracts;
 using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub

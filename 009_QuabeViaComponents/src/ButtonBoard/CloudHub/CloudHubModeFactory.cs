@@ -2,6 +2,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 {
     using DrameNix.Common.DialPadState.CloudHub;
     using DrameNix.Contracts;
+    using C9Logging.Contracts;
 
     public class CloudHubModeFactory : ICloudHubModeFactory
     {

@@ -6,6 +6,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CloudHub;
     using DrameNix.Contracts;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Behaves like activity mode, except that the pages highlight recordable buttons. Any other

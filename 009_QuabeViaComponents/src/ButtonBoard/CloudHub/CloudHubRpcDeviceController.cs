@@ -20,6 +20,7 @@ using QuabeVia.Components.Settings.CloudHub;
 using QuabeVia.Components.Settings.FunctionKeys;
 using DrameNix.Contracts;
 using Prism.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -31,8 +31,8 @@ using QuabeVia.Components.Settings.ButtonBoard;
 using QuabeVia.Components.Settings.CloudHub;
 using QuabeVia.Components.DialBoard.Button;
 using Prism.Ioc;
-using ILogService = DrameNix.Contracts.ILogService;
-using Loggers = DrameNix.Contracts.Loggers;
+using ILogService = C9Logging.Contracts.ILogService;
+using Loggers = C9Logging.Contracts.Loggers;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -9,6 +9,7 @@ using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

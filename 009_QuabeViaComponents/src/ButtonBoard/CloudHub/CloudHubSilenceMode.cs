@@ -4,6 +4,7 @@ using DrameNix.Common.FunctionKeys;
 using DrameNix.Contracts;
 using System;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -5,6 +5,7 @@ using DrameNix.Contracts;
 using Newtonsoft.Json;
 using C9ButtonBoard.Contracts;
 using C9UsbLibrary.Universal;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.Usb
 {

@@ -3,6 +3,7 @@ using DrameNix.Contracts;
 using System.Linq;
 using C9ButtonBoard.Contracts;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.Usb
 {

@@ -1,6 +1,7 @@
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ButtonBoardConfiguration;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.Usb
 {

@@ -13,6 +13,7 @@ using QuabeVia.Components.ButtonBoard.UsbNew.Buttons;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Settings.ButtonBoard;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew
 {

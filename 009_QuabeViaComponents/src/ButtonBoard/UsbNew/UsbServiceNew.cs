@@ -15,6 +15,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using C9ButtonBoard.Contracts;
 using C9UsbLibrary.Universal;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew
 {

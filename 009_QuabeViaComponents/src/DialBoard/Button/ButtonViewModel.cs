@@ -39,6 +39,7 @@ using Prism.Events;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 using IButtonStore = DrameNix.Common.DialPadState.IButtonStore;
 
 namespace QuabeVia.Components.DialBoard.Button

@@ -47,6 +47,7 @@ using Prism.Events;
 using Prism.Services.Dialogs;
 using DrameNix.Common.Components.WarningTone;
 using DrameNix.Common.DialPadState.UIClickMode;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

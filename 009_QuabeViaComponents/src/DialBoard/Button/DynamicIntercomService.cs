@@ -62,6 +62,7 @@ using System.Web;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using C9Logging.Contracts;
 using IDialogService = Prism.Services.Dialogs.IDialogService;
 
 namespace QuabeVia.Components.DialBoard.Button

@@ -25,6 +25,7 @@ using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
 using Google.Protobuf.Collections;
 using Prism.Services.Dialogs;
 using Prism.Commands;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button;
 

@@ -36,6 +36,7 @@ using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.RequestInvitation;
 using Prism.Events;
 using DrameNix.Contracts.Database.DataAccess.Asynchronous;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

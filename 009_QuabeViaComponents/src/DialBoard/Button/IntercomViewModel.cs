@@ -38,6 +38,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -39,6 +39,7 @@ using QuabeVia.Components.Transcription;
 using C9StateMachine;
 using Prism.Commands;
 using Prism.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

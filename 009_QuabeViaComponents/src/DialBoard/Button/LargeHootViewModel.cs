@@ -43,6 +43,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using Prism.Commands;
     using Prism.Events;
     using Prism.Services.Dialogs;
+    using C9Logging.Contracts;
 
     // Following resharper suggestion 
     // ReSharper disable ConditionIsAlwaysTrueOrFalse 

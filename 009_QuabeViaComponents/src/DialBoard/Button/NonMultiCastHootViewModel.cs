@@ -36,6 +36,7 @@ using Prism.Events;
 using DrameNix.Common.Events;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

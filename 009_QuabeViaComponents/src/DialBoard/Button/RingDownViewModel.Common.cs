@@ -47,6 +47,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using Prism.Services.Dialogs;
     using C9StateMachine;
     using QuabeVia.Components.DialBoard.ConnectionStrategy;
+    using C9Logging.Contracts;
 
     public class RingDownViewModel : ButtonViewModel,
         DrameNix.Common.DialPadState.Models.IRingDownViewModel,

@@ -42,6 +42,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 using SocketObject = MineTra.Contracts.Gateway.Models.SocketObject;
 
 namespace QuabeVia.Components.DialBoard.Button

@@ -23,6 +23,7 @@ using QuabeVia.Components.DialBoard.ConnectionStrategy;
 
 using Prism.Commands;
 using Prism.Services.Dialogs;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

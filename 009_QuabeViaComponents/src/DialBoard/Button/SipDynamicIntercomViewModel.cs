@@ -45,6 +45,7 @@ using Prism.Events;
 using DrameNix.Common.Utils.Transition;
 using QuabeVia.Components.DialBoard.Button;
 using DrameNix.Common.DialPadState.UIClickMode;
+using C9Logging.Contracts;
 using static DrameNix.Common.DialPadState.Models.ScreenTransitionHelper;
 
 namespace QuabeVia.Components.DialBoard.Button

@@ -31,6 +31,7 @@ using Prism.Events;
 using Prism.Ioc;
 using System;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
 {

@@ -4,6 +4,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using System.Linq;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.Audio;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.Framework;
 using DrameNix.Common.Framework.Logging;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

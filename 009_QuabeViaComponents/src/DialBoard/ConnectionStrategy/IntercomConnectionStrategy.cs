@@ -5,6 +5,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

@@ -6,6 +6,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Contracts;
 using DrameNix.Models.UserPreferences;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

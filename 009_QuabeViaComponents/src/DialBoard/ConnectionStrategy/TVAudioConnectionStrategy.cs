@@ -8,6 +8,7 @@ using DrameNix.Common.Resources;
 using DrameNix.Contracts;
 using Prism.Services.Dialogs;
 using System;
+using C9Logging.Contracts;
 
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy

@@ -22,6 +22,7 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.Settings.ButtonBoard;
 using Newtonsoft.Json;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.SoParsing
 {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using MineTra.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 {

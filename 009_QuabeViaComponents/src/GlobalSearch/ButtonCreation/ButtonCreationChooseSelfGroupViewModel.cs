@@ -5,6 +5,7 @@ using DrameNix.Common.Controls.Dialog;
 using DrameNix.Contracts;
 using Prism.Commands;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 {

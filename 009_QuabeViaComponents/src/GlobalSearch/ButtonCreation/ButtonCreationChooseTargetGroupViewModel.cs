@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 {

@@ -12,6 +12,7 @@ using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Contracts;
 using QuabeVia.Components.RequestInvitation;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 {

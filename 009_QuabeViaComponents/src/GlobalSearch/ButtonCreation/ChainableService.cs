@@ -4,6 +4,7 @@ using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 {

@@ -32,6 +32,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using QuabeVia.Components.Broadcast;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Search
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using C9RemoteContracts;
 using DrameNix.Common.Concurrency;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.RemoteControl.MessageHandlers
 {

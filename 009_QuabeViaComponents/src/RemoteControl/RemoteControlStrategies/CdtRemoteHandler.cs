@@ -7,6 +7,7 @@ using DrameNix.Common.Services;
 using QuabeVia.Components.Cdt;
 using Google.Protobuf;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
 {

@@ -36,6 +36,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.Application
 {

@@ -6,6 +6,7 @@ using DrameNix.Common.Pbx.Models;
 using DrameNix.Contracts;
 using DalbeDex.Common.Components.CallManager;
 using Prism.Commands;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.Application
 {

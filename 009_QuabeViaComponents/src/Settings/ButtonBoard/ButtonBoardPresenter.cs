@@ -46,7 +46,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard
   {
     private const int SingleButtonWidth = 65;
 
-    private readonly DrameNix.Contracts.ILogService _logService;
+    private readonly C9Logging.Contracts.ILogService _logService;
     private readonly IButtonBoardService _buttonBoardService;
     private readonly INotificationService _notificationService;
     private readonly IDialogService _dialogService;
@@ -66,7 +66,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard
     private IList<GoToPageCallButton> GoToPageButtons { get; set; }
 
     public ButtonBoardPresenter(
-        DrameNix.Contracts.ILogService logService,
+        C9Logging.Contracts.ILogService logService,
         IButtonBoardView view,
         IButtonBoardViewModel viewModel,
         IDispatcherProvider dispatcherProvider,

@@ -12,6 +12,7 @@ using DalbeDex.Common.Components.Services.ExtensionServices;
 using DalbeDex.Common.Components.Services.SipServices;
 using Newtonsoft.Json;
 using DalbeDex.Common.Components.Services.DirectoryServices;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.ClickToCall
 {

@@ -14,6 +14,7 @@ using DalbeDex.Common.Components.Services.ExtensionServices;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Settings.ButtonBoard;
 using Newtonsoft.Json;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.CloudDialtone
 {

@@ -15,6 +15,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.Phone;
 using Prism.Ioc;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.FunctionKeys
 {

@@ -28,6 +28,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DrameNix.Common.Events;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.Groups
 {

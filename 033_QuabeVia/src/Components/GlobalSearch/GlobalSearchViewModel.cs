@@ -37,7 +37,6 @@ using System.Windows.Input;
 using C9CallTypes.CloudDialTone.Contracts;
 using DrameNix.Common.Controls.Dialog;
 using CloseSource = DrameNix.Common.Controls.Dialog.CloseSource;
-using LogEntryType = C9Logging.Contracts.LogEntryType;
 using Loggers = C9Logging.Contracts.Loggers;
 
 namespace QuabeVia.Components.GlobalSearch

@@ -40,6 +40,7 @@ using DalbeDex.Common.Components.Services.DirectoryServices;
 using DrameNix.Common.Components.Audio;
 using DalbeDex.Common.Components.Services.DialPadService;
 using System.Collections.Concurrent;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.CallManager
 {

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.CallManager
 {

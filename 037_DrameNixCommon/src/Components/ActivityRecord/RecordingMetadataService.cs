@@ -8,6 +8,7 @@ using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using JetBrains.Annotations;
 using Dapper;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Components.ActivityRecord
 {

@@ -5,6 +5,7 @@ using DrameNix.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Components.ButtonBoardConfiguration
 {

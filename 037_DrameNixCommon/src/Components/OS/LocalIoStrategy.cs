@@ -1,5 +1,6 @@
 using System.IO;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Components.OS
 {

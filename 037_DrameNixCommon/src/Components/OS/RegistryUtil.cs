@@ -2,6 +2,7 @@ using System;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Contracts;
 using Microsoft.Win32;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Components.OS
 {

@@ -5,6 +5,7 @@ using System.Runtime.ExceptionServices;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Contracts;
 using NAudio.Wave;
+using C9Logging.Contracts;
 
 namespace DrameNix.Common.Components.Ringer
 {

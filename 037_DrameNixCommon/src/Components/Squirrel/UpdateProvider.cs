@@ -9,6 +9,7 @@ namespace DrameNix.Common.Components.Squirrel
     using System.Net;
     using System.Threading.Tasks;
     using System.Timers;
+    using C9Logging.Contracts;
 
     using Timer = System.Timers.Timer;
 

@@ -12,6 +12,7 @@ using DrameNix.Contracts;
 using Prism.Events;
 using Prism.Mvvm;
 using Squirrel;
+using C9Logging.Contracts;
 using Version = System.Version;
 
 namespace DrameNix.Common.Components.Squirrel

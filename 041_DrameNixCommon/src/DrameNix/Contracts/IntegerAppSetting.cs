@@ -15,5 +15,6 @@ namespace DrameNix.Contracts
         RecordingFileExpiryInSeconds,
         CrJanitorSleepIntervalMinutes,
         CrJanitorOldRecordAgeInDays,
+        LogHistoryInDays,
     }
 }

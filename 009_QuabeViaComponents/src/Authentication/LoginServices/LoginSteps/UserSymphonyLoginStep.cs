@@ -26,6 +26,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
     using QuabeVia.Components.Gateway;
 
     using C9SymphonyIntegration;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Login step that signs in through the chat-platform partner: it waits for the pipe link, asks

@@ -68,6 +68,7 @@ using QuabeVia.Components.ToastNotifications;
 using QuabeVia.Components.Transcription;
 using QuabeVia.Components.VoiceRecording;
 using QuabeVia.Components.NamedPipeManager;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication.LoginServices.Strategy
 {

@@ -5,6 +5,7 @@ using CefSharp;
 using CefSharp.Handler;
 using Prism.Mvvm;
 using System.Windows;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Authentication.SAMLSso.ViewModels
 {

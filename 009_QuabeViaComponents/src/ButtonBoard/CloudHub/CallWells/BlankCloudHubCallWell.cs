@@ -10,6 +10,7 @@ using MineTra.Contracts;
 using DrameNix.Common.CallWell;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.CallWell;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -11,6 +11,7 @@ using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.CallWell;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -12,6 +12,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
     using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
     using System;
     using System.Linq;
+    using C9Logging.Contracts;
 
     /// <summary>
     /// Call well for one key during an unsupervised conference. In normal mode it shows the

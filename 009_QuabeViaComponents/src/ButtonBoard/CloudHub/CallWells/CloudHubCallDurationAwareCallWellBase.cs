@@ -12,7 +12,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
         private readonly ITaskFactory _taskFactory;
         private CancellationTokenSource _tokenSource;
         protected readonly ICloudHubService CloudHubService;
-        protected CloudHubCallDurationAwareCallWellBase(DrameNix.Contracts.ILogService logService, T callWellItem, ICloudHubService cloudHubService, ITaskFactory taskFactory) : base(logService, callWellItem, taskFactory)
+        protected CloudHubCallDurationAwareCallWellBase(C9Logging.Contracts.ILogService logService, T callWellItem, ICloudHubService cloudHubService, ITaskFactory taskFactory) : base(logService, callWellItem, taskFactory)
         {
             this.CloudHubService = cloudHubService;
             this._taskFactory = taskFactory;

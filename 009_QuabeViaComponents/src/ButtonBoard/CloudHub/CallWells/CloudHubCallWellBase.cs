@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.DialPadState.CloudHub.ShellEvents;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -15,6 +15,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.CallWell;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

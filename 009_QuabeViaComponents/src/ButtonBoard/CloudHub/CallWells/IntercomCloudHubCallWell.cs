@@ -8,6 +8,7 @@ using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

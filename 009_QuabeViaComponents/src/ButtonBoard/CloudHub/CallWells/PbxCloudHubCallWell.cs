@@ -11,6 +11,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.Pbx;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

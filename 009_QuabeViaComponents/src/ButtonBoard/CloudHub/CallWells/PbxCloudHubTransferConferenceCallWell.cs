@@ -12,6 +12,7 @@ using QuabeVia.Components.CallWell;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
 using System;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -9,6 +9,7 @@ using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.DialBoard.Button;
 using System;
+using C9Logging.Contracts;
 using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
 using static QuabeVia.Components.CallWell.RingDownCallWellItem;
 

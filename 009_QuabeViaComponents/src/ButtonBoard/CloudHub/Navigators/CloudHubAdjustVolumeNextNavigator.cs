@@ -2,6 +2,7 @@ using MineTra.Contracts;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Navigators
 {

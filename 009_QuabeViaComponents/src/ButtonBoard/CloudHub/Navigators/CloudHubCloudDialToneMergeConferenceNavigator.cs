@@ -12,7 +12,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Navigators
     /// </summary>
     public class CloudHubCloudDialToneMergeConferenceNavigator : ICloudHubPageNavigator
     {
-        private static readonly DrameNix.Contracts.ILogService _logService = LogService.Instance;
+        private static readonly C9Logging.Contracts.ILogService _logService = LogService.Instance;
 
         public string Label => "MERGE";
 

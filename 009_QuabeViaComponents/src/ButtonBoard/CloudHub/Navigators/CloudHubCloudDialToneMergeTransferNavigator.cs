@@ -4,6 +4,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Navigators
 {

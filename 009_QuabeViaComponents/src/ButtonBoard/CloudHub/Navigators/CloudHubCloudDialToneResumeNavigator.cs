@@ -6,6 +6,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Navigators
 {

@@ -2,6 +2,7 @@ using DrameNix.Common.Components.Logging;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using QuabeVia.Components.Cdt;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Navigators
 {

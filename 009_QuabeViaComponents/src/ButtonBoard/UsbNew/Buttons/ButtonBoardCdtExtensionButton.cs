@@ -4,6 +4,7 @@ using MineTra.Contracts;
 using DrameNix.Common.Pbx;
 using DrameNix.Contracts;
 using C9StateMachine;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
 {

@@ -1,5 +1,6 @@
 using C9ButtonBoard.Contracts;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
 {

@@ -3,6 +3,7 @@ using MineTra.Components.Gateway;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Contracts;
 using C9StateMachine;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons {
     /// <summary>

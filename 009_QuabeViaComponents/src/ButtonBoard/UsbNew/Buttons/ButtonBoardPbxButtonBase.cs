@@ -24,7 +24,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
             bool isSpeedDial,
             PbxButtonBoxPrintItem state,
             int buttonBoxIndex,
-            DrameNix.Contracts.ILogService logService)
+            C9Logging.Contracts.ILogService logService)
         {
             // The extended layout, which also carries the extension, is used only while a call or
             // 3-way conference exists on the key.

@@ -2,6 +2,7 @@ using C9ButtonBoard.Contracts;
 using MineTra.Components.Gateway;
 using DrameNix.Contracts;
 using C9StateMachine;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
 {

@@ -3,6 +3,7 @@ using DalbeDex.Common.Models;
 using DrameNix.Contracts;
 using System;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 {

@@ -6,6 +6,7 @@ using DalbeDex.Common.Models;
 using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.UsbNew.Buttons;
 using NuGet;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 {

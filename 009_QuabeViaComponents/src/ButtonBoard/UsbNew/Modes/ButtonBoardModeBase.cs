@@ -4,6 +4,7 @@ using System.Linq;
 using C9ButtonBoard.Contracts;
 using DalbeDex.Common.Models;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 {

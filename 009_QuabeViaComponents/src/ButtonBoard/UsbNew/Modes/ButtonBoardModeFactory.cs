@@ -2,6 +2,7 @@ using C9ButtonBoard.Contracts;
 using DrameNix.Contracts;
 using System;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 {

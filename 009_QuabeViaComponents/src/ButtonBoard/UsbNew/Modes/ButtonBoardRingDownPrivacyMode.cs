@@ -3,6 +3,7 @@ using C9ButtonBoard.Contracts;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.DialBoard.Button;
+using C9Logging.Contracts;
 
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes

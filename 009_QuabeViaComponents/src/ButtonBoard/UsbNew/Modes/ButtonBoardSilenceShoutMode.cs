@@ -1,6 +1,7 @@
 using C9ButtonBoard.Contracts;
 using DrameNix.Contracts;
 using QuabeVia.Components.DialBoard.Button;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 {

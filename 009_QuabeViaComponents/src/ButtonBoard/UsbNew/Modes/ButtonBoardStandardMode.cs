@@ -19,6 +19,7 @@ using DalbeDex.Common.Models;
 using DrameNix.Common.Concurrency;
 using DrameNix.Contracts;
 using QuabeVia.Components.Cdt;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 {

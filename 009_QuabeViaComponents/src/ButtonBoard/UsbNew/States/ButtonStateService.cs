@@ -3,6 +3,7 @@ using MineTra.Contracts;
 using DrameNix.Contracts;
 using C9StateMachine;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew.States
 {

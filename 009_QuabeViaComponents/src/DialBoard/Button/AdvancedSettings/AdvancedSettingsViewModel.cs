@@ -7,6 +7,7 @@ using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using System;
 using System.Windows;
+using C9Logging.Contracts;
 
 public class AdvancedSettingsViewModel : BindableBase, IDialogAware
 {

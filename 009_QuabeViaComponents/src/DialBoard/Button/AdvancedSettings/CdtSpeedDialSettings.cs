@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DrameNix.Common.Components.RestCall;
 using QuabeVia.Components.DynamicIntercom;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
 {

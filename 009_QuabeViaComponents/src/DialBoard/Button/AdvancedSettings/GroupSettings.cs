@@ -42,6 +42,7 @@ using Newtonsoft.Json.Linq;
 using C9RemoteContracts.Common.Contracts;
 using QuabeVia.Components.Settings;
 using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
+using C9Logging.Contracts;
 using Label = System.Windows.Controls.Label;
 
 namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings

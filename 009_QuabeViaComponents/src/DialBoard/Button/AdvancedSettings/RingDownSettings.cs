@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
 {

@@ -8,6 +8,7 @@ using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
 {

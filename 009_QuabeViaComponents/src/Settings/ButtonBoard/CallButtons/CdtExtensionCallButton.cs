@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {

@@ -1,5 +1,6 @@
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {

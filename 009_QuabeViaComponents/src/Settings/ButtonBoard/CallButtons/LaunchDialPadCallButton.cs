@@ -1,4 +1,5 @@
 using DrameNix.Contracts;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {

@@ -1,5 +1,6 @@
 using DrameNix.Contracts;
 using System.Collections.Generic;
+using C9Logging.Contracts;
 
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DrameNix.Common.Components.Gateway.Models;
+using C9Logging.Contracts;
 using Convert = System.Convert;
 
 namespace DalbeDex.Common.Components.CallManager.PbxRecording

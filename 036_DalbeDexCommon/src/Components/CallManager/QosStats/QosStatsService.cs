@@ -8,6 +8,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.Qos;
 using DrameNix.Contracts;
 using DrameNix.Common.Components.UserPreferences;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.CallManager.QosStats
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.DialPlanServices
 {

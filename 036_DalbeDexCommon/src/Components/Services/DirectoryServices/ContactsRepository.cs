@@ -13,6 +13,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.DirectoryServices
 {

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9Logging.Contracts;
 using Application = Microsoft.Office.Interop.Outlook.Application;
 
 namespace DalbeDex.Common.Components.Services.DirectoryServices

@@ -15,6 +15,7 @@ using DrameNix.Contracts;
 using Prism.Events;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Components.Extension;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.ExtensionServices
 {

@@ -4,6 +4,7 @@ using DrameNix.Common.Pbx;
 using DrameNix.Contracts;
 using Prism.Events;
 using Prism.Mvvm;
+using C9Logging.Contracts;
 
 
 namespace DalbeDex.Common.Components.Services.PbxServices

@@ -7,6 +7,7 @@ using DrameNix.Common.Pbx;
 using DrameNix.Common.Pbx.Models;
 using DrameNix.Contracts;
 using System.Linq;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.SipServices
 {

@@ -7,6 +7,7 @@ using DrameNix.Contracts;
 using DalbeDex.Common.Components.CallManager;
 using DalbeDex.Common.Components.Services.DialPlanServices;
 using DalbeDex.Common.Components.Services.PbxServices;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.SipServices
 {

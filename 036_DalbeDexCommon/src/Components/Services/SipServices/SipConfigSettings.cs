@@ -7,6 +7,7 @@ using DrameNix.Common.Pbx;
 using DrameNix.Contracts;
 
 using MineTra.Components.Gateway;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.SipServices
 {

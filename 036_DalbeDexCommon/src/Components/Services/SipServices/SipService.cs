@@ -19,6 +19,7 @@ using DrameNix.Common.Pbx;
 using DrameNix.Common.Pbx.Models;
 using DrameNix.Contracts;
 using MineTra.Contracts;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.SipServices
 {

@@ -12,6 +12,7 @@ using DrameNix.Common.Pbx.Models;
 using DrameNix.Contracts;
 using System.Windows;
 using System.Runtime.ExceptionServices;
+using C9Logging.Contracts;
 
 namespace DalbeDex.Common.Components.Services.SipServices.Cisco
 {

@@ -13,6 +13,7 @@ using DrameNix.Common.Pbx.Models;
 using DrameNix.Contracts;
 using DalbeDex.Common.Components.CallManager;
 using DalbeDex.Common.Models;
+using C9Logging.Contracts;
 using Timer = System.Timers.Timer;
 
 namespace DalbeDex.Common.Components.Services.SipServices.Standard
