@@ -5,6 +5,7 @@ using System;
 using System.Threading.Tasks;
 using DrameNix.Common.Models;
 using DrameNix.Common.CallWell;
+using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CallConnections;
 using System.Windows;
@@ -33,6 +34,7 @@ namespace DrameNix.Common.DialPadState
 
         Task ToggleFloat();
         void UnsubscribeFromChannel();
+        void TerminateComplianceOnButtonDeletion();
         /// <summary>
         /// Updates push-to-talk state from a received socket object.
         /// </summary>
@@ -47,6 +49,14 @@ namespace DrameNix.Common.DialPadState
         ICommand ToggleMuteCommand { get; }
 
         IButtonStore ButtonStore { get; }
+        ButtonArr Button { get; }
+
+        /// <summary>
+        /// Current and previous states are kept so transitions can be compared.
+        /// </summary>
+        IConnectionState GetCurrentState();
+        IConnectionState GetPreviousState();
+        bool GetPrivacy();
     }
 }
 

@@ -89,10 +89,12 @@ namespace DrameNix.Common.DialPadState
         ICommand CallWellToggleDialPadCommand { get; }
 
         ICommand CallWellToggleDynamicGroupIntercomCommand { get; }
+        ICommand CancelCloudDialToneAppearanceRequestCommand { get; }
 
         void RemoveCdtConnections(IList<long> extensionIds);
 
         ITraderDialPadService GetTraderDialPadService();
+        IConnectionStore GetConnectionStore();
 
         Task<ISfuRequest> GetRequestParameterForCompleteConference(IDialPadItem legTwo);
 

@@ -9,11 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace DrameNix.Common.Components.UserPreferences
 {
-    public class VersionResponse
-    {
-        public int Version { get; set; }
-    }
-
     [UserPrefReflectionPath("general")]
     public class General
     {
@@ -29,6 +24,8 @@ namespace DrameNix.Common.Components.UserPreferences
             PingAddress = "cloud9Scripts/wsCS.php?cmd=ping";
 
         }
+
+        public bool IsDialTonePlaybackToneEnabled { get; set; }
 
         public int MaxPendingRecordingCount { get; set; }
         public bool VoiceRecording { get; set; }
@@ -144,6 +141,7 @@ namespace DrameNix.Common.Components.UserPreferences
         public int IcmTonesVolume { get; set; }
         public bool WarningToneLocalNotificationEnabled { get; set; }
         public bool IcmBeepToneNotificationEnabled { get; set; }
+        public bool ShoutDownNotificationEnabled { get; set; }
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(-25)]
         public int EntranceToneVolume { get; set; }
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(24)]
@@ -311,6 +309,8 @@ namespace DrameNix.Common.Components.UserPreferences
                 SetDynamicIntercomReceiveCallMode(value);
             }
         }
+        public string P2PIntercomCallNotification { get; set; }
+        public string P2GIntercomCallNotification { get; set; }
 
         private void SetDynamicIntercomReceiveCallMode(string dynamicIntercomReceiveCall)
         {
@@ -358,5 +358,9 @@ namespace DrameNix.Common.Components.UserPreferences
         public bool ChannelizedRecording { get; set; }
         public int UseModerateAec { get; set; }
         public bool EnableAudioLvlExtForSfu { get; set; }
+
+        public int AudioDevicePolicyPrimary { get; set; }
+        public int AudioDevicePolicyLeftHandset { get; set; }
+        public int AudioDevicePolicyRightHandset { get; set; }
     }
 }

@@ -43,7 +43,11 @@ namespace DrameNix.Common.Models.Groups
 
         public int Sfu { get; set; }
 
+        public int FeFirmId { get; set; }
+
         public bool GlobalMuteExcluded { get; set; }
+
+        public long FirmId { get; set; }
     }
 
     public static class InvitationExtensions

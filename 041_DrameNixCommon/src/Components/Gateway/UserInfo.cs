@@ -132,6 +132,20 @@ namespace DrameNix.Common.Components.Gateway
         /// Exposes LoginInfo through its interface type.
         /// </summary>
         public ILoginInfo LoginInfoIface => LoginInfo;
+
+        /// <summary>
+        /// Returns 200 when the extended flag is set and 25 otherwise, including when LoginInfo is
+        /// null.
+        /// </summary>
+        public int MaxButtonBoardPages()
+        {
+            var extended = LoginInfo?.Extended200PageBB ?? false;
+            if (!extended)
+            {
+                return 25;
+            }
+            return 200;
+        }
     }
 
     /// <summary>
