@@ -7,9 +7,7 @@ using DrameNix.Common.Extensions;
 namespace QuabeVia.Components
 {
     using C9Media;
-    using C9Media.Audio;
     using MineTra.Contracts;
-    using C9Media.Streams;
     using DrameNix.Common;
     using DrameNix.Common.Startup;
     using NLog;

@@ -1,5 +1,4 @@
 using C9CloudHub.Contracts.Packets;
-using C9Media.CodecLib;
 using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Packet;
 using System;

@@ -23,7 +23,6 @@ using DrameNix.Contracts;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using C9StateMachine;
 using System.Security.Authentication;
-using C9Media.Endpoints;
 using DrameNix.Common.CallWell;
 using C9Logging.Contracts;
 

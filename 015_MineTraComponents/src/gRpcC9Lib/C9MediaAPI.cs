@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-namespace gRpcC9Lib
+namespace C9MediaAPI
 {
     /// <summary>
     /// This class holds the shared vocabulary: command names, feature masks, and one nested

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using C9MediaAPI;
+using static C9MediaAPI.C9MediaAPI;
 using MineTra.Contracts;
 using DrameNix.Common;
 using DrameNix.Common.Concurrency;

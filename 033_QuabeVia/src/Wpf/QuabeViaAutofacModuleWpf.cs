@@ -8,7 +8,6 @@ using C9CallTypes.Pbx.Wpf.Settings;
 using C9ButtonBoard.Wpf;
 using C9CloudHub.Wpf;
 using C9CloudHub.Wpf.Settings;
-using C9Media.WpfComponents.Volume;
 using DrameNix.Common;
 using DrameNix.Common.Components;
 using DrameNix.Common.UserInterfaceControl;

@@ -1,4 +1,3 @@
-using C9Media.Common.Utils;
 using MineTra.Contracts;
 using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.Actions;
