@@ -7,6 +7,7 @@ using DrariRia.Dto;
 using C9RemoteContracts;
 using C9RemoteContracts.Event;
 using C9RemoteContracts.Model;
+using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;

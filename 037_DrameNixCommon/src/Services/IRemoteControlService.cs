@@ -1,6 +1,7 @@
 using DrariRia.Dto;
 using MineTra.Contracts;
 using C9RemoteContracts.Model;
+using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Components.Gateway;
 

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Input;
 using C9ButtonBoard.Contracts;
 using C9RemoteContracts.Model;
+using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 using DrameNix.Common;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
