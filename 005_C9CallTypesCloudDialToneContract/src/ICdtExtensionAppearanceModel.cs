@@ -14,6 +14,7 @@ namespace C9CallTypes.CloudDialTone.Contracts
     using DrameNix.Common.Models;
 
     using C9CallTypes.CloudDialTone.Contracts.ActivityRecord;
+    using DrameNix.Contracts.ActivityRecord;
     using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
     using C9CallTypes.CloudDialTone.Contracts.Connection;
     using C9CallTypes.CloudDialTone.Contracts.Services;

@@ -35,6 +35,7 @@ using C9CallTypes.CloudDialTone.AdvancedSettings;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.ActivityRecord;
+using DrameNix.Contracts.ActivityRecord;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;

@@ -23,6 +23,7 @@ using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;

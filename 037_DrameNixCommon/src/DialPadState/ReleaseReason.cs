@@ -1,4 +1,6 @@
-namespace DrameNix.Common.DialPadState
+// ReleaseReason stands in the namespace its callers name (DrameNix.Common.DialPadState.CallConnections),
+// with the members after Other added from its callers.
+namespace DrameNix.Common.DialPadState.CallConnections
 {
     /// <summary>
     /// Why a call was released; UI and BB tell apart screen and button board requests.
@@ -24,9 +26,51 @@ namespace DrameNix.Common.DialPadState
         OpenDialPad,
         CloudDialTone,
         CloudDialToneBoxOn,
-        Other
+        Other,
+        AcceptSharedLine,
+        AdHocAllCalls,
+        AlreadyConnected,
+        AudioDevice,
+        AutoHoldDisabled,
+        BBSwitch,
+        Barge,
+        BoxOn,
+        ButtonBoardHangUp,
+        C2C,
+        C2CIn,
+        C9SessionTimeout,
+        CallAnswered,
+        CallBarged,
+        CallHistory,
+        CdtBoxOn,
+        ConferenceCallOnOtherDevice,
+        ConferenceEnded,
+        Controller,
+        DialTone,
+        ErrorCdtConnectionFailure,
+        ErrorOnC2CRequest,
+        Hold,
+        IncomingAnswered,
+        IntercomRelease,
+        LocalHangUp,
+        Micaccess,
+        NiceDayGolfClap,
+        OutgoingCallReleased,
+        OutgoingTrying,
+        Release,
+        ReplacePin,
+        RingDownRelease,
+        SetupIntercom,
+        ShoutDownRelease,
+        SylkPresenceAnswered,
+        Unknown,
+        User,
+        UserButton
     }
+}
 
+namespace DrameNix.Common.DialPadState
+{
     /// <summary>
     /// Where a dial tone dial pad was opened from.
     /// </summary>

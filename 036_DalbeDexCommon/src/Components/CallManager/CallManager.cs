@@ -29,6 +29,7 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Pbx.Models;
 using DrameNix.Common.Services;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;

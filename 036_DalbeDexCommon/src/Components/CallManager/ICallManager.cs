@@ -5,6 +5,7 @@ using DalbeDex.Common.Components.Services.ExtensionServices;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.Pbx.Models;
 using MineTra.Contracts;
 

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState.Models {
+namespace DrameNix.Contracts.ActivityRecord {
     /// <summary>
     /// Time stamp and unique identifier for recording an activity.
     /// </summary>
