@@ -26,6 +26,7 @@ using System.Security.Authentication;
 using C9Media.Endpoints;
 using DrameNix.Common.CallWell;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -22,6 +22,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
 
 namespace QuabeVia.Components.Cdt
 {

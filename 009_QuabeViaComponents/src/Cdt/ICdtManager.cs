@@ -30,6 +30,7 @@ using DrameNix.Common.Components.Gateway.Meetings;
 using DrameNix.Common.Components.Pagination.Events;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.ExtensionAppearances;
+using DrameNix.Common.Components.Core;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -12,6 +12,8 @@ using DrameNix.Common.Events;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using QuabeVia.Components.ExtensionAppearances;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace QuabeVia.Components.Pbx
 {

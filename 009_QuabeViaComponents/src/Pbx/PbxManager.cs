@@ -41,6 +41,8 @@ using QuabeVia.Components.Pbx;
 using Prism.Events;
 using Prism.Services.Dialogs;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace QuabeVia.Components.Pbx
 {

@@ -18,6 +18,7 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Unity;
 using Unity;
+using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 
 namespace QuabeVia.Components.RemoteControl
 {

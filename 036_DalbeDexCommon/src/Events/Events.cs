@@ -1,6 +1,8 @@
 using DalbeDex.Common.Models;
 using DrameNix.Common.Events;
 using Prism.Events;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace DalbeDex.Common.Events
 {

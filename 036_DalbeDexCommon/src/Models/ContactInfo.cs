@@ -2,6 +2,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models;
 using Prism.Mvvm;
 using System.Collections.Generic;
+using DrameNix.Common.Components.Core;
 
 namespace DalbeDex.Common.Models
 {

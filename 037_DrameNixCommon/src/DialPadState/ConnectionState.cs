@@ -8,6 +8,8 @@ namespace DrameNix.Common.DialPadState
         NotRequested,
         Pending,
         Approved,
-        Denied
+        Denied,
+        // Added from its callers.
+        Unapproved
     }
 }

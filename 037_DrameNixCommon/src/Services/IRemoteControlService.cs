@@ -3,6 +3,7 @@ using MineTra.Contracts;
 using C9RemoteContracts.Model;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Components.Gateway;
+using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 
 namespace DrameNix.Common.Services
 {

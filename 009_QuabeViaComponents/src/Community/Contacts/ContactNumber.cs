@@ -2,6 +2,7 @@ using DalbeDex.Common.Models;
 using Prism.Mvvm;
 using System;
 using System.Runtime.Serialization;
+using DrameNix.Common.Components.Core;
 
 namespace QuabeVia.Components.Community.Contacts
 {

@@ -1,4 +1,5 @@
 using DalbeDex.Common.Models;
+using DrameNix.Common.Components.Core;
 
 namespace QuabeVia.Components.Community.Contacts
 {

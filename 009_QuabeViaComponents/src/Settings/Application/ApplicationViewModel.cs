@@ -37,6 +37,7 @@ using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Events;
 using C9Logging.Contracts;
+using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 
 namespace QuabeVia.Components.Settings.Application
 {

@@ -2,6 +2,7 @@ using DalbeDex.Common.Models;
 using DrameNix.Common.Components.CallHistory;
 using Prism.Mvvm;
 using System;
+using DrameNix.Common.Components.Core;
 
 namespace DalbeDex.Common.Components.CallManager
 {

@@ -42,6 +42,8 @@ using DrameNix.Common.Components.Audio;
 using DalbeDex.Common.Components.Services.DialPadService;
 using System.Collections.Concurrent;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace DalbeDex.Common.Components.CallManager
 {

@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DalbeDex.Common.Components.Services.ExtensionServices;
+using DrameNix.Common.Components.Core;
 
 namespace DalbeDex.Common.Components.CallManager
 {

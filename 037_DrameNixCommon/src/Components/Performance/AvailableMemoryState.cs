@@ -6,6 +6,7 @@ namespace DrameNix.Common.Components.Performance
     public enum AvailableMemoryState
     {
         Normal,
-        Low
+        Low,
+        Red
     }
 }

@@ -1,11 +1,12 @@
 namespace DrameNix.Common.Components.Performance
 {
     /// <summary>
-    /// Two-level state used to flag high CPU usage.
+    /// State used to flag high CPU usage (Red added from the shell, which warns on it).
     /// </summary>
     public enum CpuUsageState
     {
         Normal,
-        High
+        High,
+        Red
     }
 }

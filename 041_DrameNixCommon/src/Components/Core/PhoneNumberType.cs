@@ -12,6 +12,13 @@ namespace DrameNix.Common.Components.Core
         Business = 0,
         Mobile = 1,
         Home = 2,
-        Unknown = 9
+        Unknown = 9,
+        // Members below are added from the callers; they take the values after Unknown.
+        None,
+        Work,
+        Cell,
+        Invalid,
+        Route,
+        All
     }
 }

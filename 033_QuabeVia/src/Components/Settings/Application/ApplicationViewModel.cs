@@ -51,6 +51,7 @@ namespace QuabeVia.Components.Settings.Application
   using System.Threading.Tasks;
 
   using Env = C9Theme.Env;
+  using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 
   /// <summary>
   /// DataContract limits JSON serialization to the DataMember properties, so the snapshot compared

@@ -363,5 +363,17 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         /// </summary>
         VoiceMail,
         SpeedDialButton,
+
+        // Members below are added from the callers.
+        ClickToCall,
+        BoardConnect,
+        Invoke,
+        Redial,
+        Contact,
+        PrimaryCall,
+        ManualCall,
+        Speaker,
+        Headset,
+        Handset,
     }
 }

@@ -8,6 +8,7 @@ using DalbeDex.Common.Models;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Pbx;
 using DrameNix.Common.Pbx.Models;
+using DrameNix.Common.Components.Core;
 
 namespace DalbeDex.Common.Components.Services.HistoryServices
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using DrameNix.Common.Components.Core;
 
 
 namespace DalbeDex.Common.Components.Services.HistoryServices
