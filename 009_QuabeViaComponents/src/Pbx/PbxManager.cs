@@ -23,6 +23,7 @@ using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
@@ -40,6 +41,8 @@ using QuabeVia.Components.Pbx;
 using Prism.Events;
 using Prism.Services.Dialogs;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace QuabeVia.Components.Pbx
 {

@@ -5,8 +5,11 @@ using DalbeDex.Common.Components.Services.ExtensionServices;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.Pbx.Models;
 using MineTra.Contracts;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace DalbeDex.Common.Components.CallManager
 {
