@@ -1,5 +1,7 @@
-namespace C9ButtonBoard.Contracts
+namespace C9ButtonBoard.Elements.Buttons.Cache
 {
+    using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
+    using C9ButtonBoard.Contracts.Services.Mapping;
     using System.Diagnostics.Contracts;
     using MineTra.Contracts;
     using DrameNix.Contracts;
@@ -8,7 +10,7 @@ namespace C9ButtonBoard.Contracts
     /// <summary>
     /// base class for FloatCaches to enforce default behaviours
     /// </summary>
-    public abstract class FloatCacheBase
+    public abstract class FloatCacheBase : IFloatCache
     {
         /// <summary>
         /// log service for exceptions

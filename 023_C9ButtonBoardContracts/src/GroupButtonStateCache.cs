@@ -1,9 +1,11 @@
-namespace C9ButtonBoard.Contracts
+namespace C9ButtonBoard.Elements.Buttons.Cache
 {
+    using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
+
     /// <summary>
     /// Used to cache the latest state of a group button. In DORBEDEX global frame work, state values are handling inside group C9Ref@#
     /// </summary>
-    public class GroupButtonStateCache
+    public class GroupButtonStateCache : IGroupButtonStateCache
     {
         /// <summary>
         /// Constructor

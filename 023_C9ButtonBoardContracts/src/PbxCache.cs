@@ -1,13 +1,17 @@
-namespace C9ButtonBoard.Contracts
+namespace C9ButtonBoard.Elements.Buttons.Cache
 {
-    using DrameNix.Common.Pbx.Models;
+    using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
+    using C9ButtonBoard.Contracts.Services.Mapping;
+    using C9ButtonBoard.Contracts.Services.Pbx;
+    using C9ButtonBoard.Contracts.USB;
+    using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
     using DrameNix.Contracts;
     using C9Logging.Contracts;
 
     /// <summary>
     /// button board float start state cache for extensions
     /// </summary>
-    public class PbxCache : FloatCacheBase
+    public class PbxCache : FloatCacheBase, IPbxFloatCache
     {
 
         /// <summary>

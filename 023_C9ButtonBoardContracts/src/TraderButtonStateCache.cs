@@ -1,5 +1,6 @@
-namespace C9ButtonBoard.Contracts
+namespace C9ButtonBoard.Elements.Buttons.Cache
 {
+    using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
     using MineTra.Contracts;
     using DrameNix.Common.DialPadState;
     using C9StateMachine;
@@ -8,7 +9,7 @@ namespace C9ButtonBoard.Contracts
     /// Typed storage for the connection state; the base class reads and writes it through
     /// IConnectionState.
     /// </summary>
-    public class TraderButtonStateCache<T> : TraderButtonStateCacheBase where T : IConnectionState
+    public class TraderButtonStateCache<T> : TraderButtonStateCacheBase, ITraderButtonStateCache<T> where T : IConnectionState
     {
         public TraderButtonStateCache(
             T currentState,

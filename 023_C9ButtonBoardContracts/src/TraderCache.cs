@@ -1,5 +1,7 @@
-namespace C9ButtonBoard.Contracts
+namespace C9ButtonBoard.Elements.Buttons.Cache
 {
+    using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
+    using C9ButtonBoard.Contracts.Services.Mapping;
     using DrameNix.Contracts;
     using System.Diagnostics.Contracts;
     using C9StateMachine;
@@ -9,7 +11,7 @@ namespace C9ButtonBoard.Contracts
     /// <summary>
     /// Used to store the state of a button press effect
     /// </summary>
-    public class TraderCache : FloatCacheBase
+    public class TraderCache : FloatCacheBase, ITraderFloatCache
     {
         /// <summary>
         /// Null when built with the first constructor; SyncState then throws

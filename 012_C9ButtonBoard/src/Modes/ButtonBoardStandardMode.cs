@@ -22,7 +22,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9StateMachine;
-using C9ButtonBoard.Contracts.Services.Extensions;
 using C9ButtonBoard.Services;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Extensions;

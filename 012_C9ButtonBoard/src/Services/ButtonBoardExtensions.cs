@@ -1,4 +1,3 @@
-using C9ButtonBoard.Contracts.Common.Models;
 using DrariRia.Dto;
 
 namespace C9ButtonBoard.Services {

@@ -21,7 +21,7 @@ namespace C9ButtonBoard.Contracts.USB
         /// </summary>
         public static int ToPage(int index) => ((index - 1) / 24) + 1;
 
-        public static IEnumerable<int> ViewableRange(int pageNumber) => Enumerable.Range(StartIndex(pageNumber), 24);
+        public static IEnumerable<int> ViewableRange(this int pageNumber) => Enumerable.Range(StartIndex(pageNumber), 24);
 
         /// <summary>
         /// Returns the position 1 to 24 within the page, or -1 when the index is on another page.

@@ -385,7 +385,7 @@ namespace C9ButtonBoard.Wpf.Services
                 var syncContext = false;
                 // The context tells us through syncContext whether a full sync is needed
                 // afterwards.
-                _currentContext?.OnDeviceChanged(deviceInfo, ref syncContext);
+                _currentContext?.OnDeviceChanged(deviceInfo, out syncContext);
                 if (syncContext)
                     SyncContext();
             }

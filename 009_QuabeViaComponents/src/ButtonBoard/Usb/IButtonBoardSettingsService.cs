@@ -1,6 +1,6 @@
 using C9UsbLibrary.Universal;
 
-namespace QuabeVia.Components.ButtonBoard.Usb
+namespace C9ButtonBoard.Contracts.Services
 {
     public interface IButtonBoardSettingsService
     {

@@ -1,4 +1,4 @@
-namespace QuabeVia.Components.ButtonBoard.Usb
+namespace C9ButtonBoard.Contracts.Services.Usb
 {
     public interface IUsbPacketEventFilter
     {

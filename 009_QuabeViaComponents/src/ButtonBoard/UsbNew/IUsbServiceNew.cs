@@ -1,7 +1,7 @@
-using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using System;
 
-namespace QuabeVia.Components.ButtonBoard.UsbNew
+namespace C9ButtonBoard.Contracts.Services.Usb
 {
     /// <summary>
     /// New USB board contract; InitializeContext is given the board service, and Open reports

@@ -1,4 +1,4 @@
-namespace QuabeVia.Components.Settings.ButtonBoard
+namespace C9ButtonBoard.Wpf.Settings
 {
     /// <summary>
     /// How a board button reacts to a press.

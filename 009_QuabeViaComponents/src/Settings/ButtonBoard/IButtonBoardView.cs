@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace QuabeVia.Components.Settings.ButtonBoard
+namespace C9ButtonBoard.Wpf.Settings
 {
     /// <summary>
     /// Abstracts the button board view so the presenter can set its DataContext.

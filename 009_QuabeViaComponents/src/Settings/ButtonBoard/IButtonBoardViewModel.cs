@@ -5,12 +5,13 @@ using System.Collections.ObjectModel;
 using System.Reactive.Subjects;
 using System.Windows.Input;
 using DrameNix.Common.Controls.Notification;
-using QuabeVia.Components.Settings.ButtonBoard.CallButtons;
+using C9ButtonBoard.Wpf.Settings.CallButtons;
+using QuabeVia.Components;
 using Prism.Commands;
 
 #endregion
 
-namespace QuabeVia.Components.Settings.ButtonBoard
+namespace C9ButtonBoard.Wpf.Settings
 {
     /// <summary>
     /// Button board layout editor with pages, placed buttons and save state.
@@ -84,7 +85,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard
 
         DelegateCommand SaveLayoutCommand { get; set; }
 
-        ICommand CloseViewCommand { get; set; }
+        ICommand CloseViewCommand { get; }
 
         /// <summary>
         /// Pushes refresh requests via Reactive Extensions to subscribers.

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using C9ButtonBoard.Contracts.Services.Configuration;
 using C9ButtonBoard.Contracts.Services.Mapping;
 using C9ButtonBoard.Elements.Buttons;
-using C9ButtonBoard.Utilities;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Utility;
 using C9CallTypes.Pbx.Utility;

@@ -18,6 +18,7 @@
   using C9UsbLibrary;
   using C9UsbLibrary.Events;
   using C9UsbLibrary.Universal;
+  using AuxiliaryKey = QuabeVia.Components.ButtonBoard.Usb.AuxiliaryKey;
   using Prism.Mvvm;
 
 namespace C9ButtonBoard.Services.Usb

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using DrariRia.Dto;
 using DrameNix.Common.Models;
 
-namespace DrameNix.Common.Components.ButtonBoardConfiguration
+namespace C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration
 {
     /// <summary>
     /// Caches the button board preferences for the user and saves them back.

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using DrariRia.Dto;
 using DrameNix.Common.Models;
 
-namespace DrameNix.Common.Components.ButtonBoardConfiguration
+namespace C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration
 {
     /// <summary>
     /// Remote store for button board preferences. POST creates a board and PUT replaces it.

@@ -1,4 +1,4 @@
-namespace QuabeVia.Components.ButtonBoard.UsbNew.VirtualButtonBoard
+namespace C9ButtonBoard.Wpf.VirtualButtonBoard
 {
     public interface IVirtualButtonBoardView
     {

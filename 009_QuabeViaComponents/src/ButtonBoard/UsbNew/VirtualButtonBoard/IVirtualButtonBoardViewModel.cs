@@ -1,7 +1,6 @@
-using C9ButtonBoard.Contracts;
 using System.Collections.ObjectModel;
 
-namespace QuabeVia.Components.ButtonBoard.UsbNew.VirtualButtonBoard
+namespace C9ButtonBoard.Wpf.VirtualButtonBoard
 {
     /// <summary>
     /// Virtual board buttons split into two rows, each with a left and a right half.

@@ -1,4 +1,4 @@
-namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
+namespace C9ButtonBoard.Wpf.Settings.CallButtons
 {
     /// <summary>
     /// Reporting hook for hoot buttons that are not multicast.
