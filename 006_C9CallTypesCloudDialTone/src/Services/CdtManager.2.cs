@@ -9,7 +9,6 @@ using C9CallTypes.CloudDialTone.Models.Activity;
 using C9CallTypes.CloudDialTone.ViewModels;
 using C9CallTypes.GroupBroadcast.Contracts.Services;
 using C9ButtonBoard.Contracts;
-using C9ButtonBoard.Contracts.Layouts.Grid;
 using C9CloudHub.Contracts;
 using C9Logging.Contracts;
 using MineTra.Contracts;

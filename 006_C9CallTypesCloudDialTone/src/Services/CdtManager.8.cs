@@ -9,7 +9,6 @@ using C9RemoteContracts.Components.Agent;
 using System.Reactive.Subjects;
 using QuabeVia.Components.ExtensionAppearances;
 using DrameNix.Common.Components.MessageBoard;
-using C9ButtonBoard.Contracts.GroupBroadcast;
 using C9CallTypes.CloudDialTone.RemoteControl;
 using Timer = System.Timers.Timer;
 using DrariRia.Dto;

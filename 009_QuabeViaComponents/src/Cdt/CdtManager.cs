@@ -51,7 +51,7 @@ using QuabeVia.Components.RemoteControl.RemoteControlStrategies;
 using System.Net.NetworkInformation;
 using System.Net.Http;
 using C9ButtonBoard.Contracts;
-using C9ButtonBoard.Contracts.InvokeStrategies;
+using C9ButtonBoard.Contracts.Services;
 using Newtonsoft.Json;
 using DrameNix.Common.Components.Install;
 using DrameNix.Common.DialPadState.Cti;

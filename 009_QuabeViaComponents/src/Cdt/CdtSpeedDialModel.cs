@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using DalbeDex.Common.Models;
 using DrameNix.Common;

@@ -15,6 +15,7 @@ using DrameNix.Common.Notification;
 using DrameNix.Common.PartialSave;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using Prism.Events;
 using Prism.Mvvm;
 using C9Logging.Contracts;

@@ -18,6 +18,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.CallHistory;
 using QuabeVia.Components.DialBoard.Button;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using Newtonsoft.Json;
 using Prism;
 using Prism.Commands;

@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using DalbeDex.Common.Factory;
 using DrameNix.Common.Components.Notifications;

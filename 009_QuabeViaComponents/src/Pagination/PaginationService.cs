@@ -29,6 +29,7 @@ using QuabeVia.Components.Pbx;
 using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.Pagination;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using NuGet;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Contracts.Navigation;

@@ -32,6 +32,7 @@ using DrameNix.Common.Pbx;
 using DrameNix.Common.Pbx.Models;
 using DrameNix.Common.Services;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using DrameNix.Contracts;
 using QuabeVia.Components.ExtensionAppearances;
 using Prism.Ioc;

@@ -7,10 +7,8 @@ namespace C9SymphonyIntegration.Login
     using System.Threading;
     using System.Threading.Tasks;
     using C9ButtonBoard.Contracts;
-    using C9ButtonBoard.Contracts.Models;
     using C9ButtonBoard.Contracts.Services;
     using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
-    using C9ButtonBoard.Contracts.Services.ButtonBoardIndicator;
     using C9ButtonBoard.Services.ButtonBoardConfiguration;
     using C9CallTypes.AudioBroadcast.Contracts;
     using C9CallTypes.CloudDialTone.Contracts;

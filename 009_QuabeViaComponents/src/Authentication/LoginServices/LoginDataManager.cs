@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using DrameNix.Common.Community;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Neighbor;
+using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 
 namespace QuabeVia.Components.Authentication.LoginServices

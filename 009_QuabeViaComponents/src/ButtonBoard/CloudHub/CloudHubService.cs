@@ -62,7 +62,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
         private readonly ICloudHubSettingsViewModel _viewModel;
         private readonly IDndService _dndService;
         private IButtonBoardPresenter _buttonBoardPresenter;
-        private C9ButtonBoard.Contracts.IButtonBoardService _buttonBoardService;
+        private C9ButtonBoard.Contracts.Services.IButtonBoardService _buttonBoardService;
         private readonly ICloudHubDeviceService _cloudHubDeviceService;
         private readonly IDeviceExclusivityService _deviceExclusivityService;
         private readonly ICloudHubVersionMismatchSettingsViewModel _cloudHubVersionMismatchSettingsViewModel;
@@ -294,7 +294,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     }
                     if (_buttonBoardService == null)
                     {
-                        _buttonBoardService = _container.Resolve<C9ButtonBoard.Contracts.IButtonBoardService>();
+                        _buttonBoardService = _container.Resolve<C9ButtonBoard.Contracts.Services.IButtonBoardService>();
                     }
 
                     DispatcherProvider.Dispatcher.Invoke(() =>

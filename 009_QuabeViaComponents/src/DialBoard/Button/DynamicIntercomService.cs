@@ -1,5 +1,6 @@
 using CefSharp;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia.Dto;

@@ -23,6 +23,7 @@ using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.DynamicIntercom;
 using DrameNix.Common.Pbx;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using QuabeVia.Components.ApiAnalytics;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.RequestInvitation;
@@ -32,7 +33,7 @@ using Prism.Events;
 using Prism.Services.Dialogs;
 using DrameNix.Common.DialPadState.CloudHub;
 using C9StateMachine;
-using DrameNix.Common.Components.ButtonBoardConfiguration;
+using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.Pagination;
 using System.Threading.Tasks;
 

@@ -1,11 +1,12 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DalbeDex.Common;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.Components.ButtonBoardConfiguration;
+using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.DialBoard;

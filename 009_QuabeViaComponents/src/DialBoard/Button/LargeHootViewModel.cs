@@ -40,6 +40,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using QuabeVia.Components.Transcription;
     using QuabeVia.Converter;
     using C9ButtonBoard.Contracts;
+    using C9ButtonBoard.Contracts.Services;
     using Prism.Commands;
     using Prism.Events;
     using Prism.Services.Dialogs;

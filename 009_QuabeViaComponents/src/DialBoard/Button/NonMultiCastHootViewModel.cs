@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.ActivityRecord;
@@ -11,7 +12,7 @@ using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.Components.ButtonBoardConfiguration;
+using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -12,6 +12,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using MineTra.Contracts.Gateway.Models;
     using DrariRia.Dto;
     using C9ButtonBoard.Contracts;
+    using C9ButtonBoard.Contracts.Services;
     using DrameNix.Common;
     using DrameNix.Common.Components.ActivityRecord;
     using DrameNix.Common.Components.ApplicationConfiguration;

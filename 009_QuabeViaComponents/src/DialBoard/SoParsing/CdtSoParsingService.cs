@@ -15,6 +15,7 @@ using DrameNix.Common.Models;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using DrameNix.Common.DispatcherProvider;
 using C9StateMachine;
 using QuabeVia.Components.ApiAnalytics;

@@ -14,6 +14,7 @@ using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Search;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;

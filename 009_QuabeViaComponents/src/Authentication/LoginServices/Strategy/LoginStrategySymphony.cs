@@ -9,7 +9,7 @@ using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Common.CallWell;
-using DrameNix.Common.Components.ButtonBoardConfiguration;
+using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.DialBoard;
@@ -45,6 +45,7 @@ using Prism.Events;
 using Prism.Regions;
 
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using C9SymphonyIntegration;
 using QuabeVia.Components.ApiAnalytics;
 using QuabeVia.Components.Authentication.LoginServices.Context;

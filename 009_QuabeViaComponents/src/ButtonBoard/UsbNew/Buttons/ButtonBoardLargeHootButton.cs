@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Components.Gateway;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Contracts;

@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Pbx;

@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Components.Gateway;
 using DrameNix.Contracts;
 using C9StateMachine;

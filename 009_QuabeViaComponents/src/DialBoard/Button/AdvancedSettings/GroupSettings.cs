@@ -14,6 +14,7 @@ using DrameNix.Common.Presenters.MediaContext;
 using DrameNix.Common.State;
 using C9ButtonBoard;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using C9Theme.Controls;
 using C9Theme.DialPad.Views.Button;
 using C9Theme.DialPad.Views.Settings;
