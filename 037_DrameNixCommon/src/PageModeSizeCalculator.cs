@@ -5,6 +5,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using Prism.Ioc;
 
 namespace DrameNix.Common

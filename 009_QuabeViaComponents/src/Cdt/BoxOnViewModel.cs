@@ -11,6 +11,7 @@ using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using Prism.Commands;
 using Prism.Mvvm;
 

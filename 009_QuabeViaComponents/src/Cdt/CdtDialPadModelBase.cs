@@ -3,6 +3,7 @@ using C9RemoteContracts;
 using C9RemoteContracts.AddressBook;
 using DrameNix.Common;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CallStateObjects;

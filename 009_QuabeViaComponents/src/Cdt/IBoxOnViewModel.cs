@@ -1,5 +1,6 @@
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;

@@ -4,6 +4,7 @@ using DrameNix.Common.DispatcherProvider;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 
 namespace QuabeVia.Components.Cdt
 {

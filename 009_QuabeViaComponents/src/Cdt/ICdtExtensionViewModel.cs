@@ -1,4 +1,5 @@
 using DrameNix.Common.DialPadState;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Events;
 using DrameNix.Common.Properties;
 using QuabeVia.Components.DialBoard.Button.AdvancedSettings;

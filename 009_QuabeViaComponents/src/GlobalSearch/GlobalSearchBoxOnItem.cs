@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Contracts;
@@ -12,7 +13,7 @@ namespace QuabeVia.Components.GlobalSearch
     /// </summary>
     public class GlobalSearchBoxOnItem : GlobalSearchButtonItem<QuabeVia.Components.Cdt.CdtBoxOnExtensionAppearanceModel>
     {
-        public GlobalSearchBoxOnItem(QuabeVia.Components.Cdt.CdtBoxOnExtensionAppearanceModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
+        public GlobalSearchBoxOnItem(QuabeVia.Components.Cdt.CdtBoxOnExtensionAppearanceModel underlying, DrameNix.Contracts.Pagination.IPage page, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             this.C9Ref = underlying.C9RefNum;

@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
@@ -14,7 +15,7 @@ namespace QuabeVia.Components.GlobalSearch
     /// </summary>
     public class GlobalSearchBroadcastGroupItem : GlobalSearchButtonItem<Group>
     {
-        public GlobalSearchBroadcastGroupItem(Group underlying, DrameNix.Common.Components.Pagination.IPage page, DrameNix.Common.Components.UserPreferences.IUserPreferenceCacheService userPreferenceCacheService, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
+        public GlobalSearchBroadcastGroupItem(Group underlying, DrameNix.Contracts.Pagination.IPage page, DrameNix.Common.Components.UserPreferences.IUserPreferenceCacheService userPreferenceCacheService, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             var isPushToTalk = underlying.PushToTalk;

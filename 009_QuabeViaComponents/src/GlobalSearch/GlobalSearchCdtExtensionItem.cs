@@ -1,5 +1,6 @@
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
@@ -17,7 +18,7 @@ namespace QuabeVia.Components.GlobalSearch
         private readonly DrameNix.Common.DialPadState.IButtonStore _buttonStore;
         private readonly DrameNix.Common.Components.Audio.IAudioDeviceManager _audioDeviceManager;
 
-        public GlobalSearchCdtExtensionItem(QuabeVia.Components.Cdt.ICdtExtensionViewModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, DrameNix.Common.DialPadState.IButtonStore buttonStore, DrameNix.Common.Components.Audio.IAudioDeviceManager audioDeviceManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
+        public GlobalSearchCdtExtensionItem(QuabeVia.Components.Cdt.ICdtExtensionViewModel underlying, DrameNix.Contracts.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, DrameNix.Common.DialPadState.IButtonStore buttonStore, DrameNix.Common.Components.Audio.IAudioDeviceManager audioDeviceManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             _buttonStore = buttonStore;

@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
@@ -15,7 +16,7 @@ namespace QuabeVia.Components.GlobalSearch
     public class GlobalSearchCdtSpeedDialItem : GlobalSearchButtonItem<QuabeVia.Components.Cdt.ICdtSpeedDialViewModel>
     {
 
-        public GlobalSearchCdtSpeedDialItem(QuabeVia.Components.Cdt.ICdtSpeedDialViewModel underlying, DrameNix.Common.Components.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
+        public GlobalSearchCdtSpeedDialItem(QuabeVia.Components.Cdt.ICdtSpeedDialViewModel underlying, DrameNix.Contracts.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             this.C9Ref = underlying.C9RefNum;

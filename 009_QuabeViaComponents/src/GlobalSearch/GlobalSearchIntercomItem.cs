@@ -1,6 +1,7 @@
 using System.Threading;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;

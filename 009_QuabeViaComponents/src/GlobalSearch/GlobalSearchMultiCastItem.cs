@@ -1,5 +1,6 @@
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;

@@ -1,6 +1,7 @@
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;

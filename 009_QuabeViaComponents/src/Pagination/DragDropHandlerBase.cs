@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using Prism.Mvvm;
 
 namespace QuabeVia.Components.Pagination

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 
 namespace QuabeVia.Components.Pagination
 {

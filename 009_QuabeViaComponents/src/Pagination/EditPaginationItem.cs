@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Runtime.Serialization;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState;
 
 namespace QuabeVia.Components.Pagination

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState.CloudHub;
 
 namespace QuabeVia.Components.Pagination

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState.CloudHub;
 using Prism.Mvvm;
 using GongSolutions.Wpf.DragDrop;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using GongSolutions.Wpf.DragDrop;
 
 namespace QuabeVia.Components.Pagination

@@ -1,5 +1,6 @@
 using QuabeVia.Components.Cdt;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using System.Collections.Generic;
 using System.Linq;
 

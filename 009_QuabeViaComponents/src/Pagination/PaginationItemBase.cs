@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState;
 using Prism.Mvvm;
 using System;

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using GongSolutions.Wpf.DragDrop;
 
 namespace QuabeVia.Components.Pagination

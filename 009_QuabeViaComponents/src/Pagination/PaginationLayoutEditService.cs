@@ -4,6 +4,7 @@ using MineTra.Contracts;
 using DalbeDex.Common.Factory;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Controls.AutoComplete;
 using DrameNix.Common.Controls.TreeView;

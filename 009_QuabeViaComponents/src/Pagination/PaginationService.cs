@@ -12,6 +12,7 @@ using DrameNix.Common.Services;
 using DrariRia.Dto;
 using DrameNix.Common;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Components.Gateway;

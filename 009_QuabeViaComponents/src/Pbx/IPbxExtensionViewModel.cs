@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DalbeDex.Common.Components.Services.ExtensionServices;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 
 namespace QuabeVia.Components.Pbx
 {

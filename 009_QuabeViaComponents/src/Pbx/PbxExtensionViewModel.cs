@@ -15,6 +15,7 @@ using System.Windows.Input;
 using Prism.Commands;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Pbx;
 using DrameNix.Common.DialPadState.Transfer;
 using DrameNix.Common.DialPadState.UIClickMode;

@@ -19,6 +19,7 @@ using DrameNix.Common.Components.Contacts.Pbx;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.CallWell;

@@ -8,6 +8,7 @@ using DalbeDex.Common.Components.Services.ExtensionServices;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;

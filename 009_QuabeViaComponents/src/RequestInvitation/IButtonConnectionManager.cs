@@ -31,7 +31,7 @@ namespace QuabeVia.Components.RequestInvitation
         /// </summary>
         Task<bool> Unsubscribe(string c9Ref);
         Task<bool> DeleteConnection(UserInfo userInfo, string c9RefNum);
-        Task RequestApproval(DrameNix.Common.Components.Pagination.IConnectionPage selectedPage, ConnectionViewModel connectionViewModel);
+        Task RequestApproval(DrameNix.Contracts.Pagination.IConnectionPage selectedPage, ConnectionViewModel connectionViewModel);
 
         /// <summary>
         /// Connections found pending at startup, for handling after load.

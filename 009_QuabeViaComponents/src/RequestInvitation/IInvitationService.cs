@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 
 #endregion
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Community;
 using QuabeVia.Components.Community.ConnectionInvite;
 

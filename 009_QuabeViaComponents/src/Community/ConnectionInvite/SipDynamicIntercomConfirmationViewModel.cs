@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Events;
 using QuabeVia.Components.DialBoard.Button;

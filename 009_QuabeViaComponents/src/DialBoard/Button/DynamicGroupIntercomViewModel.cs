@@ -33,6 +33,7 @@ using DrameNix.Common.DynamicIntercom;
 using NuGet;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.FloatManager;
 using DrameNix.Contracts;

@@ -12,6 +12,7 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Gateway.CdtJson;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.ApplicationConfiguration;

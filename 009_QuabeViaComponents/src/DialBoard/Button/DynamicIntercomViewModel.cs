@@ -35,6 +35,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using C9StateMachine;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using System.Threading.Tasks;
 
 namespace QuabeVia.Components.DialBoard.Button

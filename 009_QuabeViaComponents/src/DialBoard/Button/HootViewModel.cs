@@ -8,6 +8,7 @@ using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.LocalSocket;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;

@@ -7,6 +7,7 @@ using DrameNix.Common.Models.Groups;
 using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
 using QuabeVia.Components.RequestInvitation;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using System;
 using System.Threading.Tasks;
 

@@ -26,6 +26,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.Components.RestCall;
     using DrameNix.Common.Components.Pagination;
+    using DrameNix.Contracts.Pagination;
     using DrameNix.Common.Components.WarningTone;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CallConnections;

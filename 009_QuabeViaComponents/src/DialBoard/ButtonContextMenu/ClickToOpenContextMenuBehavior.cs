@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interactivity;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Pagination;
 
 namespace QuabeVia.Components.DialBoard.ButtonContextMenu

@@ -1,6 +1,7 @@
 namespace QuabeVia.Components.DialBoard.ButtonContextMenu
 {
     using DrameNix.Common.Components.Pagination;
+    using DrameNix.Contracts.Pagination;
     using DrameNix.Common.Converters;
     using DrameNix.Common.DialPadState;
     using C9StateMachine;

@@ -7,6 +7,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -6,6 +6,7 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DispatcherProvider;

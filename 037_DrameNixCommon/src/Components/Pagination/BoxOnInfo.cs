@@ -1,6 +1,7 @@
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Events;
+using DrameNix.Contracts.Pagination;
 
 namespace DrameNix.Common.Components.Pagination
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using DrameNix.Contracts.Pagination;
 
 namespace DrameNix.Common.Components.Pagination
 {

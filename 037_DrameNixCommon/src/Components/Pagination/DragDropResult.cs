@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DrameNix.Contracts.Pagination;
 
 namespace DrameNix.Common.Components.Pagination
 {

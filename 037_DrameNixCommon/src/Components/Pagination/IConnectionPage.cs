@@ -1,7 +1,7 @@
-using DrameNix.Common.Controls.AutoComplete;
-
-namespace DrameNix.Common.Components.Pagination
+namespace DrameNix.Contracts.Pagination
 {
+    using DrameNix.Common.Controls.AutoComplete;
+
     /// <summary>
     /// A page that can be offered in auto-complete lists.
     /// </summary>

@@ -1,8 +1,9 @@
 using System.Collections.ObjectModel;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.DialPadState.CloudHub;
 using GongSolutions.Wpf.DragDrop;
 
-namespace DrameNix.Common.Components.Pagination
+namespace DrameNix.Contracts.Pagination
 {
     /// <summary>
     /// One page of buttons that can act as both a drag source and a drop target.

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.DialPadState;
 
-namespace DrameNix.Common.Components.Pagination
+namespace DrameNix.Contracts.Pagination
 {
 
 

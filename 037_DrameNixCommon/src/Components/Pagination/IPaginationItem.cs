@@ -1,8 +1,9 @@
 using System.ComponentModel;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.DialPadState;
 using GongSolutions.Wpf.DragDrop;
 
-namespace DrameNix.Common.Components.Pagination
+namespace DrameNix.Contracts.Pagination
 {
     /// <summary>
     /// A button slot in the paged layout; it may be blank or floating.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DrameNix.Common.Controls.AutoComplete;
+using DrameNix.Contracts.Pagination;
 
 namespace DrameNix.Common.Components.Pagination
 {

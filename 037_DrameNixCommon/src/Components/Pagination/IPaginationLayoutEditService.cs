@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
 using GongSolutions.Wpf.DragDrop;
+using DrameNix.Contracts.Pagination;
 
 namespace DrameNix.Common.Components.Pagination
 {

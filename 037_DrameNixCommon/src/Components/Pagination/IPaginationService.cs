@@ -4,12 +4,14 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using DrariRia.Dto;
+using DrameNix.Common;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Models;
 using Prism.Commands;
 
-namespace DrameNix.Common.Components.Pagination
+namespace DrameNix.Contracts.Pagination
 {
     /// <summary>
     /// Owns the pages, their items and page navigation, and loads and saves the layout.

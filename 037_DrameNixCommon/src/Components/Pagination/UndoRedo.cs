@@ -1,3 +1,5 @@
+using DrameNix.Contracts.Pagination;
+
 namespace DrameNix.Common.Components.Pagination
 {
     public class UndoRedo : IUndoRedo

@@ -7,6 +7,7 @@ namespace DrameNix.Common.DialPadState.CloudHub {
     using DrameNix.Common.Components.CallHistory;
     using DrameNix.Common.Components.Notifications;
     using DrameNix.Common.Components.Pagination;
+    using DrameNix.Contracts.Pagination;
     using DrameNix.Common.Concurrency;
     using DrameNix.Common.DialPadState.CloudHub.Packet;
     using DrameNix.Common.DispatcherProvider;

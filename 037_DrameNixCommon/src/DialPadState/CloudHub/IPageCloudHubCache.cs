@@ -1,5 +1,6 @@
 namespace DrameNix.Common.DialPadState.CloudHub {
     using DrameNix.Common.Components.Pagination;
+    using DrameNix.Contracts.Pagination;
     using System.Collections.Generic;
 
     /// <summary>

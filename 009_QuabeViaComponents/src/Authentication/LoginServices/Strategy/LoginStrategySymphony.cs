@@ -18,6 +18,7 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.MediaLogUpload;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.Squirrel;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.AutoComplete;
 using QuabeVia.Components.Pbx;
 using Prism.Mvvm;
