@@ -20,7 +20,6 @@ namespace C9CallTypes.CloudDialTone.Contracts
     using C9CallTypes.CloudDialTone.Contracts.Services;
 
     using MineTra.Contracts;
-    using DrameNix.Contracts.Model;
 
     using C9StateMachine;
 

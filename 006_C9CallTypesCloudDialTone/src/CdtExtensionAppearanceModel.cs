@@ -29,7 +29,6 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
-using DrameNix.Contracts.Model;
 using DrameNix.Contracts.Pagination;
 using C9CallTypes.CloudDialTone.AdvancedSettings;
 using C9CallTypes.CloudDialTone.Connection;

@@ -25,7 +25,6 @@ using DrameNix.Assets.Localization;
 using DrameNix.Common;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Notifications;
-using DrameNix.Common.Constants;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.Events.Navigation;

@@ -8,7 +8,6 @@ using DrameNix.Common.Components.Http;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.VoiceRecording;
-using DrameNix.Common.Constants;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using QuabeVia.Components.RequestInvitation;

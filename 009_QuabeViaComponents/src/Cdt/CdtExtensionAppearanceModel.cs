@@ -35,6 +35,7 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;

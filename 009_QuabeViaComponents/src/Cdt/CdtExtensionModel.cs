@@ -29,6 +29,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9StateMachine;
 using Prism.Commands;

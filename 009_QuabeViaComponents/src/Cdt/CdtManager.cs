@@ -32,6 +32,7 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.IO;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ApiAnalytics;

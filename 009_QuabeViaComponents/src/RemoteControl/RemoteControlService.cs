@@ -14,6 +14,7 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using QuabeVia.Components.VirtualCtiRemoteControl;
 using Prism.Ioc;
 using Prism.Mvvm;

@@ -11,7 +11,6 @@ using QuabeVia.Components.UserPreferences;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.Contracts.VoiceRecording;
 using DrameNix.Common.Extensions;
 
 namespace QuabeVia.Components.VoiceRecording

@@ -25,7 +25,6 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.Contracts.VoiceRecording;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Enums;

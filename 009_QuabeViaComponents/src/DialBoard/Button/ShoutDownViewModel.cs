@@ -26,6 +26,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.PartialSave;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
@@ -168,8 +169,8 @@ namespace QuabeVia.Components.DialBoard.Button
 			DrameNix.Common.Concurrency.IConcurrentActionQueueFactory concurrentActionQueueFactory,
 			IShoutDownStateService shoutDownStateService,
 			IPaginationFloatManager paginationFloatManager,
-			DrameNix.Common.Services.IRemoteControllerManager remoteControllerManager,
-			DrameNix.Common.Services.IStandardRemoteStatusUploader<ShoutDownState,ShoutDownViewModel> remoteStatusUploader,
+			DrameNix.Common.RemoteControl.IRemoteControllerManager remoteControllerManager,
+			DrameNix.Common.RemoteControl.IStandardRemoteStatusUploader<ShoutDownState,ShoutDownViewModel> remoteStatusUploader,
 			IUIClickModeService uiClickModeService)
 			: base(
 				  logService, 

@@ -9,7 +9,6 @@ namespace QuabeVia.Components.DialBoard.SoParsing
     using DrameNix.Common.Components.Core;
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Contracts.ActivityRecord;
-    using DrameNix.Contracts.Model;
     using C9StateMachine;
 
     /// <summary>

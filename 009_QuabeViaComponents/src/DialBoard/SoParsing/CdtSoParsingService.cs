@@ -14,6 +14,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Models;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;

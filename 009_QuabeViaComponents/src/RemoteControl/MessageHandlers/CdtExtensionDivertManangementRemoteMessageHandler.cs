@@ -1,5 +1,6 @@
 using DrariRia.Dto;
 using C9RemoteContracts;
+using DrameNix.Common.Components.RemoteControl.MessageHandlers;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.Cdt;
 using System.Threading;

@@ -4,6 +4,7 @@ using C9CallTypes.CloudDialTone.RemoteControl;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using C9RemoteContracts;
+using DrameNix.Common.Components.RemoteControl.MessageHandlers;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.NetStandard;
 using DrameNix.Common.RemoteControl;

@@ -6,7 +6,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
 
-namespace QuabeVia.Components.RemoteControl.MessageHandlers
+namespace DrameNix.Common.Components.RemoteControl.MessageHandlers
 {
     /// <summary>
     /// Runs Execute repeatedly on a background task, waiting Interval between runs, until Stop or a

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using C9RemoteContracts;
 
-namespace QuabeVia.Components.RemoteControl.MessageHandlers
+namespace DrameNix.Common.Components.RemoteControl.MessageHandlers
 {
     /// <summary>
     /// Routes untyped messages to the typed Execute; messages of another type, or null, are ignored

@@ -4,6 +4,7 @@ using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using QuabeVia.Components.Cdt;
 using Google.Protobuf;
 using DrameNix.Contracts;

@@ -5,6 +5,7 @@ using MineTra.Contracts.Gateway.Models;
 using DrariRia;
 using DrariRia.Dto;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using C9StateMachine;
 using QuabeVia.Components.Cdt;
 using DrameNix.Common.Components.ActivityRecord;

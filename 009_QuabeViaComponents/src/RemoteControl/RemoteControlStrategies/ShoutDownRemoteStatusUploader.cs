@@ -6,6 +6,7 @@ using MineTra.Contracts.Gateway.Models;
 using DrariRia;
 using DrariRia.Dto;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using C9StateMachine;
 using QuabeVia.Components.DialBoard.Button;
 using DrameNix.Common.Components.ActivityRecord;

@@ -3,7 +3,6 @@ using System.Threading;
 using C9Logging.Contracts;
 using C9RemoteContracts;
 using C9RemoteContracts.Model;
-using DrameNix.Common.Components.RemoteControl.Controllers.Abstract;
 using DrameNix.Common.RemoteControl;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Contracts;

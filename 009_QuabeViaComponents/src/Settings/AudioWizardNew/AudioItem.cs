@@ -14,7 +14,6 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.Contracts;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using QuabeVia.Helpers;

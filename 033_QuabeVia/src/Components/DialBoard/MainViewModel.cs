@@ -57,7 +57,6 @@ using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.WarningTone;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.Contracts;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.ControlStores;
 using DrameNix.Common.DialPadState;

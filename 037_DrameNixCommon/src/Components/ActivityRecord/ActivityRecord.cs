@@ -1,7 +1,6 @@
 using System;
 
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Contracts;
 using DrameNix.Common.Models;
 using DrameNix.Contracts.ActivityRecord;
 

@@ -4,14 +4,11 @@ using DrariRia.Dto;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Telemetry;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Constants;
-using DrameNix.Common.Contracts;
 using DrameNix.Common.Crypto;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Contracts.ActivityRecord;
 using DrameNix.Contracts.Containers;
-using DrameNix.Contracts.Model;
 using DrameNix.Contracts.Telemetry;
 using C9StateMachine;
 

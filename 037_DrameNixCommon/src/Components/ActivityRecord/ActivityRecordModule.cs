@@ -1,5 +1,4 @@
 using DrameNix.Common.Components.Telemetry;
-using DrameNix.Common.Constants;
 using DrameNix.Common.Models;
 using DrameNix.Contracts.Telemetry;
 

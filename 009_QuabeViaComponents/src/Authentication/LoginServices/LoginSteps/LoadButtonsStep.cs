@@ -21,7 +21,6 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.Context;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.FunctionKeys;
-using DrameNix.Common.Constants;
 using Prism.Events;
 using QuabeVia.Components.CallFunctionService;
 using DrameNix.Common.Components.ActivityRecord.Services;

@@ -8,7 +8,6 @@ using DrameNix.Common.Services;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Constants;
-using DrameNix.Contracts.Model;
 using DrameNix.Contracts.Services;
 using DrameNix.Contracts.Status;
 using QuabeVia.Components.CallWell;

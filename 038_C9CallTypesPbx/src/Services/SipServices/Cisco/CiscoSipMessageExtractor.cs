@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using DrameNix.Common;
-using DrameNix.Common.Contracts;
+using DrameNix.Common.Pbx;
 using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 using C9CallTypes.Pbx.Services.PbxServices;
 using C9CallTypes.Pbx.Services.SipServices.Standard;

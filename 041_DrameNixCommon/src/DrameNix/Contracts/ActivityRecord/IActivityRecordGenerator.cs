@@ -1,6 +1,5 @@
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
-using DrameNix.Contracts.Model;
 using C9StateMachine;
 
 namespace DrameNix.Contracts.ActivityRecord
