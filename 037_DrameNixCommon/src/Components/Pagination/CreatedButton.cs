@@ -1,6 +1,7 @@
 // Stands in for the payload of the ButtonCreated event: the button that was created and where it
 // goes.
 using DrameNix.Common.Components.Gateway;
+using DrameNix.Contracts.Pagination;
 
 namespace DrameNix.Common.Components.Pagination
 {
