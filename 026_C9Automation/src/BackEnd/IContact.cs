@@ -1,8 +1,8 @@
 namespace C9Automation.BackEnd
 {
-  using C9Automation.BackEndApis.ManagementApi.Domain.User;
+  using global::C9Automation.BackEndApis.ManagementApi.Domain.User;
 
-  using C9Automation.Tools;
+  using global::C9Automation.Tools;
 
   /// <summary>
   /// Through IDuplicatable of Contact, copies come back as the concrete Contact type.

@@ -14,11 +14,16 @@ namespace C9Automation.BackEndApis
         public string ApiName { get; set; }
         public string BlueGreen { get; set; }
         public Region? Region { get; set; }
-        public Environment Environment { get; set; }
+        public Configuration.Environment Environment { get; set; }
         
         public int Port { get; set; } = 443;
 
         public string C9ContentType { get; set; } = "UNKNOWN";
+
+        /// <summary>
+        /// See <see cref="EnvironmentConfig.BaseUrl"/>: when set, GetBaseUri returns it as it is.
+        /// </summary>
+        public string BaseUrl { get; set; }
 
         public ApiSettings()
         {
@@ -36,6 +41,7 @@ namespace C9Automation.BackEndApis
             this.Environment = apiSettings.Environment;
             this.Port = apiSettings.Port;
             this.C9ContentType = apiSettings.C9ContentType;
+            this.BaseUrl = apiSettings.BaseUrl;
         }
 
         /// <summary>
@@ -47,6 +53,7 @@ namespace C9Automation.BackEndApis
             this.Environment = environmentConfig.Environment;
             this.BlueGreen = environmentConfig.ApiUrl.BlueGreen;
             this.Region = environmentConfig.ApiUrl.Region;
+            this.BaseUrl = environmentConfig.BaseUrl;
         }
         
         /// <summary>
@@ -58,7 +65,8 @@ namespace C9Automation.BackEndApis
             {
                 Environment = this.Environment,
                 RestUrl = new BlueGreenRegionConfig(),
-                ApiUrl = new BlueGreenRegionConfig() {BlueGreen = this.BlueGreen, Region = this.Region}
+                ApiUrl = new BlueGreenRegionConfig() {BlueGreen = this.BlueGreen, Region = this.Region},
+                BaseUrl = this.BaseUrl
             };
         }
 
@@ -68,6 +76,11 @@ namespace C9Automation.BackEndApis
         /// </summary>
         public Uri GetBaseUri()
         {
+            if (!string.IsNullOrEmpty(BaseUrl))
+            {
+                return new Uri(BaseUrl);
+            }
+
             StringBuilder uriSb = new StringBuilder($"{Protocol}://");
 
             // Special Purposes.  UGH...

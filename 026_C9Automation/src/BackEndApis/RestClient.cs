@@ -8,7 +8,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using C9Automation.Tools;
-using DrariRia;
 using Google.Protobuf;
 using Newtonsoft.Json;
 

@@ -123,7 +123,8 @@ namespace C9Automation.Configuration
                 BlueGreen = credentialsList[0].BlueGreen,           // Allow per api override
                 Region = credentialsList[0].Region ?? environmentConfig.ApiUrl.Region,         // Allow per api override
                 Environment = credentialsList[0].Environment,       // Allow per api override
-                Port = credentialsList[0].Port                      // Allow per api override
+                Port = credentialsList[0].Port,                     // Allow per api override
+                BaseUrl = environmentConfig.BaseUrl                 // The one address of every api when set
             };
 
             return new OAuthCredentials(apiSettings, credentialsList[0].Id, credentialsList[0].Secret, credentialsList[0].Scope);

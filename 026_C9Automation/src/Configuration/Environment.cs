@@ -22,6 +22,15 @@ namespace C9Automation.Configuration
 
     Qa3,
     
-    Prod1
+    Prod1,
+
+    // The environments below are named by the clients (InternalUserServiceClient) and were missing here.
+    Uat1,
+
+    NrvUat1,
+
+    NrvUat2,
+
+    Demo
   }
 }

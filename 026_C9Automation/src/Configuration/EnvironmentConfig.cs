@@ -11,6 +11,13 @@ namespace C9Automation.Configuration
         public BlueGreenRegionConfig RestUrl { get; set; } = new BlueGreenRegionConfig();
 
         public BlueGreenRegionConfig ApiUrl { get; set; } = new BlueGreenRegionConfig();
+
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5080"), every API is reached at this address instead of
+        /// the host name built from the environment, slot and region: this is how the clients are
+        /// pointed at the local replacement of the back end.
+        /// </summary>
+        public string BaseUrl { get; set; }
     }
 
     public class BlueGreenRegionConfig

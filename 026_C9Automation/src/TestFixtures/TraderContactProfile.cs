@@ -249,7 +249,7 @@ namespace C9Automation.TestFixtures
         /// Every referenced user and group must already be registered in TestFixtureService, since
         /// their Ids are looked up here.
         /// </summary>
-        internal C9Automation.BackEndApis.Domain.SharedContact.SharedContactDto ToSharedContactDto()
+        internal global::C9Automation.BackEndApis.Domain.SharedContact.SharedContactDto ToSharedContactDto()
         {
             // Empty user or group lists become null rather than empty lists, and a null
             // PreferredPhone becomes the enum's zero value.
@@ -273,7 +273,7 @@ namespace C9Automation.TestFixtures
         /// Builds the expected protocol contact by taking profile values first, then the back-end
         /// contact's, then empty strings.
         /// </summary>
-        internal DrariRia.Dto.Contact ToContact(C9Automation.BackEndApis.Domain.SharedContact.SharedContactWithDetails contact)
+        internal DrariRia.Dto.Contact ToContact(global::C9Automation.BackEndApis.Domain.SharedContact.SharedContactWithDetails contact)
         {
             // The firm comes from FirmRef when set, otherwise from the owner's firm.
             var user = UserRef.HasValue ? TestFixtureService.GetUser(UserRef.Value) : null;

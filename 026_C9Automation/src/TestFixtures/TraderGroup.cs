@@ -39,7 +39,7 @@ namespace C9Automation.TestFixtures
         /// <summary>
         /// groupView.GroupId must have a value, or .Value throws.
         /// </summary>
-        public TraderGroup(TraderFirm firm, C9Automation.BackEndApis.ManagementApi.Domain.Group.GroupView groupView) : this(firm, groupView.GroupId.Value)
+        public TraderGroup(TraderFirm firm, global::C9Automation.BackEndApis.ManagementApi.Domain.Group.GroupView groupView) : this(firm, groupView.GroupId.Value)
         {
             Name = groupView.GroupName;
         }

@@ -2,8 +2,8 @@ namespace C9Automation.BackEndApis.AuditApi
 {
   using System.Net.Http;
 
-  using C9Automation.BackEndApis.AuditApi.Domain;
-  using C9Automation.Configuration;
+  using global::C9Automation.BackEndApis.AuditApi.Domain;
+  using global::C9Automation.Configuration;
 
   internal class AuditApiClient : ExternalRestApiClient
   {

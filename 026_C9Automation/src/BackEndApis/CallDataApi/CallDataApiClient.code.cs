@@ -23,6 +23,17 @@ namespace C9Automation.BackEndApis.CallDataApi
         /// </summary>
         private EnvironmentConfig environmentConfig;
 
+        public CallDataApiClient(EnvironmentConfig environmentConfig, ApiKeyPair apiKeyPair)
+            : base(
+                new ApiSettings(environmentConfig)
+                {
+                    ApiName = Name,
+                },
+                apiKeyPair)
+        {
+            this.environmentConfig = environmentConfig;
+        }
+
         internal CallRecordsPageV11 SearchCallRecordsV11(CallRecordsRequest callRecordsRequest)
         {
             return Send<CallRecordsPageV11, CallRecordsRequest>(HttpMethod.Post, "/v1.1/calls/metadata", new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>(), callRecordsRequest);

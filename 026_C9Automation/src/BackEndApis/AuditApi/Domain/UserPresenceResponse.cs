@@ -3,7 +3,7 @@ namespace C9Automation.BackEndApis.AuditApi.Domain
   using Newtonsoft.Json;
   using System.Collections.Generic;
 
-  using C9Automation.BackEndApis.Domain.User;
+  using global::C9Automation.BackEndApis.Domain.User;
 
   public class UserPresenceResponse
   {

@@ -9,7 +9,7 @@ using C9Automation.BackEndApis.Domain.User.UserPrefComponent;
 
 namespace C9Automation.BackEndApis.View.User
 {
-    using User = C9Automation.BackEndApis.Domain.User.User;
+    using User = global::C9Automation.BackEndApis.Domain.User.User;
 
     /// <summary>
     /// Result model for a user search, mapping JSON property names to fields. Any member missing

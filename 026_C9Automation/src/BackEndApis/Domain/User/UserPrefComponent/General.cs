@@ -1,6 +1,6 @@
 namespace C9Automation.BackEndApis.Domain.User.UserPrefComponent
 {
-	using C9Automation.BackEndApis.Domain.CloudHub;
+	using global::C9Automation.BackEndApis.Domain.CloudHub;
 	using Newtonsoft.Json;
 	using System;
 	using System.Collections.Generic;

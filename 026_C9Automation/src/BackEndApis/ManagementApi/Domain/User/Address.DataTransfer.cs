@@ -9,7 +9,7 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.User
     /// Address with JSON names for the user-management service; Duplicate lets a request be built
     /// from a copy without touching the source instance.
     /// </summary>
-    public class Address : IDuplicatable<Address>, C9Automation.BackEnd.IAddress
+    public class Address : IDuplicatable<Address>, global::C9Automation.BackEnd.IAddress
     {
         [JsonProperty("street1")]
         public string Street1 { get; set; }

@@ -8,7 +8,7 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.User
     /// <summary>
     /// Contact details with JSON names, usable through IContact.
     /// </summary>
-    public class Contact: IDuplicatable<Contact>, C9Automation.BackEnd.IContact
+    public class Contact: IDuplicatable<Contact>, global::C9Automation.BackEnd.IContact
     {
         [JsonProperty("email")]
         public string Email { get; set; }
