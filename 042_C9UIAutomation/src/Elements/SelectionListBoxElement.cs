@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Automation;
 using C9UIAutomation.Constants;
-using C9UIAutomation.Elements.ElementsHasPatterns;
 
 namespace C9UIAutomation.Elements
 {

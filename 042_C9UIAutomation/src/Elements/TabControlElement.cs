@@ -1,5 +1,4 @@
 using System.Windows.Automation;
-using C9UIAutomation.Elements.ElementsHasPatterns;
 
 namespace C9UIAutomation.Elements
 {

@@ -1,4 +1,3 @@
-using C9UIAutomation.Elements.ElementsHasPatterns;
 
 namespace C9UIAutomation.Elements
 {

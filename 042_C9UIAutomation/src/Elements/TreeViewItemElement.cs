@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Automation;
-using C9UIAutomation.Elements.ElementsHasPatterns;
 
 namespace C9UIAutomation.Elements
 {

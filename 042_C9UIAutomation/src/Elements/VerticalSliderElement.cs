@@ -1,8 +1,5 @@
 using System.Drawing;
 using DrameNix.Common.Automation;
-using C9UIAutomation.Elements.ElementsHasPatterns;
-using C9UIAutomation.Elements.Pipe;
-using C9UIAutomation.Utilities;
 
 namespace C9UIAutomation.Elements
 {

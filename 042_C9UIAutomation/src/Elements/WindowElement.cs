@@ -1,7 +1,5 @@
 using System.Windows.Automation;
 
-using C9UIAutomation.Elements.ElementsHasPatterns;
-
 namespace C9UIAutomation.Elements
 {
     /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using DrameNix.Common.Automation;
-using C9UIAutomation.Automation.CommonPageObjects;
-using C9UIAutomation.Automation.CommonPageObjects.CommunityPage;
 using C9UIAutomation.Elements;
-using C9UIAutomation.Core.Utils;
 
 
 namespace C9UIAutomation.PageObjects

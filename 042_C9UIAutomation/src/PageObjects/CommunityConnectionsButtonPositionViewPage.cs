@@ -1,9 +1,7 @@
 using System;
-using C9UIAutomation.Automation.CommonPageObjects;
 using C9UIAutomation.Elements;
 using DrameNix.Common.Automation;
 using C9UIAutomation;
-using C9UIAutomation.Core.Utils;
 
 
 namespace C9UIAutomation.PageObjects

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using C9UIAutomation.Automation.CommonPageObjects;
-using C9UIAutomation.Automation.CommonPageObjects.CommunityPage;
 using C9UIAutomation.Elements;
 using DrameNix.Common.Automation;
-using C9UIAutomation.Core.Utils;
 
 
 namespace C9UIAutomation.PageObjects

@@ -1,5 +1,3 @@
-using C9UIAutomation.Automation.CommonPageObjects;
-using C9UIAutomation.Core.Utils;
 using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using C9UIAutomation.Automation.CommonPageObjects;
 using C9UIAutomation.Elements;
 
 

@@ -1,4 +1,3 @@
-using C9UIAutomation.Automation.CommonPageObjects;
 
 namespace C9UIAutomation.PageObjects
 {

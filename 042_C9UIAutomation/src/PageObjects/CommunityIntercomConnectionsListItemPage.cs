@@ -1,4 +1,3 @@
-using C9UIAutomation.Automation.CommonPageObjects;
 using C9UIAutomation;
 using C9UIAutomation.Elements;
 

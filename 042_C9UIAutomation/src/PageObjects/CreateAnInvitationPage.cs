@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using C9UIAutomation.Elements;
-using C9UIAutomation.Logging;
 using C9UIAutomation.PageObjects.Controls;
 
 namespace C9UIAutomation.PageObjects

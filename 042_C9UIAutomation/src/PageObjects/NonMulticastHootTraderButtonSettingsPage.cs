@@ -1,6 +1,5 @@
 using System.Windows.Automation;
 using C9CallTypes.TraderButton;
-using C9UIAutomation.Attributes;
 using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects

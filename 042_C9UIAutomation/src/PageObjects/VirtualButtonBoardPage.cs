@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DrameNix.Common.Automation;
 using C9UIAutomation.Elements;
-using C9UIAutomation.Wait;
 
 namespace C9UIAutomation.PageObjects
 {

@@ -1,0 +1,7 @@
+// Stands in for C9UIAutomation.Elements.IComboBoxAutomationElement, which the parts name but do not hold: written from its implementers and callers.
+namespace C9UIAutomation.Elements
+{
+    public interface IComboBoxAutomationElement : IElement
+    {
+    }
+}
