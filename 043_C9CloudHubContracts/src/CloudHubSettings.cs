@@ -1,11 +1,8 @@
 using C9CloudHub.Contracts.Packets;
-using C9Media.CodecLib;
 using DrameNix.Common.FunctionKeys;
-using DrameNix.Common.Packet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static C9CloudHub.Contracts.CloudHubPacket;
 
 namespace C9CloudHub.Contracts
 {

@@ -4,7 +4,7 @@ using C9UsbLibrary.Events;
 using C9UsbLibrary.Universal;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Audio;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Device;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;

@@ -1,8 +1,7 @@
 using System;
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Device;
-using C9CloudHub.Contracts.Extensions;
 using C9CloudHub.Contracts.Packets;
 using C9Logging.Contracts;
 using DrameNix.Common.Concurrency;

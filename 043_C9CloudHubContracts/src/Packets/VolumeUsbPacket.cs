@@ -1,4 +1,3 @@
-using DrariRia;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 

@@ -7,7 +7,7 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub;
-using DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
+using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;

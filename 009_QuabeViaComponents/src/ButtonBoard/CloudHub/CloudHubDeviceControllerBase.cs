@@ -24,7 +24,7 @@ using QuabeVia.Components.Settings.CloudHub;
 using QuabeVia.Components.Settings.FunctionKeys;
 using C9UsbLibrary.Events;
 using C9UsbLibrary.Universal;
-using FirmwareVersionCheckResult = DrameNix.Common.DialPadState.CloudHub.FirmwareVersionCheckResult;
+using FirmwareVersionCheckResult = QuabeVia.Components.ButtonBoard.CloudHub.FirmwareVersionCheckResult;
 using Prism.Events;
 using C9Logging.Contracts;
 using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;

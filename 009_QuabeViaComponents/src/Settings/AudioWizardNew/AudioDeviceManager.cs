@@ -21,6 +21,7 @@ using C9CallTypes.ShoutDown.Contracts.DomainObjects;
 using C9CallTypes.ShoutDown.Contracts.Interfaces;
 using C9CallTypes.TvAudio.Contracts;
 using C9CloudHub.Contracts.Audio;
+using ICloudHubDeviceService = C9CloudHub.Contracts.Audio.ICloudHubDeviceService;
 using C9CloudHub.Contracts.Services;
 using C9Logging.Contracts;
 using MineTra.Contracts;

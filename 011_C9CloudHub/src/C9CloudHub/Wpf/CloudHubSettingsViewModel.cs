@@ -10,6 +10,7 @@ using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.Wpf.Components;
 using QuabeVia.Components;
 using QuabeVia.Components.Authentication.LoginServices;
+using QuabeVia.Components.Settings.CloudHub;
 using Prism.Commands;
 using Prism.Ioc;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using DrameNix.Common.DialPadState;

@@ -4,7 +4,7 @@ using System.Linq;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9LocalController.Protocol;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9LocalController.Protocol;

@@ -1,7 +1,7 @@
 using C9CallTypes.RingDown.CallWell;
 using C9CallTypes.RingDown.Contracts;
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Elements.CallWells;
 using C9CloudHub.Contracts.Elements.Pages;

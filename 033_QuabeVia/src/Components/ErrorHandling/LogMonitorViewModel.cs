@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Device;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Wpf.VirtualCloudHub;

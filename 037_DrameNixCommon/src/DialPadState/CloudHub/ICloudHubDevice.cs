@@ -3,7 +3,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
-using C9UsbLibrary.Devices;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {

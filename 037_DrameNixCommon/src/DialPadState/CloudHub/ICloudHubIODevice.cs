@@ -1,5 +1,4 @@
 using System;
-using C9UsbLibrary.Devices;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {

@@ -5,7 +5,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
     using DalbeDex.Common.Components.CallManager;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub;
-    using DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
+    using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
     using DrameNix.Common.DialPadState.CloudHub.Packet;
     using DrameNix.Common.Pbx.Models;
     using QuabeVia.Components.ButtonBoard.Usb.FloatCache;

@@ -1,7 +1,7 @@
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 {
     using MineTra.Contracts;
-    using DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
+    using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
     using QuabeVia.Components.DialBoard.Button;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using System.Runtime.Serialization;
 

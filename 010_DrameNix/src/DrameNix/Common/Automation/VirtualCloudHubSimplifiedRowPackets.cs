@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using Newtonsoft.Json;
 

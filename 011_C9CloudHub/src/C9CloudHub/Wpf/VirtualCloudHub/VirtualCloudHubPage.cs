@@ -3,6 +3,7 @@ using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using Prism.Commands;
 using Prism.Mvvm;
+using IVirtualCloudHubDisplay = DrameNix.Common.DialPadState.CloudHub.IVirtualCloudHubDisplay;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 

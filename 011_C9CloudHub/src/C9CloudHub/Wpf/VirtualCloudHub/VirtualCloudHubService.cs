@@ -1,10 +1,11 @@
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Device;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.ButtonBoard.CloudHub;
+using QuabeVia.Components.Settings.CloudHub;
 using QuabeVia.Components.Settings.FunctionKeys;
 using Prism.Commands;
 using Prism.Mvvm;

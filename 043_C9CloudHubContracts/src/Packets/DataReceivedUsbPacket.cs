@@ -1,0 +1,12 @@
+namespace C9CloudHub.Contracts.Packets
+{
+    /// <summary>
+    /// Raw bytes received from one device component, together with the parsed keys packet.
+    /// </summary>
+    public struct DataReceivedUsbPacket
+    {
+        public CloudHubSettings.DeviceComponent Component;
+        public byte[] Data;
+        public DataReceivedKeysPacket Packet;
+    }
+}
