@@ -4,7 +4,6 @@ using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9Logging.Contracts;
 using C9SymphonyIntegration.Properties;
 using C9CloudHub.Contracts.Elements.Buttons;
-using C9CloudHub.Contracts.Notification;
 using C9CloudHub.Contracts.Services;
 using DrameNix.Common.Concurrency;
 using C9LocalController.Protocol;

@@ -167,7 +167,7 @@ namespace C9CloudHub.Contracts
 		};
 
 		/// <summary>
-		/// Only four function states are mapped. BlinkTogether reuses the colour pair and High
+		/// Only four function states are mapped. Ptt reuses the colour pair and High
 		/// intensity of AllBusy above.
 		/// </summary>
 		public static Dictionary<FunctionState, CloudHubLed> CloudHubFunctionLeds = new Dictionary<FunctionState, CloudHubLed>
@@ -179,10 +179,10 @@ namespace C9CloudHub.Contracts
                 FunctionState.On, new CloudHubLed(
 					Color.WHITE, Color.WHITE, Intensity.High)},
 			{
-                FunctionState.BlinkAlternate, new CloudHubLed(
+                FunctionState.Preselect, new CloudHubLed(
 					Color.WHITE, Color.BLACK, Intensity.High)},
 			{
-                FunctionState.BlinkTogether, new CloudHubLed(
+                FunctionState.Ptt, new CloudHubLed(
 					Color.DarkGreenBackgroundColor, Color.GreenBackgroundColor, Intensity.High)}
 		};
 

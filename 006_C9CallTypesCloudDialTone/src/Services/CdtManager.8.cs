@@ -27,7 +27,6 @@ using C9CallTypes.CloudDialTone.Recorder;
 using C9CallTypes.CloudDialTone.Recorder.ViewModels;
 using C9CallTypes.GroupBroadcast.Contracts;
 using C9CallTypes.GroupBroadcast.Contracts.Models;
-using C9CloudHub.Contracts.Models.Websockets.Request;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.DialPadState;

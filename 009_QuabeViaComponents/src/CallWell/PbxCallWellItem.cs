@@ -7,7 +7,6 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub;
-    using DrameNix.Common.DialPadState.CloudHub.CallWells;
     using DrameNix.Contracts;
     using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
     using QuabeVia.Components.Pbx;

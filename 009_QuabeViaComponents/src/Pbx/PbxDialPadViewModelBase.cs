@@ -11,8 +11,6 @@ using System.Windows.Input;
 using MineTra.Contracts;
 using DalbeDex.Common;
 using DalbeDex.Common.Components.CallManager;
-using DalbeDex.Common.Components.CloudHub;
-using DalbeDex.Common.Components.CloudHub.Buttons;
 
 
 namespace QuabeVia.Components.Pbx

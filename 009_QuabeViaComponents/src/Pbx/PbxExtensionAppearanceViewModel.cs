@@ -24,8 +24,6 @@ using System.Windows.Input;
 using MineTra.Contracts;
 using DalbeDex.Common;
 using DalbeDex.Common.Components.CallManager;
-using DalbeDex.Common.Components.CloudHub;
-using DalbeDex.Common.Components.CloudHub.Buttons;
 using ILogService = C9Logging.Contracts.ILogService;
 
 

@@ -6,7 +6,6 @@ using MineTra.Contracts;
 using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Logging;
 using System.Collections.Generic;
-using C9CloudHub.Contracts.CallTypeExtensions;
 using C9CloudHub.Contracts.Device;
 using C9CloudHub.Services;
 using DrameNix.Common.Components.Audio;

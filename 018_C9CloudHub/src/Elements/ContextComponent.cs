@@ -4,7 +4,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common;
 using C9CloudHub.Elements;
 using DrameNix.Common.Logging;
-using C9CloudHub.Contracts.CallTypeExtensions;
 using C9HardwareControls.Byte;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Packets;
@@ -25,7 +24,6 @@ using C9CallTypes.Group.Contracts;
 using C9CallTypes.Hoot.Core;
 using C9CallTypes.Pbx.Contracts.Services.CallManager.Actions;
 using DrameNix.Common.Components.Notification;
-using C9CloudHub.Contracts.Services.Audio.Behaviors;
 using static C9CloudHub.Contracts.CloudHubSettings;
 
 namespace C9CloudHub.Elements

@@ -9,10 +9,8 @@ namespace C9CloudHub.Modes
     using C9CloudHub.Contracts.Elements.Pages;
     using C9CloudHub.Contracts.Modes;
     using C9CloudHub.Contracts.Services;
-    using C9CloudHub.Data;
     using C9CloudHub.Elements.CallWells;
     using C9CloudHub.Elements.Page;
-    using C9CloudHub.Service;
     using C9Logging.Contracts;
     using MineTra.Contracts;
     using DrameNix.Common.CallWell;

@@ -14,7 +14,6 @@ using C9CloudHub.Contracts.Elements.Buttons;
 using C9CloudHub.Contracts.Elements.CallWells;
 using C9CloudHub.Contracts.Elements.Pages;
 using C9CloudHub.Contracts.Modes;
-using C9CloudHub.Contracts.Notification;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements;

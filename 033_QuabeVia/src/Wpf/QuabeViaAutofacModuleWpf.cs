@@ -7,7 +7,6 @@ using C9CallTypes.Intercom.Wpf.IntercomInvite;
 using C9CallTypes.Pbx.Wpf.Settings;
 using C9ButtonBoard.Wpf;
 using C9CloudHub.Wpf;
-using C9CloudHub.Wpf.Settings;
 using DrameNix.Common;
 using DrameNix.Common.Components;
 using DrameNix.Common.UserInterfaceControl;

@@ -1,5 +1,6 @@
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
+using CloudHubCallHistoryEntry = C9CloudHub.Elements.CloudHubCallHistoryEntry;
 using System.Collections.Generic;
 using System.Linq;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;

@@ -16,6 +16,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallPresenter;
 using DrameNix.Common.DialPadState.CloudHub;
+using CloudHubCallHistoryEntry = C9CloudHub.Elements.CloudHubCallHistoryEntry;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Extensions;

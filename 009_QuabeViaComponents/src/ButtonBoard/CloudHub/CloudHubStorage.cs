@@ -6,6 +6,7 @@ using DrameNix.Common;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
+using CloudHubCallHistoryEntry = C9CloudHub.Elements.CloudHubCallHistoryEntry;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub

@@ -7,7 +7,6 @@ namespace QuabeVia.Components.DialBoard.SoParsing
     using C9CallTypes.Group.Contracts;
     using C9CallTypes.Hoot;
     using C9CloudHub.Contracts.Services;
-    using C9CloudHub.Contracts.Services.CommandHandler;
     using C9Logging.Contracts;
     using MineTra.Contracts;
     using DrariRia.Dto;

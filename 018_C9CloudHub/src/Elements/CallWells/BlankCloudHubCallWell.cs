@@ -9,10 +9,8 @@ using C9CallTypes.RingDown.CallWell;
 using C9CallTypes.ShoutDown.CallWell;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
-using C9CloudHub.Contracts.Events;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Contracts.Structures;
 using C9CloudHub.Navigators;
 using C9Logging.Contracts;
 using MineTra.Contracts;
@@ -30,7 +28,6 @@ using System.Reactive.Threading;
 using C9CloudHub.Contracts.Elements.Pages;
 using C9CloudHub.Contracts.Elements.CallWells;
 
-using C9CloudHub.Contracts.Enums;
 
 namespace C9CloudHub.Elements.CallWells
 {

@@ -11,7 +11,6 @@ using C9CloudHub.Contracts.Elements.CallWells;
 using C9CloudHub.Contracts.Elements.Pages;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Contracts.Settings;
 using C9CloudHub.Elements.Navigators;
 using C9Logging.Contracts;
 using MineTra.Contracts;

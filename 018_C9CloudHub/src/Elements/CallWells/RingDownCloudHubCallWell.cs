@@ -5,10 +5,8 @@ using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Elements.CallWells;
 using C9CloudHub.Contracts.Elements.Pages;
-using C9CloudHub.Contracts.Elements.TabletSettingsLists;
 using C9CloudHub.Contracts.Modes;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Controllers.DialBoard.Button.Extensions;
 using C9CloudHub.Navigators;
 using C9Logging.Contracts;
 using MineTra.Contracts;
@@ -17,8 +15,6 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Failures;
 using QuabeVia.Components.DialBoard.Button;
-using C9CloudHub.Contracts.ElementFilters;
-using C9CloudHub.Contracts.Serialisation.Control.Responses;
 
 namespace C9CloudHub.Elements.CallWells
 {

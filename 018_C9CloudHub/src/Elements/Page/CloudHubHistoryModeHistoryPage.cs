@@ -3,7 +3,6 @@ using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Elements.Pages;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Contracts.Services.CloudHub;
 using C9CloudHub.Elements.Buttons;
 using C9CloudHub.Navigators;
 using MineTra.Contracts;

@@ -14,7 +14,6 @@ using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.Events;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;
-using CloudHub.Common;
 using Prism.Events;
 using Prism.Regions;
 using System;

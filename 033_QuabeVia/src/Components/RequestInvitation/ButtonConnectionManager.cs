@@ -10,7 +10,6 @@ namespace QuabeVia.Components.RequestInvitation
     using System.Windows.Input;
     using C9CallTypes.Community;
     using C9CallTypes.Intercom.Contracts.Community;
-    using C9CloudHub.Contracts.Groups;
     using C9Logging.Contracts;
     using MineTra.Contracts;
     using DrariRia.Dto;

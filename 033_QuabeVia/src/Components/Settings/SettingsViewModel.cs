@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using QuabeVia.Components.Neighbor;
 using QuabeVia.Components.Settings.Application;
+using QuabeVia.Components.Settings.CloudHub;
 using QuabeVia.Components.Settings.AudioWizardNew;
 using QuabeVia.Components.Settings.FunctionKeys;
 using QuabeVia.Components.Settings.Notifications;

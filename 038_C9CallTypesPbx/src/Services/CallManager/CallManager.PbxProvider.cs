@@ -84,7 +84,6 @@ using DalbeDex.Common.Components.Services.DialPlanServices;
 using C9CallTypes.Pbx.Services.ExtensionServices.ProvisionedExtensions;
 using C9CallTypes.Pbx.Services.ExtensionServices.ProvisionedExtensions.Base;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Contracts.Models;
 
 namespace C9CallTypes.Pbx.Services.CallManager
 {

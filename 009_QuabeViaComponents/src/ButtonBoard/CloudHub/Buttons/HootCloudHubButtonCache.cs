@@ -6,7 +6,6 @@ using C9Media;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
-using DrameNix.Common.DialPadState.CloudHub.Extensions;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects;
 using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects.Extensions;

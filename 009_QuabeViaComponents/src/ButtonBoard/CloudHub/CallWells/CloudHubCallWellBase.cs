@@ -5,7 +5,6 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Common.DialPadState.CloudHub.ShellEvents;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
 

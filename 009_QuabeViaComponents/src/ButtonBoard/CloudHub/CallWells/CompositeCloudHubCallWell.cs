@@ -9,7 +9,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Cdt.CallWell.Base;
 using DrameNix.Common.DialPadState.CloudHub;
-using DrameNix.Common.DialPadState.CloudHub.ShellEvents;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;

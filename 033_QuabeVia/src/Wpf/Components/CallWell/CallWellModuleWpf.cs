@@ -1,5 +1,4 @@
 using C9CallTypes.CloudDialTone.Contracts;
-using C9CloudHub.Contracts.Enum;
 using DrameNix.Common;
 using DrameNix.Common.BusyLight;
 using DrameNix.Common.CallWell;

@@ -14,9 +14,7 @@ using C9CloudHub.Contracts.Services;
 using Prism.Ioc;
 using Prism.Events;
 using Prism.Unity;
-using C9CloudHub.Contracts.Status;
 using C9CloudHub.Wpf;
-using C9CloudHub.Wpf.Pop;
 using C9SymphonyIntegration;
 using Unity;
 
