@@ -14,12 +14,12 @@ namespace C9CallTypes.CloudDialTone.Contracts
     using DrameNix.Common.Models;
 
     using C9CallTypes.CloudDialTone.Contracts.ActivityRecord;
+    using DrameNix.Contracts.ActivityRecord;
     using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
     using C9CallTypes.CloudDialTone.Contracts.Connection;
     using C9CallTypes.CloudDialTone.Contracts.Services;
 
     using MineTra.Contracts;
-    using DrameNix.Contracts.Model;
 
     using C9StateMachine;
 

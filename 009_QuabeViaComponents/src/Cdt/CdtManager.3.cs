@@ -25,6 +25,7 @@ using C9StateMachine;
 using System.Security.Authentication;
 using DrameNix.Common.CallWell;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
 
 namespace QuabeVia.Components.Cdt
 {

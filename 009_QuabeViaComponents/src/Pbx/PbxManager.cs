@@ -19,10 +19,12 @@ using DrameNix.Common.Components.Contacts.Pbx;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
@@ -32,6 +34,7 @@ using DrameNix.Common.Pbx;
 using DrameNix.Common.Pbx.Models;
 using DrameNix.Common.Services;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using DrameNix.Contracts;
 using QuabeVia.Components.ExtensionAppearances;
 using Prism.Ioc;
@@ -40,6 +43,8 @@ using QuabeVia.Components.Pbx;
 using Prism.Events;
 using Prism.Services.Dialogs;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace QuabeVia.Components.Pbx
 {

@@ -11,6 +11,7 @@ using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
@@ -63,7 +64,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
         private readonly ICloudHubSettingsViewModel _viewModel;
         private readonly IDndService _dndService;
         private IButtonBoardPresenter _buttonBoardPresenter;
-        private C9ButtonBoard.Contracts.IButtonBoardService _buttonBoardService;
+        private C9ButtonBoard.Contracts.Services.IButtonBoardService _buttonBoardService;
         private readonly ICloudHubDeviceService _cloudHubDeviceService;
         private readonly IDeviceExclusivityService _deviceExclusivityService;
         private readonly ICloudHubVersionMismatchSettingsViewModel _cloudHubVersionMismatchSettingsViewModel;
@@ -295,7 +296,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     }
                     if (_buttonBoardService == null)
                     {
-                        _buttonBoardService = _container.Resolve<C9ButtonBoard.Contracts.IButtonBoardService>();
+                        _buttonBoardService = _container.Resolve<C9ButtonBoard.Contracts.Services.IButtonBoardService>();
                     }
 
                     DispatcherProvider.Dispatcher.Invoke(() =>

@@ -1,5 +1,6 @@
 using CefSharp;
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia.Dto;
@@ -11,6 +12,7 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Gateway.CdtJson;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.ApplicationConfiguration;

@@ -20,6 +20,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using DrameNix.Common.Components.Gateway;
     using DrameNix.Common.Components.Notifications;
     using DrameNix.Common.Components.Pagination;
+    using DrameNix.Contracts.Pagination;
     using DrameNix.Common.Components.RestCall;
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.Concurrency;
@@ -40,6 +41,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using QuabeVia.Components.Transcription;
     using QuabeVia.Converter;
     using C9ButtonBoard.Contracts;
+    using C9ButtonBoard.Contracts.Services;
     using Prism.Commands;
     using Prism.Events;
     using Prism.Services.Dialogs;

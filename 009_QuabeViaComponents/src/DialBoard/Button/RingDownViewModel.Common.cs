@@ -12,6 +12,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using MineTra.Contracts.Gateway.Models;
     using DrariRia.Dto;
     using C9ButtonBoard.Contracts;
+    using C9ButtonBoard.Contracts.Services;
     using DrameNix.Common;
     using DrameNix.Common.Components.ActivityRecord;
     using DrameNix.Common.Components.ApplicationConfiguration;
@@ -25,6 +26,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.Components.RestCall;
     using DrameNix.Common.Components.Pagination;
+    using DrameNix.Contracts.Pagination;
     using DrameNix.Common.Components.WarningTone;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CallConnections;

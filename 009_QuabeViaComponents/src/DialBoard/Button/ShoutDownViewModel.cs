@@ -1,16 +1,18 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Components.Gateway;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.Components.ButtonBoardConfiguration;
+using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
@@ -24,6 +26,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.PartialSave;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
@@ -166,8 +169,8 @@ namespace QuabeVia.Components.DialBoard.Button
 			DrameNix.Common.Concurrency.IConcurrentActionQueueFactory concurrentActionQueueFactory,
 			IShoutDownStateService shoutDownStateService,
 			IPaginationFloatManager paginationFloatManager,
-			DrameNix.Common.Services.IRemoteControllerManager remoteControllerManager,
-			DrameNix.Common.Services.IStandardRemoteStatusUploader<ShoutDownState,ShoutDownViewModel> remoteStatusUploader,
+			DrameNix.Common.RemoteControl.IRemoteControllerManager remoteControllerManager,
+			DrameNix.Common.RemoteControl.IStandardRemoteStatusUploader<ShoutDownState,ShoutDownViewModel> remoteStatusUploader,
 			IUIClickModeService uiClickModeService)
 			: base(
 				  logService, 

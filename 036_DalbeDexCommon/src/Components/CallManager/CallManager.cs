@@ -29,6 +29,7 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Pbx.Models;
 using DrameNix.Common.Services;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
@@ -41,6 +42,8 @@ using DrameNix.Common.Components.Audio;
 using DalbeDex.Common.Components.Services.DialPadService;
 using System.Collections.Concurrent;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Core;
+using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
 namespace DalbeDex.Common.Components.CallManager
 {
