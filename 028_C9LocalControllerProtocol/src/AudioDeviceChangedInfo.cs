@@ -109,10 +109,10 @@ namespace C9LocalController.Protocol {
     /// <summary>Field number for the "pbx_default_device" field.</summary>
     public const int PbxDefaultDeviceFieldNumber = 4;
     /// <summary>
-    /// None_0 is the enum value zero, which proto3 treats as "not set", so a target left at None_0
+    /// Unspecified is the enum value zero, which proto3 treats as "not set", so a target left at Unspecified
     /// is never written to the wire.
     /// </summary>
-    private global::C9LocalController.Protocol.AudioDeviceTarget pbxDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.None_0;
+    private global::C9LocalController.Protocol.AudioDeviceTarget pbxDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::C9LocalController.Protocol.AudioDeviceTarget PbxDefaultDevice {
       get { return pbxDefaultDevice_; }
@@ -123,7 +123,7 @@ namespace C9LocalController.Protocol {
 
     /// <summary>Field number for the "shout_down_default_device" field.</summary>
     public const int ShoutDownDefaultDeviceFieldNumber = 5;
-    private global::C9LocalController.Protocol.AudioDeviceTarget shoutDownDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.None_0;
+    private global::C9LocalController.Protocol.AudioDeviceTarget shoutDownDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::C9LocalController.Protocol.AudioDeviceTarget ShoutDownDefaultDevice {
       get { return shoutDownDefaultDevice_; }
@@ -134,7 +134,7 @@ namespace C9LocalController.Protocol {
 
     /// <summary>Field number for the "ring_down_default_device" field.</summary>
     public const int RingDownDefaultDeviceFieldNumber = 6;
-    private global::C9LocalController.Protocol.AudioDeviceTarget ringDownDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.None_0;
+    private global::C9LocalController.Protocol.AudioDeviceTarget ringDownDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::C9LocalController.Protocol.AudioDeviceTarget RingDownDefaultDevice {
       get { return ringDownDefaultDevice_; }
@@ -145,7 +145,7 @@ namespace C9LocalController.Protocol {
 
     /// <summary>Field number for the "intercom_default_device" field.</summary>
     public const int IntercomDefaultDeviceFieldNumber = 7;
-    private global::C9LocalController.Protocol.AudioDeviceTarget intercomDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.None_0;
+    private global::C9LocalController.Protocol.AudioDeviceTarget intercomDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::C9LocalController.Protocol.AudioDeviceTarget IntercomDefaultDevice {
       get { return intercomDefaultDevice_; }
@@ -156,7 +156,7 @@ namespace C9LocalController.Protocol {
 
     /// <summary>Field number for the "large_hoot_default_device" field.</summary>
     public const int LargeHootDefaultDeviceFieldNumber = 8;
-    private global::C9LocalController.Protocol.AudioDeviceTarget largeHootDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.None_0;
+    private global::C9LocalController.Protocol.AudioDeviceTarget largeHootDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::C9LocalController.Protocol.AudioDeviceTarget LargeHootDefaultDevice {
       get { return largeHootDefaultDevice_; }
@@ -167,7 +167,7 @@ namespace C9LocalController.Protocol {
 
     /// <summary>Field number for the "cloud_dial_tone_default_device" field.</summary>
     public const int CloudDialToneDefaultDeviceFieldNumber = 9;
-    private global::C9LocalController.Protocol.AudioDeviceTarget cloudDialToneDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.None_0;
+    private global::C9LocalController.Protocol.AudioDeviceTarget cloudDialToneDefaultDevice_ = global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::C9LocalController.Protocol.AudioDeviceTarget CloudDialToneDefaultDevice {
       get { return cloudDialToneDefaultDevice_; }
@@ -214,12 +214,12 @@ namespace C9LocalController.Protocol {
       if (microphone_ != null) hash ^= Microphone.GetHashCode();
       if (leftHandset_ != null) hash ^= LeftHandset.GetHashCode();
       if (rightHandset_ != null) hash ^= RightHandset.GetHashCode();
-      if (PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) hash ^= PbxDefaultDevice.GetHashCode();
-      if (ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) hash ^= ShoutDownDefaultDevice.GetHashCode();
-      if (RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) hash ^= RingDownDefaultDevice.GetHashCode();
-      if (IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) hash ^= IntercomDefaultDevice.GetHashCode();
-      if (LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) hash ^= LargeHootDefaultDevice.GetHashCode();
-      if (CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) hash ^= CloudDialToneDefaultDevice.GetHashCode();
+      if (PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) hash ^= PbxDefaultDevice.GetHashCode();
+      if (ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) hash ^= ShoutDownDefaultDevice.GetHashCode();
+      if (RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) hash ^= RingDownDefaultDevice.GetHashCode();
+      if (IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) hash ^= IntercomDefaultDevice.GetHashCode();
+      if (LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) hash ^= LargeHootDefaultDevice.GetHashCode();
+      if (CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) hash ^= CloudDialToneDefaultDevice.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -252,27 +252,27 @@ namespace C9LocalController.Protocol {
         output.WriteRawTag(26);
         output.WriteMessage(RightHandset);
       }
-      if (PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         output.WriteRawTag(32);
         output.WriteEnum((int) PbxDefaultDevice);
       }
-      if (ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         output.WriteRawTag(40);
         output.WriteEnum((int) ShoutDownDefaultDevice);
       }
-      if (RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         output.WriteRawTag(48);
         output.WriteEnum((int) RingDownDefaultDevice);
       }
-      if (IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         output.WriteRawTag(56);
         output.WriteEnum((int) IntercomDefaultDevice);
       }
-      if (LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         output.WriteRawTag(64);
         output.WriteEnum((int) LargeHootDefaultDevice);
       }
-      if (CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         output.WriteRawTag(72);
         output.WriteEnum((int) CloudDialToneDefaultDevice);
       }
@@ -298,22 +298,22 @@ namespace C9LocalController.Protocol {
       if (rightHandset_ != null) {
         size += 1 + pb::CodedOutputStream.ComputeMessageSize(RightHandset);
       }
-      if (PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) PbxDefaultDevice);
       }
-      if (ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) ShoutDownDefaultDevice);
       }
-      if (RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) RingDownDefaultDevice);
       }
-      if (IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) IntercomDefaultDevice);
       }
-      if (LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) LargeHootDefaultDevice);
       }
-      if (CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) CloudDialToneDefaultDevice);
       }
       if (_unknownFields != null) {
@@ -324,8 +324,8 @@ namespace C9LocalController.Protocol {
 
     /// <summary>
     /// The merge is a proto3 merge: nested items merge recursively, and an enum field in the other
-    /// message overwrites this one only when it is not None_0. This means a merge can never reset a
-    /// target back to None_0.
+    /// message overwrites this one only when it is not Unspecified. This means a merge can never reset a
+    /// target back to Unspecified.
     /// </summary>
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public void MergeFrom(AudioDeviceChangedInfo other) {
@@ -350,22 +350,22 @@ namespace C9LocalController.Protocol {
         }
         RightHandset.MergeFrom(other.RightHandset);
       }
-      if (other.PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (other.PbxDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         PbxDefaultDevice = other.PbxDefaultDevice;
       }
-      if (other.ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (other.ShoutDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         ShoutDownDefaultDevice = other.ShoutDownDefaultDevice;
       }
-      if (other.RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (other.RingDownDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         RingDownDefaultDevice = other.RingDownDefaultDevice;
       }
-      if (other.IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (other.IntercomDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         IntercomDefaultDevice = other.IntercomDefaultDevice;
       }
-      if (other.LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (other.LargeHootDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         LargeHootDefaultDevice = other.LargeHootDefaultDevice;
       }
-      if (other.CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.None_0) {
+      if (other.CloudDialToneDefaultDevice != global::C9LocalController.Protocol.AudioDeviceTarget.Unspecified) {
         CloudDialToneDefaultDevice = other.CloudDialToneDefaultDevice;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);

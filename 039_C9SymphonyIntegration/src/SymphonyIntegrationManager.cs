@@ -223,84 +223,84 @@ namespace C9SymphonyIntegration
             // the first match wins and the order of blocks decides priority.
             switch (request.InvokeButton)
             {
-                case ButtonInvokeRequest invokeButton:
+                case InvokeButton invokeButton:
                     _symphonyNamedPipeReceiver.InvokeButton(invokeButton);
                     return;
             }
 
             switch (request.StartIntercom)
             {
-                case StartIntercomRequest startIntercom:
+                case StartIntercom startIntercom:
                     _symphonyNamedPipeReceiver.StartIntercom(startIntercom);
                     return;
             }
 
             switch (request.StartGroupIntercom)
             {
-                case StartGroupIntercomRequest startIntercom:
+                case StartGroupIntercom startIntercom:
                     _symphonyNamedPipeReceiver.StartGroupIntercom(startIntercom);
                     return;
             }
 
             switch (request.AddUsersToIntercom)
             {
-                case AddUsersToIntercomRequest addUsersToIntercom:
+                case AddUsersToIntercom addUsersToIntercom:
                     _symphonyNamedPipeReceiver.AddUsersToIntercom(addUsersToIntercom);
                     return;
             }
 
             switch (request.SubscribeIntercomUserState)
             {
-                case SubscribeIntercomUserStateRequest subscribeCallUserCallState:
+                case SubscribeIntercomUserState subscribeCallUserCallState:
                     _symphonyNamedPipeReceiver.SubscribeIntercomUserState(subscribeCallUserCallState);
                     return;
             }
 
             switch (request.SetButtonVolume)
             {
-                case SetButtonVolumeRequest setButtonVolumeRequest:
+                case SetButtonVolume setButtonVolumeRequest:
                     _symphonyNamedPipeReceiver.SetButtonVolume(setButtonVolumeRequest);
                     return;
             }
 
             switch (request.SetButtonIsMuted)
             {
-                case SetButtonIsMutedRequest setButtonIsMutedRequest:
+                case SetButtonIsMuted setButtonIsMutedRequest:
                     _symphonyNamedPipeReceiver.SetButtonIsMuted(setButtonIsMutedRequest);
                     return;
             }
 
             switch (request.ShowWindow)
             {
-                case ShowWindowRequest showWindowRequest:
+                case ShowWindow showWindowRequest:
                     _symphonyNamedPipeReceiver.ShowWindow(PipeSender);
                     return;
             }
 
             switch (request.HideWindow)
             {
-                case HideWindowRequest hideWindowRequest:
+                case HideWindow hideWindowRequest:
                     _symphonyNamedPipeReceiver.HideWindow(PipeSender);
                     return;
             }
 
             switch (request.SetIntercomAudioDevice)
             {
-                case SetIntercomAudioDeviceRequest setAudioDeviceRequest:
+                case SetIntercomAudioDevice setAudioDeviceRequest:
                     _symphonyNamedPipeReceiver.SetIntercomAudioDevice(setAudioDeviceRequest);
                     return;
             }
 
             switch (request.SetIntercomAutoAnswer)
             {
-                case SetIntercomAutoAnswerRequest intercomSetAutoAnswerRequest:
+                case SetIntercomAutoAnswer intercomSetAutoAnswerRequest:
                     _symphonyNamedPipeReceiver.SetIntercomAutoAnswer(intercomSetAutoAnswerRequest);
                     return;
             }
 
             switch (request.SetIntercomDoNotDisturb)
             {
-                case SetIntercomDndRequest intercomSetDndRequest:
+                case SetIntercomDoNotDisturb intercomSetDndRequest:
                 _symphonyNamedPipeReceiver.SetIntercomDoNotDisturb(intercomSetDndRequest);
                 return;
             }
@@ -334,7 +334,7 @@ namespace C9SymphonyIntegration
             }
             switch (request.LoginAction)
             {
-                case LoginActionRequest loginActionRequest:
+                case LoginAction loginActionRequest:
                     _symphonyNamedPipeReceiver.InvokeLoginAction(loginActionRequest);
                     return;
             }

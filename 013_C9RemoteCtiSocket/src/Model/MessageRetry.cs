@@ -27,12 +27,12 @@ namespace C9RemoteCtiSocket.Model
             }
             else if (message.Reject != null)
             {
-                RetryMessageType = RetryMessageType.Reject;
+                RetryMessageType = RetryMessageType.Rejection;
                 MaxRetryAttempt = 2;
             }
             else if (message.ActiveStatus != null)
             {
-                RetryMessageType = RetryMessageType.Active;
+                RetryMessageType = RetryMessageType.StatusSnapshot;
                 MaxRetryAttempt = 5;
             }
             else

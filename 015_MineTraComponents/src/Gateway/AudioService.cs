@@ -1,7 +1,6 @@
 using C9CallConnection.Contracts;
 using MineTra.Components.NativeAppBridge;
 using MineTra.Contracts;
-using MineTra.Contracts.Models;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;

@@ -1,7 +1,6 @@
 using C9Logging.Contracts;
 using MineTra.Components.NativeAppBridge;
 using MineTra.Contracts;
-using MineTra.Contracts.Models;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using System;
 using System.IO;

@@ -8,18 +8,17 @@ using DrameNix.Contracts;
 using gRpcC9Lib;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
-using MineTra.Contracts.Models;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
 using Dalmemex;
 using Grpc.Core;
+using C9RecButtonType = MineTra.Contracts.C9RecButtonType;
 using SecureStringExtensions = DrameNix.Common.Extensions.SecureStringExtensions;
 
 namespace MineTra.Components.Gateway

@@ -63,7 +63,7 @@ namespace MineTra.Components.NativeAppBridge
         /// </summary>
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
         private static extern IntPtr CreateDataProxyFactory(int log_level,
-            [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "C9Media.Components.NativeAppBridge.Utf8StringMarshaler")] string log_dir);
+            [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "MineTra.Components.NativeAppBridge.Utf8StringMarshaler")] string log_dir);
 
         /// <summary>
         /// Must be the last call on a factory; the handle is invalid afterwards.
@@ -134,7 +134,7 @@ namespace MineTra.Components.NativeAppBridge
         /// @note 忽略某些网卡
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
         private static extern void DataProxyAddNetworkIgnorePrefixs(IntPtr factory,
-            [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "C9Media.Components.NativeAppBridge.Utf8StringMarshaler")] string ignore_prefix);
+            [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "MineTra.Components.NativeAppBridge.Utf8StringMarshaler")] string ignore_prefix);
 
         /// <summary>
         /// Passes a state string to the native ICE debug switch; its accepted values are defined

@@ -322,10 +322,10 @@ namespace MineTra.Components.NativeAppBridge
             public static extern int C9OpusTranscodeStream(IntPtr state, IntPtr inStream, IntPtr outStream);
 
             [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
-            public static extern IntPtr C9OpusInStreamCreate([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "C9Media.Components.NativeAppBridge.Utf8StringMarshaler")] string fileName);
+            public static extern IntPtr C9OpusInStreamCreate([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "MineTra.Components.NativeAppBridge.Utf8StringMarshaler")] string fileName);
 
             [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
-            public static extern IntPtr C9OpusOutStreamCreate([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "C9Media.Components.NativeAppBridge.Utf8StringMarshaler")] string fileName);
+            public static extern IntPtr C9OpusOutStreamCreate([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "MineTra.Components.NativeAppBridge.Utf8StringMarshaler")] string fileName);
 
             [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
             public static extern IntPtr C9OpusStreamCreate(IntPtr stream);

@@ -1716,7 +1716,7 @@ namespace MineTra.Components.NativeAppBridge {
             string[] nameid = PtrToStringUTF8Array(ptr, count);
             WindowsAudioDevice[] result = new WindowsAudioDevice[count / 2];
             for (int i = 0; i < result.Length; i++) {
-                WindowsAudioDevice device = new WindowsAudioDevice(nameid[2 * i], nameid[2 * i + 1]);
+                WindowsAudioDevice device = new WindowsAudioDevice(nameid[2 * i + 1], nameid[2 * i]);
                 result[i] = device;
             }
             return result;
@@ -1732,7 +1732,7 @@ namespace MineTra.Components.NativeAppBridge {
             string[] nameid = PtrToStringUTF8Array(ptr, count);
             WindowsAudioDevice[] result = new WindowsAudioDevice[count / 2];
             for (int i = 0; i < result.Length; i++) {
-                WindowsAudioDevice device = new WindowsAudioDevice(nameid[2 * i], nameid[2 * i + 1]);
+                WindowsAudioDevice device = new WindowsAudioDevice(nameid[2 * i + 1], nameid[2 * i]);
                 result[i] = device;
             }
             return result;
