@@ -2,6 +2,7 @@ using DrariRia;
 using DrariRia.Dto;
 using C9RemoteContracts;
 using C9RemoteContracts.Model;
+using Event = C9RemoteContracts.Event;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Models;
 using NLog;

@@ -42,6 +42,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.Compliance;
 using DrariRia.Dto;
+using C9RecButtonType = MineTra.Contracts.C9RecButtonType;
 
 namespace MineTra.Components.Gateway
 {

@@ -523,7 +523,7 @@ namespace DrameNix.Common.Components.Gateway
         /// </summary>
         /// <param name="type">The type.</param>
         /// <param name="device">The device.</param>
-        string RotateRecordingFile(C9RecButtonType type, int device);
+        string RotateRecordingFile(MineTra.Contracts.C9RecButtonType type, int device);
 
         /// <summary>
         /// Forcefully <b>rotate</b> the wave-recording file by channel.
