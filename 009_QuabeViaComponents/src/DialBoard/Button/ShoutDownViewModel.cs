@@ -12,6 +12,7 @@ using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
@@ -25,6 +26,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.PartialSave;
 using DrameNix.Common.Services;
+using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
@@ -167,8 +169,8 @@ namespace QuabeVia.Components.DialBoard.Button
 			DrameNix.Common.Concurrency.IConcurrentActionQueueFactory concurrentActionQueueFactory,
 			IShoutDownStateService shoutDownStateService,
 			IPaginationFloatManager paginationFloatManager,
-			DrameNix.Common.Services.IRemoteControllerManager remoteControllerManager,
-			DrameNix.Common.Services.IStandardRemoteStatusUploader<ShoutDownState,ShoutDownViewModel> remoteStatusUploader,
+			DrameNix.Common.RemoteControl.IRemoteControllerManager remoteControllerManager,
+			DrameNix.Common.RemoteControl.IStandardRemoteStatusUploader<ShoutDownState,ShoutDownViewModel> remoteStatusUploader,
 			IUIClickModeService uiClickModeService)
 			: base(
 				  logService, 
