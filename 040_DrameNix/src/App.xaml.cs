@@ -1,0 +1,58 @@
+namespace DrameNix;
+
+using System;
+using System.Collections.Generic;
+using System.Windows;
+
+using DrameNix.Common;
+using DrameNix.Common.DispatcherProvider;
+using DrameNix.Common.Models;
+using DrameNix.Common.Wpf.Config;
+
+using QuabeVia;
+using QuabeVia.Components.ErrorHandling;
+using QuabeVia.Wpf;
+
+using Prism.Ioc;
+using Prism.Modularity;
+using Prism.Unity;
+
+/// <summary>
+///     The program's start: registers the services, the views and the modules in the Unity
+///     container, then creates the shell through it.
+/// </summary>
+[System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+public partial class App : PrismApplication
+{
+    private List<Type> _autoActiveTypes;
+
+    protected override void RegisterTypes(IContainerRegistry containerRegistry)
+    {
+        // No start-up options are given: no user, no password and no token, so the login flow asks
+        // for them.
+        var applicationParameters = new ApplicationParameters(null, null, 0, null, false, false, false, null, false, false, null, null, false, null, null, false, false, false, null, false, null, null, null, null);
+        var dispatcherProvider = new DispatcherProvider(new WpfDispatcher(this.Dispatcher));
+        var appSettingsService = new AppSettingsService();
+        var logService = Bootstrapper.CreateLogService(dispatcherProvider, appSettingsService);
+        this._autoActiveTypes = Bootstrapper.RegisterServices(containerRegistry, dispatcherProvider, appSettingsService, logService, applicationParameters);
+
+        var autoActiveTypes = this._autoActiveTypes;
+        var builder = new C9DependencyBuilderHost(containerRegistry, new C9ServiceLocator(), this.Container, ref autoActiveTypes);
+        builder.RegisterModule<QuabeViaAutofacModule>();
+        builder.RegisterModule<QuabeViaAutofacModuleWpf>();
+        containerRegistry.RegisterSingleton<IShellVisibilityService, ShellVisibilityService>();
+        containerRegistry.RegisterSingleton<IShellViewModel, ShellViewModel>();
+        containerRegistry.RegisterDialog<PathDisplayer, PathDisplayerViewModel>();
+    }
+
+    protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
+    {
+        moduleCatalog.AddModule<QuabeViaPrismModule>();
+    }
+
+    protected override Window CreateShell()
+    {
+        Bootstrapper.ActivateServices(this.Container, this._autoActiveTypes);
+        return this.Container.Resolve<Shell>();
+    }
+}
