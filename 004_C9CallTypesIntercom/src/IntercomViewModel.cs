@@ -52,7 +52,7 @@ using System.Windows.Input;
 
 namespace C9CallTypes.Intercom
 {
-    public class IntercomViewModel : IntercomViewModelBase
+    public class IntercomViewModel : IntercomViewModelBase, IIntercomViewModel
     {
         private readonly ISoundPlayer _soundPlayer;
         private readonly IDialogService _dialogService;

@@ -6,7 +6,7 @@ using C9StateMachine;
 using System.Collections.Generic;
 using DrameNix.Common.Components.Gateway;
 
-namespace QuabeVia.Components.ApiAnalytics
+namespace C9CallTypes.RingDown.Contracts
 {
     /// <summary>
     /// Keeps ring-down activity records, with the ucId passed in by value.

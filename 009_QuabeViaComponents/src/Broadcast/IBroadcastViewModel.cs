@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Input;
 
-namespace QuabeVia.Components.Broadcast
+namespace C9CallTypes.AudioBroadcast.Contracts
 {
     public interface IBroadcastViewModel : INotifyPropertyChanged
     {

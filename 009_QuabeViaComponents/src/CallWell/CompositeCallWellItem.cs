@@ -1,3 +1,4 @@
+using C9CallTypes.Composite.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
@@ -21,7 +22,7 @@ namespace QuabeVia.Components.CallWell
     /// Shows several simultaneous connections on a device and pages through the ones ready for the
     /// call well, one at a time.
     /// </summary>
-    public class CompositeCallWellItem : CallWellItemBase
+    public class CompositeCallWellItem : CallWellItemBase, ICompositeCallWellItem
     {
         private readonly IDispatcherProvider _dispatcherProvider;
         private readonly ICloudHubService _cloudHubService;

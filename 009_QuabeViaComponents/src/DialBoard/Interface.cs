@@ -26,29 +26,9 @@ using DalbeDex.Common.Models;
 using DrameNix.Common.Components.ButtonFunctions;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
-
-namespace QuabeVia.Components.DialBoard
-{
-    public interface IRingdownAttributeService
-    {
-        void Setup();
-
-        Dictionary<string, string> RingTones { get; set; }
-
-        string DefaultRingTone { get; }
-
-        string DefaultRingCadence { get; }
-    }
-
-    public interface IShoutDownStateService
-    {
-        /// <summary>
-        /// Derives a new ShoutDownState from the current state together with the other-party,
-        /// own-microphone, remote-microphone and ringing flags.
-        /// </summary>
-        ShoutDownState GetState(ShoutDownState state, bool others, bool iMic, bool uMic, bool isRinging);
-    }
-}
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DialBoard.Button
 {
@@ -72,12 +52,12 @@ namespace QuabeVia.Components.DialBoard.Button
         /// Only the button, direction and note are required. When omitted, users is null, device is
         /// AudioDeviceTarget.None and rejoinMode is None, which is the plain non-rejoin case.
         /// </summary>
-        DynamicGroupIntercomViewModel CreateGroupDynamicIntercom(
+        IDynamicGroupIntercomViewModel CreateGroupDynamicIntercom(
             ButtonArr button, bool isOutgoing, string note,
             ICollection<IDynamicIntercomUser> users = null, AudioDeviceTarget device = AudioDeviceTarget.None,
             RejoinDynamicGroupIntercomMode rejoinMode = RejoinDynamicGroupIntercomMode.None);
 
-        SipDynamicIntercomViewModel CreateSipDynamicIntercom(ButtonArr button, bool isOutgoing,
+        ISipDynamicIntercomViewModel CreateSipDynamicIntercom(ButtonArr button, bool isOutgoing,
             ISipIntercomCallInfo callInfo);
     }
 

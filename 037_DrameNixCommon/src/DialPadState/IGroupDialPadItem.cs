@@ -5,17 +5,18 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Models.Dto;
 using MineTra.Contracts;
+using DrameNix.Common.DialPadState;
 
-namespace DrameNix.Common.DialPadState
+namespace C9CallTypes.Group.Contracts
 {
     /// <summary>
     /// Broadcast group button on the dial pad, with members, push to talk and hardware presses.
     /// </summary>
-    public interface IGroupDialPadItem : IDialPadItem, IPushToTalk, IDeviceStatus, IConnectionUnderlying, IForceLatchable, IHardwareButtonPressAware, IInvokable<Common.DialPadState.InvokeMode>
+    public interface IGroupDialPadItem : IDialPadItem, IPushToTalk, IDeviceStatus, IConnectionUnderlying, IForceLatchable, IHardwareButtonPressAware, IInvokable<DrameNix.Common.DialPadState.InvokeMode>
     {
 
         string GroupRef { get; }
-        ObservableCollection<BroadcastGroupMember> Members { get; set; }
+        ObservableCollection<IBroadcastGroupMember> Members { get; set; }
         /// <summary>
         /// Returns the identifiers of the group's members.
         /// </summary>

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState
+namespace C9CallTypes.Intercom.Contracts
 {
     /// <summary>
     /// Ways an intercom button can be invoked.

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts {
     /// <summary>
     /// Progress of an ad hoc intercom call, with None as the default.
     /// </summary>

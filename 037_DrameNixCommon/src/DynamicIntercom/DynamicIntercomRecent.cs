@@ -1,7 +1,8 @@
-namespace DrameNix.Common.DynamicIntercom
+namespace C9CallTypes.Intercom.Contracts.Services
 {
     using System;
     using System.Collections.Generic;
+    using C9CallTypes.Intercom.Contracts.Services.UserService;
     using Prism.Mvvm;
 
     /// <summary>

@@ -1,6 +1,7 @@
-namespace DrameNix.Common.DynamicIntercom
+namespace C9CallTypes.Intercom.Contracts.Services
 {
     using System.Collections.Generic;
+    using C9CallTypes.Intercom.Contracts.Services.UserService;
 
     /// <summary>
     /// Two users are equal when their UserName matches, using ordinal, case-sensitive comparison.

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services {
     /// <summary>
     /// Whether a recent intercom entry is still in progress or has finished.
     /// </summary>

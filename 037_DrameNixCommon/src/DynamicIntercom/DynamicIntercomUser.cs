@@ -7,6 +7,7 @@ namespace DrameNix.Common.DynamicIntercom
     using Components.CallHistory;
     using DialPadState;
     using Prism.Mvvm;
+    using C9CallTypes.Intercom.Contracts.Services.UserService;
 
     public class DynamicIntercomUser : BindableBase, IDynamicIntercomUser, IDynamicIntercomUserStatus, ISearchResult
     {

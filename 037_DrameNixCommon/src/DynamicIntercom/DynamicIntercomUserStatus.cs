@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services.UserService {
     /// <summary>
     /// Presence status of an ad hoc intercom user, with None as the default.
     /// </summary>

@@ -1,5 +1,6 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services {
     using System.Collections.Generic;
+    using C9CallTypes.Intercom.Contracts.Services.UserService;
 
     /// <summary>
     /// Tracks recent ad hoc intercom sessions by id. An entry is created, users are added, and the

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services.UserService {
     using DrameNix.Common.Components.CallHistory;
     using DrameNix.Common.DialPadState;
     using System;

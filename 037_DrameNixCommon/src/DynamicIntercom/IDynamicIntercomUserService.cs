@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services.UserService {
     using MineTra.Contracts;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.Models;

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services.UserService {
     /// <summary>
     /// Minimum identity and presence data shared by intercom users. UserName is read-only while the
     /// rest can be set.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DrameNix.Common.DynamicIntercom;
+using C9CallTypes.Intercom.Contracts.Services;
 using Prism.Events;
 
 namespace DrameNix.Common.Events
@@ -9,19 +9,4 @@ namespace DrameNix.Common.Events
     /// intercom mode.
     /// </summary>
     public class IntercomRecentInvite : PubSubEvent<IntercomRecentInviteItem> {}
-
-    public class IntercomRecentInviteItem
-    {
-        // For dialplan.class IntercomMode
-        public string DialPlan { get; set; }
-
-        // For dynamicgroup.class IntercomMode
-        public IEnumerable<IDynamicIntercomUser> Users { get; set; }
-
-        public bool IsSipDynamicIntercom { get; set; }
-
-        public string ButtonLabel { get; set; }
-
-        public bool CreatedFromDynamicIntercomCallWell { get; set; }
-    }
 }

@@ -1,3 +1,4 @@
+using C9CallTypes.AudioBroadcast.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Services;
@@ -22,7 +23,6 @@ namespace DrameNix.Common.Models
         int Volume { get; set; }
         double OutputSpeaker { get; set; }
         bool FailedSubscription { get; set; }
-        IApplicationSizeService ApplicationSizeService { get; set; }
         IBroadcastService BroadcastService { get; }
         IAudioDeviceManager AudioDeviceManager { get; }
     }

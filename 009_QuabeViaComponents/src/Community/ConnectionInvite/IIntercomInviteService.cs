@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace QuabeVia.Components.Community.ConnectionInvite
+namespace C9CallTypes.Intercom.Wpf.IntercomInvite
 {
     public interface IIntercomInviteService
     {

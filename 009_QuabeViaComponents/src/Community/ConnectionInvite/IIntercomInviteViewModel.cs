@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace QuabeVia.Components.Community.ConnectionInvite
+namespace C9CallTypes.Intercom.Wpf.IntercomInvite
 {
     /// <summary>
     /// Intercom invite picker with filtering, selection and error display.

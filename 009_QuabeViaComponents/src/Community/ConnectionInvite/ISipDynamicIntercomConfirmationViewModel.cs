@@ -1,7 +1,8 @@
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Events;
+using C9CallTypes.Intercom.Contracts.Services;
 
-namespace QuabeVia.Components.Community.ConnectionInvite
+namespace C9CallTypes.Intercom.Wpf.IntercomInvite
 {
     /// <summary>
     /// Confirmation for a SIP dynamic intercom, filled from a recent invite item.

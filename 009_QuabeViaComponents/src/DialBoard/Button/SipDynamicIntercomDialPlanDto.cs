@@ -1,6 +1,6 @@
 using System;
 
-namespace QuabeVia.Components.DialBoard.Button
+namespace C9CallTypes.Intercom.Contracts.Services
 {
     /// <summary>
     /// Dial plan record with lower-case members that mirror the serialized field names; renaming a

@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
+using C9CallTypes.Group;
+using QuabeVia.Components;
 
-namespace QuabeVia.Components.Settings.Groups
+namespace C9CallTypes.Group.Wpf.Settings
 {
     /// <summary>
     /// Groups settings and their buttons.

@@ -5,7 +5,7 @@ using MineTra.Contracts;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.Notification;
 
-namespace DrameNix.Common.Components.DialBoard
+namespace C9CallTypes.Intercom.Contracts.Services
 {
     /// <summary>
     /// Intercom ring, tone and receive-mode operations; listeners registered through INotifiable
@@ -16,10 +16,13 @@ namespace DrameNix.Common.Components.DialBoard
         bool IsDnd { get; set; }
         ReceiveCallMode DynamicReceiveCallState { get; set; }
         bool IsSipDynamicAutoAnswer { get; set; }
-        void IntercomCallURing(string intercomId, bool priority);
+        bool IsEditingMode { get; }
+        void IntercomCallURing(string intercomId, bool priority, bool isSilenced);
         void IntercomCallIRing(string intercomId, AudioDeviceTarget device);
         void IntercomStopURing( string intercomId);
         void IntercomStopIRing(string intercomId);
+        void IntercomSilenceURing(string intercomId);
+        void IntercomUnSilenceURing(string intercomId);
         void PlayConfirmationTone(string intercomId, AudioDeviceTarget device);
         void PlayErrorTone(AudioDeviceTarget audioDevice, string intercomId);
         void OnLogOff();

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState.CallConnections
+namespace C9CallTypes.Composite.Contracts
 {
     /// <summary>
     /// Invoke modes of a composite connection.

@@ -1,7 +1,8 @@
 using MineTra.Contracts;
-using DrameNix.Common.DynamicIntercom;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
+using DrameNix.Common.DialPadState;
 
-namespace DrameNix.Common.DialPadState.CallConnections
+namespace C9CallTypes.Intercom.Contracts.Connection
 {
     /// <summary>
     /// A SIP intercom call; RollOver returns a bool, and DeviceTarget is settable.
@@ -11,7 +12,7 @@ namespace DrameNix.Common.DialPadState.CallConnections
         string RequestId { get; }
         IDynamicIntercomUser Farend { get; }
         bool RollOver();
-        SipIntercomRoom TargetSipIntercomRoom { get; }
+        ISipIntercomRoom TargetSipIntercomRoom { get; }
         object TargetSpeedDial { get; }
         AudioDeviceTarget DeviceTarget { get; set; }
     }

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState.CallConnections
+namespace C9CallTypes.RingDown.Contracts
 {
     /// <summary>
     /// How a ring-down request is invoked; it fills the TK type argument of IConnectionRequest.

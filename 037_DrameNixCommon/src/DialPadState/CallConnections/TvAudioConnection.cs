@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using C9CallTypes.Composite.Contracts;
+using C9CallTypes.TvAudio.Contracts;
 using MineTra.Contracts;
 
 namespace DrameNix.Common.DialPadState.CallConnections
@@ -7,7 +9,7 @@ namespace DrameNix.Common.DialPadState.CallConnections
     /// TV audio connection that is never active and always counts as zero, yet still reports the
     /// base devices it uses.
     /// </summary>
-    public class TvAudioConnection : ConnectionBase
+    public class TvAudioConnection : ConnectionBase, ITvAudioConnection
     {
         public TvAudioConnection(IConnectionUnderlying underlying, AudioDeviceTarget device, CompositeInvokeMode mode) : base(underlying, device)
         {

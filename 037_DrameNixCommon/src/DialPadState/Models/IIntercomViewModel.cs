@@ -1,4 +1,6 @@
-namespace DrameNix.Common.DialPadState.Models {
+namespace C9CallTypes.Intercom.Contracts {
+    using DrameNix.Common.DialPadState;
+
     /// <summary>
     /// Adds peer-to-peer and gateway lone talker flags to the intercom button model.
     /// </summary>

@@ -1,4 +1,6 @@
-namespace DrameNix.Common.DialPadState.Models {
+namespace C9CallTypes.Intercom.Contracts {
+    using DrameNix.Common.DialPadState;
+    using DrameNix.Common.DialPadState.Models;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub.Packet;
     using C9StateMachine;
@@ -20,7 +22,6 @@ namespace DrameNix.Common.DialPadState.Models {
         IntercomType IntercomType { get; }
         IntercomState State { get; }
         ReceiveCallMode ReceiveCallState { get; }
-        bool Dropping { get; set; }
         ClickHandlerMode ClickHandlerMode { get; }
         bool AllowMute { get; }
         bool IsIntercomMute { get; set; }

@@ -1,8 +1,10 @@
-namespace DrameNix.Common.DialPadState.Models {
+namespace C9CallTypes.ShoutDown.Contracts {
+    using C9CallTypes.Composite.Contracts;
+    using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub.Packet;
-    using DrameNix.Common.SymphonyStreaming.Models;
     using C9StateMachine;
+    using System.Windows.Input;
 
     /// <summary>
     /// Shout-down button model with state, recording, remote invocation and status tracking. It
@@ -22,5 +24,6 @@ namespace DrameNix.Common.DialPadState.Models {
         ILogOffActivityAwareButton,
         IButtonState<ShoutDownState>{
         bool IsListenOnly { get; }
+        ICommand InvokeSignalCommand { get; }
     }
 }

@@ -1,4 +1,6 @@
-namespace DrameNix.Common.DialPadState.Models {
+namespace C9CallTypes.TvAudio.Contracts {
+    using C9CallTypes.Composite.Contracts;
+    using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub.Packet;
 

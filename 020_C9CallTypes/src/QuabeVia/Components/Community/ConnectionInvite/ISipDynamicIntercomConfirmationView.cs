@@ -1,0 +1,6 @@
+// Stands in for the SIP dynamic intercom confirmation window contract that SipDynamicIntercomConfirmationView implements.
+namespace QuabeVia.Components.Community.ConnectionInvite;
+
+public interface ISipDynamicIntercomConfirmationView
+{
+}
