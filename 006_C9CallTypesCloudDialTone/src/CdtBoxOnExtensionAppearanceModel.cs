@@ -17,7 +17,6 @@ using DrameNix.Contracts.Gateway.Messages.Events.AdminToUser;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Contracts.UserPreferences;
 using C9ButtonBoard.Contracts.Services;
-using C9CallConnection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts.ButtonBoard;

@@ -1,6 +1,3 @@
-using C9CallConnection.Contracts.ConnectionMonitoring;
-using C9CallConnection.Contracts.Service;
-using C9CallConnection.Contracts.Service.LineService;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts.ContentManager;
 using C9CallTypes.CloudDialTone.Contracts.Services;

@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using C9ButtonBoard.Contracts.Services;
-using C9CallConnection.Contracts;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CloudHub.Contracts.Services;

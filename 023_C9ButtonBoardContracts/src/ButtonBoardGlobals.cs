@@ -15,6 +15,7 @@ namespace C9ButtonBoard.Contracts
     using C9UsbLibrary.Universal;
     using System.Diagnostics.CodeAnalysis;
     using System.Collections.ObjectModel;
+    using C9CallTypes.Group.Contracts;
 
     /// <summary>
     /// Modes of operation for button board

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Input;
-using C9CallConnection.Contracts;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.RingDown.AdvancedSettings;
 using C9CallTypes.RingDown.Connection;

@@ -1,4 +1,3 @@
-using C9CallTypes.Intercom.Contracts.Models.UserModels;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9Logging.Contracts;

@@ -3,7 +3,6 @@ using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using C9CallTypes.ShoutDown.Contracts;
-using C9CallTypes.Shoutdown.Contracts;
 
 namespace C9CallTypes.ShoutDown.Connection;
 

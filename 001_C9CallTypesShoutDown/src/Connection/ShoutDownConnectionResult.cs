@@ -1,4 +1,4 @@
-using C9CallTypes.Shoutdown.Contracts;
+using C9CallTypes.ShoutDown.Contracts;
 using MineTra.Contracts.Gateway.Interfaces;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.DialPadState;

@@ -1,5 +1,4 @@
 using C9CallTypes.Intercom.Contracts;
-using C9CallTypes.Intercom.Contracts.Models;
 using C9CallTypes.Intercom.Contracts.Services;
 using MineTra.Contracts;
 using DrameNix.Common.Components.CallHistory;

@@ -1,6 +1,5 @@
 using System;
 using C9CallTypes.Intercom.Contracts;
-using C9CallTypes.Intercom.Contracts.Services.Json;
 using C9CallTypes.Intercom.Services.Json;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState;

@@ -1,5 +1,4 @@
 using C9Logging.Contracts;
-using C9CallConnection.Contracts.Connections;
 using MineTra.Contracts.Devices;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.UserPreferences;
@@ -7,7 +6,6 @@ using DrameNix.Common.Crypto;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.Extensions;
 using C9CallTypes.Intercom.Contracts;
-using C9CallTypes.Intercom.Contracts.Connections;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom.Services.UserService;

@@ -27,6 +27,8 @@ using DrameNix.Common.Models;
 using DrameNix.Common.Services;
 using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.DialBoard.Button;
+using IDynamicIntercomService = C9CallTypes.Intercom.Contracts.Services.IDynamicIntercomService;
+using ISipDynamicIntercomSpeedDialModel = C9CallTypes.Intercom.Contracts.ISipDynamicIntercomSpeedDialModel;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Ioc;

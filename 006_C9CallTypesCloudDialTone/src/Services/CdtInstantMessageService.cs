@@ -1,7 +1,6 @@
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Services.Json;
-using C9CallTypes.GroupBroadcast.Utility;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Gateway;

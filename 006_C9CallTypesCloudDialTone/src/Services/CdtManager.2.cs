@@ -1,4 +1,3 @@
-using C9CallConnection.Contracts.Services;
 using C9CallTypes.Contracts;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
@@ -7,7 +6,6 @@ using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.CloudDialTone.Models.Activity;
 using C9CallTypes.CloudDialTone.ViewModels;
-using C9CallTypes.GroupBroadcast.Contracts.Services;
 using C9ButtonBoard.Contracts;
 using C9CloudHub.Contracts;
 using C9Logging.Contracts;

@@ -8,15 +8,12 @@ namespace C9CallTypes.CloudDialTone.Services
     using System.Text;
     using System.Timers;
     using DORBEDEX;
-    using C9CallConnection.Contracts.InboundCallFromMedia.Events;
-    using C9CallConnection.Contracts.InboundCallFromRemote.Events;
     using C9CallTypes.CloudDialTone.Connection;
     using C9CallTypes.CloudDialTone.Contracts;
     using C9CallTypes.CloudDialTone.Contracts.Connection;
     using C9CallTypes.CloudDialTone.Contracts.Services;
     using C9CallTypes.CloudDialTone.Contracts.Sip;
     using C9CallTypes.DialTone.Connection;
-    using C9CallTypes.GroupBroadcast.Contracts;
     using C9ButtonBoard.Contracts;
     using C9Logging.Contracts;
     using C9Media.Client;

@@ -1,9 +1,7 @@
-using C9CallConnection.Client.Helpers;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.GroupBroadcast.Contracts;
 using C9Entitlements.CallUtilities.Contracts;
 using C9Logging.Contracts;
 using MineTra.Contracts;

@@ -1,7 +1,3 @@
-using C9CallConnection.Contracts.Constants;
-using C9CallConnection.Contracts.Events.Out;
-using C9CallConnection.Contracts.Events.State;
-using C9CallConnection.Events.Out;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallState;
@@ -17,7 +13,6 @@ using C9CallTypes.CloudDialTone.Events;
 using C9CallTypes.CloudDialTone.Events.Constants;
 using C9CallTypes.CloudDialTone.Models;
 using C9CallTypes.CloudDialTone.Network;
-using C9CallTypes.GroupBroadcast.Contracts;
 using MineTra.Contracts;
 using DrariRia.Dto;
 using C9RemoteContracts.Constants;

@@ -20,6 +20,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DrameNix.Common.Components.Core;
 using C9Logging.Contracts;
+using C9CallTypes.RingDown.Contracts;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

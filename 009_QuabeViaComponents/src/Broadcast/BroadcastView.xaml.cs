@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
+using C9CallTypes.AudioBroadcast.Contracts;
 
 namespace QuabeVia.Components.Broadcast
 {

@@ -5,6 +5,7 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using System.Windows.Input;
+using C9CallTypes.AudioBroadcast.Contracts;
 
 namespace QuabeVia.Components.Broadcast
 {

@@ -1,3 +1,4 @@
+using C9CallTypes.AudioBroadcast.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common;
 using DrameNix.Common.Components.Audio;

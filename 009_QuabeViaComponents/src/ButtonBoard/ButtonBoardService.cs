@@ -16,6 +16,7 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
+using C9CallTypes.Intercom.Contracts;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.Extensions;
@@ -33,6 +34,7 @@ using Prism.Ioc;
 using NuGet;
 using QuabeVia.Components.ButtonBoard.Usb;
 using C9Logging.Contracts;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard
 {

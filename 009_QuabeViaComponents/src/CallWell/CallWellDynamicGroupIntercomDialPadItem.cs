@@ -29,6 +29,9 @@ using System.Windows.Input;
 using QuabeVia.ViewModels;
 using QuabeVia.Components.DialBoard;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services;
+using IDynamicIntercomService = QuabeVia.Components.DialBoard.Button.IDynamicIntercomService;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.CallWell
 {

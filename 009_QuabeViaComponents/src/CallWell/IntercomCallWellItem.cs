@@ -12,6 +12,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Contracts;
     using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
     using C9Logging.Contracts;
+    using C9CallTypes.Intercom.Contracts;
 
     /// <summary>
     /// Call well slot for an intercom connection. It keeps the connection and, where the underlying

@@ -3,6 +3,7 @@ namespace QuabeVia.Components.CallWell
     using System.Windows;
     using System.Windows.Controls;
     using DrameNix.Common.DialPadState;
+    using C9CallTypes.Intercom.Contracts;
     using DrameNix.Common.DialPadState.Models;
     using QuabeVia.Components.DialBoard.Button;
 

@@ -32,6 +32,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using C9Logging.Contracts;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.Cdt
 {

@@ -1,11 +1,13 @@
 using System;
 using System.Threading;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.DynamicIntercom;
 using Prism.Mvvm;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DialBoard
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MineTra.Contracts;
 using DrameNix.Common.Components.ApplicationConfiguration;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;

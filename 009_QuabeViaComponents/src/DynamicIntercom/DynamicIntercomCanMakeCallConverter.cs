@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Data;
 using DrameNix.Common.Converters;
 using DrameNix.Common.DynamicIntercom;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DynamicIntercom
 {

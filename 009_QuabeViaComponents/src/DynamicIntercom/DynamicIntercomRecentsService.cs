@@ -10,6 +10,8 @@ using DrameNix.Contracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DynamicIntercom
 {

@@ -35,6 +35,9 @@ using System.Windows.Input;
 using DynamicIntercomUser = DrameNix.Common.DynamicIntercom.DynamicIntercomUser;
 using MineTra.Contracts;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services;
+using IDynamicIntercomService = QuabeVia.Components.DialBoard.Button.IDynamicIntercomService;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DynamicIntercom
 {

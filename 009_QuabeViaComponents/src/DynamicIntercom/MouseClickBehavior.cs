@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interactivity;
 using DrameNix.Common.DynamicIntercom;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DynamicIntercom
 {

@@ -11,6 +11,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.DynamicIntercom;
 using Prism.Commands;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.GlobalSearch
 {

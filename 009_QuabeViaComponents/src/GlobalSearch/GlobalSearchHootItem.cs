@@ -9,6 +9,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.RequestInvitation;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -4,6 +4,7 @@ using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
+using C9CallTypes.Intercom.Contracts;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.Authentication.LoginServices;

@@ -28,6 +28,7 @@ using QuabeVia.Components.GlobalSearch.ButtonCreation;
 using QuabeVia.Components.Pbx;
 using QuabeVia.Components.RequestInvitation;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 using CommunitySearchModels = QuabeVia.Components.GlobalSearch.ButtonCreation.Models;
 using Group = DrameNix.Common.Models.Groups.Group;
 

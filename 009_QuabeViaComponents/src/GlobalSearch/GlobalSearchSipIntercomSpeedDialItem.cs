@@ -7,6 +7,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -8,6 +8,7 @@ using C9StateMachine;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

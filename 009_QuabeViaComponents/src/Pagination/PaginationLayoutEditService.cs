@@ -33,6 +33,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using C9Logging.Contracts;
+using C9CallTypes.TvAudio.Contracts;
 
 #nullable disable
 namespace QuabeVia.Components.Pagination

@@ -2,7 +2,6 @@ using C9ButtonBoard.Contracts.Common;
 using C9ButtonBoard.Contracts.Services.Pbx;
 using C9ButtonBoard.Services;
 using C9ButtonBoard.Services.Pbx;
-using C9CallConnection;
 using C9CallTypes.AudioBroadcast.Contracts;
 using C9CallTypes.AudioBroadcast.Services;
 using C9CallTypes.CloudDialTone.ActivityRecord;

@@ -1,5 +1,3 @@
-using C9CallTypes.GroupBroadcast.Contracts;
-using C9CallTypes.Intercom.Contracts.Community;
 using C9CallTypes.RingDown.Contracts;
 using C9CallTypes.ShoutDown.Contracts;
 using C9Logging.Contracts;

@@ -1,4 +1,3 @@
-using C9CallConnection.Contracts;
 using MineTra.Components.NativeAppBridge;
 using MineTra.Contracts;
 using MineTra.Contracts.Models;

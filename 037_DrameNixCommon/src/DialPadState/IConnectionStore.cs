@@ -6,7 +6,7 @@ using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Pbx.Contracts.Connection;
 using C9CallTypes.RingDown.Contracts;
-using C9CallTypes.Shoutdown.Contracts;
+using C9CallTypes.ShoutDown.Contracts;
 using C9CallTypes.TvAudio.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState.CallConnections;

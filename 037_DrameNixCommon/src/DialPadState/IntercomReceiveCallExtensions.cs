@@ -1,6 +1,7 @@
 using DrariRia.Dto;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.DialPadState.Models;
+using C9CallTypes.Intercom.Contracts;
 
 namespace DrameNix.Common.DialPadState
 {

@@ -60,6 +60,7 @@ namespace C9SymphonyIntegration.Login
     using DrameNix.Contracts.Pagination;
     using QuabeVia.Components;
     using QuabeVia.Components.ApiAnalytics;
+    using IIntercomActivityRecordService = C9CallTypes.Intercom.Contracts.ActivityRecord.IIntercomActivityRecordService;
     using QuabeVia.Components.Authentication.LoginServices;
     using QuabeVia.Components.Authentication.LoginServices.Context;
     using QuabeVia.Components.Authentication.LoginServices.LoginSteps;

@@ -9,7 +9,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using C9ButtonBoard.Contracts.Services;
-using C9CallConnection.Contracts;
 using C9CallTypes.Intercom.CallHistory;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services;

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.Neighbor;
 using QuabeVia.Components.Neighbor;
+using C9CallTypes.Intercom.Contracts.Services;
 
 namespace QuabeVia.Components.Authentication.LoginServices
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -14,6 +14,7 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Settings.ButtonBoard;
 using C9Logging.Contracts;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew
 {

@@ -20,6 +20,9 @@ using QuabeVia.Search;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
+using C9CallTypes.Intercom.Contracts.Services;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom.Wpf.IntercomInvite;
 
 namespace QuabeVia.Components.Community.ConnectionInvite
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using C9CallTypes.Intercom.Wpf.IntercomInvite;
 
 namespace QuabeVia.Components.Community.ConnectionInvite
 {

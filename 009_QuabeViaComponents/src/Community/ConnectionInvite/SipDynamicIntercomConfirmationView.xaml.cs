@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using MahApps.Metro.SimpleChildWindow;
+using C9CallTypes.Intercom.Wpf.IntercomInvite;
 
 namespace QuabeVia.Components.Community.ConnectionInvite
 {

@@ -9,6 +9,9 @@ using DrameNix.Common.Events;
 using QuabeVia.Components.DialBoard.Button;
 using Prism.Commands;
 using Prism.Mvvm;
+using C9CallTypes.Intercom.Contracts.Services;
+using C9CallTypes.Intercom.Wpf.IntercomInvite;
+using IDynamicIntercomService = QuabeVia.Components.DialBoard.Button.IDynamicIntercomService;
 
 namespace QuabeVia.Components.Community.ConnectionInvite
 {

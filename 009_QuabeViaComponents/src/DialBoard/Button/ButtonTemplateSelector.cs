@@ -5,6 +5,8 @@ using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.Models;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Pbx;
+using C9CallTypes.Group.Contracts;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

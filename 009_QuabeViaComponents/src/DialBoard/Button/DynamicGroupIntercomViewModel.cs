@@ -17,7 +17,7 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Intercom;
 using DrameNix.Common.Components.Notifications;
@@ -50,6 +50,8 @@ using Prism.Services.Dialogs;
 using DrameNix.Common.Components.WarningTone;
 using DrameNix.Common.DialPadState.UIClickMode;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -65,6 +65,9 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom.Contracts;
 using IDialogService = Prism.Services.Dialogs.IDialogService;
 
 namespace QuabeVia.Components.DialBoard.Button

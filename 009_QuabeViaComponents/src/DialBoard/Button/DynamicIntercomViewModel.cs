@@ -37,6 +37,8 @@ using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using System.Threading.Tasks;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -27,6 +27,7 @@ using Google.Protobuf.Collections;
 using Prism.Services.Dialogs;
 using Prism.Commands;
 using C9Logging.Contracts;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button;
 

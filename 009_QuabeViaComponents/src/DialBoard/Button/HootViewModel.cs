@@ -39,6 +39,7 @@ using QuabeVia.Components.RequestInvitation;
 using Prism.Events;
 using DrameNix.Contracts.Database.DataAccess.Asynchronous;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -9,7 +9,7 @@ using DrameNix.Common.Components.Audio;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
@@ -41,6 +41,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

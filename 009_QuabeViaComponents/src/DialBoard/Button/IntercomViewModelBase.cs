@@ -15,7 +15,7 @@ using DrameNix.Common.Components.Audio;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
@@ -42,6 +42,7 @@ using C9StateMachine;
 using Prism.Commands;
 using Prism.Events;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -46,6 +46,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using Prism.Events;
     using Prism.Services.Dialogs;
     using C9Logging.Contracts;
+    using C9CallTypes.Composite.Contracts;
 
     // Following resharper suggestion 
     // ReSharper disable ConditionIsAlwaysTrueOrFalse 

@@ -39,6 +39,7 @@ using DrameNix.Common.Events;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

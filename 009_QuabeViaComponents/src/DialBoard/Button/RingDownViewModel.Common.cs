@@ -50,6 +50,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using C9StateMachine;
     using QuabeVia.Components.DialBoard.ConnectionStrategy;
     using C9Logging.Contracts;
+    using C9CallTypes.RingDown.Contracts;
 
     public class RingDownViewModel : ButtonViewModel,
         DrameNix.Common.DialPadState.Models.IRingDownViewModel,

@@ -46,6 +46,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using C9Logging.Contracts;
+using C9CallTypes.ShoutDown.Contracts;
 using SocketObject = MineTra.Contracts.Gateway.Models.SocketObject;
 
 namespace QuabeVia.Components.DialBoard.Button

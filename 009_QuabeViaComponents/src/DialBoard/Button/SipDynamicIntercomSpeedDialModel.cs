@@ -24,6 +24,9 @@ using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using Prism.Commands;
 using Prism.Services.Dialogs;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9CallTypes.Intercom.Contracts.Services;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -13,7 +13,7 @@ using DrameNix.Common.Components.Audio;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
@@ -48,6 +48,9 @@ using DrameNix.Common.Utils.Transition;
 using QuabeVia.Components.DialBoard.Button;
 using DrameNix.Common.DialPadState.UIClickMode;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 using static DrameNix.Common.DialPadState.Models.ScreenTransitionHelper;
 
 namespace QuabeVia.Components.DialBoard.Button

@@ -8,6 +8,8 @@ using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 public class SipIntercomCallInfo : BindableBase, ISipIntercomCallInfo
 {

@@ -34,6 +34,8 @@ using Prism.Ioc;
 using System;
 using System.Collections.Generic;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
+using C9CallTypes.TvAudio.Contracts;
 
 public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
 {

@@ -3,6 +3,7 @@ using DrameNix.Common.DialPadState.InvokeAction;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

@@ -4,6 +4,7 @@ using MineTra.Contracts;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.DialPadState;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

@@ -4,6 +4,7 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
+using C9CallTypes.RingDown.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

@@ -4,6 +4,8 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
 using System;
+using C9CallTypes.Composite.Contracts;
+using C9CallTypes.ShoutDown.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

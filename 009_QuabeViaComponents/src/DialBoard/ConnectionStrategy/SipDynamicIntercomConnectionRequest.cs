@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState.Models;
 using DrameNix.Contracts;
 using DrameNix.Models.UserPreferences;
 using System;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

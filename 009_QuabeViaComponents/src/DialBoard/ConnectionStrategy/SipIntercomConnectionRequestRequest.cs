@@ -7,6 +7,8 @@ using DrameNix.Common.DialPadState.Models;
 using DrameNix.Contracts;
 using DrameNix.Models.UserPreferences;
 using System;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Connection;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

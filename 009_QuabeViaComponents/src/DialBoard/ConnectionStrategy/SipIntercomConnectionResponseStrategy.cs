@@ -3,6 +3,8 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
+using C9CallTypes.Intercom.Contracts.Connection;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 {

@@ -9,6 +9,8 @@ using DrameNix.Contracts;
 using Prism.Services.Dialogs;
 using System;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
+using C9CallTypes.TvAudio.Contracts;
 
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy

@@ -2,6 +2,7 @@ using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common.DialPadState.CallConnections;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Composite.Contracts;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
 {

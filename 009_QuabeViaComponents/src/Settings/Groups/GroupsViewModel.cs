@@ -29,6 +29,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DrameNix.Common.Events;
 using C9Logging.Contracts;
+using C9CallTypes.Group.Wpf.Settings;
 
 namespace QuabeVia.Components.Settings.Groups
 {

@@ -1,8 +1,5 @@
-using C9CallConnection.Contracts.Controllers;
-using C9CallConnection.Contracts.Void;
 using C9CallTypes.AudioBroadcast.CallWell;
 using C9CallTypes.CloudDialTone.CallWell;
-using C9CallTypes.GroupBroadcast.CallWell;
 using C9CallTypes.Hoot.CallWell;
 using C9CallTypes.Intercom.CallWell;
 using C9CallTypes.RingDown.CallWell;

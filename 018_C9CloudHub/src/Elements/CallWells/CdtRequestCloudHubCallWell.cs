@@ -1,5 +1,3 @@
-using C9CallConnection.Contracts.Controllers;
-using C9CallConnection.Contracts.Void;
 using C9CallTypes.CloudDialTone.CallWell;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Events;

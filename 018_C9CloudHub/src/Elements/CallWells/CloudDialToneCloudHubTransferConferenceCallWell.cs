@@ -23,7 +23,6 @@ using DrameNix.Common.UsbPeripherals;
 using C9StateMachine;
 using Prism.Ioc;
 using C9CloudHub.Navigators;
-using C9CallConnection;
 
 namespace C9CloudHub.Elements.CallWells
 {

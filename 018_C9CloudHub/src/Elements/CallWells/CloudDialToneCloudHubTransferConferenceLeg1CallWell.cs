@@ -22,7 +22,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.Logging.Models;
 using C9StateMachine;
 using C9CloudHub.Navigators;
-using C9CallConnection;
 
 namespace C9CloudHub.Elements.CallWells
 {

@@ -1,6 +1,5 @@
 using C9CallTypes.CloudDialTone.CallWell;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.Composite.CallWell;
 using C9CallTypes.Intercom.CallWell;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Pbx.CallWell;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using C9CallTypes.CloudDialTone.CallWell;
 using C9CallTypes.CloudDialTone.Contracts;
-using C9CallTypes.Composite.CallWell;
 using C9CallTypes.Intercom;
 using C9CallTypes.Intercom.CallWell;
 using C9CallTypes.Pbx.CallWell;

@@ -50,7 +50,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using PropertyChanged;
 using C9Theme.Contracts;
-using C9CallConnection.Contracts;
 using Prism.Commands;
 using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.VoiceRecording;

@@ -9,7 +9,6 @@ namespace QuabeVia.Components.RequestInvitation
     using System.Threading.Tasks;
     using System.Windows.Input;
     using C9CallTypes.Community;
-    using C9CallTypes.Intercom.Contracts.Community;
     using C9CloudHub.Contracts.Groups;
     using C9Logging.Contracts;
     using MineTra.Contracts;

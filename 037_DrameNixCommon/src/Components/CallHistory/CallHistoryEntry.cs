@@ -1,4 +1,3 @@
-using C9CallConnection.Contracts;
 
 namespace DrameNix.Common.Components.CallHistory
 {

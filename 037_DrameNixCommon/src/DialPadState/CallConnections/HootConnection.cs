@@ -1,4 +1,5 @@
 using MineTra.Contracts;
+using C9CallTypes.Composite.Contracts;
 
 namespace DrameNix.Common.DialPadState.CallConnections
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MineTra.Contracts;
+using C9CallTypes.RingDown.Contracts;
 
 namespace DrameNix.Common.DialPadState.CallConnections
 {

@@ -2,6 +2,7 @@ namespace DrameNix.Common.DialPadState.CloudHub {
     using MineTra.Contracts;
     using DrameNix.Common.Components.Audio;
     using System.Collections.Generic;
+    using C9CallTypes.Group.Contracts;
 
     /// <summary>
     /// Mutable per-session state for the console: page caches, call wells, LEDs, mic state and

@@ -61,6 +61,7 @@ using QuabeVia.Components.Neighbor;
 using QuabeVia.Components.Transcription;
 using QuabeVia.Components.VoiceRecording;
 using QuabeVia.Components.ApiAnalytics;
+using IIntercomActivityRecordService = C9CallTypes.Intercom.Contracts.ActivityRecord.IIntercomActivityRecordService;
 using QuabeVia.Components.ExtensionAppearances;
 using Newtonsoft.Json;
 using Prism.Events;

@@ -12,7 +12,8 @@ using DrameNix.Common.CallWell;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.DialBoard;
+using C9CallTypes.Intercom.Contracts.Services;
+using IDynamicIntercomService = QuabeVia.Components.DialBoard.Button.IDynamicIntercomService;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.MediaLogUpload;
@@ -71,6 +72,9 @@ using QuabeVia.Components.Transcription;
 using QuabeVia.Components.VoiceRecording;
 using QuabeVia.Components.NamedPipeManager;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.RingDown.Contracts;
+using C9CallTypes.Group.Wpf.Settings;
 
 namespace QuabeVia.Components.Authentication.LoginServices.Strategy
 {

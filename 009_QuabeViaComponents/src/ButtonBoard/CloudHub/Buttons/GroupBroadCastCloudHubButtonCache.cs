@@ -5,6 +5,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.DialPadState;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 {

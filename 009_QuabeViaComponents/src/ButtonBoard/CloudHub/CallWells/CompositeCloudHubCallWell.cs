@@ -16,6 +16,9 @@ using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.CallWell;
 using C9Logging.Contracts;
+using C9CallTypes.Composite.Contracts;
+using C9CallTypes.Group.Contracts;
+using C9CallTypes.ShoutDown.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -9,6 +9,7 @@ using QuabeVia.Components.CallWell;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
 using C9Logging.Contracts;
+using C9CallTypes.Intercom.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -10,6 +10,7 @@ using QuabeVia.Components.CallWell;
 using QuabeVia.Components.DialBoard.Button;
 using System;
 using C9Logging.Contracts;
+using C9CallTypes.RingDown.Contracts;
 using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
 using static QuabeVia.Components.CallWell.RingDownCallWellItem;
 

@@ -2,6 +2,7 @@ using System.Linq;
 using DrameNix.Common.CloudHub;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.FunctionKeys
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CallTypes.Intercom.Contracts.Services;
 
 namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
 {

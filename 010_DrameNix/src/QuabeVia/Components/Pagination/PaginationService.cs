@@ -51,7 +51,6 @@ using DrameNix.Common.DispatcherProvider;
 using C9ButtonBoard.Contracts.Services;
 using DrameNix.Common.Components.ConnectionAmountControl;
 using QuabeVia.Components.IntercomSpeedDial;
-using C9CallTypes.GroupBroadcast.Contracts;
 
 namespace QuabeVia.Components.Pagination
 {

@@ -18,6 +18,7 @@ using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Community;
 using QuabeVia.Components.DialBoard.Button;
+using IDynamicIntercomService = C9CallTypes.Intercom.Contracts.Services.IDynamicIntercomService;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.GlobalSearch;
 using QuabeVia.Components.GlobalSearch.ButtonCreation;

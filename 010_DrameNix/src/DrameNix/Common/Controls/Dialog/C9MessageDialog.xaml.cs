@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using C9CallTypes.Intercom.Contracts.Events;
 using DrameNix.Common.Wpf.TouchSupport;
 using QuabeVia.Components.Authentication.LoginServices;
 using Newtonsoft.Json;

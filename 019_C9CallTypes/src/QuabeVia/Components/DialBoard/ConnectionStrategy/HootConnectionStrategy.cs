@@ -3,7 +3,6 @@ using C9CallTypes.Hoot.Contracts;
 using C9Logging.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using C9CallTypes.Composite.Contracts.Shared;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.Audio.ListenChannelManager;
 using DrameNix.Common.Components.Audio;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using C9CallTypes.Intercom.Contracts.Community;
 using C9CallTypes.Intercom.Wpf.IntercomInvite;
 using DrameNix.Common.Community;
 using DrameNix.Common.DialPadState;
