@@ -10,6 +10,7 @@ using C9ButtonBoard.Contracts.Services.Usb;
 using C9ButtonBoard.Contracts.USB;
 using C9ButtonBoard.Wpf.VirtualButtonBoard;
 using C9CallTypes.AudioBroadcast.Contracts;
+using C9CallTypes.Group.Contracts;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices;

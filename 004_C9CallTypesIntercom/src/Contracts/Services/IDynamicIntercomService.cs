@@ -8,7 +8,7 @@ using C9StateMachine;
 using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 

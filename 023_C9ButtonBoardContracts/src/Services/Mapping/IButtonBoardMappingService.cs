@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using C9ButtonBoard.Contracts.Elements.Buttons;
 using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
 using C9ButtonBoard.Contracts.Services.States;
+using C9CallTypes.Group.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Contacts;
