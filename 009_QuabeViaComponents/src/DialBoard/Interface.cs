@@ -128,6 +128,9 @@ namespace QuabeVia.Components.DialBoard.Button
         None,
         Incoming,
         Connected,
+        No,
+        Device,
+        IncomingOrOutgoing,
     }
 }
 

@@ -8,6 +8,12 @@ namespace DrameNix.Common.DialPadState
         None,
         ChannelOnly,
         ChannelAndMic,
-        Request
+        Request,
+        Talk,
+        Outgoing,
+        AutoAnswer,
+        Dynamic,
+        TalkListen,
+        Monitored
     }
 }

@@ -7,6 +7,20 @@ namespace C9CallTypes.Intercom.Contracts
     {
         Standard,
         Dynamic,
-        Sip
+        Sip,
+        SipDynamicIntercom,
+        Super,
+        Direct,
+        Volume,
+        C9UserIntercom,
+        AdHoc,
+        DynamicGroup,
+        None,
+        Multi,
+        MultiPort,
+        Multicast,
+        TxOnly,
+        StandardIntercom,
+        AdHocIntercom
     }
 }

@@ -6,6 +6,9 @@ namespace C9CallTypes.Intercom.Contracts {
         None,
         Connecting,
         Ringing,
-        Connected
+        Connected,
+        OnVoicemail,
+        Disconnected,
+        Pending
     }
 }

@@ -9,5 +9,18 @@ namespace C9CallTypes.Intercom.Contracts.Services.UserService {
         DnD,
         Requesting,
         Error,
+        Unavailable,
+        ServerError,
+        Idle,
+        DoNotDisturb,
+        InCall,
+        AvailableOnlyHold,
+        Busy,
+        BusyMC,
+        Online,
+        On_Call,
+        Paging,
+        Voice_Mail,
+        Unknown
     }
 }

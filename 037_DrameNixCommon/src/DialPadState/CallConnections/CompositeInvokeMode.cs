@@ -7,6 +7,16 @@ namespace C9CallTypes.Composite.Contracts
     {
         Automatic,
         Connect,
-        Release
+        Release,
+        Down,
+        Momentary,
+        Up,
+        Start,
+        Stop,
+        Undefined,
+        Toggle,
+        Disconnect,
+        None,
+        Hoot
     }
 }

@@ -8,6 +8,12 @@ namespace C9CallTypes.RingDown.Contracts
         Automatic,
         Connect,
         Release,
-        Hold
+        Hold,
+        ForceConnect,
+        ReleaseCall,
+        JustHold,
+        Held,
+        Active,
+        AutoAnswer
     }
 }
