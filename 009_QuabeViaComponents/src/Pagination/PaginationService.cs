@@ -40,6 +40,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.CloudSFU;
 using System.Runtime.Serialization;
 using C9Logging.Contracts;
+using C9CallTypes.AudioBroadcast.Contracts;
 
 namespace QuabeVia.Components.Pagination
 {

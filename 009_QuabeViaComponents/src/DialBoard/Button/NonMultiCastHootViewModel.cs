@@ -40,6 +40,7 @@ using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
+using C9CallTypes.Hoot.Contracts;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

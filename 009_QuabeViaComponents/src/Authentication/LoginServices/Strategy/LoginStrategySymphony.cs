@@ -75,6 +75,7 @@ using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.RingDown.Contracts;
 using C9CallTypes.Group.Wpf.Settings;
+using C9CallTypes.AudioBroadcast.Contracts;
 
 namespace QuabeVia.Components.Authentication.LoginServices.Strategy
 {
