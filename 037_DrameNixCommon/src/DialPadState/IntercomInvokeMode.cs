@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState
+namespace C9CallTypes.Intercom.Contracts
 {
     /// <summary>
     /// Ways an intercom button can be invoked.
@@ -12,6 +12,31 @@ namespace DrameNix.Common.DialPadState
         Release,
         IntercomAutoAnswer,
         IntercomAutoSpeaker,
-        IntercomForceDrop
+        IntercomForceDrop,
+        Speaker,
+        AutoAnswer,
+        Normal,
+        Toggle,
+        DropOrPower,
+        Play,
+        ConnectAllAvailable,
+        DisconnectAll,
+        ConnectAll,
+        Static,
+        ConjugateDevice,
+        ReceiveOnly,
+        Disconnect,
+        Released,
+        Click,
+        Press,
+        Invoke,
+        Cancel,
+        ReleaseCall,
+        ToggleDevice,
+        Invite,
+        Answer,
+        LastAddressed,
+        LastUnanswered,
+        Shout
     }
 }

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState
+namespace C9CallTypes.Intercom.Contracts
 {
     /// <summary>
     /// Kind of intercom.
@@ -7,6 +7,20 @@ namespace DrameNix.Common.DialPadState
     {
         Standard,
         Dynamic,
-        Sip
+        Sip,
+        SipDynamicIntercom,
+        Super,
+        Direct,
+        Volume,
+        C9UserIntercom,
+        AdHoc,
+        DynamicGroup,
+        None,
+        Multi,
+        MultiPort,
+        Multicast,
+        TxOnly,
+        StandardIntercom,
+        AdHocIntercom
     }
 }

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DynamicIntercom {
+namespace C9CallTypes.Intercom.Contracts.Services.UserService {
     /// <summary>
     /// Presence status of an ad hoc intercom user, with None as the default.
     /// </summary>
@@ -9,5 +9,18 @@ namespace DrameNix.Common.DynamicIntercom {
         DnD,
         Requesting,
         Error,
+        Unavailable,
+        ServerError,
+        Idle,
+        DoNotDisturb,
+        InCall,
+        AvailableOnlyHold,
+        Busy,
+        BusyMC,
+        Online,
+        On_Call,
+        Paging,
+        Voice_Mail,
+        Unknown
     }
 }

@@ -8,6 +8,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using CloudHubCallHistoryEntry = C9CloudHub.Elements.CloudHubCallHistoryEntry;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
+using C9CallTypes.Group.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState.CallConnections
+namespace C9CallTypes.Composite.Contracts
 {
     /// <summary>
     /// Invoke modes of a composite connection.
@@ -7,6 +7,16 @@ namespace DrameNix.Common.DialPadState.CallConnections
     {
         Automatic,
         Connect,
-        Release
+        Release,
+        Down,
+        Momentary,
+        Up,
+        Start,
+        Stop,
+        Undefined,
+        Toggle,
+        Disconnect,
+        None,
+        Hoot
     }
 }
