@@ -1,9 +1,11 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
 using DalbeDex.Common.Models;
 using DrameNix.Common;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -1,5 +1,4 @@
 using C9CallTypes.CloudDialTone.Contracts;
-using C9CloudHub.Contracts.Enum;
 using DrameNix.Common;
 using DrameNix.Common.BusyLight;
 using DrameNix.Common.CallWell;
@@ -8,7 +7,6 @@ using DrameNix.Common.Services;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Constants;
-using DrameNix.Contracts.Model;
 using DrameNix.Contracts.Services;
 using DrameNix.Contracts.Status;
 using QuabeVia.Components.CallWell;
