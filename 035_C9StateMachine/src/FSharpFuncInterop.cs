@@ -55,6 +55,11 @@ public static partial class FSharpFuncInterop
         {
             this.func = func;
         }
+
+        public override TResult Invoke(T arg)
+        {
+            return func(arg);
+        }
     }
 
     internal sealed partial class FuncWrapper<T, TResult> : FSharpFunc<T, TResult>
@@ -64,6 +69,11 @@ public static partial class FSharpFuncInterop
         internal FuncWrapper(Func<T, TResult> func)
         {
             this.func = func;
+        }
+
+        public override TResult Invoke(T arg)
+        {
+            return func(arg);
         }
     }
 
@@ -75,6 +85,11 @@ public static partial class FSharpFuncInterop
         {
             this.func = func;
         }
+
+        public override TResult Invoke(T1 arg1, T2 arg2)
+        {
+            return func(arg1, arg2);
+        }
     }
 
     internal sealed partial class ThreeArgFunc<T1, T2, T3, TResult> : OptimizedClosures.FSharpFunc<T1, T2, T3, TResult>
@@ -84,6 +99,11 @@ public static partial class FSharpFuncInterop
         internal ThreeArgFunc(Func<T1, T2, T3, TResult> func)
         {
             this.func = func;
+        }
+
+        public override TResult Invoke(T1 arg1, T2 arg2, T3 arg3)
+        {
+            return func(arg1, arg2, arg3);
         }
     }
 }

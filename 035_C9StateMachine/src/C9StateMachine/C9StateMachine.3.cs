@@ -556,7 +556,7 @@ namespace C9StateMachine {
       CdtStateChange Change(CdtState next, CdtTransitionAction[] actions, 
         int groupId, int ruleId, ClickHandlerMode mode) {
         return new CdtStateChange(next, actions, 
-          new CrAction(CallReference.None, CrEvent.None, CrUcid.None), 
+          new CrAction(Cr.None, CrEvent.None, CrUcid.None), 
           Array.Empty<RingAction>(), groupId, ruleId, mode);
       }
 

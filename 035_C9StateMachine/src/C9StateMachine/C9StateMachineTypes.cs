@@ -9,12 +9,12 @@ namespace C9StateMachine;
 [CompilationMapping(SourceConstructFlags.RecordType)]
 public sealed class CrAction : IEquatable<CrAction>, IStructuralEquatable, IComparable<CrAction>, IComparable, IStructuralComparable
 {
-    internal CallReference ReferenceValue;
+    internal Cr ReferenceValue;
     internal CrEvent EventValue;
     internal CrUcid CallIdValue;
 
     [CompilationMapping(SourceConstructFlags.Field, 0)]
-    public CallReference Reference => ReferenceValue;
+    public Cr Cr => ReferenceValue;
 
     [CompilationMapping(SourceConstructFlags.Field, 1)]
     public CrEvent CrEvent => EventValue;
@@ -22,7 +22,7 @@ public sealed class CrAction : IEquatable<CrAction>, IStructuralEquatable, IComp
     [CompilationMapping(SourceConstructFlags.Field, 2)]
     public CrUcid CrUcid => CallIdValue;
 
-    public CrAction(CallReference cr, CrEvent crEvent, CrUcid crUcid)
+    public CrAction(Cr cr, CrEvent crEvent, CrUcid crUcid)
     {
         ReferenceValue = cr;
         EventValue = crEvent;

@@ -633,6 +633,33 @@
          return _tag;
        }
      }
+
+     /// <summary>The tag numbers of the cases, for switches on Tag.</summary>
+     public static class Tags
+     {
+       public const int Active = 0;
+       public const int AllBusy = 1;
+       public const int AllHeld = 2;
+       public const int AllHold = 3;
+       public const int GRing = 4;
+       public const int IBusy = 5;
+       public const int IConferenceHold = 6;
+       public const int Idle = 7;
+       public const int IHold = 8;
+       public const int Initiated = 9;
+       public const int Invalid = 10;
+       public const int IRing = 11;
+       public const int ITransferHold = 12;
+       public const int Offline = 13;
+       public const int PeerInitiated = 14;
+       public const int PeerPreRing = 15;
+       public const int PeerRing = 16;
+       public const int PreRing = 17;
+       public const int UBusy = 18;
+       public const int UConferenceHold = 19;
+       public const int URing = 20;
+       public const int UTransferHold = 21;
+     }
  
      /// <summary>
      /// Each member of the connection-state view maps cases to a category by tag. Cases that no

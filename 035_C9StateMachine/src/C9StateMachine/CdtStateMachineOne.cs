@@ -20,7 +20,7 @@ namespace C9StateMachine
             ClickHandlerMode _newMode;
             switch (state.cs_state.Tag)
             {
-                case CallState.Tags.Ringing:
+                case CdtState.Tags.IConferenceHold: // Ringing
                     {
                         // The full block needs all four of accepting_consult, in_conference,
                         // device_online and call_present. Any input missing one of them drops to
@@ -42,7 +42,7 @@ namespace C9StateMachine
                                 _newMode = ClickHandlerMode.Standard;
                                 // The first number is 1 on this path and on every other logged-on
                                 // return inside a full block; fallback returns use 0.
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 1, 2, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 1, 2, _newMode);
                             }
                             // Inside the full block without transfer_active, conference_invalid is
                             // never recovered from.
@@ -53,7 +53,7 @@ namespace C9StateMachine
                                 _newState = CdtState.IHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 1, 3, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 1, 3, _newMode);
                             }
                             // Logged off inside the full block. The result depends on
                             // is_conference first, then on peer_ringing and peer_active. Every
@@ -70,12 +70,12 @@ namespace C9StateMachine
                                         _newState = CdtState.AllHeld;
                                         _ring = new RingAction[0] { };
                                         _newMode = ClickHandlerMode.Disabled;
-                                        return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 8, _newMode);
+                                        return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 8, _newMode);
                                     }
                                     _newState = CdtState.PeerInitiated;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Disabled;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 12, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 12, _newMode);
                                 }
                                 if (state.peer_ringing)
                                 {
@@ -84,31 +84,31 @@ namespace C9StateMachine
                                         _newState = CdtState.UBusy;
                                         _ring = new RingAction[0] { };
                                         _newMode = ClickHandlerMode.Disabled;
-                                        return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 7, _newMode);
+                                        return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 7, _newMode);
                                     }
                                     _newState = CdtState.URing;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Disabled;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 6, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 6, _newMode);
                                 }
                                 if (state.peer_active)
                                 {
                                     _newState = CdtState.PeerInitiated;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Disabled;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 11, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 11, _newMode);
                                 }
                                 _newState = CdtState.Idle;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 10, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 10, _newMode);
                             }
                             // Logged on, no pending hold and a valid conference: the button offers
                             // both hold actions and starts a Conf recording event.
                             _newState = CdtState.AllBusy;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Standard;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Start, CrEvent.Conf, CrUcid.None), _ring, 1, 4, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(Cr.Start, CrEvent.Conf, CrUcid.None), _ring, 1, 4, _newMode);
                         }
                         // Fallback gate for Ringing. Unlike the Established fallback, this one
                         // requires transfer_active to be set. It also requires conference_invalid
@@ -124,7 +124,7 @@ namespace C9StateMachine
                             _newState = CdtState.Offline;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), _ring, 0, 22, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), _ring, 0, 22, _newMode);
                         }
                         // The device is known to be online here. With accepting_consult and
                         // in_conference both set, the full block can only have failed because
@@ -136,12 +136,12 @@ namespace C9StateMachine
                                 _newState = CdtState.IConferenceHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 14, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 14, _newMode);
                             }
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 15, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 15, _newMode);
                         }
                         // Here accepting_consult is set but in_conference is not. This path
                         // accepts only a present call with no peer ringing; anything else is
@@ -152,7 +152,7 @@ namespace C9StateMachine
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), _ring, 0, 20, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), _ring, 0, 20, _newMode);
                         }
                         // Here accepting_consult is clear. The rest of Ringing needs in_conference
                         // set and no call present. For example, in_conference with call_present
@@ -163,14 +163,14 @@ namespace C9StateMachine
                             _newState = CdtState.IConferenceHold;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 17, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 17, _newMode);
                         }
                         _newState = CdtState.Initiated;
                         _ring = new RingAction[0] { };
                         _newMode = ClickHandlerMode.Disabled;
-                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 18, _newMode);
+                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 18, _newMode);
                     }
-                case CallState.Tags.Dialing:
+                case CdtState.Tags.ITransferHold: // Dialing
                     {
                         // A Dialing line that is already a conference is always invalid, whatever
                         // the other flags are.
@@ -189,7 +189,7 @@ namespace C9StateMachine
                                 _newState = CdtState.ITransferHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 1, 24, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 1, 24, _newMode);
                             }
                             // An active peer makes any remaining full-block Dialing input invalid,
                             // including the logged-off cases below.
@@ -200,14 +200,14 @@ namespace C9StateMachine
                                 _newState = CdtState.IHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 1, 25, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 1, 25, _newMode);
                             }
                             if (state.logged_on)
                             {
                                 _newState = CdtState.AllBusy;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Start, CrEvent.Conf, CrUcid.None), _ring, 1, 26, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(Cr.Start, CrEvent.Conf, CrUcid.None), _ring, 1, 26, _newMode);
                             }
                             // Logged off: a ringing peer shows URing. Otherwise the button returns
                             // to Idle with clicks allowed.
@@ -216,12 +216,12 @@ namespace C9StateMachine
                                 _newState = CdtState.URing;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Disabled;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 28, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 28, _newMode);
                             }
                             _newState = CdtState.Idle;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Standard;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 29, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 29, _newMode);
                         }
                         // Dialing fallback gate. It requires conference_invalid to be set, the
                         // opposite of the Ringing and Established fallbacks. It also requires no
@@ -232,7 +232,7 @@ namespace C9StateMachine
                             _newState = CdtState.Offline;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), _ring, 0, 39, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), _ring, 0, 39, _newMode);
                         }
                         // The device is online here, so call_present must be false. A ringing peer
                         // shows ITransferHold where Ringing shows IConferenceHold.
@@ -243,12 +243,12 @@ namespace C9StateMachine
                                 _newState = CdtState.ITransferHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 31, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 31, _newMode);
                             }
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 32, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 32, _newMode);
                         }
                         if (state.accepting_consult)
                         {
@@ -256,7 +256,7 @@ namespace C9StateMachine
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), _ring, 0, 37, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), _ring, 0, 37, _newMode);
                         }
                         // Same shape as the Ringing tail: accepting_consult is clear, and only an
                         // in-conference line with no call present is accepted.
@@ -266,14 +266,14 @@ namespace C9StateMachine
                             _newState = CdtState.ITransferHold;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 34, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 34, _newMode);
                         }
                         _newState = CdtState.Initiated;
                         _ring = new RingAction[0] { };
                         _newMode = ClickHandlerMode.Disabled;
-                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 35, _newMode);
+                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 35, _newMode);
                     }
-                case CallState.Tags.Established:
+                case CdtState.Tags.AllBusy: // Established
                     {
                         // Established mirrors Ringing's branch structure. It differs in its
                         // recording actions: entering a hold state stops recording, and logged-off
@@ -288,7 +288,7 @@ namespace C9StateMachine
                                 _newMode = ClickHandlerMode.Standard;
                                 // A transfer on an established call stops the recording with a
                                 // ConfHold event before it shows IConferenceHold.
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.Stop, CrEvent.ConfHold, CrUcid.None), _ring, 1, 42, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.Stop, CrEvent.ConfHold, CrUcid.None), _ring, 1, 42, _newMode);
                             }
                             if (state.conference_invalid) { break; }
                             if (state.holdconf_pending)
@@ -297,7 +297,7 @@ namespace C9StateMachine
                                 _newState = CdtState.IHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.Stop, CrEvent.Hold, CrUcid.None), _ring, 1, 43, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.Stop, CrEvent.Hold, CrUcid.None), _ring, 1, 43, _newMode);
                             }
                             // Logged on with nothing pending: a Barge event is sent on the
                             // existing recording instead of starting a new one.
@@ -306,7 +306,7 @@ namespace C9StateMachine
                                 _newState = CdtState.AllBusy;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), _ring, 1, 41, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(Cr.Event, CrEvent.Barge, CrUcid.None), _ring, 1, 41, _newMode);
                             }
                             if (state.is_conference)
                             {
@@ -316,12 +316,12 @@ namespace C9StateMachine
                                     _newState = CdtState.AllHeld;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Disabled;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 53, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 53, _newMode);
                                 }
                                 _newState = CdtState.PeerInitiated;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Disabled;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 54, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 54, _newMode);
                             }
                             if (state.peer_ringing)
                             {
@@ -330,26 +330,26 @@ namespace C9StateMachine
                                     _newState = CdtState.UBusy;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Disabled;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 55, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 55, _newMode);
                                 }
                                 _newState = CdtState.URing;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Disabled;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 57, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 57, _newMode);
                             }
                             if (state.peer_active)
                             {
                                 _newState = CdtState.PeerInitiated;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Disabled;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 56, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 56, _newMode);
                             }
                             _newState = CdtState.Idle;
                             _ring = new RingAction[0] { };
                             // Unlike Ringing code 10, Idle reached from Established disables
                             // clicks.
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 58, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), _ring, 0, 58, _newMode);
                         }
                         // Established fallback gate. It needs transfer_active clear, the opposite
                         // of the Ringing fallback gate. It also needs a valid conference, no
@@ -362,7 +362,7 @@ namespace C9StateMachine
                             _newMode = ClickHandlerMode.Disabled;
                             // Losing the device mid-call stops recording as AutoRelease and clears
                             // the UCID, along with auto-drop and handset stop.
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 60, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 60, _newMode);
                         }
                         if (state.accepting_consult && state.in_conference)
                         {
@@ -374,12 +374,12 @@ namespace C9StateMachine
                                 _newState = CdtState.AllBusy;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[3] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(CallReference.Event, CrEvent.Barge, CrUcid.None), _ring, 0, 45, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[3] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold, CdtTransitionAction.CanXferHold }, new CrAction(Cr.Event, CrEvent.Barge, CrUcid.None), _ring, 0, 45, _newMode);
                             }
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 46, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 46, _newMode);
                         }
                         if (state.accepting_consult)
                         {
@@ -387,7 +387,7 @@ namespace C9StateMachine
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 48, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 48, _newMode);
                         }
                         // With accepting_consult clear, only an in-conference line with no call
                         // present continues. A ringing peer still shows AllBusy, but with clicks
@@ -398,14 +398,14 @@ namespace C9StateMachine
                             _newState = CdtState.AllBusy;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 50, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 50, _newMode);
                         }
                         _newState = CdtState.Initiated;
                         _ring = new RingAction[0] { };
                         _newMode = ClickHandlerMode.Disabled;
-                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 51, _newMode);
+                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), _ring, 0, 51, _newMode);
                     }
-                case CallState.Tags.Held:
+                case CdtState.Tags.IHold: // Held
                     {
                         // Held needs no transfer, a valid conference and a logged-on user even
                         // inside the full block. There are no logged-off Held results at all.
@@ -417,14 +417,14 @@ namespace C9StateMachine
                                 _newState = CdtState.IHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 1, 62, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 1, 62, _newMode);
                             }
                             _newState = CdtState.AllBusy;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Standard;
                             // A held line that is not pending a conference hold starts recording
                             // with a Hold event.
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(CallReference.Start, CrEvent.Hold, CrUcid.None), _ring, 1, 63, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.CanHold, CdtTransitionAction.CanConfHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.None), _ring, 1, 63, _newMode);
                         }
                         // Held fallback gate. It requires holdconf_pending to be set, whereas the
                         // full block above treats it as optional.
@@ -434,7 +434,7 @@ namespace C9StateMachine
                             _newState = CdtState.Offline;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), _ring, 0, 84, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), _ring, 0, 84, _newMode);
                         }
                         // The device is online and, from the gate, holdconf_pending is set. Unlike
                         // the other fallbacks, all results in this sub-block keep clicks in
@@ -450,12 +450,12 @@ namespace C9StateMachine
                                     _newState = CdtState.AllHold;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Standard;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 71, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 71, _newMode);
                                 }
                                 _newState = CdtState.Initiated;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 72, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 72, _newMode);
                             }
                             if (state.peer_ringing)
                             {
@@ -464,26 +464,26 @@ namespace C9StateMachine
                                     _newState = CdtState.IHold;
                                     _ring = new RingAction[0] { };
                                     _newMode = ClickHandlerMode.Standard;
-                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 68, _newMode);
+                                    return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 68, _newMode);
                                 }
                                 _newState = CdtState.AllHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 65, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 65, _newMode);
                             }
                             if (state.peer_active)
                             {
                                 _newState = CdtState.Initiated;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Standard;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 69, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 69, _newMode);
                             }
                             // With no peer ringing, Initiated is the result whether the peer is
                             // active (69) or not (66). Only the reason code tells the two apart.
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Standard;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 66, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 66, _newMode);
                         }
                         // in_conference is clear, whether or not accepting_consult is set. A
                         // ringing peer is invalid here. Otherwise the call drops to Initiated and
@@ -494,7 +494,7 @@ namespace C9StateMachine
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.Clear), _ring, 0, 83, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), _ring, 0, 83, _newMode);
                         }
                         // This point is reached only with accepting_consult clear and
                         // in_conference set. A present call is not accepted.
@@ -507,12 +507,12 @@ namespace C9StateMachine
                                 _newState = CdtState.AllHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Disabled;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 80, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 80, _newMode);
                             }
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 81, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 81, _newMode);
                         }
                         // Without a conference, a ringing peer gives IHold if the peer is active
                         // and AllHold if not. Both auto-drop with clicks disabled.
@@ -523,26 +523,26 @@ namespace C9StateMachine
                                 _newState = CdtState.IHold;
                                 _ring = new RingAction[0] { };
                                 _newMode = ClickHandlerMode.Disabled;
-                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 77, _newMode);
+                                return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 77, _newMode);
                             }
                             _newState = CdtState.AllHold;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 74, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[1] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 74, _newMode);
                         }
                         if (state.peer_active)
                         {
                             _newState = CdtState.Initiated;
                             _ring = new RingAction[0] { };
                             _newMode = ClickHandlerMode.Disabled;
-                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 78, _newMode);
+                            return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 78, _newMode);
                         }
                         // As at code 66, the result matches the active-peer branch above (78)
                         // apart from the reason code.
                         _newState = CdtState.Initiated;
                         _ring = new RingAction[0] { };
                         _newMode = ClickHandlerMode.Disabled;
-                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 75, _newMode);
+                        return new CdtStateChange(_newState, new CdtTransitionAction[2] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 75, _newMode);
                     }
             }
             // Every `break` above lands here, as does any call state tag not listed in the switch.
@@ -552,7 +552,7 @@ namespace C9StateMachine
             _newState = CdtState.Invalid;
             _ring = new RingAction[0] { };
             _newMode = ClickHandlerMode.Disabled;
-            return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), _ring, 0, 0, _newMode);
+            return new CdtStateChange(_newState, new CdtTransitionAction[0] { }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), _ring, 0, 0, _newMode);
         }
     }
 

@@ -340,12 +340,12 @@ namespace C9StateMachine
     }
 
     /// <summary>
-    /// Every change built here carries CallReference.None, CrEvent.None, CrUcid.None and no ring
+    /// Every change built here carries Cr.None, CrEvent.None, CrUcid.None and no ring
     /// actions. The two ints and the mode are passed through unchanged.
     /// </summary>
     private static CdtStateChange Change(CdtState newState, CdtTransitionAction[] actions, int first, int second, ClickHandlerMode mode)
     {
-      return new CdtStateChange(newState, actions, new CrAction(CallReference.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), first, second, mode);
+      return new CdtStateChange(newState, actions, new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), first, second, mode);
     }
   }
 }

@@ -50,7 +50,7 @@ namespace C9StateMachine
                           if (!state.PeerHeld)
                           {
                               return new c9m.CdtStateChange(c9m.CdtState.IHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.Hold, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.Hold, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 3, c9m.ClickHandlerMode.Standard);
                           }
@@ -59,7 +59,7 @@ namespace C9StateMachine
                           if (!state.Conference)
                           {
                               return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.Hold, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.Hold, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 4, c9m.ClickHandlerMode.Standard);
                           }
@@ -71,7 +71,7 @@ namespace C9StateMachine
                       if (state.MediaActive)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.CanHold},
-                                                      new crm.CrAction(crm.CallReference.Event, crm.CrEvent.Barge, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.Event, crm.CrEvent.Barge, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 2, c9m.ClickHandlerMode.Standard);
                       }
@@ -83,19 +83,19 @@ namespace C9StateMachine
                           if (!state.Conference)
                           {
                               return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.UserRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.UserRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       3, 5, c9m.ClickHandlerMode.Standard);
                           }
                           return new c9m.CdtStateChange(c9m.CdtState.UConferenceHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.UserRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.UserRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       3, 6, c9m.ClickHandlerMode.Disabled);
                       }
                       if (!state.Conference)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.UserRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.UserRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       3, 7, c9m.ClickHandlerMode.Standard);
                       }
@@ -115,7 +115,7 @@ namespace C9StateMachine
                   if (!state.LineConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 12, c9m.ClickHandlerMode.Disabled);
                   }
@@ -127,12 +127,12 @@ namespace C9StateMachine
                       if (state.PeerConnected)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.CanHold, c9m.CdtTransitionAction.CanConfHold, c9m.CdtTransitionAction.CanXferHold},
-                                                      new crm.CrAction(crm.CallReference.Event, crm.CrEvent.Barge, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.Event, crm.CrEvent.Barge, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 8, c9m.ClickHandlerMode.Standard);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.Initiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop},
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 9, c9m.ClickHandlerMode.Disabled);
                   }
@@ -145,12 +145,12 @@ namespace C9StateMachine
                   if (state.PeerConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop},
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 10, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.Initiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.Stop, crm.CrEvent.AutoRelease, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 11, c9m.ClickHandlerMode.Disabled);
                 }
@@ -169,7 +169,7 @@ namespace C9StateMachine
                       if (state.UserConnected && state.LineConnected && state.AgentConnected && !state.Conference && !state.MediaActive)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 16, c9m.ClickHandlerMode.Standard);
                       }
@@ -184,7 +184,7 @@ namespace C9StateMachine
                           if (!state.MediaActive)
                           {
                               return new c9m.CdtStateChange(c9m.CdtState.UConferenceHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 17, c9m.ClickHandlerMode.Disabled);
                           }
@@ -193,7 +193,7 @@ namespace C9StateMachine
                       if (!state.MediaActive)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 14, c9m.ClickHandlerMode.Standard);
                       }
@@ -201,7 +201,7 @@ namespace C9StateMachine
                       // Barge event and creates a new UCID, while the sibling branches leave the
                       // recording action at None.
                       return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.CanHold},
-                                                      new crm.CrAction(crm.CallReference.Start, crm.CrEvent.Barge, crm.CrUcid.Create),
+                                                      new crm.CrAction(crm.Cr.Start, crm.CrEvent.Barge, crm.CrUcid.Create),
                                                       new c9m.RingAction[] {},
                                                       3, 15, c9m.ClickHandlerMode.Standard);
                   }
@@ -219,7 +219,7 @@ namespace C9StateMachine
                       if (!state.Conference && !state.PeerAvailable)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 24, c9m.ClickHandlerMode.Disabled);
                       }
@@ -243,7 +243,7 @@ namespace C9StateMachine
                           if (state.PeerAvailable)
                           {
                               return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 18, c9m.ClickHandlerMode.Standard);
                           }
@@ -252,12 +252,12 @@ namespace C9StateMachine
                       if (state.PeerAvailable)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 20, c9m.ClickHandlerMode.Disabled);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.URing, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 21, c9m.ClickHandlerMode.Disabled);
                   }
@@ -266,7 +266,7 @@ namespace C9StateMachine
                   if (!state.PeerAvailable)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Idle, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 23, c9m.ClickHandlerMode.Standard);
                   }
@@ -276,12 +276,12 @@ namespace C9StateMachine
                   if (state.UserConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.PeerInitiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 19, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.PeerInitiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 22, c9m.ClickHandlerMode.Disabled);
                 }
@@ -299,7 +299,7 @@ namespace C9StateMachine
                       if (state.UserConnected && state.LineConnected && state.AgentConnected && !state.Conference)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 28, c9m.ClickHandlerMode.Standard);
                       }
@@ -310,12 +310,12 @@ namespace C9StateMachine
                       if (state.Conference)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.UConferenceHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 26, c9m.ClickHandlerMode.Disabled);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 27, c9m.ClickHandlerMode.Standard);
                   }
@@ -328,7 +328,7 @@ namespace C9StateMachine
                   if (!state.LineConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 31, c9m.ClickHandlerMode.Disabled);
                   }
@@ -341,12 +341,12 @@ namespace C9StateMachine
                   if (state.PeerConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.UConferenceHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 29, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.PeerInitiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 30, c9m.ClickHandlerMode.Disabled);
                 }
@@ -366,7 +366,7 @@ namespace C9StateMachine
                       if (state.UserConnected && state.LineConnected && state.AgentConnected && !state.Transfer)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 35, c9m.ClickHandlerMode.Standard);
                       }
@@ -377,12 +377,12 @@ namespace C9StateMachine
                       if (state.Transfer)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.UTransferHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 33, c9m.ClickHandlerMode.Disabled);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 34, c9m.ClickHandlerMode.Standard);
                   }
@@ -395,7 +395,7 @@ namespace C9StateMachine
                   if (!state.LineConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 38, c9m.ClickHandlerMode.Disabled);
                   }
@@ -406,12 +406,12 @@ namespace C9StateMachine
                   if (state.PeerConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.UTransferHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 36, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.PeerInitiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 37, c9m.ClickHandlerMode.Disabled);
                 }
@@ -430,7 +430,7 @@ namespace C9StateMachine
                       if (state.MediaActive)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.CanHold},
-                                                      new crm.CrAction(crm.CallReference.Start, crm.CrEvent.Hold, crm.CrUcid.Create),
+                                                      new crm.CrAction(crm.Cr.Start, crm.CrEvent.Hold, crm.CrUcid.Create),
                                                       new c9m.RingAction[] {},
                                                       3, 42, c9m.ClickHandlerMode.Standard);
                       }
@@ -443,7 +443,7 @@ namespace C9StateMachine
                       if (!state.PeerHeld)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.UBusy, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 41, c9m.ClickHandlerMode.Standard);
                       }
@@ -451,7 +451,7 @@ namespace C9StateMachine
                       if (state.PeerAvailable)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 40, c9m.ClickHandlerMode.Standard);
                       }
@@ -467,7 +467,7 @@ namespace C9StateMachine
                   if (!state.LineConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 47, c9m.ClickHandlerMode.Disabled);
                   }
@@ -476,12 +476,12 @@ namespace C9StateMachine
                       if (state.PeerConnected)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 43, c9m.ClickHandlerMode.Standard);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.PeerInitiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 44, c9m.ClickHandlerMode.Disabled);
                   }
@@ -492,12 +492,12 @@ namespace C9StateMachine
                   if (state.PeerConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.AllHeld, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 45, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.PeerInitiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 46, c9m.ClickHandlerMode.Disabled);
                 }
@@ -518,7 +518,7 @@ namespace C9StateMachine
                       if (state.UserConnected && state.LineConnected && state.AgentConnected && !state.Conference && state.PeerAvailable && state.LocalHold)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 52, c9m.ClickHandlerMode.Standard);
                       }
@@ -531,7 +531,7 @@ namespace C9StateMachine
                       if (!state.LocalHold)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.CanHold},
-                                                      new crm.CrAction(crm.CallReference.Start, crm.CrEvent.Hold, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.Start, crm.CrEvent.Hold, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 50, c9m.ClickHandlerMode.Standard);
                       }
@@ -541,14 +541,14 @@ namespace C9StateMachine
                       if (state.PeerAvailable)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.IHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 49, c9m.ClickHandlerMode.Standard);
                       }
                       if (!state.Conference)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 51, c9m.ClickHandlerMode.Standard);
                       }
@@ -563,7 +563,7 @@ namespace C9StateMachine
                   if (!state.LineConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 57, c9m.ClickHandlerMode.Disabled);
                   }
@@ -572,12 +572,12 @@ namespace C9StateMachine
                       if (state.PeerConnected)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.IHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 53, c9m.ClickHandlerMode.Standard);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.Initiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 54, c9m.ClickHandlerMode.Disabled);
                   }
@@ -590,12 +590,12 @@ namespace C9StateMachine
                   if (state.PeerConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.IHold, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 55, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.Initiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 56, c9m.ClickHandlerMode.Disabled);
                 }
@@ -618,7 +618,7 @@ namespace C9StateMachine
                       if (!state.LocalHold)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllBusy, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.CanHold},
-                                                      new crm.CrAction(crm.CallReference.Start, crm.CrEvent.Hold, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.Start, crm.CrEvent.Hold, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 61, c9m.ClickHandlerMode.Standard);
                       }
@@ -630,7 +630,7 @@ namespace C9StateMachine
                           if (state.PeerAvailable)
                           {
                               return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 59, c9m.ClickHandlerMode.Standard);
                           }
@@ -639,12 +639,12 @@ namespace C9StateMachine
                       if (state.PeerAvailable)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.IHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 62, c9m.ClickHandlerMode.Standard);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       3, 60, c9m.ClickHandlerMode.Standard);
                   }
@@ -657,7 +657,7 @@ namespace C9StateMachine
                   if (!state.LineConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.Offline, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.Clear),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.Clear),
                                                       new c9m.RingAction[] {},
                                                       0, 67, c9m.ClickHandlerMode.Disabled);
                   }
@@ -666,12 +666,12 @@ namespace C9StateMachine
                       if (state.PeerConnected)
                       {
                           return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { },
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 63, c9m.ClickHandlerMode.Standard);
                       }
                       return new c9m.CdtStateChange(c9m.CdtState.Initiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 64, c9m.ClickHandlerMode.Disabled);
                   }
@@ -682,12 +682,12 @@ namespace C9StateMachine
                   if (state.PeerConnected)
                   {
                       return new c9m.CdtStateChange(c9m.CdtState.AllHold, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 65, c9m.ClickHandlerMode.Disabled);
                   }
                   return new c9m.CdtStateChange(c9m.CdtState.Initiated, new c9m.CdtTransitionAction[] { c9m.CdtTransitionAction.AutoDrop, c9m.CdtTransitionAction.HsStop},
-                                                      new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                                      new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                                       new c9m.RingAction[] {},
                                                       0, 66, c9m.ClickHandlerMode.Disabled);
                 }
@@ -700,7 +700,7 @@ namespace C9StateMachine
             // no real branch uses 0.
             return new c9m.CdtStateChange(c9m.CdtState.Invalid,
                                             new c9m.CdtTransitionAction[] {},
-                                            new crm.CrAction(crm.CallReference.None, crm.CrEvent.None, crm.CrUcid.None),
+                                            new crm.CrAction(crm.Cr.None, crm.CrEvent.None, crm.CrUcid.None),
                                             new c9m.RingAction[] {},
                                             0, 0, c9m.ClickHandlerMode.Disabled);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
-using FSharp = Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core;
 
 namespace C9StateMachine
@@ -67,7 +66,7 @@ namespace C9StateMachine
         public override string ToString()
         {
             PrintfFormat<FSharpFunc<CtiCdtStatePreconditions, string>, Unit, string, string> format = new PrintfFormat<FSharpFunc<CtiCdtStatePreconditions, string>, Unit, string, string, CtiCdtStatePreconditions>("%+A");
-            return FSharp.ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<CtiCdtStatePreconditions, string>>(format).Invoke(this);
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<CtiCdtStatePreconditions, string>>(format).Invoke(this);
         }
 
         /// <summary>
@@ -352,7 +351,7 @@ namespace C9StateMachine
         public override string ToString()
         {
             PrintfFormat<FSharpFunc<CtiCdtStateChange, string>, Unit, string, string> format = new PrintfFormat<FSharpFunc<CtiCdtStateChange, string>, Unit, string, string, CtiCdtStateChange>("%+A");
-            return FSharp.ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<CtiCdtStateChange, string>>(format).Invoke(this);
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<CtiCdtStateChange, string>>(format).Invoke(this);
         }
 
         public int CompareTo(CtiCdtStateChange obj)

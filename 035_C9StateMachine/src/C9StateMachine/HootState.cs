@@ -140,6 +140,16 @@ namespace C9StateMachine
       [DebuggerNonUserCode]
       get => _tag;
     }
+    /// <summary>The tag numbers of the cases, for switches on Tag.</summary>
+    public static class Tags
+    {
+      public const int Active = 0;
+      public const int AllBusy = 1;
+      public const int IBusy = 2;
+      public const int Invalid = 3;
+      public const int Offline = 4;
+      public const int UBusy = 5;
+    }
     [SpecialName]
     [DebuggerNonUserCode]
     internal object __DebugDisplay() => ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<HootState, string>>(new PrintfFormat<FSharpFunc<HootState, string>, Unit, string, string>("%+0.8A")).Invoke(this);
