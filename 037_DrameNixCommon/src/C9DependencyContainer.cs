@@ -1,5 +1,4 @@
 using DrameNix.Common.NetStandard;
-using DrameNix.Common.Util;
 using Prism.Ioc;
 using System;
 using System.Collections.Generic;

@@ -117,7 +117,7 @@ namespace DrameNix.Common.Community
             return string.Equals(obj, "APPROVED", StringComparison.InvariantCultureIgnoreCase) 
                 ? Common.DialPadState.ConnectionState.Approved 
                 : string.Equals(obj, "REJECTED", StringComparison.InvariantCultureIgnoreCase) 
-                    ? Common.DialPadState.ConnectionState.Rejected 
+                    ? Common.DialPadState.ConnectionState.Denied 
                     : null;
         }
     }

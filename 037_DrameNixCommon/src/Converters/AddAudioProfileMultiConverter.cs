@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Data;
 using DrameNix.Common.Components.Audio;
 using MineTra.Contracts;
-using DrameNix.Common.Settings;
 using NLog;
 
 namespace DrameNix.Common.Converters

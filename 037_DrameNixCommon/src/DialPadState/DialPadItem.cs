@@ -1,8 +1,6 @@
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.DialPadState.State;
 using DrameNix.Common.DialPadState.UIClickMode;
-using DrameNix.Common.FocusMode;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;

@@ -1,5 +1,4 @@
 using MineTra.Contracts;
-using DrameNix.Common.FocusMode;
 using C9StateMachine;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Models.Dto;
 using MineTra.Contracts;
 
 namespace DrameNix.Common.DialPadState

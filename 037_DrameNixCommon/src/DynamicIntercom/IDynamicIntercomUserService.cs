@@ -18,9 +18,9 @@ namespace DrameNix.Common.DynamicIntercom {
         bool DynamicIntercomEnabled { get; set; }
         bool SpeedDialExists(string dialPlan);
         /// <summary>
-        /// The device defaults to AudioDeviceTarget.NOT_SET, and the note defaults to empty.
+        /// The device defaults to AudioDeviceTarget.None, and the note defaults to empty.
         /// </summary>
-        Task OnGroupDynamicIntercomCall(IList<IDynamicIntercomUser> users, InvokeSource invokeSource, string note = "", AudioDeviceTarget device = AudioDeviceTarget.NOT_SET);
+        Task OnGroupDynamicIntercomCall(IList<IDynamicIntercomUser> users, InvokeSource invokeSource, string note = "", AudioDeviceTarget device = AudioDeviceTarget.None);
         Task OnAddUsersToIntercom(IList<IDynamicIntercomUser> users, string c9Ref, string note);
         void OnLoadUserPrefs(bool loadLocalData);
         void OnLoginCompleted();

@@ -4,14 +4,10 @@ using System;
 
 namespace DrameNix.Common.FunctionKeys
 {
-    using CallQueue;
     using DialPadState;
     using DialPadState.UIClickMode;
-    using Make;
     using ProductType;
     using Services;
-    using Sounds;
-    using UserSound;
 
     /// <summary>
     /// Function key that toggles do-not-disturb for dial tone calls only. Only offered when a dial

@@ -4,14 +4,10 @@ using System;
 
 namespace DrameNix.Common.FunctionKeys
 {
-    using CallQueue;
     using DialPadState;
     using DialPadState.UIClickMode;
-    using Make;
     using ProductType;
     using Services;
-    using Sounds;
-    using UserSound;
 
     /// <summary>
     /// Function key that toggles global do-not-disturb, covering both dial tone and intercom.

@@ -4,13 +4,9 @@ using System;
 
 namespace DrameNix.Common.FunctionKeys
 {
-    using CallQueue;
     using DialPadState;
-    using Make;
     using ProductType;
     using Services;
-    using Sounds;
-    using UserSound;
 
     /// <summary>
     /// Function key that toggles intercom do-not-disturb. It is always offered, with or without

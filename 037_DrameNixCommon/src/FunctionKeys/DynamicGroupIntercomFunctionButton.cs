@@ -6,14 +6,10 @@ namespace DrameNix.Common.FunctionKeys
 {
     using MineTra.Contracts;
 
-    using CallQueue;
     using DialPadState;
     using DialPadState.UIClickMode;
-    using Make;
     using ProductType;
     using Services;
-    using Sounds;
-    using UserSound;
 
     /// <summary>
     /// Function key for dynamic group intercom. Hub and UI presses take different paths.

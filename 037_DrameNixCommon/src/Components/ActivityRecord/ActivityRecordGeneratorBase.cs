@@ -2,7 +2,6 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia.Dto;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.Telemetry;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Constants;
 using DrameNix.Common.Contracts;
@@ -10,9 +9,7 @@ using DrameNix.Common.Crypto;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Contracts.ActivityRecord;
-using DrameNix.Contracts.Containers;
 using DrameNix.Contracts.Model;
-using DrameNix.Contracts.Telemetry;
 using C9StateMachine;
 
 namespace DrameNix.Common.Components.ActivityRecord

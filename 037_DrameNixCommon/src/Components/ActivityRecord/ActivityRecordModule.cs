@@ -1,7 +1,5 @@
-using DrameNix.Common.Components.Telemetry;
 using DrameNix.Common.Constants;
 using DrameNix.Common.Models;
-using DrameNix.Contracts.Telemetry;
 
 namespace DrameNix.Common.Components.ActivityRecord
 {

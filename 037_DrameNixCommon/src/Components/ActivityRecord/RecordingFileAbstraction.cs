@@ -3,7 +3,6 @@ using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Contracts.EventTypes;
 using DrameNix.Common.Models;
-using DrameNix.Common.Components.Router.Models;
 using C9Logging.Contracts;
 using Prism.Events;
 using Prism.Ioc;

@@ -1,6 +1,7 @@
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using DrameNix.Common.DialPadState;
+using System.Threading.Tasks;
 
 namespace DrameNix.Common.Components.CallHistory
 {

@@ -5,6 +5,9 @@ using System.Collections.ObjectModel;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.DialPadState;
 using System.Collections.Specialized;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace DrameNix.Common.Components.CallHistory
 {

@@ -1,4 +1,5 @@
 using MineTra.Contracts;
+using System.Collections.Generic;
 
 namespace DrameNix.Common.Components.ConnectionAmountControl
 {

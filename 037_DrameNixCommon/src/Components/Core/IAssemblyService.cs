@@ -1,3 +1,5 @@
+using System;
+
 namespace DrameNix.Common.Components.Core
 {
     /// <summary>

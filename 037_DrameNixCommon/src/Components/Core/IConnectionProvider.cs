@@ -4,6 +4,8 @@ using DrameNix.Common.Models;
 using System.Net.Http;
 using System.Security;
 using System.Windows.Input;
+using System;
+using System.Threading.Tasks;
 
 namespace DrameNix.Common.Components.Core
 {

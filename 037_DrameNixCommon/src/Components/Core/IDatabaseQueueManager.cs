@@ -1,4 +1,6 @@
 using System.Data.SQLite;
+using System;
+using System.Collections.Generic;
 
 namespace DrameNix.Common.Components.Core
 {

@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.UserPreferences;
+using System;
 
 namespace DrameNix.Common.Components.Core
 {

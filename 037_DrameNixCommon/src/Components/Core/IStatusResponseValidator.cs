@@ -1,5 +1,6 @@
 using DrameNix.Common.Models;
 using System.Net.Http;
+using System.Collections.Generic;
 
 namespace DrameNix.Common.Components.Core
 {

@@ -1,4 +1,3 @@
-using DrameNix.Common.Metadata;
 using System;
 
 namespace DrameNix.Common.Components.Gateway

@@ -8,7 +8,7 @@ namespace DrameNix.Common.Components.GlobalSearch
     /// </summary>
     public class DirectoryGroup : IDirectoryItem
     {
-        public string TellerexId { get; set; }
+        public string StlxId { get; set; }
         public string C9Id { get; set; }
         public string GroupName { get; set; }
         public List<DirectoryItemAddress> Addresses { get; set; }

@@ -9,7 +9,7 @@ namespace DrameNix.Common.Components.GlobalSearch
     /// </summary>
     public class DirectoryUser : IDirectoryItem
     {
-        public string TellerexId { get; set; }
+        public string StlxId { get; set; }
         public string C9Id { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }

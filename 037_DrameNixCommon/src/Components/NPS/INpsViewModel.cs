@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace DrameNix.Common.Components.NPS
 {
     public interface INpsViewModel

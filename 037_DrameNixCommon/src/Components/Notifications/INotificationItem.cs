@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
+using System;
 
 namespace DrameNix.Common.Components.Notifications
 {

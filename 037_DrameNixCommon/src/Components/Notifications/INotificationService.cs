@@ -1,4 +1,6 @@
 using System.Collections.ObjectModel;
+using System;
+using System.Collections.Generic;
 
 namespace DrameNix.Common.Components.Notifications
 {

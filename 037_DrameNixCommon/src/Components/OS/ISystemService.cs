@@ -1,4 +1,5 @@
 using DrameNix.Common.Models;
+using System.Threading.Tasks;
 
 namespace DrameNix.Common.Components.OS
 {

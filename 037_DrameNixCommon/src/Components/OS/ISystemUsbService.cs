@@ -1,4 +1,5 @@
 using C9CloudHub.Contracts.Device;
+using System.Collections.Generic;
 
 namespace DrameNix.Common.Components.OS
 {

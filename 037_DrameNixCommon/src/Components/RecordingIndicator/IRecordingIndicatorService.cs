@@ -1,4 +1,5 @@
 using DrameNix.Common.Components.ActivityRecord;
+using System.Collections.Generic;
 
 namespace DrameNix.Common.Components.RecordingIndicator
 {

@@ -13,7 +13,7 @@ namespace DrameNix.Common.Components.Ringer
     /// </summary>
     public abstract class RingerItemBase : IRingerItem
     {
-        protected RingerItemBase(string ringTone, RingCadence ringCadence, float volume, string ringerId, AudioDeviceTarget playingDevice = AudioDeviceTarget.Unset)
+        protected RingerItemBase(string ringTone, RingCadence ringCadence, float volume, string ringerId, AudioDeviceTarget playingDevice = AudioDeviceTarget.None)
         {
             RingTone = ringTone;
             RingCadence = ringCadence;
@@ -34,7 +34,7 @@ namespace DrameNix.Common.Components.Ringer
 
         public PlayState PlayState { get; protected set; }
 
-        public AudioDeviceTarget PlayingDevice { get; set; } = AudioDeviceTarget.Unset;
+        public AudioDeviceTarget PlayingDevice { get; set; } = AudioDeviceTarget.None;
 
         public abstract bool IsNotification { get; }
 

@@ -1,5 +1,6 @@
 using System.Threading;
 using DrameNix.Contracts.Common;
+using ITimer = DrameNix.Contracts.Common.ITimer;
 using Unity;
 
 namespace DrameNix.Common.Components.Timers;

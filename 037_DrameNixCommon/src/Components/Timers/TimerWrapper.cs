@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using DrameNix.Contracts.Common;
+using ITimer = DrameNix.Contracts.Common.ITimer;
 
 namespace DrameNix.Common.Components.Timers;
 

@@ -1,5 +1,6 @@
 using C9Logging.Contracts;
 using DrameNix.Common.Components.RestCall;
+using DrameNix.Common.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;

@@ -1,5 +1,4 @@
 using MineTra.Contracts;
-using DrameNix.Common.Devices.UsbDevice.Models;
 
 namespace DrameNix.Common.DialPadState.CallConnections
 {

@@ -1,7 +1,6 @@
 using MineTra.Contracts;
 using DrameNix.Common.Pbx;
 using DrameNix.Common.Pbx.Models;
-using DrameNix.Common.Sip;
 
 namespace DrameNix.Common.DialPadState.CallConnections
 {

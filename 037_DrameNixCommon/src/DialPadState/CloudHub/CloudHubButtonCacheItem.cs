@@ -1,6 +1,5 @@
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Contracts.Enum;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {

@@ -1,4 +1,3 @@
-using DrameNix.Common.CallWell.CallWellTypes.SplittableConference;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {

@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Directory;
-using DrameNix.Common.DialPadState.CloudHub.DirectoryDialPadItem;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {

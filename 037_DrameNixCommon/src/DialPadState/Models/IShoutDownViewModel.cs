@@ -1,7 +1,6 @@
 namespace DrameNix.Common.DialPadState.Models {
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub.Packet;
-    using DrameNix.Common.SymphonyStreaming.Models;
     using C9StateMachine;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using DalbeDex.Common.Components.CallManager.LineManager;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Pbx;
-using DrameNix.Common.Utilities;
 using MineTra.Contracts;
 
 namespace DalbeDex.Common.Components.Services.DialPadService

@@ -1,4 +1,3 @@
-using DrameNix.Common.Utilities;
 
 namespace DalbeDex.Common.Components.Services.PbxServices
 {

@@ -1,7 +1,5 @@
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Observable;
 using DrameNix.Common.Pbx;
-using DrameNix.Common.Utilities.Helpers;
 using MineTra.Contracts;
 
 namespace DalbeDex.Common.Components.Services.SipServices

@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using DalbeDex.Common.Components.CallManager;
-using DalbeDex.Common.Extensions;
-using DalbeDex.Common.Helpers;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.WarningTone;

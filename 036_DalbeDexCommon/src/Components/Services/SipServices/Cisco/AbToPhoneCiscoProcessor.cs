@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using C9Common.Logging;
 using MineTra.Contracts;
 using DalbeDex.Common.Components.CallManager;
 using DalbeDex.Common.Components.Services.PbxServices;
@@ -238,7 +237,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public override int ConnectToLine(string fromExtension, string toExtension, string displayName, AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+        public override int ConnectToLine(string fromExtension, string toExtension, string displayName, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             int line = 0;
             if (AtpInstance == null)
@@ -252,7 +251,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
                 ">;party=calling;id-type=subscriber;privacy=off;screen=yes");
 
             line = AtpInstance.StartCall3_Mixer(GetDestination(toExtension), fromExtension, mixerId);
-            SetConnectionMixer(line, AudioDeviceTarget.Undefined, audioDevice);
+            SetConnectionMixer(line, AudioDeviceTarget.None, audioDevice);
             return line;
         }
         [HandleProcessCorruptedStateExceptions]
@@ -284,7 +283,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
 
         [HandleProcessCorruptedStateExceptions]
         public virtual int ConnectToLine(string fromExtension, string toExtension, string displayName, string callId, string localTag, string remoteTag,
-            AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+            AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             int line = 0;
 
@@ -326,7 +325,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public override void ResumeCall(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Undefined, AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+        public override void ResumeCall(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             AtpInstance?.SetSIPHeaderValue("Call-Info", "<urn:x-cisco-remotecc:resume>");
             base.ResumeCall(line, conn, preAudioDevice, audioDevice);
@@ -340,7 +339,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public override void ResumeTransfer(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Undefined, AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+        public override void ResumeTransfer(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             AtpInstance?.SetSIPHeaderValue("Call-Info", "<urn:x-cisco-remotecc:resume>; reason= transfer");
             base.ResumeTransfer(line, conn, preAudioDevice, audioDevice);
@@ -353,8 +352,8 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public override void ResumeConference(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Undefined,
-            AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+        public override void ResumeConference(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None,
+            AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             AtpInstance?.SetSIPHeaderValue("Call-Info", "<urn:x-cisco-remotecc:resume>; reason= conference");
             base.ResumeConference(line, conn, preAudioDevice, audioDevice);
@@ -423,7 +422,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public virtual int AcceptSharedLine(string extension, string connectTo, string callId, string localTag, string remoteTag, string displayName, AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+        public virtual int AcceptSharedLine(string extension, string connectTo, string callId, string localTag, string remoteTag, string displayName, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             var mixerId = GetMixerId(audioDevice);
             // Replaces names the existing dialog with to-tag and from-tag taken from localTag and
@@ -437,7 +436,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public virtual int BargeLine(string extension, string connectTo, string callId, string localTag, string remoteTag, string displayName, AudioDeviceTarget audioDevice = AudioDeviceTarget.Undefined)
+        public virtual int BargeLine(string extension, string connectTo, string callId, string localTag, string remoteTag, string displayName, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             var mixerId = GetMixerId(audioDevice);
             AtpInstance.SetSIPHeaderValue("Call-Info", "<urn:x-cisco-remotecc:cbarge>");

@@ -280,13 +280,13 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
             if (onlyNumbersRegex.IsMatch(displayName))
             {
                 result = AtpInstance.StartCallEx_Mixer(GetDestination(toExtension), displayName, mixerId);
-                SetConnectionMixer(result, AudioDeviceTarget.Unassigned, audioDevice);
+                SetConnectionMixer(result, AudioDeviceTarget.None, audioDevice);
 
             }
             else
             {                
                 result = AtpInstance.StartCall3_Mixer(GetDestination( toExtension), fromExtension, mixerId);
-                SetConnectionMixer(result, AudioDeviceTarget.Unassigned, audioDevice);
+                SetConnectionMixer(result, AudioDeviceTarget.None, audioDevice);
             }
             return result;
         }
@@ -318,7 +318,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public virtual void AcceptIncomingCall(int line, AudioDeviceTarget audioDevice = AudioDeviceTarget.Unassigned)
+        public virtual void AcceptIncomingCall(int line, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {            
             var mixerId = GetMixerId(audioDevice);
             AtpInstance.AnswerCallLine(line, mixerId);
@@ -335,7 +335,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         /// resumes on the new device.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        public virtual void ResumeCall(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Unassigned, AudioDeviceTarget audioDevice = AudioDeviceTarget.Unassigned)
+        public virtual void ResumeCall(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             if (AtpInstance == null) return;
             SetConnectionMixer(conn, preAudioDevice, audioDevice);
@@ -411,7 +411,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         /// Mixer 1 maps to RecordVolume2, mixer 2 to RecordVolume3, and anything else to
         /// RecordVolume.
         /// </summary>
-        public virtual void SetMute(bool on, AudioDeviceTarget audioDevice = AudioDeviceTarget.Unassigned)
+        public virtual void SetMute(bool on, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             var volume = (on) ? 0 : 100;
             var mixId = GetMixerId(audioDevice);
@@ -439,7 +439,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         /// Same order as ResumeCall: mixer first, then retrieve, then make the line current.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        public virtual void ResumeTransfer(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Unassigned, AudioDeviceTarget audioDevice = AudioDeviceTarget.Unassigned)
+        public virtual void ResumeTransfer(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             if (AtpInstance == null) return;
             SetConnectionMixer(conn, preAudioDevice, audioDevice);
@@ -448,7 +448,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public virtual void ResumeConference(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Unassigned, AudioDeviceTarget audioDevice = AudioDeviceTarget.Unassigned)
+        public virtual void ResumeConference(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             if (AtpInstance == null) return;
             SetConnectionMixer(conn, preAudioDevice, audioDevice);
@@ -843,7 +843,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         /// <summary>
         /// Nothing happens when the device has not changed.
         /// </summary>
-        public virtual void ToggleDevice(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.Unassigned, AudioDeviceTarget audioDevice = AudioDeviceTarget.Unassigned)
+        public virtual void ToggleDevice(int line, int conn, AudioDeviceTarget preAudioDevice = AudioDeviceTarget.None, AudioDeviceTarget audioDevice = AudioDeviceTarget.None)
         {
             if (preAudioDevice == audioDevice) return;
             AtpInstance?.SetConnectionMixer(conn, GetMixerId(audioDevice), true);

@@ -5,12 +5,9 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.PlatformEvents.Media;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models;
-using DrameNix.Common.Models.Calls;
 using C9CallTypes.Pbx.Contracts;
-using DrameNix.Common.Models.EntitlementSwitches;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

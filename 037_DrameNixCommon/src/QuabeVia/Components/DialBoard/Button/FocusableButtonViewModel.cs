@@ -21,7 +21,6 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Models;
-using C9Gateways.Contracts;
 using DrameNix.Common.Models.Logging;
 using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Infrastructure.EventNames;
@@ -32,7 +31,6 @@ using Prism.Commands;
 using Prism.Events;
 using DrameNix.Common.Components.PlatformEvents.ButtonBoard;
 using DrameNix.Common.Components.PlatformEvents.Emergency;
-using DrameNix.Common.Components.PlatformEvents.Media;
 using DrameNix.Common.Components.PlatformEvents.Ui;
 using DrameNix.Contracts.Pagination;
 
