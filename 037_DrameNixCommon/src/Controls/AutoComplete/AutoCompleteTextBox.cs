@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using Prism.Commands;
 
 namespace DrameNix.Common.Controls.AutoComplete
