@@ -1,6 +1,4 @@
-using DrameNix.Common.Components.Telemetry;
 using DrameNix.Common.Models;
-using DrameNix.Contracts.Telemetry;
 
 namespace DrameNix.Common.Components.ActivityRecord
 {

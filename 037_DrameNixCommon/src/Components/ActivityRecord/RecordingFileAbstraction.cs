@@ -2,7 +2,6 @@ using System.IO;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Models;
-using DrameNix.Common.Components.Router.Models;
 using C9Logging.Contracts;
 using Prism.Events;
 using Prism.Ioc;

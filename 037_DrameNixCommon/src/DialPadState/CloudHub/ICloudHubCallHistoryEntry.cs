@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Directory;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {
