@@ -20,7 +20,6 @@ namespace C9CallTypes.CloudDialTone.Contracts
     using C9CallTypes.CloudDialTone.Contracts.Services;
 
     using MineTra.Contracts;
-    using DrameNix.Contracts.Model;
 
     using C9StateMachine;
 
@@ -28,7 +27,7 @@ namespace C9CallTypes.CloudDialTone.Contracts
     /// Contract for a cloud dial-tone line appearance, which combines call state, audio routing,
     /// conference legs, privacy and activity recording.
     /// </summary>
-    public interface ICdtExtensionAppearanceModel : IAppearance<ICdtExtensionViewModel>, ICdtDialPadItem, ICdtStateHolder, IVolumeControl, IRecordingOnDemandAware, IActivityRecordable
+    public interface ICdtExtensionAppearanceModel : IAppearance<ICdtExtensionViewModel>, ICdtDialPadItem, ICdtStateHolder, IVolumeControl, IRecordingOnDemandAware, IActivityRecordable, IConnectionUnderlying
     {
         ICommand BargeAndBoxOnCommand { get; }
         string ActivePeerSurnames { get; }

@@ -6,6 +6,7 @@ namespace C9CallTypes.CloudDialTone.Contracts
     using C9CallTypes.CloudDialTone.Contracts.Connection;
 
     using DrameNix.Common.DialPadState;
+    using DrameNix.Common.DialPadState.CallConnections;
 
     using QuabeVia.Components.ExtensionAppearances;
 

@@ -10,39 +10,20 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Extensions;
-using DrameNix.Common.Gateway.Models;
-using DrameNix.Common.Remote.Models.ExtactContexData;
 using DrameNix.Contracts;
-using DrameNix.Contracts.Gateway.Messages.Events.AdminToUser;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Contracts.UserPreferences;
 using C9ButtonBoard.Contracts.Services;
-using C9CallConnection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
-using C9CallTypes.CloudDialTone.Contracts.ButtonBoard;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.ActivityRecord;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.CloudDialTone.Contracts.SessionAccounting.ContextData;
-using C9CallTypes.CloudDialTone.Contracts.SessionAccounting.ContextData.CallSummary;
-using C9CallTypes.CloudDialTone.Contracts.SpeedDials.Services;
-using C9CallTypes.CloudDialTone.Events;
 using C9CallTypes.CloudDialTone.Connection;
-using C9CallTypes.CloudDialTone.Extensions;
-using C9CallTypes.CloudDialTone.Messages.Events.Notifications;
-using C9CallTypes.CloudDialTone.Messages.PhoneMessages.Notifications;
-using C9CallTypes.CloudDialTone.TranscriptionsStore.Extensions;
 using C9CallTypes.Group;
 using C9CallTypes.Group.Contracts;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Services;
-using DrariRia.Media;
-using C9RemoteContracts.Contracts.Call;
-using C9RemoteContracts.Contracts.CallwellDialPad;
-using C9RemoteContracts.Contracts.Contacts;
-using C9RemoteContracts.Contracts.Enums;
-using C9RemoteContracts.Contracts.Gateway.Models;
 using C9StateMachine;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.ExtensionAppearances;
@@ -87,8 +68,8 @@ namespace C9CallTypes.CloudDialTone
             AllowFloat = true;
             // A non-null argument means a momentary press, with the argument taken as the device
             // target when it is an AudioDeviceTarget; a null argument toggles.
-            InvokeAction = o => Invoke(o != null ? CloudDialToneBoxedOnInvokeMode.MomentaryPress : CloudDialToneBoxedOnInvokeMode.Toggle, InvokeSource.User, audioDeviceTarget: o as AudioDeviceTarget?);
-            DisconnectBoxOnCommand = new DelegateCommand(() => { DisconnectBoxOn(InvokeSource.User); });
+            InvokeAction = o => Invoke(o != null ? CloudDialToneBoxedOnInvokeMode.MomentaryPress : CloudDialToneBoxedOnInvokeMode.Toggle, InvokeSource.Ui, audioDeviceTarget: o as AudioDeviceTarget?);
+            DisconnectBoxOnCommand = new DelegateCommand(() => { DisconnectBoxOn(InvokeSource.Ui); });
             OpenContextMenuCommand = new DelegateCommand(() =>
             {
                 // Group rows are built once on the first context menu open and reused afterwards,
@@ -156,10 +137,10 @@ namespace C9CallTypes.CloudDialTone
 
             TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.Touch, IsLatching));
             
-            ReleaseCommand = new DelegateCommand(() => { Invoke(CloudDialToneBoxedOnInvokeMode.Toggle, InvokeSource.User); });
+            ReleaseCommand = new DelegateCommand(() => { Invoke(CloudDialToneBoxedOnInvokeMode.Toggle, InvokeSource.Ui); });
         }
 
-        public void DisconnectBoxOn(InvokeSource invokeSource = InvokeSource.Automatic)
+        public void DisconnectBoxOn(InvokeSource invokeSource = InvokeSource.Auto)
         {
             _logService.Kpi($"Box-On button {C9RefNum} disconnected {(Underlying.BoxOnInfo?.SpeedDial != null ? "(speed dial)" : "")}");
             ButtonStore.OnConnectionStrategyInvoke
@@ -331,7 +312,7 @@ namespace C9CallTypes.CloudDialTone
             InvokeLocal(invokeMode, invokeSource, audioDeviceTarget);
         }
 
-        private void InvokeLocal(CloudDialToneBoxedOnInvokeMode invokeMode, InvokeSource invokeSource = InvokeSource.User, AudioDeviceTarget? audioDeviceTarget = null, bool isMomentaryRelease = false)
+        private void InvokeLocal(CloudDialToneBoxedOnInvokeMode invokeMode, InvokeSource invokeSource = InvokeSource.Ui, AudioDeviceTarget? audioDeviceTarget = null, bool isMomentaryRelease = false)
         {
             // Any invoke not coming from the call well dial pad clears the held flag, so a user
             // toggle ends an earlier momentary hold before the request is made.

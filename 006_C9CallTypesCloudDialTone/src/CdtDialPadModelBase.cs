@@ -1,23 +1,18 @@
-using C9CallConnection.Contracts.ConnectionMonitoring;
-using C9CallConnection.Contracts.Service;
-using C9CallConnection.Contracts.Service.LineService;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
-using C9CallTypes.CloudDialTone.Contracts.ContentManager;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using C9RemoteContracts;
-using C9RemoteContracts.WebApi;
 using DrameNix.Common;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.DialPadState.EngineBook;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Pagination;
-using DrameNix.Contracts.RegistryUIService;
 using Prism.Events;
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 
 namespace C9CallTypes.CloudDialTone
 {
@@ -63,6 +58,15 @@ namespace C9CallTypes.CloudDialTone
         /// Each concrete entry decides how its activity list is refreshed.
         /// </summary>
         public abstract void TryUpdateActivitiesList();
+
+        /// <summary>
+        /// Cloud dial-tone entries are not latched through this command, as with the other line
+        /// appearances and speed dials.
+        /// </summary>
+        protected override Task ToggleIsLatching()
+        {
+            throw new NotSupportedException();
+        }
 
         private CdtBoxState _selfBoxOnState;
 

@@ -29,7 +29,6 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts;
-using DrameNix.Contracts.Model;
 using DrameNix.Contracts.Pagination;
 using C9CallTypes.CloudDialTone.AdvancedSettings;
 using C9CallTypes.CloudDialTone.Connection;
@@ -262,23 +261,23 @@ namespace C9CallTypes.CloudDialTone
             DotsOpenContextMenuCommand = new DelegateCommand(TouchModeDotsAction);
             SplitLegCommand = new DelegateCommand(() =>
             {
-                CdtManager.SplitLeg(this, InvokeSource.Gui);
+                CdtManager.SplitLeg(this, InvokeSource.Ui);
             });
             ToggleMuteLegCommand = new DelegateCommand(() =>
             {
-                 CdtManager.ToggleConferenceFarEndMute(this, !IsFarendMuted, InvokeSource.Gui);
+                 CdtManager.ToggleConferenceFarEndMute(this, !IsFarendMuted, InvokeSource.Ui);
             });
             UnsupervisedSplitLegCommand = new DelegateCommand(() =>
             {
-                CdtManager.SplitUnsupervisedLeg(this, InvokeSource.Gui);
+                CdtManager.SplitUnsupervisedLeg(this, InvokeSource.Ui);
             });
             UnsupervisedToggleMuteLegCommand = new DelegateCommand(() =>
             {
-                 CdtManager.ToggleUnsupervisedConferenceFarEndMute(this, !IsFarendMuted, InvokeSource.Gui);
+                 CdtManager.ToggleUnsupervisedConferenceFarEndMute(this, !IsFarendMuted, InvokeSource.Ui);
             });
             EndUnsupervisedConferenceCommand = new DelegateCommand(() =>
             {
-                 CdtManager.EndUnsupervisedConference(InvokeSource.Gui, this);
+                 CdtManager.EndUnsupervisedConference(InvokeSource.Ui, this);
             });
             ToggleRecordOnDemandCommand = new DelegateCommand<ToggleRecordingFrom?>(source =>
             {
@@ -841,14 +840,14 @@ namespace C9CallTypes.CloudDialTone
             CanAddIntoActivity = false;
             PaginationFloatManager.SetItem(this, false);
             UnLink();
-            SelfBoxOnState = CdtBoxState.BoxedOn;
+            SelfBoxOnState = CdtBoxState.BoxOn;
         }
 
         public void UnboxOn()
         {
             // Undoing a box-on resets the box state first, then clears the wrapper and rebuilds
             // the activities entry and the cloud hub display from the plain appearance.
-            SelfBoxOnState = CdtBoxState.Idle;
+            SelfBoxOnState = CdtBoxState.Standard;
             if (BoxOnInfo?.SpeedDial is QuabeVia.Components.ExtensionAppearances.ISpeedDialViewModel speedDial)
             {
                 speedDial.IsBoxedOn = false;
@@ -957,7 +956,7 @@ namespace C9CallTypes.CloudDialTone
                 State, PreviousState,
                                                     ButtonLabel, GetVolume(),
                                                   AudioDeviceType, ExtensionViewModel.Priority, IsHoldRecall, ShowPrivacyLock,
-                                                    ButtonContentString, SelfBoxOnState == CdtBoxState.BoxedOn, JoinedUnsupervisedViaOther);
+                                                    ButtonContentString, SelfBoxOnState == CdtBoxState.BoxOn, JoinedUnsupervisedViaOther);
 
             if (_linked)
             {
@@ -1089,7 +1088,7 @@ namespace C9CallTypes.CloudDialTone
             }
             else if (ClickHandlerMode.IsStandard)
             {
-                CdtManager.InvokeLineAppearance(this, InvokeSource.Gui, CloudDialToneInvokeMode.MouseDown, null, false, true);
+                CdtManager.InvokeLineAppearance(this, InvokeSource.Ui, CloudDialToneInvokeMode.MouseDown, null, false, true);
             }
         }
         public void TogglePrivacyGateway()
@@ -1216,7 +1215,7 @@ namespace C9CallTypes.CloudDialTone
         /// <param name="boxOn">Whether box on should be used.</param>
         public void Invoke(CloudDialToneInvokeMode invokeMode, AudioDeviceTarget? audioDeviceTarget, HardwareType? hardwareType, bool boxOn = false)
         {
-            CdtManager.InvokeLineAppearance(this, hardwareType.HasValue ? InvokeSource.Hardware : InvokeSource.Gui,
+            CdtManager.InvokeLineAppearance(this, hardwareType.HasValue ? InvokeSource.Hardware : InvokeSource.Ui,
                 invokeMode, audioDeviceTarget, hardwareType == HardwareType.NotSet, boxOn: boxOn,
                 recordingOnDemand: RecordingOnDemand);
         }
@@ -1342,7 +1341,7 @@ namespace C9CallTypes.CloudDialTone
             CanTransferHold = stateChange.Actions.Contains(CdtTransitionAction.CanXferHold) && !peerBoxedOn;
             CanHold = stateChange.Actions.Contains(CdtTransitionAction.CanHold) && !peerBoxedOn;
             DisplayError = stateChange.Actions.Contains(CdtTransitionAction.DisplayError);
-            PeerBoxOnState = peerBoxedOn ? CdtBoxState.BoxedOn : CdtBoxState.Idle;
+            PeerBoxOnState = peerBoxedOn ? CdtBoxState.BoxOn : CdtBoxState.Standard;
             
             bool CdtUiElementsChanged = !oldHostState.Equals((CanConferenceHold, CanTransferHold, CanHold, PeerBoxOnState));
             if (CdtUiElementsChanged)
@@ -1416,7 +1415,7 @@ namespace C9CallTypes.CloudDialTone
                     StateMachine == CloudDialToneStateMachine.ConferenceHead)
                 {
                     SplitConference = true;
-                    ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this, CloudDialToneInvokeMode.ResumeSfu, null, InvokeSource.Gui,
+                    ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this, CloudDialToneInvokeMode.ResumeSfu, null, InvokeSource.Ui,
                         false)
                     {
                         ExecuteResult = result =>
@@ -1494,7 +1493,7 @@ namespace C9CallTypes.CloudDialTone
             // Going offline from any other state releases the connection automatically.
             if (!PreviousState.IsOffline && State.IsOffline)
             {
-                CdtManager.ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this, CloudDialToneInvokeMode.Release, null, InvokeSource.Automatic, false));
+                CdtManager.ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this, CloudDialToneInvokeMode.Release, null, InvokeSource.Auto, false));
             }
 
             // Reset the Hold on the conference leg going back from a conference to a hold state.
@@ -1615,7 +1614,7 @@ namespace C9CallTypes.CloudDialTone
             else
             {
                 _logService.Error($"BoxOn: Invalid State {JsonConvert.SerializeObject(socketObject)}");
-                BoxedOnWrapper.DisconnectBoxOn(InvokeSource.Automatic);
+                BoxedOnWrapper.DisconnectBoxOn(InvokeSource.Auto);
             }
 
             RecordingChanged = HasRecordingFileChanged(socketObject);
@@ -1624,7 +1623,7 @@ namespace C9CallTypes.CloudDialTone
             if (stateChange.Actions.Contains(CdtTransitionAction.AutoDrop))
             {
                 ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneBoxOnConnection, CdtBoxOnConnectionResult>(new CdtBoxOnConnectionRequest(this, CloudDialToneBoxedOnInvokeMode.ResumeBoxedOn, null,
-                        InvokeSource.Automatic));
+                        InvokeSource.Auto));
             }
 
             LastReceivedSo = socketObject;
@@ -1767,7 +1766,7 @@ namespace C9CallTypes.CloudDialTone
                 }
                 LastKnownConferenceId = conferenceId;
                 _unsupervisedConferenceManager.AddOrCreate(conferenceId, this);
-                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(this, CloudDialToneInvokeMode.UnsupervisedConference, null, InvokeSource.Automatic));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(this, CloudDialToneInvokeMode.UnsupervisedConference, null, InvokeSource.Auto));
 
                 // The inner condition is always true, so any entry from offline logs the start of
                 // the conference.
@@ -1844,12 +1843,12 @@ namespace C9CallTypes.CloudDialTone
             
             if (stateChange.Actions.Contains(CdtTransitionAction.AutoDrop) )
             {
-                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(this, CloudDialToneInvokeMode.Release, null, InvokeSource.Automatic));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(this, CloudDialToneInvokeMode.Release, null, InvokeSource.Auto));
             }
 
             if (stateChange.Actions.Contains(CdtTransitionAction.AutoDropConfHold) )
             {
-                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(this, CloudDialToneInvokeMode.DualBoxOn, AudioDeviceType, InvokeSource.Automatic));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(this, CloudDialToneInvokeMode.DualBoxOn, AudioDeviceType, InvokeSource.Auto));
             }
             
             _callHistoryService.UpdateCloudDialToneEntryParticipants(C9RefNum, ActivePeersFromSoSession.ToList());
@@ -2582,7 +2581,7 @@ namespace C9CallTypes.CloudDialTone
                                     {
                                         _logService.Kpi("Transfer Hold Timed Out");
                                         CdtManager.ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this,
-                                            CloudDialToneInvokeMode.ReleaseLegA, null, InvokeSource.Automatic,
+                                            CloudDialToneInvokeMode.ReleaseLegA, null, InvokeSource.Auto,
                                             false));
                                     }
                                 }
@@ -2702,7 +2701,7 @@ namespace C9CallTypes.CloudDialTone
                 else
                 {
                     CdtManager.InvokeLineAppearance(this,
-                        fromCloudHub ? InvokeSource.Hardware : InvokeSource.Gui,
+                        fromCloudHub ? InvokeSource.Hardware : InvokeSource.Ui,
                         CloudDialToneInvokeMode.MouseDown, null, fromCloudHub, recordingOnDemand: newValue);
                 }
             }

@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using C9ButtonBoard.Contracts.Services;
-using C9CallConnection.Contracts;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CloudHub.Contracts.Services;
@@ -32,7 +31,6 @@ using DrameNix.Contracts;
 using DrameNix.Contracts.Pagination;
 using C9StateMachine;
 using QuabeVia.Components.ExtensionAppearances;
-using QuabeVia.Contracts;
 using Prism.Commands;
 using Prism.Mvvm;
 

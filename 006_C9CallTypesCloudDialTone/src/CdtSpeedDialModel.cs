@@ -31,7 +31,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using DrameNix.Common.DialPadState.CallConnections;
-using QuabeVia.Contracts;
 using QuabeVia.Components.DialBoard.Button;
 using C9CallTypes.CloudDialTone.Utility;
 
@@ -161,7 +160,7 @@ namespace C9CallTypes.CloudDialTone
             // A null argument places a plain call. Any other argument starts a box-on call, and an
             // AudioDeviceTarget or PhoneNumberType in it is passed through. Box-on is still forced
             // when the contact is set to always box on.
-            InvokeAction = o => Invoke(InvokeSource.UI,
+            InvokeAction = o => Invoke(InvokeSource.Ui,
               o is null ? CloudDialToneInvokeMode.MakeCall : CloudDialToneInvokeMode.StartBoxOn,
               o is AudioDeviceTarget ? (AudioDeviceTarget?)o : null,
               o is PhoneNumberType ? (PhoneNumberType?)o : null,
@@ -171,7 +170,7 @@ namespace C9CallTypes.CloudDialTone
             // setting.
             ForceStartBoxOnCallCommand = new DelegateCommand<object>(o => {
               _logService.Kpi($"Box-On Initiated from Speed Dial {C9RefNum} pin");
-              Invoke(InvokeSource.UI,
+              Invoke(InvokeSource.Ui,
                 o is null ? CloudDialToneInvokeMode.MakeCall : CloudDialToneInvokeMode.StartBoxOn,
                 o is AudioDeviceTarget ? (AudioDeviceTarget?)o : null,
                 o is PhoneNumberType ? (PhoneNumberType?)o : null,
@@ -332,7 +331,7 @@ namespace C9CallTypes.CloudDialTone
 
             if (!IsRequesting)
             {
-                Invoke(InvokeSource.UI);
+                Invoke(InvokeSource.Ui);
             }
         }
 
@@ -414,7 +413,7 @@ namespace C9CallTypes.CloudDialTone
               // that recording choice.
               RecordingOnDemand = !RecordingOnDemand;
               _logService.Kpi($"Recording Toggle {(RecordingOnDemand ? "on" : "off")} for CDT used from {(source.HasValue ? Enum.GetName(typeof(ToggleRecordingFrom), source) : "unknown")}");
-              CdtManager.InvokeSpeedDial(this, CloudDialToneInvokeMode.Default, fromCloudHub ? InvokeSource.Hardware : InvokeSource.UI, recordingOnDemand: RecordingOnDemand);
+              CdtManager.InvokeSpeedDial(this, CloudDialToneInvokeMode.Default, fromCloudHub ? InvokeSource.Hardware : InvokeSource.Ui, recordingOnDemand: RecordingOnDemand);
             }
             else if (LineAppearanceModel?.State.CanToggleRecordingOnDemand() == true)
             {

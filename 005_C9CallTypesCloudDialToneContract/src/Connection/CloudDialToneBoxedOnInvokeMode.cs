@@ -13,5 +13,29 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         Release,
 
         ReleaseBoxOn,
+
+        Box,
+
+        CallOver,
+
+        Disconnect,
+
+        Invoked,
+
+        Local,
+
+        MomentaryPress,
+
+        MomentaryRelease,
+
+        Queued,
+
+        ReleaseCall,
+
+        ResumeBoxedOn,
+
+        SpeakerPhone,
+
+        Toggle,
     }
 }

@@ -11,7 +11,6 @@ using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Extensions;
-using QuabeVia.Components.Group;
 using Newtonsoft.Json;
 using Prism.Commands;
 using C9CloudHub.Contracts.Services;

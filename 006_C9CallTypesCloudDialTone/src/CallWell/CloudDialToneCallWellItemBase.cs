@@ -7,11 +7,8 @@ using C9CallTypes.CloudDialTone.Contracts.Services;
 using MineTra.Contracts;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.Diagnostics;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.DialPadState.Enums;
-using DrameNix.Common.InputBoarding;
 using Prism.Commands;
 using Google.Protobuf;
 

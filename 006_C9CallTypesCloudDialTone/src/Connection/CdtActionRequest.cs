@@ -42,7 +42,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         public bool? RecordingOnDemand { get; set; }
         public ICdtExtensionAppearanceModel Source { get; set; }
         public InvokeMode InvokeMode { get; set; }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.StartNewCdtCall;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneActionStrategy;
 
         protected override string GetRequestLogDetails()
         {

@@ -34,7 +34,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 			_userPreferenceCacheService = userPreferenceCacheService;
 		}
 
-		public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneAction;
+		public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneActionStrategy;
 
 		public override CdtActionResult Execute(CdtActionRequest actionRequest)
 		{

@@ -39,7 +39,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         /// </summary>
         public bool IsMomentaryRelease { get; }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneBoxedOnAction;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneBoxOnStrategy;
 
         /// <summary>
         /// Each part is concatenated as it is, so a null field shows as empty text.

@@ -38,6 +38,6 @@ namespace C9CallTypes.CloudDialTone.Connection
             return ExecuteNonMultiPress(request, request.TargetDevice);
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneBoxedOnAction;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneBoxOnStrategy;
     }
 }

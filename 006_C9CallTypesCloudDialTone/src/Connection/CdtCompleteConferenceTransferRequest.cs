@@ -1,7 +1,9 @@
 #region
 
 using System.Collections.Generic;
+using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Contracts;

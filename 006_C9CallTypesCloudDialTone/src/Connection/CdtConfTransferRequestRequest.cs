@@ -57,7 +57,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 
 		public CloudDialToneInvokeMode InvokeMode { get; set; }
 
-		public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneConfTransferAction;
+		public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneConfTransferRequestStrategy;
 
 		protected override string LogInvokeMode()
 		{

@@ -21,7 +21,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             _connectionStore = connectionStore;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtCompleteConferenceTransferRequest;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneConfTransferRequestStrategy;
 
         public override CdtConfTransferRequestResult Execute(CdtConfTransferRequestRequest confTransferRequest)
         {

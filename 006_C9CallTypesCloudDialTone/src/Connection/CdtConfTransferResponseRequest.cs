@@ -40,7 +40,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         public string Leg2C9Ref { get; }
         public ICdtExtensionAppearanceModel Source { get; set; }
         public CloudDialToneInvokeMode InvokeMode { get; set; }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtCreateConferenceTransferResponse;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneConfTransferResponseStrategy;
 
         protected override string LogInvokeMode() => InvokeMode.ToString();
     }

@@ -26,7 +26,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             _userPreferenceCacheService = userPreferenceCacheService;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtCreateConferenceTransferResponse;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneConfTransferResponseStrategy;
 
         public override CdtConfTransferResponseResult Execute(CdtConfTransferResponseRequest request)
         {

@@ -2,6 +2,7 @@ using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Services;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using System;
 
 namespace C9CallTypes.CloudDialTone.Connection

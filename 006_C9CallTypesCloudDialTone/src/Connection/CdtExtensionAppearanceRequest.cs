@@ -4,6 +4,7 @@ using C9CallTypes.CloudDialTone.Contracts.Services;
 using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
 using Prism.Mvvm;
 using System;
 
@@ -13,7 +14,7 @@ namespace C9CallTypes.CloudDialTone.Connection
     /// Request to place a call on a line appearance. Without an id it gets a unique one, "CDT_"
     /// plus 32 hex digits.
     /// </summary>
-    public class CdtExtensionAppearanceRequest : BindableBase, ICdtRequest
+    public class CdtExtensionAppearanceRequest : BindableBase, ICdtRequest, IConnectionUnderlying
     {
         private readonly ICdtManager _cdtManager;
 

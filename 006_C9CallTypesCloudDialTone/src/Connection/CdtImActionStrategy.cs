@@ -22,7 +22,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         }
 
         public override ConnectionStrategyType StrategyType =>
-            ConnectionStrategyType.CdtImActionConference;
+            ConnectionStrategyType.CloudDialToneImActionStrategy;
 
         public override CdtUnsupervisedConferenceActionResult Execute(CdtUnsupervisedConferenceImActionRequest actionRequest)
         {
@@ -32,17 +32,17 @@ namespace C9CallTypes.CloudDialTone.Connection
             var connection = _connectionStore.MatchConferenceConnections(actionRequest.MeetingId)?.FirstOrDefault();
             if (connection != null)
             {
-                if (actionRequest.InvokeMode == CloudDialToneImInvokeMode.RemoveConferenceJoinee)
+                if (actionRequest.InvokeMode == CloudDialToneImInvokeMode.Drop)
                 {
                     // A removed participant leaves the store before it is queued for release.
                     _connectionStore.RemoveConnection(connection);
                     result.ToRelease.Add(connection);
                 }
-                else if (actionRequest.InvokeMode == CloudDialToneImInvokeMode.MuteConferenceJoinee)
+                else if (actionRequest.InvokeMode == CloudDialToneImInvokeMode.Mute)
                 {
                     result.ToMute.Add(connection);
                 }
-                else if (actionRequest.InvokeMode == CloudDialToneImInvokeMode.UnmuteConferenceJoinee)
+                else if (actionRequest.InvokeMode == CloudDialToneImInvokeMode.Unmute)
                 {
                     result.ToUnmute.Add(connection);
                 }

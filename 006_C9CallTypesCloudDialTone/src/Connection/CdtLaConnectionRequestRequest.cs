@@ -34,7 +34,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         public void PostExecution(CdtLaConnectionRequestResult result)
         { }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtLineMappedFxsInvite;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneLaRequestStrategy;
 
         protected override string GetRequestLogDetails()
         {

@@ -1,6 +1,5 @@
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
-using C9CallTypes.CloudDialTone.Contracts.Enums;
 using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.UserPreferences;
@@ -27,7 +26,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             _audioDeviceManager = audioDeviceManager;
             _userPreferenceCacheService = userPreferenceCacheService;
         }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.LaConnectionResquestEvent;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneLaRequestStrategy;
 
         public override CdtLaConnectionRequestResult Execute(CdtLaConnectionRequestRequest request)
         {

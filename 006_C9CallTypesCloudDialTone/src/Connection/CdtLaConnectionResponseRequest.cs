@@ -21,7 +21,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             RequestId = msgRef;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.LaConnectionResponseeEvent;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneLaResponseStrategy;
 
         public Action<CdtLaConnectionResponseResult> ExecuteResult { get; set; }
         public void PostExecution(CdtLaConnectionResponseResult result)

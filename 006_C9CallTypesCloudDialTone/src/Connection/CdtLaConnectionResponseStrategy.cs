@@ -5,7 +5,6 @@ using DrameNix.Common.DialPadState.CallConnections;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using System.Linq;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
-using C9CallTypes.CloudDialTone.Contracts.Constants;
 
 namespace C9CallTypes.CloudDialTone.Connection
 {
@@ -21,7 +20,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         {
             _connectionStore = connectionStore;
         }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.LaConnectionResponseeEvent;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneLaResponseStrategy;
 
         public override CdtLaConnectionResponseResult Execute(CdtLaConnectionResponseRequest request)
         {

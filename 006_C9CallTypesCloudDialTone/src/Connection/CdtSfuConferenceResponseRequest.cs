@@ -22,7 +22,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             OriginalRequest = originalRequest;
             InvokeMode = invokeMode;
         }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.SfuConferenceResponseEvent;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneSfuConferenceResponseStrategy;
 
         protected override string LogInvokeMode()
         {

@@ -7,7 +7,6 @@ using DrameNix.Common.DialPadState.CallConnections;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using System.Linq;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
-using C9CallTypes.CloudDialTone.Contracts.Constants;
 using DrameNix.Contracts;
 
 namespace C9CallTypes.CloudDialTone.Connection
@@ -104,6 +103,6 @@ namespace C9CallTypes.CloudDialTone.Connection
             return result;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.SfuConferenceResponseEvent;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneSfuConferenceResponseStrategy;
     }
 }

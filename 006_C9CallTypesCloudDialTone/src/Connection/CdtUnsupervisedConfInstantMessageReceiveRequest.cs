@@ -24,7 +24,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             InvokeMode = invokeMode;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtUnsupervisedConferenceTransferIm;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneUnsupervisedConferenceInstantMessageReceiveStrategy;
                 
         protected override string LogInvokeMode() => InvokeMode.ToString();
 

@@ -216,6 +216,6 @@ namespace C9CallTypes.CloudDialTone.Connection
 
             return result;
         }
-        public override ConnectionStrategyType StrategyType { get; } = ConnectionStrategyType.SpeedDial;
+        public override ConnectionStrategyType StrategyType { get; } = ConnectionStrategyType.CloudDialToneUnsupervisedConferenceInstantMessageReceiveStrategy;
     }
 }

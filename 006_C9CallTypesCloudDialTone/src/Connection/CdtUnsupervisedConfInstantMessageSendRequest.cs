@@ -26,7 +26,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         public bool ShouldSplitAllExisting { get; set; }
 
         public CdtCompleteConferenceTransferRequest OriginalRequest { get; set; }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CreateOutboundCall;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneUnsupervisedConferenceInstantMessageSendStrategy;
         protected override string LogInvokeMode() => InvokeMode.ToString();
         public Action<CdtUnsupervisedInstantMessageSendResult> ExecuteResult { get; set; }
         /// <summary>

@@ -85,6 +85,6 @@ namespace C9CallTypes.CloudDialTone.Connection
             return result;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CreateOutboundCall;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneUnsupervisedConferenceInstantMessageSendStrategy;
     }
 }

@@ -4,7 +4,6 @@ using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using System;
-using C9CallTypes.CloudDialTone.Contracts.Constants;
 
 namespace C9CallTypes.CloudDialTone.Connection
 {
@@ -39,7 +38,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         public bool? RecordingOnDemand { get; set; }
         public ICdtExtensionAppearanceModel Source { get; set; }
         public CloudDialToneInvokeMode InvokeMode { get; set; }
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtUnsupervisedConferenceActionEvent;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneUnsupervisedConferenceActionStrategy;
 
         protected override string GetRequestLogDetails()
         {

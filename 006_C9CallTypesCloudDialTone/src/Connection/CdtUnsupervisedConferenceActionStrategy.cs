@@ -26,7 +26,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             _userPreferenceCacheService = userPreferenceCacheService;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtUnsupervisedConference;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneUnsupervisedConferenceActionStrategy;
 
         /// <summary>
         /// Order matters: the target device is resolved first, then one branch per invoke mode

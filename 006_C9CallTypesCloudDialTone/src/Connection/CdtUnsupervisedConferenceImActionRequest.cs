@@ -23,7 +23,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 
         public InvokeSource InvokeSource { get; }
 
-        public ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtUnsupervisedConferenceIm;
+        public ConnectionStrategyType StrategyType => ConnectionStrategyType.CloudDialToneImActionStrategy;
         /// <summary>
         /// There is never a target device, and callers do not wait on the queue task for this
         /// request.

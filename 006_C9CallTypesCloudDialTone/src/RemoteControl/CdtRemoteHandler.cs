@@ -6,7 +6,6 @@ using MineTra.Contracts;
 using DrariRia;
 using DrariRia.Dto;
 using DrameNix.Common.Components.ActivityRecord;
-using DrameNix.Common.Components.DailTone;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.RemoteControl;
 using Google.Protobuf;
@@ -112,7 +111,7 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
             }
 
             _cdtManager.InvokeNumber(extension, initiateCallRequest.ConnectionId.DialTone.FarEndNumber,
-                InvokeSource.RemoteControl, privacyState: initiateCallRequest.PrivacyOn,
+                InvokeSource.Remote, privacyState: initiateCallRequest.PrivacyOn,
                 initiateCallRequestRc: initiateCallRequest);
         }
 

@@ -1,12 +1,11 @@
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.CloudDialTone.Services.Json;
-using C9CallTypes.GroupBroadcast.Utility;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Gateway.InstantMessage;
-using DrameNix.Common.Components.Search.GroupBroadcast.Json;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models;
@@ -56,7 +55,7 @@ public class CdtInstantMessageService : ICdtInstantMessageService
     /// </summary>
     public int RequestConference(CdtCompleteConferenceTransferRequest request)
     {
-        if (request.SfuMode != CdtConferenceSfuMode.NotSfu)
+        if (request.SfuMode != SfuMode.None)
         {
             foreach (var dictItem in request.SfuSocketIds)
             {

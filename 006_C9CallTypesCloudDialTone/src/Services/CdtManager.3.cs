@@ -5,83 +5,38 @@ using System.Collections.Immutable;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Linq;
-using C9CallConnection.Contracts;
-using C9CallConnection.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.CloudDialTone.Enum;
-using C9CallTypes.CloudDialTone.Models;
-using C9CallTypes.CloudDialTone.ViewModels;
 using C9CallTypes.Group.Connection;
 using C9CallTypes.Group.Contracts;
-using C9CallTypes.Lines.Extensions;
-using C9CallTypes.Lines.ViewModels;
 using C9ButtonBoard.Contracts;
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.Configurations;
-using C9CloudHub.Contracts.Models;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Models;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia;
 using DrariRia.Dto;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.CallHistory.Contracts;
-using DrameNix.Common.Components.CallHistory.Models;
 using DrameNix.Common.Components.Notifications;
-using DrameNix.Common.Contracts.Contacts;
-using DrameNix.Common.Contracts.Conversations;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.DialPadState.ConferenceCollection;
-using DrameNix.Common.DialPadState.Connections.CallType;
-using DrameNix.Common.DialPadState.FeedbackSetting;
-using DrameNix.Common.DialPadState.ModalDialog;
-using DrameNix.Common.CallWindow;
-using DrameNix.Common.DialPadState.SpeedDialState;
 using DrameNix.Common.DialPadState.UIClickMode;
-using DrameNix.Common.DialPadState.WarningTone;
 using DrameNix.Common.CloudHub;
-using DrameNix.Common.CloudHub.Models;
 using DrameNix.Common.Community;
-using DrameNix.Common.MissingCallCountViewModel;
-using DrameNix.Common.Remote;
-using DrameNix.Common.Remote.DataPackages;
-using DrameNix.Common.Remote.DataPackages.Resources;
-using DrameNix.Common.ValueObject;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Contacts;
-using DrameNix.Contracts.RemoteControl;
-using C9StateMachine.Interface;
 using QuabeVia.Components.ExtensionAppearances;
-using QuabeVia.Components.UserInfoCache;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
-using QuabeVia.Components.Function.Contracts.Services;
-using QuabeVia.Components.ContactsRepository;
-using QuabeVia.Contracts.Metrics;
-using QuabeVia.Components.InternalScheduleSync;
-using QuabeVia.Components.UI.Platform;
-using QuabeVia.Components.UI.CloudHub.Services;
-using QuabeVia.Components.NotificationCenter;
-using QuabeVia.Components.CloudService;
-using QuabeVia.Components.AppConfig.Contracts;
 using QuabeVia.Components.Services;
 using QuabeVia.Components.DialBoard.Button;
-using QuabeVia.Contracts.Messaging;
-using QuabeVia.Modules.Common.Button;
 using Google.Protobuf;
 using Newtonsoft.Json;
-using C9Remote.Dto;
-using DialPanel.Contracts.Remotes;
-using C9CallTypes.GroupBroadcast.Contracts;
 using Prism.Regions;
-using QuabeVia.Contracts.RestCall;
 using Loggers = C9Logging.Contracts.Loggers;
 
 namespace C9CallTypes.CloudDialTone.Services;
@@ -289,11 +244,11 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
         {
             _logService.Warn($"Transfer Failed {msg.StatusMsg}");
             _notificationService.Publish("Transfer Failed", NotificationLevel.Exception);
-            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.FailCompleteTransfer, InvokeSource.CallGatewayIm));
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.FailCompleteTransfer, InvokeSource.GatewayInstantMessageResponse));
             return;
         }
         
-        _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.CompleteTransfer, InvokeSource.CallGatewayIm));
+        _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.CompleteTransfer, InvokeSource.GatewayInstantMessageResponse));
     }
     
     private void ProcessAutoDropResponse(InstantMessage msg)
@@ -302,7 +257,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
         // one is only logged, and no connection state changes.
         if (msg.Status == InstantMessageStatus.Ok)
         {
-            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceImActionRequest(msg.FromSocketId, CloudDialToneImInvokeMode.Dropped, InvokeSource.UnsupervisedConferenceIm));
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceImActionRequest(msg.FromSocketId, CloudDialToneImInvokeMode.Drop, InvokeSource.UnsupervisedConferencePeerRequest));
         }
         else
         {
@@ -320,7 +275,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 
             // The gateway mute calls run in ExecuteResult. They apply only to the connections the
             // button store puts in ToMute or ToUnmute, together with their children.
-            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceImActionRequest(msg.FromSocketId, mute ? CloudDialToneImInvokeMode.Muted : CloudDialToneImInvokeMode.Unmuted, InvokeSource.UnsupervisedConferenceIm)
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceImActionRequest(msg.FromSocketId, mute ? CloudDialToneImInvokeMode.Mute : CloudDialToneImInvokeMode.Unmute, InvokeSource.UnsupervisedConferencePeerRequest)
             {
                 ExecuteResult = result =>
                 {

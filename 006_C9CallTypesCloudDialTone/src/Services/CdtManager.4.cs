@@ -7,23 +7,15 @@ namespace C9CallTypes.CloudDialTone.Services
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.Timers;
-    using DORBEDEX;
-    using C9CallConnection.Contracts.InboundCallFromMedia.Events;
-    using C9CallConnection.Contracts.InboundCallFromRemote.Events;
     using C9CallTypes.CloudDialTone.Connection;
     using C9CallTypes.CloudDialTone.Contracts;
     using C9CallTypes.CloudDialTone.Contracts.Connection;
     using C9CallTypes.CloudDialTone.Contracts.Services;
-    using C9CallTypes.CloudDialTone.Contracts.Sip;
-    using C9CallTypes.DialTone.Connection;
-    using C9CallTypes.GroupBroadcast.Contracts;
     using C9ButtonBoard.Contracts;
     using C9Logging.Contracts;
     using C9Media.Client;
     using MineTra.Contracts;
-    using MineTra.Contracts.Gateway.Events;
     using MineTra.Contracts.Gateway.Models;
-    using MineTra.Contracts.Gateway.Services;
     using DrariRia.Dto;
     using C9RemoteContracts;
     using DrameNix.Common.CallWell;
@@ -32,26 +24,14 @@ namespace C9CallTypes.CloudDialTone.Services
     using DrameNix.Common.Components.Core;
     using DrameNix.Common.Components.Gateway;
     using DrameNix.Common.DialPadState;
-    using DrameNix.Common.ExtensionMethods;
-    using DrameNix.Common.SpeedDials;
-    using DrameNix.Common.Supervisor;
-    using DrameNix.Common.UserInfo;
     using DrameNix.Contracts.Contacts;
-    using DrameNix.DialPadState;
     using C9StateMachine;
-    using QuabeVia.Components.EventGrid;
-    using QuabeVia.Components.EventGrid.Events;
     using QuabeVia.Components.ExtensionAppearances;
-    using QuabeVia.Components.Preferences;
-    using QuabeVia.Preferences.User;
-    using QuabeVia.Preferences.User.AudioDevice;
-    using QuabeVia.Shell.Dispatcher;
     using Microsoft.AspNet.SignalR.Client;
     using Unity;
     using Newtonsoft.Json;
     using Prism.Events;
     using Prism.Mvvm;
-    using RI.Main.Supervisor.Client.DTO;
 
     public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtensionManager<ICdtSpeedDialViewModel, ICdtExtensionViewModel>, IRegistrable
     {
@@ -154,54 +134,12 @@ namespace C9CallTypes.CloudDialTone.Services
 
         public void OnReceiveRealTimeUpdate(CdtExtensionDivertLists divertNotification)
         {
-            this._dispatcherProvider.Dispatcher.BeginInvoke((Action)(() =>
-            {
-                // Divert lists are matched to extensions by position, so the notification must
-                // list them in the same order as Extensions. If it has fewer entries than there
-                // are extensions, the indexer throws inside the dispatcher callback.
-                for (int index = 0; index < Extensions.Count; index++)
-                {
-                    Extensions[index].ExtensionDivertLists = divertNotification.CdtExtensionDivertLists[index];
-                }
-            }));
+            this._dispatcherProvider.Dispatcher.BeginInvoke((Action)(() => OnCdtExtDivertStatusNotification(divertNotification)));
         }
 
         public void OnReceiveRealTimeUpdate(CdtUserExtensionDiverManagement divertNotification)
         {
-            this._dispatcherProvider.Dispatcher.BeginInvoke((Action)(() =>
-            {
-                var ext = this.Extensions.FirstOrDefault(x =>
-                    x.FilterAtLocation == divertNotification.FilterAtLocation);
-                if (ext != null)
-                {
-                    // A correct-site notification applies to the first extension whose
-                    // FilterAtLocation matches. A wrong-site one applies only when its extension
-                    // id is also that extension's id, so a wrong-site notification for another
-                    // extension is ignored.
-                    if ((divertNotification.IsCorrectSiteAiming || (divertNotification.IsWrongSiteAiming && divertNotification.CdtUserExtensionDivertStatus.ExtensionId == ext.ExtensionId)))
-                    {
-                        StringBuilder messageLog = new StringBuilder();
-                        messageLog.AppendLine($"Extension '{ext.ExtensionNumber}' CDT Message Debug:Click");
-                        messageLog.AppendLine($"Divert Notification");
-                        messageLog.AppendLine($"Value DivertStatus: {divertNotification.CdtUserExtensionDivertStatus.DivertStatus}");
-                        messageLog.AppendLine($"Value ExtensionId: {divertNotification.CdtUserExtensionDivertStatus.ExtensionId}");
-                        messageLog.AppendLine($"Value DivertTarget: {divertNotification.CdtUserExtensionDivertStatus.DivertTarget}");
-                        messageLog.AppendLine($"Value DivertLocationHash: {divertNotification.CdtUserExtensionDivertStatus.DivertLocationHash}");
-                        messageLog.AppendLine($"Current DivertStatus: {ext.DivertStatus}");
-                        messageLog.AppendLine($"Current DivertTarget: {ext.DivertTarget}");
-                        messageLog.AppendLine($"Current DivertLocationHash: {ext.DivertLocationHashes}");
-                        messageLog.AppendLine($"Is Wrong Site Aiming? {divertNotification.IsWrongSiteAiming}");
-                        this._logService.Debug(messageLog.ToString());
-                        ext.DivertStatus = divertNotification.CdtUserExtensionDivertStatus.DivertStatus;
-                        ext.DivertTarget = divertNotification.CdtUserExtensionDivertStatus.DivertTarget;
-                        ext.DivertLocationHashes = divertNotification.CdtUserExtensionDivertStatus.DivertLocationHash;
-                        // Same rule as in the divert-status update: the icon stays on while any
-                        // provisioned extension is diverting.
-                        this.UseCdtDivertIcon = Extensions.Any(d => d.DivertStatus && d.IsProvisioned);
-                        OnCdtExtDivertStatusChanged?.Invoke();
-                    }                    
-                }
-            }));
+            this._dispatcherProvider.Dispatcher.BeginInvoke((Action)(() => OnCdtExtDivertManagementNotification(divertNotification)));
         }
 
 

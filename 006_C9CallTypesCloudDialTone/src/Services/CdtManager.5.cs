@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using C9CallConnection.Contracts;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
@@ -347,7 +346,7 @@ namespace C9CallTypes.CloudDialTone.Services
 					button,
 					CloudDialToneInvokeMode.AutoConferenceDrop,
 					null,
-					InvokeSource.System));
+					InvokeSource.Auto));
 		}
 
 		/// <summary>
@@ -360,7 +359,7 @@ namespace C9CallTypes.CloudDialTone.Services
 					button,
 					CloudDialToneInvokeMode.Forced,
 					null,
-					InvokeSource.System));
+					InvokeSource.Auto));
 		}
 	}
 }

@@ -1,10 +1,7 @@
-using C9CallConnection.Client.Helpers;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.GroupBroadcast.Contracts;
-using C9Entitlements.CallUtilities.Contracts;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using DalbeDex.Common.Components.Services.DirectoryServices;
@@ -401,19 +398,6 @@ namespace C9CallTypes.CloudDialTone.Services
             // Only appearances allowed to send remote status are reported; the sequence is lazy
             // and is evaluated against the current appearances each time it is enumerated.
             return Extensions.SelectMany(x => x.Appearances).Where(a => a.CanSendRemoteStatus()).Select(a => a.GetRemoteStatus());
-        }
-
-        private void OnConnectionAndChildren(ICloudDialToneConnection connection, Action<ICloudDialToneConnection, ICdtExtensionAppearanceModel> toCall)
-        {
-            // The parent connection is handled first, then its direct children of the concrete
-            // connection type; children of other types are skipped. The appearance passed is null
-            // when the underlying object is not an appearance model.
-            toCall(connection, connection.Underlying as ICdtExtensionAppearanceModel);
-
-            foreach (var child in connection.Children.OfType<CloudDialToneConnection>())
-            {
-                toCall(child, child.Underlying as ICdtExtensionAppearanceModel);
-            }
         }
 
         public void UpdateIconOnIsProvisionedChange()

@@ -5,37 +5,21 @@ using Prism.Mvvm;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using Google.Protobuf;
-using C9RemoteContracts.Components.Agent;
 using System.Reactive.Subjects;
 using QuabeVia.Components.ExtensionAppearances;
-using DrameNix.Common.Components.MessageBoard;
 using C9CallTypes.CloudDialTone.RemoteControl;
 using Timer = System.Timers.Timer;
 using DrariRia.Dto;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Connection;
-using C9CallTypes.CloudDialTone.Contracts.Activity;
 using Newtonsoft.Json;
 using DrameNix.Common;
 using System.Reactive.Linq;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.CallToolbar.SpeedDialManager;
-using DrameNix.Common.Components.MessageBoard.Message;
-using C9CallConnection.Contracts;
-using C9CallTypes.CloudDialTone.Recorder;
-using C9CallTypes.CloudDialTone.Recorder.ViewModels;
-using C9CallTypes.GroupBroadcast.Contracts;
-using C9CallTypes.GroupBroadcast.Contracts.Models;
-using C9CloudHub.Contracts.Models.Websockets.Request;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.DialPadState;
-using C9CallTypes.CloudDialTone.ExposedControl.ViewModels;
-using C9CallTypes.CloudDialTone.RemoteControl.ViewModels;
-using DrameNix.Common.DialerBoard.DialerProcessor;
 using System.Collections.ObjectModel;
-using C9CallTypes.CloudDialTone.Contracts.Connection.StateMachine;
-using QuabeVia.Components.DialPad;
 using DrameNix.Common.DialPadState.CallConnections;
 
 namespace C9CallTypes.CloudDialTone.Services;
@@ -115,9 +99,17 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
             ICallHistoryEntry? redialFrom,
             AudioDeviceTarget? audioDeviceTarget)
         {
-            var laRequest = new C9CallTypes.CloudDialTone.Connection.CdtExtensionAppearanceRequest(this, preferredAppearance, speedDial, flipPrivacy, invokeMode, invokeSource, callRequest, audioDeviceTarget);
-            return
-                _cdtInstantMessageService.SendLaCallConnectionRequest(laRequest, r =>
+            var laRequest = new C9CallTypes.CloudDialTone.Connection.CdtExtensionAppearanceRequest(this)
+            {
+                PreferredAppearance = preferredAppearance,
+                SpeedDialInvokedFrom = speedDial,
+                Device = audioDeviceTarget,
+                CtiInitiateCallRequest = callRequest as InitiateCall
+            };
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionRequestResult>(
+                new CdtLaConnectionRequestRequest(laRequest, invokeMode, audioDeviceTarget, invokeSource)
+                {
+                    ExecuteResult = r =>
                 {
                     if (r.ToConnect != null)
                     {
@@ -128,7 +120,8 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                     }
                     else speedDial?.StopRequest();
                 }
-                );
+                });
+            return Task.CompletedTask;
         }
 
         private async Task HandleLaOutcomeActions(CdtUnsupervisedConferenceActionResult actionResult, ICdtExtensionAppearanceModel lineAppearance, bool flipPrivacy, InvokeSource invokeSource, CloudDialToneInvokeMode invokeMode, IMessage callRequest)
@@ -187,7 +180,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                         false);
                 }
             }
-            else if(invokeSource == InvokeSource.RemoteControl)
+            else if(invokeSource == InvokeSource.Remote)
             {
                 if(invokeMode == C9CallTypes.CloudDialTone.Contracts.Connection.CloudDialToneInvokeMode.Call)
                 {
@@ -283,7 +276,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                 }
             }
             
-            else if (invokeSource == InvokeSource.RemoteControl)
+            else if (invokeSource == InvokeSource.Remote)
             {
                 if (invokeMode == C9CallTypes.CloudDialTone.Contracts.Connection.CloudDialToneInvokeMode.Call)
                 {

@@ -1,44 +1,18 @@
-using C9CallConnection.Contracts.Constants;
-using C9CallConnection.Contracts.Events.Out;
-using C9CallConnection.Contracts.Events.State;
-using C9CallConnection.Events.Out;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
-using C9CallTypes.CloudDialTone.Contracts.CallState;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
-using C9CallTypes.CloudDialTone.Contracts.Hold;
-using C9CallTypes.CloudDialTone.Contracts.Messages;
-using C9CallTypes.CloudDialTone.Contracts.Network;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.CloudDialTone.Contracts.Utilities;
-using C9CallTypes.CloudDialTone.Contracts.Wrapups;
-using C9CallTypes.CloudDialTone.Events;
-using C9CallTypes.CloudDialTone.Events.Constants;
-using C9CallTypes.CloudDialTone.Models;
-using C9CallTypes.CloudDialTone.Network;
-using C9CallTypes.GroupBroadcast.Contracts;
 using MineTra.Contracts;
 using DrariRia.Dto;
-using C9RemoteContracts.Constants;
-using DrameNix.Assets.Localization;
 using DrameNix.Common;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Notifications;
-using DrameNix.Common.Constants;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.Events.Navigation;
-using DrameNix.Common.Events.Timers;
 using DrameNix.Common.Models;
-using DrameNix.Common.Navigation;
 using DrameNix.Common.Services;
-using DrameNix.Contracts.Components;
-using DrameNix.Contracts.Queries;
 using QuabeVia.Components.ExtensionAppearances;
-using QuabeVia.Components.State;
-using C9Utilities.Events.UI;
-using C9Utilities.TimerUtilities;
 using Prism.Events;
 using Prism.Mvvm;
 using System;
@@ -70,7 +44,7 @@ namespace C9CallTypes.CloudDialTone.Services
             // After the await, the line must still be busy, the peer must still allow box-on, and
             // this side must not already be in box-on. If any of that has changed, the call is
             // abandoned with a warning.
-            if (!lineAppearance.State.IsUBusy || lineAppearance.PeerBoxOnState != CdtBoxState.Allowed || lineAppearance.SelfBoxOnState != CdtBoxState.Inactive)
+            if (!lineAppearance.State.IsUBusy || lineAppearance.PeerBoxOnState != CdtBoxState.BoxOn || lineAppearance.SelfBoxOnState != CdtBoxState.Standard)
             {
                 _notificationService.Publish("Failed to start BOX-ON call, call state has changed", NotificationLevel.Warning);
                 return;
@@ -83,7 +57,7 @@ namespace C9CallTypes.CloudDialTone.Services
 
             // The line above has already required PeerBoxOnState to be Allowed, so this branch
             // runs on every call that gets this far.
-            if (lineAppearance.PeerBoxOnState == CdtBoxState.Allowed)
+            if (lineAppearance.PeerBoxOnState == CdtBoxState.BoxOn)
             {
                 _logService.Kpi($"Remote Box-On {lineAppearance.C9RefNum} barged");
             }
@@ -233,19 +207,13 @@ namespace C9CallTypes.CloudDialTone.Services
                     {
                         ExecuteResult = (result) =>
                         {
-                            if (result.ToConnect)
+                            // A request connection is followed by the lock request; the dial goes
+                            // out when the lock is confirmed. Otherwise the speed dial stops.
+                            if (result.ToConnect != null)
                             {
-                                // The mute state is kept only when the request asks for it and the
-                                // line is already muted. Otherwise the dial goes out unmuted.
-                                OnConnectionAndChildren(result.Connection, (conn, la) => _gatewayService.CloudDialToneDial(
-                                    conn.Id,
-                                    string.Empty,
-                                    true,
-                                    la.Privacy,
-                                    HoldTypeEnum.NoHold,
-                                    conn.Device,
-                                    laRequest.KeepMute && la.IsMuted));
+                                _cdtInstantMessageService.RequestLockLA(laRequest, redialFrom, preferredAppearance?.C9RefNum);
                             }
+                            else speedDial?.StopRequest();
                         }
                     });
         }

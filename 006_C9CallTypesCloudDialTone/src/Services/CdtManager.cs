@@ -337,7 +337,7 @@ namespace C9CallTypes.CloudDialTone.Services
             {
                 _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(msg.Ref,
                     matched,
-                    CloudDialToneInvokeMode.Outbound,
+                    CloudDialToneInvokeMode.SelectLine,
                     invokeSource: InvokeSource.AppearanceResponse)
                 {
                     ExecuteResult = (responseResult) =>

@@ -266,9 +266,9 @@ namespace C9CallTypes.CloudDialTone.SoParsing
 
                 // The system-sourced RevertBoxOn request is issued last, after the state and
                 // records have moved.
-                _buttonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(lineAppearance, CloudDialToneInvokeMode.RevertBoxOn, null, InvokeSource.System));
+                _buttonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(lineAppearance, CloudDialToneInvokeMode.RevertBoxOn, null, InvokeSource.Auto));
             }
-            else if (!string.IsNullOrEmpty(unsupervisedConferenceId) && lineAppearance.StateMachine == CloudDialToneStateMachine.Zero)
+            else if (!string.IsNullOrEmpty(unsupervisedConferenceId) && lineAppearance.StateMachine == CloudDialToneStateMachine.Normal)
             {
                 UnsupervisedStateTransition(lineAppearance, so, true, peerSessions, unsupervisedConferenceId);
             }
@@ -397,7 +397,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 // disconnected directly.
                 if (preconditions.SelfMicOn)
                 {
-                    _buttonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(lineAppearance, CloudDialToneInvokeMode.Mic, null, InvokeSource.System) { ExecuteResult = result =>
+                    _buttonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(new CdtUnsupervisedConferenceActionRequest(lineAppearance, CloudDialToneInvokeMode.Mic, null, InvokeSource.Auto) { ExecuteResult = result =>
                         {
                             var connectionToRelease = result.ToRelease.FirstOrDefault(r => r.Id == lineAppearance.C9RefNum);
                             if (connectionToRelease == null)
@@ -457,7 +457,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             // record identifier so the next call opens a new record.
             if (!previousState.IsIdle)
             {
-                if (nextState.State.IsIdle || lineAppearance.StateMachine is CloudDialToneStateMachine.Zero)
+                if (nextState.State.IsIdle || lineAppearance.StateMachine is CloudDialToneStateMachine.Normal)
                 {
                     lineAppearance.ActivityRecordUniqueIdentifier = string.Empty;
                 }
@@ -517,7 +517,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
 
                 if (preconditions.SelfMicOn)
                 {
-                    _buttonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(lineAppearance, CloudDialToneInvokeMode.Mic, null, InvokeSource.System) { ExecuteResult = result =>
+                    _buttonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(lineAppearance, CloudDialToneInvokeMode.Mic, null, InvokeSource.Auto) { ExecuteResult = result =>
                         {
                             var connectionToRelease = result.ToRelease.FirstOrDefault(r => r.Id == lineAppearance.C9RefNum);
                             if (connectionToRelease == null)
@@ -659,7 +659,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 // when the machine has returned to Zero.
                 if (!previousState.IsActive)
                 {
-                    if (stateChange.State.IsActive || lineAppearance.StateMachine is CloudDialToneStateMachine.Zero)
+                    if (stateChange.State.IsActive || lineAppearance.StateMachine is CloudDialToneStateMachine.Normal)
                     {
                         lineAppearance.ActivityRecordUniqueIdentifier = string.Empty;
                     }
@@ -692,12 +692,12 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             // For conference legs, the gateway counts as previously active if any related leg's
             // last SO showed it active. Leg one checks its leg twos; leg two checks leg one and
             // leg one's other leg twos.
-            if (la.StateMachine == CloudDialToneStateMachine.One)
+            if (la.StateMachine == CloudDialToneStateMachine.Leg1Supervisor)
             {
                 wasGwChannelActive = gatewaySessionActive || la.ConferenceLegTwos.Any(two => two.LastReceivedSo.Query(GateWayActive));
             }
 
-            if (la.StateMachine == CloudDialToneStateMachine.Two && la.ConferenceLegOne is not null)
+            if (la.StateMachine == CloudDialToneStateMachine.Leg2Supervisor && la.ConferenceLegOne is not null)
             {
                 wasGwChannelActive = gatewaySessionActive || la.ConferenceLegOne.LastReceivedSo.Query(GateWayActive) || la.ConferenceLegOne.ConferenceLegTwos.Any(two => two.LastReceivedSo.Query(GateWayActive));
             }
@@ -800,15 +800,15 @@ namespace C9CallTypes.CloudDialTone.SoParsing
         {
             switch (stateMachine)
             {
-                case CloudDialToneStateMachine.Zero:
+                case CloudDialToneStateMachine.Normal:
                     return CdtStateMachineZero.GetState(preconditions);
-                case CloudDialToneStateMachine.One:
+                case CloudDialToneStateMachine.Leg1Supervisor:
                     return CdtStateMachineOne.GetState(preconditions);
-                case CloudDialToneStateMachine.Two:
+                case CloudDialToneStateMachine.Leg2Supervisor:
                     return CdtStateMachineTwo.GetState(preconditions);
-                case CloudDialToneStateMachine.Three:
+                case CloudDialToneStateMachine.Leg1Peer:
                     return CdtStateMachineThree.GetState(preconditions);
-                case CloudDialToneStateMachine.Four:
+                case CloudDialToneStateMachine.Leg2Peer:
                     return CdtStateMachineFour.GetState(preconditions);
                 // Any machine without its own table, including BoxOn and Unsupervised, falls back
                 // to the Zero table.

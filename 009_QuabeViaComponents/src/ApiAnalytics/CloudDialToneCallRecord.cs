@@ -2,7 +2,8 @@ using Newtonsoft.Json;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;
-using QuabeVia.Components.Cdt;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Services;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using System;
@@ -41,7 +42,7 @@ namespace QuabeVia.Components.ApiAnalytics
         public string RecFileName { get; private set; }
 
 
-        public CloudDialToneCallRecord(string ucId, string userSessionId, List<string> peers, CdtExtensionAppearanceModel button, bool voiceRecordingEnabled, string assemblyVersion, string timeStamp, DeviceFailureFlag deviceFailureFlag)
+        public CloudDialToneCallRecord(string ucId, string userSessionId, List<string> peers, ICdtExtensionAppearanceModel button, bool voiceRecordingEnabled, string assemblyVersion, string timeStamp, DeviceFailureFlag deviceFailureFlag)
         {
             UcId = ucId;
             UserId = userSessionId;
@@ -69,7 +70,7 @@ namespace QuabeVia.Components.ApiAnalytics
         /// UnsupervisedOnCallFarendUser. Any other call starts with the button's own far end. A
         /// Leg1Supervisor call then appends each leg two far end.
         /// </summary>
-        private List<CdtFarEndUserInformation> GetFarEndUsers(CdtExtensionAppearanceModel button)
+        private List<CdtFarEndUserInformation> GetFarEndUsers(ICdtExtensionAppearanceModel button)
         {
             List<CdtFarEndUserInformation> farEndUserInformation = null;
             if (button.StateMachine == CloudDialToneStateMachine.Unsupervised)
@@ -89,7 +90,7 @@ namespace QuabeVia.Components.ApiAnalytics
             return farEndUserInformation;
         }
 
-        public void UpdateCallRecord(List<string> peers, CdtExtensionAppearanceModel button, DeviceFailureFlag deviceFailureFlag)
+        public void UpdateCallRecord(List<string> peers, ICdtExtensionAppearanceModel button, DeviceFailureFlag deviceFailureFlag)
         {
             // Snapshot before overwriting, so the previous state is one update behind.
             _previousFarEndInformation = FarEndInformation;
@@ -108,7 +109,7 @@ namespace QuabeVia.Components.ApiAnalytics
         /// file expired but keeps its name. A different name replaces the file and resets both
         /// flags.
         /// </summary>
-        public void UpdateRecordingFile(CdtExtensionAppearanceModel button)
+        public void UpdateRecordingFile(ICdtExtensionAppearanceModel button)
         {
             if (string.IsNullOrEmpty(RecFileName))
             {

@@ -1,10 +1,11 @@
+using C9CallTypes.CloudDialTone.Contracts;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-namespace QuabeVia.Components.Cdt
+namespace C9CallTypes.CloudDialTone.Wpf.Model
 {
     /// <summary>
     /// The dialog finishes through the completion source given to Init.

@@ -1,12 +1,8 @@
+using C9CallTypes.CloudDialTone.Connection;
+using C9CallTypes.CloudDialTone.Contracts;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Irm;
-using DrameNix.Common.Events;
-using DrameNix.Common.Properties;
-using QuabeVia.Components.DialBoard.Button;
-using DrameNix.Common.DialPadState;
-using QuabeVia.Components.CloudSFU;
 
-namespace QuabeVia.Components.Cdt
+namespace C9CallTypes.CloudDialTone.Services
 {
     /// <summary>
     /// Sends CDT requests as instant messages. Each int result is an identifier or status chosen by

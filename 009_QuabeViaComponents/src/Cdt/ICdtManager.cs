@@ -1,38 +1,26 @@
-using C9Media;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
 using MineTra.Contracts;
 using DalbeDex.Common.Components.Services.DirectoryServices;
-using DalbeDex.Common.Models;
 using DrariRia.Dto;
 using DrameNix.Common;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Core.DialPadState;
+using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.Events;
-using DrameNix.Contracts;
-using C9StateMachine;
-using QuabeVia.AppInstances.Trader.Controller.View;
-using QuabeVia.Components.CloudSFU;
-using QuabeVia.Components.Community.AnyTime.CommunityMenu;
-using QuabeVia.Components.DialBoard.Button;
+using DrameNix.Common.Services;
+using DrameNix.Contracts.Contacts;
+using QuabeVia.Components.ExtensionAppearances;
 using Google.Protobuf;
 using Prism.Events;
-using Prism.Services.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DrameNix.Common.Components.Core.Logger;
-using DrameNix.Common.Components.Gateway.Controllers;
-using DrameNix.Common.Components.Gateway.Meetings;
-using DrameNix.Common.Components.Pagination.Events;
-using QuabeVia.Components.DialBoard.ConnectionStrategy;
-using QuabeVia.Components.ExtensionAppearances;
-using DrameNix.Common.Components.Core;
 
-namespace QuabeVia.Components.Cdt
+namespace C9CallTypes.CloudDialTone.Contracts.Services
 {
     /// <summary>
     /// None means the call does not use an SFU; the other two values either create an SFU or join
@@ -72,7 +60,7 @@ namespace QuabeVia.Components.Cdt
         /// recordingOnDemand means the default recording behaviour applies.
         /// </summary>
         void InvokeSpeedDial(ICdtSpeedDialViewModel speedDialModel, CloudDialToneInvokeMode mode, InvokeSource invokeSource, AudioDeviceTarget? deviceTarget = null, PhoneNumberType? numberType = null, ICallWellDialPadButtonPad buttonpad = null, bool boxOn = false, bool? recordingOnDemand = null);
-        void InvokeSpeedDial(ContactInfo contact, InvokeSource invokeSource, AudioDeviceTarget? deviceTarget = null, ICallWellDialPadButtonPad buttonpad = null);
+        void InvokeSpeedDial(IContactInfo contact, InvokeSource invokeSource, AudioDeviceTarget? deviceTarget = null, ICallWellDialPadButtonPad buttonpad = null);
 
         /// <summary>
         /// Dials a number on an extension. The optional arguments override privacy, recording,
@@ -87,7 +75,7 @@ namespace QuabeVia.Components.Cdt
         /// fromCloudhub marks requests that come from the remote hub. flipPrivacy toggles privacy
         /// as part of the same invoke.
         /// </summary>
-        void InvokeLineAppearance(ICdtExtensionAppearanceModel lineAppearance, InvokeSource invokeSource, CloudDialToneInvokeMode invokeMode = CloudDialToneInvokeMode.None, AudioDeviceTarget? audioDeviceTarget = null, bool fromCloudhub = false, bool flipPrivacy = false, bool boxOn = false, bool? recordingOnDemand = null, IMessage callRequest = null);
+        void InvokeLineAppearance(ICdtExtensionAppearanceModel lineAppearance, InvokeSource invokeSource, CloudDialToneInvokeMode invokeMode = CloudDialToneInvokeMode.Normal, AudioDeviceTarget? audioDeviceTarget = null, bool fromCloudhub = false, bool flipPrivacy = false, bool boxOn = false, bool? recordingOnDemand = null, IMessage callRequest = null);
         /// <summary>
         /// Invokes an appearance on behalf of a remote request, carrying the original protobuf
         /// message.
@@ -203,7 +191,7 @@ namespace QuabeVia.Components.Cdt
 
         void UpdateRecording(ICdtExtensionAppearanceModel appearance);
 
-        void DisconnectFromSfu(CdtActionResult result);
+        void DisconnectFromSfu(ISfuActionResult result);
 
         /// <summary>
         /// When false, the unsupervised conference paths are not used.

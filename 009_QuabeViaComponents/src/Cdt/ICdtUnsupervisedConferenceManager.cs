@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using DrameNix.Common.DialPadState.CallConnections;
-using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
 
-namespace QuabeVia.Components.Cdt
+namespace C9CallTypes.CloudDialTone.Contracts.Services
 {
     /// <summary>
     /// Tracks the appearances in each unsupervised conference, keyed by conference id.
@@ -16,7 +15,7 @@ namespace QuabeVia.Components.Cdt
         void AddOrCreate(string conferenceId, ICdtExtensionAppearanceModel la);
         void RemoveOrDelete(string conferenceId, ICdtExtensionAppearanceModel la);
 
-        void UpdateConnected(IList<CloudDialToneConnection> cloudDialToneConnections);
+        void UpdateConnected(IList<ICloudDialToneConnection> cloudDialToneConnections);
 
         /// <summary>
         /// createWhenNotFound adds an empty entry for an unknown id. getOriginal chooses the stored

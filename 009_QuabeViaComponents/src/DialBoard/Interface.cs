@@ -236,7 +236,7 @@ namespace QuabeVia.Components.ExtensionAppearances
     using DalbeDex.Common.Components.Services.DirectoryServices;
     using DrameNix.Common.DialPadState;
     using Settings.ClickToCall;
-    using Settings.CloudDialtone;
+    using C9CallTypes.CloudDialTone.Wpf.Settings;
 
     /// <summary>
     /// None is value 0, so a newly created manager reads as having no extension mode until one is
@@ -337,9 +337,9 @@ namespace QuabeVia.Components.ExtensionAppearances
 
     public interface ISpeedDialViewModel : IActivityDialPadItem
     {
-        ContactInfo Contact { get; }
+        DrameNix.Contracts.Contacts.IContactInfo Contact { get; }
 
-        void ApplySettings(ContactInfo contact);
+        void ApplySettings(DrameNix.Contracts.Contacts.IContactInfo contact);
 
         bool IsBoxedOn { get; set; }
     }

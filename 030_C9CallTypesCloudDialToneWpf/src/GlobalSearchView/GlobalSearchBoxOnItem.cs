@@ -51,7 +51,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.GlobalSearchView
     protected override void ExecuteAction()
     {
       // The call is always placed on the speaker phone, with the UI as its source.
-      Underlying.Invoke(CloudDialToneBoxedOnInvokeMode.SpeakerPhone, InvokeSource.UI);
+      Underlying.Invoke(CloudDialToneBoxedOnInvokeMode.SpeakerPhone, InvokeSource.Ui);
       base.ExecuteAction();
     }
   }

@@ -10,7 +10,6 @@ using C9Logging.Contracts;
 using DrameNix.Common;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Components.UserPreferences.Extensions;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.PartialSave;

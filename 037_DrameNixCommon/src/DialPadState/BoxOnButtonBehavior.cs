@@ -1,4 +1,4 @@
-namespace DrameNix.Common.DialPadState
+namespace DrameNix.Contracts.UserPreferences
 {
     /// <summary>
     /// Momentary holds box-on only while pressed; Latching keeps it on until pressed again.

@@ -12,6 +12,16 @@ namespace DrameNix.Common.DialPadState
         DiagnosticProcessor,
         Symphony,
         GatewayInstantMessageResponse,
-        UnsupervisedConferencePeerRequest
+        UnsupervisedConferencePeerRequest,
+        ActiveLineMenu,
+        AppearanceResponse,
+        CallHistory,
+        CallWell,
+        CallWellDialPad,
+        LeftPanel,
+        Local,
+        LocalRingset,
+        PB,
+        Unknown
     }
 }

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
-using QuabeVia.Components.Cdt;
-using QuabeVia.Components.Settings.ButtonBoard;
+using C9ButtonBoard.Contracts;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Services;
+using C9CloudHub.Contracts.Services;
+using QuabeVia.Components;
 
-namespace QuabeVia.Components.Settings.CloudDialtone
+namespace C9CallTypes.CloudDialTone.Wpf.Settings
 {
     /// <summary>
     /// Cloud dial tone settings for lines and button click behaviour.
@@ -34,7 +37,7 @@ namespace QuabeVia.Components.Settings.CloudDialtone
         void OnLogin();
         void OnLogoff();
 
-        DrameNix.Common.DialPadState.CloudHub.ICloudHubService CloudHubService { get; }
+        ICloudHubService CloudHubService { get; }
 
         IButtonBoardPresenter ButtonBoardPresenter { get; }
     }

@@ -1,6 +1,7 @@
 using DrameNix.Common.Attributes;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
+using DrameNix.Contracts.UserPreferences;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
