@@ -3,6 +3,7 @@ using DrameNix.Common;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
+using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
@@ -24,8 +25,6 @@ using System.Windows.Input;
 using MineTra.Contracts;
 using DalbeDex.Common;
 using DalbeDex.Common.Components.CallManager;
-using DalbeDex.Common.Components.CloudHub;
-using DalbeDex.Common.Components.CloudHub.Buttons;
 using ILogService = C9Logging.Contracts.ILogService;
 
 
