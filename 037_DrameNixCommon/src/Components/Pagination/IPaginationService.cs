@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
+using C9CallTypes.CloudDialTone.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common;
 using DrameNix.Common.Components.Pagination;
