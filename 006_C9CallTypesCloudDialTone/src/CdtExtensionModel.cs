@@ -31,7 +31,6 @@ using DrameNix.Contracts;
 using DrameNix.Contracts.Pagination;
 using C9StateMachine;
 using QuabeVia.Components.ExtensionAppearances;
-using QuabeVia.Contracts;
 using Prism.Commands;
 using Prism.Mvvm;
 

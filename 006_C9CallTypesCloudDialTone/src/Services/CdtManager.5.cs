@@ -346,7 +346,7 @@ namespace C9CallTypes.CloudDialTone.Services
 					button,
 					CloudDialToneInvokeMode.AutoConferenceDrop,
 					null,
-					InvokeSource.System));
+					InvokeSource.Auto));
 		}
 
 		/// <summary>
@@ -359,7 +359,7 @@ namespace C9CallTypes.CloudDialTone.Services
 					button,
 					CloudDialToneInvokeMode.Forced,
 					null,
-					InvokeSource.System));
+					InvokeSource.Auto));
 		}
 	}
 }
