@@ -3,7 +3,6 @@ using System.Windows.Input;
 using MineTra.Contracts;
 using Prism.Commands;
 using C9CallTypes.Pbx.Services.PbxServices;
-using DrameNix.Common.Base;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.UIClickMode;
 using C9CallTypes.Pbx.Contracts;

@@ -23,6 +23,7 @@ using C9CallTypes.Pbx.Services.CallManager;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Contracts.Pagination;
 using C9CloudHub.Contracts.Services;
+using C9CallTypes.Pbx.Contracts.Services.CallManager;
 
 namespace C9CallTypes.Pbx
 {
@@ -351,7 +352,7 @@ namespace C9CallTypes.Pbx
             // stored value.
             RingVolumeBuffer = ExtensionViewModel.Extension.RingVolume = ExtensionViewModel.Extension.ExtensionInfo.RingVolume;
 
-            ExtensionViewModel.Extension.Priority = ExtensionViewModel.Extension.ExtensionInfo.Priority ?? 0;
+            ExtensionViewModel.Extension.Priority = ExtensionViewModel.Extension.ExtensionInfo.Priority ?? false;
             ExtensionViewModel.Extension.IHoldRecallEnabled = iHoldRecallEnabled;
             ExtensionViewModel.Extension.UHoldRecallEnabled = uHoldRecallEnabled;
             ExtensionViewModel.Extension.ToastMessageEnabled = ExtensionViewModel.Extension.ExtensionInfo.ToastMessageEnabled == true;

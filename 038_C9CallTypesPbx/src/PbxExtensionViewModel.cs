@@ -13,7 +13,6 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Contracts.Pagination;
-using DrameNix.Extensions;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices;

@@ -236,8 +236,9 @@ namespace QuabeVia.Components.ExtensionAppearances
     using MineTra.Contracts;
     using DalbeDex.Common.Components.Services.DirectoryServices;
     using DrameNix.Common.DialPadState;
-    using Settings.ClickToCall;
+    using C9CallTypes.Pbx.Wpf.Settings;
     using Settings.CloudDialtone;
+    using DrameNix.Contracts.Contacts;
 
     /// <summary>
     /// None is value 0, so a newly created manager reads as having no extension mode until one is
@@ -338,9 +339,9 @@ namespace QuabeVia.Components.ExtensionAppearances
 
     public interface ISpeedDialViewModel : IActivityDialPadItem
     {
-        ContactInfo Contact { get; }
+        IContactInfo Contact { get; }
 
-        void ApplySettings(ContactInfo contact);
+        void ApplySettings(IContactInfo contact);
 
         bool IsBoxedOn { get; set; }
     }
@@ -460,6 +461,7 @@ namespace QuabeVia.Components.GlobalSearch
 namespace QuabeVia.Components.Pbx
 {
     using System.Windows.Input;
+    using C9CallTypes.Pbx.Services.PbxServices;
     using DalbeDex.Common.Components.CallManager;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.Pbx;

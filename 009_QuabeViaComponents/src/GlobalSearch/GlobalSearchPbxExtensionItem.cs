@@ -8,6 +8,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Pbx;
 using C9Logging.Contracts;
+using C9CallTypes.Pbx.Services.PbxServices;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -1,27 +1,28 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using MineTra.Contracts;
-using DalbeDex.Common.Components.CallManager;
+using C9CallTypes.Pbx.Contracts;
+using C9CallTypes.Pbx.Contracts.Services.CallManager;
+using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
+using C9CallTypes.Pbx.Contracts.Services.PbxServices;
+using C9CloudHub.Contracts.Services;
 using DalbeDex.Common.Components.Services.DirectoryServices;
-using DalbeDex.Common.Components.Services.ExtensionServices;
-using DalbeDex.Common.Models;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Events;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.DialPadState.CloudHub;
+using DrameNix.Contracts.Contacts;
 using QuabeVia.Components.ExtensionAppearances;
 using DrameNix.Common.Components.Core;
 using PbxConnectType = C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.PbxConnectType;
 
-namespace QuabeVia.Components.Pbx
+namespace C9CallTypes.Pbx.Services.PbxServices
 {
     /// <summary>
     /// Central contract for PBX call control: speed dials, extensions, devices and per-call
     /// actions, each taking the call model it acts on.
     /// </summary>
-    public interface IPbxManager : ISpeedDialExtensionManager<IPbxSpeedDialViewModel, IPbxExtensionViewModel>, IRegistrable
+    public interface IPbxManager : IPbxManagerBase
     {
         RegistrationStatusLevel RegistrationStatusLevel { get; }
         bool UseDivertIcon { get; set; }
@@ -37,8 +38,6 @@ namespace QuabeVia.Components.Pbx
         /// toggle.
         /// </summary>
         bool CanTogglePrivacy { get; }
-
-        IOutlookService OutlookService { get; }
 
         IContactsRepository ContactsRepository { get; }
 
@@ -77,7 +76,7 @@ namespace QuabeVia.Components.Pbx
         /// <summary>
         /// Given a contact, returns the extension which will be used to dial a number of that contact.
         /// </summary>
-        IExtension GetExtensionOfContact(ContactInfo contact);
+        IExtension GetExtensionOfContact(IContactInfo contact);
 
         /// <summary>
         /// Used to invoke a phone number exactly 
@@ -88,7 +87,7 @@ namespace QuabeVia.Components.Pbx
         ///     2. to invoke new call on clicked contact wrapped in ICallTransition
         /// </summary>
         void InvokeSpeedDial(
-            ContactInfo contact,
+            IContactInfo contact,
             ICallModel callModel,
             InvokeSource invokeSource,
             AudioDeviceTarget? deviceTarget = null,
@@ -107,27 +106,27 @@ namespace QuabeVia.Components.Pbx
         /// <summary>
         /// Used to release the call.
         /// </summary>
-        void ReleasePbx(ICallModel callModel, InvokeSource invokeSource);
+        void ReleasePbx(ICallModel callModel, InvokeSource invokeSource = InvokeSource.User);
 
         /// <summary>
         /// Used to hold a call.
         /// </summary>
-        void HoldPbx(ICallModel callModel, InvokeSource invokeSource);
+        void HoldPbx(ICallModel callModel, InvokeSource invokeSource = InvokeSource.User);
 
         /// <summary>
         /// Used to hold a call in conference
         /// </summary>
-        void ConferenceHoldPbx(ICallModel displayedCall, InvokeSource invokeSource, bool fromCloudHub = false);
+        void ConferenceHoldPbx(ICallModel displayedCall, InvokeSource invokeSource = InvokeSource.User, bool fromCloudHub = false);
 
         /// <summary>
         /// Used to transfer-hold a call.
         /// </summary>
-        void TransferHoldPbx(ICallModel displayedCall, InvokeSource invokeSource, bool fromCloudHub = false);
+        void TransferHoldPbx(ICallModel displayedCall, InvokeSource invokeSource = InvokeSource.User, bool fromCloudHub = false);
 
         /// <summary>
         /// Used to resume a call.
         /// </summary>
-        void ResumePbx(ICallModel callModel, InvokeSource invokeSource);
+        void ResumePbx(ICallModel callModel, InvokeSource invokeSource = InvokeSource.User);
 
         /// <summary>
         /// Used to toggle the device (typically when a call is made / accepted)
@@ -142,7 +141,7 @@ namespace QuabeVia.Components.Pbx
         /// <summary>
         /// Used to complete the conference.
         /// </summary>
-        void CompleteConference(ICallModel callModel, InvokeSource invokeSource);
+        void CompleteConference(ICallModel callModel, InvokeSource invokeSource = InvokeSource.User);
 
         /// <summary>
         /// Use to complete the transfer.
@@ -157,7 +156,7 @@ namespace QuabeVia.Components.Pbx
         /// <summary>
         /// Sends a tone, all information are not cleared afterwards.
         /// </summary>
-        void SendTone(CallModel callModel, string tone);
+        void SendTone(ICallModel callModel, string tone);
 
         /// <summary>
         /// Takes the contact's numeric id rather than a ContactInfo.

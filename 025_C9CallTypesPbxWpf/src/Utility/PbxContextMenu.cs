@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DrameNix.Common.Components.UserPreferences.DialNetwork;
 using DrameNix.Common.DialPadState;
 
 namespace C9CallTypes.Pbx.Wpf.Utility

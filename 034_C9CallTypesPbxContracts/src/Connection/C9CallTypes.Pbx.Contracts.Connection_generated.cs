@@ -22,6 +22,22 @@ namespace C9CallTypes.Pbx.Contracts.Connection
         Hold = 4,
 
         /// <summary>Indicates an error involving the connection</summary>
-        Error = 5
+        Error = 5,
+
+        // Members below are added from the callers.
+        Active,
+        AddToHold,
+        Autoanswer,
+        Conference,
+        ConsultationHold,
+        ExclusiveHold,
+        ForceRelease,
+        Held,
+        JoinConference,
+        Leg,
+        Mute,
+        Remain,
+        Transfer,
+        Unknown
     }
 }

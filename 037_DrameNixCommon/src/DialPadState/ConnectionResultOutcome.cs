@@ -7,6 +7,10 @@ namespace DrameNix.Common.DialPadState
     {
         Indeterminate = 0,
         Executed = 1,
-        InvalidDeviceTarget = 2
+        InvalidDeviceTarget = 2,
+
+        // Members below are added from the callers: the same values under the names they use.
+        Success = Executed,
+        MissingAudioDevice = InvalidDeviceTarget
     }
 }

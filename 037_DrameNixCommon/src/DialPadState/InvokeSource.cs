@@ -12,6 +12,21 @@ namespace DrameNix.Common.DialPadState
         DiagnosticProcessor,
         Symphony,
         GatewayInstantMessageResponse,
-        UnsupervisedConferencePeerRequest
+        UnsupervisedConferencePeerRequest,
+
+        // Members below are added from the callers.
+        AutoHold,
+        ButtonBoardSoftKey,
+        CallHistory,
+        CallManager,
+        Channel,
+        Default,
+        DialPad,
+        MiddleWare,
+        OffHook,
+        P2P,
+        Pbx,
+        PbxMenuItem,
+        User
     }
 }

@@ -74,7 +74,7 @@ namespace DrameNix.Common.DialPadState
     /// <summary>
     /// Where a dial tone dial pad was opened from.
     /// </summary>
-    public enum ToggleDialToneDialPadFrom { IdleLineAppearance, Other }
+    public enum ToggleDialToneDialPadFrom { IdleLineAppearance, Other, CallWell, Dialog }
 
     /// <summary>
     /// Where an intercom dial pad was opened from.

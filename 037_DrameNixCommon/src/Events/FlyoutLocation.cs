@@ -8,6 +8,9 @@ namespace DrameNix.Common.Events
 		Left,
 		Right,
 		Top,
-		Bottom
+		Bottom,
+
+		// Members below are added from the callers.
+		Dialog
 	}
 }

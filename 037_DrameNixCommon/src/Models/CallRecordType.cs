@@ -11,6 +11,10 @@ namespace DrameNix.Common.Models
 		Shoutdown,
 		LargeHoot,
 		Intercom,
-		CloudDialTone
+		CloudDialTone,
+
+		// Members below are added from the callers.
+		PbxActivityRecord,
+		PbxCallRecord
 	}
 }

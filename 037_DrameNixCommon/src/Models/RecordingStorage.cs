@@ -11,6 +11,9 @@ namespace DrameNix.Common.Models
         Cloud = 1 << 0,
         Local = 1 << 1,
         CloudAndLocal = Cloud | Local,
-        Done = 1 << 2
+        Done = 1 << 2,
+
+        // Members below are added from the callers: the same values under the names they use.
+        All = CloudAndLocal
     }
 }

@@ -10,6 +10,9 @@ namespace DrameNix.Common.Pbx
     {
         eLocalOnly = 1,
         eRemoteOnly = 2,
-        eBoth = 3
+        eBoth = 3,
+
+        // Members below are added from the callers.
+        Output = 4
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using CSubscriptions = C9CallTypes.Pbx.Services.SipServices.CSubscriptions;
 
 namespace DrameNix.Common.Pbx
 {
@@ -302,5 +303,15 @@ namespace DrameNix.Common.Pbx
         void StartRecordingBuffer(long buffer, int sizeBytes);
         
         void RestartNetworkSubsystem(bool bForce);
+
+        /// <summary>
+        /// Connection statistics as the engine reports them; empty when it has none.
+        /// </summary>
+        string GetConnectionStat(int connectionId);
+
+        /// <summary>
+        /// Plays a wave file as a beep; 0 means the beep could not be played.
+        /// </summary>
+        int BeepFile(string fileName, int volume, BeepFileDirection direction);
     }
 }

@@ -14,6 +14,9 @@ namespace DrameNix.Common.Pbx
         eLogError = 3,
         eLogWarning = 4,
         eLogInfo = 6,
-        eLogDebug = 7
+        eLogDebug = 7,
+
+        // Members below are added from the callers.
+        AbtoLogLevel_Max = eLogDebug
     }
 }

@@ -1,6 +1,5 @@
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Models;
-using DrameNix.Contracts.Tasks;
 
 namespace C9CallTypes.Pbx.ActivityRecord
 {

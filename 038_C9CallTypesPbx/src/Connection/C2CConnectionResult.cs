@@ -9,6 +9,8 @@ namespace C9CallTypes.Pbx.Connection
     {
         public IPbxConnection ToConnect { get; set; }
 
+        public bool KeepMute { get; set; }
+
         /// <summary>
         /// Reports None while there is nothing to connect.
         /// </summary>

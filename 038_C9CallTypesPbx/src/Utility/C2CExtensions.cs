@@ -9,7 +9,7 @@ using DrameNix.Contracts.Contacts;
 
 namespace C9CallTypes.Pbx.Utility
 {
-  public class C2CExtensions
+  public static class C2CExtensions
   {
     /// <summary>
     /// Display text for a line appearance: "Private" when privacy applies to a
@@ -86,7 +86,7 @@ namespace C9CallTypes.Pbx.Utility
     /// <summary>
     /// Uses the configured button label and falls back to the display name.
     /// </summary>
-    public static string LineAppearanceButtonLabel(string buttonLabel, string displayName)
+    public static string LineAppearanceButtonLabel(this string buttonLabel, string displayName)
     {
       return !string.IsNullOrEmpty(buttonLabel) ? buttonLabel : displayName;
     }

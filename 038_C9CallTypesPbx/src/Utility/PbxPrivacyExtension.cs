@@ -88,7 +88,7 @@ namespace C9CallTypes.Pbx.Utility
     /// <summary>
     /// Converts a string instance identifier to its integer representation.
     /// </summary>
-    public static int GetInstanceId(string id)
+    public static int GetInstanceId(this string id)
     {
       // -1 marks a missing or non-numeric id.
       if (string.IsNullOrEmpty(id))

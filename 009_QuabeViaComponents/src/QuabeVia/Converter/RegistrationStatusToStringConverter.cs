@@ -4,6 +4,7 @@ using QuabeVia.Components.Settings.Options.Views;
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using C9CallTypes.Pbx.Contracts.Services.PbxServices;
 
 namespace QuabeVia.Converter
 {

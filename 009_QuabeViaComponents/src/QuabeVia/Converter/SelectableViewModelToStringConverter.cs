@@ -5,7 +5,7 @@ using QuabeVia.Components.Settings.AudioWizardNew;
 using QuabeVia.Components.Settings.ButtonBoard;
 using QuabeVia.Components.Settings.CloudDialtone;
 using QuabeVia.Components.Settings.CloudHub;
-using QuabeVia.Components.Settings.ClickToCall;
+using C9CallTypes.Pbx.Wpf.Settings;
 using QuabeVia.Components.Settings.FunctionKeys;
 using QuabeVia.Components.Settings.Groups;
 using QuabeVia.Components.Settings.Notifications;

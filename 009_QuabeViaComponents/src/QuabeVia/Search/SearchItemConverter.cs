@@ -16,6 +16,7 @@ using QuabeVia.Components.Pbx;
 using QuabeVia.Components.Broadcast;
 using QuabeVia.Search;
 using DrameNix.Common.Components.Gateway;
+using C9CallTypes.Pbx;
 
 namespace QuabeVia.Search
 {

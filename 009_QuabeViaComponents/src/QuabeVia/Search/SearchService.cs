@@ -35,6 +35,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
+using C9CallTypes.Pbx;
 
 namespace QuabeVia.Search
 {

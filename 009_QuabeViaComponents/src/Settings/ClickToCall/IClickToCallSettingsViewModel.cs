@@ -1,10 +1,11 @@
 using System.Collections.Generic;
-using DalbeDex.Common.Components.Services.ExtensionServices;
-using DalbeDex.Common.Components.Services.SipServices;
-using QuabeVia.Components.Pbx;
+using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
+using C9CallTypes.Pbx.Contracts.Services.SipServices;
+using C9CallTypes.Pbx.Services.PbxServices;
+using QuabeVia.Components;
 using System.Collections.ObjectModel;
 
-namespace QuabeVia.Components.Settings.ClickToCall
+namespace C9CallTypes.Pbx.Wpf.Settings
 {
     /// <summary>
     /// Click-to-call PBX settings, including SIP and primary-line choice.

@@ -15,5 +15,23 @@ namespace MineTra.Contracts
         /// Equals the number of real devices (3), so it must stay last.
         /// </summary>
         DeviceCount,
+
+        // Members below are added from the callers. BusyWithNoActiveCall is no device: the sound
+        // player plays it on the notification device. The others are the same devices under the
+        // names they use.
+        BusyWithNoActiveCall = DeviceCount + 1,
+        Microphone = Mic,
+        Computer = Mic,
+        Speaker = Mic,
+        Headset = Mic,
+        Left = LeftHandset,
+        AudioHandsetLeft = LeftHandset,
+        LineSink = LeftHandset,
+        Speaker2 = LeftHandset,
+        Right = RightHandset,
+        LineSinkRh = RightHandset,
+        Speaker3 = RightHandset,
+        Unknown = None,
+        NoAudioPossible = None
     }
 }

@@ -16,5 +16,9 @@ namespace MineTra.Contracts
         CloudDialTone,
         TvAudio,
         BoxOnCloudDialTone,
+
+        // Members below are added from the callers: the PBX call type under the names they use.
+        Voice = Pbx,
+        Call = Pbx
     }
 }

@@ -108,5 +108,10 @@ namespace C9CallTypes.Pbx.Contracts.Services.DialPadService
         TopDialPad,
         BottomDialPad,
         PbxStartManager,
+
+        // Members below are added from the callers.
+        AutoSelect,
+        DialTone,
+        TryDialNewFromSearchBar
     }
 }

@@ -200,6 +200,12 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices
         ConfigurationLoaded,
         Registering,
         Registered,
+
+        // Members below are added from the callers: the same states under the names the start
+        // manager uses.
+        UnRegistered = None,
+        UnRegisteredLoadedConfig = ConfigurationLoaded,
+        OnLine = Registered
     }
 
     /// <summary>
@@ -236,6 +242,16 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices
         /// Registration failed and a retry is pending.
         /// </summary>
         RegisterFailedAndWaiting,
+
+        // Members below are added from the callers: the same levels under the names the start
+        // manager and the extension service use.
+        Unknown = Idle,
+        Warning = UnRegistering,
+        Info = Registering,
+        InProgress = Registering,
+        Completed = Success,
+        Error = Faulted,
+        NoPingReceived = RegisterFailedAndWaiting
     }
 
     /// <summary>
@@ -262,7 +278,21 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices
         /// <summary>
         /// Every configured domain was tried and none succeeded.
         /// </summary>
-        DomainsExhausted
+        DomainsExhausted,
+
+        // Members below are added from the callers. The extension service sets a code under one
+        // name and the start manager reads it under another: a sent request (OK), a cancel, the
+        // two settings failures that end the attempts, and no usable domain, which is retried.
+        Failed,
+        OK = Requested,
+        Timeout = TimeOut,
+        Cancelled = UserCanceled,
+        RegistrationConfigureSettingsNotFound = NoPrimaryExtension,
+        ExceptionOccured = NoPrimaryExtension,
+        RegistrationConfigureNoDomainsAvailable = NoDomain,
+        ExceptionBadPingConfig = NoDomain,
+        CouldNotFindDomain = DomainsExhausted,
+        FailedInternalRetry = DomainsExhausted
     }
 
     /// <summary>
@@ -288,6 +318,16 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices
         /// <summary>
         /// The phone is not registered.
         /// </summary>
-        Unregistered
+        Unregistered,
+
+        // Members below are added from the callers: the same levels under the names that the
+        // publishers and the readers of the registration event use.
+        Failed = CompleteFailure,
+        Active = Success,
+        Registered = Success,
+        Warning = SuccessWithDivertConflict,
+        ConflictDetected = SuccessWithDivertConflict,
+        Informational = Unregistered,
+        UnRegistered = Unregistered
     }
 }

@@ -11,6 +11,17 @@ namespace DrameNix.Common.Components.CallHistory
         AnsweredElsewhere = 3,
         Initiated = 4,
         Failed = 5,
-        Busy = 6
+        Busy = 6,
+
+        // Members below are added from the callers: the same values under the names they use.
+        Dialing = Initiated,
+        Outgoing = Initiated,
+        OutgoingCallAnswered = Initiated,
+        MissedCall = Missed,
+        IncomingCallMissed = Missed,
+        FailedCall = Failed,
+        Connected = Answered,
+        Accepted = Answered,
+        IncomingCallAnswered = Answered
     }
 }

@@ -8,5 +8,8 @@ namespace DrameNix.Common.Components.Notifications
         Success,
         Warning,
         Error,
+
+        // Members below are added from the callers.
+        Attention
     }
 }

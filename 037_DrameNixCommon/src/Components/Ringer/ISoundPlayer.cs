@@ -109,7 +109,7 @@ namespace DrameNix.Common.Components.Ringer
 		/// Quickly plays a sound without enrolling it into the system.
 		/// Returns the Ranatech mediaId.
 		/// </summary>
-		int QuickPlay(string ringTone, RingCadence ringCadence, float volume, AudioDeviceTarget device);
+		int QuickPlay(string ringTone, RingCadence ringCadence, float volume = 100, AudioDeviceTarget device = AudioDeviceTarget.BusyWithNoActiveCall);
 
 		/// <summary>
 		/// Quickly stops a sound, enrolled outside the system.

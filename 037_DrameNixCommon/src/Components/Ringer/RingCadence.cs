@@ -12,6 +12,9 @@ namespace DrameNix.Common.Components.Ringer
 
 		Single,
 
-		Continuous
+		Continuous,
+
+		// Members below are added from the callers: the same values under the names they use.
+		Repeat = Continuous
 	}
 }

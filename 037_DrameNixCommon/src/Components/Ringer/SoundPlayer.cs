@@ -352,7 +352,7 @@ namespace DrameNix.Common.Components.Ringer
             });
         }
 
-        public int QuickPlay(string ringTone, RingCadence ringCadence, float volume, AudioDeviceTarget device)
+        public int QuickPlay(string ringTone, RingCadence ringCadence, float volume = 100, AudioDeviceTarget device = AudioDeviceTarget.BusyWithNoActiveCall)
         {
             // BusyWithNoActiveCall is not a playable device, so the current notification device is
             // used instead.

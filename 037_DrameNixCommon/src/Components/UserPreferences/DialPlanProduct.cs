@@ -7,6 +7,9 @@ namespace DrameNix.Common.Components.UserPreferences
     {
         FeatureDisabled = 0,
         CloudDialTone = 1,
-        ClickToCall = 2
+        ClickToCall = 2,
+
+        // Members below are added from the callers: the same values under the names they use.
+        PbxContactCenter = ClickToCall
     }
 }

@@ -123,7 +123,7 @@ public class UserPreferenceCacheService : IUserPreferenceCacheService
     public bool IsLoaded => _data != null;
 
 
-    public async Task<bool> SaveAsync(CancellationTokenSource cancellationTokenSource, SaveTarget saveTarget = SaveTarget.All)
+    public async Task<bool> SaveAsync(CancellationTokenSource cancellationTokenSource = null, SaveTarget saveTarget = SaveTarget.All)
     {
         // The snapshot comparison is by JSON text, so any change to a nested setting, including
         // one made through a getter's returned object, counts as a change.
@@ -156,7 +156,7 @@ public class UserPreferenceCacheService : IUserPreferenceCacheService
         return true;
     }
 
-    public async Task<bool> PartialSaveAsync(string json, string path, CancellationTokenSource cancellationTokenSource, SaveTarget saveTarget = SaveTarget.All)
+    public async Task<bool> PartialSaveAsync(string json, string path, CancellationTokenSource cancellationTokenSource = null, SaveTarget saveTarget = SaveTarget.All)
     {
         var newUserPrefs = JsonConvert.SerializeObject(_data);
 

@@ -3,5 +3,12 @@ namespace DrameNix.Common.Controls.Notification
     /// <summary>
     /// Result of a save shown in a notification; None means nothing was saved yet.
     /// </summary>
-    public enum SaveStatus { None, Saved, Failed}
+    public enum SaveStatus {
+        None, Saved, Failed,
+
+        // Members below are added from the callers.
+        Invalid,
+        Valid,
+        WaitingForConnect
+    }
 }

@@ -23,6 +23,11 @@ namespace DrameNix.Common.DialPadState.CallConnections
 
         public string Id => Underlying.C9RefNum;
 
+        /// <summary>
+        /// The activity record names a connection by its underlying item's reference, as Id does.
+        /// </summary>
+        public string ArIdentifier => Underlying.C9RefNum;
+
         public virtual bool IsActive => true;
 
         public virtual int CountConnection(CallType[] connectionTypes)

@@ -31,6 +31,9 @@ namespace DrameNix.Common.DialPadState.CallConnections
         SipIntercomResponse,
         SipDynamicIntercom,
         ClickToCall,
-        TvAudio
+        TvAudio,
+
+        // Members below are added from the callers: the same values under the names they use.
+        C2C = ClickToCall
     }
 }

@@ -13,6 +13,7 @@ namespace DrameNix.Common.DialPadState.CallConnections
         AudioDeviceTarget Device { get; set; }
         IConnectionUnderlying Underlying { get; }
         string Id { get; }
+        string ArIdentifier { get; }
 
         /// <summary>
         /// Counts connections whose call type is one of the given types.

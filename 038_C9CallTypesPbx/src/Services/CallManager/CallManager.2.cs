@@ -30,10 +30,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
-using DrameNix.Common.Models.ContactDetail;
-using DrameNix.Common.ServiceDefinition;
-using DrameNix.Common.ServiceDefinition.ExtensionServices;
-using DrameNix.Common.ServiceDefinition.PbxServices;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Contacts;
 using Exception = System.Exception;
@@ -500,7 +496,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                     }
                     else if (existingCall.CallStopReasons == CallStopReasons.FinishedByRemoteCall)
                     {
-                        CallEnded(existingCall, releaseJoinedActiveCalls: true);
+                        CallEnded(existingCall, shouldRemoveFromActiveCall: true);
                     }
                 }
             }
@@ -570,7 +566,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                 return;
             }
 
-            ActivateCall(callModel, nextConnectionId: true);
+            ActivateCall(callModel, ReleaseReason.Hold, forceActivate: true);
 
             IExtendedSipInstance selfInstance = callModel?.ExtendedSipInstances?.FirstOrDefault(cmi => cmi.IsSelf);
             if (selfInstance != null)
@@ -616,7 +612,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
             if (callModel.CallStopReasons == CallStopReasons.FinishedByRemoteCall)
             {
                 _sipService.ReleaseOnCallCleared(callModel);
-                CallEnded(callModel, releaseJoinedActiveCalls: true);
+                CallEnded(callModel, shouldRemoveFromActiveCall: true);
             }
             else
             {

@@ -6,39 +6,25 @@ using System.Linq;
 using System.Windows;
 using System.Threading;
 
-using C9CallCommon.Helper;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.ActivityRecord;
-using C9CallTypes.Pbx.Models;
-using C9CallTypes.Pbx.Contracts.Models;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
-using C9CallTypes.Pbx.Contracts.Services.Models;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
 using C9CallTypes.Pbx.Contracts.Services.SipServices;
-using C9CallTypes.Pbx.Services.Models;
-using C9CallTypes.Pbx.Models.Modals;
-using C9CallTypes.Pbx.Models.Services;
 using C9CallTypes.Pbx.Services.SipServices;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common.Components;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Signaling;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.DialPadState.CallConnections;
 
-using SipState = C9CallTypes.Pbx.Contracts.Services.SipServices.SipEventArgs.State;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
 
-using ITransferState = C9CallTypes.Pbx.Contracts.Services.CallManager.ICallManager.ITransferState;
 using System.Diagnostics.CodeAnalysis;
-using TabID = DrameNix.Common.Enums.TabID;
-using StoppedTabInfo = DrameNix.Common.Components.StoppedTabInfo;
-using ApplicationStateInfo = DrameNix.Common.Components.ApplicationStateInfo;
-using ApplicationState = DrameNix.Common.Components.ApplicationState;
 
 public partial class CallManager : ICallManager
 {
@@ -711,11 +697,11 @@ public partial class CallManager : ICallManager
                 {
                     // 480 gets its own message; every other status uses the general failed-call
                     // text.
-                    Error($"Temporarily not available. Error {status}", showDetails: false);
+                    Error($"Temporarily not available. Error {status}", allowToast: false);
                 }
                 else
                 {
-                    Error($"{OutgoingCallFailedMessage} Error {status}", showDetails: false);
+                    Error($"{OutgoingCallFailedMessage} Error {status}", allowToast: false);
                 }
 
                 _logService.Error($"{OutgoingCallFailedMessage}, DialedNumber={callModel.DialedNumber}, " +

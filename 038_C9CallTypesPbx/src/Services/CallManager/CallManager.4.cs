@@ -10,6 +10,7 @@ using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Events;
 using Prism.Events;
 using Extension = C9CallTypes.Pbx.Services.ExtensionServices.Extension;
+using DrameNix.Common.Components.Notifications;
 
 namespace C9CallTypes.Pbx.Services.CallManager
 {
@@ -31,7 +32,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
 
             if (callModel.IsTransferLeg1Completing)
             {
-                _notificationService.Publish("Transfer Complete.");
+                _notificationService.Publish("Transfer Complete.", NotificationLevel.Success);
             }
 
             // For a transfer where leg 2 ends, leg 1's hold is cancelled unless leg 2 stopped with

@@ -1,9 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
-using C9CallTypes.Pbx.Contracts.Services.CloudDialTone.Models;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices;
-using C9CallTypes.Pbx.Contracts.Services.ProgressTones;
 using C9CallTypes.Pbx.Contracts.Services.SipServices;
 using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 using DrameNix.Common.Components.Ringer;

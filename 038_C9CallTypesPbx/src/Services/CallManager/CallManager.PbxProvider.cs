@@ -11,26 +11,19 @@ using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 using C9CallTypes.Pbx.ActivityRecord;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CallTypes.Pbx.Contracts.Services.CallManager.LineManager;
-using C9CallTypes.Pbx.Contracts.Services.CallManager.Models;
 using C9CallTypes.Pbx.Contracts.Services.CallManager.QosStats;
 using C9CallTypes.Pbx.Contracts.Services.DialPadService;
-using C9CallTypes.Pbx.Contracts.Services.DialPadService.Models;
-using C9CallTypes.Pbx.Contracts.SipMessaging.Models;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
 using C9CallTypes.Pbx.Contracts.Services.SipServices;
-using C9CallTypes.Pbx.Contracts.Services.SipServices.Models;
 
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using MineTra.Components;
 using MineTra.Components.Gateway;
 
-using DalbeDex.Common.Services.DirectoryServices;
-using DalbeDex.Common.DataModels.Directory;
 using DalbeDex.Common.Components.Services.DirectoryServices;
 
-using C9Playback.Contracts;
 
 using DrariRia.Dto;
 
@@ -42,32 +35,18 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.Components.Audio.Models;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Voicemail;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.RouteVoiceMail;
 using DrameNix.Common.Components.VoiceRecording;
 using DrameNix.Common.Components.Notifications;
-using DrameNix.Common.Components.ParallelRinging;
-using DrameNix.Common.Components.Button;
-using DrameNix.Common.Components.Button.Buttons.DirectoryButton;
-using DrameNix.Common.Components.Button.Buttons.RouteVoicemailButton;
-using DrameNix.Common.Components.Button.Buttons.ButtonBuilderModels;
-using DrameNix.Common.Components.Services.SoundPlayer;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.Devices;
 using DrameNix.Common.Models;
 using DrameNix.Common.Services;
-using DrameNix.Common.Services.Transfer;
 using DrameNix.Common.Events;
-using DrameNix.Common.Models.CallSettings;
 using DrameNix.Contracts;
-using DrameNix.Services.PbxServices.Extensions;
-using DrameNix.Extensions;
 
 using System.IO;
 
@@ -81,8 +60,6 @@ using File = System.IO.File;
 using System.Diagnostics.CodeAnalysis;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using DalbeDex.Common.Components.Services.DialPlanServices;
-using C9CallTypes.Pbx.Services.ExtensionServices.ProvisionedExtensions;
-using C9CallTypes.Pbx.Services.ExtensionServices.ProvisionedExtensions.Base;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Contracts.Models;
 

@@ -11,10 +11,8 @@ using C9CallTypes.Pbx.Contracts.Services.SipServices;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common.Components.ActivityRecord;
-using DrameNix.Common.Components.Allocations;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Components.Conference;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
@@ -23,7 +21,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Events;
-using DrameNix.Common.Logging.StripeEvents;
 using DrameNix.Common.Models;
 using Prism.Events;
 

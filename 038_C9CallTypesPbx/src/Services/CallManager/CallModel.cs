@@ -10,19 +10,17 @@ using C9Logging.Contracts;
 using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common;
-using DrameNix.Common.Collections;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Components.UserPreferences.Models;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.Core;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Contacts;
 using Prism.Commands;
 using System.Windows.Input;
+using C9CallTypes.Pbx.Contracts;
 
 // ReSharper disable InconsistentNaming
 #endregion

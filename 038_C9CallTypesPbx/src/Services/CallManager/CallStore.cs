@@ -11,7 +11,6 @@ using MineTra.Contracts;
 using C9CallTypes.Pbx.Contracts;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DispatcherProvider;
-using DrameNix.Common.Common.Extensions;
 using DrameNix.Common.Concurrency;
 using C9CloudHub.Contracts.Services;
 

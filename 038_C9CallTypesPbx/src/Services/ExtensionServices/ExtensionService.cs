@@ -278,7 +278,7 @@ namespace C9CallTypes.Pbx.Services.ExtensionServices
                 _sipService.ExtensionRegistrationFailed += OnExtensionRegistrationFailed;
                 processResult.Info = $"Registering against {_userDomains.LastTriedDomain.Domain} ...";
                 processResult.LastTriedDomain = _userDomains.LastTriedDomain.Domain;
-                return processResult.Requested();
+                return processResult.Requested(true, "Registering");
             }
 
             // Cleared before the checks below, so a failed or cancelled attempt leaves no stale
@@ -342,7 +342,7 @@ namespace C9CallTypes.Pbx.Services.ExtensionServices
 
             // Requested means the request was sent; the outcome arrives later through
             // OnRegistrationCompleted.
-            return processResult.Requested();
+            return processResult.Requested(true, "Registering");
         }
 
         /// <summary>

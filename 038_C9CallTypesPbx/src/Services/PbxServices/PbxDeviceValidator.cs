@@ -120,14 +120,14 @@ namespace C9CallTypes.Pbx.Services.PbxServices
 			{
 				case AudioDeviceTarget.Computer:
 					// A missing device object counts as usable; only a device that reports
-					// IsUsable false blocks the call.
-					deviceUsable = _audioDeviceManager.Microphone?.IsUsable ?? true;
+					// NotUsable blocks the call.
+					deviceUsable = _audioDeviceManager.Microphone?.IsUsable != DeviceUsableMode.NotUsable;
 					break;
 				case AudioDeviceTarget.LeftHandset:
-					deviceUsable = _audioDeviceManager.LeftHandset?.IsUsable ?? true;
+					deviceUsable = _audioDeviceManager.LeftHandset?.IsUsable != DeviceUsableMode.NotUsable;
 					break;
 				case AudioDeviceTarget.RightHandset:
-					deviceUsable = _audioDeviceManager.RightHandset?.IsUsable ?? true;
+					deviceUsable = _audioDeviceManager.RightHandset?.IsUsable != DeviceUsableMode.NotUsable;
 					break;
 			}
 
@@ -171,13 +171,13 @@ namespace C9CallTypes.Pbx.Services.PbxServices
 			switch (audioDeviceTarget)
 			{
 				case AudioDeviceTarget.Computer:
-					deviceUsable = _audioDeviceManager.Microphone?.IsUsable ?? true;
+					deviceUsable = _audioDeviceManager.Microphone?.IsUsable != DeviceUsableMode.NotUsable;
 					break;
 				case AudioDeviceTarget.LeftHandset:
-					deviceUsable = _audioDeviceManager.LeftHandset?.IsUsable ?? true;
+					deviceUsable = _audioDeviceManager.LeftHandset?.IsUsable != DeviceUsableMode.NotUsable;
 					break;
 				case AudioDeviceTarget.RightHandset:
-					deviceUsable = _audioDeviceManager.RightHandset?.IsUsable ?? true;
+					deviceUsable = _audioDeviceManager.RightHandset?.IsUsable != DeviceUsableMode.NotUsable;
 					break;
 			}
 

@@ -19,14 +19,12 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Events;
-using DrameNix.Common.FrameworkUtilities;
 using DrameNix.Common.Models;
 using DrameNix.Common.Services;
 using DalbeDex.Common.Components.Services.DirectoryServices;
 using DrameNix.Contracts.Contacts;
 using DrameNix.Contracts.Pagination;
 using C9CallTypes.Pbx.Contracts;
-using C9CallTypes.Pbx.Contracts.Events;
 using C9CallTypes.Pbx.Contracts.Services;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CallTypes.Pbx.Contracts.Services.CallManager.LineManager;
@@ -48,6 +46,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
+using IDialogService = Prism.Services.Dialogs.IDialogService;
 
 namespace C9CallTypes.Pbx.Services.PbxServices
 {
@@ -413,7 +412,7 @@ namespace C9CallTypes.Pbx.Services.PbxServices
         {
             if (callModel == null)
             {
-                ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallWell, ButtonStore.GetTraderDialPadService().OpenPosition, extension.Number, invokedFromCloudHub: invokedFromCloudHub);
+                ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallWell, ButtonStore.GetTraderDialPadService().OpenPosition, extension.Number, fromCloudHub: invokedFromCloudHub);
             }
             else
             {

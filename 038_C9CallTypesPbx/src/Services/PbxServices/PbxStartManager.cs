@@ -15,7 +15,6 @@ using C9Logging.Contracts;
 using MineTra.Components.Gateway;
 using DalbeDex.Common.Components.Services.DialPlanServices;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Concurrency.DispatcherQueue;
 using Prism.Events;
 using DalbeDex.Common.Components.Services.DirectoryServices;
 using DrameNix.Common.Components.Extension;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using C9CallTypes.Pbx.Services.ExtensionServices.Models;
+using BargeConferenceLockedState = DrameNix.Common.Pbx.Models.BargeConferenceLockedState;
 
 namespace C9CallTypes.Pbx.Services.PbxServices
 {

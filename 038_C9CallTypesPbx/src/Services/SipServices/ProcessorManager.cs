@@ -1,5 +1,6 @@
 using System;
 using C9Logging.Contracts;
+using DrameNix.Common.Pbx;
 
 namespace C9CallTypes.Pbx.Services.SipServices
 {

@@ -4,7 +4,7 @@ using DrameNix.Common.Components.UserPreferences;
 using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 using C9Logging.Contracts;
 using MineTra.Components.Gateway;
-using DrameNix.Common.Models.AtsPreferences;
+using SignallingTransportType = DrameNix.Common.Pbx.SignallingTransportType;
 
 namespace C9CallTypes.Pbx.Services.SipServices
 {

@@ -25,6 +25,7 @@ namespace C9CallTypes.Pbx.Services.SipServices
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DispatcherProvider;
+    using BeepFileDirection = DrameNix.Common.Pbx.BeepFileDirection;
 
     /// <summary>
     /// This service wraps the standard and Cisco SIP processors. It coordinates device ownership

@@ -39,7 +39,7 @@ namespace DrameNix.Common.Components.UserPreferences
         /// Saves UserPreference to Gateway, 
         /// SaveTarget gives ability to save specific user preferences
         /// </summary>
-        Task<bool> SaveAsync(CancellationTokenSource cancellationTokenSource, SaveTarget saveTarget = SaveTarget.None);
+        Task<bool> SaveAsync(CancellationTokenSource cancellationTokenSource = null, SaveTarget saveTarget = SaveTarget.None);
 
         /// <summary>
         /// Saves UserPreferenceInfo to Gateway.
@@ -58,7 +58,7 @@ namespace DrameNix.Common.Components.UserPreferences
         /// <summary>
         /// Saves one JSON fragment at the given path instead of the whole document.
         /// </summary>
-        Task<bool> PartialSaveAsync(string json, string path, CancellationTokenSource cancellationTokenSource,
+        Task<bool> PartialSaveAsync(string json, string path, CancellationTokenSource cancellationTokenSource = null,
             SaveTarget saveTarget = SaveTarget.None);
 
         bool PartialSave(string json, string path, SaveTarget saveTarget = SaveTarget.None);

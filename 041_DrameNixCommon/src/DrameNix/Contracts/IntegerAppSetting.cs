@@ -16,5 +16,9 @@ namespace DrameNix.Contracts
         CrJanitorSleepIntervalMinutes,
         CrJanitorOldRecordAgeInDays,
         LogHistoryInDays,
+
+        // Members below are added from the callers.
+        HoldTimeInSecs,
+        SipRTPPortNumber
     }
 }

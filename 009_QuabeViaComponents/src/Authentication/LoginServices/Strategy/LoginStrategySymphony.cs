@@ -63,7 +63,7 @@ using QuabeVia.Components.GlobalSearch;
 using QuabeVia.Components.Neighbor;
 using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.Settings.ButtonBoard;
-using QuabeVia.Components.Settings.ClickToCall;
+using C9CallTypes.Pbx.Wpf.Settings;
 using QuabeVia.Components.Settings.CloudDialtone;
 using QuabeVia.Components.Settings.Groups;
 using QuabeVia.Components.ToastNotifications;

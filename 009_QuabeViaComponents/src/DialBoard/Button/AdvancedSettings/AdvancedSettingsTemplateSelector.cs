@@ -2,6 +2,7 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 
 using System.Windows;
 using System.Windows.Controls;
+using C9CallTypes.Pbx.AdvancedSettings;
 
 public class AdvancedSettingsTemplateSelector : DataTemplateSelector
 {

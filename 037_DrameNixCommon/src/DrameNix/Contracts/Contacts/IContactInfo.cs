@@ -49,6 +49,8 @@ namespace DrameNix.Contracts.Contacts
 
         bool FirmShared { get; }
 
+        bool IsFavorite { get; }
+
         int DataVersion { get; set; }
 
         IEnumerable<long> SharedToUserIds { get; }

@@ -7,6 +7,9 @@ namespace C9CallTypes.Pbx.Services.ExtensionServices.Models
         /// </summary>
         Uninitialized = 0,
         Connected,
-        Disconnected
+        Disconnected,
+
+        // Members below are added from the callers.
+        Never
     }
 }

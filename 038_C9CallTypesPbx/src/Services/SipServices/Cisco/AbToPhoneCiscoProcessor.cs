@@ -11,13 +11,13 @@ using C9CallTypes.Pbx.Contracts.Services.SipServices.Cisco;
 using C9CallTypes.Pbx.Contracts.Services.SipServices.Standard;
 using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 using C9CallTypes.Pbx.Services.SipServices.Standard;
-using C9CallTypes.Pbx.Services.Utilities;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Contracts;
+using ICAbtoPhoneClass = DrameNix.Common.Pbx.ICAbtoPhoneClass;
 
 namespace C9CallTypes.Pbx.Services.SipServices.Cisco
 {

@@ -8,6 +8,7 @@ using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 using C9CallTypes.Pbx.Services.PbxServices;
 using C9CallTypes.Pbx.Services.SipServices.Standard;
 using System.Xml.Linq;
+using BargeConferenceLockedState = DrameNix.Common.Pbx.Models.BargeConferenceLockedState;
 
 
 namespace C9CallTypes.Pbx.Services.SipServices.Cisco

@@ -15,6 +15,9 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Contracts;
 using C9CallTypes.Pbx.Contracts.Services;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
+using CAbtoPhoneClass = DrameNix.Common.Pbx.CAbtoPhoneClass;
+using ICAbtoPhoneClass = DrameNix.Common.Pbx.ICAbtoPhoneClass;
+using LogLevelType = DrameNix.Common.Pbx.LogLevelType;
 
 namespace C9CallTypes.Pbx.Services.SipServices.Standard
 {

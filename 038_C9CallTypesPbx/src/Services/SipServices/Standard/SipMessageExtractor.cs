@@ -1,6 +1,7 @@
 namespace C9CallTypes.Pbx.Services.SipServices.Standard
 {
     using ExtensionServices.Models;
+    using ICAbtoPhoneClass = DrameNix.Common.Pbx.ICAbtoPhoneClass;
 
     /// <summary>
     /// Reads call and registration details from the headers the phone engine exposes per line or

@@ -20,6 +20,9 @@ namespace DrameNix.Common.Components.Gateway
         /// ForceNoneVdi has its own value, separate from NoneVdi.
         /// </summary>
         ForceNoneVdi = 3,
+
+        // Members below are added from the callers.
+        ServerApp
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.
