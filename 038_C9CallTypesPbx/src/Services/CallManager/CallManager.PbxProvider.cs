@@ -61,7 +61,6 @@ using System.Diagnostics.CodeAnalysis;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using DalbeDex.Common.Components.Services.DialPlanServices;
 using C9CloudHub.Contracts.Services;
-using C9CloudHub.Contracts.Models;
 
 namespace C9CallTypes.Pbx.Services.CallManager
 {
