@@ -1,6 +1,8 @@
 // Stands in for the SIP engine SDK's COM class CAbtoPhoneClass. The engine is not here: no call is
-// placed, no registration is sent and no engine event is ever raised, so a registration ends by its
-// timeout and a connect gets no connection id (-1), which the call manager treats as a failed connect.
+// placed, no registration is sent and no engine event is ever raised. Initialize reports 0, which no
+// caller reads; each registration attempt ends by the start manager's 64 second wait and is tried
+// again. A connect gets no connection id (-1), which the call manager treats as a failed connect,
+// and a beep reports 0, which the SIP service logs as a tone it could not play.
 using System;
 using CSubscriptions = C9CallTypes.Pbx.Services.SipServices.CSubscriptions;
 

@@ -2,7 +2,6 @@
 
 using System;
 using System.Linq;
-using C9CallConnection;
 using C9CallTypes.Pbx.ActivityRecord;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;

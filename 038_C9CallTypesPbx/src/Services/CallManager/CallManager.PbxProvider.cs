@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 
-using C9CallConnection.Contracts;
 using C9CallTypes.Pbx.Services.ExtensionServices;
 using C9CallTypes.Pbx.Services.ExtensionServices.Models;
 
