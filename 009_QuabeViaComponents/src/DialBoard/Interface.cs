@@ -221,6 +221,9 @@ namespace QuabeVia.Components.ExtensionAppearances
     using DrameNix.Common.DialPadState;
     using Settings.ClickToCall;
     using C9CallTypes.CloudDialTone.Wpf.Settings;
+    using C9CallTypes.Pbx.Wpf.Settings;
+    using Settings.CloudDialtone;
+    using DrameNix.Contracts.Contacts;
 
     /// <summary>
     /// None is value 0, so a newly created manager reads as having no extension mode until one is
@@ -443,6 +446,7 @@ namespace QuabeVia.Components.GlobalSearch
 namespace QuabeVia.Components.Pbx
 {
     using System.Windows.Input;
+    using C9CallTypes.Pbx.Services.PbxServices;
     using DalbeDex.Common.Components.CallManager;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.Pbx;

@@ -22,6 +22,18 @@ namespace DrameNix.Common.DialPadState
         Local,
         LocalRingset,
         PB,
-        Unknown
+        Unknown,
+        AutoHold,
+        ButtonBoardSoftKey,
+        CallManager,
+        Channel,
+        Default,
+        DialPad,
+        MiddleWare,
+        OffHook,
+        P2P,
+        Pbx,
+        PbxMenuItem,
+        User
     }
 }

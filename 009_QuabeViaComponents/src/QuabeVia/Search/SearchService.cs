@@ -36,6 +36,7 @@ using System.Windows.Input;
 using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Pbx;
 
 namespace QuabeVia.Search
 {
