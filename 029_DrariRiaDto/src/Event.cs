@@ -25,6 +25,8 @@ namespace DrariRia.Dto {
     [pbr::OriginalName("RecordingFailedToReady")] RecordingFailedToReady = 9,
     [pbr::OriginalName("ArGenerationFailed")] ArGenerationFailed = 10,
     [pbr::OriginalName("Event_Unknown", PreferredAlias = false)] Unknown = 0,
+    // Members below are added from the callers.
+    Update = 11,
   }
 
 }

@@ -33,6 +33,7 @@ using DrameNix.Common.Models;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Contacts;
 using Exception = System.Exception;
+using Extension = C9CallTypes.Pbx.Services.ExtensionServices.Extension;
 
 namespace C9CallTypes.Pbx.Services.CallManager
 {

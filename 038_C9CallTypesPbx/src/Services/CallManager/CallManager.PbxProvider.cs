@@ -60,6 +60,8 @@ using System.Diagnostics.CodeAnalysis;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using DalbeDex.Common.Components.Services.DialPlanServices;
 using C9CloudHub.Contracts.Services;
+using Extension = C9CallTypes.Pbx.Services.ExtensionServices.Extension;
+using RecordingStorage = DrameNix.Common.Models.RecordingStorage;
 
 namespace C9CallTypes.Pbx.Services.CallManager
 {
