@@ -222,7 +222,6 @@ namespace QuabeVia.Components.ExtensionAppearances
     using Settings.ClickToCall;
     using C9CallTypes.CloudDialTone.Wpf.Settings;
     using C9CallTypes.Pbx.Wpf.Settings;
-    using Settings.CloudDialtone;
     using DrameNix.Contracts.Contacts;
 
     /// <summary>
