@@ -10,8 +10,8 @@ namespace MineTra.Contracts.Gateway.Models
         /// </summary>
         public static bool MatchesDevice(this DeviceFailureFlag deviceFailureFlag, AudioDeviceTarget device)
         {
-            // A Success flag never matches any device.
-            if (deviceFailureFlag == DeviceFailureFlag.Success) return false;
+            // No failure (None) never matches any device.
+            if (deviceFailureFlag == DeviceFailureFlag.None) return false;
             if (device == AudioDeviceTarget.Mic && (deviceFailureFlag.HasFlag(DeviceFailureFlag.MicInputError) || deviceFailureFlag.HasFlag(DeviceFailureFlag.MicOutputError))) return true;
             if (device == AudioDeviceTarget.LeftHandset && (deviceFailureFlag.HasFlag(DeviceFailureFlag.LhsInputError) || deviceFailureFlag.HasFlag(DeviceFailureFlag.LhsOutputError))) return true;
             if (device == AudioDeviceTarget.RightHandset && (deviceFailureFlag.HasFlag(DeviceFailureFlag.RhsInputError) || deviceFailureFlag.HasFlag(DeviceFailureFlag.RhsOutputError))) return true;
