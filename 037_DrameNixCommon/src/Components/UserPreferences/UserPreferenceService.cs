@@ -102,7 +102,7 @@ public class UserPreferenceService : IUserPreferenceService
                 { "version", version.ToString() }
             };
 
-            return await _restCallService.PutAsync<VersionResponse>(parameters, "Error on Deserializing result from preference Rest call.", true, null, cancellationTokenSource: cancellationTokenSource, content: _ => new FormUrlEncodedContentExtension(parameters));
+            return await _restCallService.PutAsync<VersionResponse>(parameters, "Error on Deserializing result from preference Rest call.", true, null, cancellationTokenSource: cancellationTokenSource, encodeUrlContent: _ => new FormUrlEncodedContentExtension(parameters));
         }
         catch (TaskCanceledException e)
         {
@@ -142,7 +142,7 @@ public class UserPreferenceService : IUserPreferenceService
                 { "path", path }
             };
 
-            return await _restCallService.PutAsync<VersionResponse>(parameters, "Error on Deserializing result from preference Rest call.", true, null, cancellationTokenSource: cancellationTokenSource, content: _ => new FormUrlEncodedContentExtension(parameters));
+            return await _restCallService.PutAsync<VersionResponse>(parameters, "Error on Deserializing result from preference Rest call.", true, null, cancellationTokenSource: cancellationTokenSource, encodeUrlContent: _ => new FormUrlEncodedContentExtension(parameters));
         }
         catch (TaskCanceledException e)
         {

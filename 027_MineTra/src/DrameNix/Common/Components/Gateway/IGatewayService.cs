@@ -661,7 +661,7 @@ namespace DrameNix.Common.Components.Gateway
         /// Occurs when [instant message].
         /// Support: PT2-28 OPPLANK-434
         /// </summary>
-        event Action<InstantMessage> InstantMessage;
+        event Action<MineTra.Contracts.Gateway.Models.InstantMessage> InstantMessage;
         /// <summary>
         /// The argument is a string that identifies the connected audio.
         /// </summary>
