@@ -6,7 +6,6 @@ using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.Components.CallConnection.Models;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;

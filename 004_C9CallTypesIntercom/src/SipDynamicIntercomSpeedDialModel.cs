@@ -16,7 +16,6 @@ using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.Logging.State;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;

@@ -1,6 +1,4 @@
-using C9CallTypes.ShoutDown.ViewModels;
 using DrariRia.Dto;
-using DrameNix.Common.Commands;
 using DrameNix.Common.Components.RestCall;
 using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 using System.Collections.Generic;

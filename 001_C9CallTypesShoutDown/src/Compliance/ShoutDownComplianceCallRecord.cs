@@ -1,7 +1,4 @@
 using System;
-using C9CallTypes.ShoutDown.Compliance.Extensions;
-using C9CallTypes.ShoutDown.Compliance.Records;
-using C9CallTypes.ShoutDown.Extensions;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;

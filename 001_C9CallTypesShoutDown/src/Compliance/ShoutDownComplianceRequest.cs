@@ -1,5 +1,4 @@
 using System.Linq;
-using C9CallTypes.ShoutDown.Extensions;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;

@@ -1,4 +1,3 @@
-using C9CallTypes.ShoutDown.Compliance.Extensions;
 using DrameNix.Common.Compliance;
 using DrameNix.Common.Concurrency;
 using C9StateMachine;

@@ -1,5 +1,4 @@
 using C9CallTypes.ShoutDown.Contracts;
-using MineTra.Contracts.Gateway.Interfaces;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -3,6 +3,7 @@ using C9CallTypes.ShoutDown.Contracts;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia.Dto;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 using QuabeVia.Components.RemoteControl.RemoteControlStrategies;
 using DrameNix.Common;
 using DrameNix.Common.DialPadState;

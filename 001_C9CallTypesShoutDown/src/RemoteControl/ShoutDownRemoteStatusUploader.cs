@@ -4,7 +4,6 @@ using System.Linq;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using C9CallTypes.ShoutDown.Contracts;
-using C9CallTypes.ShoutDown.UDP;
 using C9StateMachine;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia;

@@ -7,6 +7,7 @@ using MineTra.Components.Gateway;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia.Dto;
+using JetBrains.Annotations;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;

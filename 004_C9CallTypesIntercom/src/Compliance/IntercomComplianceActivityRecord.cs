@@ -4,7 +4,6 @@ using C9CallTypes.Intercom.Compliance;
 using MineTra.Components.Gateway;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
-using MineTra.Contracts.Logging;
 using DrameNix.Common.Compliance;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;

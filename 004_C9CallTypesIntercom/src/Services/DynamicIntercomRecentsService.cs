@@ -1,5 +1,4 @@
 using C9Logging.Contracts;
-using MineTra.Contracts.Devices;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Crypto;

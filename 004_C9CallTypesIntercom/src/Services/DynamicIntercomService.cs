@@ -34,8 +34,6 @@ using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
 using C9CallTypes.Intercom.Services.Json;
-using MineTra.Contracts.AudioDevice;
-using C9CallTypes.Intercom.ConnectionStrategies.SipIntercomResponseConnectionStrategy;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Audio;
@@ -234,7 +232,7 @@ namespace C9CallTypes.Intercom.Services
             }
         }
 
-        private void RejoinDynamicIntercom(DynamicGroupIntercomRejoin rejoinIntercom, RejoinDynamicGroupIntercomMode mode, AudioDeviceTarget device = AudioDeviceTarget.UNKNOWN)
+        private void RejoinDynamicIntercom(DynamicGroupIntercomRejoin rejoinIntercom, RejoinDynamicGroupIntercomMode mode, AudioDeviceTarget device = AudioDeviceTarget.Unknown)
         {
             _logService.Kpi("Rejoining Dynamic Intercom C9Ref: " + rejoinIntercom.C9RefNum);
             ButtonFactory.Value.CreateGroupDynamicIntercom(GetGroupDynamicIntercomButtonArr(rejoinIntercom.C9RefNum),
@@ -343,7 +341,7 @@ namespace C9CallTypes.Intercom.Services
         /// with any incoming entry. This keeps each C9Ref in at most one rejoin place.
         /// </summary>
         private bool ClearRejoinSettings(string c9RefNum, RejoinDynamicGroupIntercomMode mode = RejoinDynamicGroupIntercomMode.None,
-            AudioDeviceTarget device = AudioDeviceTarget.UNKNOWN)
+            AudioDeviceTarget device = AudioDeviceTarget.Unknown)
         {
             bool save = false;
             if (_applicationSettings.MicDynamicIntercom.C9RefNum == c9RefNum)

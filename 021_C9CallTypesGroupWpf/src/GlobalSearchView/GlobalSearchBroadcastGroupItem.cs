@@ -2,7 +2,6 @@ namespace C9CallTypes.Group.Wpf.GlobalSearchView
 {
     using C9Logging.Contracts;
     using MineTra.Contracts;
-    using DrameNix.Common.Components.Audio.Models;
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.Services;
     using DrameNix.Contracts.Pagination;

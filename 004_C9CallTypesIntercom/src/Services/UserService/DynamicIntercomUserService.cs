@@ -348,7 +348,7 @@ public class DynamicIntercomUserService : BindableBase, IDynamicIntercomUserServ
     /// <param name="note">The session note text, with an optional DORBEDEX reference.</param>
     /// <param name="device">The currently active intercom speaker or headset device id.</param>
     public async Task OnGroupDynamicIntercomCall(IList<IDynamicIntercomUser> users, InvokeSource invokeSource,
-        string note = "", AudioDeviceTarget device = AudioDeviceTarget.Invalid)
+        string note = "", AudioDeviceTarget device = AudioDeviceTarget.None)
     {
         
         // For SIP at 2.46 we do not allow for a unified ring of SIP users with dICM

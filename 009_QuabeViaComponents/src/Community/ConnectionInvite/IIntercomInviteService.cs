@@ -9,5 +9,7 @@ namespace C9CallTypes.Intercom.Wpf.IntercomInvite
         /// Builds the invite groups for the given view model.
         /// </summary>
         Task<List<IIntercomInviteItem>> GetInviteGroups(IIntercomInviteViewModel viewModel);
+
+        Task<bool> CreateIntercomInvite(C9CallTypes.Intercom.Wpf.Community.OutgoingIntercomInvitation outgoingInvitation);
     }
 }

@@ -9,8 +9,9 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
+using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 
-namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
+namespace C9CallTypes.ShoutDown.AdvancedSettings
 {
     /// <summary>
     /// Edits one shout button's settings against the values held by the view model, and saves only

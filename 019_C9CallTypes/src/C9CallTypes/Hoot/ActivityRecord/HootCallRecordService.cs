@@ -1,4 +1,3 @@
-using C9CallTypes.Hoot.Core.Cache;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;

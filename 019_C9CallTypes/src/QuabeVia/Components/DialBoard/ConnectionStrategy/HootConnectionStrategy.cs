@@ -4,7 +4,6 @@ using C9Logging.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Components.Audio.ListenChannelManager;
 using DrameNix.Common.Components.Audio;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy

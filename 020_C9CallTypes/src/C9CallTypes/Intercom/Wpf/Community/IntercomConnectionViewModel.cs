@@ -4,7 +4,6 @@ using System.Linq;
 using C9CallTypes.Intercom.Wpf.IntercomInvite;
 using DrameNix.Common.Community;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Environment;
 using DrameNix.Common.Models.Groups;
 using QuabeVia.Components.Community;
 

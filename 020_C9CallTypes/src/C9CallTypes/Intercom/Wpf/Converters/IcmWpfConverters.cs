@@ -7,7 +7,6 @@ using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom.Wpf.Community;
 using MineTra.Contracts;
 using DrameNix.Common.Converters;
-using DrameNix.Common.Environment;
 using DrameNix.Common.Models.Groups;
 using C9StateMachine;
 

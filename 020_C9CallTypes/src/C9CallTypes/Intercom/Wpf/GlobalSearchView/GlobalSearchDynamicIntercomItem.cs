@@ -4,12 +4,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
-using C9CallTypes.Intercom.Wpf.Views;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Controls.Dialog;
+using DrameNix.Common.Models;
 using QuabeVia.Components.GlobalSearch;
 using Prism.Commands;
 

@@ -1,9 +1,7 @@
 using System.Threading;
 using C9CallTypes.Intercom.Contracts;
-using C9CallTypes.Intercom.Wpf.Views;
 using C9Logging.Contracts;
 using MineTra.Contracts;
-using DrameNix.Common.Components.Invitation;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Pagination;

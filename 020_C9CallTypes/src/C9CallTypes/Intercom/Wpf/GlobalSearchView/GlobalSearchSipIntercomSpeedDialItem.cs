@@ -1,6 +1,5 @@
 using System.Windows;
 using C9CallTypes.Intercom.Contracts.Services;
-using C9CallTypes.Intercom.Wpf.Views;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common;

@@ -15,6 +15,7 @@ using DrameNix.Common.Models;
 using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Community;
 using QuabeVia.Components.RequestInvitation;
+using OutgoingIntercomInvitation = C9CallTypes.Intercom.Wpf.Community.OutgoingIntercomInvitation;
 using C9Logging.Contracts;
 
 #endregion
