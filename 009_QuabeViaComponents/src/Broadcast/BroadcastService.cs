@@ -1,3 +1,4 @@
+using C9CallTypes.AudioBroadcast;
 using C9CallTypes.AudioBroadcast.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common;
@@ -172,7 +173,7 @@ namespace QuabeVia.Components.Broadcast
                     var response = await _loginDataManager.Value.LoadBroadcastChannelsAsync(_loginDataManager.Value.LoggedInWithCachedData);
                     if (response.IsSuccessStatusCode && response.Data != null)
                     {
-                        Clients = response.Data.Select(x => new MulticastClient(x, _gatewayService, _applicationSizeService, this, _audioDeviceManager, _cloudHubService, _uiClickModeService)).OfType<IMulticastClient>().ToList();
+                        Clients = response.Data.Select(x => new MulticastClient(x, _gatewayService, this, _audioDeviceManager, _cloudHubService, _uiClickModeService, _logService)).OfType<IMulticastClient>().ToList();
                     }
                     else
                     {

@@ -19,6 +19,7 @@ using DrameNix.Common.Models.Groups;
 using DrameNix.Common.Models.Users;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
+using C9CallTypes.AudioBroadcast;
 using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Community;

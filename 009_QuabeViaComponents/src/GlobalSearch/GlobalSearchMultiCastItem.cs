@@ -4,6 +4,7 @@ using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
+using C9CallTypes.AudioBroadcast;
 using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 

@@ -14,6 +14,7 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.Events;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
+using C9CallTypes.AudioBroadcast;
 using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Community.Pagination.Adapters;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using DrameNix.Common.Components.Irm;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;

@@ -1,4 +1,5 @@
 using DrameNix.Common.DialPadState;
+using C9CallTypes.AudioBroadcast;
 using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;

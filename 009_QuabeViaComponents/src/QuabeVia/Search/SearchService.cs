@@ -33,6 +33,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using C9CallTypes.AudioBroadcast;
 using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
