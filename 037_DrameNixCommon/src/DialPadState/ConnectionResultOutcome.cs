@@ -11,6 +11,13 @@ namespace DrameNix.Common.DialPadState
 
         // Members below are added from the callers: the same values under the names they use.
         Success = Executed,
-        MissingAudioDevice = InvalidDeviceTarget
+        MissingAudioDevice = InvalidDeviceTarget,
+        Connect = Executed,
+        // The call types' names for a request refused for want of a usable device.
+        Failed = InvalidDeviceTarget,
+        Failure = InvalidDeviceTarget,
+        InvalidInitiateRequest = InvalidDeviceTarget,
+        PresentAudioError = InvalidDeviceTarget,
+        Unauthorized = 3
     }
 }

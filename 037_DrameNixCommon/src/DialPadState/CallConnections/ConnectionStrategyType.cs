@@ -34,6 +34,13 @@ namespace DrameNix.Common.DialPadState.CallConnections
         TvAudio,
 
         // Members below are added from the callers: the same values under the names they use.
-        C2C = ClickToCall
+        C2C = ClickToCall,
+        Composite = ShoutDown,
+        Modal = RingDown,
+        Search = Group,
+        IntercomRequest = Intercom,
+        SipIntercomRequestRequest = SipIntercomRequest,
+        SipIntercomResponseRequest = SipIntercomResponse,
+        SipDynamicIntercomRequest = SipDynamicIntercom
     }
 }
