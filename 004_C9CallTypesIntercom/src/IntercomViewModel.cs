@@ -2,6 +2,7 @@ using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.Intercom.AdvancedSettings;
 using C9CallTypes.Intercom.Compliance;
 using C9CallTypes.Intercom.Connection;
+using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Utility;
@@ -411,7 +412,7 @@ namespace C9CallTypes.Intercom
                 // Otherwise there is nothing to tear down.
                 if (meActive || myMicOn)
                 {
-                    ButtonStore.OnConnectionStrategyInvoke(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect)
+                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect)
                     {
                         ExecuteResult = (result) =>
                         {
@@ -542,7 +543,7 @@ namespace C9CallTypes.Intercom
                         // alert silently.
                         AlertIncomingCall(AllowPopupNotification, playCallReceivedSound: action == ReceiveCallMode.AutoTalk);
 
-                        ButtonStore.OnConnectionStrategyInvoke(new IntercomConnectionRequest(InvokeSource.Event, this, action.ToIntercomInvokeMode(), autoActionDevice)
+                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, action.ToIntercomInvokeMode(), autoActionDevice)
                         {
                             ExecuteResult = (r) =>
                             {
@@ -583,7 +584,7 @@ namespace C9CallTypes.Intercom
             // notification sound.
             if (stateChange.AutoDrop)
             {
-                ButtonStore.OnConnectionStrategyInvoke(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect));
+                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect));
 
                 _soundPlayer.StopNotification(C9RefNum);
             }
@@ -837,7 +838,7 @@ namespace C9CallTypes.Intercom
                     // ExecuteResult can therefore run after State has changed again.
                     _delay.ContinueWith(_ =>
                     {
-                        ButtonStore.OnConnectionStrategyInvoke(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
+                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
                         {
                             ExecuteResult = (r) =>
                             {
@@ -868,7 +869,7 @@ namespace C9CallTypes.Intercom
                 }
                 else
                 {
-                    ButtonStore.OnConnectionStrategyInvoke(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
+                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
                     {
                         ExecuteResult = (r) =>
                         {

@@ -604,6 +604,7 @@ namespace C9CallTypes.RingDown
                     AudioDeviceManager,
                     this,
                     RingDownInvokeMode.ReleaseCall,
+                    null,
                     recordingOnDemand: RecordingOnDemand));
             }
 

@@ -14,7 +14,7 @@ namespace C9CallTypes.Intercom.Connection
     /// </summary>
     public class IntercomConnectionRequest : ConnectionRequestBase, IConnectionRequest<IIntercomViewModel, IntercomInvokeMode, IntercomConnectionResult>
     {
-        public IntercomConnectionRequest(InvokeSource invokeSource, IIntercomViewModel source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice) : base(invokeSource, source.C9RefNum, targetDevice)
+        public IntercomConnectionRequest(InvokeSource invokeSource, IIntercomViewModel source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice = null) : base(invokeSource, source.C9RefNum, targetDevice)
         {
             Source = source;
             InvokeMode = invokeMode;

@@ -14,7 +14,7 @@ namespace C9CallTypes.Intercom.Connection
     /// </summary>
     public class SipDynamicIntercomConnectionRequest : ConnectionRequestBase, IConnectionRequest<IConnectionUnderlying, IntercomInvokeMode, SipDynamicIntercomConnectionResult>
     {
-        public SipDynamicIntercomConnectionRequest(IConnectionUnderlying source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice, InvokeSource invokeSource)
+        public SipDynamicIntercomConnectionRequest(IConnectionUnderlying source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice = null, InvokeSource invokeSource = InvokeSource.Unknown)
             : base(invokeSource, source.C9RefNum, targetDevice)
         {
             Source = source;

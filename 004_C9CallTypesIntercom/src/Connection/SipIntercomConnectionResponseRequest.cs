@@ -12,7 +12,7 @@ namespace C9CallTypes.Intercom.Connection
     /// </summary>
     public class SipIntercomConnectionResponseRequest : ConnectionRequestBase, IConnectionRequest<IConnectionUnderlying, IntercomInvokeMode, SipIntercomConnectionResponseResult>
     {
-        public SipIntercomConnectionResponseRequest(IConnectionUnderlying source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice)
+        public SipIntercomConnectionResponseRequest(IConnectionUnderlying source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice = null)
             : base(InvokeSource.NONCSP_AutoAnswer, source.C9RefNum, targetDevice)
         {
             Source = source;

@@ -10,7 +10,7 @@ namespace C9CallTypes.Group.Connection
         /// <summary>
         /// The request id is taken from the source's C9RefNum, so source must not be null.
         /// </summary>
-        public GroupConnectionRequest(IGroupDialPadItem source, InvokeMode invokeMode, InvokeSource invokeSource) : base(invokeSource, source.C9RefNum)
+        public GroupConnectionRequest(IGroupDialPadItem source, InvokeMode invokeMode, InvokeSource invokeSource) : base(invokeSource, source.C9RefNum, null)
         {
             Source = source; //This links this object to the IGroupDialPadItem whose request it is.
             InvokeMode = invokeMode;
