@@ -133,7 +133,7 @@ namespace C9CallTypes.CloudDialTone
             ICloudHubService cloudHubService,
             IUserPreferenceCacheService userPreferenceCacheService,
             IRecordingOnDemandService recordingOnDemandService,
-            UIClickMode.IUIClickModeService uiClickModeService,
+            DrameNix.Common.DialPadState.UIClickMode.IUIClickModeService uiClickModeService,
             IButtonBoardService buttonBoardService, 
             IUserInfoCacheService userInfoCacheService) :
             base(logService, cdtManager, buttonStore, paginationFloatManager, recordingOnDemandService, uiClickModeService)

@@ -20,8 +20,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Disconnect,
 
-        Invoked,
-
         Local,
 
         MomentaryPress,

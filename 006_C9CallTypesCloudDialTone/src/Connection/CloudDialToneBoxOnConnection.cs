@@ -8,7 +8,7 @@ using C9CallTypes.CloudDialTone.Contracts.Connection;
 namespace C9CallTypes.CloudDialTone.Connection
 {
     /// <summary>
-    /// Boxed-on child connection; only the Invoked mode counts as active.
+    /// Boxed-on child connection; only the Box mode, the one the connection store gives a box-on leg, counts as active.
     /// </summary>
     public class CloudDialToneBoxOnConnection : ChildConnectionBase, ICloudDialToneBoxOnConnection
     {
@@ -26,7 +26,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         {
             return new CloudDialToneBoxOnConnection(underling, device, CloudDialToneBoxedOnInvokeMode.Release);
         }
-        public override bool IsActive => InvokeMode == CloudDialToneBoxedOnInvokeMode.Invoked;
+        public override bool IsActive => InvokeMode == CloudDialToneBoxedOnInvokeMode.Box;
         /// <summary>
         /// An inactive box-on reports no devices, so it never holds audio resources.
         /// </summary>

@@ -9,6 +9,7 @@ using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.RemoteControl;
 using Google.Protobuf;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 namespace C9CallTypes.CloudDialTone.RemoteControl
 {
     /// <summary>
