@@ -12,7 +12,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Utility
             // instance gets menus parsed from that resource file.
             var cdtContextMenu = new ResourceDictionary
             {
-                Source = new Uri("pack://application:,,,/DrameNix;component/CdtContextMenu.xaml")
+                Source = new Uri("pack://application:,,,/DrameNix;component/030_C9CallTypesCloudDialToneWpf/src/Utility/CdtContextMenu.xaml")
             };
 
             // Null if the key is missing or the resource is not a ContextMenu, since "as" does not
