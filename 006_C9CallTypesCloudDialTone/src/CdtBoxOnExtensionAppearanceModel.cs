@@ -363,7 +363,7 @@ namespace C9CallTypes.CloudDialTone
                 }
                 else
                 {
-                    _forceLatched = IsLatchingEnforced(isKeyDown, _audioDeviceManager.GetTargetDevice(CallType.Cdt));
+                    _forceLatched = IsLatchingEnforced(isKeyDown, _audioDeviceManager.GetTargetDevice(CallType.CloudDialTone));
                 }
 
                 // A latched or force-latched button toggles on key-down only and ignores key-up,

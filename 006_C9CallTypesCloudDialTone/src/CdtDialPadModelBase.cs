@@ -42,7 +42,7 @@ namespace C9CallTypes.CloudDialTone
             UIClickModeService = uiClickModeService;
         }
 
-        public override CallType CallType => CallType.CallactUi;
+        public override CallType CallType => CallType.CloudDialTone;
         public IRecordingOnDemandService RecordingOnDemandService { get; }
 
         public IUIClickModeService ClickModeService

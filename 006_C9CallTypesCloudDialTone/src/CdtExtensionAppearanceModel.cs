@@ -246,7 +246,7 @@ namespace C9CallTypes.CloudDialTone
             {
                 _logService.Kpi($"Barge and Box-On on button {C9RefNum}");
                 Invoke(CloudDialToneInvokeMode.DualBoxOn,
-                    AudioDeviceManager.GetDefaultDevice(CallType.SpeedDialExtension), null, true);
+                    AudioDeviceManager.GetDefaultDevice(CallType.CloudDialTone), null, true);
                 return;
             });
             ReleaseCommand = new DelegateCommand(() =>
@@ -430,9 +430,9 @@ namespace C9CallTypes.CloudDialTone
                     // A sub-leg hands its volume to the conference head, which then pushes it to
                     // every leg and to its own channel, so all legs of one conference play at one
                     // level.
-                    if (ConferenceLegOne != null && StateMachine == CloudDialToneStateMachine.ConferenceSubLeg)
+                    if (ConferenceLegOne != null && StateMachine == CloudDialToneStateMachine.Leg2Supervisor)
                         ConferenceLegOne.SetVolume(_volume);
-                    else if (StateMachine == CloudDialToneStateMachine.ConferenceHead)
+                    else if (StateMachine == CloudDialToneStateMachine.Leg1Supervisor)
                     {
                         foreach (var leg in ConferenceLegTwos)
                         {
@@ -1027,7 +1027,7 @@ namespace C9CallTypes.CloudDialTone
         /// </summary>
         public bool GetUnsupervisedPrivacy()
         {
-            if (StateMachine == CloudDialToneStateMachine.UnSupervisedConference)
+            if (StateMachine == CloudDialToneStateMachine.Unsupervised)
             {
                 var users = OnUnsupervisedConferenceCallUsersFull;
                 return users?.OfType<UnsupervisedOnCallC9User>().Any(usu => usu.IsUserPrivacy && !usu.IsSelf) ?? false;
@@ -1387,8 +1387,8 @@ namespace C9CallTypes.CloudDialTone
                 // is not a barge exit.
                 if (PreviousState.IsAllBusy && State.IsUBusy &&
                     stateChange.CrAction.Cr.IsStop &&
-                    StateMachine != CloudDialToneStateMachine.ConferenceHead &&
-                    StateMachine != CloudDialToneStateMachine.ConferenceSubLeg)
+                    StateMachine != CloudDialToneStateMachine.Leg1Supervisor &&
+                    StateMachine != CloudDialToneStateMachine.Leg2Supervisor)
                 {
                     _cdtManager.PlayTone(this, $"barge_exit_tone.wav", gain);
                 }
@@ -1411,8 +1411,8 @@ namespace C9CallTypes.CloudDialTone
             {
                 // Temporary way to have the cancel confrence leg during a regular conference to stay up till they end the call;
                 // Also need this, because when resuting from Mute mode to something else, the mute light does not come back.
-                if (oldStateMachine == CloudDialToneStateMachine.ConferenceSubLeg &&
-                    StateMachine == CloudDialToneStateMachine.ConferenceHead)
+                if (oldStateMachine == CloudDialToneStateMachine.Leg2Supervisor &&
+                    StateMachine == CloudDialToneStateMachine.Leg1Supervisor)
                 {
                     SplitConference = true;
                     ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this, CloudDialToneInvokeMode.ResumeSfu, null, InvokeSource.Ui,
@@ -1478,14 +1478,14 @@ namespace C9CallTypes.CloudDialTone
 
             LastReceivedSo = socketObject;
 
-            if (oldStateMachine != CloudDialToneStateMachine.Idle && StateMachine == CloudDialToneStateMachine.Idle)
+            if (oldStateMachine != CloudDialToneStateMachine.Normal && StateMachine == CloudDialToneStateMachine.Normal)
             {
                 IsFarendMuted = false;
             }
 
             // The state machine may terminate without releasing the channel mute, so release it here.
-            if (oldStateMachine == CloudDialToneStateMachine.ConferenceSubLeg &&
-                StateMachine == CloudDialToneStateMachine.Idle)
+            if (oldStateMachine == CloudDialToneStateMachine.Leg2Supervisor &&
+                StateMachine == CloudDialToneStateMachine.Normal)
             {
                 GatewayService.MuteChannel(C9RefNum, false);
             }
@@ -1497,7 +1497,7 @@ namespace C9CallTypes.CloudDialTone
             }
 
             // Reset the Hold on the conference leg going back from a conference to a hold state.
-            if (oldStateMachine == CloudDialToneStateMachine.Idle && StateMachine==CloudDialToneStateMachine.ConferenceHead &&
+            if (oldStateMachine == CloudDialToneStateMachine.Normal && StateMachine==CloudDialToneStateMachine.Leg1Supervisor &&
                 ConferenceLegOne!=null)
             {
                 CachedVolume = GetVolume();
@@ -1506,10 +1506,10 @@ namespace C9CallTypes.CloudDialTone
             
             // Split conference Logic/Re add original Leg back into Dial Pad as quick as possible - Do this as early as we can so we don't do the 
             // Rebinding and setting UI elements already.
-            if (oldStateMachine == CloudDialToneStateMachine.Idle)
+            if (oldStateMachine == CloudDialToneStateMachine.Normal)
             {
-                if (StateMachine == CloudDialToneStateMachine.ConferenceHead ||
-                    StateMachine == CloudDialToneStateMachine.ConferenceSubLeg)
+                if (StateMachine == CloudDialToneStateMachine.Leg1Supervisor ||
+                    StateMachine == CloudDialToneStateMachine.Leg2Supervisor)
                 {
                     if (_linked)
                     {
@@ -1521,8 +1521,8 @@ namespace C9CallTypes.CloudDialTone
             // Cast to the concrete type so its last socket object can be read after
             // ConferenceLegOne is cleared below.
             var oldConferenceLegOne = (CdtExtensionAppearanceModel)ConferenceLegOne;
-            if (oldStateMachine == CloudDialToneStateMachine.ConferenceHead && 
-                StateMachine == CloudDialToneStateMachine.Idle && ConferenceLegOne != null)
+            if (oldStateMachine == CloudDialToneStateMachine.Leg1Supervisor && 
+                StateMachine == CloudDialToneStateMachine.Normal && ConferenceLegOne != null)
             {
                 // On a split only this leg leaves the head and gets its volume back. Without a
                 // split, the whole group is torn down only once every leg is idle.
@@ -1541,7 +1541,7 @@ namespace C9CallTypes.CloudDialTone
                         socketObject.SocketObjectRecorder);
                     ResetVolumeWhenConfEnds(this);
                 }
-                else if (ConferenceLegOne?.ConferenceLegTwos.All(e => e.StateMachine == CloudDialToneStateMachine.Idle) == true)
+                else if (ConferenceLegOne?.ConferenceLegTwos.All(e => e.StateMachine == CloudDialToneStateMachine.Normal) == true)
                 {
                     foreach (var leg2 in ConferenceLegOne.ConferenceLegTwos)
                     {
@@ -1554,7 +1554,7 @@ namespace C9CallTypes.CloudDialTone
             
             // head gw->subleg active->head inactive: update activity log
             // when subleg drop off, update gw to head, and subleg state transition is active->gw
-            if (oldConferenceLegOne?.StateMachine == CloudDialToneStateMachine.ConferenceSubLeg
+            if (oldConferenceLegOne?.StateMachine == CloudDialToneStateMachine.Leg2Supervisor
                 && previousGwChannel && !currentGwChannel)
             {
                 if (ConferenceLegOne != null)
@@ -1570,7 +1570,7 @@ namespace C9CallTypes.CloudDialTone
             }
             
             // main leg gw->active: update activity log
-            if (StateMachine == CloudDialToneStateMachine.ConferenceHead
+            if (StateMachine == CloudDialToneStateMachine.Leg1Supervisor
                 && previousGwChannel && !currentGwChannel)
             {
                 activityRecordService.UpdateCloudDialToneActivityRecord(
@@ -1758,7 +1758,7 @@ namespace C9CallTypes.CloudDialTone
             // Entering the unsupervised conference unlinks, registers with the conference manager
             // and invokes the connection. Leaving it unregisters, logs the stop and clears the
             // users, mute and id.
-            if (oldStateMachine != CloudDialToneStateMachine.UnSupervisedConference)
+            if (oldStateMachine != CloudDialToneStateMachine.Unsupervised)
             {
                 if (_linked)
                 {
@@ -1778,7 +1778,7 @@ namespace C9CallTypes.CloudDialTone
                 }
             }
             
-            if (StateMachine != CloudDialToneStateMachine.UnSupervisedConference)
+            if (StateMachine != CloudDialToneStateMachine.Unsupervised)
             {
                 _unsupervisedConferenceManager.RemoveOrDelete(LastKnownConferenceId, this);
                 _callHistoryService.UpdateCloudDialToneHistory(C9RefNum, new []{ CdtTransitionAction.HsStop}, ButtonLabel,
@@ -1808,7 +1808,7 @@ namespace C9CallTypes.CloudDialTone
             }
             else if(!State.IsIdle && !State.IsOffline)// Don't change the device when it's about to be idle
             {
-                AudioDeviceType = AudioDeviceManager.GetDefaultDevice(CallType.Unsupervised);
+                AudioDeviceType = AudioDeviceManager.GetDefaultDevice(CallType.CloudDialTone);
             }
             else
             {
@@ -1879,7 +1879,7 @@ namespace C9CallTypes.CloudDialTone
             // forced, and only when the value changes.
             GatewayService.RunOnGatewayQueue(_ =>
             {
-                if ((StateMachine == CloudDialToneStateMachine.UnSupervisedConference || forceUpdate) &&
+                if ((StateMachine == CloudDialToneStateMachine.Unsupervised || forceUpdate) &&
                     JoinedUnsupervisedViaOther != joinedViaOther)
                 {
                     JoinedUnsupervisedViaOther = joinedViaOther;
@@ -2023,7 +2023,7 @@ namespace C9CallTypes.CloudDialTone
                 return;
             }
 
-            if (StateMachine != CloudDialToneStateMachine.UnSupervisedConference)
+            if (StateMachine != CloudDialToneStateMachine.Unsupervised)
             {
                 foreach (var btnInfo in ActivePeersFromSoSession)
                 {
@@ -2318,7 +2318,7 @@ namespace C9CallTypes.CloudDialTone
             {
                 SpeedDial?.TryUpdateActivitiesList();
             }
-            else if (StateMachine == CloudDialToneStateMachine.UnSupervisedConference)
+            else if (StateMachine == CloudDialToneStateMachine.Unsupervised)
             {
                 if (!JoinedUnsupervisedViaOther)
                 {
@@ -2410,13 +2410,13 @@ namespace C9CallTypes.CloudDialTone
             var buttonContentString = CdtExtensions.ButtonContentString(buttonDisplayName, farEndNumber, ExtensionViewModel.ExtensionNumber, IsPeerPrivate && State.IsPeerState());
 
             // A conference head shows "multi" when any leg is on another extension.
-            var callWellAppearanceInstanceLabel = StateMachine != CloudDialToneStateMachine.ConferenceHead
+            var callWellAppearanceInstanceLabel = StateMachine != CloudDialToneStateMachine.Leg1Supervisor
                 ? $"{ExtensionViewModel.ExtensionNumber}x{InstanceId}"
                 : (ConferenceLegTwos.Any(x => x.ExtensionViewModel.ExtensionNumber != ExtensionViewModel.ExtensionNumber) ? "multi" : ExtensionViewModel.ExtensionNumber);
 
             string activePeerSurnames = string.Empty;
-            if (StateMachine == CloudDialToneStateMachine.ConferenceSubLeg || StateMachine == CloudDialToneStateMachine.ConferenceHead ||
-                StateMachine == CloudDialToneStateMachine.UnSupervisedConference)
+            if (StateMachine == CloudDialToneStateMachine.Leg2Supervisor || StateMachine == CloudDialToneStateMachine.Leg1Supervisor ||
+                StateMachine == CloudDialToneStateMachine.Unsupervised)
             {
                 if (!_isGatewayActive)
                 {
@@ -2622,7 +2622,7 @@ namespace C9CallTypes.CloudDialTone
             // cannot resume or should not remember its device.
             if (!DeviceInUse && (!State.CanResume() || !ShouldRememberDevice))
             {
-                AudioDeviceType = AudioDeviceManager.GetTargetDevice(CallType.Unsupervised);
+                AudioDeviceType = AudioDeviceManager.GetTargetDevice(CallType.CloudDialTone);
             }
         }
 

@@ -124,9 +124,9 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
                         socketObjectRecorder);
                 }
 
-                // A UBusy state closes the record only on the Active state machine. In any other
+                // A UBusy state closes the record only on the Normal state machine. In any other
                 // state machine this change from IBusy writes nothing.
-                if (button.State.IsUBusy && button.StateMachine == CloudDialToneStateMachine.Active)
+                if (button.State.IsUBusy && button.StateMachine == CloudDialToneStateMachine.Normal)
                 {
                     GenerateCloudDialToneActivityRecord(new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.None), button, peers, deviceFailureFlag,
                         socketObjectRecorder);
@@ -156,9 +156,9 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
 
                 if (button.State.IsUBusy)
                 {
-                    // In an IConference, moving to UBusy keeps the call open. In any other state
+                    // In box-on, moving to UBusy keeps the call open. In any other state
                     // machine it counts as the user leaving.
-                    if (button.StateMachine == CloudDialToneStateMachine.IConference)
+                    if (button.StateMachine == CloudDialToneStateMachine.BoxOn)
                     {
                         var callRecord = TryAndGetCallRecord(button.C9RefNum);
                         if (callRecord != null && button.AudioDeviceType != callRecord.AudioDeviceTarget)
@@ -188,7 +188,7 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
 
                 if (button.State.IsUBusy)
                 {
-                    if (button.StateMachine == CloudDialToneStateMachine.IConference)
+                    if (button.StateMachine == CloudDialToneStateMachine.BoxOn)
                     {
                         var callRecord = TryAndGetCallRecord(button.C9RefNum);
                         if (callRecord != null && button.AudioDeviceType != callRecord.AudioDeviceTarget)
@@ -372,8 +372,8 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
             CloudDialToneStateMachine currentStateMachine,
             CloudDialToneStateMachine nextStateMachine)
         {
-            // Do nothing if current user device state machine is 'None'
-            if (currentStateMachine == CloudDialToneStateMachine.None)
+            // Do nothing if current user device state machine is 'Leg2Supervisor'
+            if (currentStateMachine == CloudDialToneStateMachine.Leg2Supervisor)
                 return new CrAction(Cr.None, CrEvent.None, CrUcid.None);
 
             // We are interested in either events on the current state machine or transitions between two state machines
@@ -411,16 +411,16 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
                     if (preTransitionState.IsITransferHold)
                     {
                         //  Lost Hold status + Add Conf CR + TranHold
-                        if (currentStateMachine == CloudDialToneStateMachine.Conference)
+                        if (currentStateMachine == CloudDialToneStateMachine.Leg1Supervisor)
                             return new CrAction(Cr.Start, CrEvent.Conf, CrUcid.None);
                         // Leaving transfer hold or conference hold starts a Conf record on the
-                        // Conference machine. On other machines it starts TranHold or ConfHold.
+                        // Leg1Supervisor machine. On other machines it starts TranHold or ConfHold.
                         return new CrAction(Cr.Start, CrEvent.TranHold, CrUcid.None);
                     }
                     if (preTransitionState.IsIConferenceHold)
                     {
                         //  Lost Hold status + Add Conf CR + ConfHold
-                        if (currentStateMachine == CloudDialToneStateMachine.Conference)
+                        if (currentStateMachine == CloudDialToneStateMachine.Leg1Supervisor)
                             return new CrAction(Cr.Start, CrEvent.Conf, CrUcid.None);
                         return new CrAction(Cr.Start, CrEvent.ConfHold, CrUcid.None);
                     }
@@ -513,7 +513,7 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
             // Same-state transitions
 
             // Normal -> Far End State Change
-            if ((currentStateMachine == CloudDialToneStateMachine.Active) && (nextStateMachine == CloudDialToneStateMachine.None))
+            if ((currentStateMachine == CloudDialToneStateMachine.Normal) && (nextStateMachine == CloudDialToneStateMachine.Leg2Supervisor))
             {
                 // Local Call ended unexpectedly
                 if (preTransitionState.IsAllBusy && postTransitionState.IsAllBusy)
@@ -526,8 +526,8 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
 
             // All Busy -> Active Change
             if (
-                (currentStateMachine == CloudDialToneStateMachine.Conference) &&
-                (nextStateMachine == CloudDialToneStateMachine.Active)
+                (currentStateMachine == CloudDialToneStateMachine.Leg1Supervisor) &&
+                (nextStateMachine == CloudDialToneStateMachine.Normal)
                 )
             {
                 if (preTransitionState.IsAllBusy)
@@ -570,8 +570,8 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
 
             //  Transfer to Normal Call
             if (
-                (currentStateMachine == CloudDialToneStateMachine.Transfer) &&
-                (nextStateMachine == CloudDialToneStateMachine.Active)
+                (currentStateMachine == CloudDialToneStateMachine.Leg1Peer) &&
+                (nextStateMachine == CloudDialToneStateMachine.Normal)
                 )
             {
                 if (preTransitionState.IsAllBusy &&
@@ -593,8 +593,8 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
 
             //  Off Device to Normal Call
             if (
-                (currentStateMachine == CloudDialToneStateMachine.OffDevice) &&
-                (nextStateMachine == CloudDialToneStateMachine.Active) &&
+                (currentStateMachine == CloudDialToneStateMachine.Leg2Peer) &&
+                (nextStateMachine == CloudDialToneStateMachine.Normal) &&
                 (preTransitionState.IsAllBusy)
                 )
             {
@@ -608,12 +608,12 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
             //  Group Call
 
             if (
-                (currentStateMachine == CloudDialToneStateMachine.Active) &&
-                (nextStateMachine == CloudDialToneStateMachine.Active)
+                (currentStateMachine == CloudDialToneStateMachine.Normal) &&
+                (nextStateMachine == CloudDialToneStateMachine.Normal)
                 )
             {
                 // The group ringing transitions below only apply when both state machines are
-                // Active.
+                // Normal.
                 if (preTransitionState.IsIRing && postTransitionState.IsGRing)
                 {
                     //  User A <- > User B to User A < - > User B + User C

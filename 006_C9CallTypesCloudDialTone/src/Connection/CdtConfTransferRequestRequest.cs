@@ -42,7 +42,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 				$"Leg Two Extension Number: {ConfTransferSipRequest?.LegTwoModel.GetExtensionNumber()}. ConferenceAction: {ConfTransferSipRequest?.ConferenceAction} ";
 
 			// SFU details are added to the log only for SFU-mode transfers.
-			if (ConfTransferSipRequest != null && ConfTransferSipRequest.SfuMode != SfuMode.NotCdtSfu)
+			if (ConfTransferSipRequest != null && ConfTransferSipRequest.SfuMode != SfuMode.None)
 			{
 				logDetails += $"SfuMode: {ConfTransferSipRequest.SfuMode}. ConferenceId: {ConfTransferSipRequest.ConferenceId} " +
 				              $"SocketResultSucceed: {ConfTransferSipRequest.SocketResultSucceed}";

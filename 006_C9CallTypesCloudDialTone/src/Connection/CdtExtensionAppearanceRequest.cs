@@ -56,7 +56,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         /// The DORBEDEX reference is the request id, so it keeps the "CDT_" prefix when generated.
         /// </summary>
         public string C9RefNum => RequestId;
-        public CallType CallType => CallType.CDT;
+        public CallType CallType => CallType.CloudDialTone;
         public ICdtSpeedDialViewModel SpeedDialInvokedFrom { get; set; }
         /// <summary>
         /// Always false.

@@ -45,7 +45,7 @@ namespace C9CallTypes.CloudDialTone.Connection
             // in which case the audio manager's default device is used.
             var targetDevice = actionRequest.TargetDevice is AudioDeviceTarget target && !_audioDeviceManager.TempDisableHandset
                 ? target
-                : _audioDeviceManager.GetTargetDevice(CallType.Audio);
+                : _audioDeviceManager.GetTargetDevice(CallType.CloudDialTone);
 
             if (targetDevice == AudioDeviceTarget.NoDevice)
             {
@@ -92,7 +92,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                 {
                     // only the external connection has an action of im, never the internal connection
                     var anyOneOnCallWithExternalConnectionsIm = _connectionStore.GetAllConnections()
-                        .SelectMany(c => c.Match(CallType.Audio)).OfType<CloudDialToneConnection>()
+                        .SelectMany(c => c.Match(CallType.CloudDialTone)).OfType<CloudDialToneConnection>()
                         .Any(c => actionRequest.ConferenceId == c.ConferenceId && actionRequest.Source.C9RefNum != c.Id);
 
                     if (anyOneOnCallWithExternalConnectionsIm)
@@ -124,7 +124,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                             existingConnection.InvokeMode == CloudDialToneInvokeMode.CloudConsult)
                         {
                             var activeConnections =
-                                _connectionStore.RemoveActiveConnections(targetDevice, CallType.Audio);
+                                _connectionStore.RemoveActiveConnections(targetDevice, CallType.CloudDialTone);
 
                             foreach (var connection in activeConnections)
                             {

@@ -16,7 +16,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         {
             InvokeMode = mode;
         }
-        public override CallType ConnectionType => CallType.CloudDialToneBoxOn;
+        public override CallType ConnectionType => CallType.BoxOnCloudDialTone;
         public CloudDialToneBoxedOnInvokeMode InvokeMode { get; set; }
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
                         $"StatusCode: {statusChange.StatusCode} StatusReason {statusChange.StatusReason}");
                 }
 
-                var activePeers = appearance.StateMachine == CloudDialToneStateMachine.Meeting
+                var activePeers = appearance.StateMachine == CloudDialToneStateMachine.Unsupervised
                     ? appearance.ActivePeersFromMeeting
                     : appearance.ActivePeersFromSoSession;
                 foreach (var activeUser in activePeers)

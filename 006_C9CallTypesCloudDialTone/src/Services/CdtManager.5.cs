@@ -59,7 +59,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				boxOnInfo = new BoxOnInfo
 				{
 					SpeedDial = speedDial,
-					TargetDevice = deviceTarget ?? AudioDeviceManager.GetDefaultDevice(CallType.SpeedDial)
+					TargetDevice = deviceTarget ?? AudioDeviceManager.GetDefaultDevice(CallType.CloudDialTone)
 				};
 			}
 			else
@@ -91,7 +91,7 @@ namespace C9CallTypes.CloudDialTone.Services
 
 			// A button already holding box-on info, or an unsupervised conference joined through
 			// another button, reports itself as disabled rather than acting.
-			if (appearance.BoxOnInfo != null || appearance.StateMachine == CloudDialToneStateMachine.UnsupervisedConference && appearance.JoinedUnsupervisedViaOther)
+			if (appearance.BoxOnInfo != null || appearance.StateMachine == CloudDialToneStateMachine.Unsupervised && appearance.JoinedUnsupervisedViaOther)
 			{
 				_remoteControllerManager.Value.SendReject(CdtRemoteHandler.GetRejectMessage(callRequest, RejectionCode.Disabled, "Button is disabled"));
 				return;
@@ -139,7 +139,7 @@ namespace C9CallTypes.CloudDialTone.Services
 
 			// Unsupervised conference buttons use their own request type and result handler and
 			// skip the idle and hold handling below.
-			if (lineAppearance.StateMachine == CloudDialToneStateMachine.UnsupervisedConference)
+			if (lineAppearance.StateMachine == CloudDialToneStateMachine.Unsupervised)
 			{
 				_buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(
 					new CdtUnsupervisedConferenceActionRequest(lineAppearance, invokeMode, audioDeviceTarget, invokeSource, recordingOnDemand)

@@ -508,22 +508,22 @@ namespace C9CallTypes.CloudDialTone.Services
             set
             {
                 // Status follows the count: with 3 provisioned extensions, 3 registered gives
-                // RegisteredAll, 1 gives Registered, and 0 gives Disabled; with none provisioned,
-                // 0 gives NA.
+                // Online, 1 gives Partial, and 0 gives Offline; with none provisioned, 0 gives
+                // AllUnassigned.
                 if (SetProperty(ref _registerCount, value))
                 {
                     int provisionedExtensionCount = Extensions.Count(ext => ext.IsProvisioned);
                     if (_registerCount > 0)
                     {
                         RegistrationStatus = _registerCount == provisionedExtensionCount
-                            ? CdtRegistrationStatus.RegisteredAll
-                            : CdtRegistrationStatus.Registered;
+                            ? CdtRegistrationStatus.Online
+                            : CdtRegistrationStatus.Partial;
                     }
                     else
                     {
                         RegistrationStatus = provisionedExtensionCount == 0
-                            ? CdtRegistrationStatus.NA
-                            : CdtRegistrationStatus.Disabled;
+                            ? CdtRegistrationStatus.AllUnassigned
+                            : CdtRegistrationStatus.Offline;
                     }
                 }
             }

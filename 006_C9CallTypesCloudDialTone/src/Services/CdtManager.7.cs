@@ -100,7 +100,7 @@ namespace C9CallTypes.CloudDialTone.Services
             // In a conference the appearance itself is leg one; in a connected call leg one is the
             // appearance's conference leg one. In any other state only the local flag changes and
             // no request is sent.
-            if (appearance.StateMachine == CloudDialToneStateMachine.Conference)
+            if (appearance.StateMachine == CloudDialToneStateMachine.Leg1Supervisor)
             {
                 var changeRequest = new CdtConferenceChangeRequest
                 {
@@ -111,7 +111,7 @@ namespace C9CallTypes.CloudDialTone.Services
                 _logService.Info($"Requesting mute {appearance.C9RefNum} - {changeRequest.ConferenceAction}");
                 _cdtInstantMessageService.RequestConferenceChange(changeRequest);
             }
-            else if (appearance.StateMachine == CloudDialToneStateMachine.Connected)
+            else if (appearance.StateMachine == CloudDialToneStateMachine.Leg2Supervisor)
             {
                 var changeRequest = new CdtConferenceChangeRequest
                 {
@@ -128,7 +128,7 @@ namespace C9CallTypes.CloudDialTone.Services
         {
             // Only unsupervised conference legs are muted here, and the request carries no leg
             // one.
-            if (appearance.StateMachine == CloudDialToneStateMachine.UnsupervisedConference)
+            if (appearance.StateMachine == CloudDialToneStateMachine.Unsupervised)
             {
                 _logService.Kpi($"CDT Participant {(mute ? "Muted" : "Un-muted")} via {invokeSource}");
                 

@@ -168,8 +168,8 @@ namespace C9CallTypes.CloudDialTone.Services
             _gatewayService.InstantMessage += GatewayServiceOnInstantMessage;
             _gatewayService.RecordingOnDemandUpdated += GatewayServiceOnRecordingOnDemandUpdated;
 
-            // Every manager starts out unregistered.
-            RegistrationStatus = CdtRegistrationStatus.Unregistered;
+            // Every manager starts out with no line assigned.
+            RegistrationStatus = CdtRegistrationStatus.AllUnassigned;
         }
 
         public IEventAggregator EventAggregator { get; }

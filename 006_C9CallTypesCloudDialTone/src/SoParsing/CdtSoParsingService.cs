@@ -453,7 +453,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 so.DeviceFailureFlag, 
                 so.SocketObjectRecorder);
 
-            // Leaving a non-idle state into Idle, or dropping back to machine Zero, clears the
+            // Leaving a non-idle state into Idle, or dropping back to the Normal machine, clears the
             // record identifier so the next call opens a new record.
             if (!previousState.IsIdle)
             {
@@ -656,7 +656,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 _activityRecordService.UpdateBoxOnActivityRecord(lineAppearance, previousState, peerSessions.SessionUsersToPeers(), so.DeviceFailureFlag, so.SocketObjectRecorder);
 
                 // In box-on, the identifier is cleared when a non-active state becomes active, or
-                // when the machine has returned to Zero.
+                // when the machine has returned to Normal.
                 if (!previousState.IsActive)
                 {
                     if (stateChange.State.IsActive || lineAppearance.StateMachine is CloudDialToneStateMachine.Normal)

@@ -60,9 +60,9 @@ namespace C9CallTypes.CloudDialTone.Utility
     /// </summary>
     public static CdtState CdtStateToCdtCtiState(this CdtState state, CloudDialToneStateMachine stateMachine)
     {
-      // In the audio-connection machine, every state other than initiated, peer-initiated, idle or
+      // In the box-on machine, every state other than initiated, peer-initiated, idle or
       // offline is reported as AllBusy.
-      if (stateMachine == CloudDialToneStateMachine.AudioConnection 
+      if (stateMachine == CloudDialToneStateMachine.BoxOn 
         && !state.IsInitiated && !state.IsPeerInitiated
         && !state.IsIdle && !state.IsOffline)
       {

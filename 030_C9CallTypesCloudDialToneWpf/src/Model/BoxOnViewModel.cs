@@ -63,7 +63,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Model
             {
               ButtonLabel = ButtonLabel,
               TargetPage = SelectedPage?.Page,
-              TargetDevice = _audioDeviceManager.GetDefaultDevice(CallType.Phone)
+              TargetDevice = _audioDeviceManager.GetDefaultDevice(CallType.CloudDialTone)
             });
             _completeSource = null;
             IsOpen = false;
@@ -135,7 +135,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Model
       // Null when no page is selectable; submit then sends a null TargetPage.
       SelectedPage = Pages.FirstOrDefault(p => p.IsSelectable);
       ButtonLabel = buttonLabel;
-      TargetDevice = _audioDeviceManager.GetDefaultDevice(CallType.Phone).ToLongString();
+      TargetDevice = _audioDeviceManager.GetDefaultDevice(CallType.CloudDialTone).ToLongString();
       IsOpen = true;
     }
 
