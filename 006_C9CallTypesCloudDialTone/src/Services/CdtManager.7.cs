@@ -106,7 +106,7 @@ namespace C9CallTypes.CloudDialTone.Services
                 {
                     LegOneModel = appearance,
                     LegToChangeModel = appearance,
-                    ConferenceAction = mute ? CdtInstantMessageService.CdtConferenceAction.Mute : CdtInstantMessageService.CdtConferenceAction.Unmute
+                    ConferenceAction = mute ? CdtInstantMessageService.CdtConferenceAction.Mute : CdtInstantMessageService.CdtConferenceAction.UnMute
                 };
                 _logService.Info($"Requesting mute {appearance.C9RefNum} - {changeRequest.ConferenceAction}");
                 _cdtInstantMessageService.RequestConferenceChange(changeRequest);
@@ -117,7 +117,7 @@ namespace C9CallTypes.CloudDialTone.Services
                 {
                     LegOneModel = appearance.ConferenceLegOne,
                     LegToChangeModel = appearance,
-                    ConferenceAction = mute ? CdtInstantMessageService.CdtConferenceAction.Mute : CdtInstantMessageService.CdtConferenceAction.Unmute
+                    ConferenceAction = mute ? CdtInstantMessageService.CdtConferenceAction.Mute : CdtInstantMessageService.CdtConferenceAction.UnMute
                 };
                 _logService.Info($"Requesting mute {appearance.C9RefNum} - {changeRequest.ConferenceAction}");
                 _cdtInstantMessageService.RequestConferenceChange(changeRequest);
@@ -135,7 +135,7 @@ namespace C9CallTypes.CloudDialTone.Services
                 var changeRequest = new CdtConferenceChangeRequest
                 {
                     LegToChangeModel = appearance,
-                    ConferenceAction = mute ? CdtInstantMessageService.CdtConferenceAction.Mute : CdtInstantMessageService.CdtConferenceAction.Unmute
+                    ConferenceAction = mute ? CdtInstantMessageService.CdtConferenceAction.Mute : CdtInstantMessageService.CdtConferenceAction.UnMute
                 };
 
                 _logService.Info($"Requesting mute {appearance.C9RefNum} - {changeRequest.ConferenceAction}");

@@ -96,7 +96,7 @@ namespace C9CallTypes.CloudDialTone.Services
         public override void Mute(InvokeSource invokeSource)
         {
             LogService.Kpi($"CDT Participant {(IsUserMuted ? "Un-muted" : "Muted")} via {invokeSource}");
-            var action = IsUserMuted ? CdtInstantMessageService.CdtConferenceAction.Unmute : CdtInstantMessageService.CdtConferenceAction.Mute;
+            var action = IsUserMuted ? CdtInstantMessageService.CdtConferenceAction.UnMute : CdtInstantMessageService.CdtConferenceAction.Mute;
             var im = new InstantMessage
             {
                 Im = "autoMute",

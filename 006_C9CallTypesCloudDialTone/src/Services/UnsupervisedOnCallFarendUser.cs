@@ -78,7 +78,7 @@ namespace C9CallTypes.CloudDialTone.Services
         public override void Mute(InvokeSource invokeSource)
         {
             LogService.Kpi($"CDT Participant {(IsUserMuted ? "Muted" : "Un-muted")} via {invokeSource}");
-            var action = IsUserMuted ? CdtInstantMessageService.CdtConferenceAction.Unmute : CdtInstantMessageService.CdtConferenceAction.Mute;
+            var action = IsUserMuted ? CdtInstantMessageService.CdtConferenceAction.UnMute : CdtInstantMessageService.CdtConferenceAction.Mute;
             var im = new ConferenceChange { CdtConferenceAction = CdtInstantMessageService.GetActionString(action), Pid = GatewayPeerId, Target = C9RefNum };
             LogService.Info($"Requesting mute {DisplayName} - {im.CdtConferenceAction}");
             var json = im.ToJson();
