@@ -219,7 +219,6 @@ namespace QuabeVia.Components.ExtensionAppearances
     using MineTra.Contracts;
     using DalbeDex.Common.Components.Services.DirectoryServices;
     using DrameNix.Common.DialPadState;
-    using Settings.ClickToCall;
     using C9CallTypes.CloudDialTone.Wpf.Settings;
     using C9CallTypes.Pbx.Wpf.Settings;
     using DrameNix.Contracts.Contacts;

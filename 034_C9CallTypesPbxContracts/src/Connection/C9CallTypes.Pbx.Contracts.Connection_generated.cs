@@ -25,19 +25,24 @@ namespace C9CallTypes.Pbx.Contracts.Connection
         Error = 5,
 
         // Members below are added from the callers.
-        Active,
         AddToHold,
         Autoanswer,
-        Conference,
         ConsultationHold,
-        ExclusiveHold,
-        ForceRelease,
         Held,
-        JoinConference,
         Leg,
-        Mute,
         Remain,
-        Transfer,
-        Unknown
+        Unknown,
+
+        // The modes below are the ones above under the names their senders and readers use: the
+        // SIP service asks for Active, Transfer, Conference and ForceRelease, the connection strategy
+        // reads Connect, the call well groups the connected leg (Mute) and the held first leg
+        // (ExclusiveHold, JoinConference).
+        Active = Connect,
+        Mute = Connect,
+        Transfer = TransferHold,
+        ExclusiveHold = TransferHold,
+        Conference = ConferenceHold,
+        JoinConference = ConferenceHold,
+        ForceRelease = Error
     }
 }

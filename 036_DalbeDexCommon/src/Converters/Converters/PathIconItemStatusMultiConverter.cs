@@ -4,7 +4,6 @@ using System.Windows;
 using System.Globalization;
 using System.Windows.Data;
 using MineTra.Contracts;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.Converters;
 using DrameNix.Common.Pbx.Models;
 

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Globalization;
 using System.Windows.Data;
 using MineTra.Contracts;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.Converters;
 using DrameNix.Common.Pbx.Models;
 
