@@ -582,6 +582,17 @@ namespace C9ButtonBoard.Modes
 		}
 
 		/// <summary>
+		/// Called when [silence all pressed].
+		/// </summary>
+		/// <param name="buttonBoardService">The button board service.</param>
+		/// <param name="isKeyDown">if set to <c>true</c> [is key down].</param>
+		/// <exception cref="System.InvalidOperationException"></exception>
+		public override void OnSilenceAllPressed(IButtonBoardService buttonBoardService, bool isKeyDown)
+		{
+			throw new InvalidOperationException();
+		}
+
+		/// <summary>
 		/// Called when [button pressed].
 		/// </summary>
 		/// <param name="buttonBoardButton">The button board button.</param>

@@ -3,7 +3,6 @@ using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
 using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Elements.Buttons.Cache;
 using C9CallTypes.CloudDialTone;
-using C9CallTypes.CloudDialTone.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts.Connection;

@@ -17,7 +17,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Services.System;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Concurrency;
 using Prism.Events;

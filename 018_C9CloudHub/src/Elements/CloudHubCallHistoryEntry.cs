@@ -16,7 +16,6 @@ using DrameNix.Common;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.DialPadState;
 using Prism.Commands;
-using Trader.Contracts;
 
 namespace C9CloudHub.Elements
 {

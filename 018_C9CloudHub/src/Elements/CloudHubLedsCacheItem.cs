@@ -4,7 +4,6 @@ using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using MineTra.Contracts;
 using DrameNix.Common.FunctionKeys;
-using DrameNix.Common.Logging;
 using System.Collections.Generic;
 using C9CloudHub.Contracts.Device;
 using C9CloudHub.Services;

@@ -3,8 +3,6 @@ using C9CloudHub.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common;
 using C9CloudHub.Elements;
-using DrameNix.Common.Logging;
-using C9HardwareControls.Byte;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Packets;
 using C9CallTypes.Intercom.Contracts;
@@ -12,18 +10,10 @@ using Prism.Commands;
 using C9CloudHub.Contracts.Elements.Buttons;
 using C9CloudHub.Contracts.Services;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.DangerZone;
-using C9Sound;
-using C9Sound.Utils;
 using C9CloudHub.Contracts.Device;
 using IntelHexFormatReader.Model;
 using System.Reactive.Linq;
-using C9CallDial;
-using C9CallDial.Utils;
 using C9CallTypes.Group.Contracts;
-using C9CallTypes.Hoot.Core;
-using C9CallTypes.Pbx.Contracts.Services.CallManager.Actions;
-using DrameNix.Common.Components.Notification;
 using static C9CloudHub.Contracts.CloudHubSettings;
 
 namespace C9CloudHub.Elements

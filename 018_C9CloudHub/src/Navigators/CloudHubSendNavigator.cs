@@ -4,7 +4,6 @@ using C9CloudHub.Contracts.Elements.Pages;
 using C9CloudHub.Contracts.Services;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Prism.Core;
 using System.Linq;
 
 namespace C9CloudHub.Navigators

@@ -7,7 +7,6 @@ using C9CloudHub.Contracts.Services;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Prism.Core;
 using System;
 
 namespace C9CloudHub.Navigators

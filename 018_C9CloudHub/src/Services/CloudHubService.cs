@@ -30,7 +30,6 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.CallWell;
-using DrameNix.Common.Component;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Notification;
@@ -38,7 +37,6 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Services;
 using DrameNix.Contracts.Pagination;
-using DrameNix.Contracts.Services;
 using Prism.Ioc;
 using Prism.Mvvm;
 

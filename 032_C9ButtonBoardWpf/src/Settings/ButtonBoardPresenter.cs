@@ -21,7 +21,6 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Models;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.Wpf.Command;
-using DrameNix.Common.Wpf.Presenter;
 using DrameNix.Contracts.Contacts;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Events;

@@ -153,7 +153,7 @@ namespace C9ButtonBoard.Services.Mapping
 				);
 			}
 
-			ClearMappingType(MappingType.PbxExtension, NoFunctionOrGroupMapping);
+			ClearMappingType(MappingType.Extension, NoFunctionOrGroupMapping);
 			ClearMappingType(MappingType.PbxSpeedDial, NoFunctionOrGroupMapping);
 
 			contacts.ForEach(bbi =>
@@ -163,7 +163,7 @@ namespace C9ButtonBoard.Services.Mapping
 
 			extensions.ForEach(bbi =>
 			{
-				AddMapping<ButtonBoardPbxExtensionButton>(bbi.Key, MappingType.PbxExtension);
+				AddMapping<ButtonBoardPbxExtensionButton>(bbi.Key, MappingType.Extension);
 			});
 		}
 

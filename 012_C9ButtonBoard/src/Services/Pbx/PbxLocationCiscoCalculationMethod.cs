@@ -4,7 +4,6 @@ using System.Linq;
 using C9ButtonBoard.Contracts.Services.Mapping;
 using C9ButtonBoard.Elements.Buttons;
 using C9CallTypes.Pbx.Contracts;
-using C9CallTypes.Pbx.Contracts.Utility;
 using C9CallTypes.Pbx.Utility;
 
 namespace C9ButtonBoard.Services.Pbx

@@ -1,9 +1,6 @@
-using C9CallTypes.AudioBroadcast.CallWell;
 using C9CallTypes.CloudDialTone.CallWell;
-using C9CallTypes.Hoot.CallWell;
 using C9CallTypes.Intercom.CallWell;
 using C9CallTypes.RingDown.CallWell;
-using C9CallTypes.ShoutDown.CallWell;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Packets;
@@ -15,7 +12,6 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Services;
-using C9SymphonyProto.Records;
 using System;
 using System.Linq;
 using System.Reactive.Disposables;

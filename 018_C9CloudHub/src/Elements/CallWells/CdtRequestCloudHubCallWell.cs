@@ -6,7 +6,6 @@ using C9Logging.Contracts;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Services;
-using C9SymphonyProto.Records;
 using C9CloudHub.Contracts.Elements.CallWells;
 using System;
 using System.Reactive.Disposables;

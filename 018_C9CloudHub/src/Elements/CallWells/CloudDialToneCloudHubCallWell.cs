@@ -16,7 +16,6 @@ using C9CloudHub.Navigators;
 using C9CloudHub.Elements.Navigators;
 using C9CallTypes.CloudDialTone.CallWell;
 using MineTra.Contracts;
-using MineTra.Contracts.Call.Models;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.DialPadState;

@@ -17,7 +17,6 @@ using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Logging.Models;
 using C9StateMachine;
 using Prism.Ioc;
 using C9CloudHub.Navigators;

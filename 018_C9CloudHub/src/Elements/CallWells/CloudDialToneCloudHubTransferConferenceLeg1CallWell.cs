@@ -18,7 +18,6 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Logging.Models;
 using C9StateMachine;
 using C9CloudHub.Navigators;
 

@@ -56,6 +56,8 @@ namespace C9CloudHub.Elements.CallWells
 
         #region Properties
 
+        public virtual AudioDeviceTarget DeviceTarget => Underlying.DeviceTarget;
+
         public T Underlying { get; }
 
         public bool IsReady { get; protected set; }

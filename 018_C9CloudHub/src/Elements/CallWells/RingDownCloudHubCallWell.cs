@@ -13,7 +13,6 @@ using MineTra.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Failures;
 using QuabeVia.Components.DialBoard.Button;
 
 namespace C9CloudHub.Elements.CallWells

@@ -7,7 +7,6 @@ using C9CloudHub.Contracts.Services;
 using C9CloudHub.Navigators;
 using DrameNix.Common.DialPadState;
 using MineTra.Contracts;
-using DrameNix.Common.Components.Commands.Providers;
 
 namespace C9CloudHub.Elements.Page
 {

@@ -58,6 +58,10 @@ namespace C9CloudHub.Elements.Page
         {
             return GetPacket(cloudHubService, item, isLeft ? LeftItemDeviceIndex : RightItemDeviceIndex);
         }
+        public override RowUsbPacket GenerateRowUsbPacket(ICloudHubService cloudHubService, IDialPadItem item)
+        {
+            throw new NotSupportedException();
+        }
         public override object GenerateUsbPacketAtIndex(ICloudHubService cloudHubService, int itemIndex)
         {
             // This maps a position in the cache list back to a side; any index other than RowIndex

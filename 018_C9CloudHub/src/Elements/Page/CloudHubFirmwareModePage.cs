@@ -7,7 +7,6 @@ using DrameNix.Common.DialPadState;
 using System;
 using System.Collections.Generic;
 using static C9CloudHub.Contracts.CloudHubSettings;
-using static DrameNix.Common.DialPadState.DialPadEnums;
 
 namespace C9CloudHub.Elements.Page
 {
@@ -77,6 +76,10 @@ namespace C9CloudHub.Elements.Page
             throw new NotSupportedException(); //no buttons for these rows
         }
         public override RowUsbPacket GenerateRowUsbPacket(ICloudHubService cloudHubService, IDialPadItem item)
+        {
+            throw new NotSupportedException(); //no buttons for these rows
+        }
+        public override object GenerateUsbPacketAtIndex(ICloudHubService cloudHubService, int itemIndex)
         {
             throw new NotSupportedException(); //no buttons for these rows
         }

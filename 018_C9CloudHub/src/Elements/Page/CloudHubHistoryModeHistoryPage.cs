@@ -10,7 +10,6 @@ using DrameNix.Common.DialPadState;
 using System.Collections.Generic;
 using System.Linq;
 using static C9CloudHub.Contracts.CloudHubSettings;
-using static DrameNix.Common.DialPadState.DialPadEnums;
 
 namespace C9CloudHub.Elements.Page
 {

@@ -5,7 +5,6 @@ using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Contracts.USB;
 using C9ButtonBoard.Elements.Buttons.CallType;
 using C9ButtonBoard.Elements.Buttons.Cache;
-using C9CallTypes.CloudDialTone.Core;
 using C9Logging.Contracts;
 using C9StateMachine;
 using System;
