@@ -34,5 +34,7 @@ namespace C9ButtonBoard.Contracts
         CdtExtension,
         CdtSpeedDial,
         CdtBoxOn,
+        Index,
+        C2CDnd,
     }
 }

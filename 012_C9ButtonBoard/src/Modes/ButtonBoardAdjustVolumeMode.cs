@@ -261,7 +261,7 @@ namespace C9ButtonBoard.Modes
 				buttonBoardService.Storage.AdjustVolumeButtonC9Ref = buttonBoardButton.Mapping.Id;
 				// Refreshes every trader button bound to the chosen line so they all show it as
 				// selected.
-				foreach (var button in buttonBoardService.Storage.CurrentButtons.Where(x => x.Mapping.Id == buttonBoardService.Storage.AdjustVolumeButtonC9Ref && x.ButtonType == ButtonType.Trader))
+				foreach (var button in buttonBoardService.Storage.CurrentButtons.Where(x => x.Mapping.Id == buttonBoardService.Storage.AdjustVolumeButtonC9Ref && x.ButtonType == ButtonType.ShoutDown))
 				{
 					button.Refresh(buttonBoardService, Mode);
 				}
@@ -284,7 +284,7 @@ namespace C9ButtonBoard.Modes
 				buttonBoardService.Storage.AdjustVolumeButtonC9Ref = traderCache.C9Ref;
 				// Unlike trader buttons, every float button is refreshed, not only the one for the
 				// chosen line.
-				foreach (var button in buttonBoardService.Storage.CurrentButtons.Where(x => x.ButtonType == ButtonType.TraderFloat))
+				foreach (var button in buttonBoardService.Storage.CurrentButtons.Where(x => x.ButtonType == ButtonType.Float))
 				{
 					button.Refresh(buttonBoardService, Mode);
 				}

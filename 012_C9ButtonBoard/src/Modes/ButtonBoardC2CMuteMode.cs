@@ -26,7 +26,7 @@ namespace C9ButtonBoard.Modes
 		/// <summary>
 		/// Identifies this mode to the shared mode-switching logic in the base class.
 		/// </summary>
-		public override ButtonBoardMode Mode => ButtonBoardMode.C2CMute;
+		public override ButtonBoardMode Mode => ButtonBoardMode.MuteC2C;
 
 		public override void OnAdjustVolumePressed(IButtonBoardService buttonBoardService, bool isKeyDown)
 		{

@@ -168,7 +168,7 @@ namespace C9ButtonBoard.Modes
         public override void OnC2CMutePressed(IButtonBoardService buttonBoardService, bool isKeyDown)
         {
             if (isKeyDown)
-                GoToMode(buttonBoardService, ButtonBoardMode.C2CMuteMode);
+                GoToMode(buttonBoardService, ButtonBoardMode.MuteC2C);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace C9ButtonBoard.Modes
         public override void OnSilenceShoutPressed(IButtonBoardService buttonBoardService, bool isKeyDown)
         {
             if (isKeyDown)
-                GoToMode(buttonBoardService, ButtonBoardMode.SilenceShout);
+                GoToMode(buttonBoardService, ButtonBoardMode.Silence);
         }
 
         public override void OnTraderButtonPressed(IButtonBoardButton buttonBoardButton, IButtonBoardService buttonBoardService, bool isKeyDown)

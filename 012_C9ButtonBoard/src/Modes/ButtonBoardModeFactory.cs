@@ -22,11 +22,11 @@ namespace C9ButtonBoard.Modes
             {
                 {ButtonBoardMode.Standard, new ButtonBoardStandardMode(logService)},
                 {ButtonBoardMode.AdjustVolume, new ButtonBoardAdjustVolumeMode(logService)},
-                {ButtonBoardMode.SilenceShout, new ButtonBoardSilenceShoutMode(logService)},
+                {ButtonBoardMode.Silence, new ButtonBoardSilenceShoutMode(logService)},
                 {ButtonBoardMode.Menu, new ButtonBoardMenuMode(logService)},
                 {ButtonBoardMode.Index, new ButtonBoardIndexMode(logService)},
-                {ButtonBoardMode.C2CMuteMode, new ButtonBoardC2CMuteMode(logService)},
-                {ButtonBoardMode.RingDownPrivacyMode, new ButtonBoardRingDownPrivacyMode(logService)}
+                {ButtonBoardMode.MuteC2C, new ButtonBoardC2CMuteMode(logService)},
+                {ButtonBoardMode.RingDownPrivacy, new ButtonBoardRingDownPrivacyMode(logService)}
             };
         }
 

@@ -6,6 +6,8 @@ using C9ButtonBoard.Contracts.Services;
 using C9CallTypes.ShoutDown;
 using C9Logging.Contracts;
 using QuabeVia.Components.DialBoard.Button;
+using ButtonType = C9ButtonBoard.Contracts.ButtonType;
+using ShoutDownViewModel = C9CallTypes.ShoutDown.ShoutDownViewModel;
 
 namespace C9ButtonBoard.Modes
 {
@@ -161,7 +163,7 @@ namespace C9ButtonBoard.Modes
         {
             if (isKeyDown == true)
             {
-                GoToPage(buttonBoardButton, buttonBoardService, ButtonBoardMode.SilenceShout);
+                GoToPage(buttonBoardButton, buttonBoardService, ButtonBoardMode.Silence);
             }
         }
 
@@ -235,7 +237,7 @@ namespace C9ButtonBoard.Modes
                 buttonBoardService.ToggleGlobalMute();
                 // This switches straight to standard mode with SilenceShout as the button type,
                 // instead of calling ReturnToStandardMode.
-                GoToMode(buttonBoardService, ButtonBoardMode.Standard, ButtonType.SilenceShout);
+                GoToMode(buttonBoardService, ButtonBoardMode.Standard, ButtonType.ShoutDownSilence);
             }
         }
         #endregion
@@ -302,7 +304,7 @@ namespace C9ButtonBoard.Modes
         /// </summary>
         public override ButtonBoardMode Mode
         {
-            get { return ButtonBoardMode.SilenceShout; }
+            get { return ButtonBoardMode.Silence; }
         }
     }
 }

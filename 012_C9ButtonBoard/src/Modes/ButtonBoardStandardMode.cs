@@ -62,12 +62,12 @@ namespace C9ButtonBoard.Modes
         public override ButtonBoardMode Mode => ButtonBoardMode.Standard;
 
         /// <summary>
-        /// Only key down switches to AdjustVolume mode, with the Headset and ShoutDown buttons
+        /// Only key down switches to AdjustVolume mode, with the adjust volume and ShoutDown buttons
         /// passed to GoToMode.
         /// </summary>
         public override void OnAdjustVolumePressed(IButtonBoardService buttonBoardService, bool isKeyDown)
         {
-            if (isKeyDown) GoToMode(buttonBoardService, ButtonBoardMode.AdjustVolume, ButtonType.Headset, ButtonType.ShoutDown);
+            if (isKeyDown) GoToMode(buttonBoardService, ButtonBoardMode.AdjustVolume, ButtonType.ShoutDownAdjustVolume, ButtonType.ShoutDown);
         }
 
         public override void OnAuxDownArrowToggled(IButtonBoardService buttonBoardService, bool isKeyDown)
@@ -111,12 +111,12 @@ namespace C9ButtonBoard.Modes
             if (!buttonBoardService.AudioDeviceManager.IsLeftHandsetPreselected && !buttonBoardService.AudioDeviceManager.IsRightHandsetPreselected)
             {
                 // Neither handset preselected, try selecting one.
-                if (buttonBoardService.AudioDeviceManager.LeftHandset?.IsUsable == DeviceUsableMode.Ok)
+                if (buttonBoardService.AudioDeviceManager.LeftHandset?.IsUsable == DeviceUsableMode.Usable)
                 {
                     // LeftHandset is usable. Preselect this handset.
                     buttonBoardService.AudioDeviceManager.IsLeftHandsetPreselected = true;
                 }
-                else if (buttonBoardService.AudioDeviceManager.RightHandset?.IsUsable == DeviceUsableMode.Ok)
+                else if (buttonBoardService.AudioDeviceManager.RightHandset?.IsUsable == DeviceUsableMode.Usable)
                 {
                     // RightHandset is usable. Preselect this handset.
                     buttonBoardService.AudioDeviceManager.IsRightHandsetPreselected = true;
@@ -131,7 +131,7 @@ namespace C9ButtonBoard.Modes
                 if (buttonBoardService.AudioDeviceManager.IsLeftHandsetPreselected)
                 {
                     // toggle to RightHandset only if supported, otherwise unselect
-                    if (buttonBoardService.AudioDeviceManager.RightHandset?.IsUsable == DeviceUsableMode.Ok)
+                    if (buttonBoardService.AudioDeviceManager.RightHandset?.IsUsable == DeviceUsableMode.Usable)
                     {
                         buttonBoardService.AudioDeviceManager.IsRightHandsetPreselected = true;
                     }
@@ -171,7 +171,7 @@ namespace C9ButtonBoard.Modes
                     // Cancelling here stops the pending department-menu switch. The queued action
                     // checks the token again, so a switch that is already queued is also skipped.
                     buttonBoardService.Storage.MenuPressCancellationTokenSource?.Cancel();
-                    var nextMode = buttonBoardService.Factory.GetMode(ButtonBoardMode.Command);
+                    var nextMode = buttonBoardService.Factory.GetMode(ButtonBoardMode.Menu);
                     buttonBoardService.Factory.SetCurrentMode(nextMode, buttonBoardService);
                     nextMode.Refresh(buttonBoardService);
                 }
@@ -192,7 +192,7 @@ namespace C9ButtonBoard.Modes
                         {
                             if (!localTokenSource.IsCancellationRequested)
                             {
-                                var nextMode = buttonBoardService.Factory.GetMode(ButtonBoardMode.DepartmentMenu);
+                                var nextMode = buttonBoardService.Factory.GetMode(ButtonBoardMode.Menu);
                                 buttonBoardService.Factory.SetCurrentMode(nextMode, buttonBoardService);
                                 nextMode.Refresh(buttonBoardService);
                             }
@@ -210,7 +210,7 @@ namespace C9ButtonBoard.Modes
         {
             if (isKeyDown)
             {
-                if (buttonBoardService.AudioDeviceManager.Microphone?.IsUsable == DeviceUsableMode.Ok)
+                if (buttonBoardService.AudioDeviceManager.Microphone?.IsUsable == DeviceUsableMode.Usable)
                 {
                     buttonBoardService.AudioDeviceManager.IsMicrophonePreselected = !buttonBoardService.AudioDeviceManager.IsMicrophonePreselected;
                 }
@@ -263,7 +263,7 @@ namespace C9ButtonBoard.Modes
 
         public override void OnButtonBoardShoutDownSilenceAdjustVolumeToggleButtonPressed(IButtonBoardService buttonBoardService, bool isKeyDown)
         {
-            if (isKeyDown) GoToMode(buttonBoardService, ButtonBoardMode.AdjustVolume, ButtonType.Headset, ButtonType.ShoutDown);
+            if (isKeyDown) GoToMode(buttonBoardService, ButtonBoardMode.AdjustVolume, ButtonType.ShoutDownAdjustVolume, ButtonType.ShoutDown);
         }
 
         public override void OnSilenceAllPressed(IButtonBoardService buttonBoardService, bool isPressed)
@@ -281,7 +281,7 @@ namespace C9ButtonBoard.Modes
         public override void OnC2CMutePressed(IButtonBoardService buttonBoardService, bool isKeyDown)
         {
             if (!isKeyDown || !buttonBoardService.Storage.IsPbxRegistered) return;
-            GoToMode(buttonBoardService, ButtonBoardMode.C2CMute, ButtonType.C2CMute);
+            GoToMode(buttonBoardService, ButtonBoardMode.MuteC2C, ButtonType.C2CMute);
         }
 
         public override void OnFocusModePressed(IButtonBoardService buttonBoardService, bool isKeyDown)
@@ -347,7 +347,7 @@ namespace C9ButtonBoard.Modes
                     if (buttonBoardService.StateService.GetButtonStateCache(buttonBoardService.Storage.DisplayedDynamicIcm)?.ButtonViewModel is IHardwareButtonPressAware isDownAware)
                     {
                         // The press always counts as latching here, whatever the mapping says.
-                        isDownAware.HardwarePress(isKeyDown, HardwareType.Button, true);
+                        isDownAware.HardwarePress(isKeyDown, HardwareType.ButtonBoard, true);
                     }
                 }
             }
@@ -366,7 +366,7 @@ namespace C9ButtonBoard.Modes
         {
             if (isKeyDown)
             {
-                buttonBoardService.ToggleDialPad(ToggleDialToneDialPadFrom.Button, CalculateTargetDevice(buttonBoardService));
+                buttonBoardService.ToggleDialPad(ToggleDialToneDialPadFrom.Other, CalculateTargetDevice(buttonBoardService));
             }
         }
 
@@ -396,7 +396,7 @@ namespace C9ButtonBoard.Modes
             if (buttonBoardButton.Mapping.Type == MappingType.Intercom)
             {
                 var group = buttonBoardService.GetGroupById(buttonBoardButton.Mapping.Id);
-                group?.HardwarePress(isKeyDown, HardwareType.Button, buttonBoardButton.Mapping.IsLatching);
+                group?.HardwarePress(isKeyDown, HardwareType.ButtonBoard, buttonBoardButton.Mapping.IsLatching);
             }
         }
 
@@ -569,7 +569,7 @@ namespace C9ButtonBoard.Modes
 
         public override void OnSilenceShoutPressed(IButtonBoardService buttonBoardService, bool isKeyDown)
         {
-            if (isKeyDown) GoToMode(buttonBoardService, ButtonBoardMode.SilenceShout, ButtonType.Silence, ButtonType.ShoutDown);
+            if (isKeyDown) GoToMode(buttonBoardService, ButtonBoardMode.Silence, ButtonType.ShoutDownSilence, ButtonType.ShoutDown);
         }
 
         /// <summary>
@@ -601,7 +601,7 @@ namespace C9ButtonBoard.Modes
                     {
                         if (cdt.State.IsAllBusy && cdt.CanHold)
                         {
-                            cdt.CdtManager.HoldCall(cdt, InvokeSource.Button);
+                            cdt.CdtManager.HoldCall(cdt, InvokeSource.ButtonBoardSoftKey);
                         }
                     }
 
@@ -642,7 +642,7 @@ namespace C9ButtonBoard.Modes
                 {
                     if (cdtAppearanceModel.State.IsAllBusy && cdtAppearanceModel.CanHold)
                     {
-                        cdtAppearanceModel.CdtManager.HoldCall(cdtAppearanceModel, InvokeSource.Button);
+                        cdtAppearanceModel.CdtManager.HoldCall(cdtAppearanceModel, InvokeSource.ButtonBoardSoftKey);
                     }
 
                     buttonBoardService.AudioDeviceManager.HoldRingDown = false;
@@ -666,7 +666,7 @@ namespace C9ButtonBoard.Modes
 
             if (traderButtonStateCache.ButtonViewModel is IHardwareButtonPressAware hwdPress && buttonBoardService.MappingService.Mappings.TryGetValue(buttonBoardButton.Mapping.BoardIndex, out IMapping mapping))
             {
-                hwdPress.HardwarePress(isKeyDown, HardwareType.Button, mapping.IsLatching);
+                hwdPress.HardwarePress(isKeyDown, HardwareType.ButtonBoard, mapping.IsLatching);
             }
         }
 
@@ -702,7 +702,7 @@ namespace C9ButtonBoard.Modes
                         {
                             if (cdt.State.IsAllBusy && cdt.CanHold)
                             {
-                                cdt.CdtManager.HoldCall(cdt, InvokeSource.Button);
+                                cdt.CdtManager.HoldCall(cdt, InvokeSource.ButtonBoardSoftKey);
                             }
                         }
 
@@ -723,7 +723,7 @@ namespace C9ButtonBoard.Modes
                     {
                         if (cdtAppearanceModel.State.IsAllBusy && cdtAppearanceModel.CanHold)
                         {
-                            cdtAppearanceModel.CdtManager.HoldCall(cdtAppearanceModel, InvokeSource.Button);
+                            cdtAppearanceModel.CdtManager.HoldCall(cdtAppearanceModel, InvokeSource.ButtonBoardSoftKey);
                         }
 
                         buttonBoardService.AudioDeviceManager.HoldRingDown = false;
@@ -742,7 +742,7 @@ namespace C9ButtonBoard.Modes
 
                 if (traderCache.State.ButtonViewModel is IHardwareButtonPressAware isDownAware && buttonBoardService.MappingService.Mappings.TryGetValue(matchingBoardIdx.First(), out IMapping mapping))
                 {
-                    isDownAware.HardwarePress(isKeyDown, HardwareType.Button, mapping.IsLatching);
+                    isDownAware.HardwarePress(isKeyDown, HardwareType.ButtonBoard, mapping.IsLatching);
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace C9ButtonBoard.Services {
                     cdtModel.State, cdtModel.ButtonLabel, cdtModel.GetVolume(), cdtModel.AudioDeviceType,
                     cdtModel.ShowPrivacyLock, cdtModel.ExtensionViewModel.Priority, cdtModel, cdtModel.IsHoldRecall,
                     cdtModel.InstanceId, cdtModel.ButtonContentString,
-                    cdtModel.SelfBoxOnState == CdtBoxState.Owned,
+                    cdtModel.SelfBoxOnState == CdtBoxState.BoxOn,
                     cdtModel.JoinedUnsupervisedViaOther);
                 
                 case CdtSpeedDialModel speedDialModel:
@@ -37,7 +37,7 @@ namespace C9ButtonBoard.Services {
                     // audio target and no privacy lock or hold recall.
                     if (speedDialModel.LineAppearanceModel == null)
                         return new CloudDialToneSpeedDialTraderButtonStateCache(CdtState.Idle, CdtState.Idle,
-                            speedDialModel.ButtonLabel, -1, AudioDeviceTarget.Undefined, false, false, speedDialModel,
+                            speedDialModel.ButtonLabel, -1, AudioDeviceTarget.None, false, false, speedDialModel,
                             false, 0, speedDialModel.ButtonContentString,
                             speedDialModel.IsRequesting, alwaysBoxOn: speedDialModel.Contact.AlwaysBoxOn);
                     var lineAppearanceModel = speedDialModel.LineAppearanceModel;

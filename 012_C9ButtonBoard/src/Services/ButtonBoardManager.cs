@@ -68,7 +68,7 @@ namespace C9ButtonBoard.Services {
 
         private void OnRegistration(RegistrationStatusInfo registrationStatusInfo) {
             // Registration events are ignored unless PBX is the selected dial-tone product.
-            if (_userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.PBX) return;
+            if (_userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.ClickToCall) return;
             var pbxRegistered = registrationStatusInfo.RegistrationStatusLevel == RegistrationStatusLevel.Registered;
             // The provider name is compared case-insensitively as a substring, so for example
             // "Cisco UCM" counts as Cisco.

@@ -3,8 +3,8 @@
 // whether the hub and its two CloudSet handsets are attached and hands the hub's connect and
 // disconnect on to the audio device manager that registers with it.
 using C9CloudHub.Contracts;
-using C9CloudHub.Contracts.Audio;
 using DrameNix.Common.Components.Audio;
+using ICloudHubDeviceService = C9CloudHub.Contracts.Audio.ICloudHubDeviceService;
 
 namespace C9CloudHub.Audio
 {

@@ -37,6 +37,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Services;
 using DrameNix.Contracts.Pagination;
+using DrameNix.Contracts.Services;
 using Prism.Ioc;
 using Prism.Mvvm;
 

@@ -167,7 +167,7 @@ namespace C9ButtonBoard.Wpf.Services
 
         public void ToggleDynamicGroupIntercomDialPad(AudioDeviceTarget device)
         {
-            ButtonStore.Value.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.Button, device);
+            ButtonStore.Value.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.C9Device, device);
         }
 
         public void OnIntercomDnDChanged(bool isDnd)
@@ -250,7 +250,7 @@ namespace C9ButtonBoard.Wpf.Services
         {
             // The ticker warning applies only to the C2C dial-tone product with a local board
             // showing.
-            if (UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.C2C && 
+            if (UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall && 
                 (_usbServiceNew.IsConnected || _virtualButtonBoardService.IsOpen) && 
                 !Storage.IsCloudHubConnected)
             {
@@ -765,7 +765,7 @@ namespace C9ButtonBoard.Wpf.Services
                         }
                         else
                         {
-                            _cdtManager.CompleteTransfer((ICdtExtensionAppearanceModel)two, InvokeSource.Device);
+                            _cdtManager.CompleteTransfer((ICdtExtensionAppearanceModel)two, InvokeSource.Hardware);
                         }
                     });
                 }
@@ -797,7 +797,7 @@ namespace C9ButtonBoard.Wpf.Services
                         }
                         else
                         {
-                            _cdtManager.TransferHold(target, InvokeSource.Device, true);
+                            _cdtManager.TransferHold(target, InvokeSource.Hardware, true);
                         }
 
                         // Transfer is disarmed after a hold attempt whether it worked or not. An

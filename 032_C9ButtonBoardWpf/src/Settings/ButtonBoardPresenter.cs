@@ -136,7 +136,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                 button.ButtonLabel,
-                CallButtonType.Nwor, ButtonBoardButtonClickMode.Both);
+                CallButtonType.ShoutDown, ButtonBoardButtonClickMode.Both);
             callButtons.Add(callButton);
         }
 
@@ -147,7 +147,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             {
                 ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                     button.ButtonLabel,
-                    CallButtonType.Vc, ButtonBoardButtonClickMode.Latch);
+                    CallButtonType.RingDown, ButtonBoardButtonClickMode.Latch);
                 callButtons.Add(callButton);
             }
         }
@@ -159,7 +159,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             {
                 ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                     button.ButtonLabel,
-                    CallButtonType.Multicast, ButtonBoardButtonClickMode.Both);
+                    CallButtonType.Intercom, ButtonBoardButtonClickMode.Both);
                 callButtons.Add(callButton);
             }
         }
@@ -170,7 +170,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             foreach (var button in iHootSfuButtons)
             {
                 var callButton = new NonMulticastHootButtonBoardButton(_logService, button.C9RefNum,
-                    button.ButtonLabel, CallButtonType.iHoot, ButtonBoardButtonClickMode.Both);
+                    button.ButtonLabel, CallButtonType.Hoot, ButtonBoardButtonClickMode.Both);
                 callButtons.Add(callButton);
             }
         }
@@ -277,21 +277,21 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
     {
         callButtons.Add(new SeparatorCallButton(_logService, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G1",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G1"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G1"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G2",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G2"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G2"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G3",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G3"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G3"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G4",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G4"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G4"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G5",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G5"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G5"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G6",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G6"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G6"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G7",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G7"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G7"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G8",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G8"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G8"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
     }
 
     private void AddPlaybackButton(List<ICallButton> callButtons)
@@ -982,7 +982,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         ViewModel.SelectedButton = null;
         ViewModel.SelectedCallButton = null;
         _currentPage = ViewModel.TargetPage;
-        ViewModel.Saved = SaveStatus.Unchanged;
+        ViewModel.Saved = SaveStatus.None;
         var buttonBoardSerializedAfterSave = JsonConvert.SerializeObject(_buttonBoardPreferenceCacheService.ButtonBoard);
         // When nothing actually changed, the server call is skipped. The screen still runs the
         // saved handler so the dirty flags reset.
@@ -1003,7 +1003,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             _buttonBoardPreferenceCacheService.RevertButtonBoard(
                 JsonConvert.DeserializeObject<ButtonBoard>(currentSettings));
-            ViewModel.Saved = SaveStatus.Error;
+            ViewModel.Saved = SaveStatus.Failed;
 
             var holdResponse = await _buttonBoardPreferenceCacheService.GetAsync(_userInfoCacheService.Value.UserName, new CancellationTokenSource());
             if(holdResponse.IsSuccessStatusCode)
@@ -1013,7 +1013,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             _buttonBoardPreferenceCacheService.RevertButtonBoard(
                 JsonConvert.DeserializeObject<ButtonBoard>(currentSettings));
-            ViewModel.Saved = SaveStatus.Error;
+            ViewModel.Saved = SaveStatus.Failed;
         }
     }
     private async Task OnSyncButtonBoardVersion(object? sender, EventArgs args)
@@ -1044,7 +1044,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             // Accepting the prompt loads the server board into the cache. It then raises the saved
             // event, which rebuilds this screen through OnButtonBoardPreferenceSaved.
             _buttonBoardPreferenceCacheService.InitData(data);
-            ViewModel.Saved = SaveStatus.Unchanged;
+            ViewModel.Saved = SaveStatus.None;
             _buttonBoardPreferenceCacheService.InvokeButtonBoardPreferenceSavedEvent();
         }
     }
@@ -1059,14 +1059,14 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             // Pages and buttons stay dirty only when the last save failed, so the user can retry.
             // A successful or reloaded save clears them.
-            page.IsDirty = ViewModel.Saved == SaveStatus.Error;
+            page.IsDirty = ViewModel.Saved == SaveStatus.Failed;
         }
         foreach (var button in ViewModel.Buttons)
         {
-            button.IsDirty = ViewModel.Saved == SaveStatus.Error;
+            button.IsDirty = ViewModel.Saved == SaveStatus.Failed;
         }
         ViewModel.SaveLayoutCommand.RaiseCanExecuteChanged();
-        ViewModel.Saved = SaveStatus.Unchanged;
+        ViewModel.Saved = SaveStatus.None;
         
     }
 
@@ -1119,7 +1119,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         if (string.Equals("C9ButtonBoard", ViewModel.BoardName))
         {
 
-            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudPbx)
+            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
                 AddPbxButtons(callButtons);
                 AddConferenceButton(callButtons);

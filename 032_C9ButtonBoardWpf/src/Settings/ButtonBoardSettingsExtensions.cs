@@ -49,8 +49,8 @@ namespace C9ButtonBoard.Wpf.Settings
                 case CallButtonType.Function:
                     config.GroupRef = button.SelectedCallButton.Key;
                     break;
-                case CallButtonType.ContactButton:
-                case CallButtonType.ExtensionButton:
+                case CallButtonType.SpeedDial:
+                case CallButtonType.Extension:
                     // Contact and extension buttons share these two cases, so the concrete class
                     // decides the field. A matching type that is none of these four classes leaves
                     // both ContactId and Extension unset.
@@ -101,8 +101,8 @@ namespace C9ButtonBoard.Wpf.Settings
                     return CategoryType.Flash;
                 case CallButtonType.CallControl:
                     return CategoryType.CallControl;
-                case CallButtonType.ExtensionButton:
-                case CallButtonType.ContactButton:
+                case CallButtonType.Extension:
+                case CallButtonType.SpeedDial:
                     return callButton is CdtSpeedDialCallButton || callButton is CdtExtensionCallButton
                         ? CategoryType.CloudDialTone
                         : CategoryType.ExtensionContact;

@@ -332,7 +332,7 @@ namespace C9ButtonBoard.Wpf.Settings
                 }
             }
 
-            Saved = SaveStatus.Idle;
+            Saved = SaveStatus.None;
 
             // Cancel runs before Unloaded so unsaved edits are discarded before teardown.
             CancelCommand?.Execute(null);

@@ -1,3 +1,4 @@
+using C9CallTypes.Group.Contracts;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Elements.Buttons;
 using C9CloudHub.Contracts.Elements.CallWells;

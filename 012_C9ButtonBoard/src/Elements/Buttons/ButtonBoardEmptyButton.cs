@@ -46,7 +46,7 @@ namespace C9ButtonBoard.Elements.Buttons
 
         public static ButtonBoardEmptyButton Default { get; }
 
-        public override ButtonType ButtonType => ButtonType.Empty;
+        public override ButtonType ButtonType => ButtonType.None;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {

@@ -3,6 +3,7 @@ using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using MineTra.Contracts;
+using DrameNix.Common.Models;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -8,6 +8,7 @@ using MineTra.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using C9LocalController.Protocol;
+using ButtonType = C9LocalController.Protocol.ButtonType;
 using ProtocolConnectionState = C9LocalController.Protocol.ConnectionState;
 
 namespace C9CloudHub.Elements.Buttons

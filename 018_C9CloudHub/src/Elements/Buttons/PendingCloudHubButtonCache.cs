@@ -7,6 +7,7 @@ using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9LocalController.Protocol;
+using ButtonType = C9LocalController.Protocol.ButtonType;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 

@@ -3,6 +3,7 @@ using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9LocalController.Protocol;
+using ButtonType = C9LocalController.Protocol.ButtonType;
 using MineTra.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;

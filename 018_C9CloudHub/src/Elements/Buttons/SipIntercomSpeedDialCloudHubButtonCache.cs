@@ -7,6 +7,8 @@ using MineTra.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using QuabeVia.Components.DialBoard.Button;
+using SipDynamicIntercomSpeedDialModel = C9CallTypes.Intercom.SipDynamicIntercomSpeedDialModel;
+using SipDynamicIntercomViewModel = C9CallTypes.Intercom.SipDynamicIntercomViewModel;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -13,7 +13,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
         private readonly int _numberOfAppearances;
 
         public CdtExtensionCallButton(ILogService logService, string key, string? name, int numberOfAppearances, ButtonBoardButtonClickMode mode = ButtonBoardButtonClickMode.Both)
-            : base(logService, key, name, CallButtonType.ExtensionButton, mode)
+            : base(logService, key, name, CallButtonType.Extension, mode)
         {
             _numberOfAppearances = numberOfAppearances;
         }

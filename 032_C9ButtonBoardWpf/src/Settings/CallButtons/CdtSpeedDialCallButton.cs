@@ -15,7 +15,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
         private bool _preferredLineProvisioned;
 
         public CdtSpeedDialCallButton(ILogService logService, string key, string? name, string preferredLine, ButtonBoardButtonClickMode mode = ButtonBoardButtonClickMode.Both)
-            : base(logService, key, name, CallButtonType.ContactButton, mode)
+            : base(logService, key, name, CallButtonType.SpeedDial, mode)
         {
             PreferredLine = preferredLine;
             _anyLineProvisioned = false;

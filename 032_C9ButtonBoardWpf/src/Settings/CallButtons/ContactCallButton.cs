@@ -11,7 +11,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
         public string DefaultExtension { get; }
 
         public ContactCallButton(ILogService logService, string key, string? name, string defaultExtension, ButtonBoardButtonClickMode mode = ButtonBoardButtonClickMode.Both)
-            : base(logService, key, name, CallButtonType.ContactButton, mode)
+            : base(logService, key, name, CallButtonType.SpeedDial, mode)
         {
             DefaultExtension = defaultExtension;
         }

@@ -9,7 +9,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     public class ExtensionCallButton : CallButtonBase
     {
         public ExtensionCallButton(ILogService logService, string key, string? name, ButtonBoardButtonClickMode mode = ButtonBoardButtonClickMode.Both) :
-            base(logService, key, name, CallButtonType.ExtensionButton, mode)
+            base(logService, key, name, CallButtonType.Extension, mode)
         {
         }
 

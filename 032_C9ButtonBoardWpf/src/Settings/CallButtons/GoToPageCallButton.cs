@@ -21,7 +21,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
             :base(logService,
                  $"{ConstantNames.GotoPage}-{number}",
                       number != 1? $"{ConstantNames.GotoPage}-{number}" : $"{ConstantNames.GoHome}", 
-                 DrameNix.Common.CallButtonType.CallButton, 
+                 DrameNix.Common.CallButtonType.GoToPage, 
                  mode)
         {
             Number = number;

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     public class HandsetToggleCallButton : CallButtonBase
     {
         public HandsetToggleCallButton(ILogService logService) : 
-            base(logService, ConstantNames.HandsetToggle, ConstantNames.HandsetToggle, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.HandsetToggle, ConstantNames.HandsetToggle, DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class IntercomDirectoryButton : CallButtonBase
     {
         public IntercomDirectoryButton(ILogService logService) : 
-            base(logService, ConstantNames.DynamicIntercom, ConstantNames.DynamicIntercom, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.DynamicIntercom, ConstantNames.DynamicIntercom, DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class IntercomDoNotDisturbButton : CallButtonBase
     {
         public IntercomDoNotDisturbButton(ILogService logService) : 
-            base(logService, ConstantNames.IcmDnD, ConstantNames.IcmDnD, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.IcmDnD, ConstantNames.IcmDnD, DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class LaunchDialPadCallButton : CallButtonBase
     {
         public LaunchDialPadCallButton(ILogService logService) : 
-            base(logService, ConstantNames.DialPad, ConstantNames.DialPad, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.DialPad, ConstantNames.DialPad, DrameNix.Common.CallButtonType.Function)
         {
         }
 

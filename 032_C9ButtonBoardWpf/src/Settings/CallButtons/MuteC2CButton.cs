@@ -9,7 +9,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class MuteC2CButton : CallButtonBase
     {
         public MuteC2CButton(ILogService logService) : 
-            base(logService, "C2C Mute", "C2C Mute", DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, "C2C Mute", "C2C Mute", DrameNix.Common.CallButtonType.Function)
         {
         }
 

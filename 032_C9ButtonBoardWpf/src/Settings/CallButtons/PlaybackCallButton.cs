@@ -9,7 +9,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     public class PlaybackCallButton : CallButtonBase
     {
         public PlaybackCallButton(ILogService logService) : 
-            base(logService, ConstantNames.Replay, ConstantNames.Replay, DrameNix.Common.CallButtonType.ControlButton, ButtonBoardButtonClickMode.Latch)
+            base(logService, ConstantNames.Replay, ConstantNames.Replay, DrameNix.Common.CallButtonType.Function, ButtonBoardButtonClickMode.Latch)
         {
 
         }

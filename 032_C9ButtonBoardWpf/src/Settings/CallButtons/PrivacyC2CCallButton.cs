@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class PrivacyC2CCallButton : CallButtonBase
     {
         public PrivacyC2CCallButton(ILogService logService) : 
-            base(logService, "C2C Priv", "C2C Priv", DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, "C2C Priv", "C2C Priv", DrameNix.Common.CallButtonType.Function)
         {
 
         }

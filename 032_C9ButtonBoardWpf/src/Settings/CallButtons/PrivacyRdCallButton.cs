@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class PrivacyRdCallButton : CallButtonBase
     {
         public PrivacyRdCallButton(ILogService logService) : 
-            base(logService, "RD Priv", "RD Priv", DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, "RD Priv", "RD Priv", DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     public class ReleaseAllCallButton : CallButtonBase
     {
         public ReleaseAllCallButton(ILogService logService) : 
-            base(logService, ConstantNames.CallRelease, ConstantNames.CallRelease, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.CallRelease, ConstantNames.CallRelease, DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class SilenceAllButton : CallButtonBase
     {
         public SilenceAllButton(ILogService logService) : 
-            base(logService, ConstantNames.SilenceAll, ConstantNames.SilenceAll, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.SilenceAll, ConstantNames.SilenceAll, DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class SilenceShoutDownButton : CallButtonBase
     {
         public SilenceShoutDownButton(ILogService logService) : 
-            base(logService, ConstantNames.SilenceShout, ConstantNames.SilenceShout, DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, ConstantNames.SilenceShout, ConstantNames.SilenceShout, DrameNix.Common.CallButtonType.Function)
         {
 
         }

@@ -8,7 +8,7 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
     class ToggleSilenceAdjustButton : CallButtonBase
     {
         public ToggleSilenceAdjustButton(ILogService logService) : 
-            base(logService, "Adj Vol/ Silence", "Adj Vol/ Silence", DrameNix.Common.CallButtonType.ControlButton)
+            base(logService, "Adj Vol/ Silence", "Adj Vol/ Silence", DrameNix.Common.CallButtonType.Function)
         {
         }
 

@@ -17,7 +17,7 @@ using C9ButtonBoard.Elements.Buttons.Cache;
 /// </summary>
 public class ButtonBoardCdtSpeedDialButton : ButtonBoardCdtButtonBase
 {
-    public override ButtonType ButtonType => ButtonType.CDTSpeedDial;
+    public override ButtonType ButtonType => ButtonType.CdtSpeedDial;
 
     public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
     {

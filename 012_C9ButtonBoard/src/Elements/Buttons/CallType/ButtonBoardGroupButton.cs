@@ -13,7 +13,7 @@ using C9StateMachine;
 /// </summary>
 public class ButtonBoardGroupButton : ButtonBoardButtonBase
 {
-    public override ButtonType ButtonType => ButtonType.GroupButton;
+    public override ButtonType ButtonType => ButtonType.Group;
 
     public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
     {

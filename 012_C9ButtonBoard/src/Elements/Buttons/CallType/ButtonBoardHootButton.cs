@@ -15,7 +15,7 @@ using C9ButtonBoard.Contracts.Modes;
 /// </summary>
 public class ButtonBoardHootButton : ButtonBoardTraderButtonBase
 {
-    public override ButtonType ButtonType => ButtonType.HootButton;
+    public override ButtonType ButtonType => ButtonType.Hoot;
 
     public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
     {

@@ -16,7 +16,7 @@ using C9ButtonBoard.Contracts.Modes;
 /// </summary>
 public class ButtonBoardIntercomButton : ButtonBoardTraderButtonBase
 {
-    public override ButtonType ButtonType => C9ButtonBoard.Contracts.ButtonType.IntercomButton;
+    public override ButtonType ButtonType => C9ButtonBoard.Contracts.ButtonType.Intercom;
 
     public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
     {

@@ -10,7 +10,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
     /// </summary>
     public class ButtonBoardPbxSpeedDialButton : ButtonBoardPbxButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.PbxSpeedDial;
+        public override ButtonType ButtonType => ButtonType.SpeedDial;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {

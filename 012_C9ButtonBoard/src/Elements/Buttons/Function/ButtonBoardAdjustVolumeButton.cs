@@ -10,7 +10,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
     /// </summary>
     public class ButtonBoardAdjustVolumeButton : ButtonBoardFunctionButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.AdjustVolumeButton;
+        public override ButtonType ButtonType => ButtonType.ShoutDownAdjustVolume;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {

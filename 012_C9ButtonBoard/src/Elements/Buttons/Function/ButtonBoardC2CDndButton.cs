@@ -7,7 +7,7 @@ using DrameNix.Common.Components.UserPreferences;
 namespace C9ButtonBoard.Elements.Buttons.Function
 {
     /// <summary>
-    /// Shown only for the HootNHowl dial-tone product; otherwise it draws and behaves as an empty
+    /// Shown only for the ClickToCall dial-tone product; otherwise it draws and behaves as an empty
     /// key.
     /// </summary>
     public class ButtonBoardC2CDndButton : ButtonBoardFunctionButtonBase
@@ -20,7 +20,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
             // Set before the branch so the label is present even when the phone system is not
             // registered.
             button.line2_text = "C2C";
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
                 // When not registered, the key is drawn black with a grey border and a fixed
                 // label, without showing the current DnD state.
@@ -61,7 +61,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
         public override void OnButtonPressed(IButtonBoardService buttonBoardService, IButtonBoardMode mode, bool isKeyDown)
         {
             // Uses the same product check as Refresh, so a key drawn as empty also acts as empty.
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
                 mode.OnC2CDndPressed(buttonBoardService, isKeyDown);
             }

@@ -16,12 +16,12 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
                 var button = ButtonBox.GetButton(Mapping.Id, Mapping.ButtonBoxIndex, Mapping.LogService);
-                // The active style is tied to the C2Mute mode, with inverted colours and a fast
+                // The active style is tied to the MuteC2C mode, with inverted colours and a fast
                 // blink.
-                if (mode == ButtonBoardMode.C2Mute)
+                if (mode == ButtonBoardMode.MuteC2C)
                 {
                     button.bkg_rgb_off = Colors.color_black;
                     button.bkg_rgb_on = Colors.color_purple;
@@ -51,11 +51,11 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 
         public override void OnButtonPressed(IButtonBoardService buttonBoardService, IButtonBoardMode mode, bool isKeyDown)
         {
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
-                // The usage event is logged only when entering from Normal or Unfocused, so
+                // The usage event is logged only when entering from Standard or Menu, so
                 // presses while already muted are not counted.
-                if (mode.Mode == ButtonBoardMode.Normal || mode.Mode == ButtonBoardMode.Unfocused)
+                if (mode.Mode == ButtonBoardMode.Standard || mode.Mode == ButtonBoardMode.Menu)
                 {
                     Mapping.LogService.Kpi("C2C BB Mute mode used");
                 }

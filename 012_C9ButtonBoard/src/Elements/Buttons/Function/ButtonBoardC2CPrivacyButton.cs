@@ -7,7 +7,7 @@ using DrameNix.Common.Components.UserPreferences;
 namespace C9ButtonBoard.Elements.Buttons.Function
 {
     /// <summary>
-    /// All three conditions must hold for the key to be shown or active: HootNHowl product, privacy
+    /// All three conditions must hold for the key to be shown or active: ClickToCall product, privacy
     /// setting "1" and the CiscoCallManager provider.
     /// </summary>
     public class ButtonBoardC2CPrivacyButton : ButtonBoardFunctionButtonBase
@@ -18,7 +18,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
         {
             // Logged before the check, so presses on a key that acts as empty are counted too.
             Mapping.LogService.Kpi("C2C Privacy used");
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl && buttonBoardService.UserPreferenceCacheService.Pbx.IsPrivacyOn == "1" && buttonBoardService.UserPreferenceCacheService.Pbx.Provider == "CiscoCallManager")
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall && buttonBoardService.UserPreferenceCacheService.Pbx.IsPrivacyOn == "1" && buttonBoardService.UserPreferenceCacheService.Pbx.Provider == "CiscoCallManager")
             {
                 mode.OnC2CPrivacyPressed(buttonBoardService, isKeyDown);
             }
@@ -30,7 +30,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl && buttonBoardService.UserPreferenceCacheService.Pbx.IsPrivacyOn == "1" && buttonBoardService.UserPreferenceCacheService.Pbx.Provider == "CiscoCallManager")
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall && buttonBoardService.UserPreferenceCacheService.Pbx.IsPrivacyOn == "1" && buttonBoardService.UserPreferenceCacheService.Pbx.Provider == "CiscoCallManager")
             {
                 var button = ButtonBox.GetButton(Mapping.Id, Mapping.ButtonBoxIndex, Mapping.LogService);
 

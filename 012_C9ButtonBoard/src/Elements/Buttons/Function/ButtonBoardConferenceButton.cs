@@ -7,7 +7,7 @@ using DrameNix.Common.Components.UserPreferences;
 namespace C9ButtonBoard.Elements.Buttons.Function
 {
     /// <summary>
-    /// Shown only for HootNHowl with conference type 1.
+    /// Shown only for ClickToCall with conference type 1.
     /// </summary>
     public class ButtonBoardConferenceButton : ButtonBoardFunctionButtonBase
     {
@@ -15,7 +15,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.HootNHowl && buttonBoardService.UserPreferenceCacheService.Pbx.ConferenceType == 1)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall && buttonBoardService.UserPreferenceCacheService.Pbx.ConferenceType == 1)
             {
                 // Uses a fixed "CONF" id rather than the mapping id, so the label does not follow
                 // the mapping.

@@ -8,15 +8,15 @@ using DrameNix.Contracts;
 namespace C9ButtonBoard.Elements.Buttons.Function
 {
     /// <summary>
-    /// Shown for every dial-tone product except PBX.
+    /// Shown for every dial-tone product except ClickToCall.
     /// </summary>
     public class ButtonBoardDialPadLaunchButton : ButtonBoardFunctionButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.DialPadLaunchButton;
+        public override ButtonType ButtonType => ButtonType.DialPadLaunch;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct != DialPlanProduct.PBX)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct != DialPlanProduct.ClickToCall)
             {
                 var button = ButtonBox.GetButton(Mapping.Id, Mapping.ButtonBoxIndex, Mapping.LogService);
 
@@ -34,7 +34,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
                     case DialPadMode.NewCall:
                         button.line3_text = "New Call";
                         break;
-                    case DialPadMode.SendTone:
+                    case DialPadMode.DialTone:
                         button.line3_text = "Tone";
                         break;
                     default:
@@ -53,7 +53,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
         {
             // Logged before the product check, so presses on an empty key are counted too.
             Mapping.LogService.Kpi("DialPad Launch used");
-            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct != DialPlanProduct.PBX)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct != DialPlanProduct.ClickToCall)
             {
                 mode.OnDialPadLaunchPressed(buttonBoardService, isKeyDown);
             }

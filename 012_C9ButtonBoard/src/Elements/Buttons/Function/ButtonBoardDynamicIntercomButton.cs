@@ -14,7 +14,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
     /// </summary>
     public class ButtonBoardDynamicIntercomButton : ButtonBoardFunctionButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.DynamicIntercom;
+        public override ButtonType ButtonType => ButtonType.IntercomDirectory;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {

@@ -14,9 +14,9 @@ namespace C9ButtonBoard.Elements.Buttons.Function
         {
             var packet = ButtonBox.GetButton(Mapping.Id, Mapping.ButtonBoxIndex, Mapping.LogService);
 
-            // Outside Normal mode, no background, border or blink values are set here, so the
+            // Outside Standard mode, no background, border or blink values are set here, so the
             // packet keeps whatever GetButton returned.
-            if (mode == ButtonBoardMode.Normal)
+            if (mode == ButtonBoardMode.Standard)
             {
                 packet.bkg_rgb_off = Colors.color_purple;
                 packet.bkg_rgb_on = Colors.color_purple;

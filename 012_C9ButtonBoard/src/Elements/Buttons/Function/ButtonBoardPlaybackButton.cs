@@ -10,7 +10,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 {
     public class ButtonBoardPlaybackButton : ButtonBoardFunctionButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.Playback;
+        public override ButtonType ButtonType => ButtonType.PlaybackCall;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {

@@ -21,7 +21,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 
                 // In Privacy mode, the key blinks fast and swaps background and border between
                 // phases.
-                if (mode == ButtonBoardMode.Privacy)
+                if (mode == ButtonBoardMode.RingDownPrivacy)
                 {
                     packet.bkg_rgb_off = Colors.color_black;
                     packet.bkg_rgb_on = Colors.color_purple;

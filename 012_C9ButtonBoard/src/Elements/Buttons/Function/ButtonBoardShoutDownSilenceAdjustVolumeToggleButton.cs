@@ -14,7 +14,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
     /// </summary>
     public class ButtonBoardShoutDownSilenceAdjustVolumeToggleButton : ButtonBoardFunctionButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.SdvToggle;
+        public override ButtonType ButtonType => ButtonType.ShoutDownSilenceAdjustVolumeToggle;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {
@@ -22,7 +22,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 
             // Every mode branch sets all three text lines to the same eight-character padded
             // width.
-            if (mode == ButtonBoardMode.ShoutDownAdjustVolume)
+            if (mode == ButtonBoardMode.AdjustVolume)
             {
                 packet.bkg_rgb_off = Colors.color_black;
                 packet.bkg_rgb_on = Colors.color_purple;
@@ -33,7 +33,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
                 packet.line3_text = "Volume  ";
                 packet.line4_text = "On      ";
             }
-            else if (mode == ButtonBoardMode.ShoutDownSilence)
+            else if (mode == ButtonBoardMode.Silence)
             {
                 packet.bkg_rgb_off = Colors.color_black;
                 packet.bkg_rgb_on = Colors.color_purple;

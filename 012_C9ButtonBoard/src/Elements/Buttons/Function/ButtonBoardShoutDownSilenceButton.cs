@@ -19,7 +19,7 @@ namespace C9ButtonBoard.Elements.Buttons.Function
         {
             var packet = ButtonBox.GetButton(Mapping.Id, Mapping.ButtonBoxIndex, Mapping.LogService);
 
-            if (mode == ButtonBoardMode.ShoutDownSilence)
+            if (mode == ButtonBoardMode.Silence)
             {
                 packet.bkg_rgb_off = Colors.color_black;
                 packet.bkg_rgb_on = Colors.color_purple;

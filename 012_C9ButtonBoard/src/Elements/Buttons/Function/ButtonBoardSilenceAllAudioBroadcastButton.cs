@@ -8,15 +8,15 @@ namespace C9ButtonBoard.Elements.Buttons.Function
 {
     public class ButtonBoardSilenceAllAudioBroadcastButton : ButtonBoardFunctionButtonBase
     {
-        public override ButtonType ButtonType => ButtonType.SilenceAllAudioBroadcast;
+        public override ButtonType ButtonType => ButtonType.SilenceAllAudioBoardcast;
 
         public override void Refresh(IButtonBoardService buttonBoardService, ButtonBoardMode mode)
         {
             var packet = ButtonBox.GetButton(Mapping.Id, Mapping.ButtonBoxIndex, Mapping.LogService);
 
-            // Outside Normal mode, no colours or blink values are set here; only the text lines
+            // Outside Standard mode, no colours or blink values are set here; only the text lines
             // are forced.
-            if (mode == ButtonBoardMode.Normal)
+            if (mode == ButtonBoardMode.Standard)
             {
                 packet.bkg_rgb_off = Colors.color_purple;
                 packet.bkg_rgb_on = Colors.color_purple;
