@@ -366,7 +366,7 @@ namespace C9ButtonBoard.Modes
         {
             if (isKeyDown)
             {
-                buttonBoardService.ToggleDialPad(ToggleDialToneDialPadFrom.Other, CalculateTargetDevice(buttonBoardService));
+                buttonBoardService.ToggleDialPad(ToggleDialToneDialPadFrom.Other, CalculateTargetDevice(buttonBoardService), null);
             }
         }
 

@@ -39,12 +39,12 @@ namespace C9ButtonBoard.Services {
                         return new CloudDialToneSpeedDialTraderButtonStateCache(CdtState.Idle, CdtState.Idle,
                             speedDialModel.ButtonLabel, -1, AudioDeviceTarget.None, false, false, speedDialModel,
                             false, 0, speedDialModel.ButtonContentString,
-                            speedDialModel.IsRequesting, alwaysBoxOn: speedDialModel.Contact.AlwaysBoxOn);
+                            speedDialModel.IsRequesting, false, alwaysBoxOn: speedDialModel.Contact.AlwaysBoxOn);
                     var lineAppearanceModel = speedDialModel.LineAppearanceModel;
                     // Here the previous state comes before the current one, while the box-on case
                     // below passes them in the opposite order.
-                    return new CloudDialToneSpeedDialTraderButtonStateCache(lineAppearanceModel.PreviousState,
-                        lineAppearanceModel.State, speedDialModel.ButtonLabel, -1,
+                    return new CloudDialToneSpeedDialTraderButtonStateCache(lineAppearanceModel.State,
+                        lineAppearanceModel.PreviousState, speedDialModel.ButtonLabel, -1,
                         lineAppearanceModel.AudioDeviceType,
                         lineAppearanceModel.ShowPrivacyLock, lineAppearanceModel.ExtensionViewModel.Priority, speedDialModel,
                         lineAppearanceModel.IsHoldRecall, lineAppearanceModel.InstanceId,

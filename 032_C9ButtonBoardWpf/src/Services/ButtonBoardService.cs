@@ -167,7 +167,7 @@ namespace C9ButtonBoard.Wpf.Services
 
         public void ToggleDynamicGroupIntercomDialPad(AudioDeviceTarget device)
         {
-            ButtonStore.Value.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.C9Device, device);
+            ButtonStore.Value.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.C9Device, device, null);
         }
 
         public void OnIntercomDnDChanged(bool isDnd)
@@ -260,7 +260,7 @@ namespace C9ButtonBoard.Wpf.Services
                     _buttonBoardTickerService = new ButtonBoardTickerService(this, TaskFactory);
                 }
 
-                _buttonBoardTickerService.StartTicker("Device U/A for C2C", true, arrowType: 1);
+                _buttonBoardTickerService.StartTicker("Device U/A for C2C", true, index: 1);
             }
         }
 

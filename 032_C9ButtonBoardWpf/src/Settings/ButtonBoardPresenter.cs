@@ -496,11 +496,11 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             .ToList();
         if (buttonIsPinned)
         {
-            // There are three outcomes. Cancel keeps the pin. Ok clears only this button. The
+            // There are three outcomes. Cancel keeps the pin. ClearOnThisPage clears only this button. The
             // remaining option also clears the same slot on every other page.
             var result = _dialogService.ShowDialogTripleOption("Clear Pinned Button",
                 $"Are you sure you want to clear this pinned button? You can clear the pinned button on every page by selecting Clear on All Pages.",
-                DialogType.TripleOption);
+                DialogType.CancelClearOnThisPageClearOnAllPages);
             if (result == TripleOptionPromptResponse.Cancel)
             {
                 // Pinned is set back to true so the toggle shows the pin kept after Cancel.
@@ -508,7 +508,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
                 return;
             }
 
-            if (result == TripleOptionPromptResponse.Ok)
+            if (result == TripleOptionPromptResponse.ClearOnThisPage)
             {
                 boardButton.Pinned = !boardButton.Pinned;
                 boardButton.SelectedCallButton = null;
@@ -562,7 +562,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             {
                 result = _dialogService.ShowDialog("Existing Mapping Detected",
                     $"There are existing buttons mapped at the same button position on other pages.By proceeding, this will override previously provisioned buttons.",
-                    DialogType.Confirmation);
+                    DialogType.OkCancel);
                 if (result != true)
                 {
                     boardButton.Pinned = !boardButton.Pinned;
@@ -572,7 +572,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             else
             {
                 result = _dialogService.ShowDialog($"Pin item \"{callButton.Name}\"",
-                    $"Would you like to pin the item to same location of every page?", DialogType.Confirmation);
+                    $"Would you like to pin the item to same location of every page?", DialogType.OkCancel);
                 if (result != true)
                 {
                     boardButton.Pinned = !boardButton.Pinned;
@@ -598,7 +598,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             if (!string.IsNullOrEmpty(searchButtonKey) || callButton is not null)
             {
                 var result = _dialogService.ShowDialog("Clear selection",
-                    $"Would you like to clear the button selection on every page?", DialogType.Confirmation);
+                    $"Would you like to clear the button selection on every page?", DialogType.OkCancel);
                 if (result != true)
                 {
                     boardButton.Pinned = !boardButton.Pinned;
@@ -1038,7 +1038,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         var result = _dialogService.ShowDialogCustomSingleButton(
             "Button Board Updated by Admin",
             "Your button board has been updated by your Admin via the DORBEDEX Portal. These updates might affect your current setup. Please take a moment to check your layout after clicking refresh and adjust if needed.",
-            "Refresh");
+            "Refresh", DialogType.CustomTextSingle);
         if (result==true)
         {
             // Accepting the prompt loads the server board into the cache. It then raises the saved

@@ -56,6 +56,8 @@ namespace C9ButtonBoard.Wpf.Settings
 
         ICommand ClearAllCommand { get; set; }
 
+        ICommand CancelCommand { get; set; }
+
         /// <summary>
         /// Buttons available to place; Buttons holds the placed board buttons.
         /// </summary>

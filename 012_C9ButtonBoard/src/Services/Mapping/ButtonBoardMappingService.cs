@@ -24,6 +24,7 @@ using DrariRia.Dto;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Contacts;
+using ButtonBoardShoutDownButton = QuabeVia.Components.ButtonBoard.UsbNew.Buttons.ButtonBoardShoutDownButton;
 
 namespace C9ButtonBoard.Services.Mapping
 {

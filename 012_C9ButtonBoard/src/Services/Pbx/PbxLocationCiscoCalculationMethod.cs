@@ -23,7 +23,7 @@ namespace C9ButtonBoard.Services.Pbx
                 // calculation.
                 if( call.TargetSpeedDial != null && !call.TargetSpeedDialUnlinked )
                 {
-                    CalculateSpeedDialMapping( call, mappingService, newItemList );
+                    CalculateSpeedDialMapping( call, mappingService, newItemList, true ).ToList();
                 }
 
                 var extensionMapping = mappingService.Mappings
@@ -79,7 +79,7 @@ namespace C9ButtonBoard.Services.Pbx
             {
                 if( targetCallItem.TargetSpeedDial != null && !targetCallItem.TargetSpeedDialUnlinked )
                 {
-                    foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result ) )
+                    foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result, false ) )
                         yield return position;
                 }
 
@@ -99,7 +99,7 @@ namespace C9ButtonBoard.Services.Pbx
                 {
                     if( targetCallItem.TargetSpeedDial != null && !targetCallItem.TargetSpeedDialUnlinked )
                     {
-                        foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result ) )
+                        foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result, true ) )
                             yield return position;
                     }
                     var extensionMapping = mappingService.Mappings

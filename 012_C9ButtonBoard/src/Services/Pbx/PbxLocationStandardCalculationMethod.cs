@@ -37,7 +37,7 @@ namespace C9ButtonBoard.Services.Pbx
 				{
 					// Speed-dial positions are filled before the extension lookup, so the
 					// free-button search below sees them as taken.
-					this.CalculateSpeedDialMapping(call, mappingService, result, true);
+					this.CalculateSpeedDialMapping(call, mappingService, result, true).ToList();
 				}
 
 				// Only positions mapped to this call's extension, lowest position first.

@@ -1,5 +1,11 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Elements.Buttons;
+using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
+using C9ButtonBoard.Contracts.Modes;
 using C9ButtonBoard.Contracts.Services;
+using C9ButtonBoard.Contracts.USB;
+using C9ButtonBoard.Elements.Buttons;
+using C9ButtonBoard.Elements.Buttons.Cache;
 using MineTra.Components.Gateway;
 using DrameNix.Contracts;
 using C9StateMachine;
@@ -28,13 +34,13 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
             buttonBoardService.Device.SendToDevice(Mapping.PageIndex, btn);
         }
 
-        public static clo_packet_button_box_t GeneratePrintPacket(ButtonBoardMode mode, TraderButtonStateCache<ShoutDownState> state, IButtonBoardService buttonBoardService, int buttonBoxIndex, ILogService logService)
+        public static clo_packet_button_box_t GeneratePrintPacket(ButtonBoardMode mode, ITraderButtonStateCache<ShoutDownState> state, IButtonBoardService buttonBoardService, int buttonBoxIndex, ILogService logService)
         {
             var packet = ButtonBox.GetButton(state.Label, buttonBoxIndex, logService);
 
             // The volume readout is shown only on the one button picked for adjustment, matched by
             // its reference number, and only while adjust-volume mode is active.
-            var adjustingActive = mode == ButtonBoardMode.ShoutDownSilenceAdjustVolume && state.ButtonViewModel.C9RefNum == buttonBoardService.Storage.AdjustVolumeButtonC9Ref;
+            var adjustingActive = mode == ButtonBoardMode.AdjustVolume && state.ButtonViewModel.C9RefNum == buttonBoardService.Storage.AdjustVolumeButtonC9Ref;
 
             // The fourth line is eight characters wide. At volume 0 it reads "SIL" plus "SD"
             // padded to five. At any other volume it is "SD" right-aligned in eight.

@@ -8,6 +8,7 @@ using C9ButtonBoard.Elements.Buttons.Cache;
 using C9Logging.Contracts;
 using C9StateMachine;
 using System;
+using ButtonBoardShoutDownButton = QuabeVia.Components.ButtonBoard.UsbNew.Buttons.ButtonBoardShoutDownButton;
 
 namespace C9ButtonBoard.Elements.Buttons.Function
 {
