@@ -4,7 +4,6 @@ using System.Linq;
 using C9ButtonBoard.Contracts.Services.Mapping;
 using C9ButtonBoard.Elements.Buttons;
 using C9CallTypes.Pbx.Contracts;
-using C9CallTypes.Pbx.Contracts.Utility;
 using C9CallTypes.Pbx.Utility;
 
 namespace C9ButtonBoard.Services.Pbx
@@ -24,7 +23,7 @@ namespace C9ButtonBoard.Services.Pbx
                 // calculation.
                 if( call.TargetSpeedDial != null && !call.TargetSpeedDialUnlinked )
                 {
-                    CalculateSpeedDialMapping( call, mappingService, newItemList );
+                    CalculateSpeedDialMapping( call, mappingService, newItemList, true ).ToList();
                 }
 
                 var extensionMapping = mappingService.Mappings
@@ -80,7 +79,7 @@ namespace C9ButtonBoard.Services.Pbx
             {
                 if( targetCallItem.TargetSpeedDial != null && !targetCallItem.TargetSpeedDialUnlinked )
                 {
-                    foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result ) )
+                    foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result, false ) )
                         yield return position;
                 }
 
@@ -100,7 +99,7 @@ namespace C9ButtonBoard.Services.Pbx
                 {
                     if( targetCallItem.TargetSpeedDial != null && !targetCallItem.TargetSpeedDialUnlinked )
                     {
-                        foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result ) )
+                        foreach( var position in CalculateSpeedDialMapping( targetCallItem, mappingService, result, true ) )
                             yield return position;
                     }
                     var extensionMapping = mappingService.Mappings
