@@ -23,7 +23,7 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Configuration;
 using DrameNix.Common.Components.Ringer.UiRinger;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Gateway;
 using QuabeVia.Components.DialBoard.Button;

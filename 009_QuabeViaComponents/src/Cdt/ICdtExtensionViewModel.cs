@@ -1,7 +1,7 @@
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Events;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 using QuabeVia.Components.ExtensionAppearances;

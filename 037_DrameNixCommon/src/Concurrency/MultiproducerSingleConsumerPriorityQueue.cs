@@ -8,8 +8,8 @@ using DrameNix.Common.Components.Core;
 namespace DrameNix.Common.Concurrency
 {
     /// <summary>
-    /// Single background consumer that runs items in order, with Immediate and Replace priorities
-    /// that can jump ahead of or discard pending Standard work. These fields hide the base class
+    /// Single background consumer that runs items in order, with Immediate, Replace, High and Super
+    /// priorities that can jump ahead of or discard pending Standard work. These fields hide the base class
     /// fields of the same names, so this queue and its own StartConsumer use only the collection
     /// created here.
     /// </summary>
@@ -20,6 +20,7 @@ namespace DrameNix.Common.Concurrency
             _pcQueue = new BlockingCollection<IPriorityQueueItem>();
             _immediateRequeue = new List<IPriorityQueueItem>();
             _standardRequeue = new List<IPriorityQueueItem>();
+            _superRequeue = new List<IPriorityQueueItem>();
             _cancellationToken = new CancellationTokenSource();
         }
 
@@ -183,6 +184,8 @@ namespace DrameNix.Common.Concurrency
                         _pcQueue.Add(priorityQueueItem);
                         break;
                     case QueuePriority.Replace:
+                    case QueuePriority.High:
+                    case QueuePriority.Super:
                         ReprioritizeQueue(priorityQueueItem);
                         break;
                     case QueuePriority.Immediate:
@@ -196,33 +199,42 @@ namespace DrameNix.Common.Concurrency
         }
 
         /// <summary>
-        /// Rebuilds the pending order as: existing Immediate and Replace items in their old order,
-        /// then the new item, then existing Standard items. Example: pending [S1, R1, S2] plus new
-        /// R2 becomes [R1, R2, S1, S2].
+        /// Rebuilds the pending order as: existing Super items, then existing Immediate, Replace and
+        /// High items, each in their old order with the new item after those of its own rank, then
+        /// existing Standard items. Example: pending [S1, R1, S2] plus new R2 becomes [R1, R2, S1, S2].
+        /// The pending items are taken out one by one, so an item that the consumer has already
+        /// taken is not put back (and run a second time).
         /// </summary>
         private void ReprioritizeQueue(IPriorityQueueItem priorityQueueItem)
         {
-            foreach (IPriorityQueueItem item in _pcQueue)
+            IPriorityQueueItem item;
+            while (_pcQueue.TryTake(out item))
             {
                 if (item.QueuePriority == QueuePriority.Standard)
                 {
                     _standardRequeue.Add(item);
                 }
 
-                if (item.QueuePriority == QueuePriority.Immediate || item.QueuePriority == QueuePriority.Replace)
+                if (item.QueuePriority == QueuePriority.Super)
+                {
+                    _superRequeue.Add(item);
+                }
+
+                if (item.QueuePriority == QueuePriority.Immediate || item.QueuePriority == QueuePriority.Replace || item.QueuePriority == QueuePriority.High)
                 {
                     _immediateRequeue.Add(item);
                 }
             }
 
-            _pcQueue.Clear();
+            (priorityQueueItem.QueuePriority == QueuePriority.Super ? _superRequeue : _immediateRequeue).Add(priorityQueueItem);
 
+            _pcQueue.AddRange(_superRequeue);
             _pcQueue.AddRange(_immediateRequeue);
-            _pcQueue.Add(priorityQueueItem);
             _pcQueue.AddRange(_standardRequeue);
 
             // The scratch lists are reused between calls and must be empty before the next
             // rebuild. They are only touched under _locker.
+            _superRequeue.Clear();
             _immediateRequeue.Clear();
             _standardRequeue.Clear();
         }
@@ -233,6 +245,7 @@ namespace DrameNix.Common.Concurrency
         private readonly object _locker = new object();
         private readonly IList<IPriorityQueueItem> _immediateRequeue;
         private readonly IList<IPriorityQueueItem> _standardRequeue;
+        private readonly IList<IPriorityQueueItem> _superRequeue;
 
     }
 }

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using DrameNix.Common.Properties;
 using JetBrains.Annotations;
 using Prism.Commands;
 

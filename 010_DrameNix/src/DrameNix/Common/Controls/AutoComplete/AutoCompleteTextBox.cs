@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using DrameNix.Contracts;
 using Prism.Commands;
 
