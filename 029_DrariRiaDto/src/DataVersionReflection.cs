@@ -34,7 +34,7 @@ namespace DrariRia.Dto {
       // message order; the oneof group VerOneOf is bound to the two version properties, so setting
       // one clears the other.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
-          new pbr::FileDescriptor[] { global::DrariRia.MetaDataReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, },
+          new pbr::FileDescriptor[] { global::DrariRia.Dto.MetaDataReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, },
           new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
             new pbr::GeneratedClrTypeInfo(typeof(global::DrariRia.Dto.DataVersion), global::DrariRia.Dto.DataVersion.Parser, new[]{ "DataVersionNumeric", "DataVersionNonNumeric" }, new[]{ "VerOneOf" }, null, null, null)
           }));

@@ -3,6 +3,7 @@ using Google.Protobuf.Collections;
 using Google.Protobuf.Reflection;
 using System;
 using System.Diagnostics;
+using DrariRia.Dto.Invitation;
 
 namespace DrariRia.Dto;
 

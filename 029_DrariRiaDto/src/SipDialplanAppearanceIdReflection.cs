@@ -48,7 +48,7 @@ public static class SipDialplanAppearanceIdReflection {
     // Dependencies must be listed so that types the descriptor refers to by name can be resolved.
     // If one is left out, building the descriptor throws.
     descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
-        new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, global::DrariRia.MetaDataReflection.Descriptor, },
+        new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, global::DrariRia.Dto.MetaDataReflection.Descriptor, },
         new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
           new pbr::GeneratedClrTypeInfo(typeof(global::DrariRia.Dto.SipDialPlanAppearanceUpsert), global::DrariRia.Dto.SipDialPlanAppearanceUpsert.Parser, new[]{ "MessageVersion", "Id", "TargetUserId", "Label", "IsLatching", "AppearanceOwnerUserId" }, null, null, null, null),
           new pbr::GeneratedClrTypeInfo(typeof(global::DrariRia.Dto.SipDialPlanAppearance), global::DrariRia.Dto.SipDialPlanAppearance.Parser, new[]{ "MessageVersion", "DialPlanId", "AppearanceOwnerUserId", "Label", "IsLatching", "DialPlan", "SystemCode", "DialPlanTargetUserName", "DialPlanUserFirstName", "DialPlanUserLastName", "AppearanceCreated", "AppearanceUpdated", "DialPlanTargetUserId", "DialPlanAppearanceId" }, null, null, null, null)

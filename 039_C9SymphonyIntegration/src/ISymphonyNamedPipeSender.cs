@@ -6,6 +6,7 @@ using DrameNix.Common.ProductType;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.ConstrainedExecution;
+using AudioDeviceChangedInfo = DrameNix.Common.Components.Audio.AudioDeviceChangedInfo;
 
 namespace C9SymphonyIntegration
 {

@@ -1,12 +1,10 @@
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9Logging.Contracts;
-using C9SymphonyIntegration.Properties;
 using C9CloudHub.Contracts.Elements.Buttons;
 using C9CloudHub.Contracts.Services;
 using DrameNix.Common.Concurrency;
 using C9LocalController.Protocol;
-using MineTra.Contracts.Core.Services;
 using C9NamedPipe;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
@@ -20,6 +18,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using C9SymphonyIntegration.EventsArgs;
+using AudioDeviceChangedInfo = DrameNix.Common.Components.Audio.AudioDeviceChangedInfo;
 
 namespace C9SymphonyIntegration
 {

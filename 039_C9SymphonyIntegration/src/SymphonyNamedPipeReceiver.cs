@@ -22,6 +22,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using AudioDeviceTarget = MineTra.Contracts.AudioDeviceTarget;
 using Protocol = C9LocalController.Protocol;
+using InvokeMode = C9LocalController.Protocol.InvokeMode;
 
 namespace C9SymphonyIntegration
 {

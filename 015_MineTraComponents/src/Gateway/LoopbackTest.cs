@@ -2,7 +2,6 @@ using System;
 using System.Timers;
 
 using C9Logging.Contracts;
-using DrameNix.Common.Components.Services.Security.Providers;
 using MineTra.Contracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

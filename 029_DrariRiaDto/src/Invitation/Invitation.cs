@@ -419,9 +419,9 @@ namespace DrariRia.Dto.Invitation {
 
     /// <summary>Field number for the "DataVersion" field.</summary>
     public const int DataVersionFieldNumber = 1;
-    private global::DrariRia.Dto.Invitation.DataVersion dataVersion_;
+    private global::DrariRia.Dto.DataVersion dataVersion_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    public global::DrariRia.Dto.Invitation.DataVersion DataVersion {
+    public global::DrariRia.Dto.DataVersion DataVersion {
       get { return dataVersion_; }
       set {
         dataVersion_ = value;
@@ -474,9 +474,9 @@ namespace DrariRia.Dto.Invitation {
 
     /// <summary>Field number for the "CircuitType" field.</summary>
     public const int CircuitTypeFieldNumber = 6;
-    private global::DrariRia.Dto.Invitation.VirtualCircuitType circuitType_ = global::DrariRia.Dto.Invitation.VirtualCircuitType.Unknown;
+    private global::DrariRia.Dto.VirtualCircuitType circuitType_ = global::DrariRia.Dto.VirtualCircuitType.Unknown;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    public global::DrariRia.Dto.Invitation.VirtualCircuitType CircuitType {
+    public global::DrariRia.Dto.VirtualCircuitType CircuitType {
       get { return circuitType_; }
       set {
         circuitType_ = value;
@@ -513,7 +513,7 @@ namespace DrariRia.Dto.Invitation {
       if (nearEnd_ != null) hash ^= NearEnd.GetHashCode();
       if (farEnd_ != null) hash ^= FarEnd.GetHashCode();
       if (SubscribersCount != 0) hash ^= SubscribersCount.GetHashCode();
-      if (CircuitType != global::DrariRia.Dto.Invitation.VirtualCircuitType.Unknown) hash ^= CircuitType.GetHashCode();
+      if (CircuitType != global::DrariRia.Dto.VirtualCircuitType.Unknown) hash ^= CircuitType.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -547,7 +547,7 @@ namespace DrariRia.Dto.Invitation {
         output.WriteRawTag(40);
         output.WriteInt32(SubscribersCount);
       }
-      if (CircuitType != global::DrariRia.Dto.Invitation.VirtualCircuitType.Unknown) {
+      if (CircuitType != global::DrariRia.Dto.VirtualCircuitType.Unknown) {
         output.WriteRawTag(48);
         output.WriteEnum((int) CircuitType);
       }
@@ -574,7 +574,7 @@ namespace DrariRia.Dto.Invitation {
       if (SubscribersCount != 0) {
         size += 1 + pb::CodedOutputStream.ComputeInt32Size(SubscribersCount);
       }
-      if (CircuitType != global::DrariRia.Dto.Invitation.VirtualCircuitType.Unknown) {
+      if (CircuitType != global::DrariRia.Dto.VirtualCircuitType.Unknown) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) CircuitType);
       }
       if (_unknownFields != null) {
@@ -590,7 +590,7 @@ namespace DrariRia.Dto.Invitation {
       }
       if (other.dataVersion_ != null) {
         if (dataVersion_ == null) {
-          DataVersion = new global::DrariRia.Dto.Invitation.DataVersion();
+          DataVersion = new global::DrariRia.Dto.DataVersion();
         }
         DataVersion.MergeFrom(other.DataVersion);
       }
@@ -615,7 +615,7 @@ namespace DrariRia.Dto.Invitation {
       if (other.SubscribersCount != 0) {
         SubscribersCount = other.SubscribersCount;
       }
-      if (other.CircuitType != global::DrariRia.Dto.Invitation.VirtualCircuitType.Unknown) {
+      if (other.CircuitType != global::DrariRia.Dto.VirtualCircuitType.Unknown) {
         CircuitType = other.CircuitType;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
@@ -631,7 +631,7 @@ namespace DrariRia.Dto.Invitation {
             break;
           case 10: {
             if (dataVersion_ == null) {
-              DataVersion = new global::DrariRia.Dto.Invitation.DataVersion();
+              DataVersion = new global::DrariRia.Dto.DataVersion();
             }
             input.ReadMessage(DataVersion);
             break;
@@ -662,7 +662,7 @@ namespace DrariRia.Dto.Invitation {
             break;
           }
           case 48: {
-            CircuitType = (global::DrariRia.Dto.Invitation.VirtualCircuitType) input.ReadEnum();
+            CircuitType = (global::DrariRia.Dto.VirtualCircuitType) input.ReadEnum();
             break;
           }
         }

@@ -44,7 +44,7 @@ namespace DrariRia.Dto.Neighbor {
       // names EventSourceMetaData, NbrUserId, Enabled, NotificationType map by position to message
       // fields 1 to 4.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
-        new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, global::DrariRia.Meta.MetaDataReflection.Descriptor, global::DrariRia.Dto.Vc.VirtualCircuitInstanceReflection.Descriptor, global::DrariRia.Metadata.Event.EventSourceMetaDataReflection.Descriptor, global::DrariRia.Metadata.Versioning.DataVersionReflection.Descriptor, },
+        new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, global::DrariRia.Dto.MetaDataReflection.Descriptor, global::DrariRia.Dto.VirtualCircuitInstanceReflection.Descriptor, global::DrariRia.Dto.EventSourceMetaDataReflection.Descriptor, global::DrariRia.Dto.DataVersionReflection.Descriptor, },
         new pbr::GeneratedClrTypeInfo(new[] {typeof(global::DrariRia.Dto.Neighbor.NotificationChangeType), }, null, new pbr::GeneratedClrTypeInfo[] {
           new pbr::GeneratedClrTypeInfo(typeof(global::DrariRia.Dto.Neighbor.NeighborNotification), global::DrariRia.Dto.Neighbor.NeighborNotification.Parser, new[]{ "EventSourceMetaData", "NbrUserId", "Enabled", "NotificationType" }, null, null, null, null)
         }));
@@ -100,9 +100,9 @@ namespace DrariRia.Dto.Neighbor {
 
     /// <summary>Field number for the "eventSourceMetaData" field.</summary>
     public const int EventSourceMetaDataFieldNumber = 1;
-    private global::DrariRia.Metadata.Event.EventSourceMetaData eventSourceMetaData_;
+    private global::DrariRia.Dto.EventSourceMetaData eventSourceMetaData_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    public global::DrariRia.Metadata.Event.EventSourceMetaData EventSourceMetaData {
+    public global::DrariRia.Dto.EventSourceMetaData EventSourceMetaData {
       get { return eventSourceMetaData_; }
       set {
         eventSourceMetaData_ = value;
@@ -248,7 +248,7 @@ namespace DrariRia.Dto.Neighbor {
       // current value alone.
       if (other.eventSourceMetaData_ != null) {
         if (eventSourceMetaData_ == null) {
-          EventSourceMetaData = new global::DrariRia.Metadata.Event.EventSourceMetaData();
+          EventSourceMetaData = new global::DrariRia.Dto.EventSourceMetaData();
         }
         EventSourceMetaData.MergeFrom(other.EventSourceMetaData);
       }
@@ -282,7 +282,7 @@ namespace DrariRia.Dto.Neighbor {
             // A repeated tag 10 merges into the existing instance instead of replacing it, as
             // protobuf requires for embedded messages.
             if (eventSourceMetaData_ == null) {
-              EventSourceMetaData = new global::DrariRia.Metadata.Event.EventSourceMetaData();
+              EventSourceMetaData = new global::DrariRia.Dto.EventSourceMetaData();
             }
             input.ReadMessage(EventSourceMetaData);
             break;

@@ -136,16 +136,16 @@ namespace C9SymphonyIntegration.Login
             }
         }
 
-        private Protocol.SymphonyLoginStatusCode ConvertSymphonyLoginStatusCode(Login.SymphonyLoginStatusCode statusCode)
+        private Protocol.SymphonyLoginStatusCode ConvertSymphonyLoginStatusCode(SymphonyLoginStatusCode statusCode)
         {
             switch(statusCode)
             {
-                case Login.SymphonyLoginStatusCode.None: return Protocol.SymphonyLoginStatusCode.None;
-                case Login.SymphonyLoginStatusCode.TransientError: return Protocol.SymphonyLoginStatusCode.TransientError;
-                case Login.SymphonyLoginStatusCode.FatalError: return Protocol.SymphonyLoginStatusCode.FatalError;
-                case Login.SymphonyLoginStatusCode.AllRetryFailed: return Protocol.SymphonyLoginStatusCode.AllRetryFailed;
-                case Login.SymphonyLoginStatusCode.LoginProcessCancelled: return Protocol.SymphonyLoginStatusCode.LoginProcessCancelled;
-                case Login.SymphonyLoginStatusCode.Success: return Protocol.SymphonyLoginStatusCode.Success;
+                case SymphonyLoginStatusCode.None: return Protocol.SymphonyLoginStatusCode.None;
+                case SymphonyLoginStatusCode.TransientError: return Protocol.SymphonyLoginStatusCode.TransientError;
+                case SymphonyLoginStatusCode.FatalError: return Protocol.SymphonyLoginStatusCode.FatalError;
+                case SymphonyLoginStatusCode.AllRetryFailed: return Protocol.SymphonyLoginStatusCode.AllRetryFailed;
+                case SymphonyLoginStatusCode.LoginProcessCancelled: return Protocol.SymphonyLoginStatusCode.LoginProcessCancelled;
+                case SymphonyLoginStatusCode.Success: return Protocol.SymphonyLoginStatusCode.Success;
                 // Any value without a case here maps to Unspecified rather than throwing.
                 default: return Protocol.SymphonyLoginStatusCode.Unspecified;
             }

@@ -10,8 +10,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
 
-using C9LibCommon;
-using C9LibNetworking;
 using C9Logging.Contracts;
 using MineTra.Components.NativeAppBridge;
 using MineTra.Contracts;

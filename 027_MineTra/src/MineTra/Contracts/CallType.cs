@@ -17,7 +17,9 @@ namespace MineTra.Contracts
         TvAudio,
         BoxOnCloudDialTone,
 
-        // Members below are added from the callers: the PBX call type under the names they use.
+        // Members below are added from the callers: the PBX call type under the names they use, and
+        // Unknown, which CallTypeExtensions names beside None.
+        Unknown = BoxOnCloudDialTone + 1,
         Voice = Pbx,
         Call = Pbx
     }
