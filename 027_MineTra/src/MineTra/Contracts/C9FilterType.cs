@@ -11,5 +11,8 @@ namespace MineTra.Contracts
         C9_Peaking,
         C9_Lowshelf,
         C9_Highshelf,
+
+        // Added from the callers: the peaking filter under the name the native bridge uses.
+        PEAK = C9_Peaking
     }
 }

@@ -22,7 +22,8 @@ namespace DrameNix.Common.Components.Gateway
         ForceNoneVdi = 3,
 
         // Members below are added from the callers.
-        ServerApp
+        ServerApp,
+        Rec
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.

@@ -15,6 +15,15 @@ namespace MineTra.Contracts.Gateway.Models
         C9_G722=9,
         C9_L16_8k=107,
         C9_L16_16k=108,
-        C9_Opus=120
+        C9_Opus=120,
+
+        // Members below are added from the callers: the codecs under the names the native bridge
+        // uses.
+        PCMU = C9_PCMU,
+        G722 = C9_G722,
+        PCM16_8000 = C9_L16_8k,
+        PCM16_16000 = C9_L16_16k,
+        OPUS = C9_Opus,
+        Opus = C9_Opus
     }
 }
