@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using C9CallTypes.Group.Utility;
+using C9CallTypes.Intercom.Compliance;
+using C9CallTypes.Intercom.Connection;
+using C9CallTypes.ShoutDown.Compliance;
 using C9CallTypes.RingDown.Connection;
 using C9CallTypes.RingDown.Utility;
 using C9CallTypes.ShoutDown.Utility;
@@ -101,6 +104,30 @@ namespace DrameNix.Tests.Calls
             Assert.Equal(("Desk", "B2", true), (groups.ToGroupLabel("G3"), groups.GetButtonC9Ref("G3", 0), groups.GetGroupLatching("G3")));
             Assert.Equal(("G7", "", false), (groups.ToGroupLabel("G7"), groups.GetButtonC9Ref("G3", 1), groups.GetGroupLatching("G7")));
             Assert.Equal("G7", ((BroadcastGroups)null).GetGroupName("G7"));
+        }
+
+        [Fact]
+        public void OnlyADynamicIntercomClaimsItsDeviceAndLightsTheBusylight()
+        {
+            var line = Make<IConnectionUnderlying>(out _);
+            var dynamic = new IntercomConnection(line, AudioDeviceTarget.Mic, IntercomMode.Dynamic);
+            var channel = new IntercomConnection(line, AudioDeviceTarget.Mic, IntercomMode.ChannelAndMic);
+
+            Assert.Equal(AudioDeviceTarget.Mic, dynamic.GetUsedDevices().Single().Key);
+            Assert.True(dynamic.IsBusyOnBusylight());
+            Assert.Empty(channel.GetUsedDevices());
+            Assert.False(channel.IsBusyOnBusylight());
+        }
+
+        [Fact]
+        public void ComplianceCountsAFarEndTalkerAloneAsBusyUnlessTheGatewaySignalsItOnly()
+        {
+            Assert.True(ShoutDownState.UBusy.IsShoutDownBusyState(false));
+            Assert.True(ShoutDownState.UBusy.IsShoutDownNoneBusyState(true));
+            Assert.False(ShoutDownState.UBusy.IsShoutDownBusyState(true));
+            Assert.True(ShoutDownState.Active.IsShoutDownNoneBusyState(false));
+            Assert.True(IntercomState.UBusy.IsBusy() && IntercomState.Offline.IsNonBusy() && IntercomState.URing.IsRinging());
+            Assert.False(IntercomState.IRing.IsBusy() || IntercomState.IRing.IsNonBusy());
         }
     }
 }
