@@ -98,7 +98,7 @@ namespace C9CallTypes.CloudDialTone
                         // matched on Unamef.
                         if (Underlying.Participants.Any(p => p.Unamef == btnInfo.Unamef))
                         {
-                            var participant = new ButtonUser(btnInfo.FirstName + " " + btnInfo.Uname);
+                            var participant = new ButtonUser(btnInfo.FirstName + " " + btnInfo.Uname, false, false, false, false, false);
                             Underlying.ActiveParticipants.Add(participant);
                         }
                     }
@@ -113,7 +113,7 @@ namespace C9CallTypes.CloudDialTone
                     if (g.GroupDialPadItem.Members.Count == 16)
                     {
                         g.IsSelected = false;
-                        _notificationService.Publish("Group broadcast has reached maximum number of buttons");
+                        _notificationService.Publish("Group broadcast has reached maximum number of buttons", NotificationLevel.Warning);
                         return;
                     }
 
@@ -145,7 +145,7 @@ namespace C9CallTypes.CloudDialTone
             _logService.Kpi($"Box-On button {C9RefNum} disconnected {(Underlying.BoxOnInfo?.SpeedDial != null ? "(speed dial)" : "")}");
             ButtonStore.OnConnectionStrategyInvoke
                 <ICloudDialToneBoxOnConnection, CdtBoxOnConnectionResult>(
-                    new CdtBoxOnConnectionRequest(Underlying, CloudDialToneBoxedOnInvokeMode.Disconnect, invokeSource: invokeSource));
+                    new CdtBoxOnConnectionRequest(Underlying, CloudDialToneBoxedOnInvokeMode.Disconnect, null, invokeSource));
         }
 
         public override string C9RefNum => GetC9Ref();
@@ -191,7 +191,7 @@ namespace C9CallTypes.CloudDialTone
                     {
                         if (group.Members.Count == 16)
                         {
-                            _notificationService.Publish($"Failed to add box-on button to group: {group.ButtonLabel}, reached max number of items");
+                            _notificationService.Publish($"Failed to add box-on button to group: {group.ButtonLabel}, reached max number of items", NotificationLevel.Warning);
                             return;
                         }
 
@@ -214,7 +214,7 @@ namespace C9CallTypes.CloudDialTone
 
             dispatcherProvider.Dispatcher.BeginInvoke(() =>
             {
-                paginationService.AddBoxOnWrapper(this, Underlying.BoxOnInfo?.SpeedDial, Underlying.BoxOnInfo?.TargetPage);
+                paginationService.AddBoxOnWrapper(this, Underlying.BoxOnInfo);
             });
 
             _isSetup = true;
@@ -243,7 +243,7 @@ namespace C9CallTypes.CloudDialTone
                 }
 
                 // removed box on wrapper from any pages
-                paginationService.RemoveBoxOnWrapper(this, boxOnInfo?.SpeedDial);
+                paginationService.RemoveBoxOnWrapper(this, boxOnInfo);
             });
         }
 

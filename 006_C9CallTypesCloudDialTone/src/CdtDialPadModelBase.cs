@@ -20,7 +20,7 @@ namespace C9CallTypes.CloudDialTone
     /// Base for cloud dial-tone dial-pad entries; subclasses supply TryUpdateActivitiesList and set
     /// CanAddIntoActivity, which outside code can only read.
     /// </summary>
-    public abstract class CdtDialPadModelBase : DialPadItem, ICdtDialPadItem
+    public abstract class CdtDialPadModelBase : DialPadItem, ICdtDialPadItem, IActivityDialPadItem
     {
         protected readonly ILogService _logService;
 

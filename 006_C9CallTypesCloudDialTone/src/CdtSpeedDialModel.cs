@@ -390,7 +390,7 @@ namespace C9CallTypes.CloudDialTone
             // press as not consumed.
             if (isKeyDown) 
             {
-                Invoke(InvokeSource.Hardware, audioDeviceTarget: audioDeviceTarget, isBoxOn: Contact.AlwaysBoxOn);
+                Invoke(InvokeSource.Hardware, deviceTarget: audioDeviceTarget, isBoxOn: Contact.AlwaysBoxOn);
             }
 
             return false;

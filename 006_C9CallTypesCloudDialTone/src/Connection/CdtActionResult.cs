@@ -37,6 +37,8 @@ namespace C9CallTypes.CloudDialTone.Connection
         public IDictionary<AudioDeviceTarget, CallType> DeviceInUse { get; set; }
         public bool? RecordingOnDemand { get; set; }
 
+        public bool KeepMute { get; set; }
+
         public override string GenerateLog(string identifier)
         {
             // A null base log becomes an empty string, so the appended text is never lost.

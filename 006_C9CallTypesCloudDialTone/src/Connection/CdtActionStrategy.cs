@@ -88,7 +88,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 
 					result.KeepMute = true;
 					result.ToConnect =
-						_connectionStore.CreateCloudDialToneConnection(targetDevice, actionRequest.Source);
+						_connectionStore.CreateCloudDialToneConnection(targetDevice, actionRequest.Source, CloudDialToneInvokeMode.Connected);
 				}
 			}
 			else
@@ -119,7 +119,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 								result.ToConnect =
 									_connectionStore.CreateFrom(
 										existingConnection,
-										targetDevice);
+										targetDevice, CloudDialToneInvokeMode.Connected);
 							}
 							else if (firstLeg != null && firstLeg.Device == existingConnection.Device)
 							{
@@ -147,7 +147,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 							result.KeepMute = true;
 							result.ToConnect = _connectionStore.CreateFrom(
 								existingConnection,
-								targetDevice);
+								targetDevice, CloudDialToneInvokeMode.Connected);
 						}
 
 						result.RefreshCallWell = true;
@@ -213,7 +213,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 
 							var newConnection = _connectionStore.CreateFrom(
 								existingConnection,
-								targetDevice);
+								targetDevice, CloudDialToneInvokeMode.Connected);
 							// Only a leg that was already in refer-transfer-off is marked as
 							// switching when it moves to a new device.
 							if (existingConnection.InvokeMode == CloudDialToneInvokeMode.ReferTransferOff)
@@ -242,7 +242,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 						result.ToConnect =
 							_connectionStore.CreateFrom(
 								existingConnection,
-								targetDevice);
+								targetDevice, CloudDialToneInvokeMode.Connected);
 					}
 					else if (actionRequest.InvokeMode == CloudDialToneInvokeMode.DirectTransfer)
 					{
@@ -288,7 +288,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 					{
 						// The box-on connection is created on the incoming-call device and
 						// returned only so that it gets released.
-						var sharedTransmitIndicatorOnConnection = _connectionStore.CreateCloudDialToneBoxOnConnection(_audioDeviceManager.IncomingCallDevice, actionRequest.Source);
+						var sharedTransmitIndicatorOnConnection = _connectionStore.CreateCloudDialToneBoxOnConnection(_audioDeviceManager.IncomingCallDevice, actionRequest.Source, CloudDialToneBoxedOnInvokeMode.ReleaseCall);
 
 						result.ToRelease.Add(sharedTransmitIndicatorOnConnection);
 					}

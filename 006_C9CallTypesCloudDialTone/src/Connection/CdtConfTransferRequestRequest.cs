@@ -2,6 +2,7 @@
 
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -1,4 +1,5 @@
 using C9CallTypes.CloudDialTone.Contracts.Connection;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
@@ -72,7 +73,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                     _connectionStore.RemoveConnection(leg1Connection);
                     _connectionStore.RemoveConnection(leg2Connection);
                     //  Conference creation failed, both legs are put on hold
-                    if (confTransferRequest.ConfTransferSipRequest.SfuMode != SfuModeEnum.CloudDialTone &&
+                    if (confTransferRequest.ConfTransferSipRequest.SfuMode != SfuMode.None &&
                         !confTransferRequest.ConfTransferSipRequest.SocketResultSucceed)
                     {
                         result.Succeed = false;

@@ -18,7 +18,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         /// </summary>
         public CdtUnsupervisedConfInstantMessageReceiveRequest(CdtCompleteConferenceTransferRequest originalRequest,
             CloudDialToneInvokeMode invokeMode, InvokeSource invokeSource) : base(invokeSource, 
-            originalRequest.LegOneConnection.Id)
+            originalRequest.LegOneConnection.Id, null)
         {
             OriginalRequest = originalRequest;
             InvokeMode = invokeMode;

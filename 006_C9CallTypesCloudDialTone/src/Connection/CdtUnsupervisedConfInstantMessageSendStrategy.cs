@@ -72,7 +72,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                 if (instantMessageSendRequest.ShouldSplitAllExisting && !string.IsNullOrEmpty(confTransferRequest.ConferenceId))
                 {
                     // Leaves an empty conference open so its remaining members can be split out.
-                    result.ToSplit = _cdtUnsupervisedConferenceManager.Get(confTransferRequest.ConferenceId, closeEmptyConference: false, isFromDelete: false);
+                    result.ToSplit = _cdtUnsupervisedConferenceManager.Get(confTransferRequest.ConferenceId, createWhenNotFound: false, getOriginal: false);
                 }
             }
             else

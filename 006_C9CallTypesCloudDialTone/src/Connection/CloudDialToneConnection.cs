@@ -11,7 +11,7 @@ namespace C9CallTypes.CloudDialTone.Connection
     /// Dial-tone call connection; both Hold and Release count as inactive, so every other mode
     /// holds its device.
     /// </summary>
-    public class CloudDialToneConnection : ParentConnectionBase, ICloudDialToneConnection
+    public class CloudDialToneConnection : ParentConnectionBase, ICloudDialToneConnection, IChildConnection
     {
         public CloudDialToneInvokeMode InvokeMode { get; }
 
@@ -39,7 +39,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         public ICdtRequest ConfTransferRequest
         {
             get => _confTransferRequest;
-            private set => SetProperty(ref _confTransferRequest, value);
+            private set => _confTransferRequest = value;
         }
 
         public bool IsExclusiveHold()

@@ -1,5 +1,6 @@
 using System.Linq;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9Logging.Contracts;
 using MineTra.Contracts;
@@ -112,8 +113,8 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
             }
 
             _cdtManager.InvokeNumber(extension, initiateCallRequest.ConnectionId.DialTone.FarEndNumber,
-                InvokeSource.Remote, privacyState: initiateCallRequest.PrivacyOn,
-                initiateCallRequestRc: initiateCallRequest);
+                InvokeSource.Remote, privacy: initiateCallRequest.PrivacyOn,
+                callRequest: initiateCallRequest);
         }
 
         private void Barge(InitiateCall initiateCallRequest)

@@ -176,7 +176,7 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
 
             // The status is stored and sent only when the comparison reports a change. A real
             // state transition is passed in so that it can count as one.
-            if (RemoteControlStrategies.CallStatusExtension.CdtHasChanges(
+            if (QuabeVia.Components.RemoteControl.RemoteControlStrategies.CallStatusExtension.CdtHasChanges(
                 previousStatus, status, !previousState.Equals(currentState)))
             {
                 _callStatuses[appearance.C9RefNum] = status;

@@ -62,7 +62,7 @@ public class CdtExtensionService : ICdtExtensionService
         };
         var response = await _protobufService.GetAsync<CdtUserExtensions>(
                 uriParameters,
-                errorMessage: "Error on Deserializing result from Cdt Extensions Rest Call")
+                errorMsgWhenFailDeserialize: "Error on Deserializing result from Cdt Extensions Rest Call")
             .ConfigureAwait(false);
         if (response.IsSuccessStatusCode)
         {
@@ -88,7 +88,7 @@ public class CdtExtensionService : ICdtExtensionService
         var response = await _protobufService.PutAsync<CdtUserExtension>(
             uriParameters,
             extension,
-            errorMessage: "Error on saving Cdt Extensions",
+            errorMsgWhenFailDeserialize: "Error on saving Cdt Extensions",
             returnResponse: true).ConfigureAwait(false);
         return response.IsSuccessStatusCode;
     }
@@ -105,7 +105,7 @@ public class CdtExtensionService : ICdtExtensionService
             ["action"] = "cdt"
         };
         var response =
-            await _protobufService.PostAsync<CdtUserExtensionDivertStatuses>(uriParameters, statuses, errorMessage: "Error on Deserializing result from Divert Statuses Rest Call").ConfigureAwait(false);
+            await _protobufService.PostAsync<CdtUserExtensionDivertStatuses>(uriParameters, statuses, errorMsgWhenFailDeserialize: "Error on Deserializing result from Divert Statuses Rest Call").ConfigureAwait(false);
         if (response.IsSuccessStatusCode && response.Data != null)
         {
             return response.Data.FirstOrDefault();
@@ -122,7 +122,7 @@ public class CdtExtensionService : ICdtExtensionService
             ["action"] = "cdt"
         };
         var response =
-            await _protobufService.PutAsync<CdtUserExtensionDivertStatuses>(uriParameters, statuses, errorMessage: "Error on saving Cdt Extension Divert Statuses").ConfigureAwait(false);
+            await _protobufService.PutAsync<CdtUserExtensionDivertStatuses>(uriParameters, statuses, errorMsgWhenFailDeserialize: "Error on saving Cdt Extension Divert Statuses").ConfigureAwait(false);
         return response.IsSuccessStatusCode;
     }
 }

@@ -37,8 +37,8 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 	private void ProcessCompleteConferenceResponse(InstantMessage msg) {
 		if (msg.Result == "failed") {
 			this._logService.Warn("Conference response failed " + msg.Result + " - " + msg.Reason);
-			this._notificationService.Publish("Failed to start conference. Reason: " + msg.Reason);
-			this._buttonStore.Value.OnConnectionStrategyInvoke(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.Cmd, InvokeSource.Local) {
+			this._notificationService.Publish("Failed to start conference. Reason: " + msg.Reason, NotificationLevel.Warning);
+			this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.Cmd, InvokeSource.Local) {
 				ExecuteResult = delegate (CdtConfTransferResponseResult responseResult) {
 					if (responseResult.RequestValid) {
 						// Undoes the leg one / leg two link in both directions so that neither
@@ -47,7 +47,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						responseResult.OriginalRequest.LegTwoModel.ConferenceLegOne = null;
 						return;
 					}
-					this._notificationService.Publish(responseResult.FailureReason);
+					this._notificationService.Publish(responseResult.FailureReason, NotificationLevel.Warning);
 					// If the request is no longer valid, the legs are found again by reference
 					// number across all extension appearances. Either one may be gone, and then
 					// nothing is unlinked.
@@ -70,7 +70,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 			return;
 		}
 
-		this._buttonStore.Value.OnConnectionStrategyInvoke(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.Ack, InvokeSource.Local) {
+		this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.Ack, InvokeSource.Local) {
 			ExecuteResult = delegate (CdtConfTransferResponseResult responseResult) {
 				if (responseResult.RequestValid) {
 					CdtCompleteConferenceTransferRequest originalRequest = responseResult.OriginalRequest;
@@ -86,7 +86,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 					}
 					// Leg two is muted and its volume set to 0 before the base is redialled, so
 					// its audio is not heard on its own while it joins.
-					this._gatewayService.MuteChannel(originalRequest.LegTwoModel.C9RefNum, muted: true);
+					this._gatewayService.MuteChannel(originalRequest.LegTwoModel.C9RefNum, mute: true);
 					this._gatewayService.DirectSetChannelVolume(originalRequest.LegTwoModel.C9RefNum, 0);
 					// Brings leg two's privacy in line with leg one's. Only a mismatch is toggled,
 					// because the call flips the state rather than setting it.
@@ -102,7 +102,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						this._gatewayService.CloudDialToneDial(item.Id, string.Empty, autoDial: true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.Bank, responseResult.ToConnect.Device, resumeLine: true);
 					}
 				} else {
-					this._notificationService.Publish(responseResult.FailureReason);
+					this._notificationService.Publish(responseResult.FailureReason, NotificationLevel.Warning);
 					ICdtExtensionAppearanceModel cdtExtensionAppearanceModel = (from l in (from e in Extensions
 																						   from l in e.Appearances
 																						   select l)
@@ -138,7 +138,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 		// A single socket with no reply at all sends the whole conference down the timeout path,
 		// even if the other sockets have answered.
 		if (request.SfuSocketIds.Values.Any((SfuInfo s) => s.Message == null)) {
-			this._buttonStore.Value.OnConnectionStrategyInvoke(new CdtSfuConferenceResponseRequest(request, CloudDialToneInvokeMode.Timeout, InvokeSource.Local) {
+			this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtSfuConferenceResponseResult>(new CdtSfuConferenceResponseRequest(request, CloudDialToneInvokeMode.Timeout, InvokeSource.Local) {
 				ExecuteResult = delegate (CdtSfuConferenceResponseResult responseResult) {
 					if (responseResult.RequestValid) {
 						// This decouples leg two only while both sides still point at each other.
@@ -157,7 +157,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						}
 					}
 					if (!string.IsNullOrEmpty(responseResult.FailureReason)) {
-						this._notificationService.Publish(responseResult.FailureReason);
+						this._notificationService.Publish(responseResult.FailureReason, NotificationLevel.Warning);
 					}
 					// Volumes are reset on both the valid and invalid paths, so the muted or
 					// zeroed legs do not stay silent after a timeout.
@@ -171,7 +171,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 			// The logged result comes from the first failed socket only, but the reasons listed
 			// are those of every failed socket.
 			this._logService.Warn("Conference response failed " + list.First().Message.Result + " - " + arg);
-			this._buttonStore.Value.OnConnectionStrategyInvoke(new CdtSfuConferenceResponseRequest(request, CloudDialToneInvokeMode.Cmd, InvokeSource.Local) {
+			this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtSfuConferenceResponseResult>(new CdtSfuConferenceResponseRequest(request, CloudDialToneInvokeMode.Cmd, InvokeSource.Local) {
 				ExecuteResult = delegate (CdtSfuConferenceResponseResult responseResult) {
 					if (responseResult.RequestValid) {
 						if (responseResult.ShouldDecoupleLeg2 && responseResult.OriginalRequest.LegOneModel.ConferenceLegTwos.Contains(responseResult.OriginalRequest.LegTwoModel) && responseResult.OriginalRequest.LegTwoModel.ConferenceLegOne == responseResult.OriginalRequest.LegOneModel) {
@@ -185,13 +185,13 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						}
 					}
 					if (!string.IsNullOrEmpty(responseResult.FailureReason)) {
-						this._notificationService.Publish(responseResult.FailureReason);
+						this._notificationService.Publish(responseResult.FailureReason, NotificationLevel.Warning);
 					}
 					this.ResetVolumes(baseLeg, legTwo);
 				}
 			});
 		} else {
-			this._buttonStore.Value.OnConnectionStrategyInvoke(new CdtSfuConferenceResponseRequest(request, CloudDialToneInvokeMode.Ack, InvokeSource.Local) {
+			this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtSfuConferenceResponseResult>(new CdtSfuConferenceResponseRequest(request, CloudDialToneInvokeMode.Ack, InvokeSource.Local) {
 				ExecuteResult = delegate (CdtSfuConferenceResponseResult responseResult) {
 					if (responseResult.RequestValid) {
 						CdtCompleteConferenceTransferRequest originalRequest = responseResult.OriginalRequest;
@@ -202,7 +202,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						if (responseResult.Leg2ToSwitchDevice != null) {
 							this._gatewayService.SwitchDevice(responseResult.Leg2ToSwitchDevice.Id, responseResult.ToConnect.Device);
 						}
-						this._gatewayService.MuteChannel(originalRequest.LegTwoModel.C9RefNum, muted: true);
+						this._gatewayService.MuteChannel(originalRequest.LegTwoModel.C9RefNum, mute: true);
 						this._gatewayService.DirectSetChannelVolume(originalRequest.LegTwoModel.C9RefNum, 0);
 						if (originalRequest.LegTwoModel.Privacy != originalRequest.LegOneModel.Privacy) {
 							originalRequest.LegTwoModel.TogglePrivacyGateway();
@@ -219,7 +219,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						}
 					} else {
 						if (!string.IsNullOrEmpty(responseResult.FailureReason)) {
-							this._notificationService.Publish(responseResult.FailureReason);
+							this._notificationService.Publish(responseResult.FailureReason, NotificationLevel.Warning);
 						}
 						if (baseLeg != null) {
 							foreach (ICdtExtensionAppearanceModel item2 in baseLeg.ConferenceLegTwos.ToList()) {
@@ -239,7 +239,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 	/// not the request is valid.
 	/// </summary>
 	private void ProcessCompleteUnsupervisedConferenceResponse(CdtCompleteConferenceTransferRequest request) {
-		this._buttonStore.Value.OnConnectionStrategyInvoke(new CdtUnsupervisedConfInstantMessageReceiveRequest(request, CloudDialToneInvokeMode.Ack, InvokeSource.Local) {
+		this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConfInstantMessageReceiveResult>(new CdtUnsupervisedConfInstantMessageReceiveRequest(request, CloudDialToneInvokeMode.Ack, InvokeSource.Local) {
 			ExecuteResult = delegate (CdtUnsupervisedConfInstantMessageReceiveResult responseResult) {
 				_ = responseResult.RequestValid;
 				// ToConnect may be null, and then there is no leg to dial or switch. The release

@@ -197,7 +197,7 @@ namespace C9CallTypes.CloudDialTone.Services
                 // second request.
                 if (speedDialModel.IsRequesting && speedDialModel.AppearanceRequest != null)
                 {
-                    _buttonStore.Value.OnConnectionStrategyInvoke(new CdtLaConnectionResponseRequest(speedDialModel.AppearanceRequest.RequestId, null, CloudDialToneInvokeMode.Requested, null, invokeSource));
+                    _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(speedDialModel.AppearanceRequest.RequestId, null, CloudDialToneInvokeMode.Requested, null, invokeSource));
                     return;
                 }
                 speedDialModel.IsRequesting = true;
@@ -261,8 +261,8 @@ namespace C9CallTypes.CloudDialTone.Services
                                          mode,
                                          deviceTarget,
                                          invokeSource,
-                                         connectionShouldBeSuperCritical: true,
-                                         preventSwitch: false,
+                                         fromSpeedDial: true,
+                                         fromCloudhub: false,
                                          recordingOnDemand: recordingOnDemand ?? buttonpad?.RecordingOnDemand)
                     {
                         ExecuteResult = new Action<CdtActionResult>(actionResult =>
@@ -465,20 +465,20 @@ namespace C9CallTypes.CloudDialTone.Services
                                  InitiateCall callRequest = null)
         {
             // An ordinal match on the reference number. A null or unmatched preferredAppearance
-            // gives a null appearance for the overload to handle.
+            // gives a null appearance for the dial to handle.
             var appearance = extension.Appearances.FirstOrDefault(a => string.Equals(a.C9RefNum, preferredAppearance));
 
-            InvokeNumber(extension,
+            DialPhoneNumber(redialFrom,
+                         appearance,
+                         speedDial,
+                         extension,
+                         boxOn,
+                         deviceTarget,
                          phoneNumber,
+                         callRequest,
                          invokeSource,
                          privacy,
-                         recordingOnDemand,
-                         deviceTarget,
-                         speedDial,
-                         appearance,
-                         boxOn,
-                         redialFrom,
-                         callRequest);
+                         recordingOnDemand);
         }
     }
 }

@@ -209,7 +209,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				{
 					// Box-on is queued on the dispatcher and the method returns at once, so it may
 					// show a dialog without blocking this call.
-					_dispatcherProvider.Dispatcher.BeginInvoke(new Action(() => InvokeBoxOn(lineAppearance, audioDeviceTarget, invokeSource, invokeMode, flipPrivacy, callRequest)));
+					_dispatcherProvider.Dispatcher.BeginInvoke(new Action(() => AddBoxOnCall(audioDeviceTarget, lineAppearance, invokeMode, invokeSource, flipPrivacy)));
 					return;
 				}
 

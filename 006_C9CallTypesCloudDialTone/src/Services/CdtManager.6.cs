@@ -33,7 +33,7 @@ namespace C9CallTypes.CloudDialTone.Services
             // setting does not affect calls already held.
             button.ShouldRememberDevice = _userPreferenceCacheService.General.RememberDeviceOnHeldCalls;
 
-            _buttonStore.Value.OnConnectionStrategyInvoke(new CdtActionRequest(button, CloudDialToneInvokeMode.MakeBlindTransfer, button.AudioDeviceType, invokeSource, false, fromCloudHub)
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(button, CloudDialToneInvokeMode.MakeBlindTransfer, button.AudioDeviceType, invokeSource, false, fromCloudHub)
             {
                 ExecuteResult = (actionResult) =>
                 {
@@ -52,7 +52,7 @@ namespace C9CallTypes.CloudDialTone.Services
         {
             button.ShouldRememberDevice = _userPreferenceCacheService.General.RememberDeviceOnHeldCalls;
 
-            _buttonStore.Value.OnConnectionStrategyInvoke(new CdtActionRequest(button, CloudDialToneInvokeMode.MakeConferenceHold, button.AudioDeviceType, invokeSource, false, fromCloudHub)
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(button, CloudDialToneInvokeMode.MakeConferenceHold, button.AudioDeviceType, invokeSource, false, fromCloudHub)
             {
                 ExecuteResult = (actionResult) =>
                 {
@@ -189,7 +189,7 @@ namespace C9CallTypes.CloudDialTone.Services
 
             _logService.Info($"Requesting conference {request.LegTwoModel.C9RefNum} - {request.ConferenceAction}");
 
-            _buttonStore.Value.OnConnectionStrategyInvoke(new CdtConfTransferRequestRequest(request, CloudDialToneInvokeMode.CompleteConference, invokeSource: invokeSource)
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferRequestResult>(new CdtConfTransferRequestRequest(request, CloudDialToneInvokeMode.CompleteConference, null, invokeSource)
             {
                 ExecuteResult = (result) =>
                 {
@@ -341,7 +341,7 @@ namespace C9CallTypes.CloudDialTone.Services
             }
             _logService.Info($"Requesting unsupervised conference {request.LegTwoModel.C9RefNum} - {request.ConferenceAction}");
 
-            _buttonStore.Value.OnConnectionStrategyInvoke(new CdtUnsupervisedConfInstantMessageSendRequest(request, CloudDialToneInvokeMode.CompleteConference, invokeSource)
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedInstantMessageSendResult>(new CdtUnsupervisedConfInstantMessageSendRequest(request, CloudDialToneInvokeMode.CompleteConference, invokeSource, null)
             {
                 ShouldSplitAllExisting = response.Status == 404,
                 ExecuteResult = (result) =>
@@ -390,7 +390,7 @@ namespace C9CallTypes.CloudDialTone.Services
             };
 
             _logService.Info($"Requesting transfer {leg2ToJoin.C9RefNum} - {request.ConferenceAction}");
-            _buttonStore.Value.OnConnectionStrategyInvoke(new CdtConfTransferRequestRequest(request, invokeMode: CloudDialToneInvokeMode.CompleteTransfer, invokeSource: invokeSource)
+            _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferRequestResult>(new CdtConfTransferRequestRequest(request, invokeMode: CloudDialToneInvokeMode.CompleteTransfer, targetDevice: null, invokeSource: invokeSource)
             {
                 ExecuteResult = (transferResult) =>
                 {
@@ -417,37 +417,37 @@ namespace C9CallTypes.CloudDialTone.Services
             {
                 // A pending request has no connection yet, so it is answered with a disconnect
                 // response by its request id.
-                ButtonStore.OnConnectionStrategyInvoke(new CdtLaConnectionResponseRequest(
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(
                     cdtRequestCallWellItem.Request.RequestId, null,
-                    CloudDialToneInvokeMode.DisconnectCall, invokeSource: invokeSource));
+                    CloudDialToneInvokeMode.DisconnectCall, null, invokeSource));
                 return;
             }
 
             if (item is CdtTransferConferenceLeg1CallWellItem transferConferenceLeg1CallWellItem)
             {
-                ButtonStore.OnConnectionStrategyInvoke(new CdtActionRequest(transferConferenceLeg1CallWellItem.Leg1Call,
-                    CloudDialToneInvokeMode.DisconnectCall, invokeSource: invokeSource));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(transferConferenceLeg1CallWellItem.Leg1Call,
+                    CloudDialToneInvokeMode.DisconnectCall, null, invokeSource));
                 return;
             }
 
             if (item is CdtTransferConferenceCallWellItem callWellItem)
             {
-                ButtonStore.OnConnectionStrategyInvoke(new CdtActionRequest(callWellItem.Leg2Call,
-                    CloudDialToneInvokeMode.DisconnectCall, invokeSource: invokeSource));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(callWellItem.Leg2Call,
+                    CloudDialToneInvokeMode.DisconnectCall, null, invokeSource));
                 return;
             }
 
             if (item is CloudDialToneCallWellItem cloudDialToneCallWellItem)
             {
-                ButtonStore.OnConnectionStrategyInvoke(new CdtActionRequest(cloudDialToneCallWellItem.LineAppearance,
-                    CloudDialToneInvokeMode.DisconnectCall, invokeSource: invokeSource));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(cloudDialToneCallWellItem.LineAppearance,
+                    CloudDialToneInvokeMode.DisconnectCall, null, invokeSource));
                 return;
             }
 
             if (item is CloudDialToneUnsupervisedConferenceCallWellItem unsupervisedConfCallWellItem)
             {
-                ButtonStore.OnConnectionStrategyInvoke(new CdtActionRequest(unsupervisedConfCallWellItem.LineAppearance,
-                    CloudDialToneInvokeMode.DisconnectCall, invokeSource: invokeSource));
+                ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(unsupervisedConfCallWellItem.LineAppearance,
+                    CloudDialToneInvokeMode.DisconnectCall, null, invokeSource));
             }
         }
 

@@ -298,8 +298,8 @@ namespace C9CallTypes.CloudDialTone.Services
             // by contrast, matches its name ignoring case.
             var matched = Extensions.SelectMany(e => e.Appearances).FirstOrDefault(a => a.C9RefNum == msg.VcName);
 
-            // A gateway error and an unknown appearance take the same failure path. The toast is
-            // flagged as a redial failure only when the Reason is exactly "Redial".
+            // A gateway error and an unknown appearance take the same failure path. The redial
+            // failure is toasted only when the Reason is exactly "Redial"; otherwise it is published.
             if (msg.Status == InstantMessageStatus.Error || matched == null)
             {
                 _logService.Warn("Cannot find appearance " + msg.StatusMsg);
@@ -307,14 +307,16 @@ namespace C9CallTypes.CloudDialTone.Services
                     "Call Failed: No Available Line Instance", NotificationLevel.Error,
                     "Redial Failed",
                     $"Button: {msg.Note}",
-                    true, redialFailedNotification: msg.Reason == "Redial");
+                    true, allowToast: msg.Reason == "Redial");
 
                 // The connection strategy still runs on failure so the pending request is settled.
                 // A remote initiate-call request gets a server rejection, and the speed dial that
                 // started the call stops showing as requesting.
                 _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(msg.Ref,
-                    invokedMode: CloudDialToneInvokeMode.Redial,
-                    invokeSource: InvokeSource.AppearanceResponse)
+                    null,
+                    CloudDialToneInvokeMode.Redial,
+                    null,
+                    InvokeSource.AppearanceResponse)
                 {
                     ExecuteResult = (result) =>
                     {
@@ -338,7 +340,8 @@ namespace C9CallTypes.CloudDialTone.Services
                 _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(msg.Ref,
                     matched,
                     CloudDialToneInvokeMode.SelectLine,
-                    invokeSource: InvokeSource.AppearanceResponse)
+                    null,
+                    InvokeSource.AppearanceResponse)
                 {
                     ExecuteResult = (responseResult) =>
                     {

@@ -121,6 +121,10 @@ namespace C9CallTypes.CloudDialTone.Contracts.Services
         /// </summary>
         void DisplayError(string message, bool allowToast = false, string toastMessage = "", string toastDetail = "");
 
+        void Release(ICallWellItem item, InvokeSource invokeSource);
+
+        void UpdateIconOnIsProvisionedChange();
+
         ICdtExtensionViewModel GetPrimaryExtension();
         /// <summary>
         /// Receives the previous primary extension so it can be demoted. Returns whether the change
