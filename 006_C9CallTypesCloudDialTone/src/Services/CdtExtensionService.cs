@@ -89,7 +89,7 @@ public class CdtExtensionService : ICdtExtensionService
             uriParameters,
             extension,
             errorMsgWhenFailDeserialize: "Error on saving Cdt Extensions",
-            returnResponse: true).ConfigureAwait(false);
+            validate: true).ConfigureAwait(false);
         return response.IsSuccessStatusCode;
     }
 

@@ -144,7 +144,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				_buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(
 					new CdtUnsupervisedConferenceActionRequest(lineAppearance, invokeMode, audioDeviceTarget, invokeSource, recordingOnDemand)
 					{
-						ExecuteResult = result => OnUnsupervisedConferenceActionResult(lineAppearance, result, flipPrivacy, callRequest)
+						ExecuteResult = result => HandleLaOutcomeActions(result, lineAppearance, flipPrivacy, invokeSource, invokeMode, callRequest)
 					});
 				return;
 			}
@@ -216,7 +216,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				_buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(
 					new CdtActionRequest(lineAppearance, invokeMode, audioDeviceTarget, invokeSource, false, false, recordingOnDemand)
 					{
-						ExecuteResult = result => OnCdtActionResult(lineAppearance, result, flipPrivacy, callRequest)
+						ExecuteResult = result => ProcessButtonAction(result, lineAppearance, flipPrivacy, invokeSource, invokeMode, callRequest)
 					});
 			}
 		}
