@@ -151,6 +151,8 @@ namespace C9CallTypes.CloudDialTone.Contracts.Services
 
         void SubscribeToExtensions();
 
+        void SubscribeToExtensionsBatch(IEnumerable<ICdtExtensionViewModel> extensions);
+
         IEventAggregator EventAggregator { get; }
 
         /// <summary>
