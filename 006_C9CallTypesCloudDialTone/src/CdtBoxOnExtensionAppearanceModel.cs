@@ -135,7 +135,7 @@ namespace C9CallTypes.CloudDialTone
                 PaginationFloatManager.SetItem(this, isInActivities);
             });
 
-            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.Touch, IsLatching));
+            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.TouchScreen, IsLatching));
             
             ReleaseCommand = new DelegateCommand(() => { Invoke(CloudDialToneBoxedOnInvokeMode.Toggle, InvokeSource.Ui); });
         }

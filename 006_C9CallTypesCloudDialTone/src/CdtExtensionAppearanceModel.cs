@@ -1799,10 +1799,10 @@ namespace C9CallTypes.CloudDialTone
                         AudioDeviceType = AudioDeviceTarget.Mic;
                         break;
                     case "lhs":
-                        AudioDeviceType = AudioDeviceTarget.LeftSpeaker;
+                        AudioDeviceType = AudioDeviceTarget.LeftHandset;
                         break;
                     case "rhs":
-                        AudioDeviceType = AudioDeviceTarget.RightSpeaker;
+                        AudioDeviceType = AudioDeviceTarget.RightHandset;
                         break;
                 }
             }
@@ -1812,7 +1812,7 @@ namespace C9CallTypes.CloudDialTone
             }
             else
             {
-                AudioDeviceType = AudioDeviceTarget.Invalid;
+                AudioDeviceType = AudioDeviceTarget.None;
             }
 
             if (prevState.IsUBusy && State.IsAllBusy && activePeersFromMeeting.Any())

@@ -7,6 +7,6 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
   /// </summary>
   public class CdtCallRecord : CallRecordBase
   {
-    public override CallRecordType CallRecordType => CallRecordType.Cdt;
+    public override CallRecordType CallRecordType => CallRecordType.CloudDialTone;
   }
 }

@@ -695,7 +695,7 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
         {
             // Rotate Activity Record recording file
             var cdtButton = button as CdtExtensionAppearanceModel;
-            var socketObjectRecorder = new SocketObjectRecorder(button.C9RefNum, RecorderReason.CdtLineAppearance);
+            var socketObjectRecorder = new SocketObjectRecorder(button.C9RefNum, RecorderReason.WaveFileExpired);
             
             if (_activeCallRecords.TryGetValue(button.C9RefNum, out var callRecord))
             {
@@ -854,7 +854,7 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
         {
             var tsNow = _refreshLoginService.LocalTimeEpochMs;
             var u = _userInfoCacheService.Value;
-            _dbActivityRecordStringService.Add(u.UserName, CallRecordType.Audio, "crCDT", "c9client",
+            _dbActivityRecordStringService.Add(u.UserName, CallRecordType.CloudDialTone, "crCDT", "c9client",
                 notes + string.Format($",tsnow={tsNow},tsserver={_refreshLoginService.ServerTimeEpochMs},tsrtt={_refreshLoginService.ServerRoundtripMs}"),
                 c9Ref, endUsers, string.Empty, buttonLabel, null, recorder);
         }
@@ -919,7 +919,7 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
                     if (callRecord != null)
                     {
                         var crAction = new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.None);
-                        InsertActivityRecord(callRecord, crAction, new SocketObjectRecorder(c9RefNum, RecorderReason.LogOff));
+                        InsertActivityRecord(callRecord, crAction, new SocketObjectRecorder(c9RefNum, RecorderReason.Logoff));
                         _activeCallRecords.Remove(c9RefNum);
                     }
                 }

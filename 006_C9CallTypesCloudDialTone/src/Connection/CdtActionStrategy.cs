@@ -65,7 +65,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 			// touched.
 			if (targetDevice == AudioDeviceTarget.Unknown)
 			{
-				result.Outcome = ConnectionResultOutcome.NoCompatibleDevices;
+				result.Outcome = ConnectionResultOutcome.MissingAudioDevice;
 				return result;
 			}
 
@@ -308,7 +308,7 @@ namespace C9CallTypes.CloudDialTone.Connection
 
 							result.DialPadResult = new DialToneDialPadActionResult
 							{
-								ActionMode = DialPadActionMode.Popup,
+								ActionMode = DialPadActionMode.Open,
 								Extension = actionRequest.Source.ExtensionViewModel.ExtensionNumber,
 								ShowActiveCalls = actionRequest.InvokeMode == CloudDialToneInvokeMode.JoinedPickup,
 								DisableChangingExtension = actionRequest.InvokeMode == CloudDialToneInvokeMode.SupervisedPickup,

@@ -34,7 +34,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         {
             var result = new CdtUnsupervisedConfInstantMessageReceiveResult
             {
-                Outcome = ConnectionResultOutcome.ActionApplied,
+                Outcome = ConnectionResultOutcome.Success,
                 RequestValid = true
             };
 

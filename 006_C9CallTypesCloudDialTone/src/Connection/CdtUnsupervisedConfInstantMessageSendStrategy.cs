@@ -27,7 +27,7 @@ namespace C9CallTypes.CloudDialTone.Connection
         {
             var result = new CdtUnsupervisedInstantMessageSendResult
             {
-                Outcome = ConnectionResultOutcome.ActionApplied,
+                Outcome = ConnectionResultOutcome.Success,
                 Succeed = true
             };
             

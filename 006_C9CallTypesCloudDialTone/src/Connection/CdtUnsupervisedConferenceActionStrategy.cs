@@ -47,9 +47,9 @@ namespace C9CallTypes.CloudDialTone.Connection
                 ? target
                 : _audioDeviceManager.GetTargetDevice(CallType.CloudDialTone);
 
-            if (targetDevice == AudioDeviceTarget.NoDevice)
+            if (targetDevice == AudioDeviceTarget.None)
             {
-                result.Outcome = ConnectionResultOutcome.NoAction;
+                result.Outcome = ConnectionResultOutcome.MissingAudioDevice;
                 return result;
             }
 
@@ -272,7 +272,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                 }
             }
 
-            result.Outcome = ConnectionResultOutcome.Action;
+            result.Outcome = ConnectionResultOutcome.Success;
             // Recording on demand is passed through unchanged on every path, including paths with
             // no action.
             result.RecordingOnDemand = actionRequest.RecordingOnDemand;

@@ -76,7 +76,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 					CdtCompleteConferenceTransferRequest originalRequest = responseResult.OriginalRequest;
 					ICloudDialToneConnection toConnect = responseResult.ToConnect;
 					if (responseResult.ShouldGenerateARForAddLeg) {
-						this._cloudDialToneActivityRecordService.UpdateCloudDialToneActivityRecord((CdtExtensionAppearanceModel)originalRequest.LegOneModel, new CrAction(Cr.Event, CrEvent.AddConfLeg, CrUcid.None), originalRequest.LegOneModel.LastReceivedSo.GetConfUsers(this._userInfoCacheService.Value.UserName), originalRequest.LegOneModel.LastReceivedSo.DeviceFailureFlag, new SocketObjectRecorder(((CdtExtensionAppearanceModel)originalRequest.LegOneModel).C9RefNum, RecorderReason.AddConfLeg));
+						this._cloudDialToneActivityRecordService.UpdateCloudDialToneActivityRecord((CdtExtensionAppearanceModel)originalRequest.LegOneModel, new CrAction(Cr.Event, CrEvent.AddConfLeg, CrUcid.None), originalRequest.LegOneModel.LastReceivedSo.GetConfUsers(this._userInfoCacheService.Value.UserName), originalRequest.LegOneModel.LastReceivedSo.DeviceFailureFlag, new SocketObjectRecorder(((CdtExtensionAppearanceModel)originalRequest.LegOneModel).C9RefNum, RecorderReason.CompleteCloudDialToneConferenceRequest));
 					}
 
 					// The device switch comes before the mute and the redial, so leg two is
@@ -197,7 +197,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						CdtCompleteConferenceTransferRequest originalRequest = responseResult.OriginalRequest;
 						ICloudDialToneConnection toConnect = responseResult.ToConnect;
 						if (responseResult.ShouldGenerateARForAddLeg) {
-							this._cloudDialToneActivityRecordService.UpdateCloudDialToneActivityRecord((CdtExtensionAppearanceModel)originalRequest.LegOneModel, new CrAction(Cr.Event, CrEvent.AddConfLeg, CrUcid.None), originalRequest.LegOneModel.LastReceivedSo.GetConfUsers(this._userInfoCacheService.Value.UserName), originalRequest.LegOneModel.LastReceivedSo.DeviceFailureFlag, new SocketObjectRecorder(((CdtExtensionAppearanceModel)originalRequest.LegOneModel).C9RefNum, RecorderReason.AddConfLeg));
+							this._cloudDialToneActivityRecordService.UpdateCloudDialToneActivityRecord((CdtExtensionAppearanceModel)originalRequest.LegOneModel, new CrAction(Cr.Event, CrEvent.AddConfLeg, CrUcid.None), originalRequest.LegOneModel.LastReceivedSo.GetConfUsers(this._userInfoCacheService.Value.UserName), originalRequest.LegOneModel.LastReceivedSo.DeviceFailureFlag, new SocketObjectRecorder(((CdtExtensionAppearanceModel)originalRequest.LegOneModel).C9RefNum, RecorderReason.CompleteCloudDialToneConferenceRequest));
 						}
 						if (responseResult.Leg2ToSwitchDevice != null) {
 							this._gatewayService.SwitchDevice(responseResult.Leg2ToSwitchDevice.Id, responseResult.ToConnect.Device);
@@ -252,7 +252,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						this._logService.Info($"Calling GatewayService.SwitchDevice Device={responseResult.ToConnect.Device}, C9RefNum={responseResult.ToConnect.Id}");
 						// The device stop is recorded before SwitchDevice is sent, so the activity
 						// record closes the old device segment first.
-						this._cloudDialToneActivityRecordService.ToggleDeviceStop(model, new SocketObjectRecorder(model.C9RefNum, RecorderReason.DeviceToggle));
+						this._cloudDialToneActivityRecordService.ToggleDeviceStop(model, new SocketObjectRecorder(model.C9RefNum, RecorderReason.CloudDialToneToggleDeviceStop));
 						this._gatewayService.SwitchDevice(model.C9RefNum, responseResult.ToConnect.Device);
 						model.DeviceToggling = true;
 						responseResult.ToConnect.IsSwitching = false;

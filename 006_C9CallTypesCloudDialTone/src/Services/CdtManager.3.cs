@@ -228,7 +228,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
         if (msg.Status == InstantMessageStatus.Failed)
         {
             _logService.Warn($"Failed to split conference leg2 C9ref = {msg.Ref}");
-            _notificationService.Publish("Failed to split sub conference call", NotificationLevel.Exception);
+            _notificationService.Publish("Failed to split sub conference call", NotificationLevel.Error);
         }
     }
     
@@ -243,7 +243,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
         if (msg.Status == InstantMessageStatus.Failed)
         {
             _logService.Warn($"Transfer Failed {msg.StatusMsg}");
-            _notificationService.Publish("Transfer Failed", NotificationLevel.Exception);
+            _notificationService.Publish("Transfer Failed", NotificationLevel.Error);
             _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtConfTransferResponseResult>(new CdtConfTransferResponseRequest(msg.Ref, msg.Base, msg.Target, CloudDialToneInvokeMode.FailCompleteTransfer, InvokeSource.GatewayInstantMessageResponse));
             return;
         }
@@ -317,7 +317,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
     {
         // Click mode is reset to Cdt on every release, even when nothing in the result belongs to
         // a CDT connection.
-        _uiClickModeService.ChangeMode(UIClickMode.Cdt);
+        _uiClickModeService.ChangeMode(UIClickMode.Normal);
         
         // Call-history dialout requests are only stopped here, on the speed dial that started
         // them. They are skipped by the channel-disconnect loop further down, so no gateway

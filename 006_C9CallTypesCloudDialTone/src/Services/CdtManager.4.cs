@@ -288,7 +288,7 @@ namespace C9CallTypes.CloudDialTone.Services
                                         if (cloudeConnection.IsSwitching)
                                         {
                                             this._logService.Info($"Calling GatewayService.SwitchDevice Device={cloudeConnection.Device}, C9RefNum={la.C9RefNum}");
-                                            this._cloudDialToneActivityRecordService.ToggleDeviceStop(la, new SocketObjectRecorder(la.C9RefNum, RecorderReason.DeviceToggle));
+                                            this._cloudDialToneActivityRecordService.ToggleDeviceStop(la, new SocketObjectRecorder(la.C9RefNum, RecorderReason.CloudDialToneToggleDeviceStop));
                                             this.OnConnectionAndChildren
                                                 (cloudeConnection,
                                                 (conn, la2) =>

@@ -162,7 +162,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				if (_buttonStore.Value.GetTraderDialPadService().IsDialPadOpen())
 				{
 					_buttonStore.Value.ToggleDialToneDialPad(
-						ToggleDialToneDialPadFrom.Button,
+						ToggleDialToneDialPadFrom.IdleLineAppearance,
 						_buttonStore.Value.GetTraderDialPadService().OpenPosition,
 						lineAppearance.ExtensionViewModel.ExtensionNumber,
 						null,
@@ -174,7 +174,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				}
 
 				_buttonStore.Value.ToggleDialToneDialPad(
-					ToggleDialToneDialPadFrom.Button,
+					ToggleDialToneDialPadFrom.IdleLineAppearance,
 					targetDevice,
 					lineAppearance.ExtensionViewModel.ExtensionNumber,
 					null,

@@ -403,7 +403,7 @@ namespace C9CallTypes.CloudDialTone.Services
                                            leg2ToJoin.State.IsInitiated;
 
                         _cdtInstantMessageService.RequestTransfer(request, !ringingLeg2);
-                        _notificationService.Publish("Transfer Complete.", NotificationLevel.Info);
+                        _notificationService.Publish("Transfer Complete.", NotificationLevel.Success);
                     }
                 }
             });

@@ -144,7 +144,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 
                     // The activity recorder is told the device is changing before the gateway
                     // switch is issued.
-                    _cloudDialToneActivityRecordService.ToggleDeviceStop(lineAppearance, new SocketObjectRecorder(c.C9RefNum, RecorderReason.DevicePush));
+                    _cloudDialToneActivityRecordService.ToggleDeviceStop(lineAppearance, new SocketObjectRecorder(c.C9RefNum, RecorderReason.CloudDialToneToggleDeviceStop));
                     _gatewayService.SwitchDevice(cloudDialToneConnection.Id, cloudDialToneConnection.Device);
                     // DeviceToggling is set and IsSwitching cleared after the switch is sent, so a
                     // later outcome on the same connection takes the dial path instead of
@@ -238,7 +238,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                 {
                     _logService.Info($"Calling GatewayService.SwitchDevice Device={actionResult.ToConnect.Device}, C9RefNum={lineAppearance.C9RefNum}");
 
-                    _cloudDialToneActivityRecordService.ToggleDeviceStop(lineAppearance, new SocketObjectRecorder(lineAppearance.C9RefNum, RecorderReason.DevicePush));
+                    _cloudDialToneActivityRecordService.ToggleDeviceStop(lineAppearance, new SocketObjectRecorder(lineAppearance.C9RefNum, RecorderReason.CloudDialToneToggleDeviceStop));
                     // Every nested line appearance under the connection is switched, not just the
                     // pressed one, so children follow the parent onto the new device.
                     OnConnectionAndChildren(cloudDialToneConnection, (conn, la) => _gatewayService.SwitchDevice(la.C9RefNum, conn.Device));

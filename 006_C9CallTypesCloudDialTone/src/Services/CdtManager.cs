@@ -246,8 +246,8 @@ namespace C9CallTypes.CloudDialTone.Services
             {
                 // The recorder is attached to the socket object so later handling of the same
                 // update can be traced in the recording log.
-                var recorder = new SocketObjectRecorder(e.SoName, RecorderReason.Bouncer);
-                _logService.Info(recorder.GenerateMessage(e, RecordedWhen.Receiving), Loggers.Recording);
+                var recorder = new SocketObjectRecorder(e.SoName, RecorderReason.SocketObjectEvent);
+                _logService.Info(recorder.GenerateMessage(e, RecordedWhen.SocketObjectReceived), Loggers.Recording);
                 e.SocketObjectRecorder = recorder;
                 // Recording is treated as on exactly when the gateway reports a non-empty
                 // recording file name.
@@ -300,7 +300,7 @@ namespace C9CallTypes.CloudDialTone.Services
 
             // A gateway error and an unknown appearance take the same failure path. The redial
             // failure is toasted only when the Reason is exactly "Redial"; otherwise it is published.
-            if (msg.Status == InstantMessageStatus.Error || matched == null)
+            if (msg.Status == InstantMessageStatus.Failed || matched == null)
             {
                 _logService.Warn("Cannot find appearance " + msg.StatusMsg);
                 _notificationService.ToastOrPublish(

@@ -343,7 +343,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             if (previousState.IsOffline && nextState.State.IsOffline ||
                 previousState.IsIdle && nextState.State.IsIdle)
             {
-                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.After), Loggers.SocketObject);
+                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.IdleOfflineIgnore), Loggers.SocketObject);
             }
             else
             {
@@ -352,7 +352,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                     Source = "Unsupervised Conference",
                     PreConditions = preconditions,
                     StateChange = nextState
-                }, RecordedWhen.Before), Loggers.SocketObject);
+                }, RecordedWhen.StateMachineResult), Loggers.SocketObject);
             }
 
             // MCC-5311: use FarEnd from this farend
@@ -480,7 +480,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             if (lineAppearance.State.IsOffline && stateChange.State.IsOffline ||
                 lineAppearance.State.IsIdle && stateChange.State.IsIdle)
             {
-                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.After), Loggers.SocketObject);
+                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.IdleOfflineIgnore), Loggers.SocketObject);
             }
             else
             {
@@ -489,7 +489,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                     Source = "Standard",
                     PreConditions = preconditions,
                     StateChange = stateChange
-                }, RecordedWhen.Before), Loggers.SocketObject);
+                }, RecordedWhen.StateMachineResult), Loggers.SocketObject);
             }
 
             _logService.Trace($"CdtStateChange CurrentState={preconditions.PreviousState} NextState={stateChange.State} RowId={stateChange.RowId}");
@@ -609,7 +609,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             if (previousState.IsOffline && stateChange.State.IsOffline ||
                 previousState.IsIdle && stateChange.State.IsIdle)
             {
-                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.After), Loggers.SocketObject);
+                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.IdleOfflineIgnore), Loggers.SocketObject);
             }
             else
             {
@@ -618,7 +618,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                     Source = "BoxOn",
                     PreConditions = preconditions,
                     StateChange = stateChange
-                }, RecordedWhen.Before), Loggers.SocketObject);
+                }, RecordedWhen.StateMachineResult), Loggers.SocketObject);
             }
 
             lineAppearance.SetFieldsFromSo(so.Query(Self, UserName), so.Query(GatewaySession), so.Query(ConfSession), peerSessions, so.RecFilename, MicOnPeers(so, UserName), so.Query(SelfMicOn, UserName));
@@ -787,10 +787,10 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                         item.AudioDeviceType = AudioDeviceTarget.Microphone;
                         break;
                     case "lhs":
-                        item.AudioDeviceType = AudioDeviceTarget.LeftHeadSet;
+                        item.AudioDeviceType = AudioDeviceTarget.LeftHandset;
                         break;
                     case "rhs":
-                        item.AudioDeviceType = AudioDeviceTarget.RightHeadSet;
+                        item.AudioDeviceType = AudioDeviceTarget.RightHandset;
                         break;
                 }
             }

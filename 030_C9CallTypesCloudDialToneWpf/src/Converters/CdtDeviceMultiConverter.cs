@@ -71,7 +71,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Converters
       }
 
       // An undefined preferred device falls back to the idle device.
-      if (preferatbleOrActive != AudioDeviceTarget.Undefined)
+      if (preferatbleOrActive != AudioDeviceTarget.None)
       {
         return preferatbleOrActive.ToShortString();
       }

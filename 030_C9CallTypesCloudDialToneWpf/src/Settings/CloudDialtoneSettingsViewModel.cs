@@ -89,7 +89,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                 // Nothing is saved when the value is unchanged or while _canSave is false.
                 if (!SetProperty(ref _autoHold, value, nameof(AutoHold)) || _canSave == false) return;
 
-                Saved = SaveStatus.Saving;
+                Saved = SaveStatus.WaitingForConnect;
 
                 _userPreferenceCacheService.Pbx.AutoHold = _autoHold;
                 _logService.Info($"CDT AutoHold {(value ? "enabled" : "disabled")}");
@@ -110,7 +110,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                             SetProperty(ref _autoHold, !_autoHold, nameof(AutoHold));
                             _userPreferenceCacheService.Pbx.AutoHold = _autoHold;
 
-                            Saved = SaveStatus.Error;
+                            Saved = SaveStatus.Failed;
 
                             return;
                         }
@@ -131,7 +131,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                 if (!SetProperty(ref _isDialTonePlaybackToneEnabled, value, nameof(IsDialTonePlaybackToneEnabled)) ||
                     _canSave == false) return;
 
-                Saved = SaveStatus.Saving;
+                Saved = SaveStatus.WaitingForConnect;
 
                 _userPreferenceCacheService.General.IsDialTonePlaybackToneEnabled = _isDialTonePlaybackToneEnabled;
                 _logService.Kpi($"DialPad playback tone is {(value ? "enabled" : "disabled")}");
@@ -147,7 +147,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                             SetProperty(ref _isDialTonePlaybackToneEnabled, !_isDialTonePlaybackToneEnabled, nameof(IsDialTonePlaybackToneEnabled));
                             _userPreferenceCacheService.General.IsDialTonePlaybackToneEnabled = _isDialTonePlaybackToneEnabled;
 
-                            Saved = SaveStatus.Error;
+                            Saved = SaveStatus.Failed;
 
                             return;
                         }
@@ -181,7 +181,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
         /// </summary>
         private void SaveBoxOnBehavior(BoxOnButtonBehavior behavior)
         {
-            Saved = SaveStatus.Saving;
+            Saved = SaveStatus.WaitingForConnect;
 
             _userPreferenceCacheService.General.BoxOnBehavior =
                 behavior == BoxOnButtonBehavior.Momentary ? "MOMENTARY" : "LATCHING";
@@ -204,7 +204,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                         _userPreferenceCacheService.General.BoxOnBehavior = _latchingBoxOn ? "LATCHING" : "MOMENTARY";
 
 
-                        Saved = SaveStatus.Error;
+                        Saved = SaveStatus.Failed;
 
                         return;
                     }
@@ -236,7 +236,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                 // gets both lines and a failure can restore the old one.
                 var currentPrimaryLine = _primaryLine;
                 if (!SetProperty(ref _primaryLine, value, nameof(PrimaryLine)) || _canSave == false) return;
-                Saved = SaveStatus.Saving;
+                Saved = SaveStatus.WaitingForConnect;
 
                 CdtManager.SetPrimaryExtension(_primaryLine, currentPrimaryLine).ContinueWith(
                     (task) =>
@@ -246,7 +246,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                         if (!task.Result)
                         {
                             SetProperty(ref _primaryLine, currentPrimaryLine, nameof(PrimaryLine));
-                            Saved = SaveStatus.Error;
+                            Saved = SaveStatus.Failed;
                             return;
                         }
 
@@ -280,7 +280,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                 // cached Pbx value.
                 var initialDigitTimer = _digitTimerValue;
                 if (!SetProperty(ref _digitTimerValue, value, nameof(DigitTimerValue)) || _canSave == false) return;
-                Saved = SaveStatus.Saving;
+                Saved = SaveStatus.WaitingForConnect;
 
                 _userPreferenceCacheService.Pbx.DigitTimer = _digitTimerValue;
 
@@ -293,7 +293,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
                         {
                             SetProperty(ref _digitTimerValue, initialDigitTimer, nameof(DigitTimerValue));
                             _userPreferenceCacheService.Pbx.DigitTimer = initialDigitTimer;
-                            Saved = SaveStatus.Error;
+                            Saved = SaveStatus.Failed;
                             return;
                         }
 
@@ -310,11 +310,11 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
         /// </summary>
         private async void SaveAppSettingsAsync()
         {
-            Saved = SaveStatus.Saving;
+            Saved = SaveStatus.WaitingForConnect;
 
             if (!await _outlookService.SaveAsync(IsOutlookSearchEnabled))
             {
-                Saved = SaveStatus.Error;
+                Saved = SaveStatus.Failed;
                 return;
             }
 
@@ -331,7 +331,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
         {
             // The page is shown only when the dial-tone product is CloudCallTypes. The setter
             // ignores assigned values.
-            get => (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudCallTypes);
+            get => (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudDialTone);
             set { }
         }
 
@@ -362,7 +362,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
         public override bool OnUnloaded()
         {
             // Saved is set to Saving before the base unload logic runs.
-            Saved = SaveStatus.Saving;
+            Saved = SaveStatus.WaitingForConnect;
             return base.OnUnloaded();
         }
 
