@@ -450,7 +450,7 @@ namespace C9CallTypes.CloudDialTone
           ButtonRecordingOption = _lineAppearanceModel is IRecordingOnDemandAware rodModel ? rodModel.ButtonRecordingOption
             : _selectedExtension is IRecordingOnDemandAware selectedExtensionRodModel ? selectedExtensionRodModel.ButtonRecordingOption
             // if the model is null then default to the preference
-            : _userPreferenceCacheService.General.VoiceRecording ? ButtonRecordingOption.CDON : ButtonRecordingOption.CDOF;
+            : _userPreferenceCacheService.General.VoiceRecording ? ButtonRecordingOption.On : ButtonRecordingOption.Off;
           RecordingOnDemandEnabled = RecordingOnDemandService.RecordingOnDemandEnabledForButton(this);
           RecordingOnDemand = RecordingOnDemandService.RecordingOnDemandDefaultOnForButton(this);
         }
