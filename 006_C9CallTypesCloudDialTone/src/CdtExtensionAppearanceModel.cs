@@ -287,7 +287,7 @@ namespace C9CallTypes.CloudDialTone
             ButtonUsers = new ObservableCollection<ButtonUser>();
             ActiveParticipants = new ObservableCollection<ButtonUser>();
             _conferenceLegTwos = new List<ICdtExtensionAppearanceModel>();
-            _transferHoldTimeSpan = appSettingsService.Get(IntegerAppSetting.CdtTransferHoldTimerSeconds) ?? 15;
+            _transferHoldTimeSpan = appSettingsService.Get(IntegerAppSetting.TransferHoldToHoldInSeconds) ?? 15;
             RecordingOnDemand = RecordingOnDemandService.RecordingOnDemandDefaultOnForButton(this);
             IsRecordingOn = InitiallyRecorded;
             // This will prevent us from having to add this check to every time this collection is used
