@@ -444,8 +444,9 @@ namespace QuabeVia.Components.GlobalSearch
 namespace QuabeVia.Components.Pbx
 {
     using System.Windows.Input;
+    using C9CallTypes.Pbx.Contracts;
+    using C9CallTypes.Pbx.Contracts.Services.CallManager;
     using C9CallTypes.Pbx.Services.PbxServices;
-    using DalbeDex.Common.Components.CallManager;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.Pbx;
 

@@ -25,6 +25,19 @@ namespace DrameNix.Tests.Pbx
             Assert.Equal(crEvent, ar.CrEvent);
         }
 
+        [Theory]
+        [InlineData(CallStartAction.Placed, "Initiated", 2)]
+        [InlineData(CallStartAction.Accepted, "Answered", 1)]
+        [InlineData(CallStartAction.Barge, "BargeIn", 1)]
+        public void StartActionsTheCallManagerSetsGiveTheirActivityRecords(CallStartAction action, string crEvent, int count)
+        {
+            var ars = action.ToStartArEvents();
+
+            Assert.Equal(count, ars.Count);
+            Assert.Equal("start", ars[0].Cr);
+            Assert.All(ars, ar => Assert.Equal(crEvent, ar.CrEvent));
+        }
+
         [Fact]
         public void AnEstablishedCallHasNoStopRecord()
         {

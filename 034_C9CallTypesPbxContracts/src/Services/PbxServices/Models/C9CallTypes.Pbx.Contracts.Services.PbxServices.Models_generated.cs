@@ -147,21 +147,14 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         Resume,
 
         // Members below are added from the callers.
-        AcceptSharedLine,
-        Accepted,
-        AllowBargeCall,
-        AnswerInboundCall,
         AnswerSylkPresenceCall,
         AutomateCall,
-        Barge,
         BargeWhisper,
-        CallTransfer,
         ConfEstablished,
         ConfRetrieve,
         Conference,
         Conferenced,
         Conversation,
-        Dialling,
         FarEndOffHold,
         FarEndOffHoldConf,
         FarEndOffHoldXfer,
@@ -171,12 +164,24 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         OffHold,
         OnHoldToConf,
         OutboundCall,
-        Placed,
-        Resumed,
         RingingToConf,
         StartingConference,
         SwitchCall,
-        Transfer
+
+        // The actions below are the ones above under the names their setters and readers use: a
+        // placed outgoing call, an answered incoming call, a barge, a shared line taken from
+        // another phone's hold, a resumed call and a transfer leg; the activity record and the
+        // call-established handling read them under the second names.
+        Placed = Initiated,
+        Dialling = Initiated,
+        Accepted = Answered,
+        AnswerInboundCall = Answered,
+        Barge = BargeIn,
+        AllowBargeCall = BargeIn,
+        AcceptSharedLine = AcceptUHold,
+        Resumed = Resume,
+        CallTransfer = InitiatedTransfer,
+        Transfer = InitiatedTransfer
     }
     /// <summary>
     /// Why a call stopped; it is stored in ICallModel.CallStopReasons.
