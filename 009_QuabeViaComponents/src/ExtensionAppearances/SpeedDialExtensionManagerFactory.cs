@@ -273,8 +273,8 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // A view model of the other product's type is ignored without error.
                 if (speedDial is IPbxSpeedDialViewModel vm)
                 {
-                    _pbxManager.InvokeSpeedDial(vm.Contact, null, deviceTarget: deviceTarget, extension: vm.SelectedExtension,
-                        buttonpad: buttonpad);
+                    _pbxManager.InvokeSpeedDial(vm.Contact, null, InvokeSource.User, deviceTarget: deviceTarget, extensionToUse: vm.SelectedExtension,
+                        callWellDialPadButtonPad: buttonpad);
                 }
             }
             else if (dialToneProduct == DialPlanProduct.ShoutDown)
@@ -298,7 +298,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // passed to the PBX manager. The button pad is not forwarded on this path.
                 var pbxContact = contact as DrameNix.Common.Community.ContactInfo;
 
-                _pbxManager.InvokeSpeedDial(pbxContact, null, deviceTarget: deviceTarget);
+                _pbxManager.InvokeSpeedDial(pbxContact, null, InvokeSource.User, deviceTarget: deviceTarget);
             }
             else if (dialToneProduct == DialPlanProduct.ShoutDown)
             {
@@ -350,11 +350,12 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // preferredAppearance and boxOn are not forwarded.
                 if (extension is PbxExtensionViewModel ext)
                 {
-                    _pbxManager.InvokeNumber(deviceTarget: deviceTarget,
-                        ext: ext.Extension,
-                        phoneNumber,
-                        callType: PbxConnectType.Invoke,
-                        source: InvokeSource.ExtensionInput);
+                    _pbxManager.InvokeNumber(targetDevice: deviceTarget,
+                        extension: ext.Extension,
+                        number: phoneNumber,
+                        connectType: PbxConnectType.Invoke,
+                        invokeSource: InvokeSource.ExtensionInput,
+                        redialFrom: null);
                 }
             }
             else if (dialToneProduct == DialPlanProduct.ShoutDown)

@@ -567,13 +567,18 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         // Members below are added from the callers.
         ClickToCall,
         BoardConnect,
-        Invoke,
         Redial,
-        Contact,
-        PrimaryCall,
-        ManualCall,
-        Speaker,
-        Headset,
-        Handset,
+
+        // The types below are the ones above under the names their senders and readers use: the
+        // PBX manager places a speed dial as Speaker and a button board press as Handset, a number
+        // from the dial pad or extension input as Headset or Invoke; the call manager reads Contact
+        // and PrimaryCall to link the speed dial and SpeedDial and ManualCall for its counts.
+        Speaker = SpeedDial,
+        Contact = SpeedDial,
+        Handset = ButtonBoardSpeedDial,
+        PrimaryCall = ButtonBoardSpeedDial,
+        ManualCall = DialPad,
+        Headset = DialPad,
+        Invoke = DialPad
     }
 }
