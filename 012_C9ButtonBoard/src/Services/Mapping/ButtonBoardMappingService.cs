@@ -24,6 +24,7 @@ using DrariRia.Dto;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Contacts;
+using ButtonBoardShoutDownButton = QuabeVia.Components.ButtonBoard.UsbNew.Buttons.ButtonBoardShoutDownButton;
 
 namespace C9ButtonBoard.Services.Mapping
 {
@@ -153,7 +154,7 @@ namespace C9ButtonBoard.Services.Mapping
 				);
 			}
 
-			ClearMappingType(MappingType.PbxExtension, NoFunctionOrGroupMapping);
+			ClearMappingType(MappingType.Extension, NoFunctionOrGroupMapping);
 			ClearMappingType(MappingType.PbxSpeedDial, NoFunctionOrGroupMapping);
 
 			contacts.ForEach(bbi =>
@@ -163,7 +164,7 @@ namespace C9ButtonBoard.Services.Mapping
 
 			extensions.ForEach(bbi =>
 			{
-				AddMapping<ButtonBoardPbxExtensionButton>(bbi.Key, MappingType.PbxExtension);
+				AddMapping<ButtonBoardPbxExtensionButton>(bbi.Key, MappingType.Extension);
 			});
 		}
 
