@@ -7,7 +7,6 @@ using System.Windows;
 using System.Threading;
 
 using C9CallTypes.Pbx.Contracts;
-using C9CallTypes.Pbx.Contracts.ActivityRecord;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
 using C9CallTypes.Pbx.Contracts.Services.SipServices;
