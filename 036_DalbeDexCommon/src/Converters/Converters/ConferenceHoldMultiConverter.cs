@@ -1,4 +1,4 @@
-using DalbeDex.Common.Components.CallManager;
+using C9CallTypes.Pbx.Services.CallManager;
 using DrameNix.Common.Converters;
 using System;
 using System.Globalization;

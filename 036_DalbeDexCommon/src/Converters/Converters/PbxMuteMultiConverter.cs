@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.Converters;
 using DrameNix.Common.Pbx.Models;
 

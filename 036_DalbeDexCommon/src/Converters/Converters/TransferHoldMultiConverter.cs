@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using DalbeDex.Common.Components.CallManager;
+using C9CallTypes.Pbx.Services.CallManager;
 using DrameNix.Common.Converters;
 using DrameNix.Common.Pbx.Models;
 
