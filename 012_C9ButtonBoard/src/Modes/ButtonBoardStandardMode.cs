@@ -679,7 +679,7 @@ namespace C9ButtonBoard.Modes
             string c9ref = traderCache.C9Ref;
             if (traderCache.State is CloudDialToneTraderButtonStateCache cdtTrader)
             {
-                c9ref = cdtTrader.ButtonViewModel.ExtensionViewModel.ExtensionNumber;
+                c9ref = ((ICdtExtensionAppearanceModel)cdtTrader.ButtonViewModel).ExtensionViewModel.ExtensionNumber;
             }
 
             List<int> matchingBoardIdx = buttonBoardService.MappingService.GetIndexesById(c9ref).ToList();

@@ -44,7 +44,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
                 burnPacket.border_rgb_off = Colors.color_grayscale10;
                 burnPacket.border_rgb_on = Colors.color_grayscale10;
                 burnPacket.line4_text = "     CDT";
-                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket();
+                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(MineTra.Contracts.AudioDeviceTarget.None);
             }
             else if (state.IsBoxedOn)
             {
@@ -54,7 +54,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
                 burnPacket.border_rgb_on = Colors.color_grayscale10;
                 // Grey text on black marks the line as taken by a box-on key.
                 burnPacket.line4_text = "  BOX-ON";
-                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket();
+                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(MineTra.Contracts.AudioDeviceTarget.None);
                 burnPacket.text_rgb_off = Colors.color_grayscale10;
                 burnPacket.text_rgb_on = Colors.color_grayscale10;
             }
@@ -67,7 +67,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
                 // This value is overwritten with the label a few lines below, so the label is what
                 // is shown.
                 burnPacket.line4_text = "     CDT";
-                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket();
+                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(MineTra.Contracts.AudioDeviceTarget.None);
                 burnPacket.text_rgb_off = Colors.color_grayscale10;
                 burnPacket.text_rgb_on = Colors.color_grayscale10;
                 SetupLineTwoAndThreeText(state.ButtonContentString, ref burnPacket);
@@ -79,7 +79,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
                 burnPacket.bkg_rgb_on = Colors.color_darkblue;
                 burnPacket.border_rgb_off = Colors.color_grayscale10;
                 burnPacket.border_rgb_on = Colors.color_grayscale10;
-                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket();
+                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(MineTra.Contracts.AudioDeviceTarget.None);
                 burnPacket.line4_text = "     CDT";
             }
             else if (state.CurrentState.IsInitiated ||
@@ -119,7 +119,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
 
                 // A null audio target is passed because a call active on a peer has no local
                 // device to show.
-                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(System.EnumExtensions.NULL_ENUM<MineTra.Contracts.AudioDeviceTarget>(), state.IsPrivate);
+                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(MineTra.Contracts.AudioDeviceTarget.None, state.IsPrivate);
                 SetupLineTwoAndThreeText(state.ButtonContentString, ref burnPacket);
                 burnPacket.line4_text = state.Label;
             }
@@ -164,7 +164,7 @@ namespace C9ButtonBoard.Elements.Buttons.CallType
                 burnPacket.blink_rate = 2;
                 // Held-by-others states are built without device or privacy, unlike the local hold
                 // states.
-                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket();
+                burnPacket.line1_text = state.ButtonBoardInstanceIdText.ToButtonBoxPacket(MineTra.Contracts.AudioDeviceTarget.None);
                 SetupLineTwoAndThreeText(state.ButtonContentString, ref burnPacket);
                 burnPacket.line4_text = state.Label;
             }
