@@ -17,9 +17,7 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrariRia.Dto;
 using DrameNix.Common;
-using DrameNix.Common.Audio;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.DialPadState.PushToTalk;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.Events;
 using DrameNix.Common.Extensions;
@@ -606,6 +604,7 @@ namespace C9CallTypes.RingDown
                     AudioDeviceManager,
                     this,
                     RingDownInvokeMode.ReleaseCall,
+                    null,
                     recordingOnDemand: RecordingOnDemand));
             }
 
