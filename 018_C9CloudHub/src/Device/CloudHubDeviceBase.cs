@@ -224,7 +224,7 @@ namespace C9CloudHub.Device
 
             // Status packets need at least 7 bytes because bytes 3 to 6 are read as the status
             // value.
-            if (packet.Data.Length < 3 || (packet.Component == CloudHubSettings.DeviceComponent.Status && packet.Data.Length < 7))
+            if (packet.Data.Length < 3 || (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_STATUS && packet.Data.Length < 7))
             {
                 _logService.Error($"{Device}:Invalid Packet--RawData:{string.Join<byte>(",", packet.Data)}", Loggers.Cloudhub);
                 return;
@@ -244,7 +244,7 @@ namespace C9CloudHub.Device
                 packet.Component = CloudHubSettings.DeviceComponent.Audio;
             }
 
-            if (packet.Component == CloudHubSettings.DeviceComponent.Status)
+            if (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_STATUS)
             {
                 // The four bytes are decoded with the machine's byte order; on little-endian hosts
                 // Data[3] is the low byte.

@@ -52,7 +52,7 @@ namespace C9CloudHub.Device
             _notificationService = notificationService;
             _cloudhubUpgradeTracker = cloudhubUpgradeTracker;
             _systemUsbService = systemUsbService;
-            var ioDevice = new CloudHubIODevice(logService, this, VirtualDevice.Io, taskFactory);
+            var ioDevice = new CloudHubIODevice(logService, this, VirtualDevice.IO, taskFactory);
             Devices = new List<ICloudHubDevice>
             {
                 new CloudHubDisplayDevice(_logService, this, VirtualDevice.DisplayOne, taskFactory),
@@ -128,9 +128,9 @@ namespace C9CloudHub.Device
                 return CloudHubDevicePreparationStatus.NoDevice;
             }
 
-            var ioDevice = GetLocalDevice(VirtualDevice.Io);
+            var ioDevice = GetLocalDevice(VirtualDevice.IO);
             var displayDevices = Devices
-                .Where(device => device.Device != VirtualDevice.Io)
+                .Where(device => device.Device != VirtualDevice.IO)
                 .OfType<CloudHubLocalDeviceBase>()
                 .ToArray();
 
@@ -494,7 +494,7 @@ namespace C9CloudHub.Device
             CancellationTokenSource cancellationTokenSource,
             RegistrationInfoUsbPacket? packet = null)
         {
-            var requestPacket = packet ?? new RegistrationInfoUsbPacket(DeviceComponent.LocalDevice,
+            var requestPacket = packet ?? new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE,
                 RegistrationInfoTypes.FirmwareVersion);
             using var localCancellationTokenSource = new CancellationTokenSource();
             localCancellationTokenSource.CancelAfter(timeout);
@@ -548,7 +548,7 @@ namespace C9CloudHub.Device
             // DisplayTwo command.
             var command = displayDevice == VirtualDevice.DisplayOne ? displayOneCommand : displayTwoCommand;
             _logService.Info($"CloudHub partial recovery: sending IO command {command} to {displayDevice}. Reason={reason}.");
-            var packet = new RegistrationUsbPacket(DeviceComponent.LocalDevice, command);
+            var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, command);
             SendRegistrationPacketToIoDevice(packet);
         }
 
@@ -562,7 +562,7 @@ namespace C9CloudHub.Device
         {
             var upgradeDevices = Devices
                 .OfType<CloudHubLocalDeviceBase>()
-                .OrderBy(d => d.Device == VirtualDevice.Io ? 1 : 0) // CPU last
+                .OrderBy(d => d.Device == VirtualDevice.IO ? 1 : 0) // CPU last
                 .ToArray();
 
             return await UpgradeDevices(cancellationTokenSource, upgradeDevices, true, true);
@@ -887,14 +887,14 @@ namespace C9CloudHub.Device
             CancellationTokenSource cancellationTokenSource)
         {
             var missingDisplayDevices = missingTargetDevices
-                .Where(device => device.Device != VirtualDevice.Io)
+                .Where(device => device.Device != VirtualDevice.IO)
                 .ToArray();
             if (!missingDisplayDevices.Any())
             {
                 return Array.Empty<CloudHubLocalDeviceBase>();
             }
 
-            var ioDevice = GetLocalDevice(VirtualDevice.Io);
+            var ioDevice = GetLocalDevice(VirtualDevice.IO);
             if (ioDevice == null || !ioDevice.IsConnected)
             {
                 _logService.Warn("CloudHub post-IO display recovery cannot run because IO is not connected in " +
@@ -952,15 +952,15 @@ namespace C9CloudHub.Device
         {
             switch (targetDevice.Device)
             {
-                case VirtualDevice.Io:
+                case VirtualDevice.IO:
                 {
-                    var packet = new RegistrationUsbPacket(DeviceComponent.LocalDevice, command);
+                    var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, command);
                     SendRegistrationPacketToIoDevice(packet);
                     break;
                 }
                 default:
                 {
-                    var packet = new RegistrationUsbPacketLcd(DeviceComponent.LocalDevice, lcdCommand);
+                    var packet = new RegistrationUsbPacketLcd(DeviceComponent.COMPONENT_COMMAND_INTERFACE, lcdCommand);
                     SendRegistrationPacketToLcdDevice(packet, targetDevice);
                     break;
                 }
@@ -1260,7 +1260,7 @@ namespace C9CloudHub.Device
             var progress = (float)Math.Min(acknowledgedPackets, totalPackets) / totalPackets * 100.0f;
             switch (targetDevice.Device)
             {
-                case VirtualDevice.Io:
+                case VirtualDevice.IO:
                     _cloudhubUpgradeTracker.CpuInstallProgress = progress;
                     break;
                 case VirtualDevice.DisplayOne:
@@ -2379,7 +2379,7 @@ namespace C9CloudHub.Device
             {
                 string hexFile;
 
-                if (targetDevice.Device == VirtualDevice.Io)
+                if (targetDevice.Device == VirtualDevice.IO)
                 {
                     hexFile = FirmwareSourceProvider.GetMainCpuHexFile();
                 }
@@ -2711,7 +2711,7 @@ namespace C9CloudHub.Device
         /// </summary>
         private static int GetAppSectorSizeBytes(VirtualDevice device)
         {
-            return device == VirtualDevice.Io
+            return device == VirtualDevice.IO
                 ? 131072
                 : 262144;
         }
@@ -2770,7 +2770,7 @@ namespace C9CloudHub.Device
 
                 firmwareVersion = await GetFirmwareVersionOfDevice(
                     targetDevice,
-                    new RegistrationInfoUsbPacket(DeviceComponent.LocalDevice, RegistrationInfoTypes.FirmwareVersion),
+                    new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, RegistrationInfoTypes.FirmwareVersion),
                     cancellationTokenSource);
 
                 // The bootloader reply value means the jump did not take. That counts as a failed

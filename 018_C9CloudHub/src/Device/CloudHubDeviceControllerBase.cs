@@ -106,7 +106,7 @@ namespace C9CloudHub.Device
                        dispatcherProvider.Dispatcher.BeginInvoke(() =>
                        {
                            var anyUnenumerableChildren = CheckForUnenumerableDevices();
-                           var anyIoConnected = Devices?.Any(d => d.Device == VirtualDevice.Cloudhub_IO && d.IsOnUsb) ?? false;
+                           var anyIoConnected = Devices?.Any(d => d.Device == VirtualDevice.IO && d.IsOnUsb) ?? false;
 
                            // An errored child hub with no IO unit on USB counts as a partial
                            // failure. Once the IO unit is back, the notice is cleared.
@@ -366,7 +366,7 @@ namespace C9CloudHub.Device
         public void SetMicLed()
         {
             var micLedPulldown = CloudHubService.Storage.MicInputSetToCloudHub && CloudHubService.Storage.MicOn && !CloudHubService.Storage.MicMuted && !CloudHubService.Storage.MicHolding ? RegistrationCommandCodes.MicOn : RegistrationCommandCodes.MicOff;
-            var packet = new RegistrationUsbPacket(DeviceComponent.AudioSubsystem, micLedPulldown);
+            var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, micLedPulldown);
             SendRegistrationPacketToIoDevice(packet);
             _logService.Trace("Cloudhub MicRegistrationUsbPacket sent to IoDevice, SetMicLed.");
         }
@@ -542,7 +542,7 @@ namespace C9CloudHub.Device
 
                     foreach (var device in Devices.Where(d => d.IsConnected))
                     {
-                        if (device.Device == VirtualDevice.Cloudhub_IO)
+                        if (device.Device == VirtualDevice.IO)
                         {
                             device.HandsetPlugChanged -= OnHandsetPlugChanged;
                         }
@@ -598,7 +598,7 @@ namespace C9CloudHub.Device
                 {
                     foreach (var device in Devices.Where(d => d.IsConnected))
                     {
-                        if (device.Device == VirtualDevice.Cloudhub_IO)
+                        if (device.Device == VirtualDevice.IO)
                         {
                             device.HandsetPlugChanged -= OnHandsetPlugChanged;
                         }
@@ -719,7 +719,7 @@ namespace C9CloudHub.Device
             try
             {
                 var plugEventCode = await SendInfoPacketToDevice(
-                    new InfoUsbPacket(DeviceComponent.AudioSubsystem,
+                    new InfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE,
                         lhs ? RegistrationCommandCodes.IsRightHandsetAttached : RegistrationCommandCodes.IsLeftHandsetAttached));
                 if (plugEventCode != null)
                 {
@@ -752,7 +752,7 @@ namespace C9CloudHub.Device
             var tcs = new TaskCompletionSource<DataReceivedArgs>();
             bool GetResponseData(DataReceivedArgs data)
             {
-                if (data.ToPacket().Component == DeviceComponent.AudioSubsystem)
+                if (data.ToPacket().Component == DeviceComponent.COMPONENT_COMMAND_INTERFACE)
                 {
                     if (!tcs.TrySetResult(data))
                     {
@@ -859,7 +859,7 @@ namespace C9CloudHub.Device
         public bool SetCloudHubHighSpeedMode(bool enabled)
         {
             var packet = new RegistrationUsbPacket(
-                DeviceComponent.AudioSubsystem,
+                DeviceComponent.COMPONENT_COMMAND_INTERFACE,
                 enabled ? RegistrationCommandCodes.RemoteHsModeEnabled : RegistrationCommandCodes.RemoteHsModeDisabled);
 
             try
@@ -948,7 +948,7 @@ namespace C9CloudHub.Device
                     }
                     return true;
                 }
-                else if (data.ToPacket().Component == DeviceComponent.Bootloader)
+                else if (data.ToPacket().Component == DeviceComponent.COMPONENT_BOOTLOADER)
                 {
                     if (!tcs.TrySetResult(BootloaderVersionSentinel))
                     {
@@ -978,7 +978,7 @@ namespace C9CloudHub.Device
                 {
                     var bootloaderPacketData = new BootloaderUsbPacket
                     {
-                        Header = (byte)DeviceComponent.Bootloader,
+                        Header = (byte)DeviceComponent.COMPONENT_BOOTLOADER,
                         BootloaderData = new BtldrData()
                     };
                     bootloaderPacketData.BootloaderData.bcmd = 0x01; //command = connect
@@ -1029,7 +1029,7 @@ namespace C9CloudHub.Device
                     {
                         await device.OpenAsync(combinedCancellationToken);
                         interrogated = !string.IsNullOrEmpty(await GetFirmwareVersionOfDevice(device,
-                            new RegistrationInfoUsbPacket(DeviceComponent.AudioSubsystem, (byte)RegistrationCommandCodes.GetVersion),
+                            new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, (byte)RegistrationCommandCodes.GetVersion),
                             combinedCancellationToken));
                         // After the local timeout fires the device is left open. Callers then see
                         // it as connected or not from IsConnected.
@@ -1055,7 +1055,7 @@ namespace C9CloudHub.Device
 
         public void SendKeepAlive()
         {
-            var packet = new RegistrationUsbPacket(DeviceComponent.AudioSubsystem, RegistrationCommandCodes.KeepAlive);
+            var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, RegistrationCommandCodes.KeepAlive);
             _logService.Trace("Cloudhub SendKeepAlive to IoDevice and DisplayDevices.");
             SendRegistrationPacketToIoDevice(packet);
             SendRegistrationPacketToDisplayDevices(packet);
@@ -1064,7 +1064,7 @@ namespace C9CloudHub.Device
         public void ToggleKeepAlive(bool enable, int timeSpanInSeconds)
         {
             var command = enable ? RegistrationCommandCodes.KeepAliveEnabled : RegistrationCommandCodes.KeepAliveDisabled;
-            var packet = new RegistrationUsbPacket(DeviceComponent.AudioSubsystem, command);
+            var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, command);
             if (enable)
             {
                 // The keep-alive timeout is sent as text in a 60-byte field.
@@ -1165,7 +1165,7 @@ namespace C9CloudHub.Device
         {
             foreach (var device in Devices)
             {
-                if (device.Device == VirtualDevice.Cloudhub_IO)
+                if (device.Device == VirtualDevice.IO)
                 {
                     device.HandsetPlugChanged -= OnHandsetPlugChanged;
                 }
@@ -1531,7 +1531,7 @@ namespace C9CloudHub.Device
             try
             {
                 var ioDeviceCpuVersion = await GetFirmwareVersionOfDeviceWithRetry(GetIODevice(),
-                    new RegistrationInfoUsbPacket(DeviceComponent.AudioSubsystem, (byte)RegistrationCommandCodes.GetVersion),
+                    new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, (byte)RegistrationCommandCodes.GetVersion),
                     cts);
                 if (ioDeviceCpuVersion != null)
                 {
@@ -1658,7 +1658,7 @@ namespace C9CloudHub.Device
                     }
 
                     var firmwareVersion = await GetFirmwareVersionOfDeviceWithRetry(displayDevice,
-                        new RegistrationInfoUsbPacket(DeviceComponent.AudioSubsystem, (byte)RegistrationCommandCodes.GetVersion),
+                        new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, (byte)RegistrationCommandCodes.GetVersion),
                         cts);
 
                     _logService.Info($"Cloudhub {displayDevice.Device} version is [{firmwareVersion ?? "Unknown"}]");
@@ -1693,11 +1693,11 @@ namespace C9CloudHub.Device
         {
             switch (device)
             {
-                case VirtualDevice.Cloudhub_IO:
+                case VirtualDevice.IO:
                     return "IO";
-                case VirtualDevice.Cloudhub_Display1:
+                case VirtualDevice.DisplayOne:
                     return "Display 1";
-                case VirtualDevice.Cloudhub_Display2:
+                case VirtualDevice.DisplayTwo:
                     return "Display 2";
                 default:
                     return device.ToString();

@@ -98,7 +98,7 @@ namespace C9CloudHub.Device
 			_controller.CloudHubService.QueueService.Queue.Enqueue(() =>
 				{
 					var usbPacket = localArgs.ToPacket();
-					if (usbPacket.Component == DeviceComponent.Firmware)
+					if (usbPacket.Component == DeviceComponent.COMPONENT_BOOTLOADER)
 					{
 						UpgradeAwaiter?.Invoke(this, usbPacket);
 						return;

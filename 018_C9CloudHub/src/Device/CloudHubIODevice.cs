@@ -101,7 +101,7 @@ namespace C9CloudHub.Device
 						return;
 					}
 
-					if (usbPacket.Component == DeviceComponent.Status)
+					if (usbPacket.Component == DeviceComponent.COMPONENT_STATUS)
 					{
 						RaiseStatusDataReceived(usbPacket, out var handledStatus);
 						if (!handledStatus)
@@ -111,13 +111,13 @@ namespace C9CloudHub.Device
 						return;
 					}
 
-					if (usbPacket.Component == DeviceComponent.Firmware)
+					if (usbPacket.Component == DeviceComponent.COMPONENT_BOOTLOADER)
 					{
 						UpgradeAwaiter?.Invoke(this, usbPacket);
 						return;
 					}
 
-					if (usbPacket.Component == DeviceComponent.Key)
+					if (usbPacket.Component == DeviceComponent.COMPONENT_KEYBOARD)
 					{
 						foreach (var key in packet.Keys)
 						{

@@ -113,8 +113,8 @@ namespace C9CloudHub.Modes
 
                 foreach (ICloudHubDeviceController device in devices)
                 {
-                    device.SendToDevice(VirtualDevice.ScreenA, firstPagePacket);
-                    device.SendToDevice(VirtualDevice.ScreenB, firstPagePacket);
+                    device.SendToDevice(VirtualDevice.DisplayOne, firstPagePacket);
+                    device.SendToDevice(VirtualDevice.DisplayTwo, firstPagePacket);
 
                     var packets = page.GetAllUsbPackets(cloudHubService);
 
@@ -125,8 +125,8 @@ namespace C9CloudHub.Modes
                             callWellPacket.PageNumber = 2;
                             //Page Header occupies row zero on logical page 2, so CallWell packets must be on row one
                             callWellPacket.Row += 1;
-                            device.SendToDevice(VirtualDevice.ScreenA, callWellPacket);
-                            device.SendToDevice(VirtualDevice.ScreenB, callWellPacket);
+                            device.SendToDevice(VirtualDevice.DisplayOne, callWellPacket);
+                            device.SendToDevice(VirtualDevice.DisplayTwo, callWellPacket);
                         }
 
                         if (packet is BlankRowPacket blankRowPacket)
@@ -134,8 +134,8 @@ namespace C9CloudHub.Modes
                             blankRowPacket.PageNumber = 2;
                             //Page Header occupies row zero on logical page 2, so BlankRow packets must be on row one
                             blankRowPacket.Row += 1;
-                            device.SendToDevice(VirtualDevice.ScreenA, blankRowPacket);
-                            device.SendToDevice(VirtualDevice.ScreenB, blankRowPacket);
+                            device.SendToDevice(VirtualDevice.DisplayOne, blankRowPacket);
+                            device.SendToDevice(VirtualDevice.DisplayTwo, blankRowPacket);
                         }
                     }
                 }
@@ -189,7 +189,7 @@ namespace C9CloudHub.Modes
                     }
 
                     object volumePacket = callWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedMasterVolume);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, volumePacket);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, volumePacket);
                 }
             }
         }
@@ -643,7 +643,7 @@ namespace C9CloudHub.Modes
                 {
                     //Always Send updates to page one
                     object packet = cloudHubService.Storage.GetCurrentCallWell().ToCloudHubPacket(cloudHubService, target: PageType.Dynamic);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
 
                     cloudHubService.Storage.TryUpdateCallWellNavigators(newWell);
                 }
@@ -664,8 +664,8 @@ namespace C9CloudHub.Modes
 
             foreach (ICloudHubDeviceController device in cloudHubService.GetDevices())
             {
-                device.SendToDevice(VirtualDevice.ScreenA, packet);
-                device.SendToDevice(VirtualDevice.ScreenB, packet);
+                device.SendToDevice(VirtualDevice.DisplayOne, packet);
+                device.SendToDevice(VirtualDevice.DisplayTwo, packet);
             }
 
             cloudHubService.Storage.Leds.TurnOff();
@@ -687,7 +687,7 @@ namespace C9CloudHub.Modes
 
                     //Always Send updates to page one
                     object packet = callWell.ToCloudHubPacket(cloudHubService, target: PageType.Dynamic);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
 
                 // The navigators can need a refresh even when no repaint was asked for, so this
@@ -808,7 +808,7 @@ namespace C9CloudHub.Modes
                 if (cloudHubService.IsDeviceReady())
                 {
                     object packet = pbxCallWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedVolume);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
             }
         }
@@ -891,7 +891,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.Storage.SelectedCallWell = selectedDevice;
                 cloudHubService.Storage.TryUpdateCallWellNavigators(cloudHubService.Storage.GetCurrentCallWell());
                 object packet = cloudHubService.Storage.GetCurrentCallWell().ToCloudHubPacket(cloudHubService, 8);
-                SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
             }
             else if (cloudHubService.Storage.DialPadDevice == AudioDeviceTarget.None && cloudHubService.Storage.GetCurrentCallWell().IsBlank)

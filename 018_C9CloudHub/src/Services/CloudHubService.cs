@@ -554,8 +554,8 @@ namespace C9CloudHub.Services
             try
             {
                 var logoPacket = PageUsbPacket.LogoPage();
-                deviceController.SendToDevice(VirtualDevice.LowerCloudHub, logoPacket);
-                deviceController.SendToDevice(VirtualDevice.UpperCloudHub, logoPacket);
+                deviceController.SendToDevice(VirtualDevice.DisplayTwo, logoPacket);
+                deviceController.SendToDevice(VirtualDevice.DisplayOne, logoPacket);
                 Storage.Leds.TurnOffFromTargetDevice(deviceController);
             }
             catch (Exception ex)
@@ -1105,9 +1105,9 @@ namespace C9CloudHub.Services
                         return;
                     }
 
-                    // Any other key press cancels a pending device toggle; presses of the Devices
+                    // Any other key press cancels a pending device toggle; presses of the Handset
                     // key keep it so the toggle can continue.
-                    if (Storage.ToggleDeviceFrom != null && buttonType != ButtonType.Devices &&
+                    if (Storage.ToggleDeviceFrom != null && buttonType != ButtonType.Handset &&
                         pressed)
                     {
                         Storage.ToggleDeviceFrom = null;
@@ -1115,7 +1115,7 @@ namespace C9CloudHub.Services
 
                     switch (buttonType)
                     {
-                        case ButtonType.Call:
+                        case ButtonType.Button:
                             // Call keys 0-15 map to page one and 16 and above to page two,
                             // re-based to start at 0; e.g. index 20 becomes index 4 on page two.
                             var uPage = index < 16u ? Storage.PageOne : Storage.PageTwo;
@@ -1124,10 +1124,10 @@ namespace C9CloudHub.Services
                                 : index - 16u);
                             ModeFactory.CurrentMode.PressCallButton(this, uIndex, uPage, pressed);
                             break;
-                        case ButtonType.ContextMenu:
+                        case ButtonType.Context:
                             ModeFactory.CurrentMode.PressContextButton(this, index, pressed);
                             break;
-                        case ButtonType.Function:
+                        case ButtonType.Group:
                             ModeFactory.CurrentMode.PressFunctionButton(this, index, pressed);
                             break;
                         case ButtonType.Dialpad:
@@ -1142,7 +1142,7 @@ namespace C9CloudHub.Services
                         case ButtonType.VolumeUp:
                             ModeFactory.CurrentMode.PressVolumeUpButton(this, pressed);
                             break;
-                        case ButtonType.Devices:
+                        case ButtonType.Handset:
                             ModeFactory.CurrentMode.PressDeviceButton(this, index, pressed);
                             break;
                         case ButtonType.Hold:

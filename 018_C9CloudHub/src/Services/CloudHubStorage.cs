@@ -178,14 +178,14 @@ namespace C9CloudHub.Services
         {
             // Pages for other screens are ignored. Navigators are replaced only when the page
             // supplies them; otherwise the previous ones stay.
-            if (page.TargetScreen == VirtualDevice.Screen1)
+            if (page.TargetScreen == VirtualDevice.DisplayOne)
             {
                 PageOne = page;
                 if (page is ICloudHubNavigatorAware navigatorAware)
                     PageOneNavigators = navigatorAware.GenerateNavigators();
             }
 
-            if (page.TargetScreen == VirtualDevice.Screen2)
+            if (page.TargetScreen == VirtualDevice.DisplayTwo)
             {
                 PageTwo = page;
                 if (page is ICloudHubNavigatorAware navigatorAware)
@@ -215,7 +215,7 @@ namespace C9CloudHub.Services
         {
             var foundCurrentCallWell = GetCurrentCallWell()?.IsMatched(callWell);
             // Only the shown well on screen 2 may replace screen 2 navigators.
-            if (foundCurrentCallWell == true && callWell.TargetScreen == VirtualDevice.Screen2)
+            if (foundCurrentCallWell == true && callWell.TargetScreen == VirtualDevice.DisplayTwo)
             {
                 PageTwoNavigators = callWell.GenerateNavigators();
                 return true;

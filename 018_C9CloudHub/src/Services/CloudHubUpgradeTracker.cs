@@ -151,8 +151,8 @@ namespace C9CloudHub.Services
             pagePacket.PageNumber = 2;
             // The same packet instance is sent to both tabs, so it must not be changed between the
             // two sends.
-            controller.SendToDevice(VirtualDevice.Lcd1TabOne, pagePacket);
-            controller.SendToDevice(VirtualDevice.Lcd1TabTwo, pagePacket);
+            controller.SendToDevice(VirtualDevice.DisplayOne, pagePacket);
+            controller.SendToDevice(VirtualDevice.DisplayTwo, pagePacket);
 
             // Send each packet on this page to both tabs on LCD1
             foreach (var packet in _page.GetAllUsbPackets(_cloudHubService))
@@ -165,16 +165,16 @@ namespace C9CloudHub.Services
                     // Rows are shifted down by one on the device, so page row 0 is sent as row 1;
                     // a row of 255 wraps to 0 in the byte cast.
                     callWellPacket.Row = (byte)(callWellPacket.Row + 1);
-                    controller.SendToDevice(VirtualDevice.Lcd1TabOne, callWellPacket);
-                    controller.SendToDevice(VirtualDevice.Lcd1TabTwo, callWellPacket);
+                    controller.SendToDevice(VirtualDevice.DisplayOne, callWellPacket);
+                    controller.SendToDevice(VirtualDevice.DisplayTwo, callWellPacket);
                 }
 
                 if (packet is BlankRowPacket blankRowPacket)
                 {
                     blankRowPacket.PageNumber = 2;
                     blankRowPacket.Row = (byte)(blankRowPacket.Row + 1);
-                    controller.SendToDevice(VirtualDevice.Lcd1TabOne, blankRowPacket);
-                    controller.SendToDevice(VirtualDevice.Lcd1TabTwo, blankRowPacket);
+                    controller.SendToDevice(VirtualDevice.DisplayOne, blankRowPacket);
+                    controller.SendToDevice(VirtualDevice.DisplayTwo, blankRowPacket);
                 }
             }
         }

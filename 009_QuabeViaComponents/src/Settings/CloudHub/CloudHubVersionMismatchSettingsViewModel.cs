@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using DrameNix.Common.Controls;
 using DrameNix.Common.DialPadState.CloudHub;
+using ICloudHubDeviceController = C9CloudHub.Contracts.Device.ICloudHubDeviceController;
 using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.Phone;
 using Prism.Commands;

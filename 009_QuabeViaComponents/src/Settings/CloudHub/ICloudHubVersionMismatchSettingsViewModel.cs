@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Device;
 
 namespace QuabeVia.Components.Settings.CloudHub
 {

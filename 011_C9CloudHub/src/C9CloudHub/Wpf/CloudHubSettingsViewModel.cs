@@ -272,12 +272,12 @@ namespace C9CloudHub.Wpf
         /// </summary>
         private async Task InstallSelectedFirmware()
         {
-            Saved = SaveStatus.Idle;
+            Saved = SaveStatus.None;
             InstallStatus = string.Empty;
 
             if (SelectedFirmwareSource?.IsAvailable != true)
             {
-                Saved = SaveStatus.Error;
+                Saved = SaveStatus.Failed;
                 InstallStatus = "Selected CloudHub firmware files are unavailable.";
                 return;
             }
@@ -285,7 +285,7 @@ namespace C9CloudHub.Wpf
             var controller = _cloudHubService.Value.CloudHubDeviceController;
             if (controller == null)
             {
-                Saved = SaveStatus.Error;
+                Saved = SaveStatus.Failed;
                 InstallStatus = "No CloudHub device is ready for firmware install.";
                 return;
             }
@@ -308,7 +308,7 @@ namespace C9CloudHub.Wpf
                 if (!succeeded)
                 {
                     _firmwareSourceProvider.SelectedFirmwareSource = previousFirmwareSource;
-                    Saved = SaveStatus.Error;
+                    Saved = SaveStatus.Failed;
                     InstallStatus = "CloudHub firmware install failed or was cancelled.";
                     return;
                 }
@@ -321,7 +321,7 @@ namespace C9CloudHub.Wpf
             {
                 _firmwareSourceProvider.SelectedFirmwareSource = previousFirmwareSource;
                 _logService.Error(ex, "CloudHub firmware install from settings failed.");
-                Saved = SaveStatus.Error;
+                Saved = SaveStatus.Failed;
                 InstallStatus = "CloudHub firmware install failed.";
             }
             finally
@@ -347,7 +347,7 @@ namespace C9CloudHub.Wpf
         /// </summary>
         private void ApplyHighSpeedMode()
         {
-            Saved = SaveStatus.Idle;
+            Saved = SaveStatus.None;
 
             if (!_cloudHubService.Value.SupportsCloudHubHighSpeedMode)
             {

@@ -56,7 +56,7 @@ namespace C9CloudHub.Elements.Page
         }
         public override VirtualDevice TargetScreen
         {
-            get { return VirtualDevice.Left; }
+            get { return VirtualDevice.DisplayOne; }
         }
         public override Int32 MaxItemsToDisplay
         {

@@ -43,7 +43,7 @@ namespace C9CloudHub.Elements.Page
         }
         public override VirtualDevice TargetScreen
         {
-            get { return VirtualDevice.Right; }
+            get { return VirtualDevice.DisplayTwo; }
         }
 
         public override Int32 MaxItemsToDisplay

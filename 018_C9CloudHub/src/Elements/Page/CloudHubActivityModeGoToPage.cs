@@ -28,7 +28,7 @@ namespace C9CloudHub.Elements.Page
             return true;
         }
         public override PageMode PageMode => PageMode.PbxModeAdditional;
-        public override VirtualDevice TargetScreen => VirtualDevice.PrimaryScreen;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayOne;
         public override int MaxItemsToDisplay => 16;
         public override IDialPadItem GetItemAtIndex(int index)
         {

@@ -123,7 +123,7 @@ namespace C9CloudHub.Elements.Page
             };            
         }
         public override PageMode PageMode => PageMode.FirmwareMode;
-        public override VirtualDevice TargetScreen => VirtualDevice.SecondaryScreen;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
         public override int MaxItemsToDisplay => 12;
         public override IDialPadItem GetItemAtIndex(int index)
         {

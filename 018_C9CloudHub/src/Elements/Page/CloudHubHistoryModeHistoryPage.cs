@@ -48,7 +48,7 @@ namespace C9CloudHub.Elements.Page
             };
         }
         public override PageMode PageMode => PageMode.HistoryPages;
-        public override VirtualDevice TargetScreen => VirtualDevice.SecondaryScreen;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
         public override int MaxItemsToDisplay => 14;
         public ICloudHubPageNavigators GenerateNavigators()
         {

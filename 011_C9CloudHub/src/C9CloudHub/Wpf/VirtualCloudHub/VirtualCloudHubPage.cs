@@ -1,3 +1,4 @@
+using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Device;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
@@ -59,13 +60,13 @@ namespace C9CloudHub.Wpf.VirtualCloudHub
 
             // The call-well commands go straight to the hub service and skip its queue. Presses
             // from VirtualCloudHubService.PressButton do go through that queue.
-            LeftCallWellButtonCommand = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(p => { cloudHubService.PressButton(device, ButtonType.CallWell, p.IsKeyDown, (uint) pageStartIndex); }
+            LeftCallWellButtonCommand = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(p => { cloudHubService.PressButton(device, ButtonType.Context, p.IsKeyDown, (uint) pageStartIndex); }
             );
 
-            MiddleCallWellButtonCommand = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(p => { cloudHubService.PressButton(device, ButtonType.CallWell, p.IsKeyDown, (uint) (pageStartIndex + 1)); }
+            MiddleCallWellButtonCommand = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(p => { cloudHubService.PressButton(device, ButtonType.Context, p.IsKeyDown, (uint) (pageStartIndex + 1)); }
             );
 
-            RightCallWellButtonCommand = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(p => { cloudHubService.PressButton(device, ButtonType.CallWell, p.IsKeyDown, (uint) (pageStartIndex + 2)); }
+            RightCallWellButtonCommand = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(p => { cloudHubService.PressButton(device, ButtonType.Context, p.IsKeyDown, (uint) (pageStartIndex + 2)); }
             );
         }
 

@@ -81,9 +81,9 @@ namespace C9CloudHub.Wpf.VirtualCloudHub
         {
             // The mic LED is lit only when the mic is on, not muted and not on hold.
             var regCode = CloudHubService.Storage.MicOn && !CloudHubService.Storage.MicMuted && !CloudHubService.Storage.MicHolding
-                 ? RegistrationCommandCodes.MicOnLedOn : RegistrationCommandCodes.MicOnLedOff;
+                 ? RegistrationCommandCodes.MicLedOn : RegistrationCommandCodes.MicLedOff;
 
-            var packet = new RegistrationUsbPacket(DeviceComponent.Mic, regCode);
+            var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, regCode);
 
             _virtualCloudHubView.ViewModel.MicLight = packet;
         }
@@ -237,8 +237,8 @@ namespace C9CloudHub.Wpf.VirtualCloudHub
         private IVirtualCloudHubPage GetTargetPage(VirtualDevice device)
         {
             IVirtualCloudHubPage targetPage = null;
-            // Every value other than VirtualDevice.One maps to page two.
-            if (device == VirtualDevice.One)
+            // Every value other than VirtualDevice.DisplayOne maps to page two.
+            if (device == VirtualDevice.DisplayOne)
                 targetPage = PageOne;
             else
                 targetPage = PageTwo;
@@ -268,9 +268,9 @@ namespace C9CloudHub.Wpf.VirtualCloudHub
         /// </summary>
         public void SendToDevice(VirtualDevice device, PageUsbPacket packet)
         {
-            if (device == VirtualDevice.One)
+            if (device == VirtualDevice.DisplayOne)
                 PageOne.Data = packet;
-            else if (device == VirtualDevice.Two)
+            else if (device == VirtualDevice.DisplayTwo)
                 PageTwo.Data = packet;
         }
 

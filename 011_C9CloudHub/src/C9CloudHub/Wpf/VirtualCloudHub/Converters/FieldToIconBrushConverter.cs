@@ -23,15 +23,15 @@ namespace C9CloudHub.Wpf.VirtualCloudHub.Converters
             // which icon is set?
             var iconEnum = (Icon) values[0].GetReflectedField<byte[]>(parameter.ToString())[int.Parse(values[1].ToString())];
 
-            if (iconEnum == Icon.BlankTile) return Application.Current.FindResource(MetroPalette.ForegroundBrush);
+            if (iconEnum == Icon.None) return Application.Current.FindResource(MetroPalette.ForegroundBrush);
 
             // The match is case-insensitive and needs underscores on both sides, so a name ending
             // in "_blue" does not match.
             if (iconEnum.ToString().ToLowerInvariant().Contains("_blue_"))
-                return CloudHubBrushes.Brushes[(int) Colors[Color.Blue]];
+                return CloudHubBrushes.Brushes[(int) Colors[Color.BLUE]];
 
             if (iconEnum.ToString().ToLowerInvariant().Contains("_red_"))
-                return CloudHubBrushes.Brushes[(int) Colors[Color.Red]];
+                return CloudHubBrushes.Brushes[(int) Colors[Color.RED]];
 
             return Application.Current.FindResource(MetroPalette.ForegroundBrush);
         }

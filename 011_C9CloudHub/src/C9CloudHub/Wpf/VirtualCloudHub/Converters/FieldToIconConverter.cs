@@ -22,7 +22,7 @@ namespace C9CloudHub.Wpf.VirtualCloudHub.Converters
             var iconEnum = (Icon) values[0].GetReflectedField<byte[]>(parameter.ToString())[int.Parse(values[1].ToString())];
 
             // Blank tiles show no icon at all.
-            if (iconEnum == Icon.BlankTile) return null;
+            if (iconEnum == Icon.None) return null;
 
             var name = iconEnum.ToString().Split('_');
             // Only the part before the first underscore names the resource, so colour and state

@@ -18,11 +18,11 @@ namespace C9CloudHub.Wpf.VirtualCloudHub.Converters
         {
             if (values == null || values.Any(v => v == null || v == DependencyProperty.UnsetValue) || parameter == null)
                 return CloudHubBrushes.Brushes[
-                    0xFFFFFF & (int) Colors[Color.Off]];
+                    0xFFFFFF & (int) Colors[Color.BLACK]];
 
             if (!(values[0] is Contracts.Packets.LedDataUsbPacket led))
                 return CloudHubBrushes.Brushes[
-                    0xFFFFFF & (int) Colors[Color.Off]];
+                    0xFFFFFF & (int) Colors[Color.BLACK]];
 
             // values[1] false means the blink phase, so the blink colour is shown.
             if ((bool) values[1] == false)

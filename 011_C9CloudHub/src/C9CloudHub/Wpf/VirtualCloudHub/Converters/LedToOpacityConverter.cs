@@ -18,9 +18,9 @@ namespace C9CloudHub.Wpf.VirtualCloudHub.Converters
 
             var led = value.GetReflectedField<Contracts.Packets.LedDataUsbPacket>(parameter.ToString());
 
-            var intensity = Intensity.Off;
+            var intensity = Intensity.None;
 
-            // The first key whose value matches wins; a byte with no match stays Off.
+            // The first key whose value matches wins; a byte with no match stays None.
             foreach (var i in Intensities.Keys)
             {
                 if (Intensities[i] != led.Intensity) continue;
@@ -31,15 +31,15 @@ namespace C9CloudHub.Wpf.VirtualCloudHub.Converters
 
             switch (intensity)
             {
-                case Intensity.Dim1:
+                case Intensity.Low:
                     return 0.2;
-                case Intensity.Dim2:
+                case Intensity.Medium:
                     return 0.5;
-                case Intensity.Dim3:
+                case Intensity.High:
                     return 0.8;
             }
 
-            // Off and the brightest level both give full opacity 1.
+            // Off (None) gives full opacity 1.
             return 1;
         }
 

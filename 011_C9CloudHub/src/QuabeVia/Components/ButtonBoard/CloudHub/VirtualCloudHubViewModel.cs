@@ -42,11 +42,11 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             // Every command reads the service field when pressed, not when built, so a press
             // before Init throws on the null service.
             this.Group1Command = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(
-                p => this._virtualCloudHubService.PressButton(ButtonType.CallWell, p.IsKeyDown, 0));
+                p => this._virtualCloudHubService.PressButton(ButtonType.Group, p.IsKeyDown, 0));
             this.Group2Command = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(
-                p => this._virtualCloudHubService.PressButton(ButtonType.CallWell, p.IsKeyDown, 1));
+                p => this._virtualCloudHubService.PressButton(ButtonType.Group, p.IsKeyDown, 1));
             this.Group3Command = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(
-                p => this._virtualCloudHubService.PressButton(ButtonType.CallWell, p.IsKeyDown, 2));
+                p => this._virtualCloudHubService.PressButton(ButtonType.Group, p.IsKeyDown, 2));
 
             // Left handset, mic and right handset share the Handset type and differ only by index
             // 0, 1 and 2; the mic is not a type of its own.
@@ -77,7 +77,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 // calls per click.
                 numberPadButton.Command = new DelegateCommand<VirtualCloudHubButtonCommandParameter>(
                     p => this._virtualCloudHubService.PressButton(
-                        ButtonType.NumberPad,
+                        ButtonType.Dialpad,
                         p.IsKeyDown,
                         numberPadButton.Index));
             }
