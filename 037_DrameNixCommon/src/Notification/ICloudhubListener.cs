@@ -1,4 +1,5 @@
-using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Elements.Buttons;
+using C9CloudHub.Contracts.Services;
 using System.Collections.Generic;
 
 namespace DrameNix.Common.Notification
