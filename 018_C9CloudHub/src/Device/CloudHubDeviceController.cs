@@ -231,8 +231,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBoot0DevOne,
-                        RegistrationCommandCodes.ClearBoot0DevTwo, "clear display BOOT0 before reset");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBootModeLcdCpu1,
+                        RegistrationCommandCodes.ClearBootModeLcdCpu2, "clear display BOOT0 before reset");
                 }
 
                 // Short pause so the BOOT0 clear takes effect before the CPU reset.
@@ -249,8 +249,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetCpuDevOne,
-                        RegistrationCommandCodes.ResetCpuDevTwo, "reset display CPU");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetLcdCpu1,
+                        RegistrationCommandCodes.ResetLcdCpu2, "reset display CPU");
                 }
 
                 var recoveredDisplays =
@@ -291,8 +291,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBoot0DevOne,
-                        RegistrationCommandCodes.ClearBoot0DevTwo, "clear display BOOT0 before reset retry");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBootModeLcdCpu1,
+                        RegistrationCommandCodes.ClearBootModeLcdCpu2, "clear display BOOT0 before reset retry");
                 }
 
                 await TaskFactory.Delay(DisplayRecoveryCommandDelay);
@@ -308,8 +308,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetCpuDevOne,
-                        RegistrationCommandCodes.ResetCpuDevTwo, "reset display CPU retry");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetLcdCpu1,
+                        RegistrationCommandCodes.ResetLcdCpu2, "reset display CPU retry");
                 }
 
                 var recoveredDisplaysAfterRetry =
@@ -912,8 +912,8 @@ namespace C9CloudHub.Device
                     return Array.Empty<CloudHubLocalDeviceBase>();
                 }
 
-                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBoot0DevOne,
-                    RegistrationCommandCodes.ClearBoot0DevTwo, "clear display BOOT0 after IO firmware recovery");
+                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBootModeLcdCpu1,
+                    RegistrationCommandCodes.ClearBootModeLcdCpu2, "clear display BOOT0 after IO firmware recovery");
             }
 
             // Short pause between the BOOT0 clear and the CPU reset, so the clear is handled
@@ -927,8 +927,8 @@ namespace C9CloudHub.Device
                     return Array.Empty<CloudHubLocalDeviceBase>();
                 }
 
-                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetCpuDevOne,
-                    RegistrationCommandCodes.ResetCpuDevTwo, "reset display CPU after IO firmware recovery");
+                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetLcdCpu1,
+                    RegistrationCommandCodes.ResetLcdCpu2, "reset display CPU after IO firmware recovery");
             }
 
             var respondingDisplays = await ReadDisplayFirmwareSignals(missingDisplayDevices, cancellationTokenSource);
@@ -1010,7 +1010,7 @@ namespace C9CloudHub.Device
                     _logService.Debug(
                         $"Rebooting CloudHub into boot loader mode, device is {targetDevice.Device}");
 
-                    SendArbitraryCommand(targetDevice, RegistrationCommandCodes.RebootToBootLoader,
+                    SendArbitraryCommand(targetDevice, RegistrationCommandCodes.RebootToBootloader,
                         RegistrationCommandCodesLcd.RebootToBoot);
                 }
 

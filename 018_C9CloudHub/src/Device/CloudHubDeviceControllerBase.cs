@@ -365,7 +365,7 @@ namespace C9CloudHub.Device
 
         public void SetMicLed()
         {
-            var micLedPulldown = CloudHubService.Storage.MicInputSetToCloudHub && CloudHubService.Storage.MicOn && !CloudHubService.Storage.MicMuted && !CloudHubService.Storage.MicHolding ? RegistrationCommandCodes.MicOn : RegistrationCommandCodes.MicOff;
+            var micLedPulldown = CloudHubService.Storage.MicInputSetToCloudHub && CloudHubService.Storage.MicOn && !CloudHubService.Storage.MicMuted && !CloudHubService.Storage.MicHolding ? RegistrationCommandCodes.MicLedOn : RegistrationCommandCodes.MicLedOff;
             var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, micLedPulldown);
             SendRegistrationPacketToIoDevice(packet);
             _logService.Trace("Cloudhub MicRegistrationUsbPacket sent to IoDevice, SetMicLed.");
@@ -720,7 +720,7 @@ namespace C9CloudHub.Device
             {
                 var plugEventCode = await SendInfoPacketToDevice(
                     new InfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE,
-                        lhs ? RegistrationCommandCodes.IsRightHandsetAttached : RegistrationCommandCodes.IsLeftHandsetAttached));
+                        lhs ? RegistrationCommandCodes.GetRhsStatus : RegistrationCommandCodes.GetLhsStatus));
                 if (plugEventCode != null)
                 {
                     return lhs ? plugEventCode.Value == PlugEventCodes.RightPlugEngaged : plugEventCode.Value == PlugEventCodes.LeftPlugEngaged;
@@ -860,7 +860,7 @@ namespace C9CloudHub.Device
         {
             var packet = new RegistrationUsbPacket(
                 DeviceComponent.COMPONENT_COMMAND_INTERFACE,
-                enabled ? RegistrationCommandCodes.RemoteHsModeEnabled : RegistrationCommandCodes.RemoteHsModeDisabled);
+                enabled ? RegistrationCommandCodes.UsbHub1EnableHighSpeed : RegistrationCommandCodes.UsbHub1DisableHighSpeed);
 
             try
             {
@@ -1029,7 +1029,7 @@ namespace C9CloudHub.Device
                     {
                         await device.OpenAsync(combinedCancellationToken);
                         interrogated = !string.IsNullOrEmpty(await GetFirmwareVersionOfDevice(device,
-                            new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, (byte)RegistrationCommandCodes.GetVersion),
+                            new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, RegistrationInfoTypes.FirmwareVersion),
                             combinedCancellationToken));
                         // After the local timeout fires the device is left open. Callers then see
                         // it as connected or not from IsConnected.
@@ -1063,7 +1063,7 @@ namespace C9CloudHub.Device
 
         public void ToggleKeepAlive(bool enable, int timeSpanInSeconds)
         {
-            var command = enable ? RegistrationCommandCodes.KeepAliveEnabled : RegistrationCommandCodes.KeepAliveDisabled;
+            var command = enable ? RegistrationCommandCodes.KeepAliveEnable : RegistrationCommandCodes.KeepAliveDisable;
             var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, command);
             if (enable)
             {
@@ -1531,7 +1531,7 @@ namespace C9CloudHub.Device
             try
             {
                 var ioDeviceCpuVersion = await GetFirmwareVersionOfDeviceWithRetry(GetIODevice(),
-                    new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, (byte)RegistrationCommandCodes.GetVersion),
+                    new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, RegistrationInfoTypes.FirmwareVersion),
                     cts);
                 if (ioDeviceCpuVersion != null)
                 {
@@ -1658,7 +1658,7 @@ namespace C9CloudHub.Device
                     }
 
                     var firmwareVersion = await GetFirmwareVersionOfDeviceWithRetry(displayDevice,
-                        new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, (byte)RegistrationCommandCodes.GetVersion),
+                        new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, RegistrationInfoTypes.FirmwareVersion),
                         cts);
 
                     _logService.Info($"Cloudhub {displayDevice.Device} version is [{firmwareVersion ?? "Unknown"}]");

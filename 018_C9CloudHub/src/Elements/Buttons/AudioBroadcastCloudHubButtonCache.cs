@@ -1,4 +1,5 @@
 using C9CallTypes.AudioBroadcast.Contracts;
+using C9CloudHub.Contracts;
 using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;

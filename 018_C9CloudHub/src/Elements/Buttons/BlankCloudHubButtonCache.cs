@@ -1,4 +1,5 @@
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
+using C9CloudHub.Contracts;
 using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;

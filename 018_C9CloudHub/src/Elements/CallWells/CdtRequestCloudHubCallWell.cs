@@ -98,7 +98,7 @@ namespace C9CloudHub.Elements.CallWells
             // returns.
             cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
             {
-                Underlying.CdtManager.Release(Underlying, InvokeSource.Button);
+                Underlying.CdtManager.Release(Underlying, InvokeSource.Hardware);
             }));
         }
 

@@ -376,7 +376,7 @@ namespace C9CloudHub.Elements.CallWells
                     selectedConferenceLeg.IsGatewayActive
                 )
                 {
-                    Underlying.CdtManager.ToggleConferenceFarEndMute(selectedConferenceLeg, !selectedConferenceLeg.IsFarendMuted, InvokeSource.CloudHub);
+                    Underlying.CdtManager.ToggleConferenceFarEndMute(selectedConferenceLeg, !selectedConferenceLeg.IsFarendMuted, InvokeSource.Hardware);
                 }
 
             }
@@ -410,7 +410,7 @@ namespace C9CloudHub.Elements.CallWells
             // hold.
             if((Underlying.LineAppearance?.State.IsAllBusy ?? false) && Underlying.LineAppearance.CanHold)
             {
-                Underlying.CdtManager.HoldCall(Underlying.LineAppearance, InvokeSource.CloudHub);
+                Underlying.CdtManager.HoldCall(Underlying.LineAppearance, InvokeSource.Hardware);
             }
         }
 
@@ -573,7 +573,7 @@ namespace C9CloudHub.Elements.CallWells
 
             switch (mode)
             {
-                case DeviceUsableMode.Callage:
+                case DeviceUsableMode.Usable:
                     if (IsMuted)
                     {
                         result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Muted];
@@ -583,7 +583,7 @@ namespace C9CloudHub.Elements.CallWells
                         result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ringing];
                     }
                     break;
-                case DeviceUsableMode.FailedToConnect:
+                case DeviceUsableMode.NotUsable:
                     result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.NotConnected];
                     break;
             }
@@ -641,7 +641,7 @@ namespace C9CloudHub.Elements.CallWells
         public void Drop()
         {
             var underlying = (ICdtExtensionAppearanceModel)SelectedChild.Underlying;
-            underlying.CdtManager.SplitLeg(underlying, InvokeSource.CloudHub);
+            underlying.CdtManager.SplitLeg(underlying, InvokeSource.Hardware);
             Reset();
         }
 

@@ -184,12 +184,12 @@ namespace C9CloudHub.Elements.CallWells
                     {
                         Underlying.CdtManager.CompleteUnsupervisedConference(
                             appModel,
-                            InvokeSource.TouchScreen
+                            InvokeSource.Hardware
                         );
                     }
                     else
                     {
-                        Underlying.CdtManager.CompleteConference(appModel, InvokeSource.TouchScreen);
+                        Underlying.CdtManager.CompleteConference(appModel, InvokeSource.Hardware);
                     }
                 }
             });

@@ -434,7 +434,7 @@ namespace C9CloudHub.Elements.CallWells
                 {
                     if (SelectedUser != null)
                     {
-                        SelectedUser.Mute(InvokeSource.HardwareButton);
+                        SelectedUser.Mute(InvokeSource.Hardware);
                     }
                 }
                 else
@@ -462,7 +462,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             if ((Underlying.LineAppearance?.State.IsAllBusy == true) && Underlying.LineAppearance.CanHold)
             {
-                Underlying.CdtManager.HoldCall(Underlying.LineAppearance, InvokeSource.HardwareButton);
+                Underlying.CdtManager.HoldCall(Underlying.LineAppearance, InvokeSource.Hardware);
             }
         }
 
@@ -640,7 +640,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             var sharedConnectionState = Underlying.LineAppearance.ToCdtConnectionState(Underlying.CdtManager, storage);
             CloudHubLed cloudHubLed = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Busy];
-            if (mode != (DeviceUsableMode.Online))
+            if (mode != (DeviceUsableMode.Usable))
             {
                 cloudHubLed = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
             }
@@ -697,7 +697,7 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public void Drop()
         {
-            SelectedUser.Drop(InvokeSource.HardwareButton);
+            SelectedUser.Drop(InvokeSource.Hardware);
             Reset();
         }
 

@@ -369,7 +369,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Blank];
 
-            if (mode != DeviceUsableMode.USABLE)
+            if (mode != DeviceUsableMode.Usable)
             {
                 led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unusable];
                 return led;

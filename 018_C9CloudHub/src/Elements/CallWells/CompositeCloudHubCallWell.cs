@@ -209,13 +209,13 @@ namespace C9CloudHub.Elements.CallWells
                     //If current is Hoot, Group, Shout Down on Active State, press key will call invoke
                     //Press Key == HookSwitch
                     case IGroupDialPadItem groupDialPadItem:
-                        groupDialPadItem.Invoke(InvokeMode.Undefined, InvokeSource.CloudHub);
+                        groupDialPadItem.Invoke(InvokeMode.Undefined, InvokeSource.Hardware);
                         return;
                     case IShoutDownViewModel shoutDown:
-                        shoutDown.Invoke(CompositeInvokeMode.Undefined, InvokeSource.CloudHub);
+                        shoutDown.Invoke(CompositeInvokeMode.Undefined, InvokeSource.Hardware);
                         return;
                     case INonMultiCastHootViewModel hoot:
-                        hoot.Invoke(CompositeInvokeMode.Undefined, InvokeSource.CloudHub);
+                        hoot.Invoke(CompositeInvokeMode.Undefined, InvokeSource.Hardware);
                         return;
                     case ICdtExtensionAppearanceModel cdt when cdt.BoxedOnWrapper != null:
                         //Cloud Dial Tone mode one-key box-on
@@ -270,7 +270,7 @@ namespace C9CloudHub.Elements.CallWells
 
             var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Blank];
 
-            if (mode != DeviceUsableMode.USABLE)
+            if (mode != DeviceUsableMode.Usable)
             {
                 led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unusable];
                 return led;

@@ -141,7 +141,7 @@ namespace C9CloudHub.Elements.CallWells
             // states, otherwise idle.
             var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
-            if (mode != DeviceUsableMode.Active)
+            if (mode != DeviceUsableMode.Usable)
             {
                 led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
                 return led;

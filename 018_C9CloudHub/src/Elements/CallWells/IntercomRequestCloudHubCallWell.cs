@@ -112,7 +112,7 @@ namespace C9CloudHub.Elements.CallWells
             // A request lights as active whenever the device is usable, whatever its state.
             var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Active];
 
-            if (mode != DeviceUsableMode.Active)
+            if (mode != DeviceUsableMode.Usable)
             {
                 led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
             }

@@ -270,7 +270,7 @@ namespace C9CloudHub.Elements.CallWells
             var calStates = Underlying.DisplayedCall.ToPbxConnectionState(out var supportCodeBlueIr, GetPbxManager().IsRegistered);
             var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
-            if (mode != DeviceUsableMode.Active)
+            if (mode != DeviceUsableMode.Usable)
             {
                 led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
                 return led;

@@ -185,7 +185,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (Underlying.Leg2Connection.InvokeMode == PbxInvokeMode.OneTouch
                     || Underlying.PbxManager.CanHangUpLeg2(Underlying.Leg2Call))
                 {
-                    Underlying.PbxManager.ReleasePbx(Underlying.Leg2Call, InvokeSource.BtnPress);
+                    Underlying.PbxManager.ReleasePbx(Underlying.Leg2Call, InvokeSource.Hardware);
                 }
             });
 
@@ -207,7 +207,7 @@ namespace C9CloudHub.Elements.CallWells
             // state.
             var newState = Underlying.Leg2Call.ToPbxConnectionState(out var isOnNumber, GetPbxManager().IsRegistered);
             var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.OnCall];
-            if (mode != DeviceUsableMode.On)
+            if (mode != DeviceUsableMode.Usable)
             {
                 ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];
             }

@@ -165,7 +165,7 @@ namespace C9CloudHub.Elements.CallWells
                 var secondCallModel = Underlying.PbxManager.GetCallModelForDevice(target);
                 if (Underlying.PbxManager.CanCompleteConference(secondCallModel))
                 {
-                    Underlying.PbxManager.CompleteConference(secondCallModel, InvokeSource.BtnPress);
+                    Underlying.PbxManager.CompleteConference(secondCallModel, InvokeSource.Hardware);
                 }
             });
         }
@@ -179,7 +179,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             var newState = Underlying.Leg1Call.ToPbxConnectionState(out var isOnNumber, GetPbxManager().IsRegistered);
             var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Holding];
-            if (mode != DeviceUsableMode.On)
+            if (mode != DeviceUsableMode.Usable)
             {
                 ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];
             }

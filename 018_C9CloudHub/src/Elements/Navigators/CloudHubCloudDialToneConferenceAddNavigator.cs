@@ -85,7 +85,7 @@ namespace C9CloudHub.Elements.Navigators
                     if (appearanceModel.CanConferenceHold)
                     {
                         appearanceModel.CdtManager.ConferenceHold(appearanceModel,
-                            InvokeSource.Pad, true);
+                            InvokeSource.Hardware, true);
                     }
                 });
             // Shares its metric text with the CONFERENCE key, so the two are not told apart in

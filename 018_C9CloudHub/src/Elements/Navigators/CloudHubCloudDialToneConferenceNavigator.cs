@@ -82,7 +82,7 @@ namespace C9CloudHub.Elements.Navigators
                     if (appearanceModel.CanConferenceHold)
                     {
                         appearanceModel.CdtManager.ConferenceHold(appearanceModel,
-                            InvokeSource.Pad, true);
+                            InvokeSource.Hardware, true);
                     }
                 });
             // Logged as soon as the work is queued, even if the hold turns out not to be allowed.

@@ -74,7 +74,7 @@ namespace C9CloudHub.Elements.Navigators
 
             // Runs synchronously on the calling thread, unlike the other call well keys that queue
             // onto the dispatcher, and records no usage metric.
-            appearanceModel.CdtManager.EndUnsupervisedConference(InvokeSource.Pad, appearanceModel);
+            appearanceModel.CdtManager.EndUnsupervisedConference(InvokeSource.Hardware, appearanceModel);
         }
 
         #endregion

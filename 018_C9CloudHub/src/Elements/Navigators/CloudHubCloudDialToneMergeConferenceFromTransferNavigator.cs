@@ -81,7 +81,7 @@ namespace C9CloudHub.Elements.Navigators
                             // Leg2 is passed because completing the conference acts on the
                             // consulted call joining the held one.
                             cdtCallWell.Underlying.CdtManager.CompleteConference(
-                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Pad);
+                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Hardware);
                         }
                  });
             }

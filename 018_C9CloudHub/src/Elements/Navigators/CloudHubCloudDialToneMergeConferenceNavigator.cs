@@ -81,7 +81,7 @@ namespace C9CloudHub.Elements.Navigators
                             // Uses the same supervised completion as the transfer-conference
                             // CONFERENCE key; only the label and metric text differ.
                             cdtCallWell.Underlying.CdtManager.CompleteConference(
-                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Pad);
+                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Hardware);
                         }
                     });
             }

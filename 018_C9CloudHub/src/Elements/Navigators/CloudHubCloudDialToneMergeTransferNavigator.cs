@@ -85,7 +85,7 @@ namespace C9CloudHub.Elements.Navigators
                         // Reached only when Leg1 is on transfer hold and Leg2 allows completion;
                         // otherwise the queued work just returns.
                         cdtCallWell.Underlying.CdtManager.CompleteTransfer(
-                        cdtCallWell.Underlying.Leg2Call, InvokeSource.Pad);
+                        cdtCallWell.Underlying.Leg2Call, InvokeSource.Hardware);
 
                     });
             }

@@ -81,7 +81,7 @@ namespace C9CloudHub.Elements.Navigators
                             // Uses the same gate as the supervised merge but completes an
                             // unsupervised conference instead.
                             cdtCallWell.Underlying.CdtManager.CompleteUnsupervisedConference(
-                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Pad);
+                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Hardware);
                         }
                     });
             }

@@ -80,7 +80,7 @@ namespace C9CloudHub.Elements.Navigators
                             // Same completion as the unsupervised CONFERENCE key; only label and
                             // metric text differ.
                             cdtCallWell.Underlying.CdtManager.CompleteUnsupervisedConference(
-                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Pad);
+                                cdtCallWell.Underlying.Leg2Call, InvokeSource.Hardware);
                         }
                     });
             }

@@ -101,7 +101,7 @@ namespace C9CloudHub.Elements.Navigators
         private void Resume(ICdtExtensionAppearanceModel leg1)
         {
             if (!leg1.State.CanResume()) return;
-            leg1.CdtManager.InvokeLineAppearance(leg1, InvokeSource.Pad,
+            leg1.CdtManager.InvokeLineAppearance(leg1, InvokeSource.Hardware,
                 CloudDialToneInvokeMode.Setup);
         }
 

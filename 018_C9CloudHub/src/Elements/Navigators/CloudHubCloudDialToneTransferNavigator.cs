@@ -77,7 +77,7 @@ namespace C9CloudHub.Elements.Navigators
                         {
                             cdtCallWell.Underlying.CdtManager.TransferHold(
                                 cdtCallWell.Underlying.LineAppearance,
-                                InvokeSource.Pad);
+                                InvokeSource.Hardware);
                         }
                     });
                 // Logged only when a matching call well was found, unlike most other keys.
@@ -99,7 +99,7 @@ namespace C9CloudHub.Elements.Navigators
                         {
                             cdtUnsupervisedCallWell.Underlying.CdtManager.TransferHold(
                                 cdtUnsupervisedCallWell.Underlying.LineAppearance,
-                                InvokeSource.Pad);
+                                InvokeSource.Hardware);
                         }
                     });
                 LogService.Instance.Kpi("Transfer key used on cdt call on CloudHub.");

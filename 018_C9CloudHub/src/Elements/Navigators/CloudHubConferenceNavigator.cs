@@ -82,7 +82,7 @@ namespace C9CloudHub.Elements.Navigators
                             pbxCloudHubCallWell.Underlying.DisplayedCall))
                         {
                             pbxCloudHubCallWell.Underlying.PbxManager.ConferenceHoldPbx(
-                                pbxCloudHubCallWell.Underlying.DisplayedCall, InvokeSource.Pad);
+                                pbxCloudHubCallWell.Underlying.DisplayedCall, InvokeSource.Hardware);
                         }
                     });
                 // Logged only when a PBX call well matched, even if the hold is then refused.

@@ -73,7 +73,7 @@ namespace C9CloudHub.Elements.Navigators
                 // conference keys.
                 if (manager.CanCompleteConference(model))
                 {
-                    manager.CompleteConference(model, InvokeSource.Pad);
+                    manager.CompleteConference(model, InvokeSource.Hardware);
                 }
             }
             // Logged on every press, including when the call well was not a PBX one.

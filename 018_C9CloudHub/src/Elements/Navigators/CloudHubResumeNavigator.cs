@@ -79,7 +79,7 @@ namespace C9CloudHub.Elements.Navigators
                         // call untouched.
                         if (manager.CanResume(model))
                         {
-                            manager.ResumePbx(model, InvokeSource.Pad);
+                            manager.ResumePbx(model, InvokeSource.Hardware);
                         }
                     });
             }

@@ -49,7 +49,7 @@ namespace C9CloudHub.Elements.Navigators
                 {
                     if (pbxCloudHubCallWell.Underlying.PbxManager.CanTransferHold(pbxCloudHubCallWell.Underlying.DisplayedCall))
                     {
-                        pbxCloudHubCallWell.Underlying.PbxManager.TransferHoldPbx(pbxCloudHubCallWell.Underlying.DisplayedCall, DrameNix.Common.DialPadState.InvokeSource.Button, true);
+                        pbxCloudHubCallWell.Underlying.PbxManager.TransferHoldPbx(pbxCloudHubCallWell.Underlying.DisplayedCall, DrameNix.Common.DialPadState.InvokeSource.Hardware, true);
                     }
                 }));
                 // log kpi
