@@ -167,8 +167,8 @@ namespace C9CloudHub.Modes
 
                 if (cloudHubService.IsDeviceReady())
                 {
-                    RefreshPage(cloudHubService, cloudHubService.Storage.PageOne, CallType.SipIntercom);
-                    RefreshPage(cloudHubService, cloudHubService.Storage.PageTwo, CallType.SipIntercom);
+                    RefreshPage(cloudHubService, cloudHubService.Storage.PageOne, CallType.Intercom);
+                    RefreshPage(cloudHubService, cloudHubService.Storage.PageTwo, CallType.Intercom);
                 }
             }
         }

@@ -728,7 +728,7 @@ namespace C9CloudHub.Services
                 // isRight is left unchanged.
                 var hasItem = (isRight ? currentPageCache.Items.Skip(frontPanelButtonCount) : currentPageCache.Items.Take(frontPanelButtonCount))
                 .Any(i =>
-                     i.CallType == CallType.IntercomDynamic && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
+                     i.CallType == CallType.Intercom && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
                 if (hasItem) { return currentPageCache; }
             }
 
@@ -774,7 +774,7 @@ namespace C9CloudHub.Services
 
                 // A half qualifies if it holds a non-pending dynamic intercom button or a CDT box
                 // item; the same rule is used for the current page above.
-                var hasItem = items.Any(i => i.CallType == CallType.IntercomDynamic && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
+                var hasItem = items.Any(i => i.CallType == CallType.Intercom && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
 
                 if (hasItem)
                 {
@@ -896,8 +896,8 @@ namespace C9CloudHub.Services
                     if (callType == CallType.UnpolledOutgoingPageOrIC)
                         ModeFactory.CurrentMode.UpdateDefaultDevice(this, CallType.OutgoingPage,
                             defaultDevice);
-                    if (callType == CallType.IntercomDynamic)
-                        ModeFactory.CurrentMode.UpdateDefaultDevice(this, CallType.IntercomRecordDynamic,
+                    if (callType == CallType.Intercom)
+                        ModeFactory.CurrentMode.UpdateDefaultDevice(this, CallType.Intercom,
                             defaultDevice);
 
                     var list = Storage.ButtonLookUp.Where(kvp => kvp.Key.CallType == callType).Select(kvp => kvp.Value)

@@ -119,11 +119,11 @@ namespace C9CloudHub.Elements.Buttons
                     {
                         // Box-on contacts show the default device for Hoot calls instead of the
                         // one for Cdt calls.
-                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Hoot].ToShortString();
+                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot].ToShortString();
                     }
                     else
                     {
-                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt].ToShortString();
+                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
                     }
                 }
 
@@ -152,7 +152,7 @@ namespace C9CloudHub.Elements.Buttons
             {
                 backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.RemoteActive_Background];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.RemoteActive_Border];
-                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt].ToShortString();
+                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
                 // Flashing for a remote active line is a storage setting, while the other ringing
                 // states here always blink.
                 if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
@@ -216,7 +216,7 @@ namespace C9CloudHub.Elements.Buttons
                     packet = packet.ApplyBlink(CloudHubSettings.Color.Hold2Recall_Blink, true);
                 }
 
-                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt].ToShortString();
+                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
             }
             else if (ConnectionState.IsITransferHold)
             {
@@ -359,9 +359,9 @@ namespace C9CloudHub.Elements.Buttons
             // the device the line is actually using.
             if (Underlying.LineAppearanceModel == null)
             {
-                if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt] != AudioDeviceTarget)
+                if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone] != AudioDeviceTarget)
                 {
-                    AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt];
+                    AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone];
                     isChanged = true;
                 }
             }
@@ -371,7 +371,7 @@ namespace C9CloudHub.Elements.Buttons
                 {
                     var target = cloudHubService.Storage.ShouldRememberDevice
                         ? Underlying.AudioDeviceType
-                        : cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt];
+                        : cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone];
                     if (target != AudioDeviceTarget)
                     {
                         AudioDeviceTarget = target;

@@ -46,7 +46,7 @@ namespace C9CloudHub.Elements.Buttons
             // active, the box shows the cached target device.
             if (!ConnectionState)
             {
-                var audioDevice = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Hoot];
+                var audioDevice = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot];
                 backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Idle_Background];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Idle_Border];
                 box = audioDevice.ToShortString();

@@ -62,7 +62,7 @@ namespace C9CloudHub.Elements.Buttons
                 bgColInt = borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.Green];
                 // Only the active state shows the default hoot device from storage; other
                 // non-offline states keep the short name of this button's own audio target.
-                volumeDeviceType = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Hoot].ToShortString();
+                volumeDeviceType = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot].ToShortString();
             }
             else if (ConnectionState.Equals(HootState.IBusy))
             {
@@ -122,7 +122,7 @@ namespace C9CloudHub.Elements.Buttons
                 Label = ButtonLabel,
                 IsMuted = Underlying.IsMuted,
                 Volume = Volume,
-                Device = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Hoot].ToShortString(),
+                Device = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot].ToShortString(),
                 CallStartTime = (Underlying.CallDurationStartTime.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds,
             };
 

@@ -98,7 +98,7 @@ namespace C9CloudHub.Elements.Buttons
 			{
 				backgroundColor									= CloudHubSettings.Colors[Color.Off];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
 			else if (IsPrivacy && !_ownAppearance)
 			{
@@ -125,7 +125,7 @@ namespace C9CloudHub.Elements.Buttons
 			{
 				backgroundColor									= CloudHubSettings.Colors[Color.ConvergenceBlue];
 				borderColor										= CloudHubSettings.Colors[Color.Teal];
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 				if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
 				{
 					// Remote-ring flashing is optional and controlled by a storage setting; the
@@ -157,7 +157,7 @@ namespace C9CloudHub.Elements.Buttons
 					packet											= packet.ApplyBlink(Color.BlinkingTealSolid,
 					                                                                    false);
 				}
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
 			else if (ConnectionState.Equals(CallUiStates.LocalRingCollaborateFlash))
 			{
@@ -184,7 +184,7 @@ namespace C9CloudHub.Elements.Buttons
 				borderColor										= CloudHubSettings.Colors[Color.TextRed];
 				packet											= packet.ApplyBlink(Color.BlinkingRed,
 				                                                                    isHoldRecall == true);
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
 			else if (ConnectionState.Equals(CallUiStates.HoldRemote))
 			{
@@ -311,9 +311,9 @@ namespace C9CloudHub.Elements.Buttons
 			// is no call, the device chosen for local hold, and otherwise the call's own device.
 			if (callModel == null)
 			{
-				if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX] != AudioDeviceTarget)
+				if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx] != AudioDeviceTarget)
 				{
-					AudioDeviceTarget			= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX];
+					AudioDeviceTarget			= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx];
 					result						= true;
 				}
 			}
@@ -321,7 +321,7 @@ namespace C9CloudHub.Elements.Buttons
 			{
 				var mediaDeviceTarget = C2CExtensions.ToPbxDeviceTarget(cloudHubService.Storage.ShouldRememberDevice,
 				                                                        callModel.CallState,
-				                                                        cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX],
+				                                                        cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx],
 				                                                        callModel.DeviceTarget);
 				if (mediaDeviceTarget != AudioDeviceTarget)
 				{

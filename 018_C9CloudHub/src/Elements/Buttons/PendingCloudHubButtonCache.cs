@@ -101,10 +101,10 @@ namespace C9CloudHub.Elements.Buttons
 			return callType switch
 			{
 				CallType.Ptt => Icon.Ptt,
-				CallType.DialTone => Icon.DialTone,
+				CallType.CloudDialTone => Icon.DialTone,
 				CallType.Intercom => Icon.Microphone,
 				CallType.Line => Icon.Pbx,
-				CallType.Hoot => Icon.Hoot,
+				CallType.NonMulticastHoot => Icon.Hoot,
 				_ => Icon.Off
 			};
 		}

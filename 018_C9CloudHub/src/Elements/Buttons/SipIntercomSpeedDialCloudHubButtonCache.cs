@@ -103,7 +103,7 @@ namespace C9CloudHub.Elements.Buttons
 					borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightBlue];
 					// An idle unlinked button shows the default speed-dial device, since Sync has
 					// no linked line to take a device from.
-					infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial].ToShortString();
+					infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom].ToShortString();
 				}
 			}
 			else if (ConnectionState.IsOffline || ConnectionState.IsIdle || ConnectionState.IsIRing)
@@ -117,7 +117,7 @@ namespace C9CloudHub.Elements.Buttons
 				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Tomato];
 				borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.VividRed];
 				packet = packet.ApplyBlink(CloudHubSettings.Color.LightRed, false);
-				infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial].ToShortString();
+				infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom].ToShortString();
 			}
 			else if (ConnectionState.IsAllBusy)
 			{
@@ -212,9 +212,9 @@ namespace C9CloudHub.Elements.Buttons
 
 				// The default device is looked up on every sync, so changing the default
 				// speed-dial device updates unlinked buttons.
-				if (AudioDeviceTarget != cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial])
+				if (AudioDeviceTarget != cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom])
 				{
-					AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial];
+					AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom];
 					hasChanged = true;
 				}
 			}

@@ -49,7 +49,7 @@ namespace C9CloudHub.Elements.Buttons
 			// speed-dial device is shown.
 			var infoLeft = ConnectionState.IsUBusy
 				? AudioDeviceTarget.ToShortString()
-				: cloudHubService.Storage.DefaultDeviceLookUp[CallType.TvAudioSpeedDial].ToShortString();
+				: cloudHubService.Storage.DefaultDeviceLookUp[CallType.TvAudio].ToShortString();
 			var infoRightLine1 = string.Empty;
 			var icons = new List<CloudHubSettings.Icon>();
 			var icons2 = new List<CloudHubSettings.Icon>();

@@ -87,7 +87,7 @@ namespace C9CloudHub.Elements.Page
 
                 // Only user media, Cdt items and Cdt boxes take volume; other presses are ignored,
                 // and a null item falls through both tests.
-                if ((item?.CallType == CallType.UserMedia) || ((item?.CallType == CallType.Cdt) || (item is ICdtBoxOnDialPadItem)))
+                if ((item?.CallType == CallType.UserMedia) || ((item?.CallType == CallType.CloudDialTone) || (item is ICdtBoxOnDialPadItem)))
                 {
                     StartChangingVolume(cloudHubService, isRight, item as IVolumeControl);
                 }

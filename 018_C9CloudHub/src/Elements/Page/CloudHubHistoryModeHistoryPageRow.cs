@@ -150,7 +150,7 @@ namespace C9CloudHub.Elements.Page
                     return Icon.Wireless;
                 case CallType.AudioBroadcast:
                     return Icon.AudioBroadcast;
-                case CallType.Hoot:
+                case CallType.NonMulticastHoot:
                     return Icon.CloudPaging;
                 case CallType.TvAudio:
                     return Icon.CloudTVAudio;
