@@ -51,7 +51,7 @@ namespace C9CloudHub.Elements
             Mic = CloudHubLeds[ConnectionStateKey.Idle];
             RightHandSet = CloudHubLeds[ConnectionStateKey.Idle];
             Release = CloudHubLeds[ConnectionStateKey.Release];
-            Hold = CloudHubLeds[ConnectionStateKey.Hold];
+            Hold = CloudHubLeds[ConnectionStateKey.IHold];
             GroupOne = CloudHubLeds[ConnectionStateKey.Idle];
             GroupTwo = CloudHubLeds[ConnectionStateKey.Idle];
             GroupThree = CloudHubLeds[ConnectionStateKey.Idle];
@@ -67,7 +67,7 @@ namespace C9CloudHub.Elements
             var storage = _cloudHubService.Storage;
             var speakerMode = storage.DeviceUsableLookUp[AudioDeviceTarget.Speaker];
             var micMode = storage.DeviceUsableLookUp[AudioDeviceTarget.Microphone];
-            var handsetMode = storage.DeviceUsableLookUp[AudioDeviceTarget.Handset];
+            var handsetMode = storage.DeviceUsableLookUp[AudioDeviceTarget.LeftHandset];
 
             var leftHandSet = LeftHandSet;
             // The left handset LED takes the microphone mode and the mic LED takes the speaker

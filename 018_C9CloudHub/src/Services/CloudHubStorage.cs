@@ -33,8 +33,8 @@ namespace C9CloudHub.Services
             DeviceUsableLookUp = new Dictionary<AudioDeviceTarget, DeviceUsableMode>
             {
                 { AudioDeviceTarget.Microphone, DeviceUsableMode.Usable },
-                { AudioDeviceTarget.Handset, DeviceUsableMode.Usable },
-                { AudioDeviceTarget.Headset, DeviceUsableMode.Usable },
+                { AudioDeviceTarget.LeftHandset, DeviceUsableMode.Usable },
+                { AudioDeviceTarget.RightHandset, DeviceUsableMode.Usable },
             };
 
             AllActivityItems = new List<IActivityDialPadItem>();
@@ -129,9 +129,9 @@ namespace C9CloudHub.Services
             {
                 case AudioDeviceTarget.Microphone:
                     return Microphone;
-                case AudioDeviceTarget.Handset:
+                case AudioDeviceTarget.LeftHandset:
                     return LeftHandset;
-                case AudioDeviceTarget.Headset:
+                case AudioDeviceTarget.RightHandset:
                     return RightHandset;
             }
 
@@ -200,13 +200,13 @@ namespace C9CloudHub.Services
                 case AudioDeviceTarget.Microphone:
                     Microphone = callWell;
                     break;
-                case AudioDeviceTarget.Handset:
+                case AudioDeviceTarget.LeftHandset:
                     LeftHandset = callWell;
                     break;
-                case AudioDeviceTarget.Headset:
+                case AudioDeviceTarget.RightHandset:
                     RightHandset = callWell;
                     break;
-                // Only microphone, handset and headset wells can be stored.
+                // Only microphone, left and right handset wells can be stored.
                 default: throw new ArgumentOutOfRangeException();
             }
         }

@@ -569,7 +569,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             var connectionState = Underlying.LineAppearance.ToCdtConnectionState(Underlying.CdtManager, storage);
 
-            var result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Default];
+            var result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
             switch (mode)
             {
@@ -580,11 +580,11 @@ namespace C9CloudHub.Elements.CallWells
                     }
                     else if(connectionState.IsConnectionStateIBusy || connectionState.IsConnectionStateRing || connectionState.IsConnectionStateAllBusy)
                     {
-                        result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ringing];
+                        result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
                     }
                     break;
                 case DeviceUsableMode.NotUsable:
-                    result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.NotConnected];
+                    result = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
                     break;
             }
 

@@ -195,7 +195,7 @@ namespace C9CloudHub.Elements.CallWells
                 }
                 else if (connectionState!.IsConnectionStateIBusy || connectionState.IsConnectionStateRing || connectionState.IsConnectionStateAllBusy)
                 {
-                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ringing];
+                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
                 }
                 else
                 {
@@ -204,7 +204,7 @@ namespace C9CloudHub.Elements.CallWells
             }
             else
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unavailable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
             }
 
             return led;

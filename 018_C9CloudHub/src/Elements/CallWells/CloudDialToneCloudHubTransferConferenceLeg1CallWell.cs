@@ -207,21 +207,21 @@ namespace C9CloudHub.Elements.CallWells
         {
             var connectionState = Underlying.Leg1Call.ToCdtConnectionState(Underlying.CdtManager, storage);
 
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.CdtHolding];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
             if (mode == DeviceUsableMode.Usable)
             {
                 if (connectionState!.IsConnectionStateIBusy || connectionState.IsConnectionStateRing || connectionState.IsConnectionStateAllBusy)
                 {
-                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ringing];
+                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
                 }
                 else
                 {
-                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.CdtHolding];
+                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
                 }
             }
             else
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unavailable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
             }
 
             return led;

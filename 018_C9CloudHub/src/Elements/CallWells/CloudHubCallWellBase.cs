@@ -367,16 +367,16 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public virtual ICloudHubLed ToCloudHubLed(DeviceUsableMode mode, ICloudHubStorage storage)
         {
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Blank];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
             if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unusable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
                 return led;
             }
 
             if (storage.PreSelectedDevice == DeviceTarget || storage.DialPadDevice == DeviceTarget)
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.VirtualDeviceSelected];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Highlighted];
 
             return led;
         }

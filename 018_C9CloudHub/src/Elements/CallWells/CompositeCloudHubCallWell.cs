@@ -268,11 +268,11 @@ namespace C9CloudHub.Elements.CallWells
                 }
             }
 
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Blank];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
             if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unusable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
                 return led;
             }
 
@@ -281,7 +281,7 @@ namespace C9CloudHub.Elements.CallWells
             if (connectionState == null)
             {
                 if (storage.PreSelectedDevice == DeviceTarget || storage.DialPadDevice == DeviceTarget)
-                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.VirtualDeviceSelected];
+                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Highlighted];
                 return led;
             }
 

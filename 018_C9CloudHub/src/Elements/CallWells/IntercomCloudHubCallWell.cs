@@ -143,7 +143,7 @@ namespace C9CloudHub.Elements.CallWells
 
             if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
                 return led;
             }
 
@@ -157,7 +157,7 @@ namespace C9CloudHub.Elements.CallWells
 				|| state.IsConnectionStateRing
 				|| state.IsConnectionStateAllBusy)
 			{
-				led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Active];
+				led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
 				return led;
 			}
 

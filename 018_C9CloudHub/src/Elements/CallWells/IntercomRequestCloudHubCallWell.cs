@@ -110,11 +110,11 @@ namespace C9CloudHub.Elements.CallWells
         public override ICloudHubLed ToCloudHubLed(DeviceUsableMode mode, ICloudHubStorage storage)
         {
             // A request lights as active whenever the device is usable, whatever its state.
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Active];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
 
             if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
             }
 
             return led;

@@ -272,7 +272,7 @@ namespace C9CloudHub.Elements.CallWells
 
             if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
                 return led;
             }
 
@@ -287,7 +287,7 @@ namespace C9CloudHub.Elements.CallWells
                 || calStates.IsConnectionStateAllBusy
 				|| supportCodeBlueIr)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Active];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
                 return led;
             }
 

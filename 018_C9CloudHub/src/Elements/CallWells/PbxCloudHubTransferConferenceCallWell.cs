@@ -206,7 +206,7 @@ namespace C9CloudHub.Elements.CallWells
             // GetPbxManager is called once per LED evaluation to pass the current registration
             // state.
             var newState = Underlying.Leg2Call.ToPbxConnectionState(out var isOnNumber, GetPbxManager().IsRegistered);
-            var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.OnCall];
+            var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
             if (mode != DeviceUsableMode.Usable)
             {
                 ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];

@@ -178,7 +178,7 @@ namespace C9CloudHub.Elements.CallWells
         public override ICloudHubLed ToCloudHubLed(DeviceUsableMode mode, ICloudHubStorage storage)
         {
             var newState = Underlying.Leg1Call.ToPbxConnectionState(out var isOnNumber, GetPbxManager().IsRegistered);
-            var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Holding];
+            var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
             if (mode != DeviceUsableMode.Usable)
             {
                 ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];

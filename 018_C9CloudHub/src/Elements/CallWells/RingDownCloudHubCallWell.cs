@@ -231,11 +231,11 @@ namespace C9CloudHub.Elements.CallWells
         {
             var state = Underlying.Button.ConnectionState;
 
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.ConnectedIdle];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
             if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.UnUsable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
 
                 return led;
             }
@@ -250,7 +250,7 @@ namespace C9CloudHub.Elements.CallWells
             if (state.IsConnectionStateIBusy || state.IsConnectionStateRing || state.IsConnectionStateAllBusy
                 || Underlying.Button.PreviousState.IsIHold)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Alert];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
 
                 return led;
             }
