@@ -153,7 +153,7 @@ namespace C9CloudHub.Modes
 
                 ICloudHubCallWell selectedCloudHubCallWell = cloudHubService.Storage.GetCurrentCallWell();
                 // IsBadged alone updates the navigators and page header, not the audio label.
-                this.RepaintCurrentCallWell(cloudHubService, selectedCloudHubCallWell, CloudHubCallWellSyncResult.IsBadged);
+                this.RepaintCurrentCallWell(cloudHubService, selectedCloudHubCallWell, CloudHubCallWellSyncResult.RefreshNavigators);
 
                 if (cloudHubService.Storage.PageOneCache != null)
                 {
@@ -383,13 +383,13 @@ namespace C9CloudHub.Modes
             // here.
             if (cloudHubService.IsDeviceReady() && callWellItem == cloudHubService.Storage.GetCurrentCallWell())
             {
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.IsBadged))
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshNavigators))
                 {
                     cloudHubService.Storage.TryUpdateCallWellNavigators(callWellItem);
                     this.HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
                 }
 
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.IsMatched))
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi))
                 {
                     object packet = callWellItem.ToCloudHubPacket(cloudHubService);
                     this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);

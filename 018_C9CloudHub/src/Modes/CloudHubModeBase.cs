@@ -678,9 +678,9 @@ namespace C9CloudHub.Modes
             {
                 var syncResult = callWell.Sync(cloudHubService);
 
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.DevicesNeedRepaint) && cloudHubService.IsDeviceReady())
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi) && cloudHubService.IsDeviceReady())
                 {
-                    if (syncResult.HasFlag(CloudHubCallWellSyncResult.DevicesNeedRepaint))
+                    if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi))
                     {
                         cloudHubService.Storage.Leds.RefreshIfSynced();
                     }
@@ -692,7 +692,7 @@ namespace C9CloudHub.Modes
 
                 // The navigators can need a refresh even when no repaint was asked for, so this
                 // check is separate from the repaint check.
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.NeedsNavigatorsRefresh))
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshNavigators))
                 {
                     cloudHubService.Storage.TryUpdateCallWellNavigators(callWell);
                     HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
@@ -729,7 +729,7 @@ namespace C9CloudHub.Modes
                 {
                     var callWellItem = cloudHubService.Storage.GetCurrentCallWell();
                     callWellItem.Sync(cloudHubService);
-                    RepaintCurrentCallWell(cloudHubService, callWellItem, entryChanged ? CloudHubCallWellSyncResult.DevicesNeedCallWellRepaintAndLedsNeedRepaint : CloudHubCallWellSyncResult.DevicesNeedRepaint);
+                    RepaintCurrentCallWell(cloudHubService, callWellItem, entryChanged ? CloudHubCallWellSyncResult.RefreshUi : CloudHubCallWellSyncResult.RefreshUi);
                 }
             }
             // We are no longer dialing
@@ -768,7 +768,7 @@ namespace C9CloudHub.Modes
                 {
                     ICloudHubCallWell currentCallWell = cloudHubService.Storage.GetCurrentCallWell();
                     currentCallWell.Sync(cloudHubService);
-                    RepaintCurrentCallWell(cloudHubService, currentCallWell, CloudHubCallWellSyncResult.DevicesNeedCallWellRepaintAndLedsNeedRepaint);
+                    RepaintCurrentCallWell(cloudHubService, currentCallWell, CloudHubCallWellSyncResult.RefreshUi);
                 }
             }
 

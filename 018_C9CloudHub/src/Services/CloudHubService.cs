@@ -571,7 +571,7 @@ namespace C9CloudHub.Services
             {
                 var isCurrent = callWell.TryCancelVolumeMode(cancellationId);
 
-                if (isCurrent) ModeFactory.CurrentMode.RepaintCurrentCallWell(this, callWell, CloudHubCallWellSyncResult.PartialChange);
+                if (isCurrent) ModeFactory.CurrentMode.RepaintCurrentCallWell(this, callWell, CloudHubCallWellSyncResult.RefreshUi);
             }
             );
         }
@@ -1365,7 +1365,7 @@ namespace C9CloudHub.Services
                     // without a null check here.
                     if (currentCallWell.IsMatched(item))
                     {
-                        ModeFactory.CurrentMode.RepaintCurrentCallWell(this, currentCallWell, CloudHubCallWellSyncResult.FullChange);
+                        ModeFactory.CurrentMode.RepaintCurrentCallWell(this, currentCallWell, (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators));
                     }
                 }
             });

@@ -54,7 +54,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_isDialPad != isDialPad)
             {
                 _isDialPad = isDialPad;
-                result |= CloudHubCallWellSyncResult.NavigatorsChanged;
+                result |= CloudHubCallWellSyncResult.RefreshNavigators;
             }
 
             return result;

@@ -52,21 +52,21 @@ namespace C9CloudHub.Elements.CallWells
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result |= CloudHubCallWellSyncResult.UsbDataChanged;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             var label = Underlying.CallWellLabel;
             if (Info1 != label)
             {
                 Info1 = label;
-                result |= CloudHubCallWellSyncResult.UsbDataChanged;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             var extension = Underlying.Extension;
             if (Info3 != extension)
             {
                 Info3 = extension;
-                result |= CloudHubCallWellSyncResult.UsbDataChanged;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             return result;

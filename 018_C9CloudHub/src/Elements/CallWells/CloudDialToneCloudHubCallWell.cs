@@ -91,12 +91,12 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            CloudHubCallWellSyncResult result = CloudHubCallWellSyncResult.None;
+            CloudHubCallWellSyncResult result = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result |= CloudHubCallWellSyncResult.Repaint;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             if (Underlying.LineAppearance != null)
@@ -104,7 +104,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (!Equals(Underlying.LineAppearance.State, _lastState))
                 {
                     _lastState = Underlying.LineAppearance.State;
-                    result |= CloudHubCallWellSyncResult.RepaintNavigator;
+                    result |= CloudHubCallWellSyncResult.RefreshNavigators;
                 }
 
                 // Without a selected leg, the slot shows the whole call. With one, it shows that
@@ -115,7 +115,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (Label != newLabel)
                     {
                         Label = newLabel;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     var newIsPrivate = Underlying.LineAppearance.ShowPrivacyLock;
@@ -143,7 +143,7 @@ namespace C9CloudHub.Elements.CallWells
                         _isRecordingOnDemandMode = isRecordingOnDemandMode;
                         IsPrivate = newIsPrivate;
                         LeftIcon = newLeftIcon;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     var recording = Underlying.LineAppearance is IRecordingOnDemandAware underlying && underlying.RecordingOnDemand;
@@ -157,7 +157,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (Info2 != newInfo2)
                     {
                         Info2 = newInfo2;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     var newRightIcon = Underlying.LineAppearance.IsMuted ? Icon.MuteButtonOn : Icon.MuteButtonOff;
@@ -166,7 +166,7 @@ namespace C9CloudHub.Elements.CallWells
                     {
                         IsMuted = Underlying.LineAppearance.IsMuted;
                         RightIcon = newRightIcon;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
 
@@ -177,7 +177,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (CanTransferHold != newCanTransferHold)
                     {
                         CanTransferHold = newCanTransferHold;
-                        result |= CloudHubCallWellSyncResult.RepaintNavigator;
+                        result |= CloudHubCallWellSyncResult.RefreshNavigators;
 
                     }
 
@@ -190,7 +190,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (Info1 != newInfo1)
                     {
                         Info1 = newInfo1;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     var extension = Underlying.LineAppearance.ExtensionViewModel.ExtensionNumber;
@@ -206,7 +206,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (Info3 != newInfo3)
                     {
                         Info3 = newInfo3;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
                 }
                 else
@@ -218,7 +218,7 @@ namespace C9CloudHub.Elements.CallWells
                     if(Label != newLabel)
                     {
                         Label = newLabel;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
                     // Set directly with no navigator repaint flag. The split-mode navigators never
                     // show the transfer button.
@@ -227,7 +227,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (Info1 != newInfo1)
                     {
                         Info1 = newInfo1;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
                     var extension = selectedChildUnderLying.ExtensionViewModel.ExtensionNumber;
                     // In this branch the "x" is part of the instance string. For extension 1234
@@ -242,7 +242,7 @@ namespace C9CloudHub.Elements.CallWells
                     if(Info3 != newInfo3)
                     {
                         Info3 = newInfo3;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     var newCanGoPrevious = GetCanGoPrevious();
@@ -251,20 +251,20 @@ namespace C9CloudHub.Elements.CallWells
                     if (CanGoPrevious != newCanGoPrevious)
                     {
                         CanGoPrevious = newCanGoPrevious;
-                        result |= CloudHubCallWellSyncResult.RepaintNavigator;
+                        result |= CloudHubCallWellSyncResult.RefreshNavigators;
                     }
 
                     if (CanGoNext != newCanGoNext)
                     {
                         CanGoNext = newCanGoNext;
-                        result |= CloudHubCallWellSyncResult.RepaintNavigator;
+                        result |= CloudHubCallWellSyncResult.RefreshNavigators;
                     }
 
                     var newLeftIcon = Icon.CdtActiveEmphasized;
                     if (LeftIcon != newLeftIcon)
                     {
                         LeftIcon = newLeftIcon;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     // The mute icon is shown only while the leg's gateway is active. Otherwise the
@@ -274,7 +274,7 @@ namespace C9CloudHub.Elements.CallWells
                     if (RightIcon != newRightIcon)
                     {
                         RightIcon = newRightIcon;
-                        result |= CloudHubCallWellSyncResult.Repaint;
+                        result |= CloudHubCallWellSyncResult.RefreshUi;
                     }
                 }
 
@@ -284,7 +284,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (CanConfHold != newCanConfHold)
                 {
                     CanConfHold = newCanConfHold;
-                    result |= CloudHubCallWellSyncResult.RepaintNavigator;
+                    result |= CloudHubCallWellSyncResult.RefreshNavigators;
                 }
 
                 var newCanToggle = Underlying.LineAppearance.State.IsAllBusy || Underlying.LineAppearance.State.IsIdle;
@@ -292,7 +292,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (CanToggle != newCanToggle)
                 {
                     CanToggle = newCanToggle;
-                    result |= CloudHubCallWellSyncResult.RepaintNavigator;
+                    result |= CloudHubCallWellSyncResult.RefreshNavigators;
                 }
             }
             
@@ -331,7 +331,7 @@ namespace C9CloudHub.Elements.CallWells
                 {
                     Reset();
 
-                    var actualPageResult = Sync(cloudHubService) | CloudHubCallWellSyncResult.RepaintNavigator;
+                    var actualPageResult = Sync(cloudHubService) | CloudHubCallWellSyncResult.RefreshNavigators;
                     cloudHubService.ModeFactory.CurrentMode.RepaintCurrentCallWell(cloudHubService, this, actualPageResult);
                 }
                 else if (recordingOnDemandEnabledForButton && (isRecordingOnDemandMode || !isPrivacyEnabled)

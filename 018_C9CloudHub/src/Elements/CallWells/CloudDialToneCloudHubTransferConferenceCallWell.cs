@@ -58,14 +58,14 @@ namespace C9CloudHub.Elements.CallWells
 
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var syncResult = CloudHubCallWellSyncResult.None;
+            var syncResult = CloudHubCallWellSyncResult.NoRefresh;
 
             // Readiness changes the whole button, including whether the extension line is shown,
             // so it counts as Major.
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                syncResult |= CloudHubCallWellSyncResult.Major;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // Until the second leg exists, nothing but readiness is synced and the fields keep
@@ -75,13 +75,13 @@ namespace C9CloudHub.Elements.CallWells
                 if (!Equals(Underlying.Leg2Call.State, _lastLeg2State))
                 {
                     _lastLeg2State = Underlying.Leg2Call.State;
-                    syncResult |= CloudHubCallWellSyncResult.Minor;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 if (Label != Underlying.Leg2Call.FarendName)
                 {
                     Label = Underlying.Leg2Call.FarendName;
-                    syncResult |= CloudHubCallWellSyncResult.Major;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 // A pending conference transfer request on leg one means a merge has begun; from
@@ -92,13 +92,13 @@ namespace C9CloudHub.Elements.CallWells
                 if (_mergeConfInvoked != mergeConfInvoked)
                 {
                     _mergeConfInvoked = mergeConfInvoked;
-                    syncResult |= CloudHubCallWellSyncResult.Minor;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                     if (_mergeConfInvoked)
                     {
                         // The icon is cleared when the merge starts but not restored when it ends;
                         // the mute check below only resets it if the mute state has changed.
                         RightIcon = CloudHubSettings.Icon.None;
-                        syncResult |= CloudHubCallWellSyncResult.Major;
+                        syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                     }
                 }
 
@@ -108,14 +108,14 @@ namespace C9CloudHub.Elements.CallWells
                 {
                     IsMuted = Underlying.Leg2Call.IsMuted;
                     RightIcon = IsMuted ? CloudHubSettings.Icon.Mute : CloudHubSettings.Icon.Unmute;
-                    syncResult |= CloudHubCallWellSyncResult.Major;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 var info1 = Underlying.Leg2Call.FarendNumber;
                 if (Info1 != info1)
                 {
                     Info1 = info1;
-                    syncResult |= CloudHubCallWellSyncResult.Major;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 var extension = Underlying.Leg2Call.ExtensionViewModel.ExtensionNumber;
@@ -127,7 +127,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (Info3 != info3)
                 {
                     Info3 = info3;
-                    syncResult |= CloudHubCallWellSyncResult.Major;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
             }
 

@@ -48,12 +48,12 @@ namespace C9CloudHub.Elements.CallWells
 
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var syncResult = CloudHubCallWellSyncResult.None;
+            var syncResult = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                syncResult |= CloudHubCallWellSyncResult.Major;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // Unlike the second-leg well, Leg1Call is read without a null check, so it must exist
@@ -61,7 +61,7 @@ namespace C9CloudHub.Elements.CallWells
             if (!Equals(_lastLeg1State, Underlying.Leg1Call.State))
             {
                 _lastLeg1State = Underlying.Leg1Call.State;
-                syncResult |= CloudHubCallWellSyncResult.Minor;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // Dial-pad mode needs this device to own the dial pad and a non-empty entry; an empty
@@ -72,7 +72,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_isDialPad != isDialPad)
             {
                 _isDialPad = isDialPad;
-                syncResult |= CloudHubCallWellSyncResult.Minor;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             var mergeConfInvoked =
@@ -81,7 +81,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_mergeConfInvoked != mergeConfInvoked)
             {
                 _mergeConfInvoked = mergeConfInvoked;
-                syncResult |= CloudHubCallWellSyncResult.Minor;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             return syncResult;

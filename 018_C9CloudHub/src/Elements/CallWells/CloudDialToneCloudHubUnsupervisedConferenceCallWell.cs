@@ -78,7 +78,7 @@ namespace C9CloudHub.Elements.CallWells
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                syncResult |= CloudHubCallWellSyncResult.Full;
+                syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             if (Underlying.LineAppearance != null)
@@ -86,19 +86,19 @@ namespace C9CloudHub.Elements.CallWells
                 if (BackgroundColor != Color.Purple)
                 {
                     BackgroundColor = Color.Purple;
-                    syncResult |= CloudHubCallWellSyncResult.Full;
+                    syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                 }
 
                 if (!Equals(Underlying.LineAppearance.State, _lastState))
                 {
                     _lastState = Underlying.LineAppearance.State;
-                    syncResult |= CloudHubCallWellSyncResult.Partial;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 if (_queueNavigatorRefresh)
                 {
                     _queueNavigatorRefresh = false;
-                    syncResult |= CloudHubCallWellSyncResult.Partial;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 // There are three display states. SelectedUser null and not ReleaseAll shows the
@@ -112,7 +112,7 @@ namespace C9CloudHub.Elements.CallWells
                         if (Label != friendlyName)
                         {
                             Label = friendlyName;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         bool isPrivacyEnabled = Underlying.LineAppearance.ShowPrivacyLock;
@@ -131,7 +131,7 @@ namespace C9CloudHub.Elements.CallWells
                             _isRecordingOnDemandMode = isRecordingOnDemandMode;
                             IsPrivate = isPrivacyEnabled;
                             LeftIcon = leftIcon;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         bool isRecording = Underlying.LineAppearance?.RecordingOnDemand == true;
@@ -142,7 +142,7 @@ namespace C9CloudHub.Elements.CallWells
                         if (Info2 != info2)
                         {
                             Info2 = info2;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         Icon rightIcon = Underlying.LineAppearance.IsMuted ? Icon.Muted : Icon.UnMuted;
@@ -150,7 +150,7 @@ namespace C9CloudHub.Elements.CallWells
                         {
                             IsMuted = Underlying.LineAppearance.IsMuted;
                             RightIcon = rightIcon;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         // Transfer hold is never offered for a conference. The comparison still
@@ -159,14 +159,14 @@ namespace C9CloudHub.Elements.CallWells
                         if (CanTransferHold != transferAllowed)
                         {
                             CanTransferHold = transferAllowed;
-                            syncResult |= CloudHubCallWellSyncResult.Partial;
+                            syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                         }
 
                         string info1 = Underlying.LineAppearance.FarendNumber;
                         if (Info1 != info1)
                         {
                             Info1 = info1;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         string extension = Underlying.LineAppearance.ExtensionViewModel.ExtensionNumber;
@@ -184,7 +184,7 @@ namespace C9CloudHub.Elements.CallWells
                         if (Info3 != info3)
                         {
                             Info3 = info3;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
                     }
                     else
@@ -192,14 +192,14 @@ namespace C9CloudHub.Elements.CallWells
                         if (BackgroundColor != Color.Orange)
                         {
                             BackgroundColor = Color.Orange;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         string friendlyName = $"End Conference";
                         if (Label != friendlyName)
                         {
                             Label = friendlyName;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         bool transferAllowed = false;
@@ -211,21 +211,21 @@ namespace C9CloudHub.Elements.CallWells
                         if (Info1 != info1)
                         {
                             Info1 = info1;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         string info2 = string.Empty;
                         if (Info2 != info2)
                         {
                             Info2 = info2;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         string info3 = string.Empty;
                         if (Info3 != info3)
                         {
                             Info3 = info3;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         // Neither boundary flag applies on the End Conference entry. It sits
@@ -237,14 +237,14 @@ namespace C9CloudHub.Elements.CallWells
                         if (LeftIcon != leftIcon)
                         {
                             LeftIcon = leftIcon;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
                         Icon rightIcon = Icon.None;
                         if (RightIcon != rightIcon)
                         {
                             RightIcon = rightIcon;
-                            syncResult |= CloudHubCallWellSyncResult.Full;
+                            syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
                     }
                 }
@@ -261,20 +261,20 @@ namespace C9CloudHub.Elements.CallWells
                     // makes SelectedUser null, and the member accesses below would then fail.
                     if (!prevSelectedUser.Equals(SelectedUser) || (prevSelectedUser.IsUserMuted != SelectedUser.IsUserMuted))
                     {
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     if (BackgroundColor != Color.Purple)
                     {
                         BackgroundColor = Color.Purple;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     string friendlyName = SelectedUser.DisplayName;
                     if (Label != friendlyName)
                     {
                         Label = friendlyName;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     bool transferAllowed = false;
@@ -286,48 +286,48 @@ namespace C9CloudHub.Elements.CallWells
                     if (Info1 != info1)
                     {
                         Info1 = info1;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     string info2 = string.Empty;
                     if (Info2 != info2)
                     {
                         Info2 = info2;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     string info3 = string.Empty;
                     if (Info3 != info3)
                     {
                         Info3 = info3;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     bool isFirstParticipant = GetIsFirstParticipant(), isLastParticipant = GetIsLastParticipant();
                     if (IsFirstParticipant != isFirstParticipant)
                     {
                         IsFirstParticipant = isFirstParticipant;
-                        syncResult |= CloudHubCallWellSyncResult.Partial;
+                        syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     if (IsLastParticipant != isLastParticipant)
                     {
                         IsLastParticipant = isLastParticipant;
-                        syncResult |= CloudHubCallWellSyncResult.Partial;
+                        syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                     }
 
                     Icon leftIcon = Icon.Details;
                     if (LeftIcon != leftIcon)
                     {
                         LeftIcon = leftIcon;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
                     Icon rightIcon = SelectedUser.IsUserMuted ? Icon.Muted : Icon.UnMuted;
                     if (RightIcon != rightIcon)
                     {
                         RightIcon = rightIcon;
-                        syncResult |= CloudHubCallWellSyncResult.Full;
+                        syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
                 }
 
@@ -337,7 +337,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (CanConfHold != canConfHold)
                 {
                     CanConfHold = canConfHold;
-                    syncResult |= CloudHubCallWellSyncResult.Partial;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 // The device toggle navigator appears only when the line is all-busy or idle.
@@ -345,7 +345,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (CanToggle != canToggle)
                 {
                     CanToggle = canToggle;
-                    syncResult |= CloudHubCallWellSyncResult.Partial;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
             }
 
@@ -387,7 +387,7 @@ namespace C9CloudHub.Elements.CallWells
                     Reset();
                     // Partial is always added so the navigators switch back from split layout even
                     // when no text changed.
-                    CloudHubCallWellSyncResult syncResult = Sync(cloudHubService) | CloudHubCallWellSyncResult.Partial;
+                    CloudHubCallWellSyncResult syncResult = Sync(cloudHubService) | CloudHubCallWellSyncResult.RefreshUi;
                     cloudHubService.ModeFactory.CurrentMode.RepaintCurrentCallWell(cloudHubService, this, syncResult);
                 }
                 else if (isRecordingOnDemand && (isRecordingOnDemandMode || !isPrivacyEnabled))

@@ -57,12 +57,12 @@ namespace C9CloudHub.Elements.CallWells
 
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var syncResult = CloudHubCallWellSyncResult.None;
+            var syncResult = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // An empty or one-item list counts as single, which hides the position text and both
@@ -71,7 +71,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_isSingle != isSingle)
             {
                 _isSingle = isSingle;
-                syncResult |= CloudHubCallWellSyncResult.DataForNavigatorChanged;
+                syncResult |= CloudHubCallWellSyncResult.RefreshNavigators;
             }
 
             // Clearing the flags makes the arrow comparisons below fire again once several calls
@@ -104,13 +104,13 @@ namespace C9CloudHub.Elements.CallWells
                 if (Label != label)
                 {
                     Label = label;
-                    syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 if (Info1 != info1)
                 {
                     Info1 = info1;
-                    syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 // Position text such as "2 of 5" is only shown for a ready well holding more than
@@ -121,7 +121,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (Info2 != info2)
                 {
                     Info2 = info2;
-                    syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 var info3 = string.Empty;
@@ -131,7 +131,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (Info3 != info3)
                 {
                     Info3 = info3;
-                    syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 if (_hasNext != Underlying.HasNext)
@@ -140,7 +140,7 @@ namespace C9CloudHub.Elements.CallWells
 
                     RightIcon = _hasNext ? Icon.ARROW_DOWN : Icon.BLANK;
 
-                    syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 if (_hasPrevious != Underlying.HasPrevious)
@@ -149,7 +149,7 @@ namespace C9CloudHub.Elements.CallWells
 
                     LeftIcon = _hasPrevious ? Icon.ARROW_UP : Icon.BLANK;
 
-                    syncResult |= CloudHubCallWellSyncResult.DataForImageGeneratorChanged;
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
             }
 
@@ -159,7 +159,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 //Decline Volume Mode
                 TryCancelVolumeMode(CancellationId);
-                syncResult |= CloudHubCallWellSyncResult.DataForLedChanged;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             _selectedItem = dialPadItem;

@@ -53,7 +53,7 @@ namespace C9CloudHub.Elements.CallWells
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			// The mode is cached so Info3 is rebuilt only when the button's receive state changes,
@@ -62,19 +62,19 @@ namespace C9CloudHub.Elements.CallWells
 			{
 				_receiveCallMode = Underlying.Button.ReceiveCallState;
 				Info3 = _receiveCallMode.ToButtonString();
-				result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+				result |= CloudHubCallWellSyncResult.RefreshUi;
 			}
 
 			if (Label != Underlying.Button.ButtonLabel)
 			{
 				Label = Underlying.Button.ButtonLabel;
-				result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+				result |= CloudHubCallWellSyncResult.RefreshUi;
 			}
 
 			if (Info1 != Underlying.Button.ButtonContentString)
 			{
 				Info1 = Underlying.Button.ButtonContentString;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			// When the button does not allow mute, IsMuted and RightIcon keep their last values
@@ -91,7 +91,7 @@ namespace C9CloudHub.Elements.CallWells
 				{
 					IsMuted = Underlying.Button.IsMuted;
 					RightIcon = rightIcon;
-					result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshUi;
 				}
 			}
 

@@ -51,19 +51,19 @@ namespace C9CloudHub.Elements.CallWells
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			if (Label != Underlying.Request.ButtonLabel)
 			{
 				Label = Underlying.Request.ButtonLabel;
-				result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+				result |= CloudHubCallWellSyncResult.RefreshUi;
 			}
 
 			if (Info1 != Underlying.Request.ButtonContentString)
 			{
 				Info1 = Underlying.Request.ButtonContentString;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			// Info3 shows "AUTO" only while the request is set to auto-answer, and is cleared
@@ -72,7 +72,7 @@ namespace C9CloudHub.Elements.CallWells
 			{
 				_autoAnswer = Underlying.AutoAnswer;
 				Info3 = _autoAnswer ? "AUTO" : string.Empty;
-				result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+				result |= CloudHubCallWellSyncResult.RefreshUi;
 			}
 
 			return result;

@@ -74,7 +74,7 @@ namespace C9CloudHub.Elements.CallWells
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			// With no call model displayed, nothing but readiness is synced and the slot keeps its
@@ -86,13 +86,13 @@ namespace C9CloudHub.Elements.CallWells
 					_lastState = callModel.CallState;
 					// A change of call state means the active page may switch between device and
 					// blank navigator.
-					result |= CloudHubCallWellSyncResult.NavigatorsRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshNavigators;
 				}
 
 				if (Label != callModel.ContactName)
 				{
 					Label = callModel.ContactName;
-					result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshUi;
 				}
 
 				var privacy = Underlying.DisplayedCall.GetPbxCallWellPrivacy(cloudHubService.Storage.IsCisco);
@@ -107,7 +107,7 @@ namespace C9CloudHub.Elements.CallWells
 					{
 						IsPrivate = privacy;
 						LeftIcon = IsPrivate ? Icon.RhVolSettingPrivacy : Icon.RhVolSettingNoPrivacy;
-						result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+						result |= CloudHubCallWellSyncResult.RefreshUi;
 					}
 				}
 
@@ -115,7 +115,7 @@ namespace C9CloudHub.Elements.CallWells
 				{
 					IsMuted = callModel.IsMuted;
 					RightIcon = IsMuted ? Icon.RhVolSettingMute : Icon.RhVolSettingUnMute;
-					result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshUi;
 				}
 
 				// Both hold checks depend on the calls held as the first conference and transfer
@@ -127,7 +127,7 @@ namespace C9CloudHub.Elements.CallWells
 				if (_canConfHold != canConfHold)
 				{
 					_canConfHold = canConfHold;
-					result |= CloudHubCallWellSyncResult.NavigatorsRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshNavigators;
 				}
 
 				var canTransferHold = callModel.CanTransferHold(
@@ -137,7 +137,7 @@ namespace C9CloudHub.Elements.CallWells
 				if (_canTransferHold != canTransferHold)
 				{
 					_canTransferHold = canTransferHold;
-					result |= CloudHubCallWellSyncResult.NavigatorsRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshNavigators;
 				}
 
 				var info1 = callModel.ConnectedNumber.CallWellDisplayNumber(callModel.DialedNumber, callModel.IsConference);
@@ -145,7 +145,7 @@ namespace C9CloudHub.Elements.CallWells
 				if (Info1 != info1)
 				{
 					Info1 = info1;
-					result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshUi;
 				}
 
 				// The extension and instance text is shown only while the slot is ready; otherwise
@@ -157,7 +157,7 @@ namespace C9CloudHub.Elements.CallWells
 				if (Info3 != info3)
 				{
 					Info3 = info3;
-					result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+					result |= CloudHubCallWellSyncResult.RefreshUi;
 				}
 			}
 

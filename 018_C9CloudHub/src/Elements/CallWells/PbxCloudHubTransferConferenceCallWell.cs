@@ -54,12 +54,12 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var retResult = CloudHubCallWellSyncResult.None;
+            var retResult = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                retResult |= CloudHubCallWellSyncResult.Update;
+                retResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // If Leg2Call is missing or not an ICallModel, only readiness is synced and the other
@@ -72,13 +72,13 @@ namespace C9CloudHub.Elements.CallWells
                 if (pbxCallModel.CallState != _lastLeg2State)
                 {
                     _lastLeg2State = pbxCallModel.CallState;
-                    retResult |= CloudHubCallWellSyncResult.UpdateCallDurationColors;
+                    retResult |= CloudHubCallWellSyncResult.RefreshTimer;
                 }
 
                 if (Label != pbxCallModel.ContactName)
                 {
                     Label = pbxCallModel.ContactName;
-                    retResult |= CloudHubCallWellSyncResult.Update;
+                    retResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 if (cloudHubService.Storage.CanToggleC2CPrivacy)
@@ -93,7 +93,7 @@ namespace C9CloudHub.Elements.CallWells
                     {
                         IsPrivate = privacyOn;
                         LeftIcon = IsPrivate ? CloudHubSettings.Icon.PrivacyOn : CloudHubSettings.Icon.PrivacyOff;
-                        retResult |= CloudHubCallWellSyncResult.Update;
+                        retResult |= CloudHubCallWellSyncResult.RefreshUi;
                     }
                 }
 
@@ -101,14 +101,14 @@ namespace C9CloudHub.Elements.CallWells
                 {
                     IsMuted = pbxCallModel.IsMuted;
                     RightIcon = IsMuted ? CloudHubSettings.Icon.Unmute : CloudHubSettings.Icon.Mute;
-                    retResult |= CloudHubCallWellSyncResult.Update;
+                    retResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 var newInfo1 = pbxCallModel.ConnectedNumber.CallWellDisplayNumber(pbxCallModel.DialedNumber, pbxCallModel.IsConference);
                 if (Info1 != newInfo1)
                 {
                     Info1 = newInfo1;
-                    retResult |= CloudHubCallWellSyncResult.Update;
+                    retResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
                 // Extension and instance are blanked while the row is not ready, so a row that
@@ -119,7 +119,7 @@ namespace C9CloudHub.Elements.CallWells
                 if (Info3 != newInfo3)
                 {
                     Info3 = newInfo3;
-                    retResult |= CloudHubCallWellSyncResult.Update;
+                    retResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
             }
             return retResult;

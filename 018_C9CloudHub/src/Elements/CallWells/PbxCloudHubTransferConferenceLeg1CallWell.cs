@@ -48,18 +48,18 @@ namespace C9CloudHub.Elements.CallWells
 
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var retResult = CloudHubCallWellSyncResult.None;
+            var retResult = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                retResult |= CloudHubCallWellSyncResult.Update;
+                retResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             if (_lastLeg1State != Underlying.Leg1Call.CallState)
             {
                 _lastLeg1State = Underlying.Leg1Call.CallState;
-                retResult |= CloudHubCallWellSyncResult.UpdateCallDurationColors;
+                retResult |= CloudHubCallWellSyncResult.RefreshTimer;
             }
 
             // An empty entry counts as not dialling even if the dial pad belongs to this device.
@@ -70,7 +70,7 @@ namespace C9CloudHub.Elements.CallWells
                 _isDialPad = isDialPad;
                 // Switching dial pad mode only flags a colour update, but ToCloudHubPacket and
                 // GenerateNavigators read the new value on the next render.
-                retResult |= CloudHubCallWellSyncResult.UpdateCallDurationColors;
+                retResult |= CloudHubCallWellSyncResult.RefreshTimer;
             }
 
             return retResult;

@@ -57,25 +57,25 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var result = CloudHubCallWellSyncResult.None;
+            var result = CloudHubCallWellSyncResult.NoRefresh;
             var button = Underlying.Button;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result = CloudHubCallWellSyncResult.Full;
+                result = (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             if (Label != button.ButtonLabel)
             {
                 Label = button.ButtonLabel;
-                result = CloudHubCallWellSyncResult.Full;
+                result = (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             if (Info1 != button.ButtonContentString)
             {
                 Info1 = button.ButtonContentString;
-                result = CloudHubCallWellSyncResult.Full;
+                result = (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             // Only the recording-on-demand flag is compared here, not Info2 itself, so Info2 is
@@ -85,7 +85,7 @@ namespace C9CloudHub.Elements.CallWells
                 var rec = button.RecordingOnDemand ? REC : string.Empty;
                 _showRecText = button.RecordingOnDemand;
                 Info2 = rec;
-                result = CloudHubCallWellSyncResult.Full;
+                result = (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             // The panel mode is part of the comparison because the left icon depends on it as well
@@ -98,7 +98,7 @@ namespace C9CloudHub.Elements.CallWells
                 _showPrivacyLock = button.ShowPrivacyLock;
                 _isRecordingOnDemandMode = isOnDemandMode;
                 SetLeftIcon();
-                result = CloudHubCallWellSyncResult.Full;
+                result = (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             var rightIcon = Underlying.Button.IsMuted ? Icon.Microphone_Muted : Icon.Microphone_On;
@@ -110,7 +110,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 IsMuted = Underlying.Button.IsMuted;
                 RightIcon = rightIcon;
-                result = CloudHubCallWellSyncResult.Full;
+                result = (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
             }
 
             return result;

@@ -42,7 +42,7 @@ namespace C9CloudHub.Elements.Navigators
 
                 // AlwaysRepaint is added so the split view is repainted even if Sync reports no
                 // change.
-                var cloudHubCallWellResult = cdtWell.Sync(cloudHubService) | CloudHubCallWellSyncResult.AlwaysRepaint;
+                var cloudHubCallWellResult = cdtWell.Sync(cloudHubService) | CloudHubCallWellSyncResult.RefreshUi;
                 // The call well is read again from storage for the repaint instead of reusing
                 // cdtWell.
                 cloudHubService.ModeFactory.CurrentMode.RepaintCurrentCallWell(cloudHubService, cloudHubService.Storage.GetCurrentCallWell(), cloudHubCallWellResult);
