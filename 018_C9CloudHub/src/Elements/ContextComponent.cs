@@ -22,7 +22,7 @@ namespace C9CloudHub.Elements
     {
         public ContextComponent()
         {
-            TextColor = Color.White;
+            TextColor = Color.WHITE;
         }
 
         public string LeftText { get; set; }
@@ -73,7 +73,7 @@ namespace C9CloudHub.Elements
         {
             // 255 is full opacity on a byte scale.
             Opacity = 255; //full
-            TextColor = Color.White;
+            TextColor = Color.WHITE;
         }
 
         public int Opacity { get; set; }

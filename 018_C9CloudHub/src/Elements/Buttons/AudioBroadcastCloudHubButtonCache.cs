@@ -71,8 +71,8 @@ namespace C9CloudHub.Elements.Buttons
                 backGroundColour = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColour = CloudHubSettings.Colors[CloudHubSettings.Color.RED];
 
-                button.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREY];
-                button.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREY];
+                button.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
+                button.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
                 infoLeft = string.Empty;
                 list.Clear();
             }

@@ -47,7 +47,7 @@ namespace C9CloudHub.Elements.Buttons
                 Header = HEADER,
                 PageNumber = PAGE_NUMBER,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREY],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY],
                 BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1

@@ -37,7 +37,7 @@ namespace C9CloudHub.Elements.Buttons
                 PageNumber = 0x01,
                 ButtonNumber = (byte)buttonPageIndex,
                 TextColor = CloudHubSettings.Colors[Color.TextWhite],
-                BlinkBackgroundColor = CloudHubSettings.Colors[Color.White],
+                BlinkBackgroundColor = CloudHubSettings.Colors[Color.WHITE],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1
             };
@@ -81,10 +81,10 @@ namespace C9CloudHub.Elements.Buttons
             // always renders as a blank white tile, whatever ConnectionState says.
             if (!cloudHubService.Storage.IsCdtRegistered || underlying == null)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.White];
+                backgroundColor = CloudHubSettings.Colors[Color.WHITE];
                 borderColor = CloudHubSettings.Colors[Color.Empty];
-                buttonPacket.TextColor = CloudHubSettings.Colors[Color.Black];
-                buttonPacket.InfoLeft.TextColor = CloudHubSettings.Colors[Color.Black];
+                buttonPacket.TextColor = CloudHubSettings.Colors[Color.BLACK];
+                buttonPacket.InfoLeft.TextColor = CloudHubSettings.Colors[Color.BLACK];
                 leftInfo = string.Empty;
 
                 // Index 0 always exists because exactly one left icon was added above; this swaps
@@ -96,20 +96,20 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (ConnectionState.IsIdle)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Gray];
+                backgroundColor = CloudHubSettings.Colors[Color.GRAY];
                 borderColor = CloudHubSettings.Colors[Color.DarkGray];
             }
             else if (ConnectionState.IsActive)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Gray];
+                backgroundColor = CloudHubSettings.Colors[Color.GRAY];
                 borderColor = CloudHubSettings.Colors[Color.DarkGray];
             }
             else if (ConnectionState.IsOffline)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.White];
+                backgroundColor = CloudHubSettings.Colors[Color.WHITE];
                 borderColor = CloudHubSettings.Colors[Color.Empty];
-                buttonPacket.TextColor = CloudHubSettings.Colors[Color.Black];
-                buttonPacket.InfoLeft.TextColor = CloudHubSettings.Colors[Color.Black];
+                buttonPacket.TextColor = CloudHubSettings.Colors[Color.BLACK];
+                buttonPacket.InfoLeft.TextColor = CloudHubSettings.Colors[Color.BLACK];
 
                 leftIcons[0] = Volume < 1 ? Icon.SpeakerDisabled : Icon.SpeakerDefault;
                 rightIcons.Clear();
@@ -118,30 +118,30 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (ConnectionState.IsAllBusy)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Red];
+                backgroundColor = CloudHubSettings.Colors[Color.RED];
                 borderColor = CloudHubSettings.Colors[Color.DarkRed];
             }
             else if (ConnectionState.IsIBusy)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Red];
+                backgroundColor = CloudHubSettings.Colors[Color.RED];
                 borderColor = CloudHubSettings.Colors[Color.DarkRed];
                 buttonPacket = buttonPacket.ApplyBlink(Color.BlinkingRed, false);
             }
             else if (ConnectionState.IsUBusy)
             {
                 backgroundColor = IsPriority ? CloudHubSettings.Colors[Color.DarkOrange] : CloudHubSettings.Colors[Color.LightYellow];
-                borderColor = IsPriority ? CloudHubSettings.Colors[Color.Orange] : CloudHubSettings.Colors[Color.Yellow];
+                borderColor = IsPriority ? CloudHubSettings.Colors[Color.ORANGE] : CloudHubSettings.Colors[Color.YELLOW];
                 buttonPacket = buttonPacket.ApplyBlink(IsPriority ? Color.BlinkingOrange : Color.BlinkingYellow, false);
             }
             else if (ConnectionState.IsPreRing)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Red];
+                backgroundColor = CloudHubSettings.Colors[Color.RED];
                 borderColor = CloudHubSettings.Colors[Color.DarkRed];
                 buttonPacket = buttonPacket.ApplyBlink(Color.BlinkingRed, false);
             }
             else if (ConnectionState.IsPeerInitiated || ConnectionState.IsPeerPreRing || ConnectionState.IsPeerRing)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Blue];
+                backgroundColor = CloudHubSettings.Colors[Color.BLUE];
                 borderColor = CloudHubSettings.Colors[Color.DarkBlue];
 
                 // Peer-side states blink only when the storage setting allows it; otherwise the
@@ -151,19 +151,19 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (ConnectionState.IsIRing)
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Red];
+                backgroundColor = CloudHubSettings.Colors[Color.RED];
                 borderColor = CloudHubSettings.Colors[Color.DarkRed];
                 buttonPacket = buttonPacket.ApplyBlink(Color.BlinkingRed, false);
             }
             else if (ConnectionState.IsURing)
             {
                 backgroundColor = IsPriority ? CloudHubSettings.Colors[Color.DarkOrange] : CloudHubSettings.Colors[Color.LightYellow];
-                borderColor = IsPriority ? CloudHubSettings.Colors[Color.Orange] : CloudHubSettings.Colors[Color.Yellow];
+                borderColor = IsPriority ? CloudHubSettings.Colors[Color.ORANGE] : CloudHubSettings.Colors[Color.YELLOW];
                 buttonPacket = buttonPacket.ApplyBlink(IsPriority ? Color.BlinkingOrange : Color.BlinkingYellow, false);
             }
             else
             {
-                backgroundColor = CloudHubSettings.Colors[Color.Gray];
+                backgroundColor = CloudHubSettings.Colors[Color.GRAY];
                 borderColor = CloudHubSettings.Colors[Color.DarkGray];
             }
 
@@ -295,16 +295,16 @@ namespace C9CloudHub.Elements.Buttons
             // button packet, so states such as Idle or IRing fall to the final red branch.
             if (ConnectionState.Equals(CdtState.Offline))
             {
-                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.White];
-                volumeUsbPacket.TextColor = CloudHubSettings.Colors[Color.Black];
+                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.WHITE];
+                volumeUsbPacket.TextColor = CloudHubSettings.Colors[Color.BLACK];
             }
             else if (ConnectionState.Equals(CdtState.Active))
             {
-                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.Gray];
+                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.GRAY];
             }
             else if (ConnectionState.Equals(CdtState.IBusy))
             {
-                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.Red];
+                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.RED];
             }
             else if (ConnectionState.Equals(CdtState.UBusy))
             {
@@ -312,7 +312,7 @@ namespace C9CloudHub.Elements.Buttons
             }
             else
             {
-                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.Red];
+                volumeUsbPacket.BackgroundColor = CloudHubSettings.Colors[Color.RED];
             }
 
             volumeUsbPacket.LeftIcon = Volume > 0 ? (byte)0x31 : (byte)0x29;

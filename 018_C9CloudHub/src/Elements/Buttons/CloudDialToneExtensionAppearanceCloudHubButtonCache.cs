@@ -47,8 +47,8 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
             Header = 1,
             PageNumber = 1,
             ButtonNumber = (byte)buttonPageIndex,
-            TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow],
-            BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+            TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW],
+            BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
             BlinkDutyCycle = 100,
             BlinkRateHz = 1,
         };
@@ -110,10 +110,10 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         // an offline one whatever its call state.
         if (!cloudHubService.Storage.IsCdtRegistered)
         {
-            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightWhite];
-            buttonUsbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
-            buttonUsbPacket.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+            buttonUsbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
+            buttonUsbPacket.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
             textLower = string.Empty;
             // Forwarding is not shown when unregistered. The first icon falls back to silence or
             // volume even if FWD was picked above.
@@ -123,14 +123,14 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         }
         else if (_selfBoxOnState == CdtBoxState.EnabledBri)
         {
-            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
             buttonUsbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
             buttonUsbPacket.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
         }
         else if (_joinedViaOther)
         {
-            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
             buttonUsbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
             buttonUsbPacket.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
@@ -148,10 +148,10 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         }
         else if (ConnectionState.IsOffline)
         {
-            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightWhite];
-            buttonUsbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
-            buttonUsbPacket.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+            buttonUsbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
+            buttonUsbPacket.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
             textLower = string.Empty;
             textUpperFirstPosition[0] = Volume < 1 ? CloudHubSettings.Icon.Silence : CloudHubSettings.Icon.Volume;
             helpline.Clear();
@@ -160,12 +160,12 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         else if (ConnectionState.IsAllBusy)
         {
             backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkYellow];
-            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
         }
         else if (ConnectionState.IsUBusy)
         {
             backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkOrange];
-            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Orange];
+            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.ORANGE];
             textLower = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
             // Remote-busy flashing is optional, and the colours are the same either way.
             if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
@@ -177,7 +177,7 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         else if (ConnectionState.IsPreRing)
         {
             backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkYellow];
-            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
             buttonUsbPacket = buttonUsbPacket.ApplyBlink(
                 CloudHubSettings.Color.LightYellow);
         }
@@ -186,7 +186,7 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
                  ConnectionState.IsPeerRing)
         {
             backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkOrange];
-            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Orange];
+            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.ORANGE];
             if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
             {
                 buttonUsbPacket = buttonUsbPacket.ApplyBlink(CloudHubSettings.Color.LightOrange);
@@ -195,7 +195,7 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         else if (ConnectionState.IsIRing || ConnectionState.IsGRing)
         {
             backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkYellow];
-            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
             buttonUsbPacket = buttonUsbPacket.ApplyBlink(
                 CloudHubSettings.Color.LightYellow);
         }

@@ -51,8 +51,8 @@ namespace C9CloudHub.Elements.Buttons
                 Header = ButtonUsbPacket.ButtonHeader,
                 PageNumber = 1,
                 ButtonNumber = (byte) buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
-                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
+                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1
             };
@@ -60,7 +60,7 @@ namespace C9CloudHub.Elements.Buttons
             // This replaces the header set in the initialiser, so this button is sent as a button
             // event rather than a plain button.
             packet.Header = ButtonUsbPacket.ButtonHeader | ButtonUsbPacket.HeaderButtonEvent;
-            var backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+            var backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             var borderColor = backgroundColor;
             packet.InfoLeft.TextColor = packet.TextColor;
 
@@ -93,7 +93,7 @@ namespace C9CloudHub.Elements.Buttons
             // box, right icons and right text are cleared.
             if (!cloudHubService.Storage.IsCdtRegistered)
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGrey];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
@@ -134,7 +134,7 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (ConnectionState.IsOffline)
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGrey];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];

@@ -48,7 +48,7 @@ namespace C9CloudHub.Elements.Buttons
 
             if (obj is ButtonUsbPacket packet)
             {
-                packet.BorderColor = CloudHubSettings.Colors[Color.White];
+                packet.BorderColor = CloudHubSettings.Colors[Color.WHITE];
                 obj = packet;
             }
             

@@ -28,8 +28,8 @@ namespace C9CloudHub.Elements.Buttons
                 Header = ButtonUsbPacket.ButtonHeader | ButtonUsbPacket.HeaderIsCustomButton,
                 PageNumber = 1,
                 ButtonNumber = (byte) buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
-                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
+                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1
             };

@@ -23,7 +23,7 @@ namespace C9CloudHub.Elements.Buttons
             packet.PageNumber = 0x01;
             packet.ButtonNumber = (byte)buttonPageIndex;
             packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.TextWhite];
-            packet.BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Off];
+            packet.BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             packet.BlinkDutyCycle = 100;
             packet.BlinkRateHz = 1;
             // Sets the top bit of the header on top of the 0x01 base; later code never clears it.
@@ -46,10 +46,10 @@ namespace C9CloudHub.Elements.Buttons
             // be reassigned here.
             if (ConnectionState.Equals(HootState.Offline))
             {
-                bgColInt = CloudHubSettings.Colors[CloudHubSettings.Color.Off];
+                bgColInt = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.HiddenColour];
-                packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
-                packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+                packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
+                packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 volumeDeviceType = string.Empty;
                 leftIcons[0] = Volume < 1 ? CloudHubSettings.Icon.VolumeMuteOffline : CloudHubSettings.Icon.VolumeOffline;
                 // Clearing and re-adding keeps the talker flag but replaces the online icon with
@@ -59,15 +59,15 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (ConnectionState.Equals(HootState.Active))
             {
-                bgColInt = borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.Green];
+                bgColInt = borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.GREEN];
                 // Only the active state shows the default hoot device from storage; other
                 // non-offline states keep the short name of this button's own audio target.
                 volumeDeviceType = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot].ToShortString();
             }
             else if (ConnectionState.Equals(HootState.IBusy))
             {
-                bgColInt = CloudHubSettings.Colors[CloudHubSettings.Color.White];
-                borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.Gray];
+                bgColInt = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
+                borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
                 // ApplyBlink returns a packet that is reassigned here, so blink settings must be
                 // applied before the colours and labels below are written onto it.
                 packet = packet.ApplyBlink(CloudHubSettings.Color.Halfwhite);
@@ -80,8 +80,8 @@ namespace C9CloudHub.Elements.Buttons
             }
             else
             {
-                bgColInt = CloudHubSettings.Colors[CloudHubSettings.Color.White];
-                borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.Gray];
+                bgColInt = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
+                borderColInt = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
             }
 
             packet.BackgroundColor = bgColInt;

@@ -54,15 +54,15 @@ namespace C9CloudHub.Elements.Buttons
 			                                              	PageNumber			= 0x01,
 			                                              	ButtonNumber		= (byte)buttonPageIndex,
 			                                              	TextColor			= CloudHubSettings.Colors[Color.LoginLogout],
-			                                              	BlinkBackgroundColor= CloudHubSettings.Colors[Color.Off],
+			                                              	BlinkBackgroundColor= CloudHubSettings.Colors[Color.BLACK],
 			                                              	BlinkDutyCycle		= 0x64,
 			                                              	BlinkRateHz			= 0x01
 			                                              };
-			uint					backgroundColor		= CloudHubSettings.Colors[Color.Off];
+			uint					backgroundColor		= CloudHubSettings.Colors[Color.BLACK];
 			uint					borderColor			= CloudHubSettings.Colors[Color.Pink];
 			// The info header flag is OR-ed in so the basic header bits stay set.
 			packet.Header									|= ButtonUsbPacket.InfoHeader;
-			packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.Off];
+			packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.BLACK];
 			string					infoLeftText		= AudioDeviceTarget.ToShortString();
 			var						infoRightIcons		= new List<CloudHubSettings.Icon>();
 			string					infoRightText		= _rightText;
@@ -86,7 +86,7 @@ namespace C9CloudHub.Elements.Buttons
 			// idle with red info text and a red speaker, clearing the other icons and text.
 			if (!cloudHubService.Storage.IsC2CRegistered)
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 				packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.TextRed];
 				infoLeftText									= string.Empty;
@@ -96,7 +96,7 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else if (callModel == null)
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
@@ -107,7 +107,7 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else if (ConnectionState.Equals(CallUiStates.Available))
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 				packet.TextColor								= CloudHubSettings.Colors[Color.TextRed];
 				packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.TextRed];
@@ -124,7 +124,7 @@ namespace C9CloudHub.Elements.Buttons
 			else if (ConnectionState.Equals(CallUiStates.RemoteRingCollaborate))
 			{
 				backgroundColor									= CloudHubSettings.Colors[Color.ConvergenceBlue];
-				borderColor										= CloudHubSettings.Colors[Color.Teal];
+				borderColor										= CloudHubSettings.Colors[Color.TEAL];
 				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 				if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
 				{
@@ -152,7 +152,7 @@ namespace C9CloudHub.Elements.Buttons
 				}
 				else
 				{
-					backgroundColor									= CloudHubSettings.Colors[Color.Teal];
+					backgroundColor									= CloudHubSettings.Colors[Color.TEAL];
 					borderColor										= CloudHubSettings.Colors[Color.TealBright];
 					packet											= packet.ApplyBlink(Color.BlinkingTealSolid,
 					                                                                    false);
@@ -169,12 +169,12 @@ namespace C9CloudHub.Elements.Buttons
 			else if (ConnectionState.Equals(CallUiStates.HoldLocal))
 			{
 				backgroundColor									= CloudHubSettings.Colors[Color.OffBlue];
-				borderColor										= CloudHubSettings.Colors[Color.Blue];
+				borderColor										= CloudHubSettings.Colors[Color.BLUE];
 				// The hold-recall blink is driven by the live call model, not by the cached
 				// IsHoldRecall.
 				if (isHoldRecall == true)
 				{
-					packet										= packet.ApplyBlink(Color.Teal,
+					packet										= packet.ApplyBlink(Color.TEAL,
 					                                                                true);
 				}
 			}
@@ -198,7 +198,7 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 			}
 			packet.BackgroundColor								= backgroundColor;

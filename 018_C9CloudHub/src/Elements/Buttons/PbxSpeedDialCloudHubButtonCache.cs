@@ -40,13 +40,13 @@ namespace C9CloudHub.Elements.Buttons
 				Header = 1,
 				PageNumber = 1,
 				ButtonNumber = (byte)buttonPageIndex,
-				TextColor = CloudHubSettings.Colors[Color.White],
-				BlinkBackgroundColor = CloudHubSettings.Colors[Color.Black],
+				TextColor = CloudHubSettings.Colors[Color.WHITE],
+				BlinkBackgroundColor = CloudHubSettings.Colors[Color.BLACK],
 				BlinkDutyCycle = 100,
 				BlinkRateHz = 1
 			}.ChangeEncryptedState(false);
 
-			var defaultColor = CloudHubSettings.Colors[Color.Black];
+			var defaultColor = CloudHubSettings.Colors[Color.BLACK];
 			uint backgroundColor;
 			uint borderColor;
 			packet.InfoLeft.TextColor = packet.TextColor;
@@ -66,7 +66,7 @@ namespace C9CloudHub.Elements.Buttons
 			if (!cloudHubService.Storage.IsC2CRegistered)
 			{
 				backgroundColor = defaultColor;
-				borderColor = CloudHubSettings.Colors[Color.Grey];
+				borderColor = CloudHubSettings.Colors[Color.GRAY];
 				packet.TextColor = CloudHubSettings.Colors[Color.Disabled];
 				packet.InfoLeft.TextColor = CloudHubSettings.Colors[Color.Disabled];
 				infoLeftText = string.Empty;
@@ -76,7 +76,7 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else if (Underlying.CallModel is null)
 			{
-				backgroundColor = CloudHubSettings.Colors[Color.Green];
+				backgroundColor = CloudHubSettings.Colors[Color.GREEN];
 				borderColor = CloudHubSettings.Colors[Color.LightGreen];
 				infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
@@ -86,7 +86,7 @@ namespace C9CloudHub.Elements.Buttons
 				{
 					case CallUiStates.Idle:
 						backgroundColor = defaultColor;
-						borderColor = CloudHubSettings.Colors[Color.Grey];
+						borderColor = CloudHubSettings.Colors[Color.GRAY];
 						packet.TextColor = CloudHubSettings.Colors[Color.Disabled];
 						packet.InfoLeft.TextColor = CloudHubSettings.Colors[Color.Disabled];
 						infoLeftText = string.Empty;
@@ -102,7 +102,7 @@ namespace C9CloudHub.Elements.Buttons
 						break;
 					case CallUiStates.Offering:
 						backgroundColor = CloudHubSettings.Colors[Color.DarkOrange];
-						borderColor = CloudHubSettings.Colors[Color.Orange];
+						borderColor = CloudHubSettings.Colors[Color.ORANGE];
 						infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 						// An offering call only strobes when remote-active flashing is turned on
 						// in storage; otherwise it stays steady orange.
@@ -125,7 +125,7 @@ namespace C9CloudHub.Elements.Buttons
 						}
 						else
 						{
-							backgroundColor = CloudHubSettings.Colors[Color.Red];
+							backgroundColor = CloudHubSettings.Colors[Color.RED];
 							borderColor = CloudHubSettings.Colors[Color.DarkRed];
 							packet = packet.ApplyBlink(Color.StrobingDarkRed, false);
 						}
@@ -163,7 +163,7 @@ namespace C9CloudHub.Elements.Buttons
 						borderColor = CloudHubSettings.Colors[Color.DimYellow];
 						break;
 					default:
-						backgroundColor = CloudHubSettings.Colors[Color.Green];
+						backgroundColor = CloudHubSettings.Colors[Color.GREEN];
 						borderColor = CloudHubSettings.Colors[Color.LightGreen];
 						break;
 				}

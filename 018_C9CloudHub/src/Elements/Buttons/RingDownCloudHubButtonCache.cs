@@ -37,8 +37,8 @@ namespace C9CloudHub.Elements.Buttons
                 Header = (byte)(0x01 | 0x80),
                 PageNumber = 1,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
-                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
+                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1
             };
@@ -80,8 +80,8 @@ namespace C9CloudHub.Elements.Buttons
             {
                 // Offline greys the text, blanks the device label and drops the priority and
                 // privacy icons. Only the volume icon remains, swapped to its offline variant.
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
-                borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Grey];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
+                borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 device = string.Empty;
@@ -112,7 +112,7 @@ namespace C9CloudHub.Elements.Buttons
                 {
                     backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightOrange];
                     borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.FadeOrange];
-                    packet = packet.ApplyBlink(CloudHubSettings.Color.Orange, false);
+                    packet = packet.ApplyBlink(CloudHubSettings.Color.ORANGE, false);
                 }
 
                 device = AudioDeviceTargetExtensions.ToShortString(cloudHubService.Storage.DefaultDeviceLookUp[CallType.RingDown]);
@@ -132,20 +132,20 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (this.ConnectionState.Equals(RingDownState.IHold))
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Green];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREEN];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.FadeGreen];
             }
             else if (this.ConnectionState.Equals(RingDownState.UHold))
             {
                 backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightRed];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.FadeRed];
-                packet = packet.ApplyBlink(CloudHubSettings.Color.Red, false);
+                packet = packet.ApplyBlink(CloudHubSettings.Color.RED, false);
                 device = AudioDeviceTargetExtensions.ToShortString(cloudHubService.Storage.DefaultDeviceLookUp[CallType.RingDown]);
             }
             else if (this.ConnectionState.Equals(RingDownState.UBusy))
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
-                borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
+                borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
 
                 // Remote-busy and PRing buttons only blink when remote active button flashing is
                 // enabled in storage. Otherwise they stay steady yellow.
@@ -157,7 +157,7 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (this.ConnectionState.Equals(RingDownState.PRing))
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.VeryFadeYellow];
 
                 if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)

@@ -39,8 +39,8 @@ namespace C9CloudHub.Elements.Buttons
                 Header = 0x01,
                 PageNumber = 1,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
-                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
+                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1,
             };
@@ -74,8 +74,8 @@ namespace C9CloudHub.Elements.Buttons
             // update button color based on connection State
             if (this.ConnectionState.Equals(ShoutDownState.Offline))
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
-                borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Grey];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
+                borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 device = string.Empty;
@@ -108,7 +108,7 @@ namespace C9CloudHub.Elements.Buttons
                 {
                     backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightOrange];
                     borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.FadeOrange];
-                    packet = packet.ApplyBlink(CloudHubSettings.Color.Orange, false);
+                    packet = packet.ApplyBlink(CloudHubSettings.Color.ORANGE, false);
                 }
             }
             else
@@ -208,7 +208,7 @@ namespace C9CloudHub.Elements.Buttons
                 Header = 0x06,
                 PageNumber = 1,
                 Row = (byte)rowIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
             };
             packet.Header |= 0x80;
             packet.Label = this.ButtonLabel.GetBytes(36);
@@ -222,7 +222,7 @@ namespace C9CloudHub.Elements.Buttons
 
             if (this.ConnectionState.Equals(ShoutDownState.Offline))
             {
-                packet.BackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+                packet.BackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
             }
             else if (this.ConnectionState.Equals(ShoutDownState.Active))

@@ -47,7 +47,7 @@ namespace C9CloudHub.Elements.Buttons
 				Header = (byte)CloudHubSettings.IntercomHeaders.Button,
 				PageNumber = 1,
 				ButtonNumber = (byte)buttonPageIndex,
-				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
 				BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightRed],
 				BlinkDutyCycle = 100,
 				BlinkRateHz = 1
@@ -75,7 +75,7 @@ namespace C9CloudHub.Elements.Buttons
 			// and offline even while a line is linked or a request is pending.
 			if (!cloudHubService.Storage.IsSipDynamicIntercomRegistered)
 			{
-				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
 				borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGray];
 				packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];
 				packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];

@@ -33,7 +33,7 @@ namespace C9CloudHub.Elements.Buttons
 				Header = (byte)CloudHubSettings.TvAudioHeaders.Button,
 				PageNumber = 1,
 				ButtonNumber = (byte)buttonPageIndex,
-				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
 				BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightRed],
 				BlinkDutyCycle = 100,
 				BlinkRateHz = 1
@@ -67,7 +67,7 @@ namespace C9CloudHub.Elements.Buttons
 
 			if (ConnectionState.Equals(TvAudioState.Offline))
 			{
-				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
 				borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGray];
 				packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];
 				packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];

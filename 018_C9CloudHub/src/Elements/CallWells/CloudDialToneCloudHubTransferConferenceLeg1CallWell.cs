@@ -107,7 +107,7 @@ namespace C9CloudHub.Elements.CallWells
                 // An absent dial-tone pad item gives an empty extension instead of failing.
                 dialPadPacket.Info3 = dialTonePadItem?.DialPadButtonPad.GetExtension().GetBytes(12, true) ?? Array.Empty<byte>();
 
-                dialPadPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+                dialPadPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 dialPadPacket.RightIcon = (int)CloudHubSettings.Icon.Backspace;
                 return dialPadPacket;
             }
@@ -115,7 +115,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 var loopbackPacket = GenerateBlankCallWellPacket(cloudHubService, rowNumber);
                 loopbackPacket.Label = (cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT)).GetBytes(50, true);
-                loopbackPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+                loopbackPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 return loopbackPacket;
             }
         }

@@ -83,9 +83,9 @@ namespace C9CloudHub.Elements.CallWells
 
             if (Underlying.LineAppearance != null)
             {
-                if (BackgroundColor != Color.Purple)
+                if (BackgroundColor != Color.PURPLE)
                 {
-                    BackgroundColor = Color.Purple;
+                    BackgroundColor = Color.PURPLE;
                     syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                 }
 
@@ -189,9 +189,9 @@ namespace C9CloudHub.Elements.CallWells
                     }
                     else
                     {
-                        if (BackgroundColor != Color.Orange)
+                        if (BackgroundColor != Color.ORANGE)
                         {
-                            BackgroundColor = Color.Orange;
+                            BackgroundColor = Color.ORANGE;
                             syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                         }
 
@@ -264,9 +264,9 @@ namespace C9CloudHub.Elements.CallWells
                         syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
-                    if (BackgroundColor != Color.Purple)
+                    if (BackgroundColor != Color.PURPLE)
                     {
-                        BackgroundColor = Color.Purple;
+                        BackgroundColor = Color.PURPLE;
                         syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 

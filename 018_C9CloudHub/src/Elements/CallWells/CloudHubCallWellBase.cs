@@ -140,7 +140,7 @@ namespace C9CloudHub.Elements.CallWells
                 vup.Label = MASTER_VOLUME.GetBytes(36, true); //Always Master Volume text
                 vup.Info = Info1.GetBytes(25, true); //Device Target                     
                 vup.TextColor = Colors[Color.WHITE];
-                vup.BackgroundColor = Colors[Color.GREY];
+                vup.BackgroundColor = Colors[Color.GRAY];
             }
             else
             {
@@ -280,7 +280,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             return new SimpleCallWellUsbPacket(rowNumber, IDLE_CALLWELL_TEXT)
             {
-                BackgroundColor = Colors[Color.GREY],
+                BackgroundColor = Colors[Color.GRAY],
                 TextColor = Colors[Color.WHITE]
             };
         }
@@ -289,7 +289,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             return new RowUsbPacket(rowNumber)
             {
-                BackgroundColor = Colors[Color.GREY],
+                BackgroundColor = Colors[Color.GRAY],
                 TextColor = Colors[Color.WHITE],
             };
         }

@@ -48,13 +48,13 @@ namespace C9CloudHub.Elements.Page
 
             if (page == null)
             {
-                buttonPacket.BackgroundColor = Colors[Color.Blue];
+                buttonPacket.BackgroundColor = Colors[Color.BLUE];
             } else {
                 buttonPacket.Label = (string.IsNullOrEmpty(page.Name) 
                     ? $"{page.Number} Page {page.Number}" 
                     : page.DisplayName).GetBytes(18, true);
-                buttonPacket.BackgroundColor = Colors[Color.Blue];
-                buttonPacket.TextColor = Colors[Color.Teal];
+                buttonPacket.BackgroundColor = Colors[Color.BLUE];
+                buttonPacket.TextColor = Colors[Color.TEAL];
             }
             
             return buttonPacket;

@@ -203,7 +203,7 @@ namespace C9CloudHub.Elements.Page
                     Header = 0x83,
                     PageNumber = 0x01,
                     ButtonNumber = (Byte)index,
-                    TextColor = CloudHubSettings.Colors[Color.White]
+                    TextColor = CloudHubSettings.Colors[Color.WHITE]
                 };
 
                 String type;
@@ -212,26 +212,26 @@ namespace C9CloudHub.Elements.Page
                 if (entry.originalEntry.IsFailed)
                 {
                     type = "FAILED";
-                    p.TypeColor = CloudHubSettings.Colors[Color.Red];
+                    p.TypeColor = CloudHubSettings.Colors[Color.RED];
                 }
                 else if (entry.originalEntry.IsBusy)
                 {
                     type = "BUSY";
-                    p.TypeColor = CloudHubSettings.Colors[Color.Orange];
+                    p.TypeColor = CloudHubSettings.Colors[Color.ORANGE];
                 }
                 else if (entry.originalEntry.IsMissed)
                 {
                     type = "MISSED";
-                    p.TypeColor = CloudHubSettings.Colors[Color.Red];
+                    p.TypeColor = CloudHubSettings.Colors[Color.RED];
                 }
                 else
                 {
                     type = entry.IsOutgoing ? "OUTGOING" : "INCOMING";
-                    p.TypeColor = CloudHubSettings.Colors[Color.White];
+                    p.TypeColor = CloudHubSettings.Colors[Color.WHITE];
                 }
 
                 p.Icon = (Byte)GetIconByCallType(item.CallType);
-                p.BackgroundColor = CloudHubSettings.Colors[Color.Black];
+                p.BackgroundColor = CloudHubSettings.Colors[Color.BLACK];
                 p.BorderColor = CloudHubSettings.Colors[Color.DarkGray];
                 // Each field is padded or cut to a fixed byte width (18, 25, 20, 10 and 10), so
                 // the packet layout stays the same whatever the text length.

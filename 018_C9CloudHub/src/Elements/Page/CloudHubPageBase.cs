@@ -80,9 +80,9 @@ namespace C9CloudHub.Elements.Page
                 PageNumber = 0x01,
                 InfoIcon = 0x00,
                 InfoText = new Byte[4],
-                TextColor = CloudHubSettings.Colors[Color.White],
+                TextColor = CloudHubSettings.Colors[Color.WHITE],
                 BackgroundColor = CloudHubSettings.Colors[Color.PureBlack],
-                ContextTextColor = CloudHubSettings.Colors[Color.White]
+                ContextTextColor = CloudHubSettings.Colors[Color.WHITE]
             };
             
             // Sets the top bit on the header, so it goes out as 0x80.
@@ -114,8 +114,8 @@ namespace C9CloudHub.Elements.Page
             if (pageNavigators?.Left is ICloudHubPageNavigatorBadge badgedLeftNavigator)
             {
                 p.LeftBadgeText = badgedLeftNavigator.Badge.GetBytes(4, true);
-                p.LeftBadgeBackgroundColor = CloudHubSettings.Colors[Color.Yellow];
-                p.LeftBadgeTextColor = CloudHubSettings.Colors[Color.White];
+                p.LeftBadgeBackgroundColor = CloudHubSettings.Colors[Color.YELLOW];
+                p.LeftBadgeTextColor = CloudHubSettings.Colors[Color.WHITE];
             }
             else
             {
@@ -124,8 +124,8 @@ namespace C9CloudHub.Elements.Page
             if (pageNavigators?.Middle is ICloudHubPageNavigatorBadge badgedMiddleNavigator)
             {
                 p.MiddleBadgeText = badgedMiddleNavigator.Badge.GetBytes(4, true);
-                p.MiddleBadgeBackgroundColor = CloudHubSettings.Colors[Color.Yellow];
-                p.MiddleBadgeTextColor = CloudHubSettings.Colors[Color.White];
+                p.MiddleBadgeBackgroundColor = CloudHubSettings.Colors[Color.YELLOW];
+                p.MiddleBadgeTextColor = CloudHubSettings.Colors[Color.WHITE];
             }
             else
             {
@@ -134,8 +134,8 @@ namespace C9CloudHub.Elements.Page
             if (pageNavigators?.Right is ICloudHubPageNavigatorBadge badgedRightNavigator)
             {
                 p.RightBadgeText = badgedRightNavigator.Badge.GetBytes(4, true);
-                p.RightBadgeBackgroundColor = CloudHubSettings.Colors[Color.Yellow];
-                p.RightBadgeTextColor = CloudHubSettings.Colors[Color.White];
+                p.RightBadgeBackgroundColor = CloudHubSettings.Colors[Color.YELLOW];
+                p.RightBadgeTextColor = CloudHubSettings.Colors[Color.WHITE];
             }
             else
             {
