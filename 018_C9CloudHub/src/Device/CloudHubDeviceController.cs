@@ -605,7 +605,7 @@ namespace C9CloudHub.Device
 
                 _notificationService.Publish(
                     "CloudHub is updating in the background.  Your CloudHub audio devices are unavailable during this time. Do not unplug.",
-                    NotificationLevel.Warn,
+                    NotificationLevel.Warning,
                     true,
                     false,
                     false);
@@ -761,7 +761,7 @@ namespace C9CloudHub.Device
                         {
                             _notificationService.Publish(
                                 "CloudHub failed to reboot after update.",
-                                NotificationLevel.Warn,
+                                NotificationLevel.Warning,
                                 false,
                                 false,
                                 false);
@@ -1090,7 +1090,7 @@ namespace C9CloudHub.Device
                             Header = 13,
                             BootloaderData = new BtldrData
                             {
-                                bcmd = (byte)BtldrCmd.ChipConnect,
+                                bcmd = (byte)BtldrCmd.BTLDR_CMD_CONNECT,
                                 dir = 0,
                                 status = 0
                             }
@@ -1195,7 +1195,7 @@ namespace C9CloudHub.Device
                     var buff = packet.ToBytes().ToArray();
                     if (targetDevice is CloudHubLocalDeviceBase localTargetDevice)
                     {
-                        if (localTargetDevice.ActiveTransportKind == UsbTransportKind.Bulk)
+                        if (localTargetDevice.ActiveTransportKind == UsbTransportKind.WinUsbBulk)
                         {
                             _logService.Debug(
                                 "CloudHub firmware bootloader send skipped because active transport is bulk. " +
@@ -1998,7 +1998,7 @@ namespace C9CloudHub.Device
             MarkFirmwareActivity(targetDevice,
                 $"bootloader response command={receivedBootloaderData.BootloaderData.bcmd}");
 
-            if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.ChipConnect)
+            if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_CONNECT)
             {
                 _logService.Debug(
                     $"Bootloader connection response received, target device is {targetDevice.Device}");
@@ -2069,7 +2069,7 @@ namespace C9CloudHub.Device
                     TryCompleteDeviceUpgrade(targetDevice.Device, false, "Bootloader connection command failed.");
                 }
             }
-            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.EraseMemSector)
+            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_ERASE_SECTOR)
             {
                 if (receivedBootloaderData.BootloaderData.status == (ushort)BootLoaderStatusCode.Success)
                 {
@@ -2127,7 +2127,7 @@ namespace C9CloudHub.Device
                     }
                 }
             }
-            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.WriteMemData)
+            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_WRITE_BULK)
             {
                 // A write acknowledgement before the critical start created the semaphore has no
                 // slot to release and is ignored.
@@ -2176,7 +2176,7 @@ namespace C9CloudHub.Device
                     _logService.Error($"Failed to write HexFile, target device [{targetDevice.Device}]");
                     _notificationService.Publish(
                         "Failed to write HexFile",
-                        NotificationLevel.Warn,
+                        NotificationLevel.Warning,
                         true,
                         false,
                         false);
@@ -2340,7 +2340,7 @@ namespace C9CloudHub.Device
                 Header = 13,
                 BootloaderData = new BtldrData
                 {
-                    bcmd = (byte)BtldrCmd.EraseMemSector,
+                    bcmd = (byte)BtldrCmd.BTLDR_CMD_ERASE_SECTOR,
                     dir = 0,
                     status = 0
                 }
@@ -2541,7 +2541,7 @@ namespace C9CloudHub.Device
                 Header = 13,
                 BootloaderData = new BtldrData
                 {
-                    bcmd = (byte)BtldrCmd.WriteMemData,
+                    bcmd = (byte)BtldrCmd.BTLDR_CMD_WRITE_BULK,
                     dir = 0,
                     status = 0
                 }
@@ -2731,7 +2731,7 @@ namespace C9CloudHub.Device
                 Header = 13,
                 BootloaderData = new BtldrData()
                 {
-                    bcmd = (byte)BtldrCmd.JumpToFirmware,
+                    bcmd = (byte)BtldrCmd.BTLDR_CMD_EXECUTE_APP,
                     dir = 0,
                     status = 0
                 }

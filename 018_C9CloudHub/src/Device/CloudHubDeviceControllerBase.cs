@@ -195,14 +195,14 @@ namespace C9CloudHub.Device
             // A left plug event updates the right CloudSet status, and the right event the left.
             // This pairs with the swapped queries in GetHandsetStatus. The 250 ms throttle keeps
             // only the last event of a burst.
-            _cloudSetChangedObservable.Where(e => e == PlugEventCodes.LeftPlugEngaged || e == PlugEventCodes.LeftPlugRemoved).Throttle(TimeSpan.FromMilliseconds(250)).Subscribe(async (plugEvent) =>
+            _cloudSetChangedObservable.Where(e => e == PlugEventCodes.LhsPinPressed || e == PlugEventCodes.LhsPinReleased).Throttle(TimeSpan.FromMilliseconds(250)).Subscribe(async (plugEvent) =>
             {
-                _cloudHubDeviceService.UpdateRightCloudSetPlugStatus(plugEvent == PlugEventCodes.LeftPlugEngaged);
+                _cloudHubDeviceService.UpdateRightCloudSetPlugStatus(plugEvent == PlugEventCodes.LhsPinPressed);
             });
 
-            _cloudSetChangedObservable.Where(e => e == PlugEventCodes.RightPlugEngaged || e == PlugEventCodes.RightPlugRemoved).Throttle(TimeSpan.FromMilliseconds(250)).Subscribe(async (plugEvent) =>
+            _cloudSetChangedObservable.Where(e => e == PlugEventCodes.RhsPinPressed || e == PlugEventCodes.RhsPinReleased).Throttle(TimeSpan.FromMilliseconds(250)).Subscribe(async (plugEvent) =>
             {
-                _cloudHubDeviceService.UpdateLeftCloudSetPlugStatus(plugEvent == PlugEventCodes.RightPlugEngaged);
+                _cloudHubDeviceService.UpdateLeftCloudSetPlugStatus(plugEvent == PlugEventCodes.RhsPinPressed);
             });
 
             // A gRPC recovery burst is collapsed to one refresh after 1.5 seconds, which redraws
@@ -723,7 +723,7 @@ namespace C9CloudHub.Device
                         lhs ? RegistrationCommandCodes.GetRhsStatus : RegistrationCommandCodes.GetLhsStatus));
                 if (plugEventCode != null)
                 {
-                    return lhs ? plugEventCode.Value == PlugEventCodes.RightPlugEngaged : plugEventCode.Value == PlugEventCodes.LeftPlugEngaged;
+                    return lhs ? plugEventCode.Value == PlugEventCodes.RhsPinPressed : plugEventCode.Value == PlugEventCodes.LhsPinPressed;
                 }
                 _logService.Error("Cloudhub device returned empty handset status result");
                 return false;
@@ -1305,7 +1305,7 @@ namespace C9CloudHub.Device
 
         private void CloudhubWrongSessionWarning()
         {
-            if (VdiModeService.VdiMode != VdiMode.Disabled)
+            if (VdiModeService.VdiMode != VdiMode.NoneVdi)
             {
                 // In VDI, warns when a hub was expected but not found, and records that a hub is
                 // expected once one is seen.
@@ -1342,7 +1342,7 @@ namespace C9CloudHub.Device
 
         private bool CheckForUnenumerableDevices()
         {
-            if (this.VdiModeService.VdiMode != VdiMode.Disabled)
+            if (this.VdiModeService.VdiMode != VdiMode.NoneVdi)
             {
                 return false;
             }

@@ -83,7 +83,7 @@ namespace C9CloudHub.Device
 
 			// Only a virtual desktop server without USB redirect goes through the gateway; every
 			// other mode, including server with redirect, opens the units over local USB.
-			if (_vdiModeService.VdiMode == VdiMode.Server &&
+			if (_vdiModeService.VdiMode == VdiMode.ServerApp &&
 			    !_applicationSettingsCacheService.UseUsbRedirect)
 			{
 				// The RPC controller takes no system USB service, and its dispatcher and

@@ -1030,7 +1030,7 @@ namespace C9CloudHub.Services
                     shouldContinue = await CloudHubDeviceController.UsbDevicePresent();
                 }
 
-                if (!shouldContinue || _vdiModeService.VdiMode != VdiMode.Off)
+                if (!shouldContinue || _vdiModeService.VdiMode != VdiMode.NoneVdi)
                 {
                     return;
                 }
@@ -1269,7 +1269,7 @@ namespace C9CloudHub.Services
         {
             // With a device connected outside VDI the hub speed is reported; otherwise the
             // controller's own description is used, which may be null.
-            if (AnyDeviceConnected && _vdiModeService.VdiMode == VdiMode.Off)
+            if (AnyDeviceConnected && _vdiModeService.VdiMode == VdiMode.NoneVdi)
             {
                 var connectionSpeed = GetCloudHubHubConnectionSpeed();
                 return connectionSpeed == UsbHubConnectionSpeed.Unknown
@@ -1287,12 +1287,12 @@ namespace C9CloudHub.Services
             var connectionSpeed = GetCloudHubHubConnectionSpeed();
             switch (connectionSpeed)
             {
-                case UsbHubConnectionSpeed.LowSpeed:
-                case UsbHubConnectionSpeed.FullSpeed:
+                case UsbHubConnectionSpeed.Low:
+                case UsbHubConnectionSpeed.Full:
                     return false;
-                case UsbHubConnectionSpeed.HighSpeed:
-                case UsbHubConnectionSpeed.SuperSpeed:
-                case UsbHubConnectionSpeed.SuperSpeedPlus:
+                case UsbHubConnectionSpeed.High:
+                case UsbHubConnectionSpeed.Super:
+                case UsbHubConnectionSpeed.SuperPlus:
                     return true;
                 default:
                     return null;
@@ -1302,7 +1302,7 @@ namespace C9CloudHub.Services
         private UsbHubConnectionSpeed GetCloudHubHubConnectionSpeed()
         {
             // Under VDI the local hub cannot be queried, so the speed is reported as unknown.
-            if (_vdiModeService.VdiMode != VdiMode.Off)
+            if (_vdiModeService.VdiMode != VdiMode.NoneVdi)
             {
                 return UsbHubConnectionSpeed.Unknown;
             }
