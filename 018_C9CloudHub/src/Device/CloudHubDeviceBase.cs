@@ -35,15 +35,15 @@ namespace C9CloudHub.Device
         {
             switch (device)
             {
-                case VirtualDevice.Monitor:
+                case VirtualDevice.DisplayOne:
                     ProductId = 771;
                     VendorId = 11394;
                     break;
-                case VirtualDevice.Phone:
+                case VirtualDevice.DisplayTwo:
                     ProductId = 772;
                     VendorId = 11394;
                     break;
-                case VirtualDevice.Knob:
+                case VirtualDevice.IO:
                     ProductId = 773;
                     VendorId = 11394;
                     break;
@@ -237,7 +237,7 @@ namespace C9CloudHub.Device
                 return;
             }
 
-            if (packet.Component == CloudHubSettings.DeviceComponent.TouchScreen && Device == VirtualDevice.Phone)
+            if (packet.Component == CloudHubSettings.DeviceComponent.TouchScreen && Device == VirtualDevice.DisplayTwo)
             {
                 // Changes the packet passed in, so callers see the Phone's touch-screen packets as
                 // Audio afterward.

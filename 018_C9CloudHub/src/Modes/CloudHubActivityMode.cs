@@ -392,7 +392,7 @@ namespace C9CloudHub.Modes
                 if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi))
                 {
                     object packet = callWellItem.ToCloudHubPacket(cloudHubService);
-                    this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);
+                    this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
             }
         }
@@ -404,7 +404,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.IsDeviceReady())
             {
                 object packet = cloudHubService.Storage.GetCurrentCallWell().TryGetVolumePacketOnVolumeChanged(cloudHubService, volume);
-                this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);
+                this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
             }
         }
 
@@ -443,7 +443,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.Storage.TryUpdateCallWellNavigators(cloudHubCallWell);
 
                 object packet = cloudHubCallWell.ToCloudHubPacket(cloudHubService);
-                this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);
+                this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 this.HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
             }
 
@@ -539,7 +539,7 @@ namespace C9CloudHub.Modes
 
                     this.SendPacket(
                         cloudHubService,
-                        VirtualDevice.AudioLabel,
+                        VirtualDevice.DisplayTwo,
                         cloudHubService.Storage.PageTwo.GetButtonUsbPacket(
                             cloudHubService,
                             activityItem));
@@ -570,7 +570,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.Storage.FavoritePageCloudHubCache.Items[index.Value] = BlankDialPadItem.Instance;
                 this.SendPacket(
                     cloudHubService,
-                    VirtualDevice.AudioLabel,
+                    VirtualDevice.DisplayTwo,
                     cloudHubService.Storage.PageTwo.GetButtonUsbPacket(
                         cloudHubService,
                         index.Value));

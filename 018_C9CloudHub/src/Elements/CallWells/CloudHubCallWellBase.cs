@@ -355,7 +355,7 @@ namespace C9CloudHub.Elements.CallWells
 
         #region ICloudHubNavigatorAware
 
-        public VirtualDevice TargetScreen => VirtualDevice.DISPLAY_6;
+        public VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
 
         public abstract ICloudHubPageNavigators GenerateNavigators();
 

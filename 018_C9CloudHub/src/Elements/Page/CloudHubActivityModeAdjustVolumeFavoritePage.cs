@@ -40,7 +40,7 @@ namespace C9CloudHub.Elements.Page
         }
         
         public override PageMode PageMode => PageMode.AdjustVolume;
-        public override VirtualDevice TargetScreen => VirtualDevice.VirtualDevice2;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
         public override int MaxItemsToDisplay => 14;
         public ICloudHubPageNavigators GenerateNavigators() => StaticNavigators;
 

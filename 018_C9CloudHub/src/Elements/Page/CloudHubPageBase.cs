@@ -93,19 +93,19 @@ namespace C9CloudHub.Elements.Page
             // The media screen uses the page-one navigators and any other screen uses page two. A
             // missing storage, navigator set or navigator falls back to 12 blank bytes. A
             // navigator whose Label is null is not covered by the null-conditional chain.
-            p.Left = (TargetScreen == VirtualDevice.MediaScreen
+            p.Left = (TargetScreen == VirtualDevice.DisplayTwo
                     ? cloudHubService.Storage?.PageOneNavigators?.Left?.Label.GetBytes(12, true)
                     : cloudHubService.Storage?.PageTwoNavigators?.Left?.Label.GetBytes(12, true)) ?? String.Empty.GetBytes(12, true);
             
-            p.Middle = (TargetScreen == VirtualDevice.MediaScreen
+            p.Middle = (TargetScreen == VirtualDevice.DisplayTwo
                     ? cloudHubService.Storage?.PageOneNavigators?.Middle?.Label.GetBytes(12, true)
                     : cloudHubService.Storage?.PageTwoNavigators?.Middle?.Label.GetBytes(12, true)) ?? String.Empty.GetBytes(12, true);
             
-            p.Right = (TargetScreen == VirtualDevice.MediaScreen
+            p.Right = (TargetScreen == VirtualDevice.DisplayTwo
                     ? cloudHubService.Storage?.PageOneNavigators?.Right?.Label.GetBytes(12, true)
                     : cloudHubService.Storage?.PageTwoNavigators?.Right?.Label.GetBytes(12, true)) ?? String.Empty.GetBytes(12, true);
 
-            var pageNavigators = TargetScreen == VirtualDevice.MediaScreen
+            var pageNavigators = TargetScreen == VirtualDevice.DisplayTwo
                 ? cloudHubService.Storage?.PageOneNavigators
                 : cloudHubService.Storage?.PageTwoNavigators;
 

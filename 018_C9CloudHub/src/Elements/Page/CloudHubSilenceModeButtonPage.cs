@@ -55,7 +55,7 @@ namespace C9CloudHub.Elements.Page
 
         public override PageMode PageMode => PageMode.CloudHubSilencePage;
 
-        public override VirtualDevice TargetScreen => VirtualDevice.ButtonPad;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayOne;
 
         /// <summary>
         /// 16 buttons: eight rows of two.

@@ -41,7 +41,7 @@ namespace C9CloudHub.Elements.Page
 
         public override PageMode PageMode => PageMode.CloudHubSilencePage;
 
-        public override VirtualDevice TargetScreen => VirtualDevice.FavoritePad;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
 
         /// <summary>
         /// 14 item slots: 16 pad buttons minus the two call-well buttons.
