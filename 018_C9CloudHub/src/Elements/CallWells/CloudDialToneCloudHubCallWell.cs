@@ -339,7 +339,7 @@ namespace C9CloudHub.Elements.CallWells
                 {
                     cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.CloudHub);
+                        recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.Cloudhub);
 
                         //*only* this should have the side effect of sending us back to Mode 1
                         if (isRecordingOnDemandMode)

@@ -455,7 +455,7 @@ namespace C9CloudHub.Elements.CallWells
                 return;
             }
 
-            Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.None, target, hardwareType: HardwareType.Console);
+            Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.None, target, hardwareType: HardwareType.CloudHub);
         }
 
         public void HoldButtonPress(ICloudHubService cloudHubService)
@@ -496,7 +496,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             if (Underlying.LineAppearance?.ClickHandlerMode.IsStandard == true)
             {
-                Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.Clear, hardwareType: HardwareType.Console);
+                Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.Clear, hardwareType: HardwareType.CloudHub);
             }
         }
 

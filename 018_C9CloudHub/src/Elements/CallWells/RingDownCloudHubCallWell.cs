@@ -160,7 +160,7 @@ namespace C9CloudHub.Elements.CallWells
                     // privacy key is available. Otherwise the press toggles privacy.
                     if (isInRecordingOnDemand && (isInRecordingOnDemandMode || !isUsingPrivacyKey))
                     {
-                        Underlying.Button.ToggleRecording(ToggleRecordingFrom.CloudHub);
+                        Underlying.Button.ToggleRecording(ToggleRecordingFrom.Cloudhub);
 
                         if (isInRecordingOnDemandMode)
                         {

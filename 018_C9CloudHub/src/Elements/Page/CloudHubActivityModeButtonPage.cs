@@ -83,11 +83,11 @@ namespace C9CloudHub.Elements.Page
                 // instead of being pressed as a normal button.
                 if ((item is IConferencable conferencable) && cloudHubService.Storage.GetCallwellToCompleteConferenceWith() != null)
                 {
-                    conferencable.CloudHubButtonJoinConference(pressed, HardwareType.Tab, item.IsLatching, null, false);
+                    conferencable.CloudHubButtonJoinConference(pressed, HardwareType.CloudHub, item.IsLatching, null, false);
                 }
                 else if (item is IHardwareButtonPressAware hardwareButtonAware)
                 {
-                    hardwareButtonAware.HardwarePress(pressed, HardwareType.Tab, item.IsLatching, null, false);
+                    hardwareButtonAware.HardwarePress(pressed, HardwareType.CloudHub, item.IsLatching, null, false);
                     // A press made while editing a page ends edit mode and redraws page two with
                     // no call-type filter, meaning all rows.
                     if (cloudHubService.ModeFactory.CurrentMode.Mode == CloudHubMode.EditPage)

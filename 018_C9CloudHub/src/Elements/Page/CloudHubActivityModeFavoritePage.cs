@@ -99,11 +99,11 @@ namespace C9CloudHub.Elements.Page
                     // last argument where the button page passes false.
                     if ((item is IConferencable conferencable) && cloudHubService.Storage.GetCallwellToCompleteConferenceWith() != null)
                     {
-                        conferencable.CloudHubButtonJoinConference(pressed, HardwareType.Tab, item.IsLatching, null, true);
+                        conferencable.CloudHubButtonJoinConference(pressed, HardwareType.CloudHub, item.IsLatching, null, true);
                     }
                     else if (item is IHardwareButtonPressAware hardwareButtonAware)
                     {
-                        hardwareButtonAware.HardwarePress(pressed, HardwareType.Tab, item.IsLatching, null, true);
+                        hardwareButtonAware.HardwarePress(pressed, HardwareType.CloudHub, item.IsLatching, null, true);
                     }
                 }
             }

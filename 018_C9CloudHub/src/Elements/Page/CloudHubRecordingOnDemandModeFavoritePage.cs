@@ -74,7 +74,7 @@ namespace C9CloudHub.Elements.Page
                         {
                             if (pressed)
                             {
-                                rod.ToggleRecording(ToggleRecordingFrom.CloudHub, true);
+                                rod.ToggleRecording(ToggleRecordingFrom.Cloudhub, true);
                             }
                         }));
                 }
