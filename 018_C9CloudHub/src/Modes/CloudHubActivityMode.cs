@@ -271,7 +271,7 @@ namespace C9CloudHub.Modes
             switch (index)
             {
                 case 0:
-                    cloudHubService.FunctionKeyService.LeftFunctionKey.PressButton(pressed);
+                    cloudHubService.FunctionKeyService.LeftFunctionKey.PressButton(pressed, true);
                     // Usage is logged on press only, not on release.
                     if (pressed)
                     {
@@ -281,7 +281,7 @@ namespace C9CloudHub.Modes
 
                     break;
                 case 1:
-                    cloudHubService.FunctionKeyService.MiddleFunctionKey.PressButton(pressed);
+                    cloudHubService.FunctionKeyService.MiddleFunctionKey.PressButton(pressed, true);
                     if (pressed)
                     {
                         this._logService.Kpi(
@@ -290,7 +290,7 @@ namespace C9CloudHub.Modes
 
                     break;
                 case 2:
-                    cloudHubService.FunctionKeyService.RightFunctionKey.PressButton(pressed);
+                    cloudHubService.FunctionKeyService.RightFunctionKey.PressButton(pressed, true);
                     if (pressed)
                     {
                         this._logService.Kpi(

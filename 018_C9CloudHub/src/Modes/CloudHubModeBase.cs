@@ -343,7 +343,7 @@ namespace C9CloudHub.Modes
                                     if (GetDialPadDevice(cloudHubService) == targetDevice)
                                     {
                                         cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                                            ToggleDialToneDialPadFrom.Launchpad, targetDevice, null, "+", true, null);
+                                            ToggleDialToneDialPadFrom.Other, targetDevice, null, "+", true, null);
                                     }
 
                                     // Clearing the flag here stops the later key-up from also
@@ -369,7 +369,7 @@ namespace C9CloudHub.Modes
                     if (_zeroDialPadButtonPressed)
                     {
                         cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                            ToggleDialToneDialPadFrom.Launchpad, targetDevice, null, "0", true, null);
+                            ToggleDialToneDialPadFrom.Other, targetDevice, null, "0", true, null);
 
                         _zeroDialPadButtonPressed = false;
                     }
@@ -378,7 +378,7 @@ namespace C9CloudHub.Modes
                 }
 
                 cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                    ToggleDialToneDialPadFrom.Launchpad, targetDevice, null, character, true, null);
+                    ToggleDialToneDialPadFrom.Other, targetDevice, null, character, true, null);
             }
         }
 
@@ -565,7 +565,7 @@ namespace C9CloudHub.Modes
                     if (!cloudHubService.ButtonStore.IsAnyCdtExclusiveHold && !cloudHubService.ButtonStore.IsAnyPbxExclusiveHold)
                     {
                         cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                            ToggleDialToneDialPadFrom.Default, deviceTarget, null, string.Empty, true, preferredLineAppearance);
+                            ToggleDialToneDialPadFrom.Other, deviceTarget, null, string.Empty, true, preferredLineAppearance);
                     }
                 }
 

@@ -117,7 +117,7 @@ namespace C9CloudHub.Services
                 // The PUT body holds only the firmware version, with no function key settings.
                 data.FirmwareVersion = firmwareVersion;
 
-                var result = await _protobufService.PutAsync<CloudHub>(parameters, data);
+                var result = await _protobufService.PutAsync<CloudHub>(parameters, data, "Error on Deserializing result from CloudHub Rest Call");
 
                 if (result.IsSuccessStatusCode)
                 {
@@ -209,7 +209,7 @@ namespace C9CloudHub.Services
 
             try
             {
-                var result = await _protobufService.PutAsync<CloudHub>(parameters, data);
+                var result = await _protobufService.PutAsync<CloudHub>(parameters, data, "Error on Deserializing result from CloudHub Rest Call");
 
                 if (result.IsSuccessStatusCode)
                 {

@@ -302,7 +302,7 @@ namespace C9CloudHub.Services
                 }
 
                 // Volume mode ends on the well that is no longer shown.
-                oldCallWell?.TryCancelVolumeMode();
+                oldCallWell?.TryCancelVolumeMode(null);
             }
         }
     }

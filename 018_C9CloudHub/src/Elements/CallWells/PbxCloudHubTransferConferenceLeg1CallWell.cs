@@ -93,9 +93,9 @@ namespace C9CloudHub.Elements.CallWells
                 var packet = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
                 // Byte widths are fixed per field: 20 for Info1, 12 for Info3, 50 for the label in
                 // the blank layout.
-                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes<byte>(20, true);
+                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(20, true);
                 // When no dial-tone dial pad item exists, Info3 is sent as an empty array.
-                packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes<byte>(12, true) ?? (new byte[] { });
+                packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes(12, true) ?? (new byte[] { });
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
                 packet.RightIcon = CloudHubSettings.Btn.Backspace;
                 return packet;
@@ -103,7 +103,7 @@ namespace C9CloudHub.Elements.CallWells
             else
             {
                 var retObj = GenerateBlankCallWellPacket(cloudHubService, rowNumber);
-                retObj.Label = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes<byte>(50, true);
+                retObj.Label = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(50, true);
                 retObj.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
                 return retObj;
             }
