@@ -121,7 +121,7 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
             helpline.Clear();
             textRight = string.Empty;
         }
-        else if (_selfBoxOnState == CdtBoxState.EnabledBri)
+        else if (_selfBoxOnState == CdtBoxState.BoxOn)
         {
             backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BoxOnGreen];
@@ -270,7 +270,7 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
 
         // BOX-ON overrides the extension text after the state chain, so it also replaces the text
         // blanked for unregistered or offline.
-        if (_peerBoxOnState == CdtBoxState.EnabledBri || _selfBoxOnState == CdtBoxState.EnabledBri)
+        if (_peerBoxOnState == CdtBoxState.BoxOn || _selfBoxOnState == CdtBoxState.BoxOn)
         {
             textRight = "BOX-ON";
         }

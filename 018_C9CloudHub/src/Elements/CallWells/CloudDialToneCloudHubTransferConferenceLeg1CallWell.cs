@@ -174,8 +174,8 @@ namespace C9CloudHub.Elements.CallWells
                 if (
                     appModel != null
                     && appModel.StateMachine == CloudDialToneStateMachine.Connect
-                    && appModel.PeerBoxOnState == CdtBoxState.Off
-                    && appModel.SelfBoxOnState == CdtBoxState.Off
+                    && appModel.PeerBoxOnState == CdtBoxState.Standard
+                    && appModel.SelfBoxOnState == CdtBoxState.Standard
                 )
                 {
                     // The manager setting picks the unsupervised or the normal conference
