@@ -6,6 +6,7 @@ namespace C9CloudHub.Navigators
     using C9CloudHub.Contracts.Services;
     using C9Logging.Contracts;
     using DrameNix.Common.Components.Logging;
+    using DrameNix.Common.DialPadState;
 
     /// <summary>
     /// Singleton BACKSPACE key; deletes one dial pad entry on the current call well.

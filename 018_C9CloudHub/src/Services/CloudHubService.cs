@@ -38,6 +38,7 @@ using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Services;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Contracts.Services;
+using CloudHubHighSpeedModeSupport = DrameNix.Common.DialPadState.CloudHub.CloudHubHighSpeedModeSupport;
 using Prism.Ioc;
 using Prism.Mvvm;
 
@@ -689,7 +690,7 @@ namespace C9CloudHub.Services
 
         public void ToggleDynamicGroupIntercomCallWell(AudioDeviceTarget audioDeviceTarget)
         {
-            ButtonStore.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.CloudHub, audioDeviceTarget);
+            ButtonStore.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.C9Device, audioDeviceTarget, null);
         }
 
         public void UpdateIsCdtExclusiveHold(bool isCdtExclusiveHold)
@@ -1237,7 +1238,7 @@ namespace C9CloudHub.Services
                 _logService.Info("Could not find FirmwareFile. file=" + FirmwareVersionFile);
                 return null;
             }
-            _logService.Info("RequiredFirmware" + requiredFw, default, Loggers.GDNA);
+            _logService.Info("RequiredFirmware" + requiredFw, (Exception)default, Loggers.GDNA);
             return requiredFw;
         }
 

@@ -1,6 +1,7 @@
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Elements.Pages;
+using C9CloudHub.Contracts.Modes;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.Buttons;
