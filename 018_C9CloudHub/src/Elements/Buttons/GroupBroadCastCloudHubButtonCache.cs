@@ -28,8 +28,8 @@ namespace C9CloudHub.Elements.Buttons
                 Header = ButtonUsbPacket.ButtonHeader | ButtonUsbPacket.HeaderIsCustomButton,
                 PageNumber = 1,
                 ButtonNumber = (byte) buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
-                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
+                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1
             };
@@ -46,7 +46,7 @@ namespace C9CloudHub.Elements.Buttons
             // active, the box shows the cached target device.
             if (!ConnectionState)
             {
-                var audioDevice = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Hoot];
+                var audioDevice = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot];
                 backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Idle_Background];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Idle_Border];
                 box = audioDevice.ToShortString();

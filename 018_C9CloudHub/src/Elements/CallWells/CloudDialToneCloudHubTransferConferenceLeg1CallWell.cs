@@ -48,12 +48,12 @@ namespace C9CloudHub.Elements.CallWells
 
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var syncResult = CloudHubCallWellSyncResult.None;
+            var syncResult = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                syncResult |= CloudHubCallWellSyncResult.Major;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // Unlike the second-leg well, Leg1Call is read without a null check, so it must exist
@@ -61,7 +61,7 @@ namespace C9CloudHub.Elements.CallWells
             if (!Equals(_lastLeg1State, Underlying.Leg1Call.State))
             {
                 _lastLeg1State = Underlying.Leg1Call.State;
-                syncResult |= CloudHubCallWellSyncResult.Minor;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             // Dial-pad mode needs this device to own the dial pad and a non-empty entry; an empty
@@ -72,7 +72,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_isDialPad != isDialPad)
             {
                 _isDialPad = isDialPad;
-                syncResult |= CloudHubCallWellSyncResult.Minor;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             var mergeConfInvoked =
@@ -81,7 +81,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_mergeConfInvoked != mergeConfInvoked)
             {
                 _mergeConfInvoked = mergeConfInvoked;
-                syncResult |= CloudHubCallWellSyncResult.Minor;
+                syncResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             return syncResult;
@@ -107,7 +107,7 @@ namespace C9CloudHub.Elements.CallWells
                 // An absent dial-tone pad item gives an empty extension instead of failing.
                 dialPadPacket.Info3 = dialTonePadItem?.DialPadButtonPad.GetExtension().GetBytes(12, true) ?? Array.Empty<byte>();
 
-                dialPadPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+                dialPadPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 dialPadPacket.RightIcon = (int)CloudHubSettings.Icon.Backspace;
                 return dialPadPacket;
             }
@@ -115,7 +115,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 var loopbackPacket = GenerateBlankCallWellPacket(cloudHubService, rowNumber);
                 loopbackPacket.Label = (cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT)).GetBytes(50, true);
-                loopbackPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.Yellow];
+                loopbackPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 return loopbackPacket;
             }
         }
@@ -174,8 +174,8 @@ namespace C9CloudHub.Elements.CallWells
                 if (
                     appModel != null
                     && appModel.StateMachine == CloudDialToneStateMachine.Connect
-                    && appModel.PeerBoxOnState == CdtBoxState.Off
-                    && appModel.SelfBoxOnState == CdtBoxState.Off
+                    && appModel.PeerBoxOnState == CdtBoxState.Standard
+                    && appModel.SelfBoxOnState == CdtBoxState.Standard
                 )
                 {
                     // The manager setting picks the unsupervised or the normal conference
@@ -184,12 +184,12 @@ namespace C9CloudHub.Elements.CallWells
                     {
                         Underlying.CdtManager.CompleteUnsupervisedConference(
                             appModel,
-                            InvokeSource.TouchScreen
+                            InvokeSource.Hardware
                         );
                     }
                     else
                     {
-                        Underlying.CdtManager.CompleteConference(appModel, InvokeSource.TouchScreen);
+                        Underlying.CdtManager.CompleteConference(appModel, InvokeSource.Hardware);
                     }
                 }
             });
@@ -207,21 +207,21 @@ namespace C9CloudHub.Elements.CallWells
         {
             var connectionState = Underlying.Leg1Call.ToCdtConnectionState(Underlying.CdtManager, storage);
 
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.CdtHolding];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
             if (mode == DeviceUsableMode.Usable)
             {
                 if (connectionState!.IsConnectionStateIBusy || connectionState.IsConnectionStateRing || connectionState.IsConnectionStateAllBusy)
                 {
-                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ringing];
+                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
                 }
                 else
                 {
-                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.CdtHolding];
+                    led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
                 }
             }
             else
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unavailable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
             }
 
             return led;
