@@ -14,6 +14,9 @@ namespace DrameNix.Common.Models
         Done = 1 << 2,
 
         // Members below are added from the callers: the same values under the names they use.
-        All = CloudAndLocal
+        All = CloudAndLocal,
+        Azure = Cloud,
+        Both = CloudAndLocal,
+        Uploaded = Done
     }
 }

@@ -3,6 +3,7 @@ using MineTra.Contracts;
 using C9RemoteContracts.Model;
 using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 using DrameNix.Common.DialPadState;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 using DrameNix.Common.Components.Gateway;
 
 namespace DrameNix.Common.Services

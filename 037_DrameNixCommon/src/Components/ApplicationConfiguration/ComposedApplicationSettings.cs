@@ -1,4 +1,3 @@
-using C9CallTypes.CloudDialTone.Contracts.Models;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Pagination;
 using MineTra.Contracts;

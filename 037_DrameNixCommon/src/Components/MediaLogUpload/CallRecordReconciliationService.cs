@@ -45,7 +45,7 @@ namespace DrameNix.Common.Components.MediaLogUpload
         /// callers must handle a null response.
         /// </summary>
         public async Task<StatusResponse<CallRecordingReconciliationMessage>> Reconcile(Event eventName, string logMessage, string recordingFileName, 
-            Models.RecordingStorage recordingStorage = Models.RecordingStorage.Empty, long playbackDuration = 0, long transmittedSpeechDuration = 0, long receivedSpeechDuration = 0)
+            DrariRia.Dto.RecordingStorage recordingStorage = DrariRia.Dto.RecordingStorage.Unknown, long playbackDuration = 0, long transmittedSpeechDuration = 0, long receivedSpeechDuration = 0)
         {
             StatusResponse<CallRecordingReconciliationMessage> response = null;
 
@@ -76,7 +76,7 @@ namespace DrameNix.Common.Components.MediaLogUpload
         /// time in UTC.
         /// </summary>
         public CallRecordingReconciliationMessage MapToCallRecordingReconciliationMessage(Event eventName, string recordingFileName, 
-            Models.RecordingStorage recordingStorage = Models.RecordingStorage.Empty, long playbackDuration = 0, long transmittedSpeechDuration = 0, long receivedSpeechDuration = 0)
+            DrariRia.Dto.RecordingStorage recordingStorage = DrariRia.Dto.RecordingStorage.Unknown, long playbackDuration = 0, long transmittedSpeechDuration = 0, long receivedSpeechDuration = 0)
         {
             return new CallRecordingReconciliationMessage()
             {
@@ -84,31 +84,13 @@ namespace DrameNix.Common.Components.MediaLogUpload
                 Username = Username,
                 Source = Source,
                 EventName = eventName,
-                RecordingStorage = ToProtobufRecordingStorageEnum(recordingStorage), 
+                RecordingStorage = recordingStorage,
                 RecordingFileName = recordingFileName,
                 PlaybackDuration = playbackDuration,
                 ReceivedSpeechDuration = receivedSpeechDuration,
                 TransmittedSpeechDuration = transmittedSpeechDuration,
                 Timestamp = Timestamp.FromDateTimeOffset(new DateTimeOffset(DateTime.UtcNow)),
             };
-        }
-
-        /// <summary>
-        /// Empty and any unmapped value fall through to Server.
-        /// </summary>
-        private DrariRia.Dto.RecordingStorage ToProtobufRecordingStorageEnum(Models.RecordingStorage recordingStorage)
-        {
-            switch (recordingStorage)
-            {
-                case Models.RecordingStorage.Server:
-                    return DrariRia.Dto.RecordingStorage.Server;
-                case Models.RecordingStorage.S3Media:
-                    return DrariRia.Dto.RecordingStorage.S3Media;
-                case Models.RecordingStorage.S3Ringing:
-                    return DrariRia.Dto.RecordingStorage.S3Ringing;
-                default:
-                    return DrariRia.Dto.RecordingStorage.Server;
-            }
         }
     }
 }

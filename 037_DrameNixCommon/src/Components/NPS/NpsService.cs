@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Models;
 
 namespace DrameNix.Common.Components.NPS;
 

@@ -1,5 +1,3 @@
-using MineTra.Contracts.Gateway.Messages;
-using MineTra.Contracts.WebSocket.ButtonBoard.Constants;
 
 using C9StateMachine;
 

@@ -21,17 +21,9 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Models;
-using DrameNix.Common.Models.Logging;
 using QuabeVia.Components.RequestInvitation;
-using QuabeVia.Infrastructure.EventNames;
-using QuabeVia.Infrastructure.Events;
-using QuabeVia.Infrastructure.Extensions;
-using QuabeVia.Logging;
 using Prism.Commands;
 using Prism.Events;
-using DrameNix.Common.Components.PlatformEvents.ButtonBoard;
-using DrameNix.Common.Components.PlatformEvents.Emergency;
-using DrameNix.Common.Components.PlatformEvents.Ui;
 using DrameNix.Contracts.Pagination;
 
 namespace QuabeVia.Components.DialBoard.Button

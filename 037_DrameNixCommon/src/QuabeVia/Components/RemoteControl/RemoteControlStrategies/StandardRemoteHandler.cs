@@ -1,6 +1,7 @@
 using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 using DrameNix.Common.RemoteControl;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies;
