@@ -76,7 +76,7 @@ namespace DrameNix.Common.Components.VoiceRecording
                 {
                     cmd.Parameters.AddWithValue("@path", path);
                     cmd.Parameters.Add("@uploadStatus", DbType.String).Value = item.UploadStatus;
-                    cmd.Parameters.AddWithValue("@fileBytes", item.FileBytes);
+                    cmd.Parameters.AddWithValue("@filebytes", item.FileBytes);
                     cmd.Parameters.AddWithValue("@duration", item.MediaDurationMilliseconds);
                     cmd.Parameters.AddWithValue("@creationtime", item.FileCreationTimeUtc);
                     cmd.Parameters.AddWithValue("@lastwritetime", item.LastFileWriteTime);
