@@ -30,7 +30,6 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.CallWell;
-using DrameNix.Common.Component;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Notification;

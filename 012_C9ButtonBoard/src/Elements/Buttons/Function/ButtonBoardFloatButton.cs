@@ -5,10 +5,10 @@ using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Contracts.USB;
 using C9ButtonBoard.Elements.Buttons.CallType;
 using C9ButtonBoard.Elements.Buttons.Cache;
-using C9CallTypes.CloudDialTone.Core;
 using C9Logging.Contracts;
 using C9StateMachine;
 using System;
+using ButtonBoardShoutDownButton = QuabeVia.Components.ButtonBoard.UsbNew.Buttons.ButtonBoardShoutDownButton;
 
 namespace C9ButtonBoard.Elements.Buttons.Function
 {
