@@ -6,7 +6,7 @@ using DrameNix.Common.Components.Pagination;
 
 namespace DrameNix.Common.Components.ApplicationConfiguration
 {
-    public interface IDefaultApplicationSettings : IDictionarySettings
+    public interface IDefaultApplicationSettings : IApplicationSettings, IDictionarySettings
     {
         bool TempRpcallowpingspike { get; set; }
         bool TempRpcrestart { get; set; }

@@ -7,6 +7,9 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
     {
         NotConfigured,
         Required,
-        NotRequired
+        NotRequired,
+
+        // Added from the callers: the unset mode under the name they use.
+        NotInitialized = NotConfigured
     }
 }

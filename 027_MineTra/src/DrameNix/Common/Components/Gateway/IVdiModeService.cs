@@ -23,7 +23,10 @@ namespace DrameNix.Common.Components.Gateway
 
         // Members below are added from the callers.
         ServerApp,
-        Rec
+        Rec,
+        InitializationError,
+        NotVDI = NoneVdi,
+        WorkFromOffice = VdiInOffice
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.
