@@ -45,7 +45,7 @@ namespace QuabeVia.Components.Transcription
 
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
-		[C9Theme.Annotations.NotifyPropertyChangedInvocator]
+		[JetBrains.Annotations.NotifyPropertyChangedInvocator]
 		protected virtual void RaisePropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
 		{
 			this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));

@@ -1,5 +1,5 @@
 using DrameNix.Common.Automation;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using DrameNix.Contracts;
 using Prism.Commands;
 using System;

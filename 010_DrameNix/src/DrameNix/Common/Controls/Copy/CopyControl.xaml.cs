@@ -1,4 +1,4 @@
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using Prism.Commands;
 using System;
 using System.ComponentModel;

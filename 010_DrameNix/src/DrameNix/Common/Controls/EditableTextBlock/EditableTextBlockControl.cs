@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 
 namespace DrameNix.Common.Controls.EditableTextBlock
 {

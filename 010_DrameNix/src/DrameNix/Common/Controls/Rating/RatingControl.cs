@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using C9Theme.Annotations;
+using JetBrains.Annotations;
 using Prism.Commands;
 
 namespace DrameNix.Common.Controls.Rating

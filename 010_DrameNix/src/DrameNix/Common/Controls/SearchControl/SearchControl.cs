@@ -10,7 +10,7 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DrameNix.Common.Automation;
-using DrameNix.Common.Properties;
+using JetBrains.Annotations;
 using Prism.Commands;
 
 namespace DrameNix.Common.Controls.SearchControl

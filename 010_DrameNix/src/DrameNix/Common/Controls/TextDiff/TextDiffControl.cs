@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using C9Theme.Annotations;
+using JetBrains.Annotations;
 using DiffMatchPatch;
 
 namespace DrameNix.Common.Controls.TextDiff

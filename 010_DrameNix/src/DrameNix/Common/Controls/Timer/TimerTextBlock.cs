@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using DrameNix.Common.Extensions;
-using C9Theme.Annotations;
+using JetBrains.Annotations;
 
 namespace DrameNix.Common.Controls.Timer
 {
