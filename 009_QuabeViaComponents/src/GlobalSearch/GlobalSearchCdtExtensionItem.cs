@@ -6,6 +6,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Cdt;
+using QuabeVia.Components.GlobalSearch.SearchResults;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -8,6 +8,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.RequestInvitation;
+using QuabeVia.Components.GlobalSearch.SearchResults;
 using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
 

@@ -9,6 +9,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Pbx;
 using C9Logging.Contracts;
 using C9CallTypes.Pbx.Services.PbxServices;
+using QuabeVia.Components.GlobalSearch.SearchResults;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -9,6 +9,7 @@ using C9StateMachine;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.RequestInvitation;
+using QuabeVia.Components.GlobalSearch.SearchResults;
 using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
 

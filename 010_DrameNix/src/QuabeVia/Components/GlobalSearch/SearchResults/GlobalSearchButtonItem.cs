@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Input;
 using MineTra.Contracts;
