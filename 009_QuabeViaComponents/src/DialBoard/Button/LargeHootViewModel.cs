@@ -10,6 +10,7 @@ namespace QuabeVia.Components.DialBoard.Button
     using System.Windows.Input;
     using MineTra.Components.Gateway;
     using MineTra.Contracts;
+    using C9CallTypes.CloudDialTone.Contracts;
     using MineTra.Contracts.Gateway.Models;
     using DrameNix.Common;
     using DrameNix.Common.Components.ActivityRecord;

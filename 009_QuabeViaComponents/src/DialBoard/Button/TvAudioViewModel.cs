@@ -1,6 +1,7 @@
 namespace QuabeVia.Components.DialBoard.Button;
 
 using MineTra.Contracts;
+using C9CallTypes.CloudDialTone.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;
