@@ -7,5 +7,9 @@ namespace MineTra.Contracts
         /// </summary>
         C9_ConnectionOnly,
         C9_FullQos,
+
+        // Added from the callers: the two tests under the names the loopback test uses.
+        EstablishConnection = C9_ConnectionOnly,
+        ProcessQosTest = C9_FullQos
     }
 }
