@@ -6,6 +6,11 @@ namespace MineTra.Contracts.Gateway.Models
         C9WindowsWavAudio,
         C9WindowsWasapi,
         C9LinuxPulseAudio,
-        c9LinuxAlsa
+        c9LinuxAlsa,
+
+        // Added from the callers: the drivers under the names the event gateways pass.
+        DEFAULT = C9DefaultAudioDriver,
+        DRIVER_NONE = C9DefaultAudioDriver,
+        DRIVER_LINUX_ALSA = c9LinuxAlsa
     }
 }
