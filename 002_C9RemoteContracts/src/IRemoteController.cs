@@ -1,0 +1,32 @@
+// Stands in for the remote controller contracts that the QuabeVia remote control's links implement
+// and its manager and factory hold them by: a link starts, stops and is disposed; a sending link
+// says which messages it can send and sends them; T names the message type a link carries.
+using System;
+using System.Threading.Tasks;
+
+namespace C9RemoteContracts
+{
+    public interface IRemoteController : IDisposable
+    {
+        void Start();
+
+        Task Stop();
+    }
+
+    public interface IRemoteControllerSend : IRemoteController
+    {
+        void Send(object message);
+
+        bool CanSend(object arg);
+
+        bool CanSend<TV>() where TV : class;
+    }
+
+    public interface IRemoteControllerSend<T> : IRemoteControllerSend
+    {
+    }
+
+    public interface IRemoteControllerReceive<T> : IRemoteController
+    {
+    }
+}
