@@ -14,6 +14,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.DialPadState.Models;
 using AudioDeviceChangedInfo = C9LocalController.Protocol.AudioDeviceChangedInfo;
+using TraderProductType = C9LocalController.Protocol.TraderProductType;
 using DrameNix.Common.ProductType;
 
 namespace C9SymphonyIntegration
