@@ -20,6 +20,7 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Unity;
 using Unity;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace QuabeVia.Components.RemoteControl
 {

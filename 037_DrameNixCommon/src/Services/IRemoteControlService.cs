@@ -4,6 +4,7 @@ using C9RemoteContracts.Model;
 using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Components.Gateway;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace DrameNix.Common.Services
 {

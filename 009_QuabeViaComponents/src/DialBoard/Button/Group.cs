@@ -28,6 +28,7 @@ using Prism.Services.Dialogs;
 using Prism.Commands;
 using C9Logging.Contracts;
 using C9CallTypes.Group.Contracts;
+using ButtonInfo = DrariRia.Dto.ButtonInfo;
 
 namespace QuabeVia.Components.DialBoard.Button;
 

@@ -7,6 +7,7 @@ using C9RemoteContracts;
 using DrameNix.Common.DialPadState;
 using Prism.Ioc;
 using DrameNix.Common.RemoteControl;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace QuabeVia.Components.RemoteControl.MessageHandlers
 {

@@ -12,6 +12,7 @@ using System.Text;
 using System.Data.Common;
 using Newtonsoft.Json;
 using DrariRia.Dto;
+using RecordingStorage = DrameNix.Common.Models.RecordingStorage;
 
 namespace DrameNix.Common.Components.ActivityRecord
 {

@@ -2,6 +2,7 @@ using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.RemoteControl;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies;
 
