@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 
+using UserSetType = C9Automation.Configuration.UserSetType;
+
 namespace C9Automation.ConfigurationManagement
 {
     /// <summary>
@@ -12,7 +14,7 @@ namespace C9Automation.ConfigurationManagement
     public class AutomationEnvironmentService
     {
         private readonly string _startArgs;
-        private readonly Constants.UserSetType _userSetType;
+        private readonly UserSetType _userSetType;
         private Uri _portalUrl;
         private Uri _restUrl;
 
@@ -20,7 +22,7 @@ namespace C9Automation.ConfigurationManagement
 
         public AutomationEnvironmentService(
             string startArgs,
-            Constants.UserSetType userSetType)
+            UserSetType userSetType)
         {
             _startArgs = startArgs;
             _userSetType = userSetType;
@@ -31,7 +33,7 @@ namespace C9Automation.ConfigurationManagement
 
         public AutomationEnvironment ReadOnlyEnv => Environment;
 
-        public Constants.UserSetType ReadOnlyUserSetType => _userSetType;
+        public UserSetType ReadOnlyUserSetType => _userSetType;
 
         /// <summary>
         /// Returns the portal URL from the value after "-b". If that is absent, it derives the URL
@@ -150,16 +152,16 @@ namespace C9Automation.ConfigurationManagement
         {
             switch (_userSetType)
             {
-                case Constants.UserSetType.C2c:
+                case UserSetType.C2c:
                     return "C2c";
 
-                case Constants.UserSetType.Cdt:
+                case UserSetType.Cdt:
                     return "Cdt";
 
-                case Constants.UserSetType.Trader:
+                case UserSetType.Trader:
                     return "Trader";
 
-                case Constants.UserSetType.Manual:
+                case UserSetType.Manual:
                     return "Manual";
                 default:
                     throw new Exception("User set target directory has not been provided");

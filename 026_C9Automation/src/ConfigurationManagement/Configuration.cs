@@ -5,6 +5,10 @@ using System.IO;
 using System.Linq;
 using Microsoft.Extensions.Configuration;
 
+using UserSetType = C9Automation.Configuration.UserSetType;
+
+using CredIdentifier = C9Automation.Sessions.CredIdentifiers.CredIdentifier;
+
 namespace C9Automation.ConfigurationManagement
 {
     /// <summary>
@@ -19,7 +23,7 @@ namespace C9Automation.ConfigurationManagement
         public static Guid InstanceGuid { get; set; }
         public TraderConfig TraderConfig { get; set; } = new TraderConfig();
 
-        public Constants.UserSetType UserSetType { get; set; }
+        public UserSetType UserSetType { get; set; }
 
         public List<PortalAuditApiKey> ApiKeys { get; set; }
 
@@ -43,9 +47,9 @@ namespace C9Automation.ConfigurationManagement
             throw new InvalidCastException("credIdentifier could not be cast to type CredIdentifier : " + $"{credIdentifier} ");
         }
 
-        public Constants.UserSetType GetUserSetType(string userSetType)
+        public UserSetType GetUserSetType(string userSetType)
         {
-            if (Enum.TryParse(userSetType, out Constants.UserSetType output))
+            if (Enum.TryParse(userSetType, out UserSetType output))
             {
                 return output;
             }

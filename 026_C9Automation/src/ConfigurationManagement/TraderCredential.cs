@@ -1,5 +1,7 @@
 using System.Linq;
 
+using CredIdentifier = C9Automation.Sessions.CredIdentifiers.CredIdentifier;
+
 namespace C9Automation.ConfigurationManagement
 {
     public class TraderCredential : ITraderCredentials

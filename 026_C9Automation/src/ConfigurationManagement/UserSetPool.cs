@@ -6,6 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 
+using UserSetType = C9Automation.Configuration.UserSetType;
+
 namespace C9Automation.ConfigurationManagement
 {
     /// <summary>
@@ -20,7 +22,7 @@ namespace C9Automation.ConfigurationManagement
         public TaskCompletionSource<IUserSet> FindValidUserSetOnTaskCompletion = new TaskCompletionSource<IUserSet>();
         private const string UserSetFilename = "UserSetCollection.json";
 
-        public UserSetPool(Configuration configuration, Constants.UserSetType userSetType, string startArgs)
+        public UserSetPool(Configuration configuration, UserSetType userSetType, string startArgs)
         {
 
             // Lazy.Value is read straight away, so both services are created eagerly here.
@@ -105,7 +107,7 @@ namespace C9Automation.ConfigurationManagement
                             s.FirmId == userCollection.FirmId && s.AutomationEnvironmentEnum == _automationEnvironmentService.ReadOnlyEnv);
                         // Collections without a matching key, and all Manual runs, add no status.
                         // A set with nothing checked therefore counts as free.
-                        if (apiKey != null && _automationEnvironmentService.ReadOnlyUserSetType != Constants.UserSetType.Manual)
+                        if (apiKey != null && _automationEnvironmentService.ReadOnlyUserSetType != UserSetType.Manual)
                         {
                             userCollectionStatusPerUserSet.Add(_userStatusCheckService.IsUserSetInUse(apiKey, users));
                         }

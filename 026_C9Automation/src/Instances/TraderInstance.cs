@@ -7,6 +7,7 @@ using System.Threading;
 using C9Automation.Instances.Extensions;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
+using OpenQA.Selenium.Appium;
 using OpenQA.Selenium.Appium.Windows;
 
 namespace C9Automation.Instances
@@ -37,10 +38,10 @@ namespace C9Automation.Instances
             // keeps names unique.
             var name = re.Replace(automationId, "");
 
-            WindowsElement element = Session.WaitForElementByAccessibilityId(automationId, TimeSpan.FromSeconds(30));
+            AppiumElement element = Session.WaitForElementByAccessibilityId(automationId, TimeSpan.FromSeconds(30));
             var screenshot = element.GetScreenshot();
             // The folder must already exist, or SaveAsFile throws.
-            screenshot.SaveAsFile($"c:\\tradertemp\\{name}_{Guid.NewGuid()}.jpg", ScreenshotImageFormat.Jpeg);
+            screenshot.SaveAsFile($"c:\\tradertemp\\{name}_{Guid.NewGuid()}.jpg");
         }
 
         public void MinimizeWindow()
@@ -97,9 +98,9 @@ namespace C9Automation.Instances
 
         public ITraderInstancePool InstancePool { get; }
         public Process Process { get; }
-        public WindowsDriver<WindowsElement> Session { get; }
+        public WindowsDriver Session { get; }
 
-        public TraderInstance(Process process, WindowsDriver<WindowsElement> session, ITraderInstancePool instancePool)
+        public TraderInstance(Process process, WindowsDriver session, ITraderInstancePool instancePool)
         {
             InstancePool = instancePool;
             Process = process;
@@ -125,7 +126,7 @@ namespace C9Automation.Instances
             // gone.
             try
             {
-                Session.CloseApp();
+                Session.Close();
             }
             catch
             {

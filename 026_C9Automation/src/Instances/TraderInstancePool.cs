@@ -14,6 +14,8 @@ using OpenQA.Selenium.Appium.Windows;
 using OpenQA.Selenium.Remote;
 using IConfiguration = Microsoft.Extensions.Configuration.IConfiguration;
 
+using CredIdentifier = C9Automation.Sessions.CredIdentifiers.CredIdentifier;
+
 namespace C9Automation.Instances
 {
     /// <summary>
@@ -75,7 +77,7 @@ namespace C9Automation.Instances
             DesktopSession = ConnectDesktopSession();
         }
 
-        public WindowsDriver<WindowsElement> DesktopSession { get; }
+        public WindowsDriver DesktopSession { get; }
 
         public ITraderInstance GetLoggedOutTraderInstance()
         {
@@ -346,12 +348,12 @@ namespace C9Automation.Instances
             return shellPath;
         }
 
-        private WindowsDriver<WindowsElement> ConnectWindowsDriver(Process process)
+        private WindowsDriver ConnectWindowsDriver(Process process)
         {
             var options = new AppiumOptions();
             // The driver attaches to the existing window by its handle, given in hexadecimal.
-            options.AddAdditionalCapability("appTopLevelWindow", process.MainWindowHandle.ToString("X"));
-            var driver = new WindowsDriver<WindowsElement>(new Uri(WindowsApplicationDriverUrl), options);
+            options.AddAdditionalAppiumOption("appTopLevelWindow", process.MainWindowHandle.ToString("X"));
+            var driver = new WindowsDriver(new Uri(WindowsApplicationDriverUrl), options);
 
             if (driver?.SessionId == null)
                 throw new Exception("Can't find Trader SessionId");
@@ -365,12 +367,12 @@ namespace C9Automation.Instances
             return driver;
         }
 
-        private WindowsDriver<WindowsElement> ConnectDesktopSession()
+        private WindowsDriver ConnectDesktopSession()
         {
             var options = new AppiumOptions();
             // "Root" attaches to the whole desktop, not to one app.
-            options.AddAdditionalCapability("app", "Root");
-            var driver = new WindowsDriver<WindowsElement>(new Uri(WindowsApplicationDriverUrl), options);
+            options.AddAdditionalAppiumOption("app", "Root");
+            var driver = new WindowsDriver(new Uri(WindowsApplicationDriverUrl), options);
 
             if (driver?.SessionId == null)
                 throw new Exception("Can't find the desktop SessionId");

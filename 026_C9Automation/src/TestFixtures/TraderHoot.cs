@@ -8,6 +8,7 @@ using C9Automation.BackEndApis.Domain.Hoot;
 using C9Automation.Tools;
 using DrariRia;
 using DrariRia.Dto;
+using VirtualCircuitInstance = C9Automation.BackEndApis.Domain.Connection.VirtualCircuitInstance;
 using Newtonsoft.Json;
 
 namespace C9Automation.TestFixtures

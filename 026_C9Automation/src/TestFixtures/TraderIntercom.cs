@@ -7,6 +7,7 @@ using C9Automation.BackEndApis.PortalApi;
 using C9Automation.BackEndApis.Domain.Connection;
 using C9Automation.Tools;
 using DrariRia.Dto;
+using VirtualCircuitInstance = C9Automation.BackEndApis.Domain.Connection.VirtualCircuitInstance;
 
 namespace C9Automation.TestFixtures
 {

@@ -1,7 +1,19 @@
 // Stands in for C9UIAutomation.Elements.IListBoxElement, which the parts name but do not hold: written from its implementers and callers.
+using DrameNix.Common.Automation;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Automation;
+using System;
 namespace C9UIAutomation.Elements
 {
-    public interface IListBoxElement : IElement
+    public interface IListBoxElement : IElementList<IListBoxItemElement>
     {
+        T GetSelectedElement<T>() where T : IElement;
+        IEnumerable<T> GetSelectedElements<T>() where T : IElement;
+        bool HasScrolledToBottom { get; }
+        bool HasScrolledToTop { get; }
+        void ScrollVertical(ScrollAmount amount);
+        bool VerticallyScrollable { get; }
     }
 }

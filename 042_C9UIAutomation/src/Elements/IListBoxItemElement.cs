@@ -1,7 +1,17 @@
 // Stands in for C9UIAutomation.Elements.IListBoxItemElement, which the parts name but do not hold: written from its implementers and callers.
+using DrameNix.Common.Automation;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Automation;
+using System;
 namespace C9UIAutomation.Elements
 {
     public interface IListBoxItemElement : IElement
     {
+        void Click();
+        bool IsSelected { get; }
+        void ScrollIntoView();
+        void Select();
     }
 }

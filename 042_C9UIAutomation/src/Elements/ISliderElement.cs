@@ -18,6 +18,6 @@ namespace C9UIAutomation.Elements
         /// By default the value is set through a value change event; other control types choose a
         /// different route.
         /// </summary>
-        void SetValue(int value, SliderControlType controlType = SliderControlType.ValueChangeEvent);
+        void SetValue(int value, SliderControlType controlType = SliderControlType.UiAutomation);
     }
 }

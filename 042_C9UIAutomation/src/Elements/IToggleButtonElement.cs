@@ -1,7 +1,19 @@
 // Stands in for C9UIAutomation.Elements.IToggleButtonElement, which the parts name but do not hold: written from its implementers and callers.
+using DrameNix.Common.Automation;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Automation;
+using System;
 namespace C9UIAutomation.Elements
 {
     public interface IToggleButtonElement : IElement
     {
+        void Check(bool check = true);
+        bool Checked { get; }
+        void Click();
+        void Toggle(int offsetX, InputMode inputMode = C9UIAutomation.InputMode.Mouse);
+        void Toggle();
+        void Toggle(bool check);
     }
 }

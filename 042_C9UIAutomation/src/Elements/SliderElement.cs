@@ -43,7 +43,7 @@ namespace C9UIAutomation.Elements
         /// Input strategies move toward the target clamped to the slider range; the default
         /// strategy sets the range value directly.
         /// </summary>
-        public void SetValue(int value, SliderControlType controlType = SliderControlType.ByRangeValuePattern)
+        public void SetValue(int value, SliderControlType controlType = SliderControlType.UiAutomation)
         {
             if (AutomationElement == null)
                 throw new Exception("no underlying Windows element");
@@ -58,19 +58,19 @@ namespace C9UIAutomation.Elements
 
             switch (controlType)
             {
-                case SliderControlType.ByKeyboard:
+                case SliderControlType.Keyboard:
                     KeyboardAction(bouncedValue).Perform();
                     break;
-                case SliderControlType.ByButton:
+                case SliderControlType.RepeatButton:
                     ButtonAction(bouncedValue).Perform();
                     break;
-                case SliderControlType.ByPointerClick:
+                case SliderControlType.PointerClick:
                     PointerClickAction(bouncedValue).Perform();
                     break;
-                case SliderControlType.ByPointerDrag:
+                case SliderControlType.PointerDrag:
                     PointerDragAction(bouncedValue).Perform();
                     break;
-                case SliderControlType.ByMouseWheel:
+                case SliderControlType.MouseWheel:
                     MouseWheelAction(bouncedValue).Perform();
                     break;
                 default:

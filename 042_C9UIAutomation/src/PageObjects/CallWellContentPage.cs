@@ -364,11 +364,11 @@ namespace C9UIAutomation.PageObjects
         }
         public void SetVolumeSliderValueWithMouseClick(int value)
         {
-            SetVolumeSliderValue(value, SliderControlType.MouseClick);
+            SetVolumeSliderValue(value, SliderControlType.PointerClick);
         }
         public void SetVolumeSliderValueWithMouseDrag(int value)
         {
-            SetVolumeSliderValue(value, SliderControlType.MouseDrag);
+            SetVolumeSliderValue(value, SliderControlType.PointerDrag);
         }
         public void MuteCall()
         {

@@ -2,7 +2,6 @@ using System;
 
 using C9UIAutomation.Elements;
 
-using C9CallTypes.ButtonSettings;
 
 namespace C9UIAutomation.PageObjects
 {

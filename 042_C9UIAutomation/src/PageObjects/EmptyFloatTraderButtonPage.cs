@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using C9UIAutomation.Elements;
 
-using C9CallTypes.ButtonSettings;
 
 namespace C9UIAutomation.PageObjects
 {

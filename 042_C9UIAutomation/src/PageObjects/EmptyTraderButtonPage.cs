@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using C9UIAutomation.Elements;
 
-using C9CallTypes.ButtonSettings;
 
-using Action = C9CallTypes.ButtonSettings.Action;
 
 namespace C9UIAutomation.PageObjects
 {

@@ -50,7 +50,7 @@ namespace C9UIAutomation.PageObjects
         /// <summary>
         /// By default the value is set through a value change event.
         /// </summary>
-        void SetVolumeSliderValue(int value, SliderControlType sliderControlType = SliderControlType.ValueChangeEvent);
+        void SetVolumeSliderValue(int value, SliderControlType sliderControlType = SliderControlType.UiAutomation);
         /// <summary>
         /// Sets the value with a mouse click on the slider.
         /// </summary>

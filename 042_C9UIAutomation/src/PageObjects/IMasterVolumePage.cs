@@ -18,7 +18,7 @@ namespace C9UIAutomation.PageObjects
         /// The mouse-click and mouse-drag setters below reach the same level through a different
         /// input path.
         /// </summary>
-        void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.Default);
+        void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.UiAutomation);
 
         void SetVolumeWithMouseClick(int level);
         void SetVolumeWithMouseDrag(int level);

@@ -60,7 +60,7 @@ namespace C9UIAutomation.PageObjects
         /// Levels lie within GetMinimumVolume to GetMaximumVolume; the mouse setters use other
         /// input paths.
         /// </summary>
-        void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.Default);
+        void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.UiAutomation);
 
         void SetVolumeWithMouseClick(int level);
         void SetVolumeWithMouseDrag(int level);

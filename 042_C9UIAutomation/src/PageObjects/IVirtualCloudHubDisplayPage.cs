@@ -1,7 +1,17 @@
 // Stands in for C9UIAutomation.PageObjects.IVirtualCloudHubDisplayPage, which the parts name but do not hold: written from its implementers and callers.
+using C9UIAutomation.Elements;
+using DrameNix.Common.Automation;
+using System.Collections.Generic;
+using System.Linq;
+using System;
 namespace C9UIAutomation.PageObjects
 {
     public interface IVirtualCloudHubDisplayPage
     {
+        IVirtualCloudHubButtonPage GetButtonPage(VirtualCloudHubButtonStack buttonStack, int buttonIndex);
+        IVirtualCloudHubDisplayButtonPage GetDisplayButtonPage(VirtualCloudHubButtonStack buttonStack, int buttonIndex);
+        string GetNavigationButtonDescription(VirtualCloudHubNavigationButton navigationButton);
+        IVirtualCloudHubButtonPage GetNavigationButtonPage(VirtualCloudHubNavigationButton navigationButton);
+        void PressNavigationButton(VirtualCloudHubNavigationButton navigationButton);
     }
 }

@@ -35,23 +35,23 @@ namespace C9UIAutomation.PageObjects
 			}
 		}
 		/// <summary>
-		/// Same as SetVolume with its default, mouse scroll.
+		/// Same as SetVolume with its default, the mouse wheel.
 		/// </summary>
 		public void AdjustVolume(int level)
 		{
-			SetVolume(level, SliderControlType.MouseScroll);
+			SetVolume(level, SliderControlType.MouseWheel);
 		}
-		public void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.MouseScroll)
+		public void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.MouseWheel)
 		{
 			GetVolumeSlider().SetValue(level, sliderControlType);
 		}
 		public void SetVolumeWithMouseClick(int level)
 		{
-			SetVolume(level, SliderControlType.MouseClick);
+			SetVolume(level, SliderControlType.PointerClick);
 		}
 		public void SetVolumeWithMouseDrag(int level)
 		{
-			SetVolume(level, SliderControlType.MouseDrag);
+			SetVolume(level, SliderControlType.PointerDrag);
 		}
 		public int GetVolume()
 		{

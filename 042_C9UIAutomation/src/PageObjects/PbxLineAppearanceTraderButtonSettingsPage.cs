@@ -1,5 +1,4 @@
 using System.Windows.Automation;
-using C9CallTypes.TraderButton;
 using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects

@@ -1,19 +1,12 @@
 using C9CallTypes.Intercom.Contracts.Services.UserService;
-using C9Media.Enums;
-using DrameNix.Common.Automation.PolledProperty;
-using DrameNix.Common.Automation.Types;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Elements.ListBox;
 using C9UIAutomation.Elements;
 using C9UIAutomation.PageObjects.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using C9CallTypes.Intercom.Contracts;
-using C9Media.Enums.Sources;
 using DrameNix.Common.Automation;
-using DrameNix.Common.Components.Controls.Slider;
-using User = C9CallTypes.Pbx.Contracts.Services.UserService.User;
 
 namespace C9UIAutomation.PageObjects
 {
@@ -369,7 +362,7 @@ namespace C9UIAutomation.PageObjects
         {
             if (IsIdle) throw new Exception("No ongoing call");
 
-            GetCallWellContentPage().SetVolumeSliderValue(value, SliderControlType.Value);
+            GetCallWellContentPage().SetVolumeSliderValue(value, SliderControlType.UiAutomation);
         }
 
         public void MuteCall()

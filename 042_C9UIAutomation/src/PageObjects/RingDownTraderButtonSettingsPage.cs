@@ -1,7 +1,6 @@
 #nullable enable
 
 using System.Windows.Automation;
-using C9CallTypes.TraderButton;
 using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects;

@@ -533,7 +533,7 @@ namespace C9UIAutomation.PageObjects
                 throw new Exception("Volume level is out of range of the slider max and min");
             }
 
-            buttonVolumeSlider.SetValue(level, SliderControlType.SetViaKeyboard);
+            buttonVolumeSlider.SetValue(level, SliderControlType.Keyboard);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Threading;
 using DrameNix.Common.Automation;
 using C9UIAutomation.Elements;
 using C9UIAutomation.PageObjects.Buttons;
-using C9UIAutomation.PageObjects.Elements.Base;
 
 namespace C9UIAutomation.PageObjects
 {

@@ -398,10 +398,10 @@ namespace C9UIAutomation.PageObjects
         }
 
         /// <summary>
-        /// The default slider control type is Random; the two wrappers below pin it to mouse click
+        /// The default slider control type sets the range value; the two wrappers below pin it to mouse click
         /// or mouse drag.
         /// </summary>
-        public void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.Random)
+        public void SetVolume(int level, SliderControlType sliderControlType = SliderControlType.UiAutomation)
         {
             if (!(this is ITraderButtonHasVolumeControls))
                 throw new Exception("the Trader button does not have volume controls");
@@ -413,9 +413,9 @@ namespace C9UIAutomation.PageObjects
             GetVolumeSlider().SetValue(level, sliderControlType);
         }
 
-        public void SetVolumeWithMouseClick(int level) => SetVolume(level, SliderControlType.MouseClick);
+        public void SetVolumeWithMouseClick(int level) => SetVolume(level, SliderControlType.PointerClick);
 
-        public void SetVolumeWithMouseDrag(int level) => SetVolume(level, SliderControlType.MouseDrag);
+        public void SetVolumeWithMouseDrag(int level) => SetVolume(level, SliderControlType.PointerDrag);
 
         public int GetVolume()
         {

@@ -10,7 +10,6 @@ using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects
 {
-    using Wait;
 
     /// <summary>
     /// Page object over the trader main window. Every title-derived property re-reads the title and

@@ -2,7 +2,6 @@ using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects
 {
-    using Wait;
 
     /// <summary>
     /// Base for a single cloud-hub hardware button, located by its own element.

@@ -3,7 +3,6 @@ using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects
 {
-    using Wait;
 
     public class VirtualCloudHubDisplayButtonPageBase : PageBase
     {

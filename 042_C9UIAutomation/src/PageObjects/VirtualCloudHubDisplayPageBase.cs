@@ -4,7 +4,6 @@ using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects
 {
-    using Wait;
 
     /// <summary>
     /// Base for the virtual cloud-hub display. Child lookups use fixed automation ids, and only the

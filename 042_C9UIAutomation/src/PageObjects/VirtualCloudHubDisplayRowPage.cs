@@ -2,7 +2,7 @@ using System;
 using C9UIAutomation.Elements;
 using DrameNix.Common.Automation;
 using Newtonsoft.Json;
-using C9CloudHub.Contracts.CloudHubSettings;
+using static C9CloudHub.Contracts.CloudHubSettings;
 
 namespace C9UIAutomation.PageObjects
 {

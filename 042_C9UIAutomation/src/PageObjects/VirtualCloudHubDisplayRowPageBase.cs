@@ -4,7 +4,6 @@ using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects
 {
-    using Wait;
 
     /// <summary>
     /// Base for one display row. Getters cover both simple and detailed call-well layouts, and each

@@ -1,7 +1,6 @@
 using C9CloudHub.Contracts;
 using DrameNix.Common.Automation;
 using C9UIAutomation.Elements;
-using C9UIAutomation.Windows;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics;

@@ -14,6 +14,7 @@ using C9Automation.Models;
 using C9Automation.TestFixtures;
 using C9Automation.Tools;
 using DrariRia.Dto;
+using VirtualCircuitInstance = C9Automation.BackEndApis.Domain.Connection.VirtualCircuitInstance;
 using Google.Protobuf.WellKnownTypes;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,5 @@
 using OpenQA.Selenium;
+using OpenQA.Selenium.Appium;
 using OpenQA.Selenium.Appium.Windows;
 using System;
 using System.Text.RegularExpressions;
@@ -11,11 +12,11 @@ namespace C9Automation.Instances.Extensions
         /// <summary>
         /// Makes a single immediate lookup with no wait. Any exception means the element is absent.
         /// </summary>
-        public static bool HasElementById(this WindowsDriver<WindowsElement> session, string elementId)
+        public static bool HasElementById(this WindowsDriver session, string elementId)
         {
             try
             {
-                session.FindElementByAccessibilityId(elementId);
+                session.FindElement(MobileBy.AccessibilityId(elementId));
                 return true;
             }
             catch
@@ -27,7 +28,7 @@ namespace C9Automation.Instances.Extensions
         /// <summary>
         /// Looks up a page by its layout accessibility id, formed as "PageLayout_" plus the label.
         /// </summary>
-        public static bool HasPageByLabel(this WindowsDriver<WindowsElement> session, string pageLabel)
+        public static bool HasPageByLabel(this WindowsDriver session, string pageLabel)
         {
             if (string.IsNullOrEmpty(pageLabel))
             {
@@ -38,7 +39,7 @@ namespace C9Automation.Instances.Extensions
 
             try
             {
-                var el = session.FindElementByAccessibilityId($"PageLayout_{pageLabel}");
+                var el = session.FindElement(MobileBy.AccessibilityId($"PageLayout_{pageLabel}"));
                 if (el != null)
                 {
                     return true;
@@ -55,7 +56,7 @@ namespace C9Automation.Instances.Extensions
         /// <summary>
         /// Same page check as the driver overload, but it searches only beneath the given element.
         /// </summary>
-        public static bool HasPageByLabel(this WindowsElement session, string pageLabel)
+        public static bool HasPageByLabel(this AppiumElement session, string pageLabel)
         {
             if (string.IsNullOrEmpty(pageLabel))
             {
@@ -64,7 +65,7 @@ namespace C9Automation.Instances.Extensions
 
             try
             {
-                var el = session.FindElementByAccessibilityId($"PageLayout_{pageLabel}");
+                var el = session.FindElement(MobileBy.AccessibilityId($"PageLayout_{pageLabel}"));
                 if (el != null)
                 {
                     return true;
@@ -82,11 +83,11 @@ namespace C9Automation.Instances.Extensions
         /// Same immediate lookup as the driver overload, but it searches only beneath the given
         /// element.
         /// </summary>
-        public static bool HasElementById(this WindowsElement session, string elementId)
+        public static bool HasElementById(this AppiumElement session, string elementId)
         {
             try
             {
-                session.FindElementByAccessibilityId(elementId);
+                session.FindElement(MobileBy.AccessibilityId(elementId));
                 return true;
             }
             catch
@@ -99,7 +100,7 @@ namespace C9Automation.Instances.Extensions
         /// Waits up to the derived timeout for the element, then saves a JPEG of only that element.
         /// A GUID in the file name keeps repeated shots from overwriting each other.
         /// </summary>
-        public static void TaskScreenshotByAutomationId(this WindowsDriver<WindowsElement> session, string automationId)
+        public static void TaskScreenshotByAutomationId(this WindowsDriver session, string automationId)
         {
             // Whitespace is stripped from the id so it can be used in a file name.
             var dirtyGuidTest = new Regex(@"\s+");
@@ -110,11 +111,10 @@ namespace C9Automation.Instances.Extensions
                 TraderInstance.DurationSetter(duration: default, 30));
 
             var screenshot = el.GetScreenshot();
-            screenshot.SaveAsFile($@"c:\tradertemp\{fileNameCleaner}_{Guid.NewGuid()}.jpg",
-                ScreenshotImageFormat.Jpeg);
+            screenshot.SaveAsFile($@"c:\tradertemp\{fileNameCleaner}_{Guid.NewGuid()}.jpg");
         }
 
-        public static WindowsElement WaitForElementByAccessibilityId(this WindowsDriver<WindowsElement> session,
+        public static AppiumElement WaitForElementByAccessibilityId(this WindowsDriver session,
             string automationId,
             TimeSpan timeout)
         {
@@ -125,7 +125,7 @@ namespace C9Automation.Instances.Extensions
         /// Polls every 500 ms until the timeout ends. Only WebDriverException is retried, so any
         /// other error escapes at once.
         /// </summary>
-        private static WindowsElement FindElementBy(this WindowsDriver<WindowsElement> session,
+        private static AppiumElement FindElementBy(this WindowsDriver session,
             AccessElementBy target,
             string name,
             TimeSpan timeout)
@@ -138,9 +138,9 @@ namespace C9Automation.Instances.Extensions
                     switch (target)
                     {
                         case AccessElementBy.Id:
-                            return session.FindElementByAccessibilityId(name);
+                            return session.FindElement(MobileBy.AccessibilityId(name));
                         case AccessElementBy.ClassName:
-                            return session.FindElementByClassName(name);
+                            return session.FindElement(By.ClassName(name));
                         default:
                             // This target has no lookup, so the loop spins without sleeping until
                             // the timeout and then throws.
