@@ -38,5 +38,9 @@ namespace C9UIAutomation
 
             return !result;
         }
+
+        public static bool IsTrueBeforeTimeOut(Func<bool> condition, int timeOutMilliseconds = Constants.TimeOuts.ImplicitWaitMilliseconds, int intervalMilliseconds = 100) => WaitUntil(condition, timeOutMilliseconds, intervalMilliseconds);
+
+        public static bool IsFalseBeforeTimeOut(Func<bool> condition, int timeOutMilliseconds = Constants.TimeOuts.ImplicitWaitMilliseconds, int intervalMilliseconds = 100) => WaitWhile(condition, timeOutMilliseconds, intervalMilliseconds);
     }
 }

@@ -3,5 +3,6 @@ namespace C9Automation.ConfigurationManagement
 {
     public interface IAutomationConfiguration
     {
+        TraderConfig TraderConfig { get; set; }
     }
 }

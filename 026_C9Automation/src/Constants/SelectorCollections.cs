@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DrameNix.Common.DialPadState.Models;
+using DrameNix.Common.Automation;
 
 namespace C9Automation.Constants
 {

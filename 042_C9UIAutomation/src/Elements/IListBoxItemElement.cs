@@ -1,10 +1,4 @@
 // Stands in for C9UIAutomation.Elements.IListBoxItemElement, which the parts name but do not hold: written from its implementers and callers.
-using DrameNix.Common.Automation;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Linq;
-using System.Windows.Automation;
-using System;
 namespace C9UIAutomation.Elements
 {
     public interface IListBoxItemElement : IElement

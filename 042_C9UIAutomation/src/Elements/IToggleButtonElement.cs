@@ -1,14 +1,9 @@
 // Stands in for C9UIAutomation.Elements.IToggleButtonElement, which the parts name but do not hold: written from its implementers and callers.
-using DrameNix.Common.Automation;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Linq;
-using System.Windows.Automation;
-using System;
 namespace C9UIAutomation.Elements
 {
     public interface IToggleButtonElement : IElement
     {
+        bool Enabled { get; }
         void Check(bool check = true);
         bool Checked { get; }
         void Click();

@@ -37,11 +37,11 @@ namespace C9UIAutomation.PageObjects
             // returning null.
             switch (device)
             {
-                case DeviceType.Left:
+                case DeviceType.LeftHandset:
                     return GetLeftHandsetCallWellElement();
                 case DeviceType.Microphone:
                     return GetMicrophoneCallWellElement();
-                case DeviceType.Right:
+                case DeviceType.RightHandset:
                     return GetRightHandsetCallWellElement();
                 default:
                     throw new Exception($"No visible call well found for device {device}.");

@@ -91,7 +91,7 @@ namespace C9UIAutomation.PageObjects
         public IList<CommunityGroupConnectionsListItemPage> FindGroupConnections(string searchTerm)
         {
             WaitForPageToLoad();
-            SelectConnectionsTab(CommunityConnectionsPageTabs.GroupConnection);
+            SelectConnectionsTab(CommunityConnectionsPageTabs.GroupConnections);
             SearchConnections(searchTerm);
             // Pauses 250 ms after setting the search text before the rows are read.
             Thread.Sleep(250);
@@ -119,16 +119,16 @@ namespace C9UIAutomation.PageObjects
         {
             switch (tab)
             {
-                case CommunityConnectionsPageTabs.GroupConnection:
+                case CommunityConnectionsPageTabs.GroupConnections:
                     FindGroupConnection(searchTerm, index).ClickAddOrApprovalButton();
                     break;
-                case CommunityConnectionsPageTabs.IntercomConnection:
+                case CommunityConnectionsPageTabs.IntercomConnections:
                     FindIntercomConnection(searchTerm, index).ClickAddOrApprovalButton();
                     break;
-                case CommunityConnectionsPageTabs.HootConnection:
+                case CommunityConnectionsPageTabs.HootConnections:
                     FindHootConnection(searchTerm, index).ClickAddOrApprovalButton();
                     break;
-                case CommunityConnectionsPageTabs.TvAudioConnection:
+                case CommunityConnectionsPageTabs.TVAudioConnections:
                     FindTvAudioConnection(searchTerm, index).ClickAddOrApprovalButton();
                     break;
                 default:
@@ -170,16 +170,16 @@ namespace C9UIAutomation.PageObjects
         {
             switch (tab)
             {
-                case CommunityConnectionsPageTabs.GroupConnection:
+                case CommunityConnectionsPageTabs.GroupConnections:
                     FindGroupConnection(searchTerm, index).ClickRemoveButton();
                     break;
-                case CommunityConnectionsPageTabs.IntercomConnection:
+                case CommunityConnectionsPageTabs.IntercomConnections:
                     FindIntercomConnection(searchTerm, index).ClickRemoveButton();
                     break;
-                case CommunityConnectionsPageTabs.HootConnection:
+                case CommunityConnectionsPageTabs.HootConnections:
                     FindHootConnection(searchTerm, index).ClickRemoveButton();
                     break;
-                case CommunityConnectionsPageTabs.TvAudioConnection:
+                case CommunityConnectionsPageTabs.TVAudioConnections:
                     FindTvAudioConnection(searchTerm, index).ClickRemoveButton();
                     break;
                 default:
@@ -190,7 +190,7 @@ namespace C9UIAutomation.PageObjects
 
         public IList<CommunityIntercomConnectionsListItemPage> FindIntercomConnections(string searchTerm)
         {
-            SelectConnectionsTab(CommunityConnectionsPageTabs.IntercomConnection);
+            SelectConnectionsTab(CommunityConnectionsPageTabs.IntercomConnections);
             SearchConnections(searchTerm);
             Thread.Sleep(250);
             return GetCommunityIntercomConnectionsListPage().GetItemList();
@@ -215,7 +215,7 @@ namespace C9UIAutomation.PageObjects
 
         public IList<CommunityHootConnectionsListItemPage> FindHootConnections(string searchTerm)
         {
-            SelectConnectionsTab(CommunityConnectionsPageTabs.HootConnection);
+            SelectConnectionsTab(CommunityConnectionsPageTabs.HootConnections);
             SearchConnections(searchTerm);
             Thread.Sleep(250);
             return GetCommunityHootConnectionsListPage().GetItemList();
@@ -240,7 +240,7 @@ namespace C9UIAutomation.PageObjects
 
         public List<CommunityTVAudioConnectionsListItemPage> FindTvAudioConnections(string searchTerm)
         {
-            SelectConnectionsTab(CommunityConnectionsPageTabs.TvAudioConnection);
+            SelectConnectionsTab(CommunityConnectionsPageTabs.TVAudioConnections);
             SearchConnections(searchTerm);
             Thread.Sleep(250);
             return GetCommunityTvAudioConnectionsListPage().GetItemList();
@@ -273,16 +273,16 @@ namespace C9UIAutomation.PageObjects
 
             switch (selectedTab)
             {
-                case CommunityConnectionsPageTabs.GroupConnection:
+                case CommunityConnectionsPageTabs.GroupConnections:
                     return new CommunityGroupConnectionsListPage(WindowElement, GetCommunityConnectionsListPageElement(),
                         Element);
-                case CommunityConnectionsPageTabs.IntercomConnection:
+                case CommunityConnectionsPageTabs.IntercomConnections:
                     return new CommunityIntercomConnectionsListPage(WindowElement,
                         GetCommunityConnectionsListPageElement(), Element);
-                case CommunityConnectionsPageTabs.HootConnection:
+                case CommunityConnectionsPageTabs.HootConnections:
                     return new CommunityHootConnectionsListPage(WindowElement,
                         GetCommunityConnectionsListPageElement(), Element);
-                case CommunityConnectionsPageTabs.TvAudioConnection:
+                case CommunityConnectionsPageTabs.TVAudioConnections:
                     return new CommunityTVAudioConnectionsListPage(WindowElement,
                         GetCommunityConnectionsListPageElement(), Element);
                 default:
@@ -293,7 +293,7 @@ namespace C9UIAutomation.PageObjects
 
         public CommunityGroupConnectionsListPage GetCommunityGroupConnectionsListPage()
         {
-            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.GroupConnection)
+            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.GroupConnections)
             {
                 throw new Exception("Cannot get Group Page list. Selected tab is not Group Connections");
             }
@@ -304,7 +304,7 @@ namespace C9UIAutomation.PageObjects
 
         public CommunityIntercomConnectionsListPage GetCommunityIntercomConnectionsListPage()
         {
-            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.IntercomConnection)
+            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.IntercomConnections)
             {
                 throw new Exception("Cannot get Intercom Page list. Selected tab is not Intercom Connections");
             }
@@ -315,7 +315,7 @@ namespace C9UIAutomation.PageObjects
 
         public CommunityHootConnectionsListPage GetCommunityHootConnectionsListPage()
         {
-            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.HootConnection)
+            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.HootConnections)
             {
                 throw new Exception("Cannot get Hoot Page list. Selected tab is not Hoot Connections");
             }
@@ -326,7 +326,7 @@ namespace C9UIAutomation.PageObjects
 
         public CommunityTVAudioConnectionsListPage GetCommunityTvAudioConnectionsListPage()
         {
-            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.TvAudioConnection)
+            if (GetSelectedConnectionTab() != CommunityConnectionsPageTabs.TVAudioConnections)
             {
                 throw new Exception("Cannot get TV Audio Page list. Selected tab is not TV Audio Connections");
             }
@@ -343,13 +343,13 @@ namespace C9UIAutomation.PageObjects
         {
             switch (tab)
             {
-                case CommunityConnectionsPageTabs.GroupConnection:
+                case CommunityConnectionsPageTabs.GroupConnections:
                     return TryGetGroupConnectionTabRadioButton();
-                case CommunityConnectionsPageTabs.IntercomConnection:
+                case CommunityConnectionsPageTabs.IntercomConnections:
                     return TryGetIntercomConnectionsTabRadioButton();
-                case CommunityConnectionsPageTabs.HootConnection:
+                case CommunityConnectionsPageTabs.HootConnections:
                     return TryGetHootConnectionsTabRadioButton();
-                case CommunityConnectionsPageTabs.TvAudioConnection:
+                case CommunityConnectionsPageTabs.TVAudioConnections:
                     return TryGetTVAudioConnectionsTabRadioButton();
                 default:
                     return false;

@@ -20,7 +20,7 @@ namespace C9UIAutomation.PageObjects
         {
             // Finds the first TextBlock under the given element, so the element must contain
             // exactly the text wanted.
-            return WaitCreateElement<ITextElement>(Locate.ByClassName("TextBlock", element: element));
+            return WaitCreateElement<ITextElement>(Locate.ByClassName("TextBlock", rootElement: element));
         }
 
         internal IButtonElement GetPageSelectButton()

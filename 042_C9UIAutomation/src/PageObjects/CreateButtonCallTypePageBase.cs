@@ -25,12 +25,12 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal ITextElement GetCallTypeNameText(IElement element)
         {
-            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("CreateButtonPageCallTypeText", element: element));
+            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("CreateButtonPageCallTypeText", rootElement: element));
         }
 
         internal IRadioButtonElement GetCallTypeRadioButton(IElement element)
         {
-            return WaitCreateElement<IRadioButtonElement>(Locate.ByAutomationId("CreateButtonPageCallTypeRadioButton", element: element));
+            return WaitCreateElement<IRadioButtonElement>(Locate.ByAutomationId("CreateButtonPageCallTypeRadioButton", rootElement: element));
         }
         #endregion
     }

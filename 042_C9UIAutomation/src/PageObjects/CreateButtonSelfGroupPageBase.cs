@@ -25,12 +25,12 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal ITextElement GetGroupNameText(IElement element)
         {
-            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("CreateButtonPageSelfGroupName", element: element));
+            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("CreateButtonPageSelfGroupName", rootElement: element));
         }
 
         internal IRadioButtonElement GetGroupButton(IElement element)
         {
-            return WaitCreateElement<IRadioButtonElement>(Locate.ByAutomationId("CreateButtonPageSelfGroupButton", element: element));
+            return WaitCreateElement<IRadioButtonElement>(Locate.ByAutomationId("CreateButtonPageSelfGroupButton", rootElement: element));
         }
         #endregion
     }

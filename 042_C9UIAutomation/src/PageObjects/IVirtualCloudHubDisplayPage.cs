@@ -1,9 +1,5 @@
 // Stands in for C9UIAutomation.PageObjects.IVirtualCloudHubDisplayPage, which the parts name but do not hold: written from its implementers and callers.
-using C9UIAutomation.Elements;
 using DrameNix.Common.Automation;
-using System.Collections.Generic;
-using System.Linq;
-using System;
 namespace C9UIAutomation.PageObjects
 {
     public interface IVirtualCloudHubDisplayPage

@@ -1,8 +1,5 @@
 // Stands in for C9UIAutomation.PageObjects.IVirtualCloudHubDisplayRowPage, which the parts name but do not hold: written from its implementers and callers.
-using C9UIAutomation.Elements;
 using DrameNix.Common.Automation;
-using Newtonsoft.Json;
-using System;
 namespace C9UIAutomation.PageObjects
 {
     public interface IVirtualCloudHubDisplayRowPage

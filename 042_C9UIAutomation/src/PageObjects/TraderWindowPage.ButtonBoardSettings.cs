@@ -29,7 +29,7 @@ namespace C9UIAutomation.PageObjects
 		{
 			// The sequence is lazy, so each item is built only as the caller enumerates, and the
 			// page must still be open at that point.
-			IListElement buttons = GetButtonBoardButtonList();
+			IElementList<IButtonElement> buttons = GetButtonBoardButtonList();
 
 			foreach (IButtonElement button in buttons.GetItems())
 			{

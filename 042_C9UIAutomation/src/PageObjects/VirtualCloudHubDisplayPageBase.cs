@@ -25,8 +25,8 @@ namespace C9UIAutomation.PageObjects
             // Any value other than Left or Right throws ArgumentOutOfRangeException.
             var automationId = buttonStack switch
             {
-                VirtualCloudHubButtonStack.Left => "VirtualCloudHubDisplayButtonStackLeft",
-                VirtualCloudHubButtonStack.Right => "VirtualCloudHubDisplayButtonStackRight",
+                VirtualCloudHubButtonStack.LeftButtonStack => "VirtualCloudHubDisplayButtonStackLeft",
+                VirtualCloudHubButtonStack.RightButtonStack => "VirtualCloudHubDisplayButtonStackRight",
                 _ => throw new ArgumentOutOfRangeException()
             };
 
@@ -58,9 +58,9 @@ namespace C9UIAutomation.PageObjects
         {
             var automationId = navigationButton switch
             {
-                VirtualCloudHubNavigationButton.Left => "VirtualCloudHubNavigationButtonLeft",
-                VirtualCloudHubNavigationButton.Middle => "VirtualCloudHubNavigationButtonMiddle",
-                VirtualCloudHubNavigationButton.Right => "VirtualCloudHubNavigationButtonRight",
+                VirtualCloudHubNavigationButton.LeftNavigationButton => "VirtualCloudHubNavigationButtonLeft",
+                VirtualCloudHubNavigationButton.MiddleNavigationButton => "VirtualCloudHubNavigationButtonMiddle",
+                VirtualCloudHubNavigationButton.RightNavigationButton => "VirtualCloudHubNavigationButtonRight",
                 _ => throw new ArgumentOutOfRangeException()
             };
 
@@ -71,9 +71,9 @@ namespace C9UIAutomation.PageObjects
         {
             var automationId = navigationButton switch
             {
-                VirtualCloudHubNavigationButton.Left => "VirtualCloudHubNavigationButtonTextLeft",
-                VirtualCloudHubNavigationButton.Middle => "VirtualCloudHubNavigationButtonTextMiddle",
-                VirtualCloudHubNavigationButton.Right => "VirtualCloudHubNavigationButtonTextRight",
+                VirtualCloudHubNavigationButton.LeftNavigationButton => "VirtualCloudHubNavigationButtonTextLeft",
+                VirtualCloudHubNavigationButton.MiddleNavigationButton => "VirtualCloudHubNavigationButtonTextMiddle",
+                VirtualCloudHubNavigationButton.RightNavigationButton => "VirtualCloudHubNavigationButtonTextRight",
                 _ => throw new ArgumentOutOfRangeException()
             };
 

@@ -228,7 +228,7 @@ namespace C9UIAutomation.PageObjects
             // whichever entry point is used.
             if (!(this is IVirtualCloudHubDisplayRowButtonDuoPage))
                 throw new Exception("invalid row type");
-            return GetDisplayButtonPage(VirtualCloudHubButtonStack.Left);
+            return GetDisplayButtonPage(VirtualCloudHubButtonStack.LeftButtonStack);
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace C9UIAutomation.PageObjects
         {
             if (!(this is IVirtualCloudHubDisplayRowButtonDuoPage))
                 throw new Exception("invalid row type");
-            return GetDisplayButtonPage(VirtualCloudHubButtonStack.Right);
+            return GetDisplayButtonPage(VirtualCloudHubButtonStack.RightButtonStack);
         }
 
         /// <summary>

@@ -61,8 +61,8 @@ namespace C9UIAutomation.PageObjects
         {
             var parentStack = buttonStack switch
             {
-                VirtualCloudHubButtonStack.Left => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowLeft")),
-                VirtualCloudHubButtonStack.Right => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowRight")),
+                VirtualCloudHubButtonStack.LeftButtonStack => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowLeft")),
+                VirtualCloudHubButtonStack.RightButtonStack => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowRight")),
                 _ => throw new ArgumentOutOfRangeException()
             };
 

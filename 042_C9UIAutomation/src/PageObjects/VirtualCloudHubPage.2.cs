@@ -118,7 +118,7 @@ namespace C9UIAutomation.PageObjects
 
         public void PressLeftHandSet()
         {
-            PressDeviceButton(DeviceType.Left);
+            PressDeviceButton(DeviceType.LeftHandset);
         }
 
         public void PressMicrophone()
@@ -128,7 +128,7 @@ namespace C9UIAutomation.PageObjects
 
         public void PressRightHandset()
         {
-            PressDeviceButton(DeviceType.Right);
+            PressDeviceButton(DeviceType.RightHandset);
         }
 
         public IVirtualCloudHubLedButtonPage GetDeviceButtonPage(DeviceType device)

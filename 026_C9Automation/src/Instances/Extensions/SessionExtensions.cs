@@ -108,7 +108,7 @@ namespace C9Automation.Instances.Extensions
             var fileNameCleaner = dirtyGuidTest.Replace(automationId, "");
 
             var el = session.WaitForElementByAccessibilityId(automationId,
-                TraderInstance.DurationSetter(duration: default, 30));
+                TraderInstance.DurationSetter(searchForDuration: default, 30));
 
             var screenshot = el.GetScreenshot();
             screenshot.SaveAsFile($@"c:\tradertemp\{fileNameCleaner}_{Guid.NewGuid()}.jpg");

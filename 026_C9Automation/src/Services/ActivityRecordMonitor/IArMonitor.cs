@@ -1,9 +1,6 @@
 // Stands in for C9Automation.Services.ActivityRecordMonitor.IArMonitor, which the parts name but do not hold: written from its implementers and callers.
 using C9Automation.Models.ActivityRecord;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading;
-using System;
 namespace C9Automation.Services.ActivityRecordMonitor
 {
     public interface IArMonitor

@@ -1,6 +1,4 @@
 // Stands in for C9UIAutomation.PageObjects.SettingsPages.INeighborPage, which the parts name but do not hold: written from its implementers and callers.
-using C9UIAutomation.Elements;
-using DrameNix.Common.Automation;
 namespace C9UIAutomation.PageObjects.SettingsPages
 {
     public interface INeighborPage
