@@ -3,7 +3,6 @@ using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
 using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Elements.Buttons.Cache;
 using C9CallTypes.CloudDialTone;
-using C9CallTypes.CloudDialTone.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
@@ -30,7 +29,7 @@ namespace C9ButtonBoard.Services {
                     cdtModel.State, cdtModel.ButtonLabel, cdtModel.GetVolume(), cdtModel.AudioDeviceType,
                     cdtModel.ShowPrivacyLock, cdtModel.ExtensionViewModel.Priority, cdtModel, cdtModel.IsHoldRecall,
                     cdtModel.InstanceId, cdtModel.ButtonContentString,
-                    cdtModel.SelfBoxOnState == CdtBoxState.Owned,
+                    cdtModel.SelfBoxOnState == CdtBoxState.BoxOn,
                     cdtModel.JoinedUnsupervisedViaOther);
                 
                 case CdtSpeedDialModel speedDialModel:
@@ -38,14 +37,14 @@ namespace C9ButtonBoard.Services {
                     // audio target and no privacy lock or hold recall.
                     if (speedDialModel.LineAppearanceModel == null)
                         return new CloudDialToneSpeedDialTraderButtonStateCache(CdtState.Idle, CdtState.Idle,
-                            speedDialModel.ButtonLabel, -1, AudioDeviceTarget.Undefined, false, false, speedDialModel,
+                            speedDialModel.ButtonLabel, -1, AudioDeviceTarget.None, false, false, speedDialModel,
                             false, 0, speedDialModel.ButtonContentString,
-                            speedDialModel.IsRequesting, alwaysBoxOn: speedDialModel.Contact.AlwaysBoxOn);
+                            speedDialModel.IsRequesting, false, alwaysBoxOn: speedDialModel.Contact.AlwaysBoxOn);
                     var lineAppearanceModel = speedDialModel.LineAppearanceModel;
                     // Here the previous state comes before the current one, while the box-on case
                     // below passes them in the opposite order.
-                    return new CloudDialToneSpeedDialTraderButtonStateCache(lineAppearanceModel.PreviousState,
-                        lineAppearanceModel.State, speedDialModel.ButtonLabel, -1,
+                    return new CloudDialToneSpeedDialTraderButtonStateCache(lineAppearanceModel.State,
+                        lineAppearanceModel.PreviousState, speedDialModel.ButtonLabel, -1,
                         lineAppearanceModel.AudioDeviceType,
                         lineAppearanceModel.ShowPrivacyLock, lineAppearanceModel.ExtensionViewModel.Priority, speedDialModel,
                         lineAppearanceModel.IsHoldRecall, lineAppearanceModel.InstanceId,

@@ -21,7 +21,6 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Models;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.Wpf.Command;
-using DrameNix.Common.Wpf.Presenter;
 using DrameNix.Contracts.Contacts;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Events;
@@ -137,7 +136,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                 button.ButtonLabel,
-                CallButtonType.Nwor, ButtonBoardButtonClickMode.Both);
+                CallButtonType.ShoutDown, ButtonBoardButtonClickMode.Both);
             callButtons.Add(callButton);
         }
 
@@ -148,7 +147,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             {
                 ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                     button.ButtonLabel,
-                    CallButtonType.Vc, ButtonBoardButtonClickMode.Latch);
+                    CallButtonType.RingDown, ButtonBoardButtonClickMode.Latch);
                 callButtons.Add(callButton);
             }
         }
@@ -160,7 +159,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             {
                 ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                     button.ButtonLabel,
-                    CallButtonType.Multicast, ButtonBoardButtonClickMode.Both);
+                    CallButtonType.Intercom, ButtonBoardButtonClickMode.Both);
                 callButtons.Add(callButton);
             }
         }
@@ -171,7 +170,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             foreach (var button in iHootSfuButtons)
             {
                 var callButton = new NonMulticastHootButtonBoardButton(_logService, button.C9RefNum,
-                    button.ButtonLabel, CallButtonType.iHoot, ButtonBoardButtonClickMode.Both);
+                    button.ButtonLabel, CallButtonType.Hoot, ButtonBoardButtonClickMode.Both);
                 callButtons.Add(callButton);
             }
         }
@@ -278,21 +277,21 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
     {
         callButtons.Add(new SeparatorCallButton(_logService, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G1",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G1"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G1"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G2",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G2"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G2"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G3",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G3"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G3"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G4",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G4"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G4"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G5",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G5"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G5"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G6",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G6"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G6"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G7",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G7"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G7"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
         callButtons.Add(new ShoutRingDownGroupCallButton(_logService, $"G8",
-            _userPreferenceCacheService.Gbtn.ToGroupLabel("G8"), CallButtonType.Mgroup, ButtonBoardButtonClickMode.Both));
+            _userPreferenceCacheService.Gbtn.ToGroupLabel("G8"), CallButtonType.Group, ButtonBoardButtonClickMode.Both));
     }
 
     private void AddPlaybackButton(List<ICallButton> callButtons)
@@ -497,11 +496,11 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             .ToList();
         if (buttonIsPinned)
         {
-            // There are three outcomes. Cancel keeps the pin. Ok clears only this button. The
+            // There are three outcomes. Cancel keeps the pin. ClearOnThisPage clears only this button. The
             // remaining option also clears the same slot on every other page.
             var result = _dialogService.ShowDialogTripleOption("Clear Pinned Button",
                 $"Are you sure you want to clear this pinned button? You can clear the pinned button on every page by selecting Clear on All Pages.",
-                DialogType.TripleOption);
+                DialogType.CancelClearOnThisPageClearOnAllPages);
             if (result == TripleOptionPromptResponse.Cancel)
             {
                 // Pinned is set back to true so the toggle shows the pin kept after Cancel.
@@ -509,7 +508,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
                 return;
             }
 
-            if (result == TripleOptionPromptResponse.Ok)
+            if (result == TripleOptionPromptResponse.ClearOnThisPage)
             {
                 boardButton.Pinned = !boardButton.Pinned;
                 boardButton.SelectedCallButton = null;
@@ -563,7 +562,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             {
                 result = _dialogService.ShowDialog("Existing Mapping Detected",
                     $"There are existing buttons mapped at the same button position on other pages.By proceeding, this will override previously provisioned buttons.",
-                    DialogType.Confirmation);
+                    DialogType.OkCancel);
                 if (result != true)
                 {
                     boardButton.Pinned = !boardButton.Pinned;
@@ -573,7 +572,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             else
             {
                 result = _dialogService.ShowDialog($"Pin item \"{callButton.Name}\"",
-                    $"Would you like to pin the item to same location of every page?", DialogType.Confirmation);
+                    $"Would you like to pin the item to same location of every page?", DialogType.OkCancel);
                 if (result != true)
                 {
                     boardButton.Pinned = !boardButton.Pinned;
@@ -599,7 +598,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             if (!string.IsNullOrEmpty(searchButtonKey) || callButton is not null)
             {
                 var result = _dialogService.ShowDialog("Clear selection",
-                    $"Would you like to clear the button selection on every page?", DialogType.Confirmation);
+                    $"Would you like to clear the button selection on every page?", DialogType.OkCancel);
                 if (result != true)
                 {
                     boardButton.Pinned = !boardButton.Pinned;
@@ -983,7 +982,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         ViewModel.SelectedButton = null;
         ViewModel.SelectedCallButton = null;
         _currentPage = ViewModel.TargetPage;
-        ViewModel.Saved = SaveStatus.Unchanged;
+        ViewModel.Saved = SaveStatus.None;
         var buttonBoardSerializedAfterSave = JsonConvert.SerializeObject(_buttonBoardPreferenceCacheService.ButtonBoard);
         // When nothing actually changed, the server call is skipped. The screen still runs the
         // saved handler so the dirty flags reset.
@@ -1004,7 +1003,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             _buttonBoardPreferenceCacheService.RevertButtonBoard(
                 JsonConvert.DeserializeObject<ButtonBoard>(currentSettings));
-            ViewModel.Saved = SaveStatus.Error;
+            ViewModel.Saved = SaveStatus.Failed;
 
             var holdResponse = await _buttonBoardPreferenceCacheService.GetAsync(_userInfoCacheService.Value.UserName, new CancellationTokenSource());
             if(holdResponse.IsSuccessStatusCode)
@@ -1014,7 +1013,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             _buttonBoardPreferenceCacheService.RevertButtonBoard(
                 JsonConvert.DeserializeObject<ButtonBoard>(currentSettings));
-            ViewModel.Saved = SaveStatus.Error;
+            ViewModel.Saved = SaveStatus.Failed;
         }
     }
     private async Task OnSyncButtonBoardVersion(object? sender, EventArgs args)
@@ -1039,13 +1038,13 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         var result = _dialogService.ShowDialogCustomSingleButton(
             "Button Board Updated by Admin",
             "Your button board has been updated by your Admin via the DORBEDEX Portal. These updates might affect your current setup. Please take a moment to check your layout after clicking refresh and adjust if needed.",
-            "Refresh");
+            "Refresh", DialogType.CustomTextSingle);
         if (result==true)
         {
             // Accepting the prompt loads the server board into the cache. It then raises the saved
             // event, which rebuilds this screen through OnButtonBoardPreferenceSaved.
             _buttonBoardPreferenceCacheService.InitData(data);
-            ViewModel.Saved = SaveStatus.Unchanged;
+            ViewModel.Saved = SaveStatus.None;
             _buttonBoardPreferenceCacheService.InvokeButtonBoardPreferenceSavedEvent();
         }
     }
@@ -1060,14 +1059,14 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             // Pages and buttons stay dirty only when the last save failed, so the user can retry.
             // A successful or reloaded save clears them.
-            page.IsDirty = ViewModel.Saved == SaveStatus.Error;
+            page.IsDirty = ViewModel.Saved == SaveStatus.Failed;
         }
         foreach (var button in ViewModel.Buttons)
         {
-            button.IsDirty = ViewModel.Saved == SaveStatus.Error;
+            button.IsDirty = ViewModel.Saved == SaveStatus.Failed;
         }
         ViewModel.SaveLayoutCommand.RaiseCanExecuteChanged();
-        ViewModel.Saved = SaveStatus.Unchanged;
+        ViewModel.Saved = SaveStatus.None;
         
     }
 
@@ -1120,7 +1119,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         if (string.Equals("C9ButtonBoard", ViewModel.BoardName))
         {
 
-            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudPbx)
+            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
                 AddPbxButtons(callButtons);
                 AddConferenceButton(callButtons);
