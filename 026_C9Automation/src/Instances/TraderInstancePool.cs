@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using C9Automation.ConfigurationManagement;
+using C9Automation.Instances.Extensions;
 using C9Automation.Services.ActivityRecordMonitor;
 using Microsoft.Extensions.Configuration;
 using OpenQA.Selenium;
