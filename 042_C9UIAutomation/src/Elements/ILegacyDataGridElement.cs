@@ -3,5 +3,11 @@ namespace C9UIAutomation.Elements
 {
     public interface ILegacyDataGridElement : IElement
     {
+        bool HasScrolledToBottom { get; }
+        bool HasScrolledToTop { get; }
+        void ScrollDown();
+        void ScrollPageDown();
+        void ScrollPageUp();
+        void ScrollUp();
     }
 }

@@ -3,5 +3,7 @@ namespace C9UIAutomation.Elements
 {
     public interface IMultiComboBoxListItemElement : IElement
     {
+        void Check(bool check = true);
+        bool Checked { get; }
     }
 }

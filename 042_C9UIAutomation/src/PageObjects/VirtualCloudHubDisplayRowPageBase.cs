@@ -4,7 +4,6 @@ using C9UIAutomation.Elements;
 
 namespace C9UIAutomation.PageObjects
 {
-    using Wait;
 
     /// <summary>
     /// Base for one display row. Getters cover both simple and detailed call-well layouts, and each
@@ -62,8 +61,8 @@ namespace C9UIAutomation.PageObjects
         {
             var parentStack = buttonStack switch
             {
-                VirtualCloudHubButtonStack.Left => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowLeft")),
-                VirtualCloudHubButtonStack.Right => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowRight")),
+                VirtualCloudHubButtonStack.LeftButtonStack => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowLeft")),
+                VirtualCloudHubButtonStack.RightButtonStack => WaitCreateElement<IElement>(Locate.ByAutomationId("VirtualCloudHubDuoDisplayRowRight")),
                 _ => throw new ArgumentOutOfRangeException()
             };
 

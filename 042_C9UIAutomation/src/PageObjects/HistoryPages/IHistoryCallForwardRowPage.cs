@@ -3,5 +3,6 @@ namespace C9UIAutomation.PageObjects.HistoryPages
 {
     public interface IHistoryCallForwardRowPage
     {
+        string Line { get; }
     }
 }

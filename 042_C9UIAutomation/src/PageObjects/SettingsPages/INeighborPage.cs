@@ -3,5 +3,6 @@ namespace C9UIAutomation.PageObjects.SettingsPages
 {
     public interface INeighborPage
     {
+        string NeighborName { get; }
     }
 }
