@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DispatcherProvider;
@@ -11,6 +12,28 @@ namespace DrameNix.Common.Components.Notifications;
 public class MultiOptionClickableCountDownNotificationItem : NotificationItem, IMultiOptionClickableCountDownNotificationItem
 {
     private int? _countDown;
+
+    public MultiOptionClickableCountDownNotificationItem(string title, string optionText, Action optionCommand, Action closeCommand,
+        ITaskFactory taskFactory, IDispatcherProvider dispatcherProvider, INotificationService notificationService, NotificationLevel notificationLevel,
+        int? countDown = null, string closeText = null, bool persist = false, bool closeOnSettingsPageOpen = false)
+        : base(taskFactory, dispatcherProvider, notificationService, title, notificationLevel, persist, closeOnSettingsPageOpen)
+    {
+        Title = title;
+        OptionText = optionText;
+        CloseText = closeText;
+        CountDown = countDown;
+        OptionCommand = new DelegateCommand(() =>
+        {
+            optionCommand();
+            RemoveItem();
+        });
+        CloseCommand = new DelegateCommand(() =>
+        {
+            closeCommand();
+            RemoveItem();
+        });
+    }
+
     public string Title { get; }
     public string OptionText { get; }
     public string CloseText { get; }
