@@ -144,7 +144,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				_buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtUnsupervisedConferenceActionResult>(
 					new CdtUnsupervisedConferenceActionRequest(lineAppearance, invokeMode, audioDeviceTarget, invokeSource, recordingOnDemand)
 					{
-						ExecuteResult = result => OnUnsupervisedConferenceActionResult(lineAppearance, result, flipPrivacy, callRequest)
+						ExecuteResult = result => HandleLaOutcomeActions(result, lineAppearance, flipPrivacy, invokeSource, invokeMode, callRequest)
 					});
 				return;
 			}
@@ -162,7 +162,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				if (_buttonStore.Value.GetTraderDialPadService().IsDialPadOpen())
 				{
 					_buttonStore.Value.ToggleDialToneDialPad(
-						ToggleDialToneDialPadFrom.Button,
+						ToggleDialToneDialPadFrom.IdleLineAppearance,
 						_buttonStore.Value.GetTraderDialPadService().OpenPosition,
 						lineAppearance.ExtensionViewModel.ExtensionNumber,
 						null,
@@ -174,7 +174,7 @@ namespace C9CallTypes.CloudDialTone.Services
 				}
 
 				_buttonStore.Value.ToggleDialToneDialPad(
-					ToggleDialToneDialPadFrom.Button,
+					ToggleDialToneDialPadFrom.IdleLineAppearance,
 					targetDevice,
 					lineAppearance.ExtensionViewModel.ExtensionNumber,
 					null,
@@ -209,14 +209,14 @@ namespace C9CallTypes.CloudDialTone.Services
 				{
 					// Box-on is queued on the dispatcher and the method returns at once, so it may
 					// show a dialog without blocking this call.
-					_dispatcherProvider.Dispatcher.BeginInvoke(new Action(() => InvokeBoxOn(lineAppearance, audioDeviceTarget, invokeSource, invokeMode, flipPrivacy, callRequest)));
+					_dispatcherProvider.Dispatcher.BeginInvoke(new Action(() => AddBoxOnCall(audioDeviceTarget, lineAppearance, invokeMode, invokeSource, flipPrivacy)));
 					return;
 				}
 
 				_buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(
 					new CdtActionRequest(lineAppearance, invokeMode, audioDeviceTarget, invokeSource, false, false, recordingOnDemand)
 					{
-						ExecuteResult = result => OnCdtActionResult(lineAppearance, result, flipPrivacy, callRequest)
+						ExecuteResult = result => ProcessButtonAction(result, lineAppearance, flipPrivacy, invokeSource, invokeMode, callRequest)
 					});
 			}
 		}

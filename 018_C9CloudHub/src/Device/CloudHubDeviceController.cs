@@ -52,7 +52,7 @@ namespace C9CloudHub.Device
             _notificationService = notificationService;
             _cloudhubUpgradeTracker = cloudhubUpgradeTracker;
             _systemUsbService = systemUsbService;
-            var ioDevice = new CloudHubIODevice(logService, this, VirtualDevice.Io, taskFactory);
+            var ioDevice = new CloudHubIODevice(logService, this, VirtualDevice.IO, taskFactory);
             Devices = new List<ICloudHubDevice>
             {
                 new CloudHubDisplayDevice(_logService, this, VirtualDevice.DisplayOne, taskFactory),
@@ -128,9 +128,9 @@ namespace C9CloudHub.Device
                 return CloudHubDevicePreparationStatus.NoDevice;
             }
 
-            var ioDevice = GetLocalDevice(VirtualDevice.Io);
+            var ioDevice = GetLocalDevice(VirtualDevice.IO);
             var displayDevices = Devices
-                .Where(device => device.Device != VirtualDevice.Io)
+                .Where(device => device.Device != VirtualDevice.IO)
                 .OfType<CloudHubLocalDeviceBase>()
                 .ToArray();
 
@@ -231,8 +231,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBoot0DevOne,
-                        RegistrationCommandCodes.ClearBoot0DevTwo, "clear display BOOT0 before reset");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBootModeLcdCpu1,
+                        RegistrationCommandCodes.ClearBootModeLcdCpu2, "clear display BOOT0 before reset");
                 }
 
                 // Short pause so the BOOT0 clear takes effect before the CPU reset.
@@ -249,8 +249,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetCpuDevOne,
-                        RegistrationCommandCodes.ResetCpuDevTwo, "reset display CPU");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetLcdCpu1,
+                        RegistrationCommandCodes.ResetLcdCpu2, "reset display CPU");
                 }
 
                 var recoveredDisplays =
@@ -291,8 +291,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBoot0DevOne,
-                        RegistrationCommandCodes.ClearBoot0DevTwo, "clear display BOOT0 before reset retry");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBootModeLcdCpu1,
+                        RegistrationCommandCodes.ClearBootModeLcdCpu2, "clear display BOOT0 before reset retry");
                 }
 
                 await TaskFactory.Delay(DisplayRecoveryCommandDelay);
@@ -308,8 +308,8 @@ namespace C9CloudHub.Device
                         return CloudHubDevicePreparationStatus.Failed;
                     }
 
-                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetCpuDevOne,
-                        RegistrationCommandCodes.ResetCpuDevTwo, "reset display CPU retry");
+                    SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetLcdCpu1,
+                        RegistrationCommandCodes.ResetLcdCpu2, "reset display CPU retry");
                 }
 
                 var recoveredDisplaysAfterRetry =
@@ -494,7 +494,7 @@ namespace C9CloudHub.Device
             CancellationTokenSource cancellationTokenSource,
             RegistrationInfoUsbPacket? packet = null)
         {
-            var requestPacket = packet ?? new RegistrationInfoUsbPacket(DeviceComponent.LocalDevice,
+            var requestPacket = packet ?? new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE,
                 RegistrationInfoTypes.FirmwareVersion);
             using var localCancellationTokenSource = new CancellationTokenSource();
             localCancellationTokenSource.CancelAfter(timeout);
@@ -548,7 +548,7 @@ namespace C9CloudHub.Device
             // DisplayTwo command.
             var command = displayDevice == VirtualDevice.DisplayOne ? displayOneCommand : displayTwoCommand;
             _logService.Info($"CloudHub partial recovery: sending IO command {command} to {displayDevice}. Reason={reason}.");
-            var packet = new RegistrationUsbPacket(DeviceComponent.LocalDevice, command);
+            var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, command);
             SendRegistrationPacketToIoDevice(packet);
         }
 
@@ -562,7 +562,7 @@ namespace C9CloudHub.Device
         {
             var upgradeDevices = Devices
                 .OfType<CloudHubLocalDeviceBase>()
-                .OrderBy(d => d.Device == VirtualDevice.Io ? 1 : 0) // CPU last
+                .OrderBy(d => d.Device == VirtualDevice.IO ? 1 : 0) // CPU last
                 .ToArray();
 
             return await UpgradeDevices(cancellationTokenSource, upgradeDevices, true, true);
@@ -605,7 +605,7 @@ namespace C9CloudHub.Device
 
                 _notificationService.Publish(
                     "CloudHub is updating in the background.  Your CloudHub audio devices are unavailable during this time. Do not unplug.",
-                    NotificationLevel.Warn,
+                    NotificationLevel.Warning,
                     true,
                     false,
                     false);
@@ -761,7 +761,7 @@ namespace C9CloudHub.Device
                         {
                             _notificationService.Publish(
                                 "CloudHub failed to reboot after update.",
-                                NotificationLevel.Warn,
+                                NotificationLevel.Warning,
                                 false,
                                 false,
                                 false);
@@ -887,14 +887,14 @@ namespace C9CloudHub.Device
             CancellationTokenSource cancellationTokenSource)
         {
             var missingDisplayDevices = missingTargetDevices
-                .Where(device => device.Device != VirtualDevice.Io)
+                .Where(device => device.Device != VirtualDevice.IO)
                 .ToArray();
             if (!missingDisplayDevices.Any())
             {
                 return Array.Empty<CloudHubLocalDeviceBase>();
             }
 
-            var ioDevice = GetLocalDevice(VirtualDevice.Io);
+            var ioDevice = GetLocalDevice(VirtualDevice.IO);
             if (ioDevice == null || !ioDevice.IsConnected)
             {
                 _logService.Warn("CloudHub post-IO display recovery cannot run because IO is not connected in " +
@@ -912,8 +912,8 @@ namespace C9CloudHub.Device
                     return Array.Empty<CloudHubLocalDeviceBase>();
                 }
 
-                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBoot0DevOne,
-                    RegistrationCommandCodes.ClearBoot0DevTwo, "clear display BOOT0 after IO firmware recovery");
+                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ClearBootModeLcdCpu1,
+                    RegistrationCommandCodes.ClearBootModeLcdCpu2, "clear display BOOT0 after IO firmware recovery");
             }
 
             // Short pause between the BOOT0 clear and the CPU reset, so the clear is handled
@@ -927,8 +927,8 @@ namespace C9CloudHub.Device
                     return Array.Empty<CloudHubLocalDeviceBase>();
                 }
 
-                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetCpuDevOne,
-                    RegistrationCommandCodes.ResetCpuDevTwo, "reset display CPU after IO firmware recovery");
+                SendIoDisplayCommand(device.Device, RegistrationCommandCodes.ResetLcdCpu1,
+                    RegistrationCommandCodes.ResetLcdCpu2, "reset display CPU after IO firmware recovery");
             }
 
             var respondingDisplays = await ReadDisplayFirmwareSignals(missingDisplayDevices, cancellationTokenSource);
@@ -952,15 +952,15 @@ namespace C9CloudHub.Device
         {
             switch (targetDevice.Device)
             {
-                case VirtualDevice.Io:
+                case VirtualDevice.IO:
                 {
-                    var packet = new RegistrationUsbPacket(DeviceComponent.LocalDevice, command);
+                    var packet = new RegistrationUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, command);
                     SendRegistrationPacketToIoDevice(packet);
                     break;
                 }
                 default:
                 {
-                    var packet = new RegistrationUsbPacketLcd(DeviceComponent.LocalDevice, lcdCommand);
+                    var packet = new RegistrationUsbPacketLcd(DeviceComponent.COMPONENT_COMMAND_INTERFACE, lcdCommand);
                     SendRegistrationPacketToLcdDevice(packet, targetDevice);
                     break;
                 }
@@ -1010,7 +1010,7 @@ namespace C9CloudHub.Device
                     _logService.Debug(
                         $"Rebooting CloudHub into boot loader mode, device is {targetDevice.Device}");
 
-                    SendArbitraryCommand(targetDevice, RegistrationCommandCodes.RebootToBootLoader,
+                    SendArbitraryCommand(targetDevice, RegistrationCommandCodes.RebootToBootloader,
                         RegistrationCommandCodesLcd.RebootToBoot);
                 }
 
@@ -1090,7 +1090,7 @@ namespace C9CloudHub.Device
                             Header = 13,
                             BootloaderData = new BtldrData
                             {
-                                bcmd = (byte)BtldrCmd.ChipConnect,
+                                bcmd = (byte)BtldrCmd.BTLDR_CMD_CONNECT,
                                 dir = 0,
                                 status = 0
                             }
@@ -1195,7 +1195,7 @@ namespace C9CloudHub.Device
                     var buff = packet.ToBytes().ToArray();
                     if (targetDevice is CloudHubLocalDeviceBase localTargetDevice)
                     {
-                        if (localTargetDevice.ActiveTransportKind == UsbTransportKind.Bulk)
+                        if (localTargetDevice.ActiveTransportKind == UsbTransportKind.WinUsbBulk)
                         {
                             _logService.Debug(
                                 "CloudHub firmware bootloader send skipped because active transport is bulk. " +
@@ -1260,7 +1260,7 @@ namespace C9CloudHub.Device
             var progress = (float)Math.Min(acknowledgedPackets, totalPackets) / totalPackets * 100.0f;
             switch (targetDevice.Device)
             {
-                case VirtualDevice.Io:
+                case VirtualDevice.IO:
                     _cloudhubUpgradeTracker.CpuInstallProgress = progress;
                     break;
                 case VirtualDevice.DisplayOne:
@@ -1998,7 +1998,7 @@ namespace C9CloudHub.Device
             MarkFirmwareActivity(targetDevice,
                 $"bootloader response command={receivedBootloaderData.BootloaderData.bcmd}");
 
-            if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.ChipConnect)
+            if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_CONNECT)
             {
                 _logService.Debug(
                     $"Bootloader connection response received, target device is {targetDevice.Device}");
@@ -2069,7 +2069,7 @@ namespace C9CloudHub.Device
                     TryCompleteDeviceUpgrade(targetDevice.Device, false, "Bootloader connection command failed.");
                 }
             }
-            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.EraseMemSector)
+            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_ERASE_SECTOR)
             {
                 if (receivedBootloaderData.BootloaderData.status == (ushort)BootLoaderStatusCode.Success)
                 {
@@ -2127,7 +2127,7 @@ namespace C9CloudHub.Device
                     }
                 }
             }
-            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.WriteMemData)
+            else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_WRITE_BULK)
             {
                 // A write acknowledgement before the critical start created the semaphore has no
                 // slot to release and is ignored.
@@ -2176,7 +2176,7 @@ namespace C9CloudHub.Device
                     _logService.Error($"Failed to write HexFile, target device [{targetDevice.Device}]");
                     _notificationService.Publish(
                         "Failed to write HexFile",
-                        NotificationLevel.Warn,
+                        NotificationLevel.Warning,
                         true,
                         false,
                         false);
@@ -2340,7 +2340,7 @@ namespace C9CloudHub.Device
                 Header = 13,
                 BootloaderData = new BtldrData
                 {
-                    bcmd = (byte)BtldrCmd.EraseMemSector,
+                    bcmd = (byte)BtldrCmd.BTLDR_CMD_ERASE_SECTOR,
                     dir = 0,
                     status = 0
                 }
@@ -2379,7 +2379,7 @@ namespace C9CloudHub.Device
             {
                 string hexFile;
 
-                if (targetDevice.Device == VirtualDevice.Io)
+                if (targetDevice.Device == VirtualDevice.IO)
                 {
                     hexFile = FirmwareSourceProvider.GetMainCpuHexFile();
                 }
@@ -2541,7 +2541,7 @@ namespace C9CloudHub.Device
                 Header = 13,
                 BootloaderData = new BtldrData
                 {
-                    bcmd = (byte)BtldrCmd.WriteMemData,
+                    bcmd = (byte)BtldrCmd.BTLDR_CMD_WRITE_BULK,
                     dir = 0,
                     status = 0
                 }
@@ -2711,7 +2711,7 @@ namespace C9CloudHub.Device
         /// </summary>
         private static int GetAppSectorSizeBytes(VirtualDevice device)
         {
-            return device == VirtualDevice.Io
+            return device == VirtualDevice.IO
                 ? 131072
                 : 262144;
         }
@@ -2731,7 +2731,7 @@ namespace C9CloudHub.Device
                 Header = 13,
                 BootloaderData = new BtldrData()
                 {
-                    bcmd = (byte)BtldrCmd.JumpToFirmware,
+                    bcmd = (byte)BtldrCmd.BTLDR_CMD_EXECUTE_APP,
                     dir = 0,
                     status = 0
                 }
@@ -2770,7 +2770,7 @@ namespace C9CloudHub.Device
 
                 firmwareVersion = await GetFirmwareVersionOfDevice(
                     targetDevice,
-                    new RegistrationInfoUsbPacket(DeviceComponent.LocalDevice, RegistrationInfoTypes.FirmwareVersion),
+                    new RegistrationInfoUsbPacket(DeviceComponent.COMPONENT_COMMAND_INTERFACE, RegistrationInfoTypes.FirmwareVersion),
                     cancellationTokenSource);
 
                 // The bootloader reply value means the jump did not take. That counts as a failed

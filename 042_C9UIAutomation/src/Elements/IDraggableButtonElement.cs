@@ -3,5 +3,7 @@ namespace C9UIAutomation.Elements
 {
     public interface IDraggableButtonElement : IButtonElement
     {
+        void DragAndDrop(IElement element);
+        void DragAndHold(IElement element);
     }
 }

@@ -1,7 +1,11 @@
 // Stands in for C9UIAutomation.PageObjects.IVirtualCloudHubButtonPage, which the parts name but do not hold: written from its implementers and callers.
+using C9CloudHub.Contracts;
 namespace C9UIAutomation.PageObjects
 {
     public interface IVirtualCloudHubButtonPage
     {
+        void Press();
+        void PressAndHold();
+        void Release();
     }
 }

@@ -1,4 +1,5 @@
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
+using C9CloudHub.Contracts;
 using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
@@ -46,7 +47,7 @@ namespace C9CloudHub.Elements.Buttons
                 Header = HEADER,
                 PageNumber = PAGE_NUMBER,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREY],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY],
                 BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1

@@ -33,7 +33,7 @@ namespace C9CloudHub.Elements.Buttons
 				Header = (byte)CloudHubSettings.TvAudioHeaders.Button,
 				PageNumber = 1,
 				ButtonNumber = (byte)buttonPageIndex,
-				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
 				BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightRed],
 				BlinkDutyCycle = 100,
 				BlinkRateHz = 1
@@ -49,7 +49,7 @@ namespace C9CloudHub.Elements.Buttons
 			// speed-dial device is shown.
 			var infoLeft = ConnectionState.IsUBusy
 				? AudioDeviceTarget.ToShortString()
-				: cloudHubService.Storage.DefaultDeviceLookUp[CallType.TvAudioSpeedDial].ToShortString();
+				: cloudHubService.Storage.DefaultDeviceLookUp[CallType.TvAudio].ToShortString();
 			var infoRightLine1 = string.Empty;
 			var icons = new List<CloudHubSettings.Icon>();
 			var icons2 = new List<CloudHubSettings.Icon>();
@@ -67,7 +67,7 @@ namespace C9CloudHub.Elements.Buttons
 
 			if (ConnectionState.Equals(TvAudioState.Offline))
 			{
-				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
 				borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGray];
 				packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];
 				packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];

@@ -147,21 +147,14 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         Resume,
 
         // Members below are added from the callers.
-        AcceptSharedLine,
-        Accepted,
-        AllowBargeCall,
-        AnswerInboundCall,
         AnswerSylkPresenceCall,
         AutomateCall,
-        Barge,
         BargeWhisper,
-        CallTransfer,
         ConfEstablished,
         ConfRetrieve,
         Conference,
         Conferenced,
         Conversation,
-        Dialling,
         FarEndOffHold,
         FarEndOffHoldConf,
         FarEndOffHoldXfer,
@@ -171,12 +164,24 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         OffHold,
         OnHoldToConf,
         OutboundCall,
-        Placed,
-        Resumed,
         RingingToConf,
         StartingConference,
         SwitchCall,
-        Transfer
+
+        // The actions below are the ones above under the names their setters and readers use: a
+        // placed outgoing call, an answered incoming call, a barge, a shared line taken from
+        // another phone's hold, a resumed call and a transfer leg; the activity record and the
+        // call-established handling read them under the second names.
+        Placed = Initiated,
+        Dialling = Initiated,
+        Accepted = Answered,
+        AnswerInboundCall = Answered,
+        Barge = BargeIn,
+        AllowBargeCall = BargeIn,
+        AcceptSharedLine = AcceptUHold,
+        Resumed = Resume,
+        CallTransfer = InitiatedTransfer,
+        Transfer = InitiatedTransfer
     }
     /// <summary>
     /// Why a call stopped; it is stored in ICallModel.CallStopReasons.
@@ -562,13 +567,18 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         // Members below are added from the callers.
         ClickToCall,
         BoardConnect,
-        Invoke,
         Redial,
-        Contact,
-        PrimaryCall,
-        ManualCall,
-        Speaker,
-        Headset,
-        Handset,
+
+        // The types below are the ones above under the names their senders and readers use: the
+        // PBX manager places a speed dial as Speaker and a button board press as Handset, a number
+        // from the dial pad or extension input as Headset or Invoke; the call manager reads Contact
+        // and PrimaryCall to link the speed dial and SpeedDial and ManualCall for its counts.
+        Speaker = SpeedDial,
+        Contact = SpeedDial,
+        Handset = ButtonBoardSpeedDial,
+        PrimaryCall = ButtonBoardSpeedDial,
+        ManualCall = DialPad,
+        Headset = DialPad,
+        Invoke = DialPad
     }
 }
