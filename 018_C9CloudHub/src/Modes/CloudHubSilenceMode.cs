@@ -63,7 +63,7 @@ namespace C9CloudHub.Modes
             }
 
             // Set the Silence mode function key state to On
-            cloudHubService.FunctionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Silence, FunctionState.On);
+            cloudHubService.FunctionKeyService.UpdateFunctionKeyState(MappedFunctionKey.SilenceMode, FunctionState.On);
         }
         
         /// <summary>
@@ -74,7 +74,7 @@ namespace C9CloudHub.Modes
         public override void OnUnloading(ICloudHubService cloudHubService)
         {
             // Set the Silence mode function key state to Off
-            cloudHubService.FunctionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Silence, FunctionState.Off);
+            cloudHubService.FunctionKeyService.UpdateFunctionKeyState(MappedFunctionKey.SilenceMode, FunctionState.Off);
         }
 
         /// <summary>

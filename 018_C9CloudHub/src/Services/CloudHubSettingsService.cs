@@ -241,8 +241,8 @@ namespace C9CloudHub.Services
 
         public MappedFunctionKey GetFunctionKey(FunctionKeys which)
         {
-            // Any value other than Key0 or Key1 maps to the right key.
-            var keyname = which == FunctionKeys.Key0 ? FunctionKeyLeft : (which == FunctionKeys.Key1 ? FunctionKeyMiddle : FunctionKeyRight);
+            // Any value other than Left or Middle maps to the right key.
+            var keyname = which == FunctionKeys.Left ? FunctionKeyLeft : (which == FunctionKeys.Middle ? FunctionKeyMiddle : FunctionKeyRight);
 
             var fnKey = MappedFunctionKey.StaticBroadcast;
 

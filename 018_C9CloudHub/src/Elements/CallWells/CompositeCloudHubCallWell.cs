@@ -209,7 +209,7 @@ namespace C9CloudHub.Elements.CallWells
                     //If current is Hoot, Group, Shout Down on Active State, press key will call invoke
                     //Press Key == HookSwitch
                     case IGroupDialPadItem groupDialPadItem:
-                        groupDialPadItem.Invoke(InvokeMode.Undefined, InvokeSource.Hardware);
+                        groupDialPadItem.Invoke(InvokeMode.Automatic, InvokeSource.Hardware);
                         return;
                     case IShoutDownViewModel shoutDown:
                         shoutDown.Invoke(CompositeInvokeMode.Undefined, InvokeSource.Hardware);
