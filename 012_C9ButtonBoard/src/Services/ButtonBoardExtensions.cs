@@ -8,21 +8,21 @@ namespace C9ButtonBoard.Services {
         /// </summary>
         public static string ToButtonLabel(this ButtonConfiguration config) {
             switch (config.ButtonType.CategoryType) {
-                case CategoryType.SpeedDial:
-                case CategoryType.Pbx:
-                case CategoryType.BridgeWatch:
-                case CategoryType.MeetMe:
-                case CategoryType.Broadcast: return config.ConnectionId;
+                case CategoryType.Shoutdown:
+                case CategoryType.Ringdown:
+                case CategoryType.Dialtone:
+                case CategoryType.Intercom:
+                case CategoryType.Largehoot: return config.ConnectionId;
                 
-                case CategoryType.Mute: 
-                case CategoryType.Intercom: return config.ButtonLabel;
+                case CategoryType.Function: 
+                case CategoryType.Goto: return config.ButtonLabel;
                 
-                case CategoryType.RingDown: return config.GroupRef;
+                case CategoryType.Group: return config.GroupRef;
                 
-                case CategoryType.BoxOn:
+                case CategoryType.Cdt:
                 // The contact id takes priority. Otherwise the extension id is used, and this is
                 // null when there is no extension.
-                case CategoryType.CallWell: return config.ContactId != null ? config.ContactId.ToString() : config.Extension?.Id;
+                case CategoryType.C2C: return config.ContactId != null ? config.ContactId.ToString() : config.Extension?.Id;
                 
                 default: throw new System.NotImplementedException();
             };

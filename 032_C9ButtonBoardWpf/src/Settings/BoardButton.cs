@@ -128,9 +128,9 @@ namespace C9ButtonBoard.Wpf.Settings
                 if (SetProperty(ref _selectedCallButton, value))
                 {
                     // Latch can be toggled only when the selected button allows both modes; a
-                    // GPHost button that cannot toggle is shown as latch only.
+                    // ring-down button that cannot toggle is shown as latch only.
                     CanToggleLatch = SelectedCallButton != null && SelectedCallButton.Mode == ButtonBoardButtonClickMode.Both;
-                    if (SelectedCallButton != null && !CanToggleLatch && SelectedCallButton.CallButtonType == CallButtonType.GPHost)
+                    if (SelectedCallButton != null && !CanToggleLatch && SelectedCallButton.CallButtonType == CallButtonType.RingDown)
                     {
                         CanDisplayLatchOnly = true;
                     }
@@ -164,10 +164,10 @@ namespace C9ButtonBoard.Wpf.Settings
                 }
                 else
                 {
-                    // Latch is on for latch-mode buttons, and also for P2P and Aod buttons that
+                    // Latch is on for latch-mode buttons, and also for shout-down and hoot buttons that
                     // allow both modes.
                     LatchOn = _selectedCallButton.Mode == ButtonBoardButtonClickMode.Latch ||
-                        ((_selectedCallButton.CallButtonType == CallButtonType.P2P || _selectedCallButton.CallButtonType == CallButtonType.Aod) && _selectedCallButton.Mode == ButtonBoardButtonClickMode.Both);
+                        ((_selectedCallButton.CallButtonType == CallButtonType.ShoutDown || _selectedCallButton.CallButtonType == CallButtonType.Hoot) && _selectedCallButton.Mode == ButtonBoardButtonClickMode.Both);
                 }
 
                 if (PageNumber == 1 && value is FloatCallButton && !_suppressFloatOnSelect)

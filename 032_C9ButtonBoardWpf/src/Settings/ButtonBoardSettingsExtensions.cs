@@ -35,17 +35,17 @@ namespace C9ButtonBoard.Wpf.Settings
             // throws, so a new CallButtonType needs a case both here and in ToCategory.
             switch (button.SelectedCallButton.CallButtonType)
             {
-                case CallButtonType.PickUp:
-                case CallButtonType.Flash:
-                case CallButtonType.CallControl:
+                case CallButtonType.ShoutDown:
+                case CallButtonType.RingDown:
+                case CallButtonType.Hoot:
                 case CallButtonType.Intercom:
                     config.ConnectionId = button.SelectedCallButton.Key;
                     break;
-                case CallButtonType.ClearCallButton:
-                    // For clear-call buttons the Key replaces the label taken from Name above.
+                case CallButtonType.GoToPage:
+                    // For go-to-page buttons the Key replaces the label taken from Name above.
                     config.ButtonLabel = button.SelectedCallButton.Key;
                     break;
-                case CallButtonType.ProfileSwitch:
+                case CallButtonType.Group:
                 case CallButtonType.Function:
                     config.GroupRef = button.SelectedCallButton.Key;
                     break;
@@ -89,29 +89,29 @@ namespace C9ButtonBoard.Wpf.Settings
 
         /// <summary>
         /// Maps a call button to its saved category. CDT speed dials and CDT extensions share the
-        /// contact and extension types but are saved as CloudDialTone.
+        /// contact and extension types but are saved as Cdt.
         /// </summary>
         private static CategoryType ToCategory(this ICallButton callButton)
         {
             switch (callButton.CallButtonType)
             {
-                case CallButtonType.PickUp:
-                    return CategoryType.Pickup;
-                case CallButtonType.Flash:
-                    return CategoryType.Flash;
-                case CallButtonType.CallControl:
-                    return CategoryType.CallControl;
+                case CallButtonType.ShoutDown:
+                    return CategoryType.Shoutdown;
+                case CallButtonType.RingDown:
+                    return CategoryType.Ringdown;
+                case CallButtonType.Hoot:
+                    return CategoryType.Largehoot;
                 case CallButtonType.Extension:
                 case CallButtonType.SpeedDial:
                     return callButton is CdtSpeedDialCallButton || callButton is CdtExtensionCallButton
-                        ? CategoryType.CloudDialTone
-                        : CategoryType.ExtensionContact;
+                        ? CategoryType.Cdt
+                        : CategoryType.C2C;
                 case CallButtonType.Function:
                     return CategoryType.Function;
-                case CallButtonType.ClearCallButton:
-                    return CategoryType.ClearCall;
-                case CallButtonType.ProfileSwitch:
-                    return CategoryType.ProfileSwitch;
+                case CallButtonType.GoToPage:
+                    return CategoryType.Goto;
+                case CallButtonType.Group:
+                    return CategoryType.Group;
                 case CallButtonType.Intercom:
                     return CategoryType.Intercom;
                 default:
