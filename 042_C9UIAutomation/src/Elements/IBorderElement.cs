@@ -3,5 +3,6 @@ namespace C9UIAutomation.Elements
 {
     public interface IBorderElement : IElement
     {
+        void Click();
     }
 }

@@ -3,5 +3,8 @@ namespace C9UIAutomation.Elements
 {
     public interface ICheckBoxElement : IElement
     {
+        void Check(bool check = true);
+        bool Checked { get; }
+        void Click();
     }
 }

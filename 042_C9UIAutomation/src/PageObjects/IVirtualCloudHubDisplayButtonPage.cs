@@ -1,7 +1,9 @@
 // Stands in for C9UIAutomation.PageObjects.IVirtualCloudHubDisplayButtonPage, which the parts name but do not hold: written from its implementers and callers.
+using C9CloudHub.Contracts;
 namespace C9UIAutomation.PageObjects
 {
     public interface IVirtualCloudHubDisplayButtonPage
     {
+        string GetLabel();
     }
 }

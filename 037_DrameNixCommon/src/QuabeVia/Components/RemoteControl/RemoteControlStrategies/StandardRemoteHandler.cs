@@ -1,7 +1,9 @@
 using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 using DrameNix.Common.RemoteControl;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies;
 
