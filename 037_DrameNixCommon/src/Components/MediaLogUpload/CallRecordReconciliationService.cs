@@ -30,7 +30,7 @@ namespace DrameNix.Common.Components.MediaLogUpload
         /// Zero when no user info is cached; LoginInfo itself is not null-guarded.
         /// </summary>
         private long FirmId => _userInfoCacheService.Value?.LoginInfo.FirmId ?? 0;
-        private Source Source => Source.TraderCommunicator;
+        private Source Source => Source.Client;
 
         public CallRecordReconciliationService(IUserInfoCacheService userInfoCacheService, 
             IUserPreferenceCacheService userPreferenceCacheService, IProtobufService protobufService, ILogService logService)

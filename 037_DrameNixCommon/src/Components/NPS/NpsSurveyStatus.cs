@@ -8,6 +8,12 @@ namespace DrameNix.Common.Components.NPS
         Displayed,
         Skipped,
         Partial,
-        Answered
+        Answered,
+
+        // Added from NpsService: a rating closed without a comment, and the names it gives
+        // answered and skipped surveys.
+        PartialIgnored,
+        Completed = Answered,
+        Ignored = Skipped
     }
 }

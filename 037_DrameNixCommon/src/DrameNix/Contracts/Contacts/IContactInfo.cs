@@ -3,13 +3,14 @@
 // repository, the speed dials and their settings, the PBX and dial tone managers).
 using System.Collections.Generic;
 using DrameNix.Common.Components.Core;
+using DrameNix.Common.DialPadState;
 
 namespace DrameNix.Contracts.Contacts
 {
     /// <summary>
     /// A directory contact: its names, phone numbers, sharing and how it shows as a speed dial.
     /// </summary>
-    public interface IContactInfo
+    public interface IContactInfo : ISearchResult
     {
         long Id { get; }
 
