@@ -35,15 +35,15 @@ namespace C9CloudHub.Device
         {
             switch (device)
             {
-                case VirtualDevice.Monitor:
+                case VirtualDevice.DisplayOne:
                     ProductId = 771;
                     VendorId = 11394;
                     break;
-                case VirtualDevice.Phone:
+                case VirtualDevice.DisplayTwo:
                     ProductId = 772;
                     VendorId = 11394;
                     break;
-                case VirtualDevice.Knob:
+                case VirtualDevice.IO:
                     ProductId = 773;
                     VendorId = 11394;
                     break;
@@ -224,7 +224,7 @@ namespace C9CloudHub.Device
 
             // Status packets need at least 7 bytes because bytes 3 to 6 are read as the status
             // value.
-            if (packet.Data.Length < 3 || (packet.Component == CloudHubSettings.DeviceComponent.Status && packet.Data.Length < 7))
+            if (packet.Data.Length < 3 || (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_STATUS && packet.Data.Length < 7))
             {
                 _logService.Error($"{Device}:Invalid Packet--RawData:{string.Join<byte>(",", packet.Data)}", Loggers.Cloudhub);
                 return;
@@ -237,14 +237,14 @@ namespace C9CloudHub.Device
                 return;
             }
 
-            if (packet.Component == CloudHubSettings.DeviceComponent.TouchScreen && Device == VirtualDevice.Phone)
+            if (packet.Component == CloudHubSettings.DeviceComponent.TouchScreen && Device == VirtualDevice.DisplayTwo)
             {
                 // Changes the packet passed in, so callers see the Phone's touch-screen packets as
                 // Audio afterward.
                 packet.Component = CloudHubSettings.DeviceComponent.Audio;
             }
 
-            if (packet.Component == CloudHubSettings.DeviceComponent.Status)
+            if (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_STATUS)
             {
                 // The four bytes are decoded with the machine's byte order; on little-endian hosts
                 // Data[3] is the low byte.

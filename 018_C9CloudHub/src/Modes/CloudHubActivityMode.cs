@@ -153,7 +153,7 @@ namespace C9CloudHub.Modes
 
                 ICloudHubCallWell selectedCloudHubCallWell = cloudHubService.Storage.GetCurrentCallWell();
                 // IsBadged alone updates the navigators and page header, not the audio label.
-                this.RepaintCurrentCallWell(cloudHubService, selectedCloudHubCallWell, CloudHubCallWellSyncResult.IsBadged);
+                this.RepaintCurrentCallWell(cloudHubService, selectedCloudHubCallWell, CloudHubCallWellSyncResult.RefreshNavigators);
 
                 if (cloudHubService.Storage.PageOneCache != null)
                 {
@@ -271,7 +271,7 @@ namespace C9CloudHub.Modes
             switch (index)
             {
                 case 0:
-                    cloudHubService.FunctionKeyService.LeftFunctionKey.PressButton(pressed);
+                    cloudHubService.FunctionKeyService.LeftFunctionKey.PressButton(pressed, true);
                     // Usage is logged on press only, not on release.
                     if (pressed)
                     {
@@ -281,7 +281,7 @@ namespace C9CloudHub.Modes
 
                     break;
                 case 1:
-                    cloudHubService.FunctionKeyService.MiddleFunctionKey.PressButton(pressed);
+                    cloudHubService.FunctionKeyService.MiddleFunctionKey.PressButton(pressed, true);
                     if (pressed)
                     {
                         this._logService.Kpi(
@@ -290,7 +290,7 @@ namespace C9CloudHub.Modes
 
                     break;
                 case 2:
-                    cloudHubService.FunctionKeyService.RightFunctionKey.PressButton(pressed);
+                    cloudHubService.FunctionKeyService.RightFunctionKey.PressButton(pressed, true);
                     if (pressed)
                     {
                         this._logService.Kpi(
@@ -383,16 +383,16 @@ namespace C9CloudHub.Modes
             // here.
             if (cloudHubService.IsDeviceReady() && callWellItem == cloudHubService.Storage.GetCurrentCallWell())
             {
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.IsBadged))
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshNavigators))
                 {
                     cloudHubService.Storage.TryUpdateCallWellNavigators(callWellItem);
                     this.HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
                 }
 
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.IsMatched))
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi))
                 {
                     object packet = callWellItem.ToCloudHubPacket(cloudHubService);
-                    this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);
+                    this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
             }
         }
@@ -404,7 +404,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.IsDeviceReady())
             {
                 object packet = cloudHubService.Storage.GetCurrentCallWell().TryGetVolumePacketOnVolumeChanged(cloudHubService, volume);
-                this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);
+                this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
             }
         }
 
@@ -443,7 +443,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.Storage.TryUpdateCallWellNavigators(cloudHubCallWell);
 
                 object packet = cloudHubCallWell.ToCloudHubPacket(cloudHubService);
-                this.SendPacket(cloudHubService, VirtualDevice.AudioLabel, packet);
+                this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 this.HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
             }
 
@@ -539,7 +539,7 @@ namespace C9CloudHub.Modes
 
                     this.SendPacket(
                         cloudHubService,
-                        VirtualDevice.AudioLabel,
+                        VirtualDevice.DisplayTwo,
                         cloudHubService.Storage.PageTwo.GetButtonUsbPacket(
                             cloudHubService,
                             activityItem));
@@ -570,7 +570,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.Storage.FavoritePageCloudHubCache.Items[index.Value] = BlankDialPadItem.Instance;
                 this.SendPacket(
                     cloudHubService,
-                    VirtualDevice.AudioLabel,
+                    VirtualDevice.DisplayTwo,
                     cloudHubService.Storage.PageTwo.GetButtonUsbPacket(
                         cloudHubService,
                         index.Value));

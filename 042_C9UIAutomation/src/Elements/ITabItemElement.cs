@@ -3,5 +3,6 @@ namespace C9UIAutomation.Elements
 {
     public interface ITabItemElement : IElement
     {
+        bool IsSelected { get; }
     }
 }

@@ -3,5 +3,7 @@ namespace C9UIAutomation.Elements
 {
     public interface ITextElement : IElement
     {
+        void Click();
+        string Text { get; }
     }
 }

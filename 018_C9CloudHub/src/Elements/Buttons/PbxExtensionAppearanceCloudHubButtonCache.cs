@@ -54,15 +54,15 @@ namespace C9CloudHub.Elements.Buttons
 			                                              	PageNumber			= 0x01,
 			                                              	ButtonNumber		= (byte)buttonPageIndex,
 			                                              	TextColor			= CloudHubSettings.Colors[Color.LoginLogout],
-			                                              	BlinkBackgroundColor= CloudHubSettings.Colors[Color.Off],
+			                                              	BlinkBackgroundColor= CloudHubSettings.Colors[Color.BLACK],
 			                                              	BlinkDutyCycle		= 0x64,
 			                                              	BlinkRateHz			= 0x01
 			                                              };
-			uint					backgroundColor		= CloudHubSettings.Colors[Color.Off];
+			uint					backgroundColor		= CloudHubSettings.Colors[Color.BLACK];
 			uint					borderColor			= CloudHubSettings.Colors[Color.Pink];
 			// The info header flag is OR-ed in so the basic header bits stay set.
 			packet.Header									|= ButtonUsbPacket.InfoHeader;
-			packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.Off];
+			packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.BLACK];
 			string					infoLeftText		= AudioDeviceTarget.ToShortString();
 			var						infoRightIcons		= new List<CloudHubSettings.Icon>();
 			string					infoRightText		= _rightText;
@@ -86,7 +86,7 @@ namespace C9CloudHub.Elements.Buttons
 			// idle with red info text and a red speaker, clearing the other icons and text.
 			if (!cloudHubService.Storage.IsC2CRegistered)
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 				packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.TextRed];
 				infoLeftText									= string.Empty;
@@ -96,9 +96,9 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else if (callModel == null)
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
 			else if (IsPrivacy && !_ownAppearance)
 			{
@@ -107,7 +107,7 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else if (ConnectionState.Equals(CallUiStates.Available))
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 				packet.TextColor								= CloudHubSettings.Colors[Color.TextRed];
 				packet.InfoLeft.TextColor						= CloudHubSettings.Colors[Color.TextRed];
@@ -124,8 +124,8 @@ namespace C9CloudHub.Elements.Buttons
 			else if (ConnectionState.Equals(CallUiStates.RemoteRingCollaborate))
 			{
 				backgroundColor									= CloudHubSettings.Colors[Color.ConvergenceBlue];
-				borderColor										= CloudHubSettings.Colors[Color.Teal];
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				borderColor										= CloudHubSettings.Colors[Color.TEAL];
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 				if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
 				{
 					// Remote-ring flashing is optional and controlled by a storage setting; the
@@ -152,12 +152,12 @@ namespace C9CloudHub.Elements.Buttons
 				}
 				else
 				{
-					backgroundColor									= CloudHubSettings.Colors[Color.Teal];
+					backgroundColor									= CloudHubSettings.Colors[Color.TEAL];
 					borderColor										= CloudHubSettings.Colors[Color.TealBright];
 					packet											= packet.ApplyBlink(Color.BlinkingTealSolid,
 					                                                                    false);
 				}
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
 			else if (ConnectionState.Equals(CallUiStates.LocalRingCollaborateFlash))
 			{
@@ -169,12 +169,12 @@ namespace C9CloudHub.Elements.Buttons
 			else if (ConnectionState.Equals(CallUiStates.HoldLocal))
 			{
 				backgroundColor									= CloudHubSettings.Colors[Color.OffBlue];
-				borderColor										= CloudHubSettings.Colors[Color.Blue];
+				borderColor										= CloudHubSettings.Colors[Color.BLUE];
 				// The hold-recall blink is driven by the live call model, not by the cached
 				// IsHoldRecall.
 				if (isHoldRecall == true)
 				{
-					packet										= packet.ApplyBlink(Color.Teal,
+					packet										= packet.ApplyBlink(Color.TEAL,
 					                                                                true);
 				}
 			}
@@ -184,7 +184,7 @@ namespace C9CloudHub.Elements.Buttons
 				borderColor										= CloudHubSettings.Colors[Color.TextRed];
 				packet											= packet.ApplyBlink(Color.BlinkingRed,
 				                                                                    isHoldRecall == true);
-				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX].ToShortString();
+				infoLeftText									= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx].ToShortString();
 			}
 			else if (ConnectionState.Equals(CallUiStates.HoldRemote))
 			{
@@ -198,7 +198,7 @@ namespace C9CloudHub.Elements.Buttons
 			}
 			else
 			{
-				backgroundColor									= CloudHubSettings.Colors[Color.Off];
+				backgroundColor									= CloudHubSettings.Colors[Color.BLACK];
 				borderColor										= CloudHubSettings.Colors[Color.Pink];
 			}
 			packet.BackgroundColor								= backgroundColor;
@@ -311,9 +311,9 @@ namespace C9CloudHub.Elements.Buttons
 			// is no call, the device chosen for local hold, and otherwise the call's own device.
 			if (callModel == null)
 			{
-				if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX] != AudioDeviceTarget)
+				if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx] != AudioDeviceTarget)
 				{
-					AudioDeviceTarget			= cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX];
+					AudioDeviceTarget			= cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx];
 					result						= true;
 				}
 			}
@@ -321,7 +321,7 @@ namespace C9CloudHub.Elements.Buttons
 			{
 				var mediaDeviceTarget = C2CExtensions.ToPbxDeviceTarget(cloudHubService.Storage.ShouldRememberDevice,
 				                                                        callModel.CallState,
-				                                                        cloudHubService.Storage.DefaultDeviceLookUp[CallType.PBX],
+				                                                        cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx],
 				                                                        callModel.DeviceTarget);
 				if (mediaDeviceTarget != AudioDeviceTarget)
 				{

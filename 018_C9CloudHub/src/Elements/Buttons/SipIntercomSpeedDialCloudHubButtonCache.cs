@@ -47,7 +47,7 @@ namespace C9CloudHub.Elements.Buttons
 				Header = (byte)CloudHubSettings.IntercomHeaders.Button,
 				PageNumber = 1,
 				ButtonNumber = (byte)buttonPageIndex,
-				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+				TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
 				BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightRed],
 				BlinkDutyCycle = 100,
 				BlinkRateHz = 1
@@ -75,7 +75,7 @@ namespace C9CloudHub.Elements.Buttons
 			// and offline even while a line is linked or a request is pending.
 			if (!cloudHubService.Storage.IsSipDynamicIntercomRegistered)
 			{
-				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
 				borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGray];
 				packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];
 				packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightGray];
@@ -103,7 +103,7 @@ namespace C9CloudHub.Elements.Buttons
 					borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.BrightBlue];
 					// An idle unlinked button shows the default speed-dial device, since Sync has
 					// no linked line to take a device from.
-					infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial].ToShortString();
+					infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom].ToShortString();
 				}
 			}
 			else if (ConnectionState.IsOffline || ConnectionState.IsIdle || ConnectionState.IsIRing)
@@ -117,7 +117,7 @@ namespace C9CloudHub.Elements.Buttons
 				backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Tomato];
 				borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.VividRed];
 				packet = packet.ApplyBlink(CloudHubSettings.Color.LightRed, false);
-				infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial].ToShortString();
+				infoLeftText = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom].ToShortString();
 			}
 			else if (ConnectionState.IsAllBusy)
 			{
@@ -212,9 +212,9 @@ namespace C9CloudHub.Elements.Buttons
 
 				// The default device is looked up on every sync, so changing the default
 				// speed-dial device updates unlinked buttons.
-				if (AudioDeviceTarget != cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial])
+				if (AudioDeviceTarget != cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom])
 				{
-					AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.IntercomSpeedDial];
+					AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom];
 					hasChanged = true;
 				}
 			}
