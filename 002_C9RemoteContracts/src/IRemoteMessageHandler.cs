@@ -1,7 +1,9 @@
 // Stands in for the handler contracts of the remote control: a message handler says which received
-// messages it takes and runs on them; a long-running one also polls, starts and stops; a
-// state-aware one sends its state again when the link connects.
+// messages it takes and runs on them; a long-running one also polls, starts and stops; a local
+// long-running one starts, stops and runs once; a state-aware one sends its state again when the
+// link connects.
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace C9RemoteContracts
 {
@@ -30,6 +32,8 @@ namespace C9RemoteContracts
         void Start();
 
         void Stop();
+
+        Task<bool> Execute(CancellationToken ct);
     }
 
     public interface IStateAwareHandler
