@@ -7,6 +7,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using C9CallTypes.AudioBroadcast;
 using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
+using QuabeVia.Components.GlobalSearch.SearchResults;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -113,8 +113,8 @@ namespace C9CloudHub.Modes
 
                 foreach (ICloudHubDeviceController device in devices)
                 {
-                    device.SendToDevice(VirtualDevice.ScreenA, firstPagePacket);
-                    device.SendToDevice(VirtualDevice.ScreenB, firstPagePacket);
+                    device.SendToDevice(VirtualDevice.DisplayOne, firstPagePacket);
+                    device.SendToDevice(VirtualDevice.DisplayTwo, firstPagePacket);
 
                     var packets = page.GetAllUsbPackets(cloudHubService);
 
@@ -125,8 +125,8 @@ namespace C9CloudHub.Modes
                             callWellPacket.PageNumber = 2;
                             //Page Header occupies row zero on logical page 2, so CallWell packets must be on row one
                             callWellPacket.Row += 1;
-                            device.SendToDevice(VirtualDevice.ScreenA, callWellPacket);
-                            device.SendToDevice(VirtualDevice.ScreenB, callWellPacket);
+                            device.SendToDevice(VirtualDevice.DisplayOne, callWellPacket);
+                            device.SendToDevice(VirtualDevice.DisplayTwo, callWellPacket);
                         }
 
                         if (packet is BlankRowPacket blankRowPacket)
@@ -134,8 +134,8 @@ namespace C9CloudHub.Modes
                             blankRowPacket.PageNumber = 2;
                             //Page Header occupies row zero on logical page 2, so BlankRow packets must be on row one
                             blankRowPacket.Row += 1;
-                            device.SendToDevice(VirtualDevice.ScreenA, blankRowPacket);
-                            device.SendToDevice(VirtualDevice.ScreenB, blankRowPacket);
+                            device.SendToDevice(VirtualDevice.DisplayOne, blankRowPacket);
+                            device.SendToDevice(VirtualDevice.DisplayTwo, blankRowPacket);
                         }
                     }
                 }
@@ -167,8 +167,8 @@ namespace C9CloudHub.Modes
 
                 if (cloudHubService.IsDeviceReady())
                 {
-                    RefreshPage(cloudHubService, cloudHubService.Storage.PageOne, CallType.SipIntercom);
-                    RefreshPage(cloudHubService, cloudHubService.Storage.PageTwo, CallType.SipIntercom);
+                    RefreshPage(cloudHubService, cloudHubService.Storage.PageOne, CallType.Intercom);
+                    RefreshPage(cloudHubService, cloudHubService.Storage.PageTwo, CallType.Intercom);
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace C9CloudHub.Modes
                     }
 
                     object volumePacket = callWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedMasterVolume);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, volumePacket);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, volumePacket);
                 }
             }
         }
@@ -343,7 +343,7 @@ namespace C9CloudHub.Modes
                                     if (GetDialPadDevice(cloudHubService) == targetDevice)
                                     {
                                         cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                                            ToggleDialToneDialPadFrom.Launchpad, targetDevice, null, "+", true, null);
+                                            ToggleDialToneDialPadFrom.Other, targetDevice, null, "+", true, null);
                                     }
 
                                     // Clearing the flag here stops the later key-up from also
@@ -369,7 +369,7 @@ namespace C9CloudHub.Modes
                     if (_zeroDialPadButtonPressed)
                     {
                         cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                            ToggleDialToneDialPadFrom.Launchpad, targetDevice, null, "0", true, null);
+                            ToggleDialToneDialPadFrom.Other, targetDevice, null, "0", true, null);
 
                         _zeroDialPadButtonPressed = false;
                     }
@@ -378,7 +378,7 @@ namespace C9CloudHub.Modes
                 }
 
                 cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                    ToggleDialToneDialPadFrom.Launchpad, targetDevice, null, character, true, null);
+                    ToggleDialToneDialPadFrom.Other, targetDevice, null, character, true, null);
             }
         }
 
@@ -565,7 +565,7 @@ namespace C9CloudHub.Modes
                     if (!cloudHubService.ButtonStore.IsAnyCdtExclusiveHold && !cloudHubService.ButtonStore.IsAnyPbxExclusiveHold)
                     {
                         cloudHubService.ButtonStore.ToggleDialToneDialPad(
-                            ToggleDialToneDialPadFrom.Default, deviceTarget, null, string.Empty, true, preferredLineAppearance);
+                            ToggleDialToneDialPadFrom.Other, deviceTarget, null, string.Empty, true, preferredLineAppearance);
                     }
                 }
 
@@ -643,7 +643,7 @@ namespace C9CloudHub.Modes
                 {
                     //Always Send updates to page one
                     object packet = cloudHubService.Storage.GetCurrentCallWell().ToCloudHubPacket(cloudHubService, target: PageType.Dynamic);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
 
                     cloudHubService.Storage.TryUpdateCallWellNavigators(newWell);
                 }
@@ -664,8 +664,8 @@ namespace C9CloudHub.Modes
 
             foreach (ICloudHubDeviceController device in cloudHubService.GetDevices())
             {
-                device.SendToDevice(VirtualDevice.ScreenA, packet);
-                device.SendToDevice(VirtualDevice.ScreenB, packet);
+                device.SendToDevice(VirtualDevice.DisplayOne, packet);
+                device.SendToDevice(VirtualDevice.DisplayTwo, packet);
             }
 
             cloudHubService.Storage.Leds.TurnOff();
@@ -678,21 +678,21 @@ namespace C9CloudHub.Modes
             {
                 var syncResult = callWell.Sync(cloudHubService);
 
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.DevicesNeedRepaint) && cloudHubService.IsDeviceReady())
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi) && cloudHubService.IsDeviceReady())
                 {
-                    if (syncResult.HasFlag(CloudHubCallWellSyncResult.DevicesNeedRepaint))
+                    if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi))
                     {
                         cloudHubService.Storage.Leds.RefreshIfSynced();
                     }
 
                     //Always Send updates to page one
                     object packet = callWell.ToCloudHubPacket(cloudHubService, target: PageType.Dynamic);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
 
                 // The navigators can need a refresh even when no repaint was asked for, so this
                 // check is separate from the repaint check.
-                if (syncResult.HasFlag(CloudHubCallWellSyncResult.NeedsNavigatorsRefresh))
+                if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshNavigators))
                 {
                     cloudHubService.Storage.TryUpdateCallWellNavigators(callWell);
                     HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
@@ -729,7 +729,7 @@ namespace C9CloudHub.Modes
                 {
                     var callWellItem = cloudHubService.Storage.GetCurrentCallWell();
                     callWellItem.Sync(cloudHubService);
-                    RepaintCurrentCallWell(cloudHubService, callWellItem, entryChanged ? CloudHubCallWellSyncResult.DevicesNeedCallWellRepaintAndLedsNeedRepaint : CloudHubCallWellSyncResult.DevicesNeedRepaint);
+                    RepaintCurrentCallWell(cloudHubService, callWellItem, entryChanged ? CloudHubCallWellSyncResult.RefreshUi : CloudHubCallWellSyncResult.RefreshUi);
                 }
             }
             // We are no longer dialing
@@ -768,7 +768,7 @@ namespace C9CloudHub.Modes
                 {
                     ICloudHubCallWell currentCallWell = cloudHubService.Storage.GetCurrentCallWell();
                     currentCallWell.Sync(cloudHubService);
-                    RepaintCurrentCallWell(cloudHubService, currentCallWell, CloudHubCallWellSyncResult.DevicesNeedCallWellRepaintAndLedsNeedRepaint);
+                    RepaintCurrentCallWell(cloudHubService, currentCallWell, CloudHubCallWellSyncResult.RefreshUi);
                 }
             }
 
@@ -808,7 +808,7 @@ namespace C9CloudHub.Modes
                 if (cloudHubService.IsDeviceReady())
                 {
                     object packet = pbxCallWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedVolume);
-                    SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                    SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
             }
         }
@@ -891,7 +891,7 @@ namespace C9CloudHub.Modes
                 cloudHubService.Storage.SelectedCallWell = selectedDevice;
                 cloudHubService.Storage.TryUpdateCallWellNavigators(cloudHubService.Storage.GetCurrentCallWell());
                 object packet = cloudHubService.Storage.GetCurrentCallWell().ToCloudHubPacket(cloudHubService, 8);
-                SendPacket(cloudHubService, VirtualDevice.ScreenB, packet);
+                SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
             }
             else if (cloudHubService.Storage.DialPadDevice == AudioDeviceTarget.None && cloudHubService.Storage.GetCurrentCallWell().IsBlank)

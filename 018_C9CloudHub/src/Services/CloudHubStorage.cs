@@ -33,8 +33,8 @@ namespace C9CloudHub.Services
             DeviceUsableLookUp = new Dictionary<AudioDeviceTarget, DeviceUsableMode>
             {
                 { AudioDeviceTarget.Microphone, DeviceUsableMode.Usable },
-                { AudioDeviceTarget.Handset, DeviceUsableMode.Usable },
-                { AudioDeviceTarget.Headset, DeviceUsableMode.Usable },
+                { AudioDeviceTarget.LeftHandset, DeviceUsableMode.Usable },
+                { AudioDeviceTarget.RightHandset, DeviceUsableMode.Usable },
             };
 
             AllActivityItems = new List<IActivityDialPadItem>();
@@ -129,9 +129,9 @@ namespace C9CloudHub.Services
             {
                 case AudioDeviceTarget.Microphone:
                     return Microphone;
-                case AudioDeviceTarget.Handset:
+                case AudioDeviceTarget.LeftHandset:
                     return LeftHandset;
-                case AudioDeviceTarget.Headset:
+                case AudioDeviceTarget.RightHandset:
                     return RightHandset;
             }
 
@@ -178,14 +178,14 @@ namespace C9CloudHub.Services
         {
             // Pages for other screens are ignored. Navigators are replaced only when the page
             // supplies them; otherwise the previous ones stay.
-            if (page.TargetScreen == VirtualDevice.Screen1)
+            if (page.TargetScreen == VirtualDevice.DisplayOne)
             {
                 PageOne = page;
                 if (page is ICloudHubNavigatorAware navigatorAware)
                     PageOneNavigators = navigatorAware.GenerateNavigators();
             }
 
-            if (page.TargetScreen == VirtualDevice.Screen2)
+            if (page.TargetScreen == VirtualDevice.DisplayTwo)
             {
                 PageTwo = page;
                 if (page is ICloudHubNavigatorAware navigatorAware)
@@ -200,13 +200,13 @@ namespace C9CloudHub.Services
                 case AudioDeviceTarget.Microphone:
                     Microphone = callWell;
                     break;
-                case AudioDeviceTarget.Handset:
+                case AudioDeviceTarget.LeftHandset:
                     LeftHandset = callWell;
                     break;
-                case AudioDeviceTarget.Headset:
+                case AudioDeviceTarget.RightHandset:
                     RightHandset = callWell;
                     break;
-                // Only microphone, handset and headset wells can be stored.
+                // Only microphone, left and right handset wells can be stored.
                 default: throw new ArgumentOutOfRangeException();
             }
         }
@@ -215,7 +215,7 @@ namespace C9CloudHub.Services
         {
             var foundCurrentCallWell = GetCurrentCallWell()?.IsMatched(callWell);
             // Only the shown well on screen 2 may replace screen 2 navigators.
-            if (foundCurrentCallWell == true && callWell.TargetScreen == VirtualDevice.Screen2)
+            if (foundCurrentCallWell == true && callWell.TargetScreen == VirtualDevice.DisplayTwo)
             {
                 PageTwoNavigators = callWell.GenerateNavigators();
                 return true;
@@ -302,7 +302,7 @@ namespace C9CloudHub.Services
                 }
 
                 // Volume mode ends on the well that is no longer shown.
-                oldCallWell?.TryCancelVolumeMode();
+                oldCallWell?.TryCancelVolumeMode(null);
             }
         }
     }

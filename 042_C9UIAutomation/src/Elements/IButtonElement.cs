@@ -3,5 +3,12 @@ namespace C9UIAutomation.Elements
 {
     public interface IButtonElement : IElement
     {
+        void Click();
+        void ClickAndHold();
+        void ContextClick();
+        bool Enabled { get; }
+        void Invoke();
+        void MouseClick();
+        void Release();
     }
 }

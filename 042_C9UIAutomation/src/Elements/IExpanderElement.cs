@@ -3,5 +3,8 @@ namespace C9UIAutomation.Elements
 {
     public interface IExpanderElement : IElement
     {
+        void Collapse();
+        void Expand();
+        bool IsCollapsed { get; }
     }
 }

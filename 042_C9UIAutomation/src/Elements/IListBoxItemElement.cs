@@ -3,5 +3,9 @@ namespace C9UIAutomation.Elements
 {
     public interface IListBoxItemElement : IElement
     {
+        void Click();
+        bool IsSelected { get; }
+        void ScrollIntoView();
+        void Select();
     }
 }

@@ -3,5 +3,6 @@ namespace C9UIAutomation.Elements
 {
     public interface IListItemElement : IElement
     {
+        void Click();
     }
 }

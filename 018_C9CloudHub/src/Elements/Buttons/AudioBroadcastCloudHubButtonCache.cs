@@ -1,4 +1,5 @@
 using C9CallTypes.AudioBroadcast.Contracts;
+using C9CloudHub.Contracts;
 using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
@@ -70,8 +71,8 @@ namespace C9CloudHub.Elements.Buttons
                 backGroundColour = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColour = CloudHubSettings.Colors[CloudHubSettings.Color.RED];
 
-                button.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREY];
-                button.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GREY];
+                button.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
+                button.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.GRAY];
                 infoLeft = string.Empty;
                 list.Clear();
             }

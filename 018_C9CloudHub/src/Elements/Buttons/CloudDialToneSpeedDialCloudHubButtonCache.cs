@@ -51,8 +51,8 @@ namespace C9CloudHub.Elements.Buttons
                 Header = ButtonUsbPacket.ButtonHeader,
                 PageNumber = 1,
                 ButtonNumber = (byte) buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
-                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
+                BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1
             };
@@ -60,7 +60,7 @@ namespace C9CloudHub.Elements.Buttons
             // This replaces the header set in the initialiser, so this button is sent as a button
             // event rather than a plain button.
             packet.Header = ButtonUsbPacket.ButtonHeader | ButtonUsbPacket.HeaderButtonEvent;
-            var backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+            var backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
             var borderColor = backgroundColor;
             packet.InfoLeft.TextColor = packet.TextColor;
 
@@ -93,7 +93,7 @@ namespace C9CloudHub.Elements.Buttons
             // box, right icons and right text are cleared.
             if (!cloudHubService.Storage.IsCdtRegistered)
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGrey];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
@@ -119,11 +119,11 @@ namespace C9CloudHub.Elements.Buttons
                     {
                         // Box-on contacts show the default device for Hoot calls instead of the
                         // one for Cdt calls.
-                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Hoot].ToShortString();
+                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.NonMulticastHoot].ToShortString();
                     }
                     else
                     {
-                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt].ToShortString();
+                        box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
                     }
                 }
 
@@ -134,7 +134,7 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (ConnectionState.IsOffline)
             {
-                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
+                backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGrey];
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
                 packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkGrey];
@@ -152,7 +152,7 @@ namespace C9CloudHub.Elements.Buttons
             {
                 backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.RemoteActive_Background];
                 borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.RemoteActive_Border];
-                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt].ToShortString();
+                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
                 // Flashing for a remote active line is a storage setting, while the other ringing
                 // states here always blink.
                 if (cloudHubService.Storage.EnableRemoteActiveButtonFlashing)
@@ -216,7 +216,7 @@ namespace C9CloudHub.Elements.Buttons
                     packet = packet.ApplyBlink(CloudHubSettings.Color.Hold2Recall_Blink, true);
                 }
 
-                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt].ToShortString();
+                box = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone].ToShortString();
             }
             else if (ConnectionState.IsITransferHold)
             {
@@ -359,9 +359,9 @@ namespace C9CloudHub.Elements.Buttons
             // the device the line is actually using.
             if (Underlying.LineAppearanceModel == null)
             {
-                if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt] != AudioDeviceTarget)
+                if (cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone] != AudioDeviceTarget)
                 {
-                    AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt];
+                    AudioDeviceTarget = cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone];
                     isChanged = true;
                 }
             }
@@ -371,7 +371,7 @@ namespace C9CloudHub.Elements.Buttons
                 {
                     var target = cloudHubService.Storage.ShouldRememberDevice
                         ? Underlying.AudioDeviceType
-                        : cloudHubService.Storage.DefaultDeviceLookUp[CallType.Cdt];
+                        : cloudHubService.Storage.DefaultDeviceLookUp[CallType.CloudDialTone];
                     if (target != AudioDeviceTarget)
                     {
                         AudioDeviceTarget = target;

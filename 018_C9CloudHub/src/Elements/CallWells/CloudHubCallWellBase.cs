@@ -140,7 +140,7 @@ namespace C9CloudHub.Elements.CallWells
                 vup.Label = MASTER_VOLUME.GetBytes(36, true); //Always Master Volume text
                 vup.Info = Info1.GetBytes(25, true); //Device Target                     
                 vup.TextColor = Colors[Color.WHITE];
-                vup.BackgroundColor = Colors[Color.GREY];
+                vup.BackgroundColor = Colors[Color.GRAY];
             }
             else
             {
@@ -280,7 +280,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             return new SimpleCallWellUsbPacket(rowNumber, IDLE_CALLWELL_TEXT)
             {
-                BackgroundColor = Colors[Color.GREY],
+                BackgroundColor = Colors[Color.GRAY],
                 TextColor = Colors[Color.WHITE]
             };
         }
@@ -289,7 +289,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             return new RowUsbPacket(rowNumber)
             {
-                BackgroundColor = Colors[Color.GREY],
+                BackgroundColor = Colors[Color.GRAY],
                 TextColor = Colors[Color.WHITE],
             };
         }
@@ -355,7 +355,7 @@ namespace C9CloudHub.Elements.CallWells
 
         #region ICloudHubNavigatorAware
 
-        public VirtualDevice TargetScreen => VirtualDevice.DISPLAY_6;
+        public VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
 
         public abstract ICloudHubPageNavigators GenerateNavigators();
 
@@ -367,16 +367,16 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public virtual ICloudHubLed ToCloudHubLed(DeviceUsableMode mode, ICloudHubStorage storage)
         {
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Blank];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
 
-            if (mode != DeviceUsableMode.USABLE)
+            if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Unusable];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
                 return led;
             }
 
             if (storage.PreSelectedDevice == DeviceTarget || storage.DialPadDevice == DeviceTarget)
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.VirtualDeviceSelected];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Highlighted];
 
             return led;
         }

@@ -51,19 +51,19 @@ namespace C9CloudHub.Elements.CallWells
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			if (Label != Underlying.Request.ButtonLabel)
 			{
 				Label = Underlying.Request.ButtonLabel;
-				result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+				result |= CloudHubCallWellSyncResult.RefreshUi;
 			}
 
 			if (Info1 != Underlying.Request.ButtonContentString)
 			{
 				Info1 = Underlying.Request.ButtonContentString;
-                result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+                result |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
 			// Info3 shows "AUTO" only while the request is set to auto-answer, and is cleared
@@ -72,7 +72,7 @@ namespace C9CloudHub.Elements.CallWells
 			{
 				_autoAnswer = Underlying.AutoAnswer;
 				Info3 = _autoAnswer ? "AUTO" : string.Empty;
-				result |= CloudHubCallWellSyncResult.GuiRefreshRequired;
+				result |= CloudHubCallWellSyncResult.RefreshUi;
 			}
 
 			return result;
@@ -110,11 +110,11 @@ namespace C9CloudHub.Elements.CallWells
         public override ICloudHubLed ToCloudHubLed(DeviceUsableMode mode, ICloudHubStorage storage)
         {
             // A request lights as active whenever the device is usable, whatever its state.
-            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Active];
+            var led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
 
-            if (mode != DeviceUsableMode.Active)
+            if (mode != DeviceUsableMode.Usable)
             {
-                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Inactive];
+                led = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Idle];
             }
 
             return led;

@@ -48,18 +48,18 @@ namespace C9CloudHub.Elements.CallWells
 
         public override CloudHubCallWellSyncResult Sync(ICloudHubService cloudHubService)
         {
-            var retResult = CloudHubCallWellSyncResult.None;
+            var retResult = CloudHubCallWellSyncResult.NoRefresh;
 
             if (IsReady != Underlying.IsReady)
             {
                 IsReady = Underlying.IsReady;
-                retResult |= CloudHubCallWellSyncResult.Update;
+                retResult |= CloudHubCallWellSyncResult.RefreshUi;
             }
 
             if (_lastLeg1State != Underlying.Leg1Call.CallState)
             {
                 _lastLeg1State = Underlying.Leg1Call.CallState;
-                retResult |= CloudHubCallWellSyncResult.UpdateCallDurationColors;
+                retResult |= CloudHubCallWellSyncResult.RefreshTimer;
             }
 
             // An empty entry counts as not dialling even if the dial pad belongs to this device.
@@ -70,7 +70,7 @@ namespace C9CloudHub.Elements.CallWells
                 _isDialPad = isDialPad;
                 // Switching dial pad mode only flags a colour update, but ToCloudHubPacket and
                 // GenerateNavigators read the new value on the next render.
-                retResult |= CloudHubCallWellSyncResult.UpdateCallDurationColors;
+                retResult |= CloudHubCallWellSyncResult.RefreshTimer;
             }
 
             return retResult;
@@ -93,9 +93,9 @@ namespace C9CloudHub.Elements.CallWells
                 var packet = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
                 // Byte widths are fixed per field: 20 for Info1, 12 for Info3, 50 for the label in
                 // the blank layout.
-                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes<byte>(20, true);
+                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(20, true);
                 // When no dial-tone dial pad item exists, Info3 is sent as an empty array.
-                packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes<byte>(12, true) ?? (new byte[] { });
+                packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes(12, true) ?? (new byte[] { });
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
                 packet.RightIcon = CloudHubSettings.Btn.Backspace;
                 return packet;
@@ -103,7 +103,7 @@ namespace C9CloudHub.Elements.CallWells
             else
             {
                 var retObj = GenerateBlankCallWellPacket(cloudHubService, rowNumber);
-                retObj.Label = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes<byte>(50, true);
+                retObj.Label = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(50, true);
                 retObj.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
                 return retObj;
             }
@@ -165,7 +165,7 @@ namespace C9CloudHub.Elements.CallWells
                 var secondCallModel = Underlying.PbxManager.GetCallModelForDevice(target);
                 if (Underlying.PbxManager.CanCompleteConference(secondCallModel))
                 {
-                    Underlying.PbxManager.CompleteConference(secondCallModel, InvokeSource.BtnPress);
+                    Underlying.PbxManager.CompleteConference(secondCallModel, InvokeSource.Hardware);
                 }
             });
         }
@@ -178,8 +178,8 @@ namespace C9CloudHub.Elements.CallWells
         public override ICloudHubLed ToCloudHubLed(DeviceUsableMode mode, ICloudHubStorage storage)
         {
             var newState = Underlying.Leg1Call.ToPbxConnectionState(out var isOnNumber, GetPbxManager().IsRegistered);
-            var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Holding];
-            if (mode != DeviceUsableMode.On)
+            var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
+            if (mode != DeviceUsableMode.Usable)
             {
                 ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];
             }

@@ -1,6 +1,7 @@
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Elements.Pages;
+using C9CloudHub.Contracts.Modes;
 using C9CloudHub.Contracts.Packets;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.Buttons;
@@ -48,7 +49,7 @@ namespace C9CloudHub.Elements.Page
             };
         }
         public override PageMode PageMode => PageMode.HistoryPages;
-        public override VirtualDevice TargetScreen => VirtualDevice.SecondaryScreen;
+        public override VirtualDevice TargetScreen => VirtualDevice.DisplayTwo;
         public override int MaxItemsToDisplay => 14;
         public ICloudHubPageNavigators GenerateNavigators()
         {
