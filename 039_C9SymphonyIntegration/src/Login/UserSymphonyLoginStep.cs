@@ -17,7 +17,6 @@ using C9SymphonyIntegration.EventsArgs;
 using QuabeVia.Components;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
-using QuabeVia.Components.Authentication.LoginServices.LoginSteps.EventArgs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
