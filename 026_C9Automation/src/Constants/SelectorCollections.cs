@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DrameNix.Common.DialPadState.Models;
-using DrameNix.Common.Automation;
+using CallWell = DrameNix.Common.Automation.CallWell;
 
 namespace C9Automation.Constants
 {

@@ -1,7 +1,8 @@
-// Stands in for the extensions ToAutomationId (of CommunityConnectionsPageTabs) and IsLabelledPage, PageNumberedLabelToLabel,
-// PageNumberedLabelToNumber (of a page's numbered label), which the page objects call but the parts do not hold. The tab ids
-// are the connections page's radio buttons (AutomationIds); a numbered label is a page's display name, "Page 3" for a page
-// without a label and "3 Sales" for a labelled one (QuabeVia's Page.DisplayName).
+// Stands in for the extensions ToAutomationId (of CommunityConnectionsPageTabs), IsLabelledPage, PageNumberedLabelToLabel,
+// PageNumberedLabelToNumber (of a page's numbered label) and MiscellaneousExtensions' ParsePageName and ParsePageNumber,
+// which the page objects call but the parts do not hold. The tab ids are the connections page's radio buttons
+// (AutomationIds); a numbered label is a page's display name, "Page 3" for a page without a label and "3 Sales" for a
+// labelled one (QuabeVia's Page.DisplayName).
 using System;
 using System.Text.RegularExpressions;
 using DrameNix.Common.Automation;
@@ -43,5 +44,12 @@ namespace C9UIAutomation.PageObjects
         {
             return int.Parse(Regex.Match(numberedLabel, @"\d+").Value);
         }
+    }
+
+    public static class MiscellaneousExtensions
+    {
+        public static string ParsePageName(string numberedLabel) => numberedLabel.PageNumberedLabelToLabel();
+
+        public static int ParsePageNumber(string numberedLabel) => numberedLabel.PageNumberedLabelToNumber();
     }
 }
