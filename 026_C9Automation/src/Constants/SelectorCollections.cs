@@ -25,7 +25,7 @@ namespace C9Automation.Constants
         /// </summary>
         public static readonly Dictionary<ReceiveCallMode, string> CallModeDescription = new Dictionary<ReceiveCallMode, string>()
         {
-            { ReceiveCallMode.Ringing, "Ringing" },
+            { ReceiveCallMode.Ring, "Ringing" },
             { ReceiveCallMode.AutoSpeaker, "Auto-Speaker" },
             { ReceiveCallMode.AutoAnswer, "Auto-Answer" },
         };
