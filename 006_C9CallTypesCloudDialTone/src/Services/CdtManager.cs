@@ -246,8 +246,8 @@ namespace C9CallTypes.CloudDialTone.Services
             {
                 // The recorder is attached to the socket object so later handling of the same
                 // update can be traced in the recording log.
-                var recorder = new SocketObjectRecorder(e.SoName, RecorderReason.Bouncer);
-                _logService.Info(recorder.GenerateMessage(e, RecordedWhen.Receiving), Loggers.Recording);
+                var recorder = new SocketObjectRecorder(e.SoName, RecorderReason.SocketObjectEvent);
+                _logService.Info(recorder.GenerateMessage(e, RecordedWhen.SocketObjectReceived), Loggers.Recording);
                 e.SocketObjectRecorder = recorder;
                 // Recording is treated as on exactly when the gateway reports a non-empty
                 // recording file name.
@@ -298,23 +298,25 @@ namespace C9CallTypes.CloudDialTone.Services
             // by contrast, matches its name ignoring case.
             var matched = Extensions.SelectMany(e => e.Appearances).FirstOrDefault(a => a.C9RefNum == msg.VcName);
 
-            // A gateway error and an unknown appearance take the same failure path. The toast is
-            // flagged as a redial failure only when the Reason is exactly "Redial".
-            if (msg.Status == InstantMessageStatus.Error || matched == null)
+            // A gateway error and an unknown appearance take the same failure path. The redial
+            // failure is toasted only when the Reason is exactly "Redial"; otherwise it is published.
+            if (msg.Status == InstantMessageStatus.Failed || matched == null)
             {
                 _logService.Warn("Cannot find appearance " + msg.StatusMsg);
                 _notificationService.ToastOrPublish(
                     "Call Failed: No Available Line Instance", NotificationLevel.Error,
                     "Redial Failed",
                     $"Button: {msg.Note}",
-                    true, redialFailedNotification: msg.Reason == "Redial");
+                    true, allowToast: msg.Reason == "Redial");
 
                 // The connection strategy still runs on failure so the pending request is settled.
                 // A remote initiate-call request gets a server rejection, and the speed dial that
                 // started the call stops showing as requesting.
                 _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(msg.Ref,
-                    invokedMode: CloudDialToneInvokeMode.Redial,
-                    invokeSource: InvokeSource.AppearanceResponse)
+                    null,
+                    CloudDialToneInvokeMode.Redial,
+                    null,
+                    InvokeSource.AppearanceResponse)
                 {
                     ExecuteResult = (result) =>
                     {
@@ -338,7 +340,8 @@ namespace C9CallTypes.CloudDialTone.Services
                 _buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(msg.Ref,
                     matched,
                     CloudDialToneInvokeMode.SelectLine,
-                    invokeSource: InvokeSource.AppearanceResponse)
+                    null,
+                    InvokeSource.AppearanceResponse)
                 {
                     ExecuteResult = (responseResult) =>
                     {

@@ -38,6 +38,7 @@ using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Services;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Contracts.Services;
+using CloudHubHighSpeedModeSupport = DrameNix.Common.DialPadState.CloudHub.CloudHubHighSpeedModeSupport;
 using Prism.Ioc;
 using Prism.Mvvm;
 
@@ -554,8 +555,8 @@ namespace C9CloudHub.Services
             try
             {
                 var logoPacket = PageUsbPacket.LogoPage();
-                deviceController.SendToDevice(VirtualDevice.LowerCloudHub, logoPacket);
-                deviceController.SendToDevice(VirtualDevice.UpperCloudHub, logoPacket);
+                deviceController.SendToDevice(VirtualDevice.DisplayTwo, logoPacket);
+                deviceController.SendToDevice(VirtualDevice.DisplayOne, logoPacket);
                 Storage.Leds.TurnOffFromTargetDevice(deviceController);
             }
             catch (Exception ex)
@@ -571,7 +572,7 @@ namespace C9CloudHub.Services
             {
                 var isCurrent = callWell.TryCancelVolumeMode(cancellationId);
 
-                if (isCurrent) ModeFactory.CurrentMode.RepaintCurrentCallWell(this, callWell, CloudHubCallWellSyncResult.PartialChange);
+                if (isCurrent) ModeFactory.CurrentMode.RepaintCurrentCallWell(this, callWell, CloudHubCallWellSyncResult.RefreshUi);
             }
             );
         }
@@ -689,7 +690,7 @@ namespace C9CloudHub.Services
 
         public void ToggleDynamicGroupIntercomCallWell(AudioDeviceTarget audioDeviceTarget)
         {
-            ButtonStore.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.CloudHub, audioDeviceTarget);
+            ButtonStore.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.C9Device, audioDeviceTarget, null);
         }
 
         public void UpdateIsCdtExclusiveHold(bool isCdtExclusiveHold)
@@ -728,7 +729,7 @@ namespace C9CloudHub.Services
                 // isRight is left unchanged.
                 var hasItem = (isRight ? currentPageCache.Items.Skip(frontPanelButtonCount) : currentPageCache.Items.Take(frontPanelButtonCount))
                 .Any(i =>
-                     i.CallType == CallType.IntercomDynamic && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
+                     i.CallType == CallType.Intercom && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
                 if (hasItem) { return currentPageCache; }
             }
 
@@ -774,7 +775,7 @@ namespace C9CloudHub.Services
 
                 // A half qualifies if it holds a non-pending dynamic intercom button or a CDT box
                 // item; the same rule is used for the current page above.
-                var hasItem = items.Any(i => i.CallType == CallType.IntercomDynamic && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
+                var hasItem = items.Any(i => i.CallType == CallType.Intercom && !(i is IPendingButton) || i is ICdtBoxOnDialPadItem);
 
                 if (hasItem)
                 {
@@ -896,8 +897,8 @@ namespace C9CloudHub.Services
                     if (callType == CallType.UnpolledOutgoingPageOrIC)
                         ModeFactory.CurrentMode.UpdateDefaultDevice(this, CallType.OutgoingPage,
                             defaultDevice);
-                    if (callType == CallType.IntercomDynamic)
-                        ModeFactory.CurrentMode.UpdateDefaultDevice(this, CallType.IntercomRecordDynamic,
+                    if (callType == CallType.Intercom)
+                        ModeFactory.CurrentMode.UpdateDefaultDevice(this, CallType.Intercom,
                             defaultDevice);
 
                     var list = Storage.ButtonLookUp.Where(kvp => kvp.Key.CallType == callType).Select(kvp => kvp.Value)
@@ -1030,7 +1031,7 @@ namespace C9CloudHub.Services
                     shouldContinue = await CloudHubDeviceController.UsbDevicePresent();
                 }
 
-                if (!shouldContinue || _vdiModeService.VdiMode != VdiMode.Off)
+                if (!shouldContinue || _vdiModeService.VdiMode != VdiMode.NoneVdi)
                 {
                     return;
                 }
@@ -1105,9 +1106,9 @@ namespace C9CloudHub.Services
                         return;
                     }
 
-                    // Any other key press cancels a pending device toggle; presses of the Devices
+                    // Any other key press cancels a pending device toggle; presses of the Handset
                     // key keep it so the toggle can continue.
-                    if (Storage.ToggleDeviceFrom != null && buttonType != ButtonType.Devices &&
+                    if (Storage.ToggleDeviceFrom != null && buttonType != ButtonType.Handset &&
                         pressed)
                     {
                         Storage.ToggleDeviceFrom = null;
@@ -1115,7 +1116,7 @@ namespace C9CloudHub.Services
 
                     switch (buttonType)
                     {
-                        case ButtonType.Call:
+                        case ButtonType.Button:
                             // Call keys 0-15 map to page one and 16 and above to page two,
                             // re-based to start at 0; e.g. index 20 becomes index 4 on page two.
                             var uPage = index < 16u ? Storage.PageOne : Storage.PageTwo;
@@ -1124,10 +1125,10 @@ namespace C9CloudHub.Services
                                 : index - 16u);
                             ModeFactory.CurrentMode.PressCallButton(this, uIndex, uPage, pressed);
                             break;
-                        case ButtonType.ContextMenu:
+                        case ButtonType.Context:
                             ModeFactory.CurrentMode.PressContextButton(this, index, pressed);
                             break;
-                        case ButtonType.Function:
+                        case ButtonType.Group:
                             ModeFactory.CurrentMode.PressFunctionButton(this, index, pressed);
                             break;
                         case ButtonType.Dialpad:
@@ -1142,7 +1143,7 @@ namespace C9CloudHub.Services
                         case ButtonType.VolumeUp:
                             ModeFactory.CurrentMode.PressVolumeUpButton(this, pressed);
                             break;
-                        case ButtonType.Devices:
+                        case ButtonType.Handset:
                             ModeFactory.CurrentMode.PressDeviceButton(this, index, pressed);
                             break;
                         case ButtonType.Hold:
@@ -1237,7 +1238,7 @@ namespace C9CloudHub.Services
                 _logService.Info("Could not find FirmwareFile. file=" + FirmwareVersionFile);
                 return null;
             }
-            _logService.Info("RequiredFirmware" + requiredFw, default, Loggers.GDNA);
+            _logService.Info("RequiredFirmware" + requiredFw, (Exception)default, Loggers.GDNA);
             return requiredFw;
         }
 
@@ -1269,7 +1270,7 @@ namespace C9CloudHub.Services
         {
             // With a device connected outside VDI the hub speed is reported; otherwise the
             // controller's own description is used, which may be null.
-            if (AnyDeviceConnected && _vdiModeService.VdiMode == VdiMode.Off)
+            if (AnyDeviceConnected && _vdiModeService.VdiMode == VdiMode.NoneVdi)
             {
                 var connectionSpeed = GetCloudHubHubConnectionSpeed();
                 return connectionSpeed == UsbHubConnectionSpeed.Unknown
@@ -1287,12 +1288,12 @@ namespace C9CloudHub.Services
             var connectionSpeed = GetCloudHubHubConnectionSpeed();
             switch (connectionSpeed)
             {
-                case UsbHubConnectionSpeed.LowSpeed:
-                case UsbHubConnectionSpeed.FullSpeed:
+                case UsbHubConnectionSpeed.Low:
+                case UsbHubConnectionSpeed.Full:
                     return false;
-                case UsbHubConnectionSpeed.HighSpeed:
-                case UsbHubConnectionSpeed.SuperSpeed:
-                case UsbHubConnectionSpeed.SuperSpeedPlus:
+                case UsbHubConnectionSpeed.High:
+                case UsbHubConnectionSpeed.Super:
+                case UsbHubConnectionSpeed.SuperPlus:
                     return true;
                 default:
                     return null;
@@ -1302,7 +1303,7 @@ namespace C9CloudHub.Services
         private UsbHubConnectionSpeed GetCloudHubHubConnectionSpeed()
         {
             // Under VDI the local hub cannot be queried, so the speed is reported as unknown.
-            if (_vdiModeService.VdiMode != VdiMode.Off)
+            if (_vdiModeService.VdiMode != VdiMode.NoneVdi)
             {
                 return UsbHubConnectionSpeed.Unknown;
             }
@@ -1365,7 +1366,7 @@ namespace C9CloudHub.Services
                     // without a null check here.
                     if (currentCallWell.IsMatched(item))
                     {
-                        ModeFactory.CurrentMode.RepaintCurrentCallWell(this, currentCallWell, CloudHubCallWellSyncResult.FullChange);
+                        ModeFactory.CurrentMode.RepaintCurrentCallWell(this, currentCallWell, (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators));
                     }
                 }
             });
