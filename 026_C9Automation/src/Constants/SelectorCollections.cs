@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DrameNix.Common.DialPadState.Models;
-using DrameNix.Common.Automation;
+using CallWell = DrameNix.Common.Automation.CallWell;
 
 namespace C9Automation.Constants
 {
@@ -25,7 +25,7 @@ namespace C9Automation.Constants
         /// </summary>
         public static readonly Dictionary<ReceiveCallMode, string> CallModeDescription = new Dictionary<ReceiveCallMode, string>()
         {
-            { ReceiveCallMode.Ringing, "Ringing" },
+            { ReceiveCallMode.Ring, "Ringing" },
             { ReceiveCallMode.AutoSpeaker, "Auto-Speaker" },
             { ReceiveCallMode.AutoAnswer, "Auto-Answer" },
         };
