@@ -322,7 +322,7 @@ namespace DrameNix.Common.Components.Ringer
 
                 if (_output != null)
                 {
-                    _output.Init(_volume.HasValue ? new WaveChannel32(stream: _loopStream, leftVolume: (float)_volume, rightVolume: 0) : new WaveChannel32(_loopStream));
+                    _output.Init(_volume.HasValue ? new WaveChannel32(_loopStream, (float)_volume, 0) : new WaveChannel32(_loopStream));
                     _output.Play();
                 }
             }
