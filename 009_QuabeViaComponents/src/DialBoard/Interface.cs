@@ -23,12 +23,14 @@ using QuabeVia.Components.DialBoard;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
 using DalbeDex.Common.Models;
-using DrameNix.Common.Components.ButtonFunctions;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom.Contracts.Services;
+using C9CallTypes.Intercom;
+using DrameNix.Contracts.ActivityRecord;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

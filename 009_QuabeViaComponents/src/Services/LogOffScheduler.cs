@@ -269,12 +269,12 @@ namespace QuabeVia.Components.Services
             return _notificationService.PublishMultiOptionClickableCountDownNotification(
                 "Scheduled Logout. ",
                 "EXTEND 60 MINS",
-                firstOptionClickEvent: () =>
+                optionCommand: () =>
                                         {
                                             _logService.Info("LogOffScheduler: User clicked EXTEND on notification banner.");
                                             DelayScheduledLogoff();
                                         },
-                secondOptionClickEvent: () =>
+                closeCommand: () =>
                                         {
                                             _logService.Info("LogOffScheduler: User closed notification banner.");
                                             // Closing the banner only stops the countdown display;
@@ -282,9 +282,8 @@ namespace QuabeVia.Components.Services
                                             DisposeFifteenMinuteTimerCancellationToken();
                                         },
                 notificationLevel: NotificationLevel.Critical,
-                countdown: NotificationCountDownValue,
-                shownOnCloud9Hub: true,
-                persistUntilClicked: true);
+                countDown: NotificationCountDownValue,
+                persist: true);
         }
 
         private void CloseNotificationBanner(MultiOptionClickableCountDownNotificationItem notificationItem)
