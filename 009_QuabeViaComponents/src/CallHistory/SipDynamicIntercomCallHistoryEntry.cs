@@ -2,6 +2,7 @@ using DrameNix.Common.Components.CallHistory;
 using QuabeVia.Components.CallHistory;
 using MineTra.Contracts;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Intercom.Contracts.Services;
 
 namespace QuabeVia.Components.CallHistory
 {

@@ -12,6 +12,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Common.DialPadState.CloudHub;
     using DrameNix.Contracts;
     using QuabeVia.Components.DialBoard.Button;
+    using C9CallTypes.Intercom.Contracts.Services;
     using C9Logging.Contracts;
 
     /// <summary>

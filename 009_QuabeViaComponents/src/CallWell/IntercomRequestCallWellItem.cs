@@ -9,6 +9,7 @@ namespace QuabeVia.Components.CallWell
     using DrameNix.Contracts;
     using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
     using QuabeVia.Components.DialBoard.Button;
+    using C9CallTypes.Intercom.Contracts.Services;
     using C9Logging.Contracts;
 
     /// <summary>

@@ -28,8 +28,6 @@ using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
-using C9CallTypes.Intercom.Contracts.Services;
-using C9CallTypes.Intercom;
 using DrameNix.Contracts.ActivityRecord;
 
 namespace QuabeVia.Components.DialBoard.Button
@@ -88,6 +86,8 @@ namespace QuabeVia.Components.DialBoard.Button
         ISipIntercomCallInfo Request { get; set; }
     }
 
+    // Older copy of 004_C9CallTypesIntercom/src/Contracts/ISipDynamicIntercomSpeedDialModel.cs (C9CallTypes.Intercom.Contracts), which is built.
+#if false
     public interface ISipDynamicIntercomSpeedDialModel : IPendingAware, IUiButtonPressAware, IMultiActionSearchToggle,
         ISearchResult, IIdSpecific, IDisposable, INotifiable, ICallType, IDialPadItem, INotifyPropertyChanged
     {
@@ -109,6 +109,7 @@ namespace QuabeVia.Components.DialBoard.Button
 
         void UnLink();
     }
+#endif
 
     /// <summary>
     /// Declared order gives LeftSpeaker = 0, CenterSpeaker = 1 and RightSpeaker = 2. Reordering

@@ -24,6 +24,7 @@ using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Community;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Intercom.Contracts.Services;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.GlobalSearch.ButtonCreation;
 using QuabeVia.Components.Pbx;

@@ -19,6 +19,8 @@ using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Community.Pagination.Adapters;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Services;
 using QuabeVia.Components.Pbx;
 using QuabeVia.Components.RequestInvitation;
 using GongSolutions.Wpf.DragDrop;

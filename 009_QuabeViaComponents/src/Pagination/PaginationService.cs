@@ -25,6 +25,8 @@ using MineTra.Contracts;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Community;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Contracts.Services;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.Pbx;
 using QuabeVia.Components.RequestInvitation;

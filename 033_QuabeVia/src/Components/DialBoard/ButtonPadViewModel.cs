@@ -35,6 +35,7 @@ using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts.Helpers;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Intercom.Contracts.Services;
 using QuabeVia.Components.Popups;
 using QuabeVia.Components.Popups.Busy;
 using QuabeVia.Components.Transcription;

@@ -7,6 +7,7 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Intercom.Contracts.Services;
 using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
