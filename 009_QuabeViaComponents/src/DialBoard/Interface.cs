@@ -23,12 +23,12 @@ using QuabeVia.Components.DialBoard;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
 using DalbeDex.Common.Models;
-using DrameNix.Common.Components.ButtonFunctions;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using DrameNix.Contracts.ActivityRecord;
 
 namespace QuabeVia.Components.DialBoard.Button
 {
@@ -86,6 +86,8 @@ namespace QuabeVia.Components.DialBoard.Button
         ISipIntercomCallInfo Request { get; set; }
     }
 
+    // Older copy of 004_C9CallTypesIntercom/src/Contracts/ISipDynamicIntercomSpeedDialModel.cs (C9CallTypes.Intercom.Contracts), which is built.
+#if false
     public interface ISipDynamicIntercomSpeedDialModel : IPendingAware, IUiButtonPressAware, IMultiActionSearchToggle,
         ISearchResult, IIdSpecific, IDisposable, INotifiable, ICallType, IDialPadItem, INotifyPropertyChanged
     {
@@ -107,6 +109,7 @@ namespace QuabeVia.Components.DialBoard.Button
 
         void UnLink();
     }
+#endif
 
     /// <summary>
     /// Declared order gives LeftSpeaker = 0, CenterSpeaker = 1 and RightSpeaker = 2. Reordering
