@@ -8,6 +8,11 @@ namespace DrameNix.Common.DialPadState
         On,
         Off,
         InitiallyOn,
-        InitiallyOff
+        InitiallyOff,
+
+        // Members below are added from the callers: the options recorded from the start, under the
+        // names the button view model reads.
+        RecordOnButtonPress = On,
+        StartRecordingOnLogin = InitiallyOn
     }
 }

@@ -15,18 +15,18 @@ namespace DrameNix.Common.DialPadState
         {
             switch (recordingOption)
             {
-                case RecordingOption.On:
-                    return ButtonRecordingOption.Yes;
-                case RecordingOption.Off:
-                    return ButtonRecordingOption.No;
-                case RecordingOption.On_demand:
-                    return ButtonRecordingOption.RecordingOnDemand;
-                case RecordingOption.Mandatory:
-                    return ButtonRecordingOption.Mandatory;
+                case RecordingOption.RecordingOn:
+                    return ButtonRecordingOption.On;
+                case RecordingOption.RecordingOff:
+                    return ButtonRecordingOption.Off;
+                case RecordingOption.InitiallyOn:
+                    return ButtonRecordingOption.InitiallyOn;
+                case RecordingOption.InitiallyOff:
+                    return ButtonRecordingOption.InitiallyOff;
                 default:
                     return userPreferenceCacheService.General.VoiceRecording
-                        ? ButtonRecordingOption.Yes
-                        : ButtonRecordingOption.No;
+                        ? ButtonRecordingOption.On
+                        : ButtonRecordingOption.Off;
             }
         }
     }

@@ -12,5 +12,12 @@ namespace MineTra.Contracts
         Mic,
         LeftHandset,
         RightHandset,
+
+        // Members below are added from the callers: the button's device choices under the names
+        // its view model offers (the extra device, offered only while it is enabled, is the right
+        // handset; the headset is the Mic, as in AudioDeviceTarget).
+        Headset = Mic,
+        ShadowConnect = LeftHandset,
+        OTGDevice = RightHandset,
     }
 }

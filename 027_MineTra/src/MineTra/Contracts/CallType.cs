@@ -21,6 +21,14 @@ namespace MineTra.Contracts
         // Unknown, which CallTypeExtensions names beside None.
         Unknown = BoxOnCloudDialTone + 1,
         Voice = Pbx,
-        Call = Pbx
+        Call = Pbx,
+        // The button and call history names: 009's copy of the gateway button setter reads RingDown
+        // and Intercom where 037's reads Normal and PushToTalk; the PBX manager's history entries
+        // are its outgoing placed calls; a conference host is the dynamic intercom's.
+        Normal = RingDown,
+        PushToTalk = Intercom,
+        OutgoingPlaceCall = Pbx,
+        GroupBroadcast = Group,
+        ConferenceHost = Intercom
     }
 }

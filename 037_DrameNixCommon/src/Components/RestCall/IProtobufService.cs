@@ -20,7 +20,7 @@ namespace DrameNix.Common.Components.RestCall
 		/// </summary>
 		Task<StatusResponse<T>> GetAsync<T>(Dictionary<string, string> parameters, string errorMsgWhenFailDeserialize, string fullCustomUrlIncludingParams = null, CancellationTokenSource cancellationTokenSource = null) where T : IMessage<T>, new();
 
-		Task<StatusResponse<T>> PutAsync<T>(Dictionary<string, string> parameters, IMessage data, string errorMsgWhenFailDeserialize, bool validate = true, string customUrl = null, bool retry = false, CancellationTokenSource cancellationTokenSource = null) where T : IMessage<T>, new();
+		Task<StatusResponse<T>> PutAsync<T>(Dictionary<string, string> parameters, IMessage data, string errorMsgWhenFailDeserialize = null, bool validate = true, string customUrl = null, bool retry = false, CancellationTokenSource cancellationTokenSource = null) where T : IMessage<T>, new();
 
 		/// <summary>
 		/// The retry count and the wait function are optional; the wait function receives a delay,

@@ -12,6 +12,11 @@ namespace DrameNix.Common.Components.Ringer
 
 		Finished,
 
-		Silenced
+		Silenced,
+
+		// Members below are added from the callers: silencing a single or continuous ring, which
+		// the other checks read as Silenced.
+		SilencedSingle = Silenced,
+		SilencedContinuous = Silenced
 	}
 }

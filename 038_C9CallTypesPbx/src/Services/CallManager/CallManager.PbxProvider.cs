@@ -61,7 +61,7 @@ using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using DalbeDex.Common.Components.Services.DialPlanServices;
 using C9CloudHub.Contracts.Services;
 using Extension = C9CallTypes.Pbx.Services.ExtensionServices.Extension;
-using RecordingStorage = DrameNix.Common.Models.RecordingStorage;
+using RecordingStorage = DrariRia.Dto.RecordingStorage;
 
 namespace C9CallTypes.Pbx.Services.CallManager
 {
@@ -462,7 +462,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                     RotateAudioRecordingFileByDevice(deviceTarget, fileName);
                 }
 
-                _callRecordReconciliationService.Reconcile(Event.Update, $"event={Event.Update}, trigger={nameof(CallManager)}, args={fileName}", fileName, RecordingStorage.All);
+                _callRecordReconciliationService.Reconcile(Event.Update, $"event={Event.Update}, trigger={nameof(CallManager)}, args={fileName}", fileName, RecordingStorage.CloudAndLocal);
             }
         }
         /// <summary>

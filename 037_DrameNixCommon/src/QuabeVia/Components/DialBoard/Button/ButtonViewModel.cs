@@ -220,8 +220,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 { "cmd", "V3Button"}
             };
 
-            var response = await ProtobufService.PutAsync<userButtonArrList>(headers: headers,
-                                                                              message: userButtonArr);
+            var response = await ProtobufService.PutAsync<userButtonArrList>(parameters: headers,
+                                                                              data: userButtonArr);
 
             LogSettingsResult(response);
 
@@ -260,8 +260,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 { "cmd", "V3Button"}
             };
 
-            var response = await ProtobufService.PutAsync<userButtonArrList>(headers: headers,
-                                                                              message: userButtonArr);
+            var response = await ProtobufService.PutAsync<userButtonArrList>(parameters: headers,
+                                                                              data: userButtonArr);
 
             LogSettingsResult(response);
 
@@ -295,8 +295,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 { "cmd", "V3Button"}
             };
 
-            var response = await ProtobufService.PutAsync<userButtonArrList>(headers: headers,
-                                                                              message: userButtonArr);
+            var response = await ProtobufService.PutAsync<userButtonArrList>(parameters: headers,
+                                                                              data: userButtonArr);
 
             LogSettingsResult(response);
 
@@ -777,8 +777,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 { "cmd", "V3Button"}
             };
 
-            var response = await ProtobufService.PutAsync<userButtonArrList>(headers: headers,
-                message: userButtonArr);
+            var response = await ProtobufService.PutAsync<userButtonArrList>(parameters: headers,
+                data: userButtonArr);
 
             LogSettingsResult(response);
         }
