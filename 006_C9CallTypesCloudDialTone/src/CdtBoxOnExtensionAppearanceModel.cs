@@ -378,7 +378,7 @@ namespace C9CallTypes.CloudDialTone
 
                     return false;
                 }
-                else if (hardwareType != HardwareType.TouchHold && Underlying != null)
+                else if (hardwareType != HardwareType.TouchScreen && Underlying != null)
                 {
                     _isPressed = isKeyDown;
                 }

@@ -235,7 +235,7 @@ namespace C9CallTypes.CloudDialTone
 
                 if (isBargeInBoxOn)
                 {
-                    Invoke(invokeMode, null, HardwareType.NotSet, false);
+                    Invoke(invokeMode, null, HardwareType.CloudHub, false);
                 }
                 else
                 {
@@ -1216,7 +1216,7 @@ namespace C9CallTypes.CloudDialTone
         public void Invoke(CloudDialToneInvokeMode invokeMode, AudioDeviceTarget? audioDeviceTarget, HardwareType? hardwareType, bool boxOn = false)
         {
             CdtManager.InvokeLineAppearance(this, hardwareType.HasValue ? InvokeSource.Hardware : InvokeSource.Ui,
-                invokeMode, audioDeviceTarget, hardwareType == HardwareType.NotSet, boxOn: boxOn,
+                invokeMode, audioDeviceTarget, hardwareType == HardwareType.CloudHub, boxOn: boxOn,
                 recordingOnDemand: RecordingOnDemand);
         }
 
@@ -1283,7 +1283,7 @@ namespace C9CallTypes.CloudDialTone
 
         public ButtonRecordingOption ButtonRecordingOption => ExtensionViewModel.ButtonRecordingOption;
         public bool InitiallyRecorded => ExtensionViewModel.ButtonRecordingOption == ButtonRecordingOption.On ||
-                                          ExtensionViewModel.ButtonRecordingOption == ButtonRecordingOption.Paused;
+                                          ExtensionViewModel.ButtonRecordingOption == ButtonRecordingOption.InitiallyOn;
 
         /// <summary>
         /// Get all of the sessions with the Warning Tone plugin enabled (IE - the useWarningTone field is Y)
@@ -2183,7 +2183,7 @@ namespace C9CallTypes.CloudDialTone
                                             IsHoldRecall = true;
                                         }
 
-                                        _soundPlayer.QuickPlay("HoldRecallTone", RingCadence.Short, 100.0f);
+                                        _soundPlayer.QuickPlay("HoldRecallTone", RingCadence.Single, 100.0f);
                                     });
                                 }
                             }
@@ -2234,7 +2234,7 @@ namespace C9CallTypes.CloudDialTone
                 _logService.Warn($"{deviceName} can not be found in ring back tone player list.");
             }
             _soundPlayer.PlayRingBack(AudioDeviceType, new RingBackTone(RingBackTone,
-                RingCadence.Medium, ExtensionViewModel.Volume, C9RefNum, AudioDeviceType));
+                RingCadence.Continuous, ExtensionViewModel.Volume, C9RefNum, AudioDeviceType));
         }
 
         public bool IsPrimary { get => _isPrimary; private set => SetProperty(ref _isPrimary, value); }

@@ -271,7 +271,7 @@ namespace C9CallTypes.CloudDialTone.AdvancedSettings
             PopUp = _originalPopUp = ViewModel.ExtensionViewModel.AllowPopup;
             Float = _originalFloat = ViewModel.AllowFloat;
             RemoteActiveFloat = _originalRemoteActiveFloat = ViewModel.AllowRemoteActiveFloat;
-            IsRecorded = ViewModel.ButtonRecordingOption == ButtonRecordingOption.Recorded;
+            IsRecorded = ViewModel.ButtonRecordingOption == ButtonRecordingOption.On;
             _isSetup = false;
 
             UpdateCanSave();

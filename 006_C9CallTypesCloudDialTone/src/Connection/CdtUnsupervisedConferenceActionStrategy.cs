@@ -247,7 +247,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                         // requests.
                         result.DialPadResult = new DialToneDialPadActionResult
                         {
-                            ActionMode = DialPadActionMode.Extension,
+                            ActionMode = DialPadActionMode.Open,
                             Extension = actionRequest.Source.ExtensionViewModel.ExtensionNumber,
                             ShowActiveCalls = actionRequest.InvokeMode == CloudDialToneInvokeMode.CloudComplete,
                             DisableChangingExtension = actionRequest.InvokeMode == CloudDialToneInvokeMode.CloudConsult,

@@ -81,7 +81,7 @@ namespace C9CallTypes.CloudDialTone.RemoteMessageHandler
                 "View Changes",
                 string.Empty,
                 () => ViewChanges(extension.ExtensionId, extension.ExtensionNumber, targetsAdded, targetsRemoved),
-                NotificationLevel.Record,
+                NotificationLevel.Attention,
                 false, true, null, false, () => ClearDivertEntry(extension.ExtensionId));
 
             // The second callback clears the entry when the notice is dismissed.
@@ -125,7 +125,7 @@ namespace C9CallTypes.CloudDialTone.RemoteMessageHandler
             {
                 Title = string.Empty,
                 Message = desserializeObject,
-                Type = DialogType.MultiLineChangesMessage
+                Type = DialogType.Dismiss
             };
 
             _eventAggregator.GetEvent<ShowDialog>().Publish(dialogInfo);

@@ -93,13 +93,13 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 					if (originalRequest.LegTwoModel.Privacy != originalRequest.LegOneModel.Privacy) {
 						originalRequest.LegTwoModel.TogglePrivacyGateway();
 					}
-					this._gatewayService.CloudDialToneDial(originalRequest.LegOneModel.C9RefNum, string.Empty, autoDial: true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.Bank, responseResult.ToConnect.Device);
+					this._gatewayService.CloudDialToneDial(originalRequest.LegOneModel.C9RefNum, string.Empty, true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.HoldOff, responseResult.ToConnect.Device, false);
 					// Resumes every child of the target connection on the base's privacy and
 					// device. Leg two is skipped unless the strategy asks for it to be resumed.
 					foreach (IChildConnection item in from c in ((IParentConnection)toConnect).Children
 													  where c.Id != originalRequest.LegTwoModel.C9RefNum || responseResult.ShouldResumeLeg2
 													  select c) {
-						this._gatewayService.CloudDialToneDial(item.Id, string.Empty, autoDial: true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.Bank, responseResult.ToConnect.Device, resumeLine: true);
+						this._gatewayService.CloudDialToneDial(item.Id, string.Empty, true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.HoldOff, responseResult.ToConnect.Device, true);
 					}
 				} else {
 					this._notificationService.Publish(responseResult.FailureReason, NotificationLevel.Warning);
@@ -207,14 +207,14 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						if (originalRequest.LegTwoModel.Privacy != originalRequest.LegOneModel.Privacy) {
 							originalRequest.LegTwoModel.TogglePrivacyGateway();
 						}
-						this._gatewayService.CloudDialToneDial(originalRequest.LegOneModel.C9RefNum, string.Empty, autoDial: true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.Bank, responseResult.ToConnect.Device);
+						this._gatewayService.CloudDialToneDial(originalRequest.LegOneModel.C9RefNum, string.Empty, true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.HoldOff, responseResult.ToConnect.Device, false);
 						// Unlike the plain conference path, the base leg's own volume is restored
 						// after it is redialled. Each resumed child is then set to 0.
 						this._gatewayService.DirectSetChannelVolume(originalRequest.LegOneModel.C9RefNum, originalRequest.LegOneModel.GetVolume());
 						foreach (IChildConnection item in from c in ((IParentConnection)toConnect).Children
 														  where c.Id != originalRequest.LegTwoModel.C9RefNum || responseResult.ShouldResumeLeg2
 														  select c) {
-							this._gatewayService.CloudDialToneDial(item.Id, string.Empty, autoDial: true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.Bank, responseResult.ToConnect.Device, resumeLine: true);
+							this._gatewayService.CloudDialToneDial(item.Id, string.Empty, true, originalRequest.LegOneModel.Privacy, HoldTypeEnum.HoldOff, responseResult.ToConnect.Device, true);
 							this._gatewayService.DirectSetChannelVolume(item.Id, 0);
 						}
 					} else {
@@ -257,7 +257,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 						model.DeviceToggling = true;
 						responseResult.ToConnect.IsSwitching = false;
 					} else {
-						this._gatewayService.CloudDialToneDial(model.C9RefNum, string.Empty, autoDial: true, model.Privacy, HoldTypeEnum.Bank, responseResult.ToConnect.Device);
+						this._gatewayService.CloudDialToneDial(model.C9RefNum, string.Empty, true, model.Privacy, HoldTypeEnum.HoldOff, responseResult.ToConnect.Device, false);
 					}
 				}
 				if (request.ConnectionToRelease != null) {

@@ -24,7 +24,6 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.UIClickMode;
-using DrameNix.Common.CloudHub;
 using DrameNix.Common.Community;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Contacts;
@@ -158,8 +157,8 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 
                     switch (extension.ButtonRecordingOption)
                     {
-                        case ButtonRecordingOption.AnswerSoftKeyFile:
-                        case ButtonRecordingOption.AnswerSoftKeyFileAndExtensionFile:
+                        case ButtonRecordingOption.On:
+                        case ButtonRecordingOption.InitiallyOn:
                             needFileRecording = true;
                             break;
                         default:
@@ -380,8 +379,8 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
             }
         }
 
-        // A hold is sent as a dial with an empty number and the hold-transfer-conference hold
-        // type. It keeps each leg's privacy, device and current mute state.
+        // A hold is sent as a dial with an empty number and the hold type. It keeps each leg's
+        // privacy, device and current mute state.
         foreach (var connectionToHold in result.ToHold.OfType<CloudDialToneConnection>())
         {
             if (connectionToHold.Underlying is ICdtExtensionAppearanceModel leg)
@@ -390,7 +389,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
 
                 OnConnectionAndChildren(connectionToHold, (conn, la) =>
                 {
-                    _gatewayService.CloudDialToneDial(conn.Id, string.Empty, true, la.Privacy, HoldTypeEnum.HoldATransferConf, conn.Device, la.IsMuted);
+                    _gatewayService.CloudDialToneDial(conn.Id, string.Empty, true, la.Privacy, HoldTypeEnum.Hold, conn.Device, la.IsMuted);
                 });
             }
         }

@@ -333,7 +333,7 @@ namespace C9CallTypes.CloudDialTone.Services
                                                          string.Empty, 
                                                          true,
                                                          buttonpad?.Privacy ?? la2.Privacy,
-                                                         HoldTypeEnum.NoneType,
+                                                         HoldTypeEnum.HoldOff,
                                                          conn.Device,
                                                          actionResult.KeepMute && la2.IsMuted);
                                                 });

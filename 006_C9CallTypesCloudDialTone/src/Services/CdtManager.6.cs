@@ -42,7 +42,7 @@ namespace C9CallTypes.CloudDialTone.Services
                     // alone.
                     if (actionResult.ToConnect is CloudDialToneConnection)
                     {
-                        _gatewayService.CloudDialToneDial(button.C9RefNum, string.Empty, true, button.Privacy, HoldTypeEnum.RecallBlindTransferHold, actionResult.ToConnect.Device, button.IsMuted);
+                        _gatewayService.CloudDialToneDial(button.C9RefNum, string.Empty, true, button.Privacy, HoldTypeEnum.TransferHold, actionResult.ToConnect.Device, button.IsMuted);
                     }
                 }
             });
@@ -66,7 +66,7 @@ namespace C9CallTypes.CloudDialTone.Services
                             (conn, la) =>
                             {
                                 _gatewayService.CloudDialToneDial(la.C9RefNum, string.Empty, true, la.Privacy,
-                                    mediaProcessType: HoldTypeEnum.RecallConferenceHold, sourceDevice: conn.Device, isMuted: la.IsMuted);
+                                    HoldTypeEnum.ConferenceHold, conn.Device, la.IsMuted);
                             });
                     }
                 }

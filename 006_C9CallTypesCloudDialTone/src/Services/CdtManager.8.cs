@@ -174,7 +174,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                         string.Empty,
                         true,
                         flipPrivacy ? !c.Privacy : c.Privacy,
-                        MineTra.Contracts.HoldTypeEnum.SipLine,
+                        MineTra.Contracts.HoldTypeEnum.HoldOff,
                         cloudDialToneConnection.Device,
                         actionResult.KeepMute ? c.IsMuted : false,
                         false);
@@ -187,7 +187,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                     // A remote call request is rejected for dual opt-in when the outcome is
                     // LeaveButtonMapping, as busy when the appearance is busy, initiated or
                     // ringing, and as not available otherwise.
-                    var reason = actionResult.Outcome == ConnectionResultOutcome.LeaveButtonMapping ? RejectionCode.DualOptInButtonClick : 
+                    var reason = actionResult.Outcome == ConnectionResultOutcome.Unauthorized ? RejectionCode.DualOptInButtonClick : 
                         lineAppearance.State.IsAllBusy || lineAppearance.State.IsInitiated || lineAppearance.State.IsPreRing || lineAppearance.State.IsIRing || lineAppearance.State.IsGRing || lineAppearance.State.IsAllBusy ?
                         RejectionCode.AlreadyBusyOnCall : RejectionCode.NotAvailable;
                     var rejectCallMessage = CdtRemoteHandler.GetRejectMessage(callRequest, reason);
@@ -269,7 +269,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
                         string.Empty,
                         true,
                         flipPrivacy ? !la.Privacy : la.Privacy,
-                        MineTra.Contracts.HoldTypeEnum.SipLine,
+                        MineTra.Contracts.HoldTypeEnum.HoldOff,
                         conn.Device,
                         actionResult.KeepMute,
                         true));
@@ -280,7 +280,7 @@ public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtension
             {
                 if (invokeMode == C9CallTypes.CloudDialTone.Contracts.Connection.CloudDialToneInvokeMode.Call)
                 {
-                    var reason = actionResult.Outcome == ConnectionResultOutcome.LeaveButtonMapping ? RejectionCode.DualOptInButtonClick :
+                    var reason = actionResult.Outcome == ConnectionResultOutcome.Unauthorized ? RejectionCode.DualOptInButtonClick :
                         lineAppearance.State.IsAllBusy || lineAppearance.State.IsInitiated || lineAppearance.State.IsPreRing || lineAppearance.State.IsIRing || lineAppearance.State.IsGRing || lineAppearance.State.IsAllBusy ?
                         RejectionCode.AlreadyBusyOnCall : RejectionCode.NotAvailable;
                     var rejectCallMessage = CdtRemoteHandler.GetRejectMessage(callRequest, reason);

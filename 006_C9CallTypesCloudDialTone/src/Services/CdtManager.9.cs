@@ -84,7 +84,7 @@ namespace C9CallTypes.CloudDialTone.Services
                                 string.Empty,
                                 true,
                                 flipPrivacy ? !la.Privacy : la.Privacy,
-                                HoldTypeEnum.NoHold,
+                                HoldTypeEnum.HoldOff,
                                 conn.Device,
                                 true,
                                 true));

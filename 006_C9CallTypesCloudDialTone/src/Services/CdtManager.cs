@@ -391,7 +391,7 @@ namespace C9CallTypes.CloudDialTone.Services
                                     // Box-on flags are both true exactly when the request has
                                     // BoxOnInfo. Privacy from the originating speed dial overrides
                                     // the request's own privacy.
-                                    _gatewayService.CloudDialToneDial(app.C9RefNum, request.Number, true, request.SpeedDialInvokedFrom?.Privacy ?? request.Privacy, HoldTypeEnum.Sendonly,
+                                    _gatewayService.CloudDialToneDial(app.C9RefNum, request.Number, true, request.SpeedDialInvokedFrom?.Privacy ?? request.Privacy, HoldTypeEnum.HoldOff,
                                         responseResult.ToConnect.Device, request.BoxOnInfo != null, request.BoxOnInfo != null);
 
                                     // The history entry is opened with HsStart and the request's

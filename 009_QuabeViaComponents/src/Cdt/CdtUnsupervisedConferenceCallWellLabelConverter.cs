@@ -1,3 +1,4 @@
+using C9CallTypes.CloudDialTone.Contracts;
 using DrameNix.Common.Converters;
 using System;
 using System.Linq;
