@@ -31,7 +31,6 @@ using QuabeVia.Components.ExtensionAppearances;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
-using QuabeVia.Components.Services;
 using QuabeVia.Components.DialBoard.Button;
 using Google.Protobuf;
 using Newtonsoft.Json;

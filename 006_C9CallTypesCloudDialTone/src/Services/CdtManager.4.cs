@@ -256,7 +256,7 @@ namespace C9CallTypes.CloudDialTone.Services
                 {
                     deviceTarget = speedDialModel.LineAppearanceModel.AudioDeviceType;
                 }
-                this._buttonStore.Value.OnConnectionStrategyInvoke(
+                this._buttonStore.Value.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(
                     new CdtActionRequest(speedDialModel.LineAppearanceModel,
                                          mode,
                                          deviceTarget,

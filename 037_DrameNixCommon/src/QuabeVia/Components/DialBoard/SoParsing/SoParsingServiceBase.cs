@@ -2,7 +2,6 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
-using DrameNix.Contracts.SoParsing;
 
 using System;
 using System.Collections.Generic;
@@ -161,7 +160,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing {
 
             // Conference items take no device from the user's own session; every other call type
             // does, before the type-specific parsing runs.
-            if (typedItem.CallType != CallType.CONFERENCE) {
+            if (typedItem.CallType != CallType.Group) {
                 // The result may be null when the user has no session, so TrySetDeviceFromSo must
                 // accept a null session.
                 TrySetDeviceFromSo(so.Query(Self, UserName), typedItem);
