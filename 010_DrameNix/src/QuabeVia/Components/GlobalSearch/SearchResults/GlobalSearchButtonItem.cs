@@ -115,13 +115,13 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
                     break;
             }
 
-            Closable?.CloseCommand.Execute(CloseSource.DataBinding);
+            Closable?.CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
         }
 
         protected virtual void ExecuteOpenDialPadAction()
         {
             _logService.Kpi($"Open DialPad called from Global Search for {Underlying.GetType().Name}");
-            Closable?.CloseCommand.Execute(CloseSource.DataBinding);
+            Closable?.CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
         }
 
         public string Header
