@@ -7,7 +7,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Common.Controls.Dialog;
 using C9Logging.Contracts;
-using DrameNix.Common.Wpf.Logic;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.RequestInvitation;
@@ -116,13 +115,13 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
                     break;
             }
 
-            Closable?.CloseCommand.Execute(CloseSource.DataBinding);
+            Closable?.CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
         }
 
         protected virtual void ExecuteOpenDialPadAction()
         {
             _logService.Kpi($"Open DialPad called from Global Search for {Underlying.GetType().Name}");
-            Closable?.CloseCommand.Execute(CloseSource.DataBinding);
+            Closable?.CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
         }
 
         public string Header
