@@ -8,6 +8,7 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.NetStandard;
 using DrameNix.Common.RemoteControl;
 using DrameNix.Contracts.ActivityRecord;
+using DrameNix.Contracts.SoParsing;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.DialBoard.SoParsing;

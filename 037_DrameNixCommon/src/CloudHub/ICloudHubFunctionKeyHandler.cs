@@ -1,4 +1,4 @@
-using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Services;
 
 namespace DrameNix.Common.CloudHub
 {

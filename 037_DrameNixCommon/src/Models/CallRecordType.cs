@@ -15,6 +15,14 @@ namespace DrameNix.Common.Models
 
 		// Members below are added from the callers.
 		PbxActivityRecord,
-		PbxCallRecord
+		PbxCallRecord,
+
+		// The names under which CallRecordModule registers the call record services and the
+		// strategies look them up; each stands for the type of the same role above, so that
+		// registration and lookup give the same name.
+		ShoutDown = Shoutdown,
+		Pbx = Clicktocall,
+		Hoot = LargeHoot,
+		Cdt = CloudDialTone
 	}
 }

@@ -5,7 +5,6 @@ using ConnectionState = C9RemoteContracts.Model.ConnectionState;
 using DrameNix.Common.DialPadState;
 using ReleaseCall = DrariRia.Dto.ReleaseCall;
 using DrameNix.Common.Components.Gateway;
-using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace DrameNix.Common.Services
 {

@@ -17,10 +17,13 @@ namespace MineTra.Contracts
         TvAudio,
         BoxOnCloudDialTone,
 
-        // Members below are added from the callers: the PBX call type under the names they use, and
+        // Members below are added from the callers: the PBX call type under the names they use
+        // (NonSelective is the click-to-call default), the hoot under its short name, and
         // Unknown, which CallTypeExtensions names beside None.
         Unknown = BoxOnCloudDialTone + 1,
         Voice = Pbx,
-        Call = Pbx
+        Call = Pbx,
+        NonSelective = Pbx,
+        Hoot = NonMulticastHoot
     }
 }

@@ -3,7 +3,6 @@ using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
 using ReleaseCall = DrariRia.Dto.ReleaseCall;
 using DrameNix.Common.RemoteControl;
-using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies;
 
