@@ -9,7 +9,10 @@ namespace DrameNix.Common{
         Standard = 0,
         Settings = 1,
         Maximized = 2,
-        MaximizedSettings = 3
+        MaximizedSettings = 3,
+
+        // Added from the callers: the standard size the user set by hand.
+        ManualNormal = Standard
     }
 
     /// <summary>

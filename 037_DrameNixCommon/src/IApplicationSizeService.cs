@@ -103,6 +103,9 @@ namespace DrameNix.Common{
         /// </summary>
         ObservableCollection<double> Ratios { get; }
 
+        // Added from the callers: the ratio chosen from Ratios.
+        double SelectedRatio { get; }
+
         /// <summary>
         /// The remembered width and height are stored separately from the current size. Callers can
         /// restore from them.

@@ -15,6 +15,13 @@ namespace DrameNix.Common.Compliance
         TerminateAsDeviceChange,
         TerminateAsLoggingOff,
         TerminateAsUnsubscribe,
-        TerminateAsAnsweredOnNonDefaultDevice
+        TerminateAsAnsweredOnNonDefaultDevice,
+
+        // Members below are added from the callers: the reasons that always start a new call
+        // record, and None under the name the compliance service compares with.
+        Disconnected,
+        CallPlacedByMe,
+        EsConnected,
+        Undefined = None
     }
 }

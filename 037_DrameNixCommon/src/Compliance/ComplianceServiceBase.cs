@@ -87,7 +87,7 @@ namespace DrameNix.Common.Compliance
             // can link the reference number to this call.
             var newCallNumber = Guid.NewGuid().ToString("N");
             var result = CreateCall(request, newCallNumber);
-            request.GatewayService.SetUiCallId(request.C9ReferenceNumber, newCallNumber);
+            request.GatewayService.SetUiCallId(request.C9ReferenceNumber, newCallNumber, string.Empty);
             return result;
         }
         #endregion

@@ -8,6 +8,8 @@ namespace DrameNix.Common.DialPadState
 
         // Members below are added from the callers.
         Conference,
-        Remote
+        Remote,
+        Activating = Open,
+        Deactivating = Close
     }
 }

@@ -79,10 +79,10 @@ namespace DrameNix.Common.DialPadState
     /// <summary>
     /// Where an intercom dial pad was opened from.
     /// </summary>
-    public enum ToggleIntercomDialPadFrom { CallHistory, C9Device, Other }
+    public enum ToggleIntercomDialPadFrom { CallHistory, C9Device, Other, FunctionKey }
 
     /// <summary>
     /// Where a recording toggle came from.
     /// </summary>
-    public enum ToggleRecordingFrom { ContextMenu, Callwell, Cloudhub, Button }
+    public enum ToggleRecordingFrom { ContextMenu, Callwell, Cloudhub, Button, RecordingOnDemandButton }
 }

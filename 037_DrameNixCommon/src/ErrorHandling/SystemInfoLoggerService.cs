@@ -153,7 +153,7 @@ namespace DrameNix.Common.ErrorHandling
     /// </summary>
     public async Task LogSystemInfo()
     {
-      await _taskFactory.StartNewTask(() =>
+      await _taskFactory.StartNew(() =>
       {
         using (var file = File.CreateText(_systemInfoFile))
         {

@@ -44,7 +44,7 @@ namespace DrameNix.Common.FunctionKeys
                 else
                 {
                     // The UI path opens the dial pad instead of the call well.
-                    FunctionService.ButtonStore.Value.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.FunctionKey);
+                    FunctionService.ButtonStore.Value.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.FunctionKey, AudioDeviceTarget.None, null);
                 }
             }
         }

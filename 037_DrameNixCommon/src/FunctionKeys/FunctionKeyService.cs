@@ -84,9 +84,9 @@ namespace DrameNix.Common.FunctionKeys
         {
             InitializeAllFunctionKeys();
 
-            LeftFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(Prism.PrismExtensions.FunctionKeys.Left)) ?? EmptyFunctionKey;
-            MiddleFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(Prism.PrismExtensions.FunctionKeys.Middle)) ?? EmptyFunctionKey;
-            RightFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(Prism.PrismExtensions.FunctionKeys.Right)) ?? EmptyFunctionKey;
+            LeftFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(FunctionKeys.Left)) ?? EmptyFunctionKey;
+            MiddleFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(FunctionKeys.Middle)) ?? EmptyFunctionKey;
+            RightFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(FunctionKeys.Right)) ?? EmptyFunctionKey;
         }
 
         /// <summary>
@@ -118,9 +118,9 @@ namespace DrameNix.Common.FunctionKeys
 
             if (result)
             {
-                LeftFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(Prism.PrismExtensions.FunctionKeys.Left)) ?? EmptyFunctionKey;
-                MiddleFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(Prism.PrismExtensions.FunctionKeys.Middle)) ?? EmptyFunctionKey;
-                RightFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(Prism.PrismExtensions.FunctionKeys.Right)) ?? EmptyFunctionKey;
+                LeftFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(FunctionKeys.Left)) ?? EmptyFunctionKey;
+                MiddleFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(FunctionKeys.Middle)) ?? EmptyFunctionKey;
+                RightFunctionKey = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == _settingsService.GetFunctionKey(FunctionKeys.Right)) ?? EmptyFunctionKey;
             }
 
             return result;
@@ -140,7 +140,7 @@ namespace DrameNix.Common.FunctionKeys
 
             // Any dial tone product other than None enables the two dial-tone DND keys and changes
             // the intercom DND label.
-            var showDialToneFunctionButtons = prefs.General.DialToneProduct != C9CallTypes.DialTone.Contracts.DialToneProduct.None;
+            var showDialToneFunctionButtons = prefs.General.DialToneProduct != DialPlanProduct.FeatureDisabled;
 
             AllFunctionKeys = new List<IFunctionKeyHandler>
             {

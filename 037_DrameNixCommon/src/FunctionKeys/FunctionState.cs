@@ -6,6 +6,12 @@ namespace DrameNix.Common.FunctionKeys {
         Off,
         On,
         Preselect,
-        Ptt
+        Ptt,
+
+        // Members below are added from the callers: the same states under the names they use
+        // (Flashing is the state whose light alternates).
+        Idle = Off,
+        InProgress = On,
+        Flashing = Preselect
     }
 }

@@ -4,6 +4,8 @@ using System;
 
 namespace DrameNix.Common.FunctionKeys
 {
+    using MineTra.Contracts;
+
     using DialPadState;
     using DialPadState.UIClickMode;
     using ProductType;

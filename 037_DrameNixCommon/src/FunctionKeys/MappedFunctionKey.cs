@@ -26,5 +26,12 @@ namespace DrameNix.Common.FunctionKeys {
         SilenceMode = 16,
         SilenceAll = 17,
         PlaybackAudioRecording = 18,
+
+        // Members below are added from the callers: the same keys under the names they use.
+        None = Empty,
+        DndGlobal = DndIntercomDialTone,
+        DynamicGroupIntercom = DynamicIntercom,
+        Silence = SilenceMode,
+        Playback = PlaybackAudioRecording,
     }
 }

@@ -55,12 +55,12 @@ namespace DrameNix.Common.FunctionKeys
                 {
                     _logService.Kpi("User starts audio recording playback from UI Function Button");
                     _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Playback, FunctionState.On);
-                    FunctionService.NotificationService.Publish("Playback started.");
+                    FunctionService.NotificationService.Publish("Playback started.", NotificationLevel.Informational);
                     return;
                 }
 
                 _logService.Kpi("User stops audio recording playback from UI Function Button");
-                FunctionService.NotificationService.Publish("Playback stopped.");
+                FunctionService.NotificationService.Publish("Playback stopped.", NotificationLevel.Informational);
             }
         }
 

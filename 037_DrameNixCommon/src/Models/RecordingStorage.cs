@@ -17,6 +17,10 @@ namespace DrameNix.Common.Models
         All = CloudAndLocal,
         Azure = Cloud,
         Both = CloudAndLocal,
-        Uploaded = Done
+        Uploaded = Done,
+        RemoteOnly = Cloud,
+        RemoteOrCloud = CloudAndLocal,
+        C9Dir = Local,
+        CustomDir = Local
     }
 }

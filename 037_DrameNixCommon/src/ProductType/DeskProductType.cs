@@ -109,7 +109,7 @@ namespace DrameNix.Common.ProductType
 
             // Groups are gathered from every page and then from the favorites page, so a group on
             // both is listed twice in the warning.
-            var broadCastGroups = paginationService.AllPages
+            var broadCastGroups = paginationService.Pages
                 .SelectMany(p => p.Items.Select(i => i.Item)).OfType<IGroupDialPadItem>().ToList();
             broadCastGroups.AddRange(paginationService.FavoritePage.Items.Select(i => i.Item).OfType<IGroupDialPadItem>());
             // Any group at all fails the check, because this edition turns broadcast groups off.

@@ -114,7 +114,7 @@ namespace DrameNix.Common.Components.ActivityRecord
 
             if (recorder != null)
             {
-                _logService.Info(recorder.GenerateMessage(arInfo), Loggers.Recording);
+                _logService.Info(recorder.GenerateMessage(arInfo, RecordedWhen.ActivityRecordGenerate), Loggers.Recording);
             }
 
             _dbActivityRecordService.AddV2(_userName, arType, notes, _recordingStorage, connectionId);
@@ -265,7 +265,7 @@ namespace DrameNix.Common.Components.ActivityRecord
             // The callback runs for each retry inside the post and counts every one as an attempt.
             // A too-many-requests result waits the server's rate-limit interval; any other failure
             // retries after 10 ms.
-            var response = await _restCallService.PostAsync<ActivityRecordValidation>(arPostData, "Error on Deserializing result from web activity record Rest service", true, retryAttempts: RetryAttempts, customRetryTimer: (rateLimit, attempt, result) =>
+            var response = await _restCallService.PostAsync<ActivityRecordValidation>(arPostData, "Error on Deserializing result from web activity record Rest service", true, retry: true, retryNonSuccessReturn: true, retries: RetryAttempts, waitFunc: (rateLimit, attempt, result) =>
             {
                 AddOrUpdateRetry(activityRecord.Id, originalAttemptTime);
 
@@ -274,7 +274,7 @@ namespace DrameNix.Common.Components.ActivityRecord
                     return rateLimit;
                 }
                 return TimeSpan.FromMilliseconds(10);
-            }, messageHeaderType: MessageHeaderType.ActivityRecord, metaData: arRetryDetails);
+            }, messageHeaderType: MessageHeaderType.ActivityRecord, pollyData: arRetryDetails);
 
             // Success needs both status 200 and a matching echoed MD5. A 200 with a different or
             // missing checksum is treated as a failure and the record stays queued.

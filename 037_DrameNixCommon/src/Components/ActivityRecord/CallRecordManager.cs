@@ -360,7 +360,7 @@ namespace DrameNix.Common.Components.ActivityRecord
                 return CallRecordUploadResult.Fail;
             }
 
-            List<ICallRecord> callRecords = _dbCallRecordService.GetCallRecordsForUpload().ToList();
+            List<ICallRecord> callRecords = _dbCallRecordService.GetCallRecordsForUpload(false).ToList();
 
             if (!callRecords.Any())
             {

@@ -20,6 +20,10 @@ namespace DrameNix.Common.Components.ActivityRecord
         FailUserInfoUnavailable = 4,
         FailRecordingNotForCurrentUser = 5,
         FailFileBytesNull = 6,
-        FailOnAuthentication401 = 7
+        FailOnAuthentication401 = 7,
+
+        // Members below are added from the callers: the same results under the names they use.
+        FailPermanent = Fail,
+        FailInvalidAccessCredentials = FailOnAuthentication401
     }
 }

@@ -78,7 +78,7 @@ namespace DrameNix.Common.Components.ActivityRecord
                     .Warn();
                 // Marking the record ready for upload here means the GetCallRecordsForUpload call
                 // below also picks it up and checks its recording.
-                _dbCallRecordService.UpdateCallRecord(incompleteCallRecord.Id, isReadyForUpload: true);
+                _dbCallRecordService.UpdateCallRecord(incompleteCallRecord.Id, readyForUpload: true);
                 
                 _recordingIndicatorService.SetReadyToUpload(incompleteCallRecord.RecordingFile);
             }

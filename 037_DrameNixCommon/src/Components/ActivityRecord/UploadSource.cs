@@ -7,6 +7,9 @@ namespace DrameNix.Common.Components.ActivityRecord
     {
         CallRecord,
         Recording,
-        ForceRecording
+        ForceRecording,
+
+        // Added from the callers: a recording file's upload.
+        File = Recording
     }
 }

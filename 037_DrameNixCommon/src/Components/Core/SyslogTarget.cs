@@ -132,8 +132,11 @@ namespace DrameNix.Common.Components.Core
             };
 
             _restCallService.PostAsync<bool>(syslog,
-                attemptLimit: 5,
-                timeBetweenAttempts: (attempt, response) =>
+                null,
+                retry: true,
+                retryNonSuccessReturn: true,
+                retries: 5,
+                waitFunc: (_, attempt, response) =>
                 {
                     //On too many attempts, each attempt should be 
                     //spaced out by an increasingly big gap
@@ -142,7 +145,7 @@ namespace DrameNix.Common.Components.Core
                     return TimeSpan.FromMilliseconds(1000 +
                         attempt * tooManyAttemptsModifier);
                 },
-                messageHeader: MessageHeaderType.Syslog
+                messageHeaderType: MessageHeaderType.Syslog
                 );
         }
     }

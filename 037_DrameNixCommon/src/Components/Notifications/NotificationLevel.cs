@@ -10,6 +10,9 @@ namespace DrameNix.Common.Components.Notifications
         Error,
 
         // Members below are added from the callers.
-        Attention
+        Attention,
+        Info,
+        Information = Info,
+        Informational = Info
     }
 }

@@ -31,7 +31,7 @@ namespace DrameNix.Common.Components.RestCall
         /// Builds a retry policy that retries thrown exceptions (except cancellation) and failed
         /// responses whose status is not in IgnoredRetry, up to retries (default 3) times.
         /// </summary>
-        public static RetryPolicy<HttpResponseMessage> RetryPolicy(IRateLimitService rateLimitService, IDictionary<string, string> parameters, string uri, bool retryFailed = true, int? retries = null, Func<TimeSpan, int, HttpResponseMessage, TimeSpan> waitFunc = null)
+        public static AsyncRetryPolicy<HttpResponseMessage> RetryPolicy(IRateLimitService rateLimitService, IDictionary<string, string> parameters, string uri, bool retryFailed = true, int? retries = null, Func<TimeSpan, int, HttpResponseMessage, TimeSpan> waitFunc = null)
         {
             var attempt = 0;
             HttpResponseMessage resultMessage = null;
@@ -75,7 +75,7 @@ namespace DrameNix.Common.Components.RestCall
         /// Same retry rules as RetryPolicy but with a fixed linear backoff and no rate-limit
         /// handling or context bookkeeping.
         /// </summary>
-        public static RetryPolicy<HttpResponseMessage> CallRecordUploadPolicy(string uri, bool retryFailed = true, int? retries = null)
+        public static AsyncRetryPolicy<HttpResponseMessage> CallRecordUploadPolicy(string uri, bool retryFailed = true, int? retries = null)
         {
             var attempt = 0;
             var retry = retries ?? RetryAttempts;

@@ -112,7 +112,7 @@ namespace DrameNix.Common.Components.RestCall
                             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Put, new Uri(query)) { Content = content };
                             // The attempt count and cumulative retry time come from the Polly
                             // context seeded below with 0 attempts and the first attempt's time.
-                            AppendRetryHeaders(httpRequestMessage.Headers, (int)context["retryAttempts"], context.GetRetryTime());
+                            AppendRetryHeaders(httpRequestMessage.Headers, (int)context["retryAttempts"], PollyRetry.GetRetryTime(context));
                             // Runs inside the retried delegate, so the rate-limit check happens
                             // again before each attempt.
                             PreProcessRequest(httpRequestMessage.Headers, parameters);
@@ -180,7 +180,7 @@ namespace DrameNix.Common.Components.RestCall
                             // Adds the DORBEDEX-Content-Type header for Syslog or ActivityRecord
                             // bodies; None adds nothing.
                             var httpRequestMessage = CreateMessageHeaderRequest(query, content, messageHeaderType);
-                            AppendRetryHeaders(httpRequestMessage.Headers, (int)context["retryAttempts"], context.GetRetryTime());
+                            AppendRetryHeaders(httpRequestMessage.Headers, (int)context["retryAttempts"], PollyRetry.GetRetryTime(context));
 
                             PreProcessRequest(httpRequestMessage.Headers, parameters);
 

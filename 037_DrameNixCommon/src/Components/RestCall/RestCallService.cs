@@ -188,13 +188,13 @@ namespace DrameNix.Common.Components.RestCall
                             // When the status handling throws, the already received response is
                             // deserialized instead and marked unsuccessful, so the caller still
                             // gets any server payload.
-                            var response = await result.SafeDeserializeAsync<T>(errorMsgWhenFailDeserialize, RestCallErrorLogManager);
+                            var response = await result.SafeDeserializeAsync<T>(errorMsgWhenFailDeserialize, RestCallErrorLogManager, parameters);
                             response.IsSuccessStatusCode = false;
                             return response;
                         }
                         catch
                         {
-                            var response = await result.SafeDeserializeAsync<T>(errorMsgWhenFailDeserialize, RestCallErrorLogManager);
+                            var response = await result.SafeDeserializeAsync<T>(errorMsgWhenFailDeserialize, RestCallErrorLogManager, parameters);
                             response.IsSuccessStatusCode = false;
                             return response;
                         }

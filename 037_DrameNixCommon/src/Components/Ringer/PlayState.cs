@@ -12,6 +12,10 @@ namespace DrameNix.Common.Components.Ringer
 
 		Finished,
 
-		Silenced
+		Silenced,
+
+		// Members below are added from the callers: both silenced states are read as Silenced.
+		SilencedSingle = Silenced,
+		SilencedContinuous = Silenced
 	}
 }

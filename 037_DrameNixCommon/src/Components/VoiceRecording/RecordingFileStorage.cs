@@ -9,6 +9,13 @@ namespace DrameNix.Common.Components.VoiceRecording
 		StandardRecordingSetup,
 		FortifyRecordingSetup,
 		DiskFull,
-		FortifyNotSetupCorrectly
+		FortifyNotSetupCorrectly,
+
+		// Members below are added from the callers: the same results under the names they use
+		// (the recording service is the Fortify setup, the app's own the standard one).
+		SetupOnService = FortifyRecordingSetup,
+		SetupOnApp = StandardRecordingSetup,
+		InsufficientStorage = DiskFull,
+		IntegrityVerificationFailed = FortifyNotSetupCorrectly
 	}
 }

@@ -150,7 +150,7 @@ namespace DrameNix.Common.Components.VoiceRecording
                        break;
                    }
                }
-           }, TaskCreationOptions.LongRunning);
+           }, creationOptions: TaskCreationOptions.LongRunning);
         }
 
         public ILocalServiceIoStrategy GetIoStrategy()

@@ -98,7 +98,7 @@ namespace DrameNix.Common.DialPadState.CloudHub
                                        true,
                                        null,
                                        true, true, 5,
-                                       (attempt, response) =>
+                                       (_, attempt, response) =>
                                        {
                                          // Delay grows linearly with attempt: 1000 + n * 500 ms,
                                          // or 1000 + n * 5000 ms when the server reports too many

@@ -18,7 +18,7 @@ namespace DrameNix.Common.DialPadState.UIClickMode
             // Items that cannot record keep their normal action, but the mode is still left.
             if(dialPadItem is IRecordingOnDemandAware recordingOnDemandAware)
             {
-                recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.RecordingOnDemandButton);
+                recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.RecordingOnDemandButton, false);
             }
             else
             {
@@ -50,7 +50,7 @@ namespace DrameNix.Common.DialPadState.UIClickMode
                 // Recording is toggled on the press edge only, so one press and release toggles
                 // once.
                 if(isPressed)
-                    recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.RecordingOnDemandButton);
+                    recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.RecordingOnDemandButton, hardware == HardwareType.CloudHub);
             }
             else
             {

@@ -27,7 +27,7 @@ public record DirectoryItemOrgGetDto
     {
         return new Components.GlobalSearch.DirectoryItemOrg
         {
-            StlxFirmId = StlxFirmId!,
+            TellerexFirmId = StlxFirmId!,
             C9FirmId = C9FirmId!,
             DefaultName = DefaultName!,
             C9FirmName = C9FirmName,

@@ -1,5 +1,6 @@
 using DalbeDex.Common.Models;
 using DrameNix.Common.Components.ApplicationConfiguration;
+using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;

@@ -1,5 +1,6 @@
 using System.Linq;
 using DalbeDex.Common.Models;
+using DrameNix.Common.Components.Core;
 using Microsoft.Office.Interop.Outlook;
 
 namespace DalbeDex.Common.Components.Services.DirectoryServices

@@ -26,7 +26,8 @@ namespace DrameNix.Common.Components.Gateway
         Rec,
         InitializationError,
         NotVDI = NoneVdi,
-        WorkFromOffice = VdiInOffice
+        WorkFromOffice = VdiInOffice,
+        ON = VdiInOffice
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.
