@@ -17,7 +17,8 @@ namespace MineTra.Contracts
         TvAudio,
         BoxOnCloudDialTone,
 
-        // Members below are added from the callers: the PBX call type under the names they use, and
+        // Members below are added from the callers: the PBX call type under the names they use
+        // (NonSelective is the click-to-call default), the hoot under its short name, and
         // Unknown, which CallTypeExtensions names beside None.
         Unknown = BoxOnCloudDialTone + 1,
         Voice = Pbx,
@@ -29,6 +30,8 @@ namespace MineTra.Contracts
         PushToTalk = Intercom,
         OutgoingPlaceCall = Pbx,
         GroupBroadcast = Group,
-        ConferenceHost = Intercom
+        ConferenceHost = Intercom,
+        NonSelective = Pbx,
+        Hoot = NonMulticastHoot
     }
 }
