@@ -392,6 +392,28 @@ namespace C9CloudHub.Contracts
             PURPLE,
             ORANGE,
             MAX,
+
+			// Names the CloudHub elements (018) use that no part gives a value in Colors; a lookup of
+			// one of them in Colors finds no entry.
+			BannerFill, BannerText, BlinkingBlue, BlinkingOrange, BlinkingRed, BlinkingTealPriority,
+			BlinkingTealSolid, BlinkingYellow, BoxOnGreen, BrightBlue, BrightGray, BrightMangenta,
+			BrightOrange, BrightPurple, BrightRed, BrightTeal, BrightTurquoise, BrightWhite, calling,
+			callingDan, connectedMuted, connectedMutedLighten, ConvergenceBlue, Crimson,
+			CriticalRing_Background, CriticalRing_Blink, CriticalRing_Border, DARK_BLUE, DarkBlue,
+			DarkCrimson, DarkGray, DarkGrey, DarkOrange, DarkPurple, DarkRed, DarkTeal, DarkYellow, DimBlue,
+			DimCyan, DimRed, DimYellow, Disabled, DodgerBlue, Empty, ErrorBlink, ErrorBorder, FadeGreen,
+			FadeMangenta, FadeOrange, FadeRed, FadeTurquoise, FadeYellow, greenBlink, grey, greyLight1,
+			greySmoke, HalfRed, Halfwhite, HiddenColour, Hold2_Background, Hold2_Border, Hold2Recall_Blink,
+			Hold_Background, Hold_Border, HoldRecall_Blink, idle, Idle_Background, Idle_Border, idleLighten,
+			InfoBlink, InfoBorder, IntercomYellow, InUse_Background, InUse_Blink, InUse_Border, Lavender,
+			LIGHT_BLUE, LightBlue, LightCyan, LightGrayComplimentary, LightGreen, LightGrey, LightOrange,
+			LightRed, LightTeal, LightYellow, LoginLogout, LtGreen, Mangenta, OffBlue, offline, orangeBlink,
+			Pink, PriorityYellow, PureBlack, purpleBlink, ReadyRed, Red01, RemoteActive_Background,
+			RemoteActive_Blink, RemoteActive_Border, Ring_Background, Ring_Blink, Ring_Border, ringing,
+			ringingLighten, StrobingBlue, StrobingCyan, StrobingDarkRed, StrobingOrange, StrobingRed,
+			StrobingYellow, TealBright, TextRed, TextWhite, Tomato, transparent, Turquoise, unknown,
+			UsbOrange, Vermillion08, VeryDarkGray, VeryFadeYellow, VividRed, WarningBlink, WarningBorder,
+			Yellow01, yellowBlink,
 		}
 
 		public enum Intensity
@@ -460,7 +482,29 @@ namespace C9CloudHub.Contracts
 			Voicemail_WHITE_SMALL,
 			BannerSuccess_SMALL,
 			BannerWarning_SMALL,
-			BannerError_SMALL
+			BannerError_SMALL,
+
+			// Names the CloudHub elements (018) use that no part numbers; they take the numbers after
+			// BannerError_SMALL.
+			Intercom_Subscribe_Mute_Failed, Intercom_Subscribe_Mute, Intercom_Subscribe_Unmute_Failed,
+			Intercom_Subscribe_Unmute, Mute, Speaker, PrivacyLock, Priority, SpeakerDisabled,
+			SpeakerDefault, ForwardDivert, Silence, Volume, PrivacyPadLock, VolumeMuted, Speedial,
+			LockButton, SpeeddialOffline, AudiogroupBroadcast, VolumeOff, VolumeOn, UserFriends,
+			VolumeMuteOffline, VolumeOffline, UserFriendsOffline, speaker_off, speaker, priority_high,
+			privacy_flag_on, speaker_off_disabled, speaker_disabled, SpeakerOff, SpeakerOffRed, SpeakerRed,
+			SpeakerMuted, Private, SpeakerWarning, SpeakerMutedWarning, Off, Ptt, DialTone, Microphone, Pbx,
+			Hoot, RdOffVolumeActiveScreen, RdOnVolumeActiveScreen, Privacy, RdOffVolumeOfflineScreen,
+			RdOnVolumeOfflineScreen, SdOffVolumeActiveScreen, SdOnVolumeActiveScreen,
+			SdOffVolumeOfflineScreen, SdOnVolumeOfflineScreen, SdOnVolumeOnlineScreen,
+			SdOffVolumeOnlineScreen, Unsupported, SpeedDialAgentVolumeOff, SpeedDialAgentVolumeOn,
+			SpeedDialAgentPhoneOffLine, SpeedDialIconVol, SpeedDialIconNoVol,
+			SpeedDialIconPhoneOffLineWithVol, SpeedDialIconPhoneOffLineNoVol, BackSpace, MuteButtonOn,
+			MuteButtonOff, DefaultIcon, PrivacyLockOn, PrivacyLockOff, CdtActiveEmphasized, Unmute,
+			Backspace, NextPrivacy, Muted, UnMuted, Details, SPEAKER_1, SPEAKER_OFF, HEADPHONE, ARROW_DOWN,
+			BLANK, ARROW_UP, RhVolSettingMute, RhVolSettingUnMute, RhVolSettingPrivacy,
+			RhVolSettingNoPrivacy, PrivacyOn, PrivacyOff, Microphone_Muted, Microphone_On, Privacy_Locked,
+			Privacy_Enabled, Info, Warning, Error, Contacts, Wireless, AudioBroadcast, CloudPaging,
+			CloudTVAudio, CloudDialTone, RingDown
 		};
 
 		/// <summary>
@@ -488,7 +532,11 @@ namespace C9CloudHub.Contracts
 			COMPONENT_REMOVE_BUTTONS,
 			COMPONENT_BACKLIGHT_CONTROL,
 			COMPONENT_BOOTLOADER,
-			DEVICE_COMPONENTS
+			DEVICE_COMPONENTS,
+
+			// Components the 018 device and mode code name that no part numbers; they take the numbers
+			// after DEVICE_COMPONENTS, so no packet of the device matches them.
+			Ready, TouchScreen, Audio, OnBoardSpeaker
 		}
 		#endregion
 		/// <summary>
@@ -571,7 +619,12 @@ namespace C9CloudHub.Contracts
 			UsbHub1Reset = 0x40,
 			UsbHub2Reset = 0x41,
 			Status = 0x7E,
-			PageNumber = 0x7F
+			PageNumber = 0x7F,
+
+			// The onboard speaker commands 018 names; no part gives their codes, so they take the
+			// numbers after PageNumber.
+			OnboardSpeakerImplant,
+			OnboardSpeakerVolumeDefaults
 		}
 
 		/// <summary>
@@ -838,6 +891,15 @@ namespace C9CloudHub.Contracts
 		} //From RegistrationCommandCodes.h
 
 		/// <summary>
+		/// The status event name the 018 controller waits for before it resets the internal amp; it
+		/// stands for the amp fault status, the one status of the audio module that asks for a reset.
+		/// </summary>
+		public enum hru_status_t : uint
+		{
+			LAST_SPEAKER_RESET = (uint)GlobalStatus.GLOBAL_STATUS_AUDIO_AMP_FAULT_DETECTED
+		}
+
+		/// <summary>
 		/// These numbers share their space with RegistrationCommandCodes. 0x00 to 0x03 and 0x3B,
 		/// 0x44, 0x45, 0x7E and 0x7F have matching names in both enums, but 0x04 to 0x08 mean
 		/// backlight steps here and codec resets or enables there.
@@ -858,7 +920,10 @@ namespace C9CloudHub.Contracts
 			P2_KEEP_ALIVE_DISABLE = 0x45,
 			P2_WDT_SERVICE_DISABLE = 0x46,
 			P2_STATUS = 0x7E,
-			P2_PAGE_NUM = 0x7F
+			P2_PAGE_NUM = 0x7F,
+
+			// The name the 018 firmware upgrade uses for the reboot into the bootloader.
+			RebootToBoot = P2_REBOOT_TO_BTLDR
 		}
 
 		//LCD commands from CH V8.2

@@ -12,6 +12,13 @@ namespace C9CloudHub.Contracts
         Completed,
         Unusable,
 
+        // The stages the gateway upgrade (the RPC controller) steps each unit through.
+        Initialise,
+        ApplyingCpu,
+        ApplyingLcd1,
+        ApplyingLcd2,
+        Finished,
+
         Upgrading = Begin,
         Upgraded = Completed,
         UpgradeFailed = Unusable

@@ -514,14 +514,14 @@ namespace QuabeVia.Components.Pagination
             return response;
         }
 
-        public void SetPageFromCloudHub(IPageCloudHubCache targetPage, bool disableModeChange = false)
+        public void SetPageFromCloudHub(IPage targetPage, bool disableModeChange = false)
         {
             // Cloud hub calls can come from other threads, so page changes are marshalled to the
             // dispatcher and ignored for pages no longer in Pages.
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (Pages.Contains(targetPage.Underlying))
-                    UpdatePageOne(targetPage.Underlying, disableModeChange);
+                if (Pages.Contains(targetPage))
+                    UpdatePageOne(targetPage, disableModeChange);
             }));
         }
 

@@ -1546,7 +1546,7 @@ namespace C9CloudHub.Device
                 return false;
             }
 
-            return lastSectorToErase == (byte)AppFlashSectorIndex.Sector5;
+            return lastSectorToErase == (byte)BtldrMemSectorForApp.BTLDR_MEM_SECTOR_FOR_APP_START;
         }
 
         /// <summary>
@@ -2038,8 +2038,8 @@ namespace C9CloudHub.Device
 
                     // Application flash always starts at sector 5. The first erase is sent by the
                     // critical start, and later sectors are chained from erase acknowledgements.
-                    byte firstSector = (byte)AppFlashSectorIndex.Sector5;
-                    byte maxSector = (byte)AppFlashSectorIndex.Sector11;
+                    byte firstSector = (byte)BtldrMemSectorForApp.BTLDR_MEM_SECTOR_FOR_APP_START;
+                    byte maxSector = (byte)BtldrMemSectorForApp.BTLDR_MEM_SECTOR_FOR_APP_END;
                     var sectorSizeBytes = GetAppSectorSizeBytes(targetDevice.Device);
                     // Number of sectors the image spans, counted from the first sector. Example:
                     // on IO (128 KB sectors), a span of 300000 bytes gives 300000 / 131072 = 2,
@@ -2071,7 +2071,7 @@ namespace C9CloudHub.Device
             }
             else if (receivedBootloaderData.BootloaderData.bcmd == (byte)BtldrCmd.BTLDR_CMD_ERASE_SECTOR)
             {
-                if (receivedBootloaderData.BootloaderData.status == (ushort)BootLoaderStatusCode.Success)
+                if (receivedBootloaderData.BootloaderData.status == (ushort)BtldrStatus.BTLDR_STATUS_OK)
                 {
                     targetDevice.ResetMemoryFailureCounter();
                     var sectorIndex = targetDevice.GetCurrentSectorErasing();
@@ -2084,7 +2084,7 @@ namespace C9CloudHub.Device
                     var lastSectorToErase =
                         _lastSectorToErase.TryGetValue(targetDevice.Device, out var configuredLastSector)
                             ? configuredLastSector
-                            : (byte)AppFlashSectorIndex.Sector11;
+                            : (byte)BtldrMemSectorForApp.BTLDR_MEM_SECTOR_FOR_APP_END;
 
                     if (sectorIndex <= lastSectorToErase)
                     {

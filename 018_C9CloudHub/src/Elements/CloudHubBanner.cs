@@ -26,7 +26,7 @@ namespace C9CloudHub.Elements
             {
                 return new BannerUsbPacket
                 {
-                    Header = (byte)CloudHubStorageDevicePacketType.Banner,
+                    Header = (byte)CloudHubSettings.DeviceComponent.COMPONENT_BANNER,
                     Info = string.Empty,
                 };
             } 
@@ -35,7 +35,7 @@ namespace C9CloudHub.Elements
 			// each cycle, 375 ms on and 125 ms off.
 			var bannerPacket = new BannerUsbPacket
 			{
-				Header = (byte)CloudHubStorageDevicePacketType.Banner,
+				Header = (byte)CloudHubSettings.DeviceComponent.COMPONENT_BANNER,
 				BlinkIconRateHz = 2,
 				BlinkIconDutyCycle = 75,
 				Info = Info,

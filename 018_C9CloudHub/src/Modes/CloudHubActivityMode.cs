@@ -391,7 +391,7 @@ namespace C9CloudHub.Modes
 
                 if (syncResult.HasFlag(CloudHubCallWellSyncResult.RefreshUi))
                 {
-                    object packet = callWellItem.ToCloudHubPacket(cloudHubService);
+                    object packet = callWellItem.ToCloudHubPacket(cloudHubService, 8);
                     this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
             }
@@ -403,7 +403,7 @@ namespace C9CloudHub.Modes
             if (cloudHubService.Storage.GetCurrentCallWell()?.IsMatched(item) == true &&
                 cloudHubService.IsDeviceReady())
             {
-                object packet = cloudHubService.Storage.GetCurrentCallWell().TryGetVolumePacketOnVolumeChanged(cloudHubService, volume);
+                object packet = cloudHubService.Storage.GetCurrentCallWell().TryGetVolumePacketOnVolumeChanged(cloudHubService, volume, 8);
                 this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
             }
         }
@@ -442,7 +442,7 @@ namespace C9CloudHub.Modes
             {
                 cloudHubService.Storage.TryUpdateCallWellNavigators(cloudHubCallWell);
 
-                object packet = cloudHubCallWell.ToCloudHubPacket(cloudHubService);
+                object packet = cloudHubCallWell.ToCloudHubPacket(cloudHubService, 8);
                 this.SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 this.HandlePageHeaderAndNavigators(cloudHubService, cloudHubService.Storage.PageTwo);
             }

@@ -188,7 +188,7 @@ namespace C9CloudHub.Modes
                         calculatedMasterVolume = System.Math.Max(1, calculatedMasterVolume);
                     }
 
-                    object volumePacket = callWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedMasterVolume);
+                    object volumePacket = callWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedMasterVolume, 8);
                     SendPacket(cloudHubService, VirtualDevice.DisplayTwo, volumePacket);
                 }
             }
@@ -642,7 +642,7 @@ namespace C9CloudHub.Modes
                 if (cloudHubService.IsDeviceReady())
                 {
                     //Always Send updates to page one
-                    object packet = cloudHubService.Storage.GetCurrentCallWell().ToCloudHubPacket(cloudHubService, target: PageType.Dynamic);
+                    object packet = cloudHubService.Storage.GetCurrentCallWell().ToCloudHubPacket(cloudHubService, 8);
                     SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
 
                     cloudHubService.Storage.TryUpdateCallWellNavigators(newWell);
@@ -686,7 +686,7 @@ namespace C9CloudHub.Modes
                     }
 
                     //Always Send updates to page one
-                    object packet = callWell.ToCloudHubPacket(cloudHubService, target: PageType.Dynamic);
+                    object packet = callWell.ToCloudHubPacket(cloudHubService, 8);
                     SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
 
@@ -807,7 +807,7 @@ namespace C9CloudHub.Modes
                 int calculatedVolume = (int)(volume * .3); // 30% tops for PBX
                 if (cloudHubService.IsDeviceReady())
                 {
-                    object packet = pbxCallWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedVolume);
+                    object packet = pbxCallWell.TryGetVolumePacketOnVolumeChanged(cloudHubService, calculatedVolume, 8);
                     SendPacket(cloudHubService, VirtualDevice.DisplayTwo, packet);
                 }
             }

@@ -26,5 +26,8 @@ namespace DrameNix.Common.FunctionKeys {
         SilenceMode = 16,
         SilenceAll = 17,
         PlaybackAudioRecording = 18,
+
+        // The default the CloudHub settings (018) give a key with no setting; no handler takes it.
+        StaticBroadcast = 19,
     }
 }

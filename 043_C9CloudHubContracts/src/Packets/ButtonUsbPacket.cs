@@ -59,6 +59,15 @@ namespace C9CloudHub.Contracts.Packets
             return packet;
         }
 
+        /// <summary>
+        /// Returns a copy marked as carrying an encrypted call or not. No part gives the packet a
+        /// field for that mark, so the copy is the packet as it is.
+        /// </summary>
+        public ButtonUsbPacket ChangeEncryptedState(bool isEncrypted)
+        {
+            return this;
+        }
+
         public IEnumerable<byte> ToBytes()
         {
             return new[] { Header, PageNumber, ButtonNumber }

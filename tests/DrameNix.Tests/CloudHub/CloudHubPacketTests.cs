@@ -1,6 +1,7 @@
 using System.Linq;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Packets;
+using C9CloudHub.Elements;
 using C9UsbLibrary;
 using C9UsbLibrary.Events;
 using Xunit;
@@ -42,6 +43,15 @@ namespace DrameNix.Tests.CloudHub
             var reply = new DataReceivedArgs(new byte[] { 0x00, 0x09, 0x81, (byte)'1', (byte)'.', (byte)'2', 0, 0 }).ToPacket();
             Assert.Equal(CloudHubSettings.DeviceComponent.COMPONENT_COMMAND_INTERFACE, reply.Component);
             Assert.Equal(0x81u, reply.Packet.StatusEvent);
+        }
+
+        [Fact]
+        public void AnEmptyBannerClearsTheBannerComponentWithNoIcon()
+        {
+            var bytes = new CloudHubBanner { Info = string.Empty }.ToCloudHubPacket().ToBytes().ToArray();
+
+            Assert.Equal(Constants.BannerBytesSize, bytes.Length);
+            Assert.Equal(new byte[] { (byte)CloudHubSettings.DeviceComponent.COMPONENT_BANNER, 0, 0 }, bytes.Take(3));
         }
     }
 }

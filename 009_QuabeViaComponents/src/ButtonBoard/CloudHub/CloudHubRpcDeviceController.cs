@@ -4,25 +4,24 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using DrameNix.Common.CloudHub;
+using C9CloudHub.Contracts;
+using C9CloudHub.Contracts.Audio;
+using C9CloudHub.Contracts.Device;
+using C9CloudHub.Contracts.Services;
 using DrameNix.Common.Components.ApplicationConfiguration;
-using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.DialPadState;
-using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
-using QuabeVia.Components.Settings.CloudHub;
-using QuabeVia.Components.Settings.FunctionKeys;
-using DrameNix.Contracts;
 using Prism.Events;
 using C9Logging.Contracts;
 
-namespace QuabeVia.Components.ButtonBoard.CloudHub
+// The CloudHub generation the program runs (018) creates this controller in its factory and holds
+// no copy of it, so this one is built on that generation's controller base and contracts.
+namespace C9CloudHub.Device
 {
     /// <summary>
     /// Controller for a board reached through the remote desktop gateway: two display devices plus
@@ -40,23 +39,22 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             IDispatcherProvider dispatcherProvider, INotificationService notificationService,
             ICloudHubSettingsService cloudHubSettingsService,
             ICloudHubDeviceService cloudHubDeviceService, ICloudHubUpgradeTracker cloudhubUpgradeTracker,
-            ICloudHubVersionMismatchSettingsViewModel cloudHubVersionMismatchSettingsViewModel,
-            ICloudHubSettingsViewModel viewModel, IFunctionKeySettingsViewModel fkeyViewModel,
+            ICloudHubStatusService cloudHubStatusService, ICloudHubFirmwareSourceProvider firmwareSourceProvider,
             IApplicationParameters applicationParameters, ISystemIOService ioService, IUserPreferenceCacheService userPreferenceCacheService,
-            IVdiModeService vdiModeService
+            IVdiModeService vdiModeService, IUsbChildDeviceChecker usbChildDeviceChecker
         )
             : base(logService, gatewayService, taskFactory, applicationSettingsCacheService, eventAggregator,
                 dispatcherProvider, notificationService, cloudHubSettingsService, cloudHubDeviceService,
-                cloudHubVersionMismatchSettingsViewModel, viewModel, fkeyViewModel, applicationParameters, ioService, userPreferenceCacheService, vdiModeService)
+                cloudHubStatusService, firmwareSourceProvider, applicationParameters, ioService, userPreferenceCacheService, vdiModeService, usbChildDeviceChecker)
         {
             _applicationSettingsCacheService = applicationSettingsCacheService;
             _notificationService = notificationService;
             _cloudhubUpgradeTracker = cloudhubUpgradeTracker;
-            var iodevice = new CloudHubRpcIoDevice(_logService, this, VirtualDevice.io, taskFactory, gatewayService);
+            var iodevice = new CloudHubRpcIoDevice(_logService, this, VirtualDevice.IO, taskFactory, gatewayService);
             Devices = new List<ICloudHubDevice>
             {
-                new CloudHubRpcDisplayDevice(_logService, this, VirtualDevice.left, taskFactory, gatewayService),
-                new CloudHubRpcDisplayDevice(_logService, this, VirtualDevice.right, taskFactory, gatewayService),
+                new CloudHubRpcDisplayDevice(_logService, this, VirtualDevice.DisplayOne, taskFactory, gatewayService),
+                new CloudHubRpcDisplayDevice(_logService, this, VirtualDevice.DisplayTwo, taskFactory, gatewayService),
                 iodevice
             };
             // .Result blocks the raising thread until the status response has been processed.
@@ -75,11 +73,12 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 
 
 
-        public override bool UsbDevicePresent()
+        public override Task<bool> UsbDevicePresent()
         {
-            // The board counts as present only in a Citrix session where USB redirection is off,
-            // so that the gateway path is used.
-            return VdiModeService.VdiMode == VdiMode.Citrix && !_applicationSettingsCacheService.UseUsbRedirect;
+            // The board counts as present only on the virtual desktop server where USB redirection
+            // is off, the case in which the factory chooses this controller, so that the gateway
+            // path is used.
+            return Task.FromResult(VdiModeService.VdiMode == VdiMode.ServerApp && !_applicationSettingsCacheService.UseUsbRedirect);
         }
 
 
@@ -142,7 +141,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 
                                 Thread.Sleep(TimeSpan.FromSeconds(2));
                                 _cloudhubUpgradeTracker.Upgrading = false;
-                                _notificationService.Publish("CloudHub update complete.");
+                                _notificationService.Publish("CloudHub update complete.", NotificationLevel.Success);
                                 return true;
                             }
                         }

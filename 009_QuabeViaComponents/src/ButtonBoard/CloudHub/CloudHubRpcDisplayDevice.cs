@@ -1,12 +1,13 @@
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.DialPadState.CloudHub;
-using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Contracts;
+using C9CloudHub.Contracts;
+using C9CloudHub.Contracts.Device;
+using C9CloudHub.Contracts.Packets;
 using C9UsbLibrary.Events;
 using C9Logging.Contracts;
 
-namespace QuabeVia.Components.ButtonBoard.CloudHub
+// Built on the CloudHub generation the program runs (018), whose RPC controller creates it.
+namespace C9CloudHub.Device
 {
     public class CloudHubRpcDisplayDevice : CloudHubRpcDeviceBase, ICloudHubDisplayDevice
     {

@@ -2,13 +2,14 @@ using System;
 using System.Linq;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Concurrency;
-using DrameNix.Common.DialPadState.CloudHub;
-using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Contracts;
+using C9CloudHub.Contracts;
+using C9CloudHub.Contracts.Device;
+using C9CloudHub.Contracts.Packets;
 using C9UsbLibrary.Events;
 using C9Logging.Contracts;
 
-namespace QuabeVia.Components.ButtonBoard.CloudHub
+// Built on the CloudHub generation the program runs (018), whose RPC controller creates it.
+namespace C9CloudHub.Device
 {
     public class CloudHubRpcIoDevice : CloudHubRpcDeviceBase, ICloudHubIODevice
     {
@@ -59,14 +60,14 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     return;
                 }
 
-                if (packet.Component == CloudHubSettings.DeviceComponent.Status)
+                if (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_STATUS)
                 {
                     RaiseStatusDataReceived(packet, out handled);
                     if (!handled) LogPacket(packet);
                     return;
                 }
 
-                if (packet.Component == CloudHubSettings.DeviceComponent.Keys)
+                if (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_KEYBOARD)
                 {
                     foreach (var key in keysPacket.Keys)
                     {
@@ -92,7 +93,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                         {
                             // An unmapped key throws inside the queued action after the packet has
                             // been logged; the keys after it are dropped.
-                            if (packet.Component == CloudHubSettings.DeviceComponent.Keys)
+                            if (packet.Component == CloudHubSettings.DeviceComponent.COMPONENT_KEYBOARD)
                             {
                                 LogPacket(packet);
                                 throw new Exception($"Unmapped button {key}");

@@ -43,6 +43,7 @@ namespace C9CloudHub.Elements.CallWells
         ,
         ICloudHubCallWellToggle
         , ICdtSplittableConferenceCloudHubCallWell
+        , ICloudHubUpdateCdtExclusiveHold
         , ICloudHubCallWellCacheItem
     {
         private CdtState _lastState;

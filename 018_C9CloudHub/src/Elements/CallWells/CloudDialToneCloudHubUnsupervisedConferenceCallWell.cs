@@ -35,7 +35,7 @@ namespace C9CloudHub.Elements.CallWells
     /// the conference line itself. Split mode steps through participants one at a time, and "End
     /// Conference" sits past either end of the list.
     /// </summary>
-    public class CloudDialToneCloudHubUnsupervisedConferenceCallWell : CloudHubCallDurationAwareCallWellBase<CloudDialToneUnsupervisedConferenceCallWellItem>, ICloudHubPrivacyAware, ICloudHubHoldable, ICloudHubMuteable, ICloudHubCallWellToggle, ICdtSplittableConferenceCloudHubCallWell, ICloudHubCallWellCacheItem
+    public class CloudDialToneCloudHubUnsupervisedConferenceCallWell : CloudHubCallDurationAwareCallWellBase<CloudDialToneUnsupervisedConferenceCallWellItem>, ICloudHubPrivacyAware, ICloudHubHoldable, ICloudHubMuteable, ICloudHubCallWellToggle, ICdtSplittableConferenceCloudHubCallWell, ICloudHubCallWellCacheItem, ICloudHubUpdateCdtExclusiveHold
     {
         /// <summary>
         /// Last line state seen by Sync. A change only forces a Partial repaint, so the navigators

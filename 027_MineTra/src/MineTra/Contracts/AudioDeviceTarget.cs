@@ -36,6 +36,8 @@ namespace MineTra.Contracts
         LineSinkRh = RightHandset,
         Speaker3 = RightHandset,
         Unknown = None,
-        NoAudioPossible = None
+        NoAudioPossible = None,
+        // The CloudHub modes (018) pick the default target, the enum's default value, when every slot is blank.
+        Default = Mic
     }
 }

@@ -10,6 +10,8 @@ namespace DrameNix.Common.Components.Notifications
         Error,
 
         // Members below are added from the callers.
-        Attention
+        Attention,
+        // The CloudHub banner (018) names the level the older banner (037) shows as Success.
+        Info = Success
     }
 }

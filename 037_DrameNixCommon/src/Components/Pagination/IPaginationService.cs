@@ -67,7 +67,7 @@ namespace DrameNix.Contracts.Pagination
         /// <summary>
         /// disableModeChange keeps the current mode when moving pages from the hub.
         /// </summary>
-        void SetPageFromCloudHub(IPageCloudHubCache targetPage, bool disableModeChange = false);
+        void SetPageFromCloudHub(IPage targetPage, bool disableModeChange = false);
         void GoPreviousPageFromCloudHub(bool disableModeChange);
         void GoNextPageFromCloudHub(bool disableModeChange);
 

@@ -25,6 +25,8 @@ namespace DrameNix.Common.Components.Gateway
         ServerApp,
         Rec,
         InitializationError,
+        // Named by the CloudHub controller (018); no service sets it.
+        Vdi,
         NotVDI = NoneVdi,
         WorkFromOffice = VdiInOffice
     }
