@@ -11,7 +11,8 @@ namespace DrameNix.Common.Components.Notifications
 
         // Members below are added from the callers.
         Attention,
-        Info,
+        // The CloudHub banner (018) names the level the older banner (037) shows as Success.
+        Info = Success,
         Information = Info,
         Informational = Info
     }
