@@ -1,4 +1,5 @@
 using C9ButtonBoard.Contracts;
+using C9ButtonBoard.Contracts.Services.Mapping;
 
 namespace QuabeVia.Components.ButtonBoard.UsbNew
 {
