@@ -7,13 +7,15 @@ namespace C9ButtonBoard.Contracts.Services.Mapping
         Function,
         GroupCode,
         Button,
-        Intercom,
         Extension,
         Park,
         PbxExtension,
         PbxSpeedDial,
         CdtExtension,
         CdtSpeedDial,
-        CdtSpeedDialBoxOn
+        CdtSpeedDialBoxOn,
+        // The mapping service maps group keys as GroupCode and the standard mode reads a pressed
+        // group key as Intercom: one value under both names.
+        Intercom = GroupCode
     }
 }
