@@ -10,8 +10,11 @@ using DrameNix.Common.Models;
 using DrameNix.Common.Wpf.Config;
 
 using QuabeVia;
+using QuabeVia.Components.Authentication;
 using QuabeVia.Components.ErrorHandling;
 using QuabeVia.Wpf;
+
+using C9CallTypes.Pbx;
 
 using Prism.Ioc;
 using Prism.Modularity;
@@ -40,6 +43,12 @@ public partial class App : PrismApplication
         var builder = new C9DependencyBuilderHost(containerRegistry, new C9ServiceLocator(), this.Container, ref autoActiveTypes);
         builder.RegisterModule<QuabeViaAutofacModule>();
         builder.RegisterModule<QuabeViaAutofacModuleWpf>();
+        builder.RegisterModule<PbxModule>();
+        containerRegistry.RegisterSingleton<IApplicationSizeService, ApplicationSizeService>();
+        containerRegistry.RegisterSingleton<ILoginDependencySetupService, LoginDependencySetupService>();
+        // The login views are registered for the login type the settings give, before the shell is
+        // created.
+        this.Container.Resolve<ILoginDependencySetupService>().Setup(builder);
         containerRegistry.RegisterSingleton<IShellVisibilityService, ShellVisibilityService>();
         containerRegistry.RegisterSingleton<IShellViewModel, ShellViewModel>();
         containerRegistry.RegisterDialog<PathDisplayer, PathDisplayerViewModel>();

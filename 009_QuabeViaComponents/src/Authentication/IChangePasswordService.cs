@@ -1,5 +1,3 @@
-using DrameNix.Common.Components.Authentication;
-using DrameNix.Common.Components.UserInformation;
 using System;
 using System.Security;
 

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using DrameNix.Common.Neighbor;
 using QuabeVia.Components.Neighbor;
 using C9CallTypes.Intercom.Contracts.Services;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
 
 namespace QuabeVia.Components.Authentication.LoginServices
 {
@@ -27,7 +28,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
         Task<StatusResponse<BroadcastGroups>> LoadBroadcastGroupsAsync(bool loadLocal, CancellationTokenSource localCancellationTokenSource);
         Task<StatusResponse<UserPages>> LoadPageLayoutAsync(bool loadLocal, CancellationTokenSource tokenSource);
         Task<StatusResponse<BroadcastStream>> LoadBroadcastChannelsAsync(bool loadLocal, CancellationTokenSource tokenSource);
-        Task<StatusResponse<ContactList>> LoadDialToneContactAsync(bool loadLocal, CancellationTokenSource tokenSource);
+        Task<StatusResponse<ContactGetDto>> LoadDialToneContactAsync(bool loadLocal, CancellationTokenSource tokenSource);
         Task<StatusResponse<ExtensionInfoList>> LoadPbxExtensionAsync(bool loadLocal, CancellationTokenSource tokenSource);
         Task<StatusResponse<CdtUserExtensions>> LoadCdtExtensionAsync(bool loadLocal, CancellationTokenSource tokenSource);
         Task<StatusResponse<SipDynamicIntercomStaticButton>> LoadSipIcmButtonAsync(bool loadLocal, CancellationTokenSource tokenSource);
@@ -38,8 +39,8 @@ namespace QuabeVia.Components.Authentication.LoginServices
         /// Dynamic intercom users are only read and written as a synchronous cached copy, with no
         /// async server load here.
         /// </summary>
-        StatusResponse<DynamicIntercomUser> LoadCachedDynamicIntercomUsers();
-        void SaveCachedDynamicIntercomUsers(StatusResponse<DynamicIntercomUser> response);
+        StatusResponse<DynamicIntercomUserDto> LoadCachedDynamicIntercomUsers();
+        void SaveCachedDynamicIntercomUsers(StatusResponse<DynamicIntercomUserDto> response);
         /// <summary>
         /// Decides from a status code whether it counts as an outage.
         /// </summary>

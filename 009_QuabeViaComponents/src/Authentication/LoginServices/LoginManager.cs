@@ -18,7 +18,6 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Models;
 using QuabeVia.Components.Authentication.LoginServices.LogoffSteps;
 using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
-using QuabeVia.Components.Authentication.LoginServices.Models;
 using QuabeVia.Components.Authentication.LoginServices.Strategy;
 
 namespace QuabeVia.Components.Authentication.LoginServices

@@ -7,7 +7,6 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Extensions;
-using DrameNix.Common.Gateway;
 using DrameNix.Common.Wpf.Command;
 using QuabeVia.Components.Neighbor;
 using C9Theme;

@@ -14,6 +14,7 @@ using System.Windows.Input;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Contracts.Common;
+using ITimer = DrameNix.Contracts.Common.ITimer;
 using C9Theme;
 
 namespace QuabeVia.Components.Authentication

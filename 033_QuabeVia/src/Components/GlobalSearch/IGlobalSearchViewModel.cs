@@ -5,7 +5,6 @@ namespace QuabeVia.Components.GlobalSearch
 
     using DrameNix.Common.Components.GlobalSearch;
     using DrameNix.Common.Controls.Dialog;
-    using DrameNix.Common.Models.Wpf.Controls;
 
     /// <summary>
     /// Dialog contract for global search, covering results, recent searches and keyboard selection.

@@ -21,7 +21,6 @@ using DrameNix.Common.Components.ConnectionAmountControl;
 using DrameNix.Common.Components.Extension;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.RestCall;
-using DrameNix.Common.Components.Sip;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Models;

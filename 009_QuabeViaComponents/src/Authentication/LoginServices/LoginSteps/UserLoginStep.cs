@@ -9,6 +9,7 @@ using C9Logging.Contracts;
 using DrameNix.Common.Authentication;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
+using MineTra.Components.Gateway;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Contracts;
 using DrameNix.Common.Concurrency;

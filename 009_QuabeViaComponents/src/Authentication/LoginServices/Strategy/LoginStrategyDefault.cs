@@ -49,7 +49,6 @@ using DrameNix.Common.Models;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.RemoteControl;
 using DrameNix.Common.Services;
-using DrameNix.Common.Utilities;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Pagination;
 using QuabeVia;

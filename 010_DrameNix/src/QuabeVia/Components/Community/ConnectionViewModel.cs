@@ -1,5 +1,4 @@
 using C9CallTypes.Pbx.Contracts;
-using C9CallTypes.Pbx.Utility;
 using MineTra.Contracts;
 using DrameNix.Common;
 using DrameNix.Common.DialPadState;

@@ -7,6 +7,7 @@ using QuabeVia.Components.Authentication.LoginServices.Context;
 using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
+using WebView2 = Microsoft.Web.WebView2.Wpf.WebView2;
 using Prism.Ioc;
 using System;
 using System.Collections.Concurrent;

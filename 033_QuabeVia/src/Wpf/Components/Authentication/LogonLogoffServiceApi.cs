@@ -34,7 +34,6 @@ using InitializedLoginState = QuabeVia.Components.Authentication.InitializedLogi
 using QuabeVia.Components.Authentication.SAMLSso;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Common.Community;
-using QuabeVia.Components.EnhancedDirectory;
 using C9CallTypes.Pbx.Wpf.Settings;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
 using C9CallTypes.Group.Wpf.Settings;

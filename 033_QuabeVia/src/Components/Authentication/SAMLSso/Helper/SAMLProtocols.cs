@@ -1,4 +1,3 @@
-using DrameNix.Common.Components.Core.Enumerations;
 // ReSharper disable InconsistentNaming
 
 namespace QuabeVia.Components.Authentication.SAMLSso.Helper
