@@ -129,7 +129,7 @@ namespace QuabeVia.Components.Authentication
                 {
                     // Relies on ShowDisconnectDialog having resolved _loginManager first; that
                     // happens whenever the setting is enabled.
-                    await _loginManager.DoLogout(string.Empty, perpetuateOutage: false, updateLogOffContextManager: false, isExternalLogOff: false, isLostConnection: true);
+                    await _loginManager.DoLogout(string.Empty);
                     loginStrategy.LoginStateContextPublisher.Publish("Dalmemex Logged off", false);
                 }
             }));

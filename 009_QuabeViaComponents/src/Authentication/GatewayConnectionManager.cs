@@ -133,7 +133,7 @@ namespace QuabeVia.Components.Authentication
 
                 // A timed-out logout shuts the application down, yet the retry loop below still
                 // runs.
-                if (await _loginManager.DoLogout(message, perpetuateOutage: false, updateLogOffContextManager: true, isExternalLogOff: false, isLostConnection: false) == LogoffSteps.LogOffResult.TimedOut)
+                if (await _loginManager.DoLogout(message) == LoginServices.LogoffSteps.LogOffResult.TimedOut)
                 {
                     _logService.Error("DoLogout timed out during Gateway Reconnect. Shutting Down");
 
@@ -142,7 +142,7 @@ namespace QuabeVia.Components.Authentication
 
                 // Retries only while the access token is active; an inactive token ends the loop
                 // and leads to exit below.
-                while (_accessTokenManager.IsActive && !_loginManager.LoginStrategy.GetLoginStatus().HasFlag(LoginSteps.LoginStatus.LoggedInGateway))
+                while (_accessTokenManager.IsActive && !_loginManager.LoginStrategy.GetLoginStatus().HasFlag(LoginServices.LoginSteps.LoginStatus.LoggedInGateway))
                 {
                     await WaitUntilNextAttempt(isVdiDisconnect);
                     await _loginManager.DoLogin(message, true);
@@ -163,7 +163,7 @@ namespace QuabeVia.Components.Authentication
             }
 
             // Checked after finally so the flags are cleared before exiting on a failed reconnect.
-            if (!_loginManager.LoginStrategy.GetLoginStatus().HasFlag(LoginSteps.LoginStatus.LoggedInGateway))
+            if (!_loginManager.LoginStrategy.GetLoginStatus().HasFlag(LoginServices.LoginSteps.LoginStatus.LoggedInGateway))
             {
                 await _userInterfaceControlService.ExitApplicationAsync(isVdiDisconnect ? ExitFrom.VdiClientDisconnect : ExitFrom.SharedObjectServerDisconnect);
             }

@@ -103,6 +103,11 @@ namespace QuabeVia.Components.Authentication.LoginServices
     public enum UiAutoStartType
     {
         Squirrel,
-        Msi
+        Msi,
+
+        // The names the login step and the logon service give them: the auto-updater's start (CU)
+        // and the installer's (Standard).
+        CU = Squirrel,
+        Standard = Msi
     }
 }

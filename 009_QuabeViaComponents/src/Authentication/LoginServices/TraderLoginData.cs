@@ -21,5 +21,16 @@ namespace QuabeVia.Components.Authentication.LoginServices
         DynamicIntercomUsers,
         DynamicNeighbors,
         DynamicNeighborUserGroups,
+
+        // The names LoginDataManager gives the same loaders.
+        UserButton = UserButtons,
+        UserPref = UserPreference,
+        UserPage = PageLayout,
+        BroadcastChannel = BroadcastGroup,
+        Broadcast = BroadcastChannels,
+        SipDynamicIntercom = SipIcmStaticButton,
+        SipDynamicIntercomDialPlan = SipIcmDialPlan,
+        Neighbor = DynamicNeighbors,
+        NeighborUser = DynamicNeighborUserGroups,
     }
 }
