@@ -11,6 +11,7 @@ using DrameNix.Common;
 using DrameNix.Common.Components;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Common.Wpf.Services;
+using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
 using DrameNix.Common.Wpf.Utilities;
 using DrameNix.Contracts.Services;
 using DrameNix.Common.EnhancedDirectory;

@@ -12,8 +12,6 @@ using DrameNix.Common.DialPadState.CallConnections;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.CallWells;
 using DrameNix.Common.DialPadState.UIClickMode;
-using C9CallTypes.CloudDialTone.DialPadState.CallConnections;
-using C9CallTypes.Pbx.Common;
 using Prism.Mvvm;
 using System.ComponentModel;
 using System.Linq;

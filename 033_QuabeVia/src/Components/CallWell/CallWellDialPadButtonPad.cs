@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using C9Logging.Contracts;
-using DrameNix.Common.CallWell.Strategies;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -1,11 +1,4 @@
 using C9CallTypes.CloudDialTone.CallWell;
-using C9CallTypes.CloudDialTone.Components.Audio;
-using C9CallTypes.Pbx.DialTone;
-using C9CallTypes.Pbx.CallWell.DialTone.Settings;
-using C9CallTypes.Pbx.Components.BoxOn;
-using C9CallTypes.Pbx.Components.HotSwitch;
-using C9CallTypes.Pbx.Components.Park;
-using C9CallTypes.Pbx.Components.PickUp;
 using C9Logging.Contracts;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.UserPreferences;
@@ -14,7 +7,6 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.ExtensionAppearances;
 using DrameNix.Common.Components.Ringer;
-using DrameNix.Common.Messages;
 
 namespace QuabeVia.Components.CallWell
 {

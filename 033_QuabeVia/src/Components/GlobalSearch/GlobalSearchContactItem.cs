@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using DalbeDex.Common.Components.Services.DirectoryServices;
-using DrameNix.Common.Communications;
 using DrameNix.Common.Community;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Logging;

@@ -18,6 +18,7 @@ using DrameNix.Common.Models.Directory;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.Wpf.Services;
+using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
 using DrameNix.Contracts.Contacts;
 using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Community;

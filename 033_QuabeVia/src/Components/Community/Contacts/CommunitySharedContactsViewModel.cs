@@ -4,7 +4,6 @@ using DrameNix.Common;
 using DrameNix.Common.Command;
 using DrameNix.Common.Community;
 using DrameNix.Common.Components.Pagination;
-using DrameNix.Common.Controls.AccessibilityManager;
 using DrameNix.Common.Controls.SearchControl;
 using DrameNix.Common.Wpf.Command;
 using QuabeVia.Components.Community.FlyOut;

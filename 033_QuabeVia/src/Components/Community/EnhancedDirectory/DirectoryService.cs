@@ -5,7 +5,6 @@ using DrameNix.Common.Components.ConnectionAmountControl;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.RestCall;
-using DrameNix.Common.Components.RestCall.Entities;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.EnhancedDirectory;

@@ -5,7 +5,6 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
   using C9Logging.Contracts;
   using MineTra.Contracts;
   using DrameNix.Common;
-  using DrameNix.Common.Communications;
   using DrameNix.Common.Components.ConnectionAmountControl;
   using DrameNix.Common.Controls.Dialog;
 

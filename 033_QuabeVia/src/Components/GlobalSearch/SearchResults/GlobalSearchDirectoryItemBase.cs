@@ -9,7 +9,6 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
   using DrameNix.Common.Models.Groups;
   using Prism.Commands;
 
-  using Views.GroupCreation.SelfGroupSelectors;
 
   /// <summary>
   /// Base for directory results that share the view and action commands. Subclasses fill in the

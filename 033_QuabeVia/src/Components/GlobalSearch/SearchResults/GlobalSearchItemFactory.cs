@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using C9CallTypes.TvAudio;
-using C9CallTypes.TvAudio.Wpf.GlobalSearchView;
 using C9Logging.Contracts;
 using DrameNix.Common.Community;
 using DrameNix.Common.Components.Audio;
@@ -14,6 +13,7 @@ using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.EnhancedDirectory;
 using DrameNix.Common.Models.Groups;
+using Group = DrameNix.Common.Models.Groups.Group;
 using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Community;
@@ -36,10 +36,6 @@ using C9CallTypes.RingDown;
 using C9CallTypes.ShoutDown;
 using C9CallTypes.Intercom.Wpf.GlobalSearchView;
 using C9CallTypes.CloudDialTone.Wpf.GlobalSearchView;
-using C9CallTypes.Hoot.Wpf.GlobalSearchView;
-using C9CallTypes.RingDown.Wpf.GlobalSearchView;
-using C9CallTypes.ShoutDown.Wpf.GlobalSearchView;
-using C9CallTypes.AudioBroadcast.Wpf.GlobalSearchView;
 using C9CallTypes.Group.Wpf.GlobalSearchView;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 

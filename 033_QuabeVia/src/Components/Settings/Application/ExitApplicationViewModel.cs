@@ -8,7 +8,6 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.RecordingIndicator;
 using DrameNix.Common.Events;
-using DrameNix.Common.Utility;
 using DrameNix.Common.Wpf.Controls.RecordingIndicator;
 using QuabeVia.Components.Authentication.LoginServices;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;

@@ -1,16 +1,10 @@
 using C9CallTypes.CloudDialTone.Contracts;
 using DrameNix.Common;
-using DrameNix.Common.BusyLight;
 using DrameNix.Common.CallWell;
-using DrameNix.Common.HomeControlService;
 using DrameNix.Common.Services;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Contracts;
-using DrameNix.Contracts.Constants;
-using DrameNix.Contracts.Services;
-using DrameNix.Contracts.Status;
 using QuabeVia.Components.CallWell;
-using QuabeVia.Extensions;
 using QuabeVia.Services;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 

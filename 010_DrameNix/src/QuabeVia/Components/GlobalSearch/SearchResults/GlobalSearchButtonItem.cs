@@ -7,7 +7,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Common.Controls.Dialog;
 using C9Logging.Contracts;
-using DrameNix.Common.Wpf.Logic;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Components.RequestInvitation;
