@@ -1,5 +1,4 @@
 using C9Logging.Contracts;
-using QuabeVia.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

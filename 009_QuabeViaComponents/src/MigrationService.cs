@@ -9,7 +9,6 @@ namespace QuabeVia.Components
     using C9Media;
     using MineTra.Contracts;
     using DrameNix.Common;
-    using DrameNix.Common.Startup;
     using NLog;
     using System.Runtime.CompilerServices;
 

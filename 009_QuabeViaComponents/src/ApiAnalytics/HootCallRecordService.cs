@@ -3,8 +3,6 @@ using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.File;
-using DrameNix.Common.Components.Http;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Components.VoiceRecording;

@@ -1,14 +1,9 @@
 using MineTra.Components.Gateway;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
-using MineTra.Contracts.Symphony.Models;
-using MineTra.Contracts.Symphony.Models.Abstract;
 using DrameNix.Common.Components;
 using DrameNix.Common.Components.ActivityRecord;
-using DrameNix.Common.Components.CallSummary;
-using DrameNix.Common.Components.Dispatching;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.SwitchPatch;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;

@@ -1,5 +1,3 @@
-using System;
-using System.Security;
 
 namespace QuabeVia.Components.Authentication
 {

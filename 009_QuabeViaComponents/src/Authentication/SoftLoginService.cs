@@ -17,7 +17,6 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.Concurrency;
-using Newtonsoft.Json;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.DialPadState;
-using QuabeVia.Common.DialPadState;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;

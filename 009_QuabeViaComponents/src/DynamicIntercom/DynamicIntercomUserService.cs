@@ -10,7 +10,6 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DynamicIntercom;
 using DrameNix.Common.Events;
-using DrameNix.Common.Exceptions;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Contracts;

@@ -12,7 +12,6 @@ using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Models;
-using DrameNix.Common.Services.CommunityService;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;

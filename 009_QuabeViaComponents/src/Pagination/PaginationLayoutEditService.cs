@@ -1,13 +1,11 @@
 using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;
 using MineTra.Contracts;
-using DalbeDex.Common.Factory;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Controls.AutoComplete;
-using DrameNix.Common.Controls.TreeView;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.DialPadState.UIClickMode;

@@ -35,7 +35,6 @@ using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;
 using NuGet;
 using DrameNix.Common.Components.ApplicationConfiguration;
-using DrameNix.Contracts.Navigation;
 using Prism.Commands;
 using Prism.Mvvm;
 using QuabeVia.Components.Authentication.LoginServices;

@@ -2,7 +2,6 @@ namespace QuabeVia.Components.Transcription;
 
 using MineTra.Contracts;
 
-using C9RemoteContracts.Events;
 
 using DrameNix.Common;
 using DrameNix.Common.Components.Gateway;
@@ -12,7 +11,6 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Events;
 using DrameNix.Common.Models;
-using DrameNix.Common.Prism;
 using DrameNix.Contracts;
 
 using Newtonsoft.Json;

@@ -1,7 +1,5 @@
-using C9CallTypes.AudioBroadcast.Wpf;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
-using C9CallTypes.CloudDialTone.Wpf.Setup;
 using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.Intercom.Wpf.IntercomInvite;
 using C9CallTypes.Pbx.Wpf.Settings;
@@ -12,7 +10,6 @@ using DrameNix.Common.Components;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Common.Wpf.Services;
 using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
-using DrameNix.Common.Wpf.Utilities;
 using DrameNix.Contracts.Services;
 using DrameNix.Common.EnhancedDirectory;
 using QuabeVia.Components;

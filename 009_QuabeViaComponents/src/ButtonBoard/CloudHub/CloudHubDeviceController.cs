@@ -25,17 +25,10 @@ using System.Linq;
 using System.Management;
 using System.Threading;
 using System.Threading.Tasks;
-using DrameNix.Common.Components.Gateway.Events.Vdi;
-using DrameNix.Common.Components.Gateway.Events;
-using DrameNix.Common.Trace;
 using IntelHexFormatReader.Intel;
 using IntelHexFormatReader.Model;
 using System.IO;
-using DrameNix.Common.Components.Gateway.Requests.Vdi;
-using DrameNix.Common.Components.Gateway.Responses.Vdi;
-using DrameNix.Common.Components.OsProcess;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Models.Badger;
 using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.ApplicationConfiguration;
-using DrameNix.Common.ConfigurationContracts.ApplicationSettings;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState.CloudHub;

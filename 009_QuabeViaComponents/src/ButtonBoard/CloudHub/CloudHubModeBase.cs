@@ -1,12 +1,9 @@
 using MineTra.Contracts;
-using DalbeDex.Common.Components.CallManager;
-using DrameNix.Common.Actions;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Common.DialPadState.State;
 using DrameNix.Contracts;
 using C9Theme;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
@@ -15,7 +12,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VM.Common.Resources;
 using C9Logging.Contracts;
 using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;
 

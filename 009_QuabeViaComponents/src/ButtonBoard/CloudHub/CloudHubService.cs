@@ -15,7 +15,6 @@ using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.DialPadState.CallPresenter;
 using DrameNix.Common.DialPadState.CloudHub;
 using CloudHubCallHistoryEntry = C9CloudHub.Elements.CloudHubCallHistoryEntry;
 using DrameNix.Common.DialPadState.CloudHub.Packet;

@@ -1,4 +1,3 @@
-using DalbeDex.Common.Components.CallManager;
 using DalbeDex.Common.Models;
 using DrameNix.Common.Pbx.Models;
 using C9StateMachine;

@@ -1,6 +1,5 @@
 using DrameNix.Common.DialPadState.CloudHub;
 using QuabeVia.Components.Pbx;
-using DalbeDex.Common.Components.CallManager;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub
 {

@@ -1,4 +1,3 @@
-using DrameNix.Common.DialPadState.CenterStageState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.DispatcherProvider;

@@ -17,7 +17,6 @@ namespace QuabeVia.Components.DialBoard.Button
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.ProductType;
-    using QuabeVia.Shared.Types;
 
     using Prism.Ioc;
     using System.Collections.Generic;

@@ -16,7 +16,6 @@ namespace QuabeVia.Components.DialBoard.Button
     using DrameNix.Common.Components.ActivityRecord;
     using DrameNix.Common.Components.ApplicationConfiguration;
     using DrameNix.Common.Components.Audio;
-    using DrameNix.Common.Components.ButtonBoardConfiguration;
     using DrameNix.Common.Components.Core;
     using DrameNix.Common.Components.Gateway;
     using DrameNix.Common.Components.Notifications;

@@ -4,7 +4,6 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.Models;
-using DrameNix.Common.Resources;
 using DrameNix.Contracts;
 using Prism.Services.Dialogs;
 using System;

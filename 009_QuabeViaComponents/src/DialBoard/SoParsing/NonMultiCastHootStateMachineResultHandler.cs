@@ -9,7 +9,6 @@ using DrameNix.Common.Events;
 using MineTra.Contracts.Gateway.Models;
 using MineTra.Contracts;
 using DrameNix.Common.Components.Gateway;
-using QuabeVia.Components.DialBoard.Button.ActivityRecords;
 using DrameNix.Common.DialPadState;
 
 namespace QuabeVia.Components.DialBoard.SoParsing

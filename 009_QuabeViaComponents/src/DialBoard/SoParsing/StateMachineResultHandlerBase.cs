@@ -1,4 +1,3 @@
-using DrameNix.Common.Components.Logger;
 using DrameNix.Common.DispatcherProvider;
 using QuabeVia.Components.DialBoard.Button;
 using MineTra.Contracts.Gateway.Models;

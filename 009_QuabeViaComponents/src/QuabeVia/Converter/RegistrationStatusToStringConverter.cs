@@ -1,6 +1,5 @@
 using DrameNix.Common.Converters;
 using DrameNix.Common.Events;
-using QuabeVia.Components.Settings.Options.Views;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -2,7 +2,6 @@ using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DynamicIntercom;
-using DrameNix.Common.Search;
 using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.DynamicIntercom;
 using QuabeVia.Components.Pagination;

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using QuabeVia.Annotations;
 using QuabeVia.Components.DialBoard;
 
 namespace QuabeVia.Search {

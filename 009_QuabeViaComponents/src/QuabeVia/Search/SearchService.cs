@@ -12,7 +12,6 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.DynamicIntercom;
 using DrameNix.Common.FunctionKeys;
-using DrameNix.Common.Search;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
-using C9CallTypes.CloudDialTone.Models.Embedded;
 using C9Logging.Contracts;
 using DrariRia.Dto;
-using DrameNix.Common.DialogService;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
@@ -19,8 +17,6 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.RemoteControl.Dialog;
 
 using DrameNix.Common.Events;
-using DrameNix.Common.Theme.Resources.AppResources.Base;
-using DrameNix.Common.Theme.Resources.AppResources.Base.Icons.ControlSpecific;
 using DrameNix.Contracts.Pagination;
 
 using Prism.Events;

@@ -10,10 +10,8 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.ApplicationConfiguration;
-using QuabeVia.Components.Audio;
 using DrameNix.Common.Extensions;
 using Prism.Ioc;
-using MineTra.Contracts.UsbDevice;
 
 namespace QuabeVia.Components.Settings.AudioDeviceProfile
 {

@@ -9,9 +9,6 @@ using System.Reactive.Subjects;
 using System.Text;
 using System.Windows.Input;
 using System.Threading.Tasks;
-using C9CallTypes.CaptionedCallback.Contracts;
-using C9CallTypes.ClickToCall;
-using C9CallTypes.ConnectionGroup;
 using C9CallTypes.Hoot;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Pbx.Contracts.Services;
@@ -21,17 +18,10 @@ using ICloudHubDeviceService = C9CloudHub.Contracts.Audio.ICloudHubDeviceService
 using C9CloudHub.Contracts.Services;
 using C9Logging.Contracts;
 using MineTra.Contracts;
-using DrameNix.Common.Components.C9DevicePanel.ViewModels;
-using DrameNix.Common.Components.Thermal;
 using C9StateMachine;
 using DrameNix.Common;
-using DrameNix.Common.Comparers;
 using DrameNix.Common.Components.Audio;
-using DrameNix.Common.Components.ButtonBoard.ViewModels;
-using DrameNix.Common.Components.Common;
-using DrameNix.Common.Components.DialPads.ViewModels;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.Hoot;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.Components.UserPreferences;
@@ -40,7 +30,6 @@ using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Events;
 using DrameNix.Common.Extensions;
 using QuabeVia.Components.DialBoard.Button;
-using QuabeVia.Components.DialBoard.Hoot;
 using QuabeVia.Events;
 using C9UsbLibrary.Universal;
 using Prism.Commands;
@@ -49,8 +38,6 @@ using Prism.Ioc;
 using Prism.Mvvm;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.UserInterfaceControl;
-using QuabeVia.Components.Call.ViewModels;
-using QuabeVia.Components.Settings.AudioWizardNew.DataModel;
 
 namespace QuabeVia.Components.Settings.AudioWizardNew
 {

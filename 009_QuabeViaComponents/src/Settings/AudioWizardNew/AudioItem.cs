@@ -16,7 +16,6 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
-using QuabeVia.Helpers;
 using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;

@@ -7,7 +7,6 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
-using DrameNix.Common.Components.UserPreferences.Api;
 using DrameNix.Common.DialPadState.CloudHub;
 using NLog;
 using Prism.Ioc;

@@ -1,4 +1,3 @@
-using QuabeVia.Components.Settings.SettingsAudio.Contracts;
 
 namespace QuabeVia.Components.Settings.AudioWizardNew
 {

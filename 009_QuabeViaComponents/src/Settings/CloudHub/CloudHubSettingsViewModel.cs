@@ -3,9 +3,7 @@ using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState.CloudHub;
 using QuabeVia.Components.Authentication.LoginServices;
-using QuabeVia.Components.CxEngage.Helpers;
 using QuabeVia.Components.DialBoard;
-using QuabeVia.Components.Phone;
 using Prism.Ioc;
 
 namespace QuabeVia.Components.Settings.CloudHub

@@ -3,7 +3,6 @@ using DrameNix.Common.Controls;
 using DrameNix.Common.DialPadState.CloudHub;
 using ICloudHubDeviceController = C9CloudHub.Contracts.Device.ICloudHubDeviceController;
 using QuabeVia.Components.DialBoard;
-using QuabeVia.Components.Phone;
 using Prism.Commands;
 using Prism.Ioc;
 using System;

@@ -13,7 +13,6 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.FunctionKeys;
 using DrameNix.Contracts;
 using QuabeVia.Components.DialBoard;
-using QuabeVia.Components.Phone;
 using Prism.Ioc;
 using C9Logging.Contracts;
 

@@ -1,9 +1,6 @@
 using DrameNix.Common;
-using DrameNix.Common.Components.Cache;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.HotKeys;
-using DrameNix.Common.Components.NativeMessaging;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Controls.AutoComplete;
 using DrameNix.Common.Controls.Notification;
@@ -12,7 +9,6 @@ using DrameNix.Common.PartialSave;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using MineTra.Contracts;
-using QuabeVia.Components.Main.MainMenu;
 using QuabeVia.Components.Settings.ButtonBoard;
 using Newtonsoft.Json;
 using Prism.Commands;

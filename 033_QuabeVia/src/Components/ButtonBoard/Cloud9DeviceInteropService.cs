@@ -3,7 +3,6 @@
 using System;
 using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Wpf.Settings;
-using DrameNix.Contracts.Services;
 using Prism.Ioc;
 
 #endregion

@@ -1,6 +1,5 @@
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Services;
-using C9CallTypes.CloudDialTone.Core.Services;
 using C9CallTypes.Pbx.Contracts.Services.ExtensionServices;
 using C9Logging.Contracts;
 using MineTra.Contracts;

@@ -12,8 +12,6 @@ using DrameNix.Common.DialPadState.CallConnections;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.CallWells;
 using DrameNix.Common.DialPadState.UIClickMode;
-using Prism.Mvvm;
-using System.ComponentModel;
 using System.Linq;
 
 namespace QuabeVia.Components.CallWell

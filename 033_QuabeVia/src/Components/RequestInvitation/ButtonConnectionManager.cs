@@ -31,9 +31,7 @@ namespace QuabeVia.Components.RequestInvitation
     using QuabeVia.Components.CloudSFU;
     using QuabeVia.Components.Community;
     using QuabeVia.Events;
-    using Prism.Commands;
     using Prism.Events;
-    using Prism.Mvvm;
 
     /// <summary>
     /// Keeps the desk's connection list in AllConnections and turns user actions into backend

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using System.Runtime.InteropServices.WindowsRuntime;
 using System.Security.Cryptography;
 using System.Text;
 using C9Logging.Contracts;
@@ -22,8 +21,6 @@ using QuabeVia.Components.ExtensionAppearances;
 using JetBrains.Annotations;
 using Microsoft.Toolkit.Uwp.Notifications;
 using Prism.Events;
-using Windows.Foundation;
-using Windows.UI.Notifications;
 using ConcurrentCollectionExtensions = DrameNix.Common.Concurrency.CollectionExtensions;
 using NuGetCollectionExtensions = NuGet.CollectionExtensions;
 

@@ -7,7 +7,6 @@ using C9Logging.Contracts;
 using DrameNix.Common;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Events;
-using DrameNix.Common.RemoteSystem.AudioBroadcast.Model;
 using DrameNix.Common.UserInterfaceControl;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard;

@@ -22,7 +22,6 @@ using DrariRia.Dto;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
-using Google.Protobuf.Collections;
 using Newtonsoft.Json;
 using static DrameNix.Common.Components.ApplicationConfiguration.ApplicationSettings;
 using DrameNix.Common.Extensions;

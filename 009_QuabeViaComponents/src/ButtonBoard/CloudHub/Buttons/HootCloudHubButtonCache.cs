@@ -7,8 +7,6 @@ using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects;
-using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects.Extensions;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using QuabeVia.Components.DialBoard.Button;

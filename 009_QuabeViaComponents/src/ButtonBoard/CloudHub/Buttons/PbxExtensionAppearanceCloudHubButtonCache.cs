@@ -1,5 +1,4 @@
 using MineTra.Contracts;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Common.Pbx.Models;

@@ -2,7 +2,6 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 {
     using MineTra.Contracts;
     using DalbeDex.Common;
-    using DalbeDex.Common.Components.CallManager;
     using DrameNix.Common.DialPadState.CallConnections;
     using DrameNix.Common.DialPadState.CloudHub;
     using static DrameNix.Common.DialPadState.CloudHub.CloudHubSettings;

@@ -8,7 +8,6 @@ using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.CloudHub.Navigators;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.Cdt;
-using QuabeVia.Components.Interaction;
 using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells

@@ -7,7 +7,6 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.DialPadState.Cdt.CallWell.Base;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Contracts;

@@ -1,7 +1,6 @@
 using System;
 using MineTra.Contracts;
 using DalbeDex.Common;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

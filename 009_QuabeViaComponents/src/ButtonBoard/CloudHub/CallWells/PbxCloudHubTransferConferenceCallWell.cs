@@ -1,5 +1,3 @@
-using DalbeDex.Common.Components.CallManager;
-using DalbeDex.Common.TransferConferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -1,5 +1,4 @@
 using MineTra.Contracts;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;

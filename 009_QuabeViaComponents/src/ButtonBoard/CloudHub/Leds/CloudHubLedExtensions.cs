@@ -4,7 +4,6 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Contracts;
-using DalbeDex.Common.Components.CallManager;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;

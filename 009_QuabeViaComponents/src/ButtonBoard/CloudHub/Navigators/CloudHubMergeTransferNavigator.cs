@@ -2,7 +2,6 @@ using DrameNix.Common.Components.Logging;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Contracts;
 using QuabeVia.Components.Pbx;
-using DalbeDex.Common.Components.CallManager;
 using C9Logging.Contracts;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Navigators

@@ -1,9 +1,5 @@
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Pagination;
-using QuabeVia.Components.Community.CallWell;
-using QuabeVia.Components.Community.CallWell.ButtonPad;
-using QuabeVia.Components.DialBoard.Button.SpeedDial;
-using QuabeVia.Components.ProfileModel;
 
 namespace QuabeVia.Components.Community.Pagination.Adapters
 {

@@ -3,8 +3,6 @@ using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.Models;
-using DrameNix.Common.Presenters;
-using DrameNix.Common.Presenters.Configurator;
 using System;
 using System.Collections.Generic;
 using System.Linq;

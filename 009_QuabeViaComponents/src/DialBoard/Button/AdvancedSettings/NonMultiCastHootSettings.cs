@@ -6,7 +6,6 @@ using DrariRia.Dto;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Models;
 using DrameNix.Common.Models.Groups;
-using DrameNix.Common.Presenters;
 
 namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
 {

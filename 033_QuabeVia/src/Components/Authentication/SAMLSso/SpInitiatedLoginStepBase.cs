@@ -21,7 +21,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
-using System.Windows;
 using static DrameNix.Common.Components.Core.ConnectionProvider;
 
 namespace QuabeVia.Components.Authentication.SAMLSso

@@ -1,6 +1,5 @@
 using DrameNix.Common;
 using DrameNix.Common.Components.CallHistory;
-using DrameNix.Common.Extension;
 using QuabeVia.Components.CallHistory;
 
 namespace QuabeVia.Wpf.Components.CallHistory

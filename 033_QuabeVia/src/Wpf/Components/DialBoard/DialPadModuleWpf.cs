@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using DrameNix.Common;
 using DrameNix.Common.Wpf.Components;
-using DrameNix.Contracts.Constants;
 using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.ButtonBoard;
 using QuabeVia.Components.DialBoard;

@@ -1,6 +1,4 @@
-using C9CallTypes.AudioBroadcast.Wpf;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
-using C9CallTypes.CloudDialTone.Wpf.Update;
 using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.Pbx.Wpf.Settings;
 using C9CloudHub.Wpf;

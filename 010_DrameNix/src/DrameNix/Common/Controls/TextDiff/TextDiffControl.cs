@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using JetBrains.Annotations;
-using DiffMatchPatch;
 
 namespace DrameNix.Common.Controls.TextDiff
 {
