@@ -4,6 +4,7 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Controls.Dialog;
 using DrameNix.Common.Models.Groups;
+using Group = DrameNix.Common.Models.Groups.Group;
 using DrameNix.Contracts;
 using QuabeVia.Components.GlobalSearch.ButtonCreation;
 using System.Collections.Generic;

@@ -7,6 +7,7 @@ using DrameNix.Common.RemoteControl;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Contracts;
 using DrameNix.Contracts.Common;
+using ITimer = DrameNix.Contracts.Common.ITimer;
 
 namespace QuabeVia.Components.RemoteControl.Services
 {
