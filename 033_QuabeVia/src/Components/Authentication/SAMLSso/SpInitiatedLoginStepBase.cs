@@ -7,6 +7,7 @@ using QuabeVia.Components.Authentication.LoginServices.Context;
 using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
+using WebView2 = Microsoft.Web.WebView2.Wpf.WebView2;
 using Prism.Ioc;
 using System;
 using System.Collections.Concurrent;
@@ -20,7 +21,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
-using System.Windows;
 using static DrameNix.Common.Components.Core.ConnectionProvider;
 
 namespace QuabeVia.Components.Authentication.SAMLSso
