@@ -1,5 +1,6 @@
 using C9CallTypes.AudioBroadcast.Contracts;
 using DrameNix.Common.Events;
+using DrameNix.Common.Models;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
@@ -18,7 +19,7 @@ namespace C9CallTypes.AudioBroadcast
             BroadcastService = broadcastService;
             // The returned task is not awaited, so the command completes before the subscription
             // does and any failure is not seen here.
-            SubscribeCommand = new DelegateCommand<IMulticastClient>(c => BroadcastService.SubscribeAsync(c));
+            SubscribeCommand = new DelegateCommand<IMulticastClient>(c => BroadcastService.SubscribeAsync(c, null));
             // Closing always targets the left flyout.
             CloseFlyoutCommand = new DelegateCommand(() => eventAggregator.GetEvent<CloseFlyout>().Publish(FlyoutLocation.Left));
         }

@@ -211,7 +211,7 @@ namespace C9CallTypes.AudioBroadcast
         /// </summary>
         public string VcName => _stream.ChannelId;
 
-        public override CallType CallType => CallType.Multicast;
+        public override CallType CallType => CallType.AudioBroadcast;
 
         /// <summary>
         /// Fixed ordering priority for broadcast entries among dial pad items.

@@ -7,7 +7,7 @@ using QuabeVia.Components.Community;
 using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.Settings;
 using QuabeVia.Components.Transcription;
-using C9CallTypes.AudioBroadcast.Wpf;
+using QuabeVia.Components.Broadcast;
 
 namespace QuabeVia
 {

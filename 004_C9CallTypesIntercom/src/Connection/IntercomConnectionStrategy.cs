@@ -12,8 +12,8 @@ using QuabeVia.Components.DialBoard.ConnectionStrategy;
 namespace C9CallTypes.Intercom.Connection
 {
     /// <summary>
-    /// Strategy for intercom requests; it adds no Execute override, so behaviour comes entirely
-    /// from the base class.
+    /// Strategy for intercom requests: connects, switches or releases the intercom connection of
+    /// the button.
     /// </summary>
     public class IntercomConnectionStrategy : ConnectionStrategyBase<IntercomConnectionRequest, IntercomConnectionResult>
     {
@@ -44,6 +44,50 @@ namespace C9CallTypes.Intercom.Connection
             {
                 return ConnectionStrategyType.IntercomRequest;
             }
+        }
+
+        /// <summary>
+        /// Disconnect and the release modes release the button's connection. A press or click on a
+        /// connection already on the target device releases it (a latch), on another device it
+        /// switches; any other mode connects, with the mic only for auto answer.
+        /// </summary>
+        public override IntercomConnectionResult Execute(IntercomConnectionRequest request)
+        {
+            var result = new IntercomConnectionResult();
+            var current = _connectionStore.Match<IntercomConnection>(request.Source.C9RefNum);
+            var mode = request.InvokeMode;
+            var device = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.Intercom);
+            var toggles = mode is IntercomInvokeMode.ReceiveOnly or IntercomInvokeMode.ConjugateDevice or IntercomInvokeMode.Click;
+
+            if (mode is IntercomInvokeMode.Disconnect or IntercomInvokeMode.Release or IntercomInvokeMode.Released
+                || (toggles && current != null && current.Device == device))
+            {
+                if (current != null)
+                {
+                    _connectionStore.RemoveConnection(current);
+                    result.ToRelease.Add(current);
+                }
+            }
+            else if (device == AudioDeviceTarget.None)
+            {
+                result.Outcome = ConnectionResultOutcome.Failed;
+                return result;
+            }
+            else if (current == null || current.Device != device)
+            {
+                if (current != null)
+                {
+                    _connectionStore.RemoveConnection(current);
+                    result.IsSwitchingDevice = true;
+                }
+
+                var talk = mode is IntercomInvokeMode.AutoAnswer or IntercomInvokeMode.IntercomAutoAnswer;
+                result.ToConnect = _connectionStore.CreateIntercomConnection(device, request.Source,
+                    talk ? IntercomMode.TalkListen : IntercomMode.ChannelOnly);
+            }
+
+            result.Outcome = ConnectionResultOutcome.Success;
+            return result;
         }
     }
 }

@@ -11,7 +11,8 @@ using QuabeVia.Components.DialBoard.ConnectionStrategy;
 namespace C9CallTypes.Intercom.Connection
 {
     /// <summary>
-    /// Strategy for SIP dynamic intercom requests; execution logic lives in the base class.
+    /// Strategy for SIP dynamic intercom requests: connects, switches or drops the dynamic
+    /// intercom call.
     /// </summary>
     public class SipDynamicIntercomConnectionStrategy : ConnectionStrategyBase<SipDynamicIntercomConnectionRequest, SipDynamicIntercomConnectionResult>
     {
@@ -38,6 +39,50 @@ namespace C9CallTypes.Intercom.Connection
             {
                 return ConnectionStrategyType.SipDynamicIntercomRequest;
             }
+        }
+
+        /// <summary>
+        /// Dropping, cancelling and disconnecting release the call's connection, and so does a
+        /// toggle on the device it is already on; a toggle on another device switches. Any other
+        /// mode connects: auto answer with the mic (Talk), the rest as a dynamic call.
+        /// </summary>
+        public override SipDynamicIntercomConnectionResult Execute(SipDynamicIntercomConnectionRequest request)
+        {
+            var result = new SipDynamicIntercomConnectionResult();
+            var current = _connectionStore.Match<IntercomConnection>(request.Source.C9RefNum);
+            var mode = request.InvokeMode;
+            var device = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.Intercom);
+
+            if (mode is IntercomInvokeMode.DropOrPower or IntercomInvokeMode.Cancel or IntercomInvokeMode.Disconnect
+                    or IntercomInvokeMode.DisconnectAll or IntercomInvokeMode.Release
+                || (mode == IntercomInvokeMode.Toggle && current != null && current.Device == device))
+            {
+                if (current != null)
+                {
+                    _connectionStore.RemoveConnection(current);
+                    result.ToRelease.Add(current);
+                }
+            }
+            else if (device == AudioDeviceTarget.None)
+            {
+                result.Outcome = ConnectionResultOutcome.Failed;
+                return result;
+            }
+            else if (current == null || current.Device != device)
+            {
+                if (current != null)
+                {
+                    _connectionStore.RemoveConnection(current);
+                    result.IsSwitchingDevice = true;
+                }
+
+                var talk = mode is IntercomInvokeMode.AutoAnswer or IntercomInvokeMode.IntercomAutoAnswer;
+                result.ToConnect = _connectionStore.CreateIntercomConnection(device, request.Source,
+                    talk ? IntercomMode.Talk : IntercomMode.Dynamic);
+            }
+
+            result.Outcome = ConnectionResultOutcome.Success;
+            return result;
         }
     }
 }

@@ -12,7 +12,7 @@ using QuabeVia.Components.DialBoard.ConnectionStrategy;
 namespace C9CallTypes.Intercom.Connection
 {
     /// <summary>
-    /// Strategy for SIP intercom call requests; execution logic lives in the base class.
+    /// Strategy for SIP intercom call requests: opens the request's connection on its device.
     /// </summary>
     public class SipIntercomConnectionRequestStrategy : ConnectionStrategyBase<SipIntercomConnectionRequestRequest, SipIntercomConnectionRequestResult>
     {
@@ -39,6 +39,28 @@ namespace C9CallTypes.Intercom.Connection
             {
                 return ConnectionStrategyType.SipIntercomRequestRequest;
             }
+        }
+
+        /// <summary>
+        /// The device is the requested one, else the call's own, else the intercom default; with
+        /// none the request fails and nothing is connected.
+        /// </summary>
+        public override SipIntercomConnectionRequestResult Execute(SipIntercomConnectionRequestRequest request)
+        {
+            var result = new SipIntercomConnectionRequestResult();
+            var device = request.TargetDevice
+                         ?? (request.Source.DeviceTarget != AudioDeviceTarget.None ? request.Source.DeviceTarget
+                             : _audioDeviceManager.GetTargetDevice(CallType.Intercom));
+
+            if (device == AudioDeviceTarget.None)
+            {
+                result.Outcome = ConnectionResultOutcome.Failed;
+                return result;
+            }
+
+            result.ToConnect = _connectionStore.CreateIntercomConnection(device, request.Source, IntercomMode.Request);
+            result.Outcome = ConnectionResultOutcome.Success;
+            return result;
         }
     }
 }

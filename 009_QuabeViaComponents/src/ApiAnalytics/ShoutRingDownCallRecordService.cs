@@ -1,5 +1,3 @@
-using C9CallTypes.RingDown.ActivityRecord;
-using C9CallTypes.ShoutDown.ActivityRecord;
 using C9CloudHub.Contracts;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.ActivityRecord;

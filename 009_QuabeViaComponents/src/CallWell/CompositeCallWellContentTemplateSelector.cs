@@ -6,6 +6,8 @@ using QuabeVia.Common.DialPadState;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.CallWell
 {

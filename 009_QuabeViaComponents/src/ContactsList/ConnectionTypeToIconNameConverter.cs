@@ -3,6 +3,9 @@ using DrameNix.Common.Models;
 using QuabeVia.Components.DialBoard.Button;
 using System;
 using System.Windows.Data;
+using C9CallTypes.Intercom;
+using C9CallTypes.RingDown;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.ContactsList
 {

@@ -41,7 +41,6 @@ using C9CallTypes.ShoutDown.Connection;
 using C9CallTypes.ShoutDown.Contracts;
 using C9CallTypes.ShoutDown.RemoteControl;
 using C9CallTypes.ShoutDown.Utility;
-using C9CallTypes.TvAudio.Connection;
 using C9StateMachine;
 using Prism.Ioc;
 using Unity;

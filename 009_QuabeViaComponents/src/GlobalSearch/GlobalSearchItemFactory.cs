@@ -31,6 +31,10 @@ using QuabeVia.Components.Pbx;
 using QuabeVia.Components.RequestInvitation;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Hoot;
+using C9CallTypes.Intercom;
+using C9CallTypes.RingDown;
+using C9CallTypes.ShoutDown;
 using CommunitySearchModels = QuabeVia.Components.GlobalSearch.ButtonCreation.Models;
 using Group = DrameNix.Common.Models.Groups.Group;
 

@@ -12,6 +12,7 @@ using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 using C9Logging.Contracts;
 using C9CallTypes.RingDown.Contracts;
+using C9CallTypes.RingDown;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -12,6 +12,7 @@ using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.GlobalSearch
 {

@@ -1,4 +1,3 @@
-using C9CallTypes.AudioBroadcast.Wpf;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
 using C9CallTypes.CloudDialTone.Wpf.Setup;

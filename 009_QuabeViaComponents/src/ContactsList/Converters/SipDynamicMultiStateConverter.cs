@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.ContactsList.Converters
 {

@@ -7,6 +7,9 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Pbx;
 using C9CallTypes.Group.Contracts;
 using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Hoot;
+using C9CallTypes.RingDown;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -52,6 +52,7 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -39,6 +39,7 @@ using DrameNix.Contracts.Pagination;
 using System.Threading.Tasks;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -1,4 +1,5 @@
 using System;
+using C9CallTypes.Intercom;
 
 namespace C9CallTypes.Intercom.Contracts.Services
 {

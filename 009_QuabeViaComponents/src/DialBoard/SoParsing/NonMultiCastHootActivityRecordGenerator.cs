@@ -12,6 +12,7 @@ using System.Linq;
 using DrameNix.Common.DialPadState.Models;
 using C9StateMachine;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
 using static MineTra.Contracts.SocketObjectExtensions;
 using static MineTra.Contracts.Gateway.Models.Session;
 using static MineTra.Contracts.Gateway.Models.DeviceFailureFlagExtensions;

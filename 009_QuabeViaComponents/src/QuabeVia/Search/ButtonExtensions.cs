@@ -5,6 +5,9 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
 using System.Linq;
+using C9CallTypes.Intercom;
+using C9CallTypes.RingDown;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Search
 {

@@ -18,6 +18,7 @@ using QuabeVia.Components.Broadcast;
 using QuabeVia.Search;
 using DrameNix.Common.Components.Gateway;
 using C9CallTypes.Pbx;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Search
 {

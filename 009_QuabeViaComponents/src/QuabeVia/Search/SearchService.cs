@@ -38,6 +38,7 @@ using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Pbx;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Search
 {

@@ -38,7 +38,6 @@ namespace QuabeVia.Components.RequestInvitation
     using QuabeVia.Components.CloudSFU;
     using QuabeVia.Components.Community;
     using QuabeVia.Components.CPT;
-    using QuabeVia.Components.Hoot;
     using QuabeVia.Components.Intercom;
     using QuabeVia.Components.InvitationSubmit;
     using QuabeVia.Events;

@@ -12,6 +12,7 @@ using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects.Extensions;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 {

@@ -7,6 +7,7 @@ using DrameNix.Common.DialPadState.CloudHub.Packet;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 {

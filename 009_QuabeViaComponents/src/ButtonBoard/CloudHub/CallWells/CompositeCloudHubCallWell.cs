@@ -18,6 +18,7 @@ using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
 using C9CallTypes.Group.Contracts;
 using C9CallTypes.ShoutDown.Contracts;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -8,6 +8,8 @@ using DalbeDex.Common.Components.CallManager;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Leds
 {

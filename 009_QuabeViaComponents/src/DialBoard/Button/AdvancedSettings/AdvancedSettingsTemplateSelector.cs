@@ -3,6 +3,11 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 using System.Windows;
 using System.Windows.Controls;
 using C9CallTypes.Pbx.AdvancedSettings;
+using C9CallTypes.Group.AdvancedSettings;
+using C9CallTypes.Hoot.AdvancedSettings;
+using C9CallTypes.Intercom.AdvancedSettings;
+using C9CallTypes.RingDown.AdvancedSettings;
+using C9CallTypes.ShoutDown.AdvancedSettings;
 
 public class AdvancedSettingsTemplateSelector : DataTemplateSelector
 {

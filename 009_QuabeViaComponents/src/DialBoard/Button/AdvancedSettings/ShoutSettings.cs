@@ -9,6 +9,7 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
+using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 
 namespace C9CallTypes.ShoutDown.AdvancedSettings

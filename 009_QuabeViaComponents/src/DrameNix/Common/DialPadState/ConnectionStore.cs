@@ -13,7 +13,6 @@ using C9CallTypes.RingDown.Connection;
 using C9CallTypes.RingDown.Contracts;
 using C9CallTypes.ShoutDown.Connection;
 using C9CallTypes.ShoutDown.Contracts;
-using C9CallTypes.TvAudio.Connection;
 using C9CallTypes.TvAudio.Contracts;
 using MineTra.Contracts;
 using DrameNix.Common.DialPadState.CallConnections;

@@ -28,7 +28,7 @@ namespace C9CallTypes.Hoot.SoParsing
 
         private readonly IEventAggregator _eventAggregator;
         private readonly IUserInfoCacheService _userInfoCacheService;
-        private readonly IActivityRecordGenerator<HootState, NonMultiCastHootViewModel, NonMultiCastHootStateChange> _activityRecordGenerator;
+        private readonly DrameNix.Contracts.ActivityRecord.IActivityRecordGenerator<HootState, NonMultiCastHootViewModel, NonMultiCastHootStateChange> _activityRecordGenerator;
 
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace C9CallTypes.Hoot.SoParsing
             IEventAggregator eventAggregator,
             IUserInfoCacheService userInfoCacheService,
             IDispatcherProvider dispatcherProvider,
-            IActivityRecordGenerator<HootState, NonMultiCastHootViewModel, NonMultiCastHootStateChange> activityRecordGenerator) : base(dispatcherProvider)
+            DrameNix.Contracts.ActivityRecord.IActivityRecordGenerator<HootState, NonMultiCastHootViewModel, NonMultiCastHootStateChange> activityRecordGenerator) : base(dispatcherProvider)
         {
             _eventAggregator = eventAggregator;
             _userInfoCacheService = userInfoCacheService;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using C9CallTypes.TvAudio;
-using C9CallTypes.TvAudio.Wpf.GlobalSearchView;
 using C9Logging.Contracts;
 using DrameNix.Common.Community;
 using DrameNix.Common.Components.Audio;
@@ -36,10 +35,6 @@ using C9CallTypes.RingDown;
 using C9CallTypes.ShoutDown;
 using C9CallTypes.Intercom.Wpf.GlobalSearchView;
 using C9CallTypes.CloudDialTone.Wpf.GlobalSearchView;
-using C9CallTypes.Hoot.Wpf.GlobalSearchView;
-using C9CallTypes.RingDown.Wpf.GlobalSearchView;
-using C9CallTypes.ShoutDown.Wpf.GlobalSearchView;
-using C9CallTypes.AudioBroadcast.Wpf.GlobalSearchView;
 using C9CallTypes.Group.Wpf.GlobalSearchView;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 

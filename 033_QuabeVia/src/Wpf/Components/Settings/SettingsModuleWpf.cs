@@ -1,4 +1,4 @@
-using C9CallTypes.AudioBroadcast.Wpf;
+using QuabeVia.Components.Broadcast;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
 using C9CallTypes.CloudDialTone.Wpf.Update;
 using C9CallTypes.Group.Wpf.Settings;
