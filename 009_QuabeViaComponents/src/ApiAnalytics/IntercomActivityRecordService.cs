@@ -22,7 +22,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using QuabeVia.Components.ApiAnalytics;
 using C9Logging.Contracts;
-using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.ApiAnalytics
 {

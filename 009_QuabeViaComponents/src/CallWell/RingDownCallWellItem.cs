@@ -8,7 +8,6 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.DialBoard.Button;
 using C9Logging.Contracts;
-using C9CallTypes.RingDown;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -4,7 +4,6 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using C9StateMachine;
 using QuabeVia.Components.DialBoard.Button;
-using C9CallTypes.Hoot;
 using static QuabeVia.Components.DialBoard.SoParsing.DeviceSoParsingExtensions;
 
 namespace QuabeVia.Components.DialBoard.SoParsing

@@ -11,7 +11,6 @@ using MineTra.Contracts;
 using DrameNix.Common.Components.Gateway;
 using QuabeVia.Components.DialBoard.Button.ActivityRecords;
 using DrameNix.Common.DialPadState;
-using C9CallTypes.Hoot;
 
 namespace QuabeVia.Components.DialBoard.SoParsing
 {

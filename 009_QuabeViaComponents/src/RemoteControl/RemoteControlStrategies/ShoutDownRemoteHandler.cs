@@ -3,7 +3,6 @@ using DrariRia.Dto;
 using DrameNix.Common.DialPadState.CallConnections;
 using QuabeVia.Components.DialBoard.Button;
 using C9CallTypes.Composite.Contracts;
-using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
 {

@@ -10,7 +10,6 @@ using DrameNix.Common.RemoteControl;
 using C9StateMachine;
 using QuabeVia.Components.DialBoard.Button;
 using DrameNix.Common.Components.ActivityRecord;
-using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
 {
