@@ -15,7 +15,6 @@ using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom.Services;
-using C9CallTypes.Intercom.Services.Registrations;
 using C9CallTypes.Intercom.Services.UserService;
 using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
 using C9CallTypes.Pbx.Services.PbxServices;

@@ -17,7 +17,6 @@ namespace QuabeVia.Components.DialBoard.Button
     using DrameNix.Common.Components.UserPreferences;
     using DrameNix.Common.DialPadState;
     using DrameNix.Common.ProductType;
-    using QuabeVia.Shared.Types;
 
     using Prism.Ioc;
     using System.Collections.Generic;
@@ -91,7 +90,7 @@ namespace QuabeVia.Components.DialBoard.Button
         /// Returns the stored button when one already has this C9RefNum, so provisioning the same
         /// button twice creates no duplicate.
         /// </summary>
-        public IButtonDialPadItem CreateAndSetupButton(ButtonArr button)
+        public ButtonViewModel CreateAndSetupButton(ButtonArr button)
         {
             var existingButton = _buttonStore.Buttons.FirstOrDefault(x => x.C9RefNum.Equals(button.C9RefNum)) as ButtonViewModel;
             if (existingButton != null)
@@ -139,7 +138,7 @@ namespace QuabeVia.Components.DialBoard.Button
         /// Dynamic group intercoms are also registered with the button board and cloud hub right
         /// away, since CreateAndSetupButtons does that only for provisioned buttons.
         /// </summary>
-        public IDynamicGroupIntercomViewModel CreateGroupDynamicIntercom(ButtonArr button, bool isOutgoing, string note, ICollection<IDynamicIntercomUser> users = null, AudioDeviceTarget device = AudioDeviceTarget.NoneOrAll, RejoinDynamicGroupIntercomMode rejoinMode = RejoinDynamicGroupIntercomMode.No)
+        public IDynamicGroupIntercomViewModel CreateGroupDynamicIntercom(ButtonArr button, bool isOutgoing, string note, ICollection<IDynamicIntercomUser> users = null, AudioDeviceTarget device = AudioDeviceTarget.None, RejoinDynamicGroupIntercomMode rejoinMode = RejoinDynamicGroupIntercomMode.No)
         {
             var existingButton = _buttonStore.Buttons.FirstOrDefault(x => x.C9RefNum.Equals(button.C9RefNum)) as DynamicGroupIntercomViewModel;
             if (existingButton is not null)

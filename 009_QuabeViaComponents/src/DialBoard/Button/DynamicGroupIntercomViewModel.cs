@@ -1,4 +1,3 @@
-using DrameNix.Common.PowerState;
 using DrameNix.Common.Components.ActivityRecord;
 using System;
 using System.Collections;
@@ -19,7 +18,6 @@ using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
 using C9CallTypes.Intercom.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
-using DrameNix.Common.Components.Intercom;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.Ringer;
@@ -35,16 +33,12 @@ using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState.CloudHub;
-using DrameNix.Common.DialPadState.FloatManager;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ApiAnalytics;
-using QuabeVia.Components.DialBoard.ButtonMenu;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.Transcription;
-using C9StateMachine.IntercomEventFactory;
-using QuabeVia.Components.DialBoard.SmartGrid;
 using Prism.Events;
 using Prism.Services.Dialogs;
 using DrameNix.Common.Components.WarningTone;
@@ -429,7 +423,7 @@ namespace QuabeVia.Components.DialBoard.Button
             });
         }
 
-        protected override void OnMouseRight(bool callWell = false)
+        protected override void OnMouseRight(bool callWell = false, bool dotsContextMenu = false)
         {
             _logService.Kpi(callWell ? "Group Dicm Right Click used from call well" : "Group Dicm Right Click used from Favorites Panel");
             RightClickSubscribers = new List<DynamicGroupCallMember>(Members.Where(x => x.UserName != UserInfo.UserName && x.IsOnCall()));

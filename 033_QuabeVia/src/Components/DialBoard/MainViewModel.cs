@@ -16,7 +16,6 @@ using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom.Services;
-using C9CallTypes.Intercom.Sip.Positional;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CallTypes.Pbx.Services.PbxServices;
 using C9CallTypes.RingDown;
