@@ -4,6 +4,7 @@
 // the other active lines on the device are held or released first by the auto-hold preference, as the ring-down strategy does.
 using MineTra.Contracts;
 using C9CallTypes.Composite.Contracts;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 
 namespace C9CallTypes.ShoutDown.Connection;

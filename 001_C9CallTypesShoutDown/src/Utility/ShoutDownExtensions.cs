@@ -7,13 +7,13 @@ public static class ShoutDownExtensions
 {
     /// <summary>
     /// True only when the device in use has a toggle reference and that reference equals c9ref. Any
-    /// device other than Mic, SpeakerLhs or SpeakerRhs gives false. The state argument is not read.
+    /// device other than Mic, LeftHandset or RightHandset gives false. The state argument is not read.
     /// </summary>
     public static bool CanSwitchDevice(this ShoutDownState state, AudioDeviceTarget currentDevice, string c9ref, 
         string micCanToggleC9Ref, string lhsCanToggleC9Ref, string rhsCanToggleC9Ref)
     {
         if (currentDevice == AudioDeviceTarget.Mic) return c9ref == micCanToggleC9Ref;
-        if (currentDevice == AudioDeviceTarget.SpeakerLhs) return c9ref == lhsCanToggleC9Ref;
-        return currentDevice == AudioDeviceTarget.SpeakerRhs && c9ref == rhsCanToggleC9Ref;
+        if (currentDevice == AudioDeviceTarget.LeftHandset) return c9ref == lhsCanToggleC9Ref;
+        return currentDevice == AudioDeviceTarget.RightHandset && c9ref == rhsCanToggleC9Ref;
     }
 }

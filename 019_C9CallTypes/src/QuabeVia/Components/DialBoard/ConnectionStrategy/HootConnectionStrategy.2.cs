@@ -6,6 +6,7 @@
 using MineTra.Contracts;
 using C9CallTypes.Composite.Contracts;
 using C9CallTypes.Hoot.Contracts;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 
 namespace QuabeVia.Components.DialBoard.ConnectionStrategy
