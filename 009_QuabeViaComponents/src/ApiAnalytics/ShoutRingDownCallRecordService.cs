@@ -1,4 +1,3 @@
-using C9CallTypes.RingDown.ActivityRecord;
 using C9CloudHub.Contracts;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.ActivityRecord;

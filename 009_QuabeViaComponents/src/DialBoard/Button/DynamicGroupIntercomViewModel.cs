@@ -46,6 +46,7 @@ using DrameNix.Common.DialPadState.UIClickMode;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.DialBoard.Button
 {
@@ -422,7 +423,7 @@ namespace QuabeVia.Components.DialBoard.Button
             });
         }
 
-        protected override void OnMouseRight(bool callWell = false)
+        protected override void OnMouseRight(bool callWell = false, bool dotsContextMenu = false)
         {
             _logService.Kpi(callWell ? "Group Dicm Right Click used from call well" : "Group Dicm Right Click used from Favorites Panel");
             RightClickSubscribers = new List<DynamicGroupCallMember>(Members.Where(x => x.UserName != UserInfo.UserName && x.IsOnCall()));

@@ -30,6 +30,9 @@ namespace QuabeVia.Components.RequestInvitation
     using QuabeVia.Components.Authentication;
     using QuabeVia.Components.CloudSFU;
     using QuabeVia.Components.Community;
+    using QuabeVia.Components.CPT;
+    using QuabeVia.Components.Intercom;
+    using QuabeVia.Components.InvitationSubmit;
     using QuabeVia.Events;
     using Prism.Events;
 

@@ -7,6 +7,8 @@ using DrameNix.Contracts;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Leds
 {

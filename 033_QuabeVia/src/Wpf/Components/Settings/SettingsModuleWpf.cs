@@ -1,3 +1,4 @@
+using QuabeVia.Components.Broadcast;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
 using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.Pbx.Wpf.Settings;
