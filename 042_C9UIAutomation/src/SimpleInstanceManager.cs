@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
+using C9Automation.Instances;
+using C9Automation.Instances.Extensions;
 
 namespace C9UIAutomation
 {

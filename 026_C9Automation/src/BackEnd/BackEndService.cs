@@ -19,6 +19,7 @@ using C9Automation.Configuration;
 using C9Automation.Models;
 using C9Automation.TestFixtures;
 using C9Automation.Tools;
+using DrameNix.Common.Extensions;
 using DrariRia.Dto;
 using DrameNix.Common.Automation;
 using System;
@@ -28,6 +29,8 @@ using Newtonsoft.Json;
 
 namespace C9Automation.BackEnd
 {
+    using Utils = DrameNix.Common.Automation.Utils;
+
     public static class BackEndService
     {
         public static CallRecordsPageV11 SearchCallRecords(long firmId, CallRecordsRequestV2 callRecordsRequest)
@@ -50,7 +53,7 @@ namespace C9Automation.BackEnd
         public static CallRecordsPageV11 SearchCallRecords(string username, CallRecordsRequestV2 callRecordsRequest)
         {
             var portalClient = new PortalApiClient(ConfigurationService.EnvironmentConfig);
-            var userSearchResult = portalClient.SearchUsers(new C9Automation.BackEndApis.Domain.Dto.Search.PortalSearchParameters
+            var userSearchResult = portalClient.SearchUsers(new global::C9Automation.BackEndApis.Domain.Dto.Search.PortalSearchParameters
             {
                 Filtering = new List<PortalFilter>
                 {
@@ -378,7 +381,7 @@ namespace C9Automation.BackEnd
         {
             var users = profile.UserRefs.Select(TestFixtureService.GetUser).ToList();
             var client = GetPortalApiClient();
-            VirtualCircuitInstance vci = client.NonMulticastTvAudioCreateConnection(profile.ToNewNonMulticastTvAudioConnection());
+            DrariRia.Dto.VirtualCircuitInstance vci = client.NonMulticastTvAudioCreateConnection(profile.ToNewNonMulticastTvAudioConnection());
             client.NonMultiCastTvAudioAddUsers(vci.VcInstId, users.Select(user => (int)user.Id).ToArray());
             // Users are attached from the profile refs, not read back from the server.
             TraderTvAudio tvAudio = new TraderTvAudio(vci);
@@ -910,7 +913,7 @@ namespace C9Automation.BackEnd
                 {
                     return false;
                 }
-            }, timeout: 5000, interval: 500))
+            }, timeOutMilliseconds: 5000, intervalMilliseconds: 500))
             {
                 return usersResponse.Users;
             }

@@ -13,6 +13,11 @@ namespace C9Automation.Configuration
 
     C2c,
 
-    Manual
+    Manual,
+
+    /// <summary>
+    /// The name the session service reads.
+    /// </summary>
+    UserFixtures
   }
 }

@@ -3,6 +3,7 @@ using C9Automation.Configuration;
 using C9UIAutomation;
 using C9Automation.TestFixtures;
 using C9Automation.TraderInstances;
+using C9Automation.Instances.Extensions;
 
 namespace C9Automation.Sessions
 {

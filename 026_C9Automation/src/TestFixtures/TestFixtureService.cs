@@ -9,6 +9,8 @@ using System.Linq;
 
 namespace C9Automation.TestFixtures
 {
+    using Utils = DrameNix.Common.Automation.Utils;
+
     /// <summary>
     /// Provides access to setup test fixtures. The objects that are setup on the server side to test this application
     /// </summary>
@@ -614,14 +616,14 @@ namespace C9Automation.TestFixtures
                 // to delete. The layout is cleared before the buttons themselves are deleted. Each
                 // back-end call here has no try/catch, so a failure after the last attempt ends
                 // Dispose and leaves every later collection uncleared.
-                RepeatedField<userButtonArr> buttons = Utils.Attempt(() => BackEndService.GetUserButtons(user.Id).UserButtonArrs, attemptCount: BackEndAttemps);
+                RepeatedField<userButtonArr> buttons = Utils.Attempt(() => BackEndService.GetUserButtons(user.Id).UserButtonArrs, maxAttempts: BackEndAttemps);
 
                 // Remove Buttons From User Layout
                 Utils.Attempt(() => new TraderLayout(user, 16)
                                                 .RemoveItems(item => buttons.Select(btn => btn.C9RefNum).Contains(item.ItemId) ||
                                                                      buttons.Select(btn => btn.VcId.ToString()).Contains(item.ItemId))
                                                 .Save(),
-                    attemptCount: BackEndAttemps);
+                    maxAttempts: BackEndAttemps);
 
                 // Delete User Buttons
                 foreach (TraderButton button in user.Buttons)
@@ -634,7 +636,7 @@ namespace C9Automation.TestFixtures
                     {
                         // The matched button is captured by the lambda, so each retry deletes the
                         // same server record.
-                        Utils.Attempt(() => BackEndService.DeleteUserButton(user.Id, deleteButton), attemptCount: BackEndAttemps);
+                        Utils.Attempt(() => BackEndService.DeleteUserButton(user.Id, deleteButton), maxAttempts: BackEndAttemps);
                     }
                 }
             }
@@ -650,7 +652,7 @@ namespace C9Automation.TestFixtures
                 // way, so an object that could not be deleted is no longer tracked.
                 try
                 {
-                    Utils.Attempt(() => BackEndService.DeleteTvAudio(tvAudio.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteTvAudio(tvAudio.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -666,7 +668,7 @@ namespace C9Automation.TestFixtures
             {
                 try
                 {
-                    Utils.Attempt(() => BackEndService.DeleteNonMulticastHoot(hoot.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteNonMulticastHoot(hoot.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -681,7 +683,7 @@ namespace C9Automation.TestFixtures
                 {
                     // Ringdowns and shoutdowns are both removed through DeleteGroupConnection, so
                     // they run before groups are deleted further down.
-                    Utils.Attempt(() => BackEndService.DeleteGroupConnection(ringdown.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteGroupConnection(ringdown.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -694,7 +696,7 @@ namespace C9Automation.TestFixtures
             {
                 try
                 {
-                    Utils.Attempt(() => BackEndService.DeleteGroupConnection(shoutdown.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteGroupConnection(shoutdown.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -707,7 +709,7 @@ namespace C9Automation.TestFixtures
             {
                 try
                 {
-                    Utils.Attempt(() => BackEndService.DeleteIntercomConnection(intercom.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteIntercomConnection(intercom.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -722,7 +724,7 @@ namespace C9Automation.TestFixtures
                 {
                     // Extension slots are cleared from the owning user's pages before users are
                     // deleted. Once the user is deleted, its pages are no longer there to update.
-                    UserPages userPages = Utils.Attempt(() => BackEndService.GetUserPages(cdtUserExtension.Value.User), attemptCount: BackEndAttemps);
+                    UserPages userPages = Utils.Attempt(() => BackEndService.GetUserPages(cdtUserExtension.Value.User), maxAttempts: BackEndAttemps);
                     foreach (Page page in userPages.Pages)
                     {
                         foreach (Item item in page.Items)
@@ -749,7 +751,7 @@ namespace C9Automation.TestFixtures
                     // sequence being looped over. A page counts as empty when at least 16 of its
                     // items have type None. This includes items emptied just above, so a page
                     // whose only buttons were this extension is removed.
-                    Utils.Attempt(() => BackEndService.UpdateUserPages(cdtUserExtension.Value.User, userPages), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.UpdateUserPages(cdtUserExtension.Value.User, userPages), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -764,7 +766,7 @@ namespace C9Automation.TestFixtures
                 {
                     // Users are deleted only after their buttons, layouts and extension slots have
                     // been cleared above, and before their groups are deleted below.
-                    Utils.Attempt(() => BackEndService.DeleteUser(user.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteUser(user.Value), maxAttempts: BackEndAttemps);
 
                 }
                 catch (Exception)
@@ -779,7 +781,7 @@ namespace C9Automation.TestFixtures
                 try
                 {
                     // Groups are deleted after the users and connections that use them.
-                    Utils.Attempt(() => BackEndService.DeleteGroup(group.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteGroup(group.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {
@@ -794,7 +796,7 @@ namespace C9Automation.TestFixtures
                 {
                     // CDT extensions are deleted last, after every user page that pointed to them
                     // has been cleared.
-                    Utils.Attempt(() => BackEndService.DeleteCdtExtension(cdtExtension.Value), attemptCount: BackEndAttemps);
+                    Utils.Attempt(() => BackEndService.DeleteCdtExtension(cdtExtension.Value), maxAttempts: BackEndAttemps);
                 }
                 catch (Exception)
                 {

@@ -253,7 +253,7 @@ namespace C9Automation.TestFixtures
         {
             // Empty user or group lists become null rather than empty lists, and a null
             // PreferredPhone becomes the enum's zero value.
-            var contactDto = new C9Automation.BackEndApis.Domain.SharedContact.SharedContactDto
+            var contactDto = new global::C9Automation.BackEndApis.Domain.SharedContact.SharedContactDto
             {
                 FirstName = FirstName,
                 LastName = LastName,

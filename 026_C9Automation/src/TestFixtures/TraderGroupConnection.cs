@@ -93,7 +93,7 @@ namespace C9Automation.TestFixtures
         /// </summary>
         public TraderGroupConnection(ConnectionSearchViewWithType connection)
         {
-            if (connection.VcType != VirtualCircuitType.RingDown && connection.VcType != VirtualCircuitType.ShoutDown)
+            if (connection.VcType != global::C9Automation.BackEndApis.Domain.Dto.Connections.VirtualCircuitType.RingDown && connection.VcType != global::C9Automation.BackEndApis.Domain.Dto.Connections.VirtualCircuitType.ShoutDown)
             {
                 throw new Exception($"Connection {connection.VcId} is not a group connection: {connection.VcType}");
             }

@@ -4,6 +4,7 @@ using System.Linq;
 using C9Automation.BackEndApis.ManagementApi;
 using C9Automation.BackEndApis.ManagementApi.Domain.Group;
 using C9Automation.Tools;
+using DrameNix.Common.Extensions;
 using DrariRia;
 using DrariRia.Dto;
 using Item = DrariRia.Dto.Item;

@@ -11,6 +11,8 @@ using r = C9Automation.BackEndApis.Domain.Dto.Reference;
 
 namespace C9Automation.TestFixtures
 {
+    using Utils = DrameNix.Common.Automation.Utils;
+
     public class TraderUser : ITestFixture, IEquatable<TraderUser>
     {
         public TraderUser(TraderFirm firm, long id)

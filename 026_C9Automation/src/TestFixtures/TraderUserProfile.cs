@@ -254,7 +254,7 @@ namespace C9Automation.TestFixtures
                 UsrCity = "Springfield",
                 UsrState = "Illinois",
                 UsrCountry = "United States",
-                AppType = ProductType.Enterprise,
+                AppType = global::C9Automation.BackEndApis.Domain.User.ProductType.Enterprise,
                 RetentionPeriod = 4,
                 RetentionPeriodUnits = RetentionPeriodUnits.Day,
                 Privacy = 0,

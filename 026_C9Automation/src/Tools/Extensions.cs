@@ -22,6 +22,11 @@ namespace C9Automation.Tools
 
         public static string ToCommaSeparatedList<T>(this IEnumerable<T> values) => string.Join(",", values);
 
+        /// <summary>
+        /// One query parameter holding all the values, comma separated.
+        /// </summary>
+        public static KeyValuePair<string, string> ToQueryParam<T>(this IEnumerable<T> values, string name) => new KeyValuePair<string, string>(name, values.ToCommaSeparatedList());
+
         public static string Duplicate(this string value) => new string(value.ToCharArray());
 
         public static DateTime Duplicate(this DateTime value) => value;
@@ -45,5 +50,38 @@ namespace C9Automation.Tools
             message.MergeFrom(stream);
             return message;
         }
+
+        /// <summary>
+        /// The value of the key; a missing key throws with the message.
+        /// </summary>
+        public static TValue GetValue<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, string message)
+        {
+            return dictionary.TryGetValue(key, out var value) ? value : throw new Exception(message);
+        }
+
+        /// <summary>
+        /// The key of the first entry that holds this very object (a reference match).
+        /// </summary>
+        public static bool TryGetKey<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TValue value, out TKey key)
+        {
+            foreach (var entry in dictionary.Where(entry => ReferenceEquals(entry.Value, value)))
+            {
+                key = entry.Key;
+                return true;
+            }
+
+            key = default;
+            return false;
+        }
+
+        public static TKey GetKey<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TValue value, string message)
+        {
+            return dictionary.TryGetKey(value, out var key) ? key : throw new Exception(message);
+        }
+
+        /// <summary>
+        /// The GUID's 32 hex digits written as the letters a to p, for names that take no digits.
+        /// </summary>
+        public static string ToLetterString(this Guid guid) => new string(guid.ToString("N").Select(c => (char)('a' + Convert.ToInt32(c.ToString(), 16))).ToArray());
     }
 }

@@ -14,6 +14,10 @@ namespace DrameNix.Common.Automation
 
         HistoryButton,
         
-        Empty
+        Empty,
+        /// <summary>
+        /// The name the history button display page reads.
+        /// </summary>
+        History
     }
 }

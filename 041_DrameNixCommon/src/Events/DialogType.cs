@@ -29,6 +29,10 @@ namespace DrameNix.Common.Events
         InputSubmit,
         View,
         ReLoginBeDisconnect,
-        ExitBeDisconnect
+        ExitBeDisconnect,
+        /// <summary>
+        /// The name the automation's delete-audio-profile dialog page reads.
+        /// </summary>
+        DeleteAudioProfileConfirmation
     }
 }

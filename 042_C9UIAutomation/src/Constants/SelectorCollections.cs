@@ -30,7 +30,7 @@ namespace C9UIAutomation.Constants
         public static readonly Dictionary<ReceiveCallMode, string> CallModeDescription =
             new Dictionary<ReceiveCallMode, string>
             {
-                { ReceiveCallMode.Ringing, "Ringing" },
+                { ReceiveCallMode.Ring, "Ringing" },
                 { ReceiveCallMode.AutoSpeaker, "Auto-Speaker" },
                 { ReceiveCallMode.AutoAnswer, "Auto-Answer" }
             };

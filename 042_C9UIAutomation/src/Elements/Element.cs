@@ -43,7 +43,7 @@ namespace C9UIAutomation.Elements
                 return;
             }
 
-            if (locator.ReferenceType == ReferenceType.Element)
+            if (locator.ReferenceType == ReferenceType.Relative)
             {
                 if (locator.Element == null) throw new Exception("Cannot create an element with a null reference");
                 // The lookup covers only the descendants of the referenced element, not the

@@ -4,5 +4,6 @@ namespace C9UIAutomation.Elements
     public interface ITabItemElement : IElement
     {
         bool IsSelected { get; }
+        void Select();
     }
 }

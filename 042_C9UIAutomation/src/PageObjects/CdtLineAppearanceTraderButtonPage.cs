@@ -30,7 +30,7 @@ public class CdtLineAppearanceTraderButtonPage : TraderButtonPage, ICdtLineAppea
         return new Dictionary<string, string>
         {
             { "Label", Label },
-            { "Type", Type },
+            { "Type", Type.ToString() },
             { "Status", Status },
             { "ButtonLabel", ButtonLabel },
             { "ButtonContent", ButtonContentText },

@@ -25,11 +25,11 @@ namespace C9UIAutomation.PageObjects
         public MappedFunctionKey MappedFunctionKey => Element.ItemType.ToMappedFunctionKey();
 
         /// <summary>
-        /// A button counts as assigned when its mapping is anything other than None.
+        /// A button counts as assigned when its mapping is anything other than Empty.
         /// </summary>
         public bool IsAssigned()
         {
-            return Element.ItemType.ToMappedFunctionKey() != MappedFunctionKey.None;
+            return Element.ItemType.ToMappedFunctionKey() != MappedFunctionKey.Empty;
         }
 
         public IFunctionButtonPage Press()

@@ -131,7 +131,7 @@ namespace C9UIAutomation.PageObjects
 
         /// <summary>
         /// Maps the visible item text to a key; the labels and keys do not always share a name,
-        /// such as "Do Not Record" mapping to RecordingSearch.
+        /// such as "Do Not Record" mapping to RecordingOnDemand.
         /// </summary>
         private static MappedFunctionKey NameToMappedFunctionKey(string text)
         {
@@ -140,41 +140,41 @@ namespace C9UIAutomation.PageObjects
                 case "Empty - None":
                     return MappedFunctionKey.Empty;
                 case "DND Dial Tone":
-                    return MappedFunctionKey.DialManager;
+                    return MappedFunctionKey.DndDialTone;
                 case "Do Not Disturb":
-                    return MappedFunctionKey.DoNotDisturb;
+                    return MappedFunctionKey.DndIntercomDialTone;
                 case "DND Intercom":
-                    return MappedFunctionKey.Intercom;
+                    return MappedFunctionKey.DndIntercom;
                 case "Dynamic Intercom":
-                    return MappedFunctionKey.Dicm;
+                    return MappedFunctionKey.DynamicIntercom;
                 case "Global Search":
-                    return MappedFunctionKey.ContactsSearch;
+                    return MappedFunctionKey.GlobalSearch;
                 case "Do Not Record":
-                    return MappedFunctionKey.RecordingSearch;
+                    return MappedFunctionKey.RecordingOnDemand;
                 case "Focus":
                     return MappedFunctionKey.FocusMode;
                 case "Silence":
-                    return MappedFunctionKey.Silence;
+                    return MappedFunctionKey.SilenceMode;
                 case "Silence All":
                     return MappedFunctionKey.SilenceAll;
                 case "Playback":
-                    return MappedFunctionKey.Playback;
+                    return MappedFunctionKey.PlaybackAudioRecording;
                 case "Group 1":
-                    return MappedFunctionKey.Group1;
+                    return MappedFunctionKey.GroupButton1;
                 case "Group 2":
-                    return MappedFunctionKey.Group2;
+                    return MappedFunctionKey.GroupButton2;
                 case "Group 3":
-                    return MappedFunctionKey.Group3;
+                    return MappedFunctionKey.GroupButton3;
                 case "Group 4":
-                    return MappedFunctionKey.Group4;
+                    return MappedFunctionKey.GroupButton4;
                 case "Group 5":
-                    return MappedFunctionKey.Group5;
+                    return MappedFunctionKey.GroupButton5;
                 case "Group 6":
-                    return MappedFunctionKey.Group6;
+                    return MappedFunctionKey.GroupButton6;
                 case "Group 7":
-                    return MappedFunctionKey.Group7;
+                    return MappedFunctionKey.GroupButton7;
                 case "Group 8":
-                    return MappedFunctionKey.Group8;
+                    return MappedFunctionKey.GroupButton8;
                 default:
                     throw new Exception("Text for mapped function key not recognised");
             }

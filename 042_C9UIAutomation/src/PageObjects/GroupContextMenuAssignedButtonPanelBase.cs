@@ -18,7 +18,7 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal IElementList<IElement> GetAssignedButtonsList()
         {
-            return WaitCreateElementList(Locate.ByAutomationId("GroupTraderButtonContextMenuAssignedButtonList", ReferenceType.Absolute), Locate.ByAutomationId("GroupTraderButtonContextMenuAssignedButton", ReferenceType.Relative));
+            return WaitCreateElementList<IElement>(Locate.ByAutomationId("GroupTraderButtonContextMenuAssignedButtonList", ReferenceType.Absolute), Locate.ByAutomationId("GroupTraderButtonContextMenuAssignedButton", ReferenceType.Relative));
         }
     }
 }

@@ -27,7 +27,7 @@ public class GroupTraderButtonPage : TraderButtonPage, IGroupTraderButtonPage
         return new Dictionary<string, string>
         {
             { "Label", Label },
-            { "Type", Type },
+            { "Type", Type.ToString() },
             { "Status", Status },
             { "ButtonLabel", ButtonLabel },
             { "ButtonContent", ButtonContentText }

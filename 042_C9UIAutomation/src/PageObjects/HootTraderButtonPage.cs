@@ -21,7 +21,7 @@ namespace C9UIAutomation.PageObjects
             return new()
             {
                 { "Label", Label },
-                { "Type", Type },
+                { "Type", Type.ToString() },
                 { "Status", Status },
                 { "ButtonLabel", ButtonLabel },
                 { "ButtonContent", ButtonContentText },

@@ -1,7 +1,7 @@
 // Stands in for C9UIAutomation.PageObjects.ICommunityHootConnectionsListPage, which the parts name but do not hold: written from its implementers and callers.
 namespace C9UIAutomation.PageObjects
 {
-    public interface ICommunityHootConnectionsListPage
+    public interface ICommunityHootConnectionsListPage : ICommunityConnectionsListPageWithDetails
     {
     }
 }

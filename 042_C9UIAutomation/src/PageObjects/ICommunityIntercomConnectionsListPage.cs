@@ -1,7 +1,7 @@
 // Stands in for C9UIAutomation.PageObjects.ICommunityIntercomConnectionsListPage, which the parts name but do not hold: written from its implementers and callers.
 namespace C9UIAutomation.PageObjects
 {
-    public interface ICommunityIntercomConnectionsListPage
+    public interface ICommunityIntercomConnectionsListPage : ICommunityConnectionsListPageWithDetails
     {
     }
 }

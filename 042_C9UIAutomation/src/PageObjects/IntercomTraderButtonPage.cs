@@ -25,7 +25,7 @@ public class IntercomTraderButtonPage : TraderButtonPage, IIntercomTraderButtonP
         return new Dictionary<string, string>
         {
             { "Label", Label },
-            { "Type", Type },
+            { "Type", Type.ToString() },
             { "Status", Status },
             { "ButtonLabel", ButtonLabel },
             { "ButtonContent", ButtonContentText },

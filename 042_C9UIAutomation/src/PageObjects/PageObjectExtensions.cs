@@ -1,9 +1,11 @@
-// Stands in for the extensions ToAutomationId (of CommunityConnectionsPageTabs), IsLabelledPage, PageNumberedLabelToLabel,
+// Stands in for the extensions ToAutomationId (of CommunityConnectionsPageTabs) and its reverse
+// CommunityConnectionsPageTabsExtensions.GetTab, IsLabelledPage, PageNumberedLabelToLabel,
 // PageNumberedLabelToNumber (of a page's numbered label) and MiscellaneousExtensions' ParsePageName and ParsePageNumber,
 // which the page objects call but the parts do not hold. The tab ids are the connections page's radio buttons
 // (AutomationIds); a numbered label is a page's display name, "Page 3" for a page without a label and "3 Sales" for a
 // labelled one (QuabeVia's Page.DisplayName).
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using DrameNix.Common.Automation;
 
@@ -51,5 +53,16 @@ namespace C9UIAutomation.PageObjects
         public static string ParsePageName(string numberedLabel) => numberedLabel.PageNumberedLabelToLabel();
 
         public static int ParsePageNumber(string numberedLabel) => numberedLabel.PageNumberedLabelToNumber();
+    }
+
+    public static class CommunityConnectionsPageTabsExtensions
+    {
+        /// <summary>
+        /// The tab whose radio button has this AutomationId; any other id throws.
+        /// </summary>
+        public static CommunityConnectionsPageTabs GetTab(string automationId)
+        {
+            return Enum.GetValues<CommunityConnectionsPageTabs>().First(tab => tab.ToAutomationId() == automationId);
+        }
     }
 }

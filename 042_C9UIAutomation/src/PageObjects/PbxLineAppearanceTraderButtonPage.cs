@@ -26,7 +26,7 @@ namespace C9UIAutomation.PageObjects
             return new Dictionary<string, string>
             {
                 { "Label", Label },
-                { "Type", Type },
+                { "Type", Type.ToString() },
                 { "Status", Status },
                 { "ButtonLabel", ButtonLabel },
                 { "ButtonContent", ButtonContentText },

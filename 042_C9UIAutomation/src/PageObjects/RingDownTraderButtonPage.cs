@@ -28,7 +28,7 @@ public class RingDownTraderButtonPage : TraderButtonPage, IRingDownTraderButtonP
         return new Dictionary<string, string>
         {
             { "Label", Label },
-            { "Type", Type },
+            { "Type", Type.ToString() },
             { "Status", Status },
             { "ButtonLabel", ButtonLabel },
             { "ButtonContent", ButtonContentText },

@@ -27,7 +27,7 @@ public class ShoutDownTraderButtonPage : TraderButtonPage, IShoutDownTraderButto
         return new Dictionary<string, string>
         {
             { "Label", Label },
-            { "Type", Type },
+            { "Type", Type.ToString() },
             { "Status", Status },
             { "ButtonLabel", ButtonLabel },
             { "ButtonContent", ButtonContentText },

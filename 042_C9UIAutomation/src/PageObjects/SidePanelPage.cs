@@ -148,7 +148,7 @@ namespace C9UIAutomation.PageObjects
             // waits up to 60 seconds, polling every 200 ms, before giving up.
             if (!Utils.IsTrueBeforeTimeOut(
                 () => TryGetCommunityToggleButton(out var communityButton) && communityButton.Enabled,
-                timeOutMilliseconds: 60000, sleepTimeMs: 200))
+                timeOutMilliseconds: 60000, intervalMilliseconds: 200))
                 throw new Exception("Could not find the side panel's Community button");
 
             if (TryLocateCommunityPageElement()) return GetCommunityPage();
@@ -161,7 +161,7 @@ namespace C9UIAutomation.PageObjects
             {
                 if (!communityToggle.Checked) communityToggle.Click();
                 return communityToggle.Checked;
-            }, timeOutMilliseconds: 5000, sleepTimeMs: 900))
+            }, timeOutMilliseconds: 5000, intervalMilliseconds: 900))
                 throw new Exception("Could not click the side panel's community button");
 
             if (!Utils.IsTrueBeforeTimeOut(() => TryGetCommunityPageElement(out _)))
@@ -170,7 +170,7 @@ namespace C9UIAutomation.PageObjects
             // The page slides in. It counts as settled when its left edge lines up with its
             // container's left edge; polled every 50 ms for up to 10 seconds.
             if (!Utils.IsTrueBeforeTimeOut(() => GetCommunityPageContainer().BoundingRect.Left == GetCommunityPageElement().BoundingRect.Left,
-                timeOutMilliseconds: 10000, sleepTimeMs: 50))
+                timeOutMilliseconds: 10000, intervalMilliseconds: 50))
                 throw new Exception("Community page is taking too long to slide...");
 
             return GetCommunityPage();
@@ -218,7 +218,7 @@ namespace C9UIAutomation.PageObjects
                 // Waits at most 1 second for the slide-in. The result is ignored, so a slow slide
                 // returns the page without throwing.
                 Utils.IsTrueBeforeTimeOut(() => settingsPageContainer.BoundingRect.Left == settingsPage.BoundingRect.Left,
-                    timeOutMilliseconds: 1000, sleepTimeMs: 50);
+                    timeOutMilliseconds: 1000, intervalMilliseconds: 50);
             }
 
             return GetSettingsPage();

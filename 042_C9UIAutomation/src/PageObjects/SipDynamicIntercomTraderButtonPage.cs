@@ -25,7 +25,7 @@ public class SipDynamicIntercomTraderButtonPage : TraderButtonPage, ISipDynamicI
         return new Dictionary<string, string>
         {
             { "Label", Label },
-            { "Type", Type },
+            { "Type", Type.ToString() },
             { "Status", Status }
         };
     }

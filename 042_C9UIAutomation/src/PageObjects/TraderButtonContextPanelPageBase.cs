@@ -174,7 +174,7 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal IElementList<IElement> GetButtonUsersList()
         {
-            return WaitCreateElementList(Locate.ByAutomationId("TraderButtonContextMenuPageUsersList"), Locate.ByAutomationId("ButtonUser"));
+            return WaitCreateElementList<IElement>(Locate.ByAutomationId("TraderButtonContextMenuPageUsersList"), Locate.ByAutomationId("ButtonUser"));
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace C9UIAutomation.PageObjects
 
         internal IElementList<IElement> GetButtonMyGroupUsersList()
         {
-            return WaitCreateElementList(Locate.ByAutomationId("TraderButtonContextMenuPageLocalUsersList"), Locate.ByAutomationId("ButtonUser"));
+            return WaitCreateElementList<IElement>(Locate.ByAutomationId("TraderButtonContextMenuPageLocalUsersList"), Locate.ByAutomationId("ButtonUser"));
         }
 
         internal ITextElement GetButtonFarEndUsersCount()
@@ -197,7 +197,7 @@ namespace C9UIAutomation.PageObjects
 
         internal IElementList<IElement> GetButtonFarEndUsersList()
         {
-            return WaitCreateElementList(Locate.ByAutomationId("TraderButtonContextMenuPageFarEndUsersList"), Locate.ByAutomationId("ButtonUser"));
+            return WaitCreateElementList<IElement>(Locate.ByAutomationId("TraderButtonContextMenuPageFarEndUsersList"), Locate.ByAutomationId("ButtonUser"));
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal IElementList<IElement> GetButtonMyFirmSubscribersList()
         {
-            return WaitCreateElementList(Locate.ByAutomationId("TraderButtonContextMenuPageMyFirmSubscribersCount"), Locate.ByAutomationId("ButtonUser"));
+            return WaitCreateElementList<IElement>(Locate.ByAutomationId("TraderButtonContextMenuPageMyFirmSubscribersCount"), Locate.ByAutomationId("ButtonUser"));
         }
 
         internal ITextElement GetButtonActiveParticipantsCount()
@@ -232,7 +232,7 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal IElementList<IElement> GetButtonMyActiveParticipantsList()
         {
-            return WaitCreateElementList(Locate.ByAutomationId("TraderButtonContextMenuPageActiveParticipantsCount"), Locate.ByAutomationId("ButtonUser"));
+            return WaitCreateElementList<IElement>(Locate.ByAutomationId("TraderButtonContextMenuPageActiveParticipantsCount"), Locate.ByAutomationId("ButtonUser"));
         }
     }
 }

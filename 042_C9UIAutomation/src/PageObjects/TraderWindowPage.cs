@@ -244,7 +244,7 @@ namespace C9UIAutomation.PageObjects
         public bool IsMessageDialogShown()
         {
             if (!TryGetMessageDialogPageElement(out var messageDialogPageElement)) return false;
-            return GetMessageDialogPage().Type != DialogType.ViewDialog;
+            return GetMessageDialogPage().Type != DialogType.View;
         }
 
         public IMessageDialogPage GetMessageDialogPage()
@@ -252,45 +252,45 @@ namespace C9UIAutomation.PageObjects
             // Maps the dialog element's item type to its page class. An unmapped type throws.
             switch (GetMessageDialogElement().ItemType.ToDialogType())
             {
-                case DialogType.OkDialog:
+                case DialogType.Ok:
                     return new OkMessageDialogPage(WindowElement);
-                case DialogType.OkCancelDialog:
+                case DialogType.OkCancel:
                     return new OkCancelMessageDialogPage(WindowElement);
-                case DialogType.YesNoCancelDialog:
+                case DialogType.YesNoCancel:
                     return new YesNoCancelMessageDialogPage(WindowElement);
-                case DialogType.NowLaterDialog:
+                case DialogType.NowLater:
                     return new NowLaterMessageDialogPage(WindowElement);
-                case DialogType.ExitDialog:
+                case DialogType.Exit:
                     return new ExitMessageDialogPage(WindowElement);
-                case DialogType.WarningDialog:
+                case DialogType.Warning:
                     return new WarningMessageDialogPage(WindowElement);
-                case DialogType.CancelClearOnThisPageClearOnAllPagesDialog:
+                case DialogType.CancelClearOnThisPageClearOnAllPages:
                     return new CancelClearOnThisPageClearOnAllPagesMessageDialogPage(WindowElement);
-                case DialogType.CancelClearDialog:
+                case DialogType.CancelClear:
                     return new CancelClearMessageDialogPage(WindowElement);
-                case DialogType.CancelLeaveDialog:
+                case DialogType.CancelLeave:
                     return new CancelLeaveMessageDialogPage(WindowElement);
-                case DialogType.CancelDeleteDialog:
+                case DialogType.CancelDelete:
                     return new CancelDeleteMessageDialogPage(WindowElement);
-                case DialogType.CancelRemoveDialog:
+                case DialogType.CancelRemove:
                     return new CancelRemoveMessageDialogPage(WindowElement);
-                case DialogType.YesNoDialog:
+                case DialogType.YesNo:
                     return new YesNoMessageDialogPage(WindowElement);
-                case DialogType.ShutdownDialog:
+                case DialogType.Shutdown:
                     return new ShutdownMessageDialogPage(WindowElement);
-                case DialogType.ReloadDismissDialog:
+                case DialogType.ReloadDismiss:
                     return new ReloadDismissMessageDialogPage(WindowElement);
-                case DialogType.DismissDialog:
+                case DialogType.Dismiss:
                     return new DismissMessageDialogPage(WindowElement);
-                case DialogType.CancelDialog:
+                case DialogType.Cancel:
                     return new CancelMessageDialogPage(WindowElement);
-                case DialogType.CustomTextSingleDialog:
+                case DialogType.CustomTextSingle:
                     return new CustomTextSingleMessageDialogPage(WindowElement);
-                case DialogType.DeleteCdtDialog:
+                case DialogType.DeleteCdt:
                     return new DeleteCdtMessageDialogPage(WindowElement);
-                case DialogType.InputSubmitDialog:
+                case DialogType.InputSubmit:
                     return new InputSubmitMessageDialogPage(WindowElement);
-                case DialogType.ViewDialog:
+                case DialogType.View:
                     return new ViewMessageDialogPage(WindowElement);
 
                 default:

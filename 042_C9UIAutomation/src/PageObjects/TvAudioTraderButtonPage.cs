@@ -22,7 +22,7 @@ namespace C9UIAutomation.PageObjects
             return new Dictionary<string, string>
             {
                 { "Label", Label },
-                { "Type", Type },
+                { "Type", Type.ToString() },
                 { "Status", Status },
                 { "ButtonLabel", ButtonLabel },
                 { "Device", DeviceText }

@@ -158,7 +158,7 @@ namespace C9Automation.BackEndApis.PortalApi
             // All requests are started together, not one after another. Results come back in the
             // same order as the payloads. If any request fails, awaiting the combined task throws,
             // and the other responses are lost to the caller.
-            return await Task.WhenAll(payloads.Select(payload => SendAsync<CdtExtensionCreateResponse, CdtExtensionCreateRequest>(HttpMethod.Post, "/c9portalws/v3/cdtextension", payload)));
+            return await Task.WhenAll(payloads.Select(payload => SendAsync<CdtExtensionCreateResponse, CdtExtensionCreateRequest>(HttpMethod.Post, "/c9portalws/v3/cdtextension", payload, CancellationToken.None)));
         }
 
         private CdtDeleteStatusResponse GetCdtExtensionDeleteStatus(long extensionId, string jobId)

@@ -40,7 +40,7 @@ namespace C9UIAutomation.PageObjects.HistoryPages
         public void ReloadCallHistoryEntries()
         {
             _callHistoryEntries = new List<IHistorySearchRowPage>();
-            var allRowElements = DataGrid.GetItems();
+            var allRowElements = GetDataGridListElement().GetItems();
             foreach (var rowElement in allRowElements)
             {
                 var callHistoryEntry = GetSearchResultRow(rowElement);

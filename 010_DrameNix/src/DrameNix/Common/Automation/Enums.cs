@@ -31,7 +31,32 @@ namespace DrameNix.Common.Automation
         PRing,
         AllHeld,
         ActiveGroupBroadCast,
-        InactiveGroupBroadCast
+        InactiveGroupBroadCast,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        GpiActive,
+        GpiInactive,
+        Off,
+        OffAlerting,
+        OffBoxOn,
+        OffCallProgress,
+        OffConnecting,
+        OffEmpty,
+        OffHold,
+        OffOnHold,
+        OffOnHook,
+        OffTrouble,
+        On,
+        OnAlerting,
+        OnBoxOn,
+        OnCallProgress,
+        OnConnecting,
+        OnEmpty,
+        OnOnHold,
+        OnOnHook,
+        OnTrouble,
+        Unknown
     }
 
     public enum SliderControlType
@@ -123,7 +148,11 @@ namespace DrameNix.Common.Automation
     {
         NoRing,
         SingleRing,
-        ContinuousRing
+        ContinuousRing,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        Normal
     }
 
     public enum CdtStatus
@@ -137,7 +166,13 @@ namespace DrameNix.Common.Automation
     {
         Simple,
         Clickable,
-        MultiOptionClickableCountDown
+        MultiOptionClickableCountDown,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        ClickableNotificationEvent,
+        MultiOptionClickableCountDownNotificationEvent,
+        SimpleNotificationEvent
     }
 
     public enum TraderWindowContentType
@@ -146,7 +181,17 @@ namespace DrameNix.Common.Automation
         LoginView,
         MainView,
         ChangeNeighborSettingView,
-        SetTouchingView
+        SetTouchingView,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        Buttons,
+        ChangeNeighborSettings,
+        Home,
+        NeighborSettings,
+        Partner,
+        SetTouchMode,
+        TraderWindows
     }
     
     /// <summary>
@@ -183,7 +228,15 @@ namespace DrameNix.Common.Automation
         RightHandset,
         LeftHandsetWithDynamic,
         MicrophoneWithDynamic,
-        RightHandsetWithDynamic
+        RightHandsetWithDynamic,
+        /// <summary>
+        /// The names the page objects give the same call wells.
+        /// </summary>
+        Device1 = LeftHandset,
+        Device2 = RightHandset,
+        DynamicGroupIntercomDevice1 = LeftHandsetWithDynamic,
+        DynamicGroupIntercomMicrophone = MicrophoneWithDynamic,
+        DynamicGroupIntercomDevice2 = RightHandsetWithDynamic
     }
 
     public enum CallWellConferenceType
@@ -202,7 +255,11 @@ namespace DrameNix.Common.Automation
         RightButton = 3,
         Left = 1,
         Middle = 2,
-        Right = 3
+        Right = 3,
+        /// <summary>
+        /// The names the page objects give the same members.
+        /// </summary>
+        Center = MiddleButton
     }
 
     /// <summary>
@@ -234,7 +291,12 @@ namespace DrameNix.Common.Automation
 
         TvAudio = 9,
 
-        BoxOnCloudDialTone = 10
+        BoxOnCloudDialTone = 10,
+        /// <summary>
+        /// The names the audio device settings page gives the cloud dial tone and TV audio buttons.
+        /// </summary>
+        FlexDial = CloudDialTone,
+        MyPhone = TvAudio
     }
 
     public enum ContactVisibility
@@ -263,7 +325,28 @@ namespace DrameNix.Common.Automation
         ShoutDown,
         ShoutListenOnly,
         SipDynamicIntercom,
-        TvAudio
+        TvAudio,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        AudioBroadcastTraderButtonContextPanelPage,
+        ButtonSelectionTraderButtonContextPanelPage,
+        CdtBoxOnTraderButtonContextPanelPage,
+        CdtLineAppearancePageTraderButtonContextPanelPage,
+        CdtLineAppearanceTraderButtonContextPanelPage,
+        CdtSpeedDialTraderButtonContextPanelPage,
+        DynamicGroupIntercomTraderButtonContextPanelPage,
+        GroupTraderButtonContextPanelPage,
+        HootTraderButtonContextPanelPage,
+        IntercomTraderButtonContextPanelPage,
+        NonMulticastHootTraderButtonContextPanelPage,
+        PbxLineAppearanceTraderButtonContextPanelPage,
+        PbxSpeedDialTraderButtonContextPanelPage,
+        RingDownTraderButtonContextPanelPage,
+        ShoutDownTraderButtonContextPanelPage,
+        ShoutListenTraderButtonContextPanelPage,
+        SipDynamicIntercomTraderButtonContextPanelPage,
+        TvAudioTraderButtonContextPanelPage
     }
 
     public enum TraderButtonType
@@ -285,7 +368,31 @@ namespace DrameNix.Common.Automation
         Pending,
         RingDown,
         ShoutDown,
-        TvAudio
+        TvAudio,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        AUDIOBROADCAST,
+        CDTLINEAPPEARANCE,
+        CDTSPEEDDIAL,
+        CDTTELEPHONEBOXON,
+        EMPTY,
+        EMPTYFLOAT,
+        GROUP,
+        HOOT,
+        INTERCOM,
+        NONMULTICASTHOOT,
+        NonMulticastHoot,
+        OffEmpty,
+        OnEmpty,
+        PBXLINEAPPEARANCE,
+        PBXSPEEDDIAL,
+        PENDING,
+        RINGDOWN,
+        SHOUT,
+        SIPDYNAMICINTERCOM,
+        SipDynamicIntercom,
+        TVAUDIO
     }
 
     public enum TraderButtonIconType
@@ -317,7 +424,25 @@ namespace DrameNix.Common.Automation
         ShoutDown,
         CdtBoxOn,
         Group,
-        NonMultiCastHoot
+        NonMultiCastHoot,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        CallGroup,
+        CdtConnection,
+        CdtConnectionTransferOrConference,
+        CdtConnectionTransferOrConferenceLeg,
+        CdtPairedAppearanceUnsupervised,
+        Conference,
+        HootAndHollerNonMulticast,
+        PbxAppearanceRequest,
+        PbxConferenceOrTransfer,
+        PbxConferenceOrTransferLeg,
+        RecentConference,
+        RingDownIntercom,
+        SingleEndpointIntercom,
+        SingleEndpointIntercomRequest,
+        UnreliableHootAndHoller
     }
 
     /// <summary>
@@ -348,13 +473,26 @@ namespace DrameNix.Common.Automation
         RingDown,
         ShoutListenOnly,
         ShoutDown,
-        SipDynamicsIntercom
+        SipDynamicsIntercom,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        CdtLine,
+        PbxLine,
+        Shout,
+        ShoutListen,
+        SipDynamicIntercom
     }
 
     public enum VirtualCloudHubButtonStack
     {
         LeftButtonStack,
-        RightButtonStack
+        RightButtonStack,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        Lower,
+        Upper
     }
 
     public enum VirtualCloudHubNavigationButton
@@ -373,7 +511,14 @@ namespace DrameNix.Common.Automation
         LeftDisplay,
         PageDisplay = LeftDisplay,
         RightDisplay,
-        FavoritesDisplay = RightDisplay
+        FavoritesDisplay = RightDisplay,
+        /// <summary>
+        /// The names the page objects give the same members.
+        /// </summary>
+        Left = LeftDisplay,
+        Page = PageDisplay,
+        Right = RightDisplay,
+        Favorites = FavoritesDisplay
     }
 
     public enum VirtualCloudHubDisplayType
@@ -388,7 +533,13 @@ namespace DrameNix.Common.Automation
         StandardButton,
         Clear,
         HistoryButton,
-        Empty
+        Empty,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        History,
+        Simple,
+        Standard
     }
 
     public enum VirtualCloudHubDisplayRowType
@@ -398,7 +549,14 @@ namespace DrameNix.Common.Automation
         SimpleCallWell,
         CallWell,
         VolumeAdjust,
-        VolumeRight
+        VolumeRight,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        AdjustableVolume,
+        Blank,
+        ButtonDuo,
+        Volume
     }
 
     public enum VirtualCloudHubIconSize
@@ -452,7 +610,11 @@ namespace DrameNix.Common.Automation
         MicrophoneMuted,
         Close,
         SpeakerQuieter,
-        SpeakerLouder
+        SpeakerLouder,
+        /// <summary>
+        /// The name a page object of another version reads.
+        /// </summary>
+        Mute
     }
 
     /// <summary>
@@ -472,7 +634,11 @@ namespace DrameNix.Common.Automation
         Nine,
         Star,
         Zero,
-        Hash
+        Hash,
+        /// <summary>
+        /// The names the page objects give the same members.
+        /// </summary>
+        Pound = Hash
     }
 
     public enum CommunityConnectionsPageTabs
@@ -503,7 +669,16 @@ namespace DrameNix.Common.Automation
         ButtonCreationSelfGroup,
         ButtonCreationTargetGroup,
         ButtonCreationLoadData,
-        ButtonCreationConfirmation
+        ButtonCreationConfirmation,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        CallType,
+        Confirmation,
+        Create,
+        Load,
+        SelfGroup,
+        TargetGroup
     }
 
     public enum IntercomPopupCallType
@@ -522,7 +697,16 @@ namespace DrameNix.Common.Automation
     {
         LeftHandset,
         Microphone,
-        RightHandset
+        RightHandset,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        Handset1,
+        Handset2,
+        Headset,
+        Mic,
+        Speaker,
+        Telephone
     }
 
     public enum IntercomInviteType
@@ -547,14 +731,25 @@ namespace DrameNix.Common.Automation
         SharpTrillBeep,
         ShortBurstRing,
         StaccatoPulse,
-        TrillBeep
+        TrillBeep,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        OldPhone,
+        PresetRingTone1
     }
 
     public enum SpeedDialContactType
     {
         ContactInfo,
         CdtSpeedDial,
-        PbxSpeedDial
+        PbxSpeedDial,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        CDT,
+        Contact,
+        PBX
     }
 
     public enum GlobalSearchResultType
@@ -568,7 +763,11 @@ namespace DrameNix.Common.Automation
         Extension,
         DynamicIcm,
         CommunityUser,
-        CommunityGroup
+        CommunityGroup,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        Explore
     }
 
     public enum VisibilityFilter
@@ -578,6 +777,12 @@ namespace DrameNix.Common.Automation
         Groups,
         Individuals,
         GroupAndIndividuals,
-        EntireFirm
+        EntireFirm,
+        /// <summary>
+        /// The names the page objects of another version read.
+        /// </summary>
+        AnyGroup,
+        AnyPrivateGroup,
+        PrivateGroupOrGroup
     }
 }

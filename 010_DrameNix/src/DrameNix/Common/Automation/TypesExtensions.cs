@@ -22,14 +22,14 @@ namespace DrameNix.Common.Automation
         /// </summary>
         public static bool IsGroupButton(this MappedFunctionKey mappedFunctionKey)
         {
-            return mappedFunctionKey == MappedFunctionKey.RecordButton1 ||
-                   mappedFunctionKey == MappedFunctionKey.RecordButton2 ||
-                   mappedFunctionKey == MappedFunctionKey.RecordButton3 ||
-                   mappedFunctionKey == MappedFunctionKey.RecordButton4 ||
-                   mappedFunctionKey == MappedFunctionKey.WarningLight1 ||
-                   mappedFunctionKey == MappedFunctionKey.WarningLight2 ||
-                   mappedFunctionKey == MappedFunctionKey.WarningLight3 ||
-                   mappedFunctionKey == MappedFunctionKey.WarningLight4;
+            return mappedFunctionKey == MappedFunctionKey.GroupButton1 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton2 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton3 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton4 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton5 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton6 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton7 ||
+                   mappedFunctionKey == MappedFunctionKey.GroupButton8;
         }
 
         /// <summary>
@@ -42,38 +42,38 @@ namespace DrameNix.Common.Automation
         {
             switch (mappedFunctionKey)
             {
-                case MappedFunctionKey.None:
+                case MappedFunctionKey.Empty:
                     return "Empty - None";
                 case MappedFunctionKey.DndIntercom:
-                    // With noDialTone set, this shares the "Do Not Disturb" label with DndSpeaker,
+                    // With noDialTone set, this shares the "Do Not Disturb" label with DndIntercomDialTone,
                     // so labels are not unique per key.
                     return noDialTone ? "Do Not Disturb" : "DND Intercom";
                 case MappedFunctionKey.DndDialTone:
                     return "DND Dial Tone";
-                case MappedFunctionKey.DndSpeaker:
+                case MappedFunctionKey.DndIntercomDialTone:
                     return "Do Not Disturb";
                 case MappedFunctionKey.GlobalSearch:
                     return "Global Search";
                 case MappedFunctionKey.DynamicIntercom:
                     return "Dynamic Intercom";
-                case MappedFunctionKey.Record:
+                case MappedFunctionKey.RecordingOnDemand:
                     return rodDefaultOn ? "Do Not Record" : "Record";
-                case MappedFunctionKey.Focus:
+                case MappedFunctionKey.FocusMode:
                     return "Focus";
-                case MappedFunctionKey.Silence:
+                case MappedFunctionKey.SilenceMode:
                     return "Silence";
                 case MappedFunctionKey.SilenceAll:
                     return "Silence All";
-                case MappedFunctionKey.Playback:
+                case MappedFunctionKey.PlaybackAudioRecording:
                     return "Playback";
-                case MappedFunctionKey.RecordButton1:
-                case MappedFunctionKey.RecordButton2:
-                case MappedFunctionKey.RecordButton3:
-                case MappedFunctionKey.RecordButton4:
-                case MappedFunctionKey.WarningLight1:
-                case MappedFunctionKey.WarningLight2:
-                case MappedFunctionKey.WarningLight3:
-                case MappedFunctionKey.WarningLight4:
+                case MappedFunctionKey.GroupButton1:
+                case MappedFunctionKey.GroupButton2:
+                case MappedFunctionKey.GroupButton3:
+                case MappedFunctionKey.GroupButton4:
+                case MappedFunctionKey.GroupButton5:
+                case MappedFunctionKey.GroupButton6:
+                case MappedFunctionKey.GroupButton7:
+                case MappedFunctionKey.GroupButton8:
                     throw new Exception("Cannot convert group button to string, use the group name");
                 default:
                     throw new ArgumentOutOfRangeException("mappedFunctionKey", mappedFunctionKey, null);
@@ -212,11 +212,11 @@ namespace DrameNix.Common.Automation
             switch (receiveCallMode)
             {
                 case ReceiveCallMode.Ring:
-                    return ReceiveCallState.ReceiveCallRingHandset;
+                    return ReceiveCallState.Ring;
                 case ReceiveCallMode.AutoSpeaker:
-                    return ReceiveCallState.ReceiveCallAutoAnswerSpeaker;
+                    return ReceiveCallState.AutoSpeaker;
                 case ReceiveCallMode.AutoAnswer:
-                    return ReceiveCallState.ReceiveCallAutoAnswer;
+                    return ReceiveCallState.AutoAnswer;
                 default:
                     throw new ArgumentOutOfRangeException("receiveCallMode", receiveCallMode, null);
             }
@@ -801,8 +801,8 @@ namespace DrameNix.Common.Automation
             // which returns before reaching index 1.
             var components = icon.ToString().Split('_');
 
-            // Only a fourth part of exactly "MUTE" selects the flashing variant. Any other fourth
-            // part is ignored and gives the steady icon.
+            // Only a fourth part of exactly "MUTE" selects the muted variant. Any other fourth
+            // part is ignored and gives the plain icon.
             flashMode = components.Length == 4 && components[3] == "MUTE";
 
             switch (components[0])
@@ -812,26 +812,26 @@ namespace DrameNix.Common.Automation
                     // needs no further parts.
                     return new VirtualCloudHubIconDescription(VirtualCloudHubIconType.None, VirtualCloudHubIconSize.None, VirtualCloudHubIconColor.None);
                 case "NewGroup":
-                    iconType = flashMode ? VirtualCloudHubIconType.PeopleFlashing : VirtualCloudHubIconType.People;
+                    iconType = flashMode ? VirtualCloudHubIconType.GroupMuted : VirtualCloudHubIconType.Group;
                     break;
                 case "Hoot":
-                    iconType = flashMode ? VirtualCloudHubIconType.MegaphoneFlashing : VirtualCloudHubIconType.Megaphone;
+                    iconType = flashMode ? VirtualCloudHubIconType.HootMuted : VirtualCloudHubIconType.Hoot;
                     break;
                 case "Intercom":
-                    iconType = flashMode ? VirtualCloudHubIconType.HeadphonesFlashing : VirtualCloudHubIconType.Headphones;
+                    iconType = flashMode ? VirtualCloudHubIconType.IntercomMuted : VirtualCloudHubIconType.Intercom;
                     break;
                 case "Handset":
-                    iconType = flashMode ? VirtualCloudHubIconType.TelephoneFlashing : VirtualCloudHubIconType.Telephone;
+                    iconType = flashMode ? VirtualCloudHubIconType.HandsetMuted : VirtualCloudHubIconType.Handset;
                     break;
                 case "Bell":
-                    iconType = flashMode ? VirtualCloudHubIconType.BellFlashing : VirtualCloudHubIconType.Bell;
+                    iconType = flashMode ? VirtualCloudHubIconType.BellMuted : VirtualCloudHubIconType.Bell;
                     break;
                 case "Speaker":
                     // A Speaker icon reads its size part early here. Every size other than SMALL
                     // gives SpeakerQuieter and ignores the flash mode.
                     if (components[2] == "SMALL")
                     {
-                        iconType = flashMode ? VirtualCloudHubIconType.SpeakerFlashing : VirtualCloudHubIconType.Speaker;
+                        iconType = flashMode ? VirtualCloudHubIconType.SpeakerMuted : VirtualCloudHubIconType.Speaker;
                     }
                     else
                     {
@@ -840,10 +840,10 @@ namespace DrameNix.Common.Automation
 
                     break;
                 case "DialPad":
-                    iconType = flashMode ? VirtualCloudHubIconType.DialPadFlashing : VirtualCloudHubIconType.DialPad;
+                    iconType = flashMode ? VirtualCloudHubIconType.DialPadMuted : VirtualCloudHubIconType.DialPad;
                     break;
                 case "SpeakerBroadcast":
-                    iconType = flashMode ? VirtualCloudHubIconType.SpeakerBroadcastFlashing : VirtualCloudHubIconType.SpeakerBroadcast;
+                    iconType = flashMode ? VirtualCloudHubIconType.BroadcastMuted : VirtualCloudHubIconType.Broadcast;
                     break;
                 case "Divert":
                     iconType = VirtualCloudHubIconType.Divert;
