@@ -34,7 +34,7 @@ namespace C9UIAutomation.PageObjects
                     Thread.Sleep(100);
                 }
             } while (DateTime.Now < until && (null == this.Element || this.Element.ItemType.ToTraderWindowContentType() !=
-                                              TraderWindowContentType.ChangeNeighborSettings));
+                                              TraderWindowContentType.ChangeNeighborSettingView));
 
             if (null == this.Element)
             {

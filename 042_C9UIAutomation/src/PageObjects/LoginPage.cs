@@ -142,12 +142,12 @@ namespace C9UIAutomation.PageObjects
 
         public LoginStatus GetLoginStatus()
         {
-            // The kind of content shown decides the result: Partner or Home means success; the
-            // trader window means the login screen is still shown.
+            // The kind of content shown decides the result: the main view means success; the
+            // login view means the login screen is still shown.
             var traderWindows = new TraderWindowPage(WindowElement);
             switch (traderWindows.GetTraderWindowContentType())
             {
-                case TraderWindowContentType.TraderWindows:
+                case TraderWindowContentType.LoginView:
                     try
                     {
                         // Error is checked before pending, so a shown error returns Failed even
@@ -159,14 +159,12 @@ namespace C9UIAutomation.PageObjects
                     {
                         // A lookup failure can mean the login screen went away during the checks,
                         // so the content type is read again before the error is raised.
-                        if (traderWindows.GetTraderWindowContentType() == TraderWindowContentType.Partner ||
-                            traderWindows.GetTraderWindowContentType() == TraderWindowContentType.Home)
+                        if (traderWindows.GetTraderWindowContentType() == TraderWindowContentType.MainView)
                             return LoginStatus.Succeeded;
                         throw new Exception("Failed to find an element on the LoginPage", e);
                     }
                     break;
-                case TraderWindowContentType.Partner:
-                case TraderWindowContentType.Home:
+                case TraderWindowContentType.MainView:
                     return LoginStatus.Succeeded;
             }
             // Reached when the screen is still the login screen with no error and not pending, or

@@ -32,7 +32,7 @@ namespace C9UIAutomation.PageObjects
                     Thread.Sleep(100);
                 }
             } while (DateTime.Now < until && (null == this.Element || this.Element.ItemType.ToTraderWindowContentType() !=
-                                              TraderWindowContentType.SetTouchMode));
+                                              TraderWindowContentType.SetTouchingView));
 
             if (null == this.Element)
             {

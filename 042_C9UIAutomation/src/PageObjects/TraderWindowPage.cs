@@ -207,7 +207,7 @@ namespace C9UIAutomation.PageObjects
         public ITraderButtonPadPage GetTraderButtonPadPage()
         {
             var tmp = new TraderWindowContentPageBase(WindowElement,GetTraderWindowContentElement());
-            if(tmp.Type.ToTraderWindowContentType() == TraderWindowContentType.Buttons)
+            if(tmp.Type.ToTraderWindowContentType() == TraderWindowContentType.MainView)
                 return new TraderButtonPadPage(WindowElement);
             throw new Exception("Button Pad could not be found");
         }
@@ -332,7 +332,7 @@ namespace C9UIAutomation.PageObjects
 
         public bool IsChangeNeighborSettingsViewVisible()
         {
-            return GetTraderWindowContentType() == TraderWindowContentType.NeighborSettings;
+            return GetTraderWindowContentType() == TraderWindowContentType.ChangeNeighborSettingView;
         }
 
         /// <summary>

@@ -181,17 +181,7 @@ namespace DrameNix.Common.Automation
         LoginView,
         MainView,
         ChangeNeighborSettingView,
-        SetTouchingView,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        Buttons,
-        ChangeNeighborSettings,
-        Home,
-        NeighborSettings,
-        Partner,
-        SetTouchMode,
-        TraderWindows
+        SetTouchingView
     }
     
     /// <summary>
