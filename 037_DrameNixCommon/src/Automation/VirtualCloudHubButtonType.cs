@@ -14,10 +14,6 @@ namespace DrameNix.Common.Automation
 
         HistoryButton,
         
-        Empty,
-        /// <summary>
-        /// The name the history button display page reads.
-        /// </summary>
-        History
+        Empty
     }
 }

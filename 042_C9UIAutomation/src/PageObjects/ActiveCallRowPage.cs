@@ -32,11 +32,11 @@ namespace C9UIAutomation.PageObjects
             switch (GetActiveCallDeviceText().Text)
             {
                 case "MIC":
-                    return DeviceType.Headset;
+                    return DeviceType.Microphone;
                 case "LHS":
-                    return DeviceType.Speaker;
+                    return DeviceType.LeftHandset;
                 case "RHS":
-                    return DeviceType.Telephone;
+                    return DeviceType.RightHandset;
                 default:
                     throw new Exception("Audio device text is incorrect");
             }

@@ -142,17 +142,17 @@ namespace C9UIAutomation.PageObjects
             // class and a matching case.
             switch (displayRowPage.Type.ToVirtualCloudHubDisplayRowType())
             {
-                case VirtualCloudHubDisplayRowType.ButtonDuo:
+                case VirtualCloudHubDisplayRowType.ButtonDisplayDuo:
                     return new VirtualCloudHubDisplayRowButtonDuoPage(WindowElement, displayRowPage.Element, Display, index);
-                case VirtualCloudHubDisplayRowType.Blank:
+                case VirtualCloudHubDisplayRowType.BlankRow:
                     return new VirtualCloudHubDisplayRowBlankPage(WindowElement, displayRowPage.Element, Display, index);
                 case VirtualCloudHubDisplayRowType.SimpleCallWell:
                     return new VirtualCloudHubDisplayRowSimpleCallWellPage(WindowElement, displayRowPage.Element, Display, index);
                 case VirtualCloudHubDisplayRowType.CallWell:
                     return new VirtualCloudHubDisplayRowCallWellPage(WindowElement, displayRowPage.Element, Display, index);
-                case VirtualCloudHubDisplayRowType.AdjustableVolume:
+                case VirtualCloudHubDisplayRowType.VolumeAdjust:
                     return new VirtualCloudHubDisplayRowVolumeAdjustPage(WindowElement, displayRowPage.Element, Display, index);
-                case VirtualCloudHubDisplayRowType.Volume:
+                case VirtualCloudHubDisplayRowType.VolumeRight:
                     return new VirtualCloudHubDisplayRowVolumeRightPage(WindowElement, displayRowPage.Element, Display, index);
                 default:
                     throw new Exception("Display row type not recognised");

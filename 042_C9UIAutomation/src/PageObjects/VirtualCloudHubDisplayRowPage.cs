@@ -348,16 +348,16 @@ namespace C9UIAutomation.PageObjects
             // a fresh lookup rather than from buttonBase.
             switch (GetDisplayButtonPageBase(buttonStack).Type.ToVirtualCloudHubDisplayButtonType())
             {
-                case VirtualCloudHubDisplayButtonType.Simple:
+                case VirtualCloudHubDisplayButtonType.SimpleButton:
                     return new VirtualCloudHubDisplayButtonSimplePage(WindowElement, buttonBase.Element, Display,
                         Index, buttonStack);
-                case VirtualCloudHubDisplayButtonType.Standard:
+                case VirtualCloudHubDisplayButtonType.StandardButton:
                     return new VirtualCloudHubDisplayButtonStandardPage(WindowElement, buttonBase.Element, Display,
                         Index, buttonStack);
                 case VirtualCloudHubDisplayButtonType.Clear:
                     return new VirtualCloudHubDisplayButtonClearPage(WindowElement, buttonBase.Element, Display, Index,
                         buttonStack);
-                case VirtualCloudHubDisplayButtonType.History:
+                case VirtualCloudHubDisplayButtonType.HistoryButton:
                     return new VirtualCloudHubDisplayButtonHistoryPage(WindowElement, buttonBase.Element, Display,
                         Index, buttonStack);
                 case VirtualCloudHubDisplayButtonType.Empty:

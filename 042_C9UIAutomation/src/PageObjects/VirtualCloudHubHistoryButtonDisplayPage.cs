@@ -12,7 +12,7 @@ namespace C9UIAutomation.PageObjects
     /// </summary>
     public class VirtualCloudHubHistoryButtonDisplayPage : VirtualCloudHubButtonPageBase, IVirtualCloudHubButtonDisplayPage, IVirtualCloudHubHistoryButtonDisplayPage
     {
-        public VirtualCloudHubButtonType ButtonType => VirtualCloudHubButtonType.History;
+        public VirtualCloudHubButtonType ButtonType => VirtualCloudHubButtonType.HistoryButton;
 
         public VirtualCloudHubHistoryButtonDisplayPage(IWindowElement windowElement, IElement uiElement) 
             : base(windowElement, uiElement)

@@ -123,7 +123,7 @@ namespace C9UIAutomation.PageObjects
 
         public void PressMicrophone()
         {
-            PressDeviceButton(DeviceType.Mic);
+            PressDeviceButton(DeviceType.Microphone);
         }
 
         public void PressRightHandset()

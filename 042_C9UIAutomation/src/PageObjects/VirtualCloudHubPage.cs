@@ -115,7 +115,7 @@ namespace C9UIAutomation.PageObjects
         }
 
         /// <summary>
-        /// Handset1 maps to the left handset button and Handset2 to the right one. Every other
+        /// LeftHandset maps to the left handset button and RightHandset to the right one. Every other
         /// DeviceType throws.
         /// </summary>
         internal IButtonElement GetDeviceButton(DeviceType device)
@@ -124,13 +124,13 @@ namespace C9UIAutomation.PageObjects
             string automationId;
             switch (device)
             {
-                case DeviceType.Handset1:
+                case DeviceType.LeftHandset:
                     automationId = "VirtualCloudHubLeftHandsetButton";
                     break;
                 case DeviceType.Microphone:
                     automationId = "VirtualCloudHubMicrophoneButton";
                     break;
-                case DeviceType.Handset2:
+                case DeviceType.RightHandset:
                     automationId = "VirtualCloudHubRightHandsetButton";
                     break;
                 default:

@@ -523,13 +523,7 @@ namespace DrameNix.Common.Automation
         StandardButton,
         Clear,
         HistoryButton,
-        Empty,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        History,
-        Simple,
-        Standard
+        Empty
     }
 
     public enum VirtualCloudHubDisplayRowType
@@ -539,14 +533,7 @@ namespace DrameNix.Common.Automation
         SimpleCallWell,
         CallWell,
         VolumeAdjust,
-        VolumeRight,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        AdjustableVolume,
-        Blank,
-        ButtonDuo,
-        Volume
+        VolumeRight
     }
 
     public enum VirtualCloudHubIconSize
@@ -687,16 +674,7 @@ namespace DrameNix.Common.Automation
     {
         LeftHandset,
         Microphone,
-        RightHandset,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        Handset1,
-        Handset2,
-        Headset,
-        Mic,
-        Speaker,
-        Telephone
+        RightHandset
     }
 
     public enum IntercomInviteType
