@@ -134,11 +134,11 @@ namespace C9UIAutomation.PageObjects
 
             switch(pageBase.Type.ToSpeedDialContactType())
             {
-                case SpeedDialContactType.Contact:
+                case SpeedDialContactType.ContactInfo:
                     return new SpeedDialsContactPage(WindowElement, element);
-                case SpeedDialContactType.CDT:
+                case SpeedDialContactType.CdtSpeedDial:
                     return new CdtSpeedDialsContactPage(WindowElement, element);
-                case SpeedDialContactType.PBX:
+                case SpeedDialContactType.PbxSpeedDial:
                     return new PbxSpeedDialsContactPage(WindowElement, element);
                 default:
                     throw new Exception("Cannot create speed dial contact");

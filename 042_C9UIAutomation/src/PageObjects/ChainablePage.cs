@@ -54,7 +54,7 @@ namespace C9UIAutomation.PageObjects
                 var chainableType = page.Type;
                 // Load is a transient step, so reaching it doesn't count as arriving; the wait
                 // lasts until a different, non-Load page shows, for up to 3 seconds.
-                return chainableType != currentType && chainableType != ChainablePageType.Load;
+                return chainableType != currentType && chainableType != ChainablePageType.ButtonCreationLoadData;
             }, 3000, 100))
             {
                 // The factory throws if the page reached isn't the one that T expects.

@@ -15,34 +15,34 @@ namespace C9UIAutomation.PageObjects
 
             if (typeof(T) == typeof(ICreateButtonCallTypePage))
             {
-                expectedChainablePageType = ChainablePageType.CallType;
+                expectedChainablePageType = ChainablePageType.ButtonCreationCallType;
                 func = () => (T)(object)new CreateButtonCallTypePage(windowElement);
             }
             if (typeof(T) == typeof(ICreateButtonSelfGroupPage))
             {
-                expectedChainablePageType = ChainablePageType.SelfGroup;
+                expectedChainablePageType = ChainablePageType.ButtonCreationSelfGroup;
                 func = () => (T)(object)new CreateButtonSelfGroupPage(windowElement);
             }
             if (typeof(T) == typeof(ICreateButtonTargetGroupPage))
             {
-                expectedChainablePageType = ChainablePageType.TargetGroup;
+                expectedChainablePageType = ChainablePageType.ButtonCreationTargetGroup;
                 func = () => (T)(object)new CreateButtonTargetGroupPage(windowElement);
             }
             if (typeof(T) == typeof(ICreateButtonLoadDataPage))
             {
-                expectedChainablePageType = ChainablePageType.Load;
+                expectedChainablePageType = ChainablePageType.ButtonCreationLoadData;
                 func = () => (T)(object)new CreateButtonLoadDataPage(windowElement);
             }
             if (typeof(T) == typeof(ICreateButtonConfirmationPage))
             {
-                expectedChainablePageType = ChainablePageType.Confirmation;
+                expectedChainablePageType = ChainablePageType.ButtonCreationConfirmation;
                 func = () => (T)(object)new CreateButtonConfirmationPage(windowElement);
             }
             // Asking for IChainablePage returns a generic page at once, skipping the type check,
             // so any page type is accepted.
             if (typeof(T) == typeof(IChainablePage))
             {
-                expectedChainablePageType = ChainablePageType.Create;
+                expectedChainablePageType = ChainablePageType.ChainablePage;
                 return (T)(object)new ChainablePage(windowElement);
             }
             // Reached only when T isn't one of the interface types listed above.

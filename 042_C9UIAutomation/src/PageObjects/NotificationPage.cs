@@ -111,11 +111,11 @@ namespace C9UIAutomation.PageObjects
         {
             switch (Type)
             {
-                case NotificationType.SimpleNotificationEvent:
+                case NotificationType.Simple:
                     return new SimpleNotificationPage(WindowElement, Element);
-                case NotificationType.ClickableNotificationEvent:
+                case NotificationType.Clickable:
                     return new ClickableNotificationPage(WindowElement, Element);
-                case NotificationType.MultiOptionClickableCountDownNotificationEvent:
+                case NotificationType.MultiOptionClickableCountDown:
                     return new MultiOptionClickableCountDownNotificationPage(WindowElement, Element);
                 default:
                     throw new Exception("Notification type not recognised");

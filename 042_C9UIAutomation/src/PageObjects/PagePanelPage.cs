@@ -50,9 +50,9 @@ namespace C9UIAutomation.PageObjects
                     return new HootTraderButtonPage(WindowElement, element);
                 case TraderButtonType.Intercom:
                     return new IntercomTraderButtonPage(WindowElement, element);
-                case TraderButtonType.SipDynamicIntercom:
+                case TraderButtonType.SipDynamicIntercomSpeedDial:
                     return new SipDynamicIntercomTraderButtonPage(WindowElement, element);
-                case TraderButtonType.NonMulticastHoot:
+                case TraderButtonType.NonMultiCastHoot:
                     return new NonMulticastHootTraderButtonPage(WindowElement, element);
                 case TraderButtonType.PbxLineAppearance:
                     return new PbxLineAppearanceTraderButtonPage(WindowElement, element);

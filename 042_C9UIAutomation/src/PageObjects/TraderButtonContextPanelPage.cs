@@ -594,41 +594,41 @@ namespace C9UIAutomation.PageObjects
         {
             switch (Type.ToTraderButtonContextMenuType())
             {
-                case TraderButtonContextMenuType.AudioBroadcastTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.AudioBroadcast:
                     return new AudioBroadcastTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.ButtonSelectionTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.ButtonSelection:
                     return new ButtonSelectionTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.CdtBoxOnTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.CdtBoxOn:
                     return new CdtBoxOnTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.CdtSpeedDialTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.CdtSpeedDial:
                     return new CdtSpeedDialTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.CdtLineAppearanceTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.CdtLineAppearance:
                     return new CdtLineAppearanceTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.CdtLineAppearancePageTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.CdtLineAppearancePage:
                     return new CdtLineAppearancePageTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.GroupTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.Group:
                     return new GroupTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.HootTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.Hoot:
                     return new HootTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.IntercomTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.Intercom:
                     return new IntercomTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.DynamicGroupIntercomTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.DynamicGroupIntercom:
                     return new DynamicGroupIntercomTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.NonMulticastHootTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.NonMultiCastHoot:
                     return new NonMulticastHootTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.PbxLineAppearanceTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.PbxLineAppearance:
                     return new PbxLineAppearanceTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.PbxSpeedDialTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.PbxSpeedDial:
                     return new PbxSpeedDialTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.RingDownTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.RingDown:
                     return new RingDownTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.ShoutDownTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.ShoutDown:
                     return new ShoutDownTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.ShoutListenTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.ShoutListenOnly:
                     return new ShoutListenTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.SipDynamicIntercomTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.SipDynamicIntercom:
                     return new SipDynamicIntercomTraderButtonContextPanelPage(WindowElement);
-                case TraderButtonContextMenuType.TvAudioTraderButtonContextPanelPage:
+                case TraderButtonContextMenuType.TvAudio:
                     return new TvAudioTraderButtonContextPanelPage(WindowElement);
                 default:
                     throw new Exception("Context menu not recognised");

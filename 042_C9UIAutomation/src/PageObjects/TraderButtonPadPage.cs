@@ -1052,39 +1052,39 @@ namespace C9UIAutomation.PageObjects
             // ArgumentOutOfRangeException, which also breaks any list built through it.
             switch (traderButtonPageBase.Type.ToTraderButtonType())
             {
-                case TraderButtonType.AUDIOBROADCAST:
+                case TraderButtonType.AudioBroadcast:
                     return new AudioBroadcastTraderButtonPage(WindowElement, element);
-                case TraderButtonType.CDTLINEAPPEARANCE:
+                case TraderButtonType.CdtLineAppearance:
                     return new CdtLineAppearanceTraderButtonPage(WindowElement, element);
-                case TraderButtonType.CDTSPEEDDIAL:
+                case TraderButtonType.CdtSpeedDial:
                     return new CdtSpeedDialTraderButtonPage(WindowElement, element);
-                case TraderButtonType.CDTTELEPHONEBOXON:
+                case TraderButtonType.CdtBoxOn:
                     return new CdtBoxOnTraderButtonPage(WindowElement, element);
-                case TraderButtonType.EMPTY:
+                case TraderButtonType.Empty:
                     return new EmptyTraderButtonPage(WindowElement, element);
-                case TraderButtonType.EMPTYFLOAT:
+                case TraderButtonType.EmptyFloat:
                     return new EmptyFloatTraderButtonPage(WindowElement, element);
-                case TraderButtonType.GROUP:
+                case TraderButtonType.Group:
                     return new GroupTraderButtonPage(WindowElement, element);
-                case TraderButtonType.HOOT:
+                case TraderButtonType.Hoot:
                     return new HootTraderButtonPage(WindowElement, element);
-                case TraderButtonType.INTERCOM:
+                case TraderButtonType.Intercom:
                     return new IntercomTraderButtonPage(WindowElement, element);
-                case TraderButtonType.SIPDYNAMICINTERCOM:
+                case TraderButtonType.SipDynamicIntercomSpeedDial:
                     return new SipDynamicIntercomTraderButtonPage(WindowElement, element);
-                case TraderButtonType.NONMULTICASTHOOT:
+                case TraderButtonType.NonMultiCastHoot:
                     return new NonMulticastHootTraderButtonPage(WindowElement, element);
-                case TraderButtonType.PBXLINEAPPEARANCE:
+                case TraderButtonType.PbxLineAppearance:
                     return new PbxLineAppearanceTraderButtonPage(WindowElement, element);
-                case TraderButtonType.PBXSPEEDDIAL:
+                case TraderButtonType.PbxSpeedDial:
                     return new PbxSpeedDialTraderButtonPage(WindowElement, element);
-                case TraderButtonType.PENDING:
+                case TraderButtonType.Pending:
                     return new PendingTraderButtonPage(WindowElement, element);
-                case TraderButtonType.RINGDOWN:
+                case TraderButtonType.RingDown:
                     return new RingDownTraderButtonPage(WindowElement, element);
-                case TraderButtonType.SHOUT:
+                case TraderButtonType.ShoutDown:
                     return new ShoutDownTraderButtonPage(WindowElement, element);
-                case TraderButtonType.TVAUDIO:
+                case TraderButtonType.TvAudio:
                     return new TvAudioTraderButtonPage(WindowElement, element);
 
                 default:

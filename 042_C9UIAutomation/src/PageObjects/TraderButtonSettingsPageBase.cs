@@ -409,7 +409,7 @@ namespace C9UIAutomation.PageObjects
             var itemType = DrameNix.Common.Automation.TypesExtensions.ToTraderButtonSettingsType(Type);
             switch (itemType)
             {
-                case DrameNix.Common.Automation.TraderButtonSettingsType.CdtLine:
+                case DrameNix.Common.Automation.TraderButtonSettingsType.CdtLineAppearance:
                     return new CdtLineAppearanceTraderButtonSettingsPage(WindowElement, Element);
                 case DrameNix.Common.Automation.TraderButtonSettingsType.CdtSpeedDial:
                     return new CdtSpeedDialTraderButtonSettingsPage(WindowElement, Element);
@@ -421,18 +421,18 @@ namespace C9UIAutomation.PageObjects
                     return new HootTraderButtonSettingsPage(WindowElement, Element);
                 case DrameNix.Common.Automation.TraderButtonSettingsType.NonMulticastHoot:
                     return new NonMulticastHootTraderButtonSettingsPage(WindowElement, Element);
-                case DrameNix.Common.Automation.TraderButtonSettingsType.PbxLine:
+                case DrameNix.Common.Automation.TraderButtonSettingsType.PbxLineAppearance:
                     return new PbxLineAppearanceTraderButtonSettingsPage(WindowElement, Element);
                 case DrameNix.Common.Automation.TraderButtonSettingsType.PbxSpeedDial:
                     return new PbxSpeedDialTraderButtonSettingsPage(WindowElement, Element);
                 case DrameNix.Common.Automation.TraderButtonSettingsType.RingDown:
                     return new RingDownTraderButtonSettingsPage(WindowElement, Element);
-                case DrameNix.Common.Automation.TraderButtonSettingsType.ShoutListen:
+                case DrameNix.Common.Automation.TraderButtonSettingsType.ShoutListenOnly:
                     return new ShoutListenTraderButtonSettingsPage(WindowElement, Element);
                 // The Shout type maps to the ShoutDown page class.
-                case DrameNix.Common.Automation.TraderButtonSettingsType.Shout:
+                case DrameNix.Common.Automation.TraderButtonSettingsType.ShoutDown:
                     return new ShoutDownTraderButtonSettingsPage(WindowElement, Element);
-                case DrameNix.Common.Automation.TraderButtonSettingsType.SipDynamicIntercom:
+                case DrameNix.Common.Automation.TraderButtonSettingsType.SipDynamicsIntercom:
                     return new SipDynamicIntercomTraderButtonSettingsPage(WindowElement, Element);
                 default:
                     throw new Exception("Settings page not recognised");

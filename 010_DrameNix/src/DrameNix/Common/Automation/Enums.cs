@@ -166,13 +166,7 @@ namespace DrameNix.Common.Automation
     {
         Simple,
         Clickable,
-        MultiOptionClickableCountDown,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        ClickableNotificationEvent,
-        MultiOptionClickableCountDownNotificationEvent,
-        SimpleNotificationEvent
+        MultiOptionClickableCountDown
     }
 
     public enum TraderWindowContentType
@@ -315,28 +309,7 @@ namespace DrameNix.Common.Automation
         ShoutDown,
         ShoutListenOnly,
         SipDynamicIntercom,
-        TvAudio,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        AudioBroadcastTraderButtonContextPanelPage,
-        ButtonSelectionTraderButtonContextPanelPage,
-        CdtBoxOnTraderButtonContextPanelPage,
-        CdtLineAppearancePageTraderButtonContextPanelPage,
-        CdtLineAppearanceTraderButtonContextPanelPage,
-        CdtSpeedDialTraderButtonContextPanelPage,
-        DynamicGroupIntercomTraderButtonContextPanelPage,
-        GroupTraderButtonContextPanelPage,
-        HootTraderButtonContextPanelPage,
-        IntercomTraderButtonContextPanelPage,
-        NonMulticastHootTraderButtonContextPanelPage,
-        PbxLineAppearanceTraderButtonContextPanelPage,
-        PbxSpeedDialTraderButtonContextPanelPage,
-        RingDownTraderButtonContextPanelPage,
-        ShoutDownTraderButtonContextPanelPage,
-        ShoutListenTraderButtonContextPanelPage,
-        SipDynamicIntercomTraderButtonContextPanelPage,
-        TvAudioTraderButtonContextPanelPage
+        TvAudio
     }
 
     public enum TraderButtonType
@@ -362,27 +335,8 @@ namespace DrameNix.Common.Automation
         /// <summary>
         /// The names the page objects of another version read.
         /// </summary>
-        AUDIOBROADCAST,
-        CDTLINEAPPEARANCE,
-        CDTSPEEDDIAL,
-        CDTTELEPHONEBOXON,
-        EMPTY,
-        EMPTYFLOAT,
-        GROUP,
-        HOOT,
-        INTERCOM,
-        NONMULTICASTHOOT,
-        NonMulticastHoot,
         OffEmpty,
-        OnEmpty,
-        PBXLINEAPPEARANCE,
-        PBXSPEEDDIAL,
-        PENDING,
-        RINGDOWN,
-        SHOUT,
-        SIPDYNAMICINTERCOM,
-        SipDynamicIntercom,
-        TVAUDIO
+        OnEmpty
     }
 
     public enum TraderButtonIconType
@@ -463,15 +417,7 @@ namespace DrameNix.Common.Automation
         RingDown,
         ShoutListenOnly,
         ShoutDown,
-        SipDynamicsIntercom,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        CdtLine,
-        PbxLine,
-        Shout,
-        ShoutListen,
-        SipDynamicIntercom
+        SipDynamicsIntercom
     }
 
     public enum VirtualCloudHubButtonStack
@@ -646,16 +592,7 @@ namespace DrameNix.Common.Automation
         ButtonCreationSelfGroup,
         ButtonCreationTargetGroup,
         ButtonCreationLoadData,
-        ButtonCreationConfirmation,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        CallType,
-        Confirmation,
-        Create,
-        Load,
-        SelfGroup,
-        TargetGroup
+        ButtonCreationConfirmation
     }
 
     public enum IntercomPopupCallType
@@ -711,13 +648,7 @@ namespace DrameNix.Common.Automation
     {
         ContactInfo,
         CdtSpeedDial,
-        PbxSpeedDial,
-        /// <summary>
-        /// The names the page objects of another version read.
-        /// </summary>
-        CDT,
-        Contact,
-        PBX
+        PbxSpeedDial
     }
 
     public enum GlobalSearchResultType
