@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Reflection;
+using C9CallTypes.CloudDialTone.Connection;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Services;
+using C9Logging.Contracts;
+using DrameNix.Common.Components.Gateway;
+using MineTra.Contracts.Gateway.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace DrameNix.Tests.CloudDialTone
+{
+    public class CdtTransferConferenceTests
+    {
+        /// <summary>Answers getters from Values and records the peer messages sent.</summary>
+        public class Answers : DispatchProxy
+        {
+            public Dictionary<string, object> Values = new Dictionary<string, object>();
+            public List<object[]> Sent = new List<object[]>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name == "SendMessageToPeer") { Sent.Add(args); return (int?)Sent.Count; }
+                return Values.TryGetValue(method.Name, out var v) ? v : null;
+            }
+        }
+
+        private static T Make<T>(out Answers answers, params (string, object)[] values)
+        {
+            var proxy = DispatchProxy.Create<T, Answers>();
+            answers = (Answers)(object)proxy;
+            foreach (var (k, v) in values) answers.Values["get_" + k] = v;
+            return proxy;
+        }
+
+        private static CdtCompleteConferenceTransferRequest Request(CdtInstantMessageService.CdtConferenceAction action = default) => new CdtCompleteConferenceTransferRequest
+        {
+            ConferenceAction = action,
+            LegOneModel = Make<ICdtExtensionAppearanceModel>(out _, ("C9RefNum", "CDT_1_1"), ("Me", new Session { Pid = "me" }),
+                ("GatewaySession", new Session { Pid = "gw", SocketId = "gw-socket" }), ("ConferenceSession", new Session { Pid = "conf", SocketId = "conf-socket" })),
+            LegTwoModel = Make<ICdtExtensionAppearanceModel>(out _, ("C9RefNum", "CDT_1_2"), ("FarendNumber", "5551234"))
+        };
+
+        [Fact]
+        public void ATransferGoesToTheGatewaySessionOfLegOneNamingTheFarEndOrLegTwo()
+        {
+            var service = new CdtInstantMessageService(Make<ILogService>(out _), Make<IGatewayService>(out var gateway));
+            var request = Request();
+
+            Assert.Equal(1, service.RequestTransfer(request, attended: false));
+            service.RequestTransfer(request, attended: true);
+
+            var blind = JObject.Parse((string)gateway.Sent[0][3]);
+            Assert.Equal(new object[] { "CDT_1_1", string.Empty, "gw-socket" }, gateway.Sent[0][..3]);
+            Assert.Equal(("blindTransfer", "5551234", request.RequestId), ((string)blind["type"], (string)blind["target"], (string)blind["ref"]));
+            var attended = JObject.Parse((string)gateway.Sent[1][3]);
+            Assert.Equal(("attendedTransfer", "CDT_1_2"), ((string)attended["type"], (string)attended["target"]));
+        }
+
+        [Fact]
+        public void ASupervisedConferenceAsksLegOnesConferencePeerToJoinLegTwo()
+        {
+            var service = new CdtInstantMessageService(Make<ILogService>(out _), Make<IGatewayService>(out var gateway));
+
+            service.RequestConference(Request(CdtInstantMessageService.CdtConferenceAction.Start));
+
+            Assert.Equal(new object[] { "CDT_1_1", "conf", "conf-socket" }, gateway.Sent[0][..3]);
+            var json = JObject.Parse((string)gateway.Sent[0][3]);
+            Assert.Equal(("start", "me", "CDT_1_1", "CDT_1_2"),
+                ((string)json["cdt_conference_action"], (string)json["supervisor"], (string)json["base"], (string)json["target"]));
+        }
+    }
+}
