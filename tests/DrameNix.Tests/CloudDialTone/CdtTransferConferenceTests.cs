@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.CloudDialTone.Services;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.DialPadState;
 using MineTra.Contracts.Gateway.Models;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -69,6 +71,26 @@ namespace DrameNix.Tests.CloudDialTone
             var json = JObject.Parse((string)gateway.Sent[0][3]);
             Assert.Equal(("start", "me", "CDT_1_1", "CDT_1_2"),
                 ((string)json["cdt_conference_action"], (string)json["supervisor"], (string)json["base"], (string)json["target"]));
+        }
+
+        [Fact]
+        public void UnsupervisedConferenceUsersAreReadFromTheSocketObjectAndAMutedFarEndIsAskedToUnmute()
+        {
+            var gateway = Make<IGatewayService>(out var sent);
+            var manager = Make<ICdtManager>(out var contacts);
+            contacts.Values["GetContactNameByNumber"] = "Bob";
+
+            var farEnd = UnsupervisedOnCallUserBase.Create(Make<ILogService>(out _), "gateway7|CDT_5_1|5551234|sock|conf-sock|1|pon|Bob", gateway, manager, new Session { Uid = 9 }, "m1");
+            var self = UnsupervisedOnCallUserBase.Create(null, "Ann|Lee|sock2|9|0", gateway, manager, new Session { Uid = 9 }, "m1");
+
+            Assert.True(farEnd is UnsupervisedOnCallFarendUser && farEnd.IsUserMuted && farEnd.IsUserPrivacy && farEnd.DisplayCidNumber);
+            Assert.True(self is UnsupervisedOnCallC9User && self.IsSelf && self.DisplayName == "Ann Lee" && !self.IsUserMuted);
+            Assert.Null(UnsupervisedOnCallUserBase.Create(null, "gateway7|CDT_5_1", gateway, manager, new Session(), "m1"));
+
+            farEnd.Mute(InvokeSource.Ui);
+            Assert.Equal(new object[] { string.Empty, string.Empty, "conf-sock" }, sent.Sent[0][..3]);
+            var json = JObject.Parse((string)sent.Sent[0][3]);
+            Assert.Equal(("unmute", "gateway7", "CDT_5_1"), ((string)json["cdt_conference_action"], (string)json["pid"], (string)json["target"]));
         }
     }
 }
