@@ -1,11 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
-using DalbeDex.Common.Components.CallManager;
 using DrameNix.Common.DialPadState;
-using QuabeVia.Common.DialPadState;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.CallWell
 {

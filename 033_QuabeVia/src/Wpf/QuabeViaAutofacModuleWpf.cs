@@ -1,7 +1,5 @@
-using C9CallTypes.AudioBroadcast.Wpf;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
-using C9CallTypes.CloudDialTone.Wpf.Setup;
 using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.Intercom.Wpf.IntercomInvite;
 using C9CallTypes.Pbx.Wpf.Settings;
@@ -11,7 +9,7 @@ using DrameNix.Common;
 using DrameNix.Common.Components;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Common.Wpf.Services;
-using DrameNix.Common.Wpf.Utilities;
+using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
 using DrameNix.Contracts.Services;
 using DrameNix.Common.EnhancedDirectory;
 using QuabeVia.Components;

@@ -26,5 +26,15 @@ namespace DrameNix.Common.FunctionKeys {
         SilenceMode = 16,
         SilenceAll = 17,
         PlaybackAudioRecording = 18,
+
+        // The default the CloudHub settings (018) give a key with no setting; no handler takes it.
+        StaticBroadcast = 19,
+
+        // Members below are added from the callers: the same keys under the names they use.
+        None = Empty,
+        DndGlobal = DndIntercomDialTone,
+        DynamicGroupIntercom = DynamicIntercom,
+        Silence = SilenceMode,
+        Playback = PlaybackAudioRecording,
     }
 }

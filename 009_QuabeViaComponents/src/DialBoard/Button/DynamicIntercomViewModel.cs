@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using MineTra.Contracts;
-using MineTra.Contracts.Gateway.Events;
 using MineTra.Contracts.Gateway.Models;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Components.Credentials;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Ringer;
@@ -39,6 +37,7 @@ using DrameNix.Contracts.Pagination;
 using System.Threading.Tasks;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

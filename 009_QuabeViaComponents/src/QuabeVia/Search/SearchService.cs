@@ -12,7 +12,6 @@ using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.DynamicIntercom;
 using DrameNix.Common.FunctionKeys;
-using DrameNix.Common.Search;
 using DrameNix.Contracts;
 using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;
@@ -38,6 +37,7 @@ using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Pbx;
+using C9CallTypes.Intercom;
 
 namespace QuabeVia.Search
 {

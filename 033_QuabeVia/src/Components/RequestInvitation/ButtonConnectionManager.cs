@@ -8,13 +8,11 @@ namespace QuabeVia.Components.RequestInvitation
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Input;
-    using C9CallTypes.Community;
     using C9Logging.Contracts;
     using MineTra.Contracts;
     using DrariRia.Dto;
     using DrameNix.Common;
     using DrameNix.Common.Authentication;
-    using DrameNix.Common.CloudRelay;
     using DrameNix.Common.Community;
     using DrameNix.Common.Components.ConnectionAmountControl;
     using DrameNix.Common.Components.Core;
@@ -28,24 +26,15 @@ namespace QuabeVia.Components.RequestInvitation
     using DrameNix.Common.Models;
     using DrameNix.Common.Models.Groups;
     using DrameNix.Common.ProductType;
-    using DrameNix.Common.SilentCall;
-    using DrameNix.Common.User;
-    using DrameNix.Common.Util;
-    using DrameNix.Common.Views;
     using DrameNix.Contracts.Pagination;
-    using DrameNix.DependencyInjection;
     using QuabeVia.Components.Authentication;
     using QuabeVia.Components.CloudSFU;
     using QuabeVia.Components.Community;
     using QuabeVia.Components.CPT;
-    using QuabeVia.Components.Hoot;
     using QuabeVia.Components.Intercom;
     using QuabeVia.Components.InvitationSubmit;
     using QuabeVia.Events;
-    using QuabeVia.Extensions;
-    using Prism.Commands;
     using Prism.Events;
-    using Prism.Mvvm;
 
     /// <summary>
     /// Keeps the desk's connection list in AllConnections and turns user actions into backend

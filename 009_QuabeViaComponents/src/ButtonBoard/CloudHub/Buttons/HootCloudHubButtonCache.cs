@@ -7,11 +7,10 @@ using MineTra.Contracts;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
-using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects;
-using DrameNix.Common.DialPadState.CloudHub.Packet.JsonObjects.Extensions;
 using C9StateMachine;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 {

@@ -7,7 +7,6 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
-using DrameNix.Common.DialPadState.Cdt.CallWell.Base;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Contracts;
@@ -18,6 +17,7 @@ using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
 using C9CallTypes.Group.Contracts;
 using C9CallTypes.ShoutDown.Contracts;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 {

@@ -4,10 +4,11 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DialPadState.CloudHub.Packet;
 using DrameNix.Contracts;
-using DalbeDex.Common.Components.CallManager;
 using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
+using C9CallTypes.Hoot;
+using C9CallTypes.ShoutDown;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.Leds
 {

@@ -1,6 +1,5 @@
-using C9CallTypes.AudioBroadcast.Wpf;
+using QuabeVia.Components.Broadcast;
 using C9CallTypes.CloudDialTone.Wpf.Settings;
-using C9CallTypes.CloudDialTone.Wpf.Update;
 using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.Pbx.Wpf.Settings;
 using C9CloudHub.Wpf;

@@ -25,8 +25,11 @@ namespace DrameNix.Common.Components.Gateway
         ServerApp,
         Rec,
         InitializationError,
+        // Named by the CloudHub controller (018); no service sets it.
+        Vdi,
         NotVDI = NoneVdi,
-        WorkFromOffice = VdiInOffice
+        WorkFromOffice = VdiInOffice,
+        ON = VdiInOffice
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.
