@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
@@ -15,14 +16,18 @@ namespace DrameNix.Tests.CloudDialTone
 {
     public class CdtTransferConferenceTests
     {
-        /// <summary>Answers getters from Values and records the peer messages sent.</summary>
+        /// <summary>Answers getters from Values and records the calls and the peer messages sent.</summary>
         public class Answers : DispatchProxy
         {
             public Dictionary<string, object> Values = new Dictionary<string, object>();
             public List<object[]> Sent = new List<object[]>();
+            public List<(string, object[])> Invoked = new List<(string, object[])>();
+
+            public object[] Calls(string name) => Invoked.Where(i => i.Item1 == name).Select(i => i.Item2[0]).ToArray();
 
             protected override object Invoke(MethodInfo method, object[] args)
             {
+                Invoked.Add((method.Name, args));
                 if (method.Name == "SendMessageToPeer") { Sent.Add(args); return (int?)Sent.Count; }
                 return Values.TryGetValue(method.Name, out var v) ? v : null;
             }
