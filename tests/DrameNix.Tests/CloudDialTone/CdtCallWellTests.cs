@@ -4,7 +4,10 @@ using System.Reflection;
 using C9CallTypes.CloudDialTone.CallWell;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using MineTra.Contracts;
@@ -49,6 +52,24 @@ namespace DrameNix.Tests.CloudDialTone
         public void AConnectionThatIsNoLineRequestCannotBeShown()
         {
             Assert.Throws<InvalidDataException>(() => Item(Make<ICdtExtensionAppearanceModel>(out _), Make<ICdtManager>(out _)));
+        }
+
+        [Fact]
+        public void BoxingOnALineConnectsItOnTheChosenDeviceAndAToggleReleasesIt()
+        {
+            var store = new ConnectionStore();
+            var preferences = Make<IUserPreferenceCacheService>(out _, ("General", new General()));
+            var strategy = new CdtBoxOnConnectionStrategy(null, store, Make<IAudioDeviceManager>(out _), preferences);
+            var line = Make<ICdtExtensionAppearanceModel>(out _, ("C9RefNum", "CDT_9_1"), ("CallType", CallType.CloudDialTone));
+
+            var boxed = strategy.Execute(new CdtBoxOnConnectionRequest(line, CloudDialToneBoxedOnInvokeMode.Box, AudioDeviceTarget.LeftHandset, InvokeSource.Ui));
+            Assert.Equal(AudioDeviceTarget.LeftHandset, boxed.ToConnect.Device);
+            Assert.Same(boxed.ToConnect, store.Match<ICloudDialToneBoxOnConnection>("CDT_9_1"));
+
+            var released = strategy.Execute(new CdtBoxOnConnectionRequest(line, CloudDialToneBoxedOnInvokeMode.Toggle, AudioDeviceTarget.LeftHandset, InvokeSource.Ui));
+            Assert.Null(released.ToConnect);
+            Assert.Same(boxed.ToConnect, released.ToRelease.Single());
+            Assert.Null(store.Match<ICloudDialToneBoxOnConnection>("CDT_9_1"));
         }
     }
 }
