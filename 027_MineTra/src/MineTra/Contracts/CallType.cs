@@ -32,6 +32,8 @@ namespace MineTra.Contracts
         GroupBroadcast = Group,
         ConferenceHost = Intercom,
         NonSelective = Pbx,
-        Hoot = NonMulticastHoot
+        Hoot = NonMulticastHoot,
+        // The blank dial pad item (037) names the call type it has none of.
+        Undefined = None
     }
 }
