@@ -7,6 +7,11 @@ namespace DrameNix.Common.DialPadState
     {
         DoNotSet = 0,
         SetToFocus = 1,
-        SetToStandard = 2
+        SetToStandard = 2,
+
+        // Members below are added from the callers: the same outcomes under the names they use.
+        NoVolumeChange = DoNotSet,
+        VolumeChangedFocusModeVolumeSet = SetToFocus,
+        VolumeChangedFocusModeVolumeReset = SetToStandard
     }
 }

@@ -10,6 +10,9 @@ namespace DrameNix.Common.Controls.Rating
 		TwoStars,
 		ThreeStars,
 		FourStars,
-		FiveStars
+		FiveStars,
+
+		// Added from the callers: no rating given.
+		NA = None
 	}
 }
