@@ -54,40 +54,51 @@ namespace C9CallTypes.Intercom.Connection
         public override IntercomConnectionResult Execute(IntercomConnectionRequest request)
         {
             var result = new IntercomConnectionResult();
-            var current = _connectionStore.Match<IntercomConnection>(request.Source.C9RefNum);
             var mode = request.InvokeMode;
             var device = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.Intercom);
+            var release = mode is IntercomInvokeMode.Disconnect or IntercomInvokeMode.Release or IntercomInvokeMode.Released;
             var toggles = mode is IntercomInvokeMode.ReceiveOnly or IntercomInvokeMode.ConjugateDevice or IntercomInvokeMode.Click;
+            var talk = mode is IntercomInvokeMode.AutoAnswer or IntercomInvokeMode.IntercomAutoAnswer;
+            result.ToConnect = ReleaseSwitchOrConnect(_connectionStore, result, request.Source, device, release, toggles,
+                talk ? IntercomMode.TalkListen : IntercomMode.ChannelOnly);
+            return result;
+        }
 
-            if (mode is IntercomInvokeMode.Disconnect or IntercomInvokeMode.Release or IntercomInvokeMode.Released
-                || (toggles && current != null && current.Device == device))
+        /// <summary>
+        /// The press handling of the intercom strategies: a release, or a toggle on the device the
+        /// source's connection is already on, releases it; with no device the request fails; else the
+        /// connection opens on the device in the given mode (switching off another device), and is returned.
+        /// </summary>
+        internal static IIntercomConnection ReleaseSwitchOrConnect(IConnectionStore connectionStore, ConnectionResultBase result,
+            IConnectionUnderlying source, AudioDeviceTarget device, bool release, bool toggle, IntercomMode connectMode)
+        {
+            var current = connectionStore.Match<IntercomConnection>(source.C9RefNum);
+            result.Outcome = ConnectionResultOutcome.Success;
+
+            if (release || (toggle && current != null && current.Device == device))
             {
                 if (current != null)
                 {
-                    _connectionStore.RemoveConnection(current);
+                    connectionStore.RemoveConnection(current);
                     result.ToRelease.Add(current);
                 }
             }
             else if (device == AudioDeviceTarget.None)
             {
                 result.Outcome = ConnectionResultOutcome.Failed;
-                return result;
             }
             else if (current == null || current.Device != device)
             {
                 if (current != null)
                 {
-                    _connectionStore.RemoveConnection(current);
+                    connectionStore.RemoveConnection(current);
                     result.IsSwitchingDevice = true;
                 }
 
-                var talk = mode is IntercomInvokeMode.AutoAnswer or IntercomInvokeMode.IntercomAutoAnswer;
-                result.ToConnect = _connectionStore.CreateIntercomConnection(device, request.Source,
-                    talk ? IntercomMode.TalkListen : IntercomMode.ChannelOnly);
+                return connectionStore.CreateIntercomConnection(device, source, connectMode);
             }
 
-            result.Outcome = ConnectionResultOutcome.Success;
-            return result;
+            return null;
         }
     }
 }

@@ -49,39 +49,13 @@ namespace C9CallTypes.Intercom.Connection
         public override SipDynamicIntercomConnectionResult Execute(SipDynamicIntercomConnectionRequest request)
         {
             var result = new SipDynamicIntercomConnectionResult();
-            var current = _connectionStore.Match<IntercomConnection>(request.Source.C9RefNum);
             var mode = request.InvokeMode;
             var device = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.Intercom);
-
-            if (mode is IntercomInvokeMode.DropOrPower or IntercomInvokeMode.Cancel or IntercomInvokeMode.Disconnect
-                    or IntercomInvokeMode.DisconnectAll or IntercomInvokeMode.Release
-                || (mode == IntercomInvokeMode.Toggle && current != null && current.Device == device))
-            {
-                if (current != null)
-                {
-                    _connectionStore.RemoveConnection(current);
-                    result.ToRelease.Add(current);
-                }
-            }
-            else if (device == AudioDeviceTarget.None)
-            {
-                result.Outcome = ConnectionResultOutcome.Failed;
-                return result;
-            }
-            else if (current == null || current.Device != device)
-            {
-                if (current != null)
-                {
-                    _connectionStore.RemoveConnection(current);
-                    result.IsSwitchingDevice = true;
-                }
-
-                var talk = mode is IntercomInvokeMode.AutoAnswer or IntercomInvokeMode.IntercomAutoAnswer;
-                result.ToConnect = _connectionStore.CreateIntercomConnection(device, request.Source,
-                    talk ? IntercomMode.Talk : IntercomMode.Dynamic);
-            }
-
-            result.Outcome = ConnectionResultOutcome.Success;
+            var release = mode is IntercomInvokeMode.DropOrPower or IntercomInvokeMode.Cancel or IntercomInvokeMode.Disconnect
+                or IntercomInvokeMode.DisconnectAll or IntercomInvokeMode.Release;
+            var talk = mode is IntercomInvokeMode.AutoAnswer or IntercomInvokeMode.IntercomAutoAnswer;
+            result.ToConnect = IntercomConnectionStrategy.ReleaseSwitchOrConnect(_connectionStore, result, request.Source, device,
+                release, mode == IntercomInvokeMode.Toggle, talk ? IntercomMode.Talk : IntercomMode.Dynamic);
             return result;
         }
     }
