@@ -8,6 +8,7 @@ using C9Logging.Contracts;
 using C9Theme;
 
 using DrameNix.Common;
+using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
@@ -40,6 +41,9 @@ public static class Bootstrapper
         containerRegistry.RegisterInstance<ILogService>(logService);
         containerRegistry.RegisterInstance<IApplicationParameters>(applicationParameters);
         containerRegistry.RegisterSingleton<IEnvironmentService, EnvironmentService>();
+        // No module registers the assembly service, which the PBX recording service, the updater and
+        // the call-type view models ask for.
+        containerRegistry.RegisterSingleton<IAssemblyService, AssemblyService>();
 
         return new List<Type>();
     }
