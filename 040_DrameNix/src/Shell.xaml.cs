@@ -212,7 +212,7 @@ public partial class Shell : MetroWindow
     {
         // The click mode is reset before the visibility service decides on closing. base.OnClosing
         // is not called, so Closing event subscribers are not raised from here.
-        this._clickModeService.ChangeMode(UIClickMode.Inactive);
+        this._clickModeService.ChangeMode(UIClickMode.Normal);
         this._shellViewModel.ShellVisibilityService.OnClosing(e);
     }
 
@@ -293,7 +293,7 @@ public partial class Shell : MetroWindow
     {
 
         // A left click that bubbles up to the window clears any pending click mode.
-        this._clickModeService.ChangeMode(UIClickMode.Inactive);
+        this._clickModeService.ChangeMode(UIClickMode.Normal);
     }
 
     private readonly ILogService _logService;

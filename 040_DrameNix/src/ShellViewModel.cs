@@ -248,18 +248,18 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
             if (this.DynamicNeighborService.IsNeighborEnabled)
             {
                 updateResponse = await this.DynamicNeighborService.UpdateNeighborsSettings(
-                        neighborsToUpdate: new List<DynamicNeighborItem>(),
-                        neighborsToEnable: new List<DynamicNeighborItemWithVersion>(),
-                        neighborsToDisable: oldNeighborsVersion,
-                        neighborsToCancelRequests: new List<DynamicNeighborItemWithVersion>());
+                        toAdd: new List<DynamicNeighborItem>(),
+                        toEnable: new List<DynamicNeighborItemWithVersion>(),
+                        toDisable: oldNeighborsVersion,
+                        toRemove: new List<DynamicNeighborItemWithVersion>());
             }
             else
             {
                 updateResponse = await this.DynamicNeighborService.UpdateNeighborsSettings(
-                        neighborsToUpdate: new List<DynamicNeighborItem>(),
-                        neighborsToEnable: new List<DynamicNeighborItemWithVersion>(),
-                        neighborsToDisable: new List<DynamicNeighborItemWithVersion>(),
-                        neighborsToCancelRequests: oldNeighborsVersion);
+                        toAdd: new List<DynamicNeighborItem>(),
+                        toEnable: new List<DynamicNeighborItemWithVersion>(),
+                        toDisable: new List<DynamicNeighborItemWithVersion>(),
+                        toRemove: oldNeighborsVersion);
             }
 
             // On success the neighbor list is read from StatusMsg as a JSON StatusResponse of
@@ -269,7 +269,7 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
                 var updatedNeighbors = JsonConvert.DeserializeObject<StatusResponse<DynamicNeighbor>>(updateResponse.StatusMsg).Data;
                 if (updatedNeighbors is not null)
                 {
-                    notificationService.Publish("Neighbors were updated successfully!");
+                    notificationService.Publish("Neighbors were updated successfully!", NotificationLevel.Success);
                     // Set only after the backend returns a list, so the flag matches the state the
                     // server accepted.
                     this.DynamicNeighborService.AnyNeighborSettingOn = this.DynamicNeighborService.IsNeighborEnabled;
@@ -319,17 +319,17 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
         // the settings view opens on that page.
         this.OpenApplicationSettingCommand = new DelegateCommand(() =>
         {
-            this._settingsViewModel.OpenMode = SettingsViewModel.SettingsMode.ApplicationSettings;
+            this._settingsViewModel.OpenMode = SettingsViewModel.SettingsMode.Application;
             mainViewModel.CloseOpenInterfacesAndChangeView(this._settingsViewModel);
         });
         this.OpenNeighborSettingCommand = new DelegateCommand(() =>
         {
-            this._settingsViewModel.OpenMode = SettingsViewModel.SettingsMode.NeighborSettings;
+            this._settingsViewModel.OpenMode = SettingsViewModel.SettingsMode.Neighbors;
             mainViewModel.CloseOpenInterfacesAndChangeView(this._settingsViewModel);
         });
         this.OpenCdtSettingCommand = new DelegateCommand(() =>
         {
-            this._settingsViewModel.OpenMode = SettingsViewModel.SettingsMode.CDTSettings;
+            this._settingsViewModel.OpenMode = SettingsViewModel.SettingsMode.CDT;
             mainViewModel.CloseOpenInterfacesAndChangeView(this._settingsViewModel);
         });
         this.OpenDiagnoseViewCommand = new DelegateCommand(() =>
@@ -431,7 +431,7 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
         this.SignalStrength = 0;
         this.IsWireAvailable = false;
         this._concurrentActionQueue?.Enqueue(() => this.CheckForErrorCondition());
-        this._eventAggregator.GetEvent<NetworkChanged>().Publish(new NetworkStatusInfo { Type = NetworkType.None });
+        this._eventAggregator.GetEvent<NetworkChanged>().Publish(new NetworkStatusInfo { Type = NetworkType.AllNetworkOffline });
     }
 
     private void OnWiredInternetAvailable(InternetConnectionChangesEventArgs args)
@@ -439,7 +439,7 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
         this.SignalStrength = 100;
         this.IsWireAvailable = true;
         this._concurrentActionQueue?.Enqueue(() => this.CheckForErrorCondition());
-        this._eventAggregator.GetEvent<NetworkChanged>().Publish(new NetworkStatusInfo { Type = NetworkType.Wired });
+        this._eventAggregator.GetEvent<NetworkChanged>().Publish(new NetworkStatusInfo { Type = NetworkType.WireAvailable });
     }
 
     private void OnWirelessInternetAvailable(InternetConnectionChangesEventArgs args)
@@ -447,7 +447,7 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
         // While a wire is up, a wireless report cannot lower the shown strength below 100.
         this.SignalStrength = this.IsWireAvailable ? 100 : args.SignalStrength;
         this._concurrentActionQueue?.Enqueue(() => this.CheckForErrorCondition());
-        this._eventAggregator.GetEvent<NetworkChanged>().Publish(new NetworkStatusInfo { Type = NetworkType.Wireless });
+        this._eventAggregator.GetEvent<NetworkChanged>().Publish(new NetworkStatusInfo { Type = NetworkType.WirelessAvailable });
     }
 
     /// <summary>
@@ -813,7 +813,7 @@ public class ShellViewModel : BindableBase, IDisposable, IShellViewModel
 
         // These links are only ever turned on here, depending on the dial-tone product in the
         // general preferences.
-        if (this._userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CCaaS)
+        if (this._userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             this.IsC2CLinkVisible = true;
         if (this._userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CDT)
             this.IsCDTLinkVisible = true;

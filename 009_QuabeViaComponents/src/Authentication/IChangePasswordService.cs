@@ -1,3 +1,5 @@
+using System;
+using System.Security;
 
 namespace QuabeVia.Components.Authentication
 {

@@ -83,7 +83,7 @@ namespace QuabeVia.Components.Services
                     // Side effects fire only when the value actually changes, since SetProperty
                     // returns false for an equal value.
                     _busyLightService.RefreshDnd(GlobalDndOn, PbxDndOn, IntercomDndOn);
-                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.GlobalDnd, value ? FunctionState.Active : FunctionState.Inactive);
+                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.DndGlobal, value ? FunctionState.On : FunctionState.Off);
                 }
             }
         }
@@ -97,14 +97,14 @@ namespace QuabeVia.Components.Services
                 {
                     _busyLightService.RefreshDnd(GlobalDndOn, PbxDndOn, IntercomDndOn);
                     _buttonBoardService?.OnC2CDnDChanged(value);
-                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.PbxDnd, value ? FunctionState.Active : FunctionState.Inactive);
+                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.DndDialTone, value ? FunctionState.On : FunctionState.Off);
                     // Only the manager for the selected dial-tone product is told; with None,
                     // neither is notified.
                     if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.Pbx)
                     {
                         _callManager?.DndToggled(value);
                     }
-                    if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.Cdt)
+                    if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudDialTone)
                     {
                         _cdtManager?.DndToggled(value);
                     }
@@ -137,7 +137,7 @@ namespace QuabeVia.Components.Services
 
             // PBX DND is available only when a dial-tone product is configured; otherwise PbxDndOn
             // keeps its previous value.
-            PbxDndEnabled = _userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.None;
+            PbxDndEnabled = _userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.FeatureDisabled;
             _intercomDndEnabled = true;
 
             if (PbxDndEnabled)
@@ -240,7 +240,7 @@ namespace QuabeVia.Components.Services
                 { "data", value },
             };
 
-            var result = await _restCallService.PutDataAsync(content, "Error updating do not disturb", addHeader: true);
+            var result = await _restCallService.PutDataAsync(content, "Error updating do not disturb");
             if (!result.IsSuccessStatusCode)
             {
                 _logService.Error($"Error persisting do not disturb status: {result.Status}");

@@ -167,7 +167,7 @@ namespace QuabeVia.Components.Services
         {
             try
             {
-                _cloudHubService.ShowBanner("Scheduled logout. You'll be logged out of Dalmemex as per the logout schedule set up by your admin.", NotificationLevel.Critical, true);
+                _cloudHubService.ShowBanner("Scheduled logout. You'll be logged out of Dalmemex as per the logout schedule set up by your admin.", NotificationLevel.Error, true);
                 StartBannerTimer();
 
                 // Logoff timing uses the _cts token, so closing the banner or balloon (which only
@@ -281,7 +281,7 @@ namespace QuabeVia.Components.Services
                                             // the sign-out still happens at the scheduled time.
                                             DisposeFifteenMinuteTimerCancellationToken();
                                         },
-                notificationLevel: NotificationLevel.Critical,
+                notificationLevel: NotificationLevel.Error,
                 countDown: NotificationCountDownValue,
                 persist: true);
         }
@@ -311,21 +311,21 @@ namespace QuabeVia.Components.Services
         {
             switch (closeAction)
             {
-                case LogOffBalloonCloseAction.OnClickClose:
+                case LogOffBalloonCloseAction.Close:
                     {
                         _logService.Info("LogOffScheduler: User clicked CLOSE on balloon notification.");
                         DisposeFifteenMinuteTimerCancellationToken();
                     }
                     break;
 
-                case LogOffBalloonCloseAction.OnClickOk:
+                case LogOffBalloonCloseAction.Ok:
                     {
                         _logService.Info("LogOffScheduler: User clicked OK on balloon notification.");
                         DisposeFifteenMinuteTimerCancellationToken();
                     }
                     break;
 
-                case LogOffBalloonCloseAction.OnClickExtend:
+                case LogOffBalloonCloseAction.Extend:
                     {
                         _logService.Info("LogOffScheduler: User clicked EXTEND on balloon notification.");
                         DelayScheduledLogoff();

@@ -131,7 +131,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
             {
                 false => await _restCallService.GetAsync<DynamicNeighborUserGroupDto>(
                                new Dictionary<string, string> { { "cmd", "groupUsers" } },
-                               "Error while retrieving users from backend", tokenSource: localCancellationTokenSource),
+                               "Error while retrieving users from backend", cancellationTokenSource: localCancellationTokenSource),
                 _ => Deserialize<DynamicNeighborUserGroupDto>(LoadData(TraderLoginData.NeighborUser))
             };
             // checkDataEmpty is false, so an empty group list is accepted and the neighbour
@@ -204,7 +204,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
             {
                 false => await _restCallService.GetAsync<DynamicNeighbor>(
                                new Dictionary<string, string> { { "cmd", "user" }, { "action", "neighbors" } },
-                               "Error while retrieving neighbors from backend", tokenSource: localCancellationTokenSource),
+                               "Error while retrieving neighbors from backend", cancellationTokenSource: localCancellationTokenSource),
                 _ => Deserialize<DynamicNeighbor>(LoadData(TraderLoginData.Neighbor))
             };
             ValidateData(neighbors, TraderLoginData.Neighbor, false);
@@ -241,7 +241,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
                         { "cmd", "sipDialPlanAppearances" }, { "action", "sip" },
                     },
                     "Error on Deserializing result from Sip Dynamic Buttons Rest Call",
-                    tokenSource: tokenSource),
+                    cancellationTokenSource: tokenSource),
                 _ => Deserialize<SipDynamicIntercomStaticButton>(LoadData(TraderLoginData.SipDynamicIntercom))
             };
             ValidateData(response, TraderLoginData.SipDynamicIntercom, false);
@@ -308,7 +308,8 @@ namespace QuabeVia.Components.Authentication.LoginServices
                     {
                         { "cmd", "V3Button" }, { "action", "user" }
                     },
-                    tokenSource: tokenSource),
+                    null,
+                    cancellationTokenSource: tokenSource),
                 _ => Deserialize<userButtonArrList>(LoadData(TraderLoginData.UserButton))
             };
             ValidateData(response, TraderLoginData.UserButton);
@@ -350,7 +351,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
                         { "cmd", "cdtUserExtensions" }, { "action", "cdt" }
                     },
                     "Error on Deserializing result from Cdt Extensions Rest Call",
-                    tokenSource: tokenSource),
+                    cancellationTokenSource: tokenSource),
                 _ => Deserialize<CdtUserExtensions>(LoadData(TraderLoginData.CdtExtension))
             };
             ValidateData(response, TraderLoginData.CdtExtension);
@@ -387,7 +388,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
                         { "provider", _userPreferenceCacheService.Pbx.Provider == "CiscoCallManager" ? "cisco" : "pbx" }
                     },
                     "Error on Deserializing result from Contact Rest Call",
-                    tokenSource: tokenSource),
+                    cancellationTokenSource: tokenSource),
                 _ => Deserialize<ExtensionInfoList>(LoadData(TraderLoginData.PbxExtension))
             };
             ValidateData(response, TraderLoginData.PbxExtension);
@@ -465,7 +466,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
             _contactsRepository.InitData(contacts.Select(ContactGetDto.AsContactInfo));
             // The repository must be initialised first, because RefreshPbx reads the converted
             // contacts back from it.
-            _buttonBoardService.RefreshPbx(_contactsRepository.Contacts.ToList());
+            _buttonBoardService.RefreshPbx(_contactsRepository.Contacts.ToList(), null);
             LogSuccessMessage(TraderLoginData.DialToneContacts, $"{contacts.Count} contacts loaded");
             if (!loadLocal)
             {
@@ -485,7 +486,8 @@ namespace QuabeVia.Components.Authentication.LoginServices
                     {
                         { "cmd", "traderSetupData" }
                     },
-                    tokenSource: tokenSource),
+                    null,
+                    cancellationTokenSource: tokenSource),
                 _ => Deserialize<UserInfo>(LoadData(TraderLoginData.UserInfo))
             };
 
@@ -538,7 +540,8 @@ namespace QuabeVia.Components.Authentication.LoginServices
                     {
                         { "action", "user" }, { "cmd", "broadcastGroups" },
                     },
-                    tokenSource: localCancellationTokenSource),
+                    null,
+                    cancellationTokenSource: localCancellationTokenSource),
                 _ => Deserialize<BroadcastGroups>(LoadData(TraderLoginData.BroadcastChannel))
             };
 
@@ -573,7 +576,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
                         { "cmd", "pages" }, { "action", "user" }
                     },
                     "Error on Deserializing result from UserPages Rest Call",
-                    tokenSource: tokenSource),
+                    cancellationTokenSource: tokenSource),
                 _ => Deserialize<UserPages>(LoadData(TraderLoginData.UserPage))
             };
             ValidateData(response, TraderLoginData.UserPage);

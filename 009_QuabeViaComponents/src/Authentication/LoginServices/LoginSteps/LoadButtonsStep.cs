@@ -212,8 +212,8 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                 tcs.SetResult(socketId);
 
                 _logService.Info(
-                    new SocketObjectRecorder(string.Empty, RecorderReason.SoMessage)
-                        .GenerateMessage(null, RecordedWhen.Received),
+                    new SocketObjectRecorder(string.Empty, RecorderReason.SocketObjectEvent)
+                        .GenerateMessage(null, RecordedWhen.SocketObjectReceived),
                     Loggers.Gateway);
             }
 
@@ -362,7 +362,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                         // The loopback test runs only when neither secure TURN nor TURN probing is
                         // enabled.
                         if (!_userPreferenceCacheService.Misc.EnableSecureTurn && !_userPreferenceCacheService.Misc.EnableTurnProbing)
-                            await _gatewayService.StartLoopbackTestAsync();
+                            await _gatewayService.StartLoopbackTestAsync(null, 10000, true);
 
                         var storageFolderResult = await _recordingLocationService.RecordingFolderSetup(_userInfoCacheService.Value);
                         // Insufficient storage and failed integrity verification both stop the

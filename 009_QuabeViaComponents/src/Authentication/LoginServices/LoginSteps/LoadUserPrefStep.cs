@@ -157,7 +157,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                 _userInfoCacheService.Value = userInfo;
 
                 StatusResponse<UserPref> response = await _loginDataManager.LoadUserPreferenceDataAsync(loadLocalCache, localCancellationTokenSource);
-                if (response.Status == (int)StatusCodeEnum.OK)
+                if (response.Status == (int)System.Net.HttpStatusCode.OK)
                 {
                     // This only logs warnings. It never fails the login, so questionable heartbeat
                     // values still reach the later steps.
@@ -194,7 +194,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     }
 
                     // Get the button board for the user.                        
-                    StatusResponse<ButtonBoard> buttonBoardResponse = await _loginDataManager.LoadButtonBoardDataAsync(loadLocalCache, localCancellationTokenSource);
+                    StatusResponse<DrariRia.Dto.ButtonBoard> buttonBoardResponse = await _loginDataManager.LoadButtonBoardDataAsync(loadLocalCache, localCancellationTokenSource);
                     // A 404 is accepted as success because it means the user, or the station in
                     // VDI, has no button board. Every other non-success code fails the step.
                     if (!buttonBoardResponse.IsSuccessStatusCode && buttonBoardResponse.Status != 404) //404: the user doesnt have a button board or the vdi doesn't have the button board for the station.
@@ -482,7 +482,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     { "cmd", "broadcastGroups" },
                 };
 
-            return _protobufService.GetAsync<BroadcastGroups>(cmd, cancellationTokenSource: localCancellationTokenSource);
+            return _protobufService.GetAsync<BroadcastGroups>(cmd, null, cancellationTokenSource: localCancellationTokenSource);
         }
 
         /// <summary>

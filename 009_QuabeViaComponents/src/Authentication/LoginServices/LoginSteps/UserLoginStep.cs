@@ -92,7 +92,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
             var result = await _restCallService.PostAsync<T>(
                 parameter,
                 "Error on Deserializing result from login Rest call.",
-                cancellationToken: cancellationTokenSource);
+                cancellationTokenSource: cancellationTokenSource);
 
             return ProcessLoginResult(result, userName);
         }

@@ -19,6 +19,7 @@ using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Models;
 using QuabeVia.Components.Authentication.LoginServices.Context;
 using DrariRia.Dto;
+using Google.Protobuf.Collections;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;

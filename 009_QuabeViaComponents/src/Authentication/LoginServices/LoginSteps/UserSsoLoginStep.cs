@@ -103,7 +103,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
 
 				var data = await _restCallService.PostAsync<T>(parameter,
 					"Error on Deserializing result from DoSsoLogin Rest call.",
-					token: cancellationTokenSource);
+					cancellationTokenSource: cancellationTokenSource);
 
 				// Any non-200 status fails the step. Only 429 and 407 get their own wording; every
 				// other status is reported as an invalid or expired token, which SetRetry relies

@@ -111,7 +111,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LogoffSteps
 
                     var statusResult = await _restCallService.PostAsync<dynamic>(restCallParameters,
                         "Error on Deserializing result from logout Rest call.",
-                        cancellationToken: localCancellationTokenSource);
+                        cancellationTokenSource: localCancellationTokenSource);
 
                     // Anything other than 200 leaves the cached user info in place and reports
                     // Failed with the server message.

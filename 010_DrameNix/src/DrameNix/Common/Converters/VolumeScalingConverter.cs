@@ -7,7 +7,7 @@ namespace DrameNix.Common.Converters
 	[ValueConversion(typeof(double), typeof(double))]
 	public class VolumeScalingConverter : CachedMarkupExtension, IValueConverter
 	{
-		public static ReverseBooleanConverter Default = new ReverseBooleanConverter();
+		public static VolumeScalingConverter Default = new VolumeScalingConverter();
 
 		/// <summary>
 		/// parameter is mapped onto 30: value 50 with parameter 100 gives Round(50 * 30 / 100) =

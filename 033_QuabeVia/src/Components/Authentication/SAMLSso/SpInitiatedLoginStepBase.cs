@@ -7,7 +7,6 @@ using QuabeVia.Components.Authentication.LoginServices.Context;
 using QuabeVia.Components.Authentication.LoginServices.LoginSteps;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
-using WebView2 = Microsoft.Web.WebView2.Wpf.WebView2;
 using Prism.Ioc;
 using System;
 using System.Collections.Concurrent;
@@ -25,6 +24,7 @@ using static DrameNix.Common.Components.Core.ConnectionProvider;
 
 namespace QuabeVia.Components.Authentication.SAMLSso
 {
+    using WebView2 = Microsoft.Web.WebView2.Wpf.WebView2;
 
     /// <summary>
     /// Base for SP-initiated SAML login steps: sets up a WebView2 on the SSO page, watches for the
@@ -351,7 +351,7 @@ namespace QuabeVia.Components.Authentication.SAMLSso
                 EnableTrackingPrevention = false,
                 AreBrowserExtensionsEnabled = false,
                 IsCustomCrashReportingEnabled = true,
-                AllowSingleSignOnUsingOSPrimaryAccount = loginType == InitializedLoginState.SsoLogin && loginSettings.SpInitiatedWindowsAuto,
+                AllowSingleSignOnUsingOSPrimaryAccount = loginType == InitializedLoginState.WithIwa && loginSettings.SpInitiatedWindowsAuto,
                 ScrollBarStyle = CoreWebView2ScrollbarStyle.Default
             };
         }

@@ -132,7 +132,7 @@ namespace QuabeVia.Wpf.Components.Authentication
 			IContainerProvider containerProvider,
 			ILoginStateContextPublisher loginStateContextPublisher)
 		{
-			if (loginType == InitializedLoginState.LaunchedForSAMLSso)
+			if (loginType == InitializedLoginState.WithIwa)
 			{
                 var step = new SpInitiatedWithIwaLoginStep(logService, applicationSettingsCacheService, connectionProvider, taskFactory, containerProvider);
 				return await step.StartAsync<string>(false, TimeSpan.FromSeconds(60), loginStateContextPublisher, cancellationTokenSource);  
@@ -167,17 +167,17 @@ namespace QuabeVia.Wpf.Components.Authentication
                 case UiViewsAtLogOn.ForgotPassword:
                     _eventAggregator.GetEvent<OpenChildWindow>().Publish(typeof(ForgotPassword));
                     break;
-                case UiViewsAtLogOn.ChangeNeighborSetting:
+                case UiViewsAtLogOn.ChangeNeighborSettings:
 					_regionManager.RequestNavigate(
 						RegionName.MainRegion,
 						new Uri(nameof(ChangeNeighborSetting), UriKind.Relative));
 					break;
-                case UiViewsAtLogOn.ForceChangePassword:
+                case UiViewsAtLogOn.ChangePassword:
 					_regionManager.RequestNavigate(
 						RegionName.MainRegion,
 						new Uri(nameof(ChangePassword), UriKind.Relative));
 					break;
-				case UiViewsAtLogOn.TouchSetting:
+				case UiViewsAtLogOn.SetTouchSetting:
 					_regionManager.RequestNavigate(
 						RegionName.MainRegion,
 						new Uri(nameof(SetTouchSettingView), UriKind.Relative));
@@ -216,11 +216,11 @@ namespace QuabeVia.Wpf.Components.Authentication
 				case UiServicesWithLogOnLogOff.ButtonDisplayService:
 					_buttonDisplayService.OnLogOn();
 					break;
-				case UiServicesWithLogOnLogOff.NameedPipeManager:
+				case UiServicesWithLogOnLogOff.NamedPipeService:
 					_namedPipeManager.Start();
 					break;
 				case UiServicesWithLogOnLogOff.ToastNotificationManager:
-				case UiServicesWithLogOnLogOff.TraderDialPadService:
+				case UiServicesWithLogOnLogOff.DialPadService:
 				case UiServicesWithLogOnLogOff.ButtonConnectionManager:
 					break;
 				default:
@@ -242,10 +242,10 @@ namespace QuabeVia.Wpf.Components.Authentication
 				case UiServicesWithLogOnLogOff.ToastNotificationManager:
 					_toastNotificationsManager.OnLogoff();
 					break;
-				case UiServicesWithLogOnLogOff.TraderDialPadService:
+				case UiServicesWithLogOnLogOff.DialPadService:
 					_traderDialPadService.Close();
 					break;
-				case UiServicesWithLogOnLogOff.NameedPipeManager:
+				case UiServicesWithLogOnLogOff.NamedPipeService:
 					_namedPipeManager.Stop();
 					break;
 				case UiServicesWithLogOnLogOff.ButtonConnectionManager:
@@ -266,17 +266,17 @@ namespace QuabeVia.Wpf.Components.Authentication
 		{
 			switch (view)
 			{
-				case UiViewsWithLogOnLogOff.PbxSettingsViewModel:
+				case UiViewsWithLogOnLogOff.ClickToCallSettings:
 					_clickToCallSettingsViewModel.OnLogin();
 					break;
-				case UiViewsWithLogOnLogOff.CdtSettingsViewModel:
+				case UiViewsWithLogOnLogOff.CloudDialToneSettings:
 					_cloudDialtoneSettingsViewModel.OnLogin();
 					break;
 				case UiViewsWithLogOnLogOff.ShellViewModel:
-				case UiViewsWithLogOnLogOff.GlobalSearchViewModel:
-				case UiViewsWithLogOnLogOff.CallHistoryViewModel:
-				case UiViewsWithLogOnLogOff.GroupsViewModel:
-				case UiViewsWithLogOnLogOff.CreateConnectionViewModel:
+				case UiViewsWithLogOnLogOff.GlobalSearch:
+				case UiViewsWithLogOnLogOff.CallHistory:
+				case UiViewsWithLogOnLogOff.Groups:
+				case UiViewsWithLogOnLogOff.CreateConnections:
 					break;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(view), view, null);
@@ -290,25 +290,25 @@ namespace QuabeVia.Wpf.Components.Authentication
 		{
 			switch (view)
 			{
-				case UiViewsWithLogOnLogOff.PbxSettingsViewModel:
+				case UiViewsWithLogOnLogOff.ClickToCallSettings:
 					_clickToCallSettingsViewModel.OnLogoff();
 					break;
-				case UiViewsWithLogOnLogOff.CdtSettingsViewModel:
+				case UiViewsWithLogOnLogOff.CloudDialToneSettings:
 					_cloudDialtoneSettingsViewModel.OnLogoff();
 					break;
 				case UiViewsWithLogOnLogOff.ShellViewModel:
 					_shellViewModel.OnLogOff();
 					break;
-				case UiViewsWithLogOnLogOff.GlobalSearchViewModel:
+				case UiViewsWithLogOnLogOff.GlobalSearch:
 					_globalSearchViewModel.OnLogOff();
 					break;
-				case UiViewsWithLogOnLogOff.CallHistoryViewModel:
+				case UiViewsWithLogOnLogOff.CallHistory:
 					_callHistoryViewModel.OnLogOff();
 					break;
-				case UiViewsWithLogOnLogOff.GroupsViewModel:
+				case UiViewsWithLogOnLogOff.Groups:
 					_groupsViewModel.OnLogOff();
 					break;
-				case UiViewsWithLogOnLogOff.CreateConnectionViewModel:
+				case UiViewsWithLogOnLogOff.CreateConnections:
 					_createConnectionViewModel.OnLogOff();
 					break;
 				default:

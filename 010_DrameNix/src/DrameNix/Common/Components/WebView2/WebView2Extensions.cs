@@ -328,7 +328,7 @@ namespace DrameNix.Common.Components.WebView2
 
                     void OnWebResourceRequested(object sender, CoreWebView2WebResourceRequestedEventArgs eventArgs)
                     {
-                        AccessToken accessToken = accessTokenManager.GetAccessToken();
+                        AccessToken accessToken = accessTokenManager.GetAccessToken(System.Threading.CancellationToken.None);
                         eventArgs.Request.Headers.SetHeader("Authorization", $"Bearer {accessToken.Token}");
                     }
                 });

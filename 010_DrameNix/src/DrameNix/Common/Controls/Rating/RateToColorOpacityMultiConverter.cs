@@ -26,9 +26,9 @@ namespace DrameNix.Common.Controls.Rating
 
             // With no hover, stars up to the committed rate show at 0.75. For example, with rate
             // 3, stars 1 to 3 show 0.75 and stars 4 and 5 show 0.
-            if (mouseOver == Rate.Zero)
+            if (mouseOver == Rate.None)
             {
-                if (rate == Rate.Zero)
+                if (rate == Rate.None)
                 {
                     return 0.0;
                 }
@@ -46,7 +46,7 @@ namespace DrameNix.Common.Controls.Rating
                 return 0.0;
             }
 
-            if (rate == Rate.Zero)
+            if (rate == Rate.None)
             {
                 if (mouseOver >= btn)
                 {

@@ -16,7 +16,7 @@ namespace DrameNix.Common.Controls.Rating
     {
         public static readonly DependencyProperty RateProperty =
             DependencyProperty.Register("Rate", typeof(Rate), typeof(RatingControl),
-                new FrameworkPropertyMetadata(Rate.Zero, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+                new FrameworkPropertyMetadata(Rate.None, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         private Rate _previewRate;
 
@@ -24,7 +24,7 @@ namespace DrameNix.Common.Controls.Rating
         {
             OnPreviewRateCommand = new DelegateCommand<object>(OnPreviewExecuted);
             OnRateCommand = new DelegateCommand<object>(OnRateExecuted);
-            PreviewRate = Rate.Zero;
+            PreviewRate = Rate.None;
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace DrameNix.Common.Controls.Rating
 
             if (currentPreviewRate == Rate)
             {
-                Rate = Rate.Zero;
+                Rate = Rate.None;
             }
             else
             {
@@ -46,7 +46,7 @@ namespace DrameNix.Common.Controls.Rating
 
             // The preview is reset after each click, so the converter falls back to showing the
             // committed rate.
-            PreviewRate = Rate.Zero;
+            PreviewRate = Rate.None;
         }
 
         private void OnPreviewExecuted(object o)
