@@ -52,6 +52,8 @@ namespace DrameNix.Common
         private double _calculatedPageWidth;
         private double _screenWidth;
         private double _screenHeight;
+        // The settings' default ratio (WindowSettings.Ratio), until a caller selects another.
+        private double _selectedRatio = 1.0;
 
         public ApplicationSizeService()
         {
@@ -134,6 +136,8 @@ namespace DrameNix.Common
         public double FavoritePageHeight { get => this._favoritePageHeight; set => this.SetProperty(ref this._favoritePageHeight, value); }
 
         public ObservableCollection<double> Ratios { get; }
+
+        public double SelectedRatio { get => this._selectedRatio; set => this.SetProperty(ref this._selectedRatio, value); }
 
         public double ApplicationRememberedWidth { get => this._applicationRememberedWidth; set => this.SetProperty(ref this._applicationRememberedWidth, value); }
 

@@ -1,4 +1,5 @@
 using DrameNix.Common.Authentication;
+using DrameNix.Common.Components.RemoteControl.Dialog;
 using DrameNix.Common.Events;
 using Newtonsoft.Json;
 using Prism.Ioc;
@@ -91,7 +92,7 @@ namespace DrameNix.Common.Controls.Dialog
             {
                 if (_closable != null)
                 {
-                    _closable.CloseCommand.Execute(CloseSource.KeyboardShourcut);
+                    _closable.CloseCommand.Execute(CloseSource.KeyboardShortcut);
                 }
                 else
                 {
