@@ -1,6 +1,7 @@
 using QuabeVia.Components.Cdt;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
+using C9CallTypes.CloudDialTone.Contracts;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -7,7 +7,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Contracts;
-using QuabeVia.Components.ButtonBoard.CloudHub.CallWells;
+using C9CloudHub.Elements.CallWells;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;
@@ -15,6 +15,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using C9Logging.Contracts;
+using C9CloudHub.Contracts.Services;
+using C9CloudHub.Contracts.Elements.CallWells;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -146,12 +148,7 @@ namespace QuabeVia.Components.CallWell
             QuickReleaseToolTip = Items.Count == 1 ? "Release call" : "Release all calls";
         }
 
-        public override ICloudHubCallWell GenerateCloudHubCallWell(ICloudHubService cloudHubService)
-        {
-            var cloudHubCallWell = new CompositeCloudHubCallWell(_logService, _cloudHubService, this, _taskFactory);
-            cloudHubCallWell.Sync(cloudHubService);
-            return cloudHubCallWell;
-        }
+        public override string ArIdentifier => SelectedItem?.ArIdentifier;
 
         /// <summary>
         /// Matches by reference number, and updates for connections not in this item are ignored.

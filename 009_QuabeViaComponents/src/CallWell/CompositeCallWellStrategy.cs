@@ -8,6 +8,7 @@ using DrameNix.Common.DispatcherProvider;
 using DrameNix.Contracts;
 using DrameNix.Common.Concurrency;
 using C9Logging.Contracts;
+using C9CloudHub.Contracts.Services;
 
 namespace QuabeVia.Components.CallWell
 {

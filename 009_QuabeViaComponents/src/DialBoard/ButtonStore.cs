@@ -284,7 +284,7 @@ namespace QuabeVia.Components.DialBoard
                 OnReleaseCall?.Invoke(result, false, false);
 
                 // The preselection is kept when the toggle produced a non-generic notification.
-                if (result.DialPadResult.NotificationActionResult == null || result.DialPadResult.NotificationActionResult.NotificationLevel == NotificationLevel.Generic)
+                if (result.DialPadResult.NotificationActionResult == null || result.DialPadResult.NotificationActionResult.NotificationLevel == NotificationLevel.Info)
                 {
                     _audioDeviceManager.ReleaseDevicePreselect();
                 }
@@ -311,7 +311,7 @@ namespace QuabeVia.Components.DialBoard
                 result.ReleaseReason = ReleaseReason.Micaccess;
                 OnReleaseCall?.Invoke(result, false, false);
 
-                if (result.DialPadResult.NotificationActionResult == null || result.DialPadResult.NotificationActionResult.NotificationLevel == NotificationLevel.Generic)
+                if (result.DialPadResult.NotificationActionResult == null || result.DialPadResult.NotificationActionResult.NotificationLevel == NotificationLevel.Info)
                 {
                     _audioDeviceManager.ReleaseDevicePreselect();
                 }

@@ -218,6 +218,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
 namespace QuabeVia.Components.ExtensionAppearances
 {
     using DrameNix.Common.CallWell;
+    using DrameNix.Common.Components.UserPreferences;
     using Neighbor;
     using MineTra.Contracts;
     using DalbeDex.Common.Components.Services.DirectoryServices;
@@ -246,11 +247,9 @@ namespace QuabeVia.Components.ExtensionAppearances
     {
         IRegistrable RegistrableService { get; }
 
-        void OnLogin(IClickToCallSettingsViewModel clickToCallSettingsViewModel,
-            ICloudDialtoneSettingsViewModel cloudDialtoneSettingsViewModel);
+        void OnLogin();
 
-        void OnLogoff(IClickToCallSettingsViewModel clickToCallSettingsViewModel,
-            ICloudDialtoneSettingsViewModel cloudDialtoneSettingsViewModel);
+        DialPlanProduct OnLogoff();
 
         IEnumerable<ISpeedDialViewModel> SpeedDials { get; }
 
@@ -275,7 +274,7 @@ namespace QuabeVia.Components.ExtensionAppearances
         /// Unlike the other overload, device and button pad are optional here. A null deviceTarget
         /// leaves the device unspecified, which is not the same as passing None.
         /// </summary>
-        void InvokeSpeedDial(ContactInfo contact, AudioDeviceTarget? deviceTarget = null,
+        void InvokeSpeedDial(IContactInfo contact, AudioDeviceTarget? deviceTarget = null,
             ICallWellDialPadButtonPad buttonpad = null);
 
         IAppearanceExtension<IAppearance> GetDefaultRegisteredExtension();
@@ -291,8 +290,6 @@ namespace QuabeVia.Components.ExtensionAppearances
         void SendTone(IConnectionUnderlying underlying, string toneString);
 
         IConnectionUnderlying GetConnectionForDialToneOnDevice(AudioDeviceTarget deviceTarget);
-
-        DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService OutlookService { get; }
 
         System.Collections.ObjectModel.ObservableCollection<DrameNix.Common.DialPadState.CallConnections.IConnection>
             GetDialPadConnections(

@@ -3,6 +3,7 @@ using System.Globalization;
 using MineTra.Contracts;
 using DrameNix.Common.Converters;
 using QuabeVia.Components.Cdt;
+using C9CallTypes.CloudDialTone.Contracts;
 
 namespace QuabeVia.Components.DialBoard
 {

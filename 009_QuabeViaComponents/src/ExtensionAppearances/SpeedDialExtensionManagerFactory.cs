@@ -56,7 +56,7 @@ namespace QuabeVia.Components.ExtensionAppearances
             _uiClickModeService = uiClickModeService;
         }
 
-        public Contracts.IRegistrable RegistrableService
+        public IRegistrable RegistrableService
         {
             get
             {
@@ -85,12 +85,12 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // The mode is set after the manager's OnLogin, so collection reads that run from
                 // the property-change notification find the manager already logged in. SetProperty
                 // raises a notification only when the value changes.
-                ExtensionMode = ExtensionMode.Pbx;
+                ExtensionMode = ExtensionMode.ClickToCall;
             }
             else if (dialToneProduct == DialPlanProduct.ShoutDown)
             {
                 _cdtManager.OnLogin();
-                ExtensionMode = ExtensionMode.Cdt;
+                ExtensionMode = ExtensionMode.CloudDialTone;
             }
 
             // Raised whatever the product. If neither branch ran, reading OutboundExtensions here
@@ -109,12 +109,12 @@ namespace QuabeVia.Components.ExtensionAppearances
             if (dialToneProduct == DialPlanProduct.Pbx)
             {
                 _pbxManager.OnLogoff();
-                ExtensionMode = ExtensionMode.Unknown;
+                ExtensionMode = ExtensionMode.None;
             }
             else if (dialToneProduct == DialPlanProduct.ShoutDown)
             {
                 _cdtManager.OnLogoff();
-                ExtensionMode = ExtensionMode.Unknown;
+                ExtensionMode = ExtensionMode.None;
             }
 
             return dialToneProduct;
@@ -133,9 +133,9 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // Unknown.
                 switch (_extensionMode)
                 {
-                    case ExtensionMode.Pbx:
+                    case ExtensionMode.ClickToCall:
                         return _pbxManager.SpeedDials;
-                    case ExtensionMode.Cdt:
+                    case ExtensionMode.CloudDialTone:
                         return _cdtManager.SpeedDials;
                 }
 
@@ -154,9 +154,9 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // NotSupportedException.
                 switch (_extensionMode)
                 {
-                    case ExtensionMode.Pbx:
+                    case ExtensionMode.ClickToCall:
                         return _pbxManager.Extensions;
-                    case ExtensionMode.Cdt:
+                    case ExtensionMode.CloudDialTone:
                         return _cdtManager.Extensions;
                 }
 
@@ -175,9 +175,9 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // so bound controls re-read it once the mode is set.
                 switch (_extensionMode)
                 {
-                    case ExtensionMode.Pbx:
+                    case ExtensionMode.ClickToCall:
                         return _pbxManager.OutboundExtensions;
-                    case ExtensionMode.Cdt:
+                    case ExtensionMode.CloudDialTone:
                         return _cdtManager.OutboundExtensions;
                 }
 

@@ -7,6 +7,8 @@ using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.GlobalSearch.SearchResults;
+using C9CallTypes.CloudDialTone.Contracts.Services;
+using C9CallTypes.CloudDialTone.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {
@@ -14,12 +16,12 @@ namespace QuabeVia.Components.GlobalSearch
     /// Search result for an extension; its action opens the dial-tone dial pad with the extension
     /// number.
     /// </summary>
-    public class GlobalSearchCdtExtensionItem : GlobalSearchButtonItem<QuabeVia.Components.Cdt.ICdtExtensionViewModel>
+    public class GlobalSearchCdtExtensionItem : GlobalSearchButtonItem<C9CallTypes.CloudDialTone.Contracts.ICdtExtensionViewModel>
     {
         private readonly DrameNix.Common.DialPadState.IButtonStore _buttonStore;
         private readonly DrameNix.Common.Components.Audio.IAudioDeviceManager _audioDeviceManager;
 
-        public GlobalSearchCdtExtensionItem(QuabeVia.Components.Cdt.ICdtExtensionViewModel underlying, DrameNix.Contracts.Pagination.IPage page, QuabeVia.Components.Cdt.ICdtManager cdtManager, DrameNix.Common.DialPadState.IButtonStore buttonStore, DrameNix.Common.Components.Audio.IAudioDeviceManager audioDeviceManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
+        public GlobalSearchCdtExtensionItem(C9CallTypes.CloudDialTone.Contracts.ICdtExtensionViewModel underlying, DrameNix.Contracts.Pagination.IPage page, C9CallTypes.CloudDialTone.Contracts.Services.ICdtManager cdtManager, DrameNix.Common.DialPadState.IButtonStore buttonStore, DrameNix.Common.Components.Audio.IAudioDeviceManager audioDeviceManager, QuabeVia.Components.Authentication.LoginServices.ILoginDataManager loginDataManager, DrameNix.Common.Controls.Dialog.IClosable closable, C9Logging.Contracts.ILogService logService)
         : base(underlying, loginDataManager, closable, logService)
         {
             _buttonStore = buttonStore;

@@ -10,6 +10,7 @@ using QuabeVia.Components.Pbx;
 using C9Logging.Contracts;
 using C9CallTypes.Pbx.Services.PbxServices;
 using QuabeVia.Components.GlobalSearch.SearchResults;
+using C9CallTypes.Pbx.Contracts;
 
 namespace QuabeVia.Components.GlobalSearch
 {

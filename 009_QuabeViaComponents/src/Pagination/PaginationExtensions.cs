@@ -3,6 +3,7 @@ using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using System.Collections.Generic;
 using System.Linq;
+using C9CallTypes.CloudDialTone.Contracts;
 
 namespace QuabeVia.Components.Pagination
 {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using C9CloudHub.Contracts.Services;
 
 #nullable enable
 namespace QuabeVia.Components.Pagination

@@ -35,6 +35,10 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using C9Logging.Contracts;
 using C9CallTypes.TvAudio.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Services;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.Pbx.Services.PbxServices;
+using C9CallTypes.Pbx.Contracts;
 
 #nullable disable
 namespace QuabeVia.Components.Pagination
@@ -578,7 +582,7 @@ namespace QuabeVia.Components.Pagination
       {
         // An item already on the layout is taken off its old page first, so it moves instead of
         // appearing twice.
-        if (this._selectedAutoCompletableItem?.Status == PaginationItemModificationStatus.Unchanged)
+        if (this._selectedAutoCompletableItem?.Status == PaginationItemModificationStatus.Assigned)
         {
           IPage page2 = this.Pages.FirstOrDefault<IPage>((Func<IPage, bool>) (p => p.Items.Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item == this._selectedAutoCompletableItem.PaginationItem.Item))));
           if (page2 != null)
@@ -591,7 +595,7 @@ namespace QuabeVia.Components.Pagination
         page1.InsertNewItem(index1, (IPaginationItem) paginationItem1);
         // Updated to the new page with Unchanged status, so it no longer counts as deleted on
         // save.
-        this.UpdateItemStatus(page1, this._selectedAutoCompletableItem, PaginationItemModificationStatus.Unchanged);
+        this.UpdateItemStatus(page1, this._selectedAutoCompletableItem, PaginationItemModificationStatus.Assigned);
         this._selectedAutoCompletableItem.PaginationItem = (IPaginationItem) paginationItem1;
       }
       this.AddUndoStep();
@@ -861,9 +865,9 @@ namespace QuabeVia.Components.Pagination
           // Only one entry is listed per PBX extension, however many appearances it has.
           if (!this.AllPaginationItems.Any<IPaginationItemAdapter>((Func<IPaginationItemAdapter, bool>) (p => p.PaginationItem.Item is IPbxExtensionAppearanceViewModel appearanceViewModel && object.Equals((object) appearanceViewModel.ExtensionViewModel, (object) lineAppearanceViewModel.ExtensionViewModel))))
           {
-            // An item found on no page gets page number 0 and Removed status. This status later
+            // An item found on no page gets page number 0 and Unassigned status. This status later
             // drives the delete check when leaving edit mode.
-            PaginationItemAdapter paginationItemAdapter = new PaginationItemAdapter(paginationItem, anon?.PageNumber ?? 0, anon == null ? PaginationItemModificationStatus.Removed : PaginationItemModificationStatus.Unchanged);
+            PaginationItemAdapter paginationItemAdapter = new PaginationItemAdapter(paginationItem, anon?.PageNumber ?? 0, anon == null ? PaginationItemModificationStatus.Unassigned : PaginationItemModificationStatus.Assigned);
             this.AllPaginationItems.Add((IPaginationItemAdapter) paginationItemAdapter);
           }
         }
@@ -877,14 +881,14 @@ namespace QuabeVia.Components.Pagination
             if (cdtExtensionAppearanceModel1.InstanceId == 1)
             {
               var anon = pagePaginationItemPair.FirstOrDefault(p => p.PaginationItem.Item is ICdtExtensionAppearanceModel appearanceModel && appearanceModel.ExtensionViewModel == cdtExtensionAppearanceModel1.ExtensionViewModel);
-              PaginationItemAdapter paginationItemAdapter = new PaginationItemAdapter(paginationItem, anon?.PageNumber ?? 0, anon == null ? PaginationItemModificationStatus.Removed : PaginationItemModificationStatus.Unchanged);
+              PaginationItemAdapter paginationItemAdapter = new PaginationItemAdapter(paginationItem, anon?.PageNumber ?? 0, anon == null ? PaginationItemModificationStatus.Unassigned : PaginationItemModificationStatus.Assigned);
               this.AllPaginationItems.Add((IPaginationItemAdapter) paginationItemAdapter);
             }
           }
           else
           {
             var anon = pagePaginationItemPair.FirstOrDefault(p => p.PaginationItem.Item == paginationItem.Item);
-            PaginationItemAdapter paginationItemAdapter = new PaginationItemAdapter(paginationItem, anon?.PageNumber ?? 0, anon == null ? PaginationItemModificationStatus.Removed : PaginationItemModificationStatus.Unchanged);
+            PaginationItemAdapter paginationItemAdapter = new PaginationItemAdapter(paginationItem, anon?.PageNumber ?? 0, anon == null ? PaginationItemModificationStatus.Unassigned : PaginationItemModificationStatus.Assigned);
             this.AllPaginationItems.Add((IPaginationItemAdapter) paginationItemAdapter);
           }
         }
@@ -921,11 +925,11 @@ namespace QuabeVia.Components.Pagination
         if (paginationItemAdapter.PaginationItem.Item is ICdtExtensionAppearanceModel appearanceModel)
         {
           // A CDT extension stays selectable until all of its appearances are placed. It is marked
-          // Removed when none are left on the layout.
+          // Unassigned when none are left on the layout.
           int num = allItems.Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && p.Item is ICdtExtensionAppearanceModel appearanceModel1 && object.Equals((object) appearanceModel1.ExtensionViewModel, (object) appearanceModel.ExtensionViewModel)));
           paginationItemAdapter.LineAppearancePages = this.Pages.Where<IPage>((Func<IPage, bool>) (p => p.Items.Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item is ICdtExtensionAppearanceModel appearanceModel2 && appearanceModel2.ExtensionViewModel == appearanceModel.ExtensionViewModel)))).Select<IPage, int>((Func<IPage, int>) (p => p.Number)).Distinct<int>().ToList<int>();
           ((IAutoCompletable) paginationItemAdapter).IsSelectable = appearanceModel.ExtensionViewModel.Appearances.Count<ICdtExtensionAppearanceModel>() > num;
-          paginationItemAdapter.Status = num == 0 ? PaginationItemModificationStatus.Removed : PaginationItemModificationStatus.Unchanged;
+          paginationItemAdapter.Status = num == 0 ? PaginationItemModificationStatus.Unassigned : PaginationItemModificationStatus.Assigned;
         }
       }
     }
@@ -933,7 +937,7 @@ namespace QuabeVia.Components.Pagination
     private void UpdateItemStatus(
       IPage page,
       IPaginationItemAdapter selectedItem,
-      PaginationItemModificationStatus status = PaginationItemModificationStatus.Removed)
+      PaginationItemModificationStatus status = PaginationItemModificationStatus.Unassigned)
     {
       // Appearance entries get no per-item status here; their status comes from the instance
       // calculations.
@@ -1054,9 +1058,9 @@ namespace QuabeVia.Components.Pagination
 
     private IEnumerable<IPaginationItem> FindDeletedItems()
     {
-      // Only non-CDT entries marked Removed are candidates. They are reported as deleted only if
+      // Only non-CDT entries marked Unassigned are candidates. They are reported as deleted only if
       // they sat in a non-blank, non-float slot of the original layout.
-      List<IPaginationItem> unAssignedList = this.AllPaginationItems.Where<IPaginationItemAdapter>((Func<IPaginationItemAdapter, bool>) (allItems => !(allItems.PaginationItem.Item is ICdtExtensionAppearanceModel) && allItems.Status == PaginationItemModificationStatus.Removed)).Select<IPaginationItemAdapter, IPaginationItem>((Func<IPaginationItemAdapter, IPaginationItem>) (allItems => allItems.PaginationItem)).ToList<IPaginationItem>();
+      List<IPaginationItem> unAssignedList = this.AllPaginationItems.Where<IPaginationItemAdapter>((Func<IPaginationItemAdapter, bool>) (allItems => !(allItems.PaginationItem.Item is ICdtExtensionAppearanceModel) && allItems.Status == PaginationItemModificationStatus.Unassigned)).Select<IPaginationItemAdapter, IPaginationItem>((Func<IPaginationItemAdapter, IPaginationItem>) (allItems => allItems.PaginationItem)).ToList<IPaginationItem>();
       if (unAssignedList.Count == 0)
         return Enumerable.Empty<IPaginationItem>();
       ObservableCollection<IPage> pages = this.ToPages(this._originalJson);

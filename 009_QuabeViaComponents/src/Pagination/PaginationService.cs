@@ -42,6 +42,8 @@ using QuabeVia.Components.CloudSFU;
 using System.Runtime.Serialization;
 using C9Logging.Contracts;
 using C9CallTypes.AudioBroadcast.Contracts;
+using C9CloudHub.Contracts.Services;
+using C9CallTypes.CloudDialTone.Contracts;
 
 namespace QuabeVia.Components.Pagination
 {

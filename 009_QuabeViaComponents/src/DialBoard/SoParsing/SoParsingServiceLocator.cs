@@ -20,6 +20,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
     using DrameNix.Contracts.Pagination;
     using DrameNix.Contracts.SoParsing;
     using C9StateMachine;
+    using C9CallTypes.CloudDialTone.Contracts;
 
     /// <summary>
     /// Hands out one parsing service per call type, created on first request and reused after that.

@@ -6,6 +6,7 @@ using System.Windows.Media;
 using DrameNix.Common.Converters;
 using C9Theme;
 using QuabeVia.Components.Cdt;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 
 namespace QuabeVia.Converter
 {

@@ -8,6 +8,7 @@ using System.Linq;
 using C9CallTypes.Intercom;
 using C9CallTypes.RingDown;
 using C9CallTypes.ShoutDown;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 
 namespace QuabeVia.Search
 {
@@ -50,7 +51,7 @@ namespace QuabeVia.Search
             return !mc.Subscribed && !mc.Subscribing && !mc.Reconnecting;
         }
 
-        public static bool CanMakeCall(this QuabeVia.Components.Pbx.PbxDialPadViewModelBase pbx)
+        public static bool CanMakeCall(this C9CallTypes.Pbx.PbxDialPadViewModelBase pbx)
         {
             // Needs a registered PBX and no call already on this dial pad.
             return pbx.PbxManager.IsRegistered && pbx.CallModel == null;

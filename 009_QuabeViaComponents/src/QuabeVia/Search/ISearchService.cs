@@ -6,6 +6,7 @@ namespace QuabeVia.Search
 
     using DrameNix.Common.Components.Pagination;
     using DrameNix.Common.DialPadState;
+    using DrameNix.Contracts.Pagination;
 
     public interface ISearchService
     {

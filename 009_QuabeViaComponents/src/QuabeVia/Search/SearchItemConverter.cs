@@ -19,6 +19,7 @@ using QuabeVia.Search;
 using DrameNix.Common.Components.Gateway;
 using C9CallTypes.Pbx;
 using C9CallTypes.Intercom;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 
 namespace QuabeVia.Search
 {

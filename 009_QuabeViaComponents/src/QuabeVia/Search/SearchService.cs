@@ -38,6 +38,8 @@ using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Pbx;
 using C9CallTypes.Intercom;
+using C9CloudHub.Contracts.Services;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 
 namespace QuabeVia.Search
 {

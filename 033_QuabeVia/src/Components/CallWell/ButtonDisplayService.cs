@@ -13,6 +13,8 @@ using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.CallWells;
 using DrameNix.Common.DialPadState.UIClickMode;
 using System.Linq;
+using Prism.Mvvm;
+using System.ComponentModel;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -34,6 +34,63 @@ namespace QuabeVia.Components.CallWell
 			_audioDeviceManager = audioDeviceManager;
 		}
 
+		/// <summary>
+		/// The dial tone pad: a second toggle on the device where it is open closes it; an active
+		/// cloud dial tone call on the device opens it in tone mode and keeps the call; otherwise the
+		/// device is cleared and the pad opens for a new call on the given extension.
+		/// </summary>
+		public IConnectionResult OnToggleDialPad(DrameNix.Common.CallWell.ITraderDialPadService dialPadService,
+			ToggleDialToneDialPadFrom toggleFrom, AudioDeviceTarget device, string extension, string preferredLineAppearance, bool cdtAutoHold)
+		{
+			var returnObj = new ConnectionRegistrationResult();
+			var actionRes = new DialToneDialPadActionResult { TargetDevice = device };
+
+			if (dialPadService.DialPadItem is DrameNix.Common.CallWell.ICallWellDialToneDialPadItem && dialPadService.OpenPosition == device)
+			{
+				actionRes.ActionMode = DialPadActionMode.Close;
+				returnObj.DialPadResult = actionRes;
+				return returnObj;
+			}
+
+			var cdtCall = _connectionStore.GetAllConnections().OfType<CloudDialToneConnection>()
+				.FirstOrDefault(c => c.Device == device && c.IsActive);
+			if (cdtCall != null)
+			{
+				actionRes.IsToneMode = true;
+			}
+			else
+			{
+				foreach (var ac in _connectionStore.RemoveActiveConnections(device))
+				{
+					SetupHoldOrReleaseResult(device, ac, returnObj, cdtAutoHold);
+				}
+
+				actionRes.Extension = extension;
+				actionRes.PreferredLineAppearance = preferredLineAppearance;
+			}
+
+			actionRes.ActionMode = DialPadActionMode.Open;
+
+			if (!_audioDeviceManager.IsDeviceUsable(device))
+			{
+				_audioDeviceManager.UpdateNotificationsDeviceFailed(device);
+				actionRes.ActionMode = DialPadActionMode.Close;
+				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Error,
+					"Device is not usable");
+			}
+
+			foreach (var dev in _connectionStore.GetAllUsedDevices())
+			{
+				if (!returnObj.DeviceInUse.ContainsKey(dev.Key))
+				{
+					returnObj.DeviceInUse.Add(dev.Key, dev.Value);
+				}
+			}
+
+			returnObj.DialPadResult = actionRes;
+			return returnObj;
+		}
+
 		public ConnectionRegistrationResult OnToggleDynamicGroupIntercomDialPad(DrameNix.Common.CallWell.ITraderDialPadService dialPadService,
 			ToggleIntercomDialPadFrom toggleFrom, AudioDeviceTarget device, IEnumerable<string> users, bool cdtAutoHold)
 		{
@@ -108,7 +165,7 @@ namespace QuabeVia.Components.CallWell
 			if (actionRes.ActionMode == DynamicGroupIntercomDialPadMode.OpenDialer && !isValidTargetDevice)
 			{
 				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.CloseDialPad;
-				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Critical,
+				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Error,
 					"Device is not usable");
 			}
 

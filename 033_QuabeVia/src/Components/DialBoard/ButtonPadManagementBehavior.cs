@@ -44,7 +44,7 @@ namespace QuabeVia.Components.DialBoard
         }
 
         public static readonly DependencyProperty ScrollUpButtonProperty = DependencyProperty.Register(
-            "ScrollUpButton", typeof (Button), typeof (ButtonPadManagementBehavior), new PropertyMetadata(default(Button), ScrollUpButtonChanged));
+            "ScrollUpButton", typeof(System.Windows.Controls.Button), typeof (ButtonPadManagementBehavior), new PropertyMetadata(default(System.Windows.Controls.Button), ScrollUpButtonChanged));
 
         private static void ScrollUpButtonChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -53,14 +53,14 @@ namespace QuabeVia.Components.DialBoard
                 behavior.Setup();
         }
 
-        public Button ScrollUpButton
+        public System.Windows.Controls.Button ScrollUpButton
         {
-            get { return (Button)GetValue(ScrollUpButtonProperty); }
+            get { return (System.Windows.Controls.Button)GetValue(ScrollUpButtonProperty); }
             set { SetValue(ScrollUpButtonProperty, value); }
         }
 
         public static readonly DependencyProperty ScrollDownButtonProperty = DependencyProperty.Register(
-            "ScrollDownButton", typeof (Button), typeof (ButtonPadManagementBehavior), new PropertyMetadata(default(Button), ScrollDownButtonChanged));
+            "ScrollDownButton", typeof(System.Windows.Controls.Button), typeof (ButtonPadManagementBehavior), new PropertyMetadata(default(System.Windows.Controls.Button), ScrollDownButtonChanged));
 
         private static void ScrollDownButtonChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -69,9 +69,9 @@ namespace QuabeVia.Components.DialBoard
                 behavior.Setup();
         }
 
-        public Button ScrollDownButton
+        public System.Windows.Controls.Button ScrollDownButton
         {
-            get { return (Button)GetValue(ScrollDownButtonProperty); }
+            get { return (System.Windows.Controls.Button)GetValue(ScrollDownButtonProperty); }
             set { SetValue(ScrollDownButtonProperty, value); }
         }
 

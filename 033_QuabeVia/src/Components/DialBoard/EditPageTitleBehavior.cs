@@ -18,7 +18,7 @@ namespace QuabeVia.Components.DialBoard
             nameof(AssociatedTextBox), typeof(TextBox), typeof(EditPageTitleBehavior), new PropertyMetadata(default(TextBox)));
 
         public static readonly DependencyProperty SaveButtonProperty = DependencyProperty.Register(
-            nameof(SaveButton), typeof(Button), typeof(EditPageTitleBehavior), new PropertyMetadata(default(Button)));
+            nameof(SaveButton), typeof(System.Windows.Controls.Button), typeof(EditPageTitleBehavior), new PropertyMetadata(default(System.Windows.Controls.Button)));
 
         public ICommand ExecuteCommand
         {
@@ -32,9 +32,9 @@ namespace QuabeVia.Components.DialBoard
             set => SetValue(AssociatedTextBoxProperty, value);
         }
 
-        public Button SaveButton
+        public System.Windows.Controls.Button SaveButton
         {
-            get => (Button)GetValue(SaveButtonProperty);
+            get => (System.Windows.Controls.Button)GetValue(SaveButtonProperty);
             set => SetValue(SaveButtonProperty, value);
         }
 

@@ -152,7 +152,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
             // the load view reset the chain.
             if (groupGetResponse?.Resources == null)
             {
-                _notificationService.Publish("Failed to get target group details.", DrameNix.Common.Components.Notifications.NotificationLevel.Critical);
+                _notificationService.Publish("Failed to get target group details.", DrameNix.Common.Components.Notifications.NotificationLevel.Error);
                 return false;
             }
 
@@ -245,7 +245,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 
             if (peopleGetResponse?.Resources == null)
             {
-                _notificationService.Publish("Failed to get target group member details.", DrameNix.Common.Components.Notifications.NotificationLevel.Critical);
+                _notificationService.Publish("Failed to get target group member details.", DrameNix.Common.Components.Notifications.NotificationLevel.Error);
                 return false;
             }
 

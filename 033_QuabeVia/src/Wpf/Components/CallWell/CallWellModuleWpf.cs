@@ -5,7 +5,6 @@ using DrameNix.Common.Services;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Contracts;
 using QuabeVia.Components.CallWell;
-using QuabeVia.Services;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 
 namespace QuabeVia.Wpf.Components.CallWell

@@ -7,7 +7,6 @@ using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.Pagination;
 using DrameNix.Common.Components.Pagination;
 using QuabeVia.Components.NamedPipeManager;
-using QuabeVia.Services;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Services;
 using Prism.Ioc;
