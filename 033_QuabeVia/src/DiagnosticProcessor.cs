@@ -276,7 +276,7 @@ namespace QuabeVia
 						_logService.Error(e, "Diagnostic rate parameter invalid, using default time.");
 					}
 
-					_gatewayService.StartLoopbackTest(diagnosticObject.Url, duration);
+					_gatewayService.StartLoopbackTest(diagnosticObject.Url, duration, false);
 					break;
 				case "testBackupServers":
 					OnTestBackupServers(diagnosticObject);
@@ -294,7 +294,7 @@ namespace QuabeVia
 					_eventAggregator.GetEvent<TextDialEvent>().Publish(new TextDialParam
 					{
 						PhoneNumber = diagnosticObject.Value,
-						DialType = TextDialType.DialPadDial
+						DialType = TextDialType.DialPad
 					});
 					break;
 				case "pbxAutoAnswer":
@@ -698,7 +698,7 @@ namespace QuabeVia
 				return;
 			}
 
-			_gatewayService.ShoutdownConnect(button, false, AudioDeviceTarget.Primary);
+			_gatewayService.ShoutdownConnect(button, false, AudioDeviceTarget.Mic);
 		}
 
 		private void OnApplyAudioSettings(string webRtcEngine)
@@ -893,7 +893,7 @@ namespace QuabeVia
 
 		private void ReadStatesAndSendToPeer(string vcname, string remoteSocketId)
 		{
-			var statsString = _gatewayService.SafeReadCallStatistics(vcname, ReportType.QosReport, true);
+			var statsString = _gatewayService.SafeReadCallStatistics(vcname, ReportType.Normal, true);
 			_gatewayService.SendMessageToPeer(vcname, string.Empty, remoteSocketId, statsString);
 		}
 
@@ -943,11 +943,11 @@ namespace QuabeVia
 
 		private void GetVolumesAndWriteToLog()
 		{
-			int nativeMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.MainRhs);
-			int nativeSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.MainRhs, false);
+			int nativeMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.Left);
+			int nativeSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.Left, false);
 
-			int webRtcMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.MainLhs);
-			int webRtcSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.MainLhs, false);
+			int webRtcMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.Primary);
+			int webRtcSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.Primary, false);
 			// The per-channel volumes are joined as "ref=volume" pairs separated by commas, for
 			// example "A=50,B=30".
 			var speakerChVols = string.Join(",",
@@ -1005,7 +1005,7 @@ namespace QuabeVia
 				// Engine "1" selects MainRhs and any other value selects MainLhs. A non-numeric
 				// volume is logged by the catch.
 				_audioControl.SetMicVolume(
-					webRtcEngine.Equals("1") ? WebRtcEngineDevice.MainRhs : WebRtcEngineDevice.MainLhs,
+					webRtcEngine.Equals("1") ? WebRtcEngineDevice.Left : WebRtcEngineDevice.Primary,
 					Convert.ToInt32(volume));
 			}
 			catch (Exception ex)
@@ -1020,7 +1020,7 @@ namespace QuabeVia
 			try
 			{
 				_audioControl.SetSpeakerVolume(
-					webRtcEngine.Equals("1") ? WebRtcEngineDevice.MainRhs : WebRtcEngineDevice.MainLhs,
+					webRtcEngine.Equals("1") ? WebRtcEngineDevice.Left : WebRtcEngineDevice.Primary,
 					Convert.ToInt32(volume));
 			}
 			catch (Exception ex)
@@ -1048,12 +1048,12 @@ namespace QuabeVia
 				JsonConvert.SerializeObject(_audioDeviceManager.AudioProfileService.AudioProfileStore.SelectedAudioProfile, settings);
 
 			//Volume List
-			int leftHsMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.MainRhs);
-			int leftHsSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.MainRhs, false);
-			int rightHsMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.Secondary);
-			int rightHsSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.Secondary, false);
-			int spkrMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.MainLhs);
-			int spkrSpkrVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.MainLhs, false);
+			int leftHsMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.Left);
+			int leftHsSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.Left, false);
+			int rightHsMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.Right);
+			int rightHsSpkVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.Right, false);
+			int spkrMicVol = _audioControl.GetMicVolume(WebRtcEngineDevice.Primary);
+			int spkrSpkrVol = _audioControl.GetSpeakerVolume(WebRtcEngineDevice.Primary, false);
 			var speakerChVolList =
 				string.Join(",", _buttonStore.Buttons.Select(x => $"{x.C9RefNum}={x.GetVolume()}"));
 
@@ -1523,7 +1523,7 @@ namespace QuabeVia
 
 			if (_userInfoCacheService != null)
 			{
-				_userPreferenceCacheService.Save(SaveTarget.Server);
+				_userPreferenceCacheService.Save(SaveTarget.None);
 			}
 
 			// The refreshes run after the settings are saved, so each refreshed device reads the

@@ -2,6 +2,7 @@ using QuabeVia.Components.Cdt;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -6,6 +6,8 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using C9CallTypes.Hoot;
 using C9CallTypes.ShoutDown;
+using C9CallTypes.Group;
+using C9CallTypes.CloudDialTone;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -28,7 +30,7 @@ namespace QuabeVia.Components.CallWell
                 return ShoutDownTemplate;
             }
 
-            if (item is Group)
+            if (item is GroupModel)
             {
                 return GroupTemplate;
             }

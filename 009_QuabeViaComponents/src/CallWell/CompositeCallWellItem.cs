@@ -17,6 +17,9 @@ using System.Windows.Input;
 using C9Logging.Contracts;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Contracts.Elements.CallWells;
+using C9CallTypes.Hoot.Connection;
+using C9CallTypes.ShoutDown.Connection;
+using C9CallTypes.CloudDialTone.Connection;
 
 namespace QuabeVia.Components.CallWell
 {

@@ -34,15 +34,15 @@ namespace QuabeVia.Components.CallWell
         /// </summary>
         public ICallWellItem Generate(ICallWellItem currentCallWellItem, IList<IConnection> connections, AudioDeviceTarget device)
         {
-            // Only active dial, intercom, pickup and full-duplex listen-only connections on the
-            // given device count toward the composite.
+            // Only active shout-down, group, hoot and CDT box-on connections on the given device
+            // count toward the composite (the kinds its item and template selector show).
             var activeConnections = connections
                 .Where(x => x.Device == device
                             && (
-                                x.ConnectionType == CallType.Dial
-                                || x.ConnectionType == CallType.Intercom
-                                || x.ConnectionType == CallType.Pickup
-                                || x.ConnectionType == CallType.FullDuplexListenOnly
+                                x.ConnectionType == CallType.ShoutDown
+                                || x.ConnectionType == CallType.Group
+                                || x.ConnectionType == CallType.NonMulticastHoot
+                                || x.ConnectionType == CallType.BoxOnCloudDialTone
                               )
                               && x.IsActive)
                 .ToList();

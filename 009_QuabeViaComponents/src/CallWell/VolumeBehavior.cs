@@ -17,7 +17,7 @@ namespace QuabeVia.Components.CallWell
     {
         public static readonly DependencyProperty TargetDeviceProperty = DependencyProperty.Register(nameof(TargetDevice), 
             typeof(AudioDeviceTarget), 
-            typeof(VolumeBehavior), new PropertyMetadata(AudioDeviceTarget.Invalid, TargetDeviceUpdated));
+            typeof(VolumeBehavior), new PropertyMetadata(AudioDeviceTarget.None, TargetDeviceUpdated));
 
         public static readonly DependencyProperty AudioDeviceManagerProperty = DependencyProperty.Register(nameof(AudioDeviceManager),
             typeof(IAudioDeviceManager),
@@ -30,12 +30,12 @@ namespace QuabeVia.Components.CallWell
         }
 
         /// <summary>
-        /// Binds only on the step from Invalid to a valid device; switching between two valid
+        /// Binds only on the step from None to a valid device; switching between two valid
         /// devices keeps the old binding path.
         /// </summary>
         public void UpdateTargetDevice(AudioDeviceTarget eOldValue, AudioDeviceTarget eNewValue)
         {
-            if (eOldValue == AudioDeviceTarget.Invalid && eNewValue != AudioDeviceTarget.Invalid)
+            if (eOldValue == AudioDeviceTarget.None && eNewValue != AudioDeviceTarget.None)
             {
                 SetupBinding();
             }
@@ -86,7 +86,7 @@ namespace QuabeVia.Components.CallWell
         {
             if (AudioDeviceManager != null)
             {
-                if (TargetDevice != AudioDeviceTarget.Invalid)
+                if (TargetDevice != AudioDeviceTarget.None)
                 {
                     if (AssociatedObject != null)
                     {
@@ -101,17 +101,17 @@ namespace QuabeVia.Components.CallWell
 
         private string GetPath()
         {
-            if (TargetDevice == AudioDeviceTarget.C9Mic)
+            if (TargetDevice == AudioDeviceTarget.Mic)
             {
                 return nameof(AudioDeviceManager.AudioDeviceVolumeService.MicVolume);
             }
 
-            if (TargetDevice == AudioDeviceTarget.C9Lhs)
+            if (TargetDevice == AudioDeviceTarget.LeftHandset)
             {
                 return nameof(AudioDeviceManager.AudioDeviceVolumeService.LhsVolume);
             }
 
-            if (TargetDevice == AudioDeviceTarget.C9Rhs)
+            if (TargetDevice == AudioDeviceTarget.RightHandset)
             {
                 return nameof(AudioDeviceManager.AudioDeviceVolumeService.RhsVolume);
             }

@@ -115,7 +115,7 @@ namespace QuabeVia.Components.DialBoard
             CloseDialPadCommand = new DelegateCommand(OnCloseDialPad);
             CallWellToggleDialPadCommand = new DelegateCommand<IDeviceTarget>(OnToggleCallWellDialPad);
             CallWellToggleDynamicGroupIntercomCommand = new DelegateCommand<IDeviceTarget>(OnToggleCallWellDynamicGroupIntercomDialPad);
-            CancelCloudDialToneAppearanceRequestCommand = new DelegateCommand<string>(id => OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(id, null, CloudDialToneInvokeMode.Canceled)));
+            CancelCloudDialToneAppearanceRequestCommand = new DelegateCommand<string>(id => OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtLaConnectionResponseResult>(new CdtLaConnectionResponseRequest(id, null, CloudDialToneInvokeMode.Canceled, null, InvokeSource.Ui)));
 
 
             // Every state change runs through this single queue. It starts only after the commands
@@ -148,7 +148,7 @@ namespace QuabeVia.Components.DialBoard
         {
             _queue.Enqueue(() =>
             {
-                ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.CallWell, callWellPart.DeviceTarget, null);
+                ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.Other, callWellPart.DeviceTarget, null);
             });
         }
 
@@ -237,23 +237,23 @@ namespace QuabeVia.Components.DialBoard
         {
             // With no device given, the first available source wins in this order: the open
             // dial-tone pad's position, the preselected device, then the product default. If none
-            // applies, the device stays NotSet.
-            if (device == AudioDeviceTarget.NotSet)
+            // applies, the device stays None.
+            if (device == AudioDeviceTarget.None)
             {
                 if (_traderDialPadService.DialPadItem is ICallWellDialToneDialPadItem dialPadItem &&
                     dialPadItem.DialPadState != default(DialPadMode))
                 {
                     device = _traderDialPadService.OpenPosition;
                 }
-                else if (_audioDeviceManager.PreSelectedDevice != AudioDeviceTarget.NotSet)
+                else if (_audioDeviceManager.PreSelectedDevice != AudioDeviceTarget.None)
                 {
                     device = _audioDeviceManager.PreSelectedDevice;
                 }
-                else if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.Intercom)
+                else if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
                 {
                     device = _audioDeviceManager.PbxDefaultDevice;
                 }
-                else if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.RingDown)
+                else if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudDialTone)
                 {
                     device = _audioDeviceManager.CloudDialToneDefaultDevice;
                 }
@@ -270,7 +270,7 @@ namespace QuabeVia.Components.DialBoard
                     !string.IsNullOrEmpty(character))
                 {
                     dialPadItem.DialPadButtonPad.InsertAtCaret(character);
-                    dialPadItem.OpenTab = DialPadTab.None;
+                    dialPadItem.OpenTab = DialPadTab.DialPad;
                     return;
                 }
 
@@ -299,7 +299,7 @@ namespace QuabeVia.Components.DialBoard
 
         public void ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom toggleFrom, AudioDeviceTarget device, IEnumerable<string> users)
         {
-            if (device == AudioDeviceTarget.NotSet)
+            if (device == AudioDeviceTarget.None)
             {
                 device = _audioDeviceManager.IntercomDefaultDevice;
             }
@@ -307,7 +307,7 @@ namespace QuabeVia.Components.DialBoard
             _queue.Enqueue(() =>
             {
                 var result = _traderDialPadService.OnToggleDynamicGroupIntercomDialPad(toggleFrom, device, users, _userPreferenceCacheService.Pbx.AutoHold);
-                result.DialPadResult.FromC9Device = toggleFrom == ToggleIntercomDialPadFrom.Hoot;
+                result.DialPadResult.FromC9Device = toggleFrom == ToggleIntercomDialPadFrom.C9Device;
                 result.ReleaseReason = ReleaseReason.Micaccess;
                 OnReleaseCall?.Invoke(result, false, false);
 
@@ -434,13 +434,13 @@ namespace QuabeVia.Components.DialBoard
             {
                 case CallType.ShoutDown:
                 case CallType.Intercom:
-                case CallType.Broadcast:
+                case CallType.AudioBroadcast:
                     break;
                 default:
                     return true;
             }
 
-            if (callType == CallType.Broadcast)
+            if (callType == CallType.AudioBroadcast)
             {
                 callType = CallType.ShoutDown;
             }
@@ -549,9 +549,9 @@ namespace QuabeVia.Components.DialBoard
         {
             // The broadcast flag is read again only when a broadcast connection was connected or
             // released.
-            if (result.ToConnect != null && result.ToConnect.ConnectionType == C9ConnectionType.Broadcast || result.ToRelease.Any(x => x.ConnectionType == C9ConnectionType.Broadcast))
+            if (result.ToConnect != null && result.ToConnect.ConnectionType == C9ConnectionType.AudioBroadcast || result.ToRelease.Any(x => x.ConnectionType == C9ConnectionType.AudioBroadcast))
             {
-                BroadcastGroupConnectionActive = _connectionStore.GetAllConnections().Any(x => x.ConnectionType == C9ConnectionType.Broadcast);
+                BroadcastGroupConnectionActive = _connectionStore.GetAllConnections().Any(x => x.ConnectionType == C9ConnectionType.AudioBroadcast);
             }
         }
 
@@ -600,9 +600,9 @@ namespace QuabeVia.Components.DialBoard
 
             // Box-on IDs on each device are joined with ";". The value is empty when there are
             // none.
-            BoxOnCanToggleOnMicrophone = string.Join(";", microphoneConnections.Where(c => c.ConnectionType == C9ConnectionType.CloudDialToneBoxOn).Select(c => c.Id));
-            BoxOnCanToggleOnLeftHandset = string.Join(";", leftHandsetConnections.Where(c => c.ConnectionType == C9ConnectionType.CloudDialToneBoxOn).Select(c => c.Id));
-            BoxOnCanToggleOnRightHandset = string.Join(";", rightHandsetConnections.Where(c => c.ConnectionType == C9ConnectionType.CloudDialToneBoxOn).Select(c => c.Id));
+            BoxOnCanToggleOnMicrophone = string.Join(";", microphoneConnections.Where(c => c.ConnectionType == C9ConnectionType.BoxOnCloudDialTone).Select(c => c.Id));
+            BoxOnCanToggleOnLeftHandset = string.Join(";", leftHandsetConnections.Where(c => c.ConnectionType == C9ConnectionType.BoxOnCloudDialTone).Select(c => c.Id));
+            BoxOnCanToggleOnRightHandset = string.Join(";", rightHandsetConnections.Where(c => c.ConnectionType == C9ConnectionType.BoxOnCloudDialTone).Select(c => c.Id));
         }
 
         public void RemoveCdtConnections(IList<long> extensionIds)
@@ -663,12 +663,12 @@ connection.InvokeMode == PbxInvokeMode.Held));
                     var result = focusable.OnFocusChanged(FocusMode, activeConnectionIds);
                     // Each focusable button either drops to its focus-mode volume or returns to
                     // its own volume. The other outcomes send nothing.
-                    if (result == FocusModeVolumeOutcome.DropButtonVolume)
+                    if (result == FocusModeVolumeOutcome.SetToFocus)
                     {
                         request.Add(focusable.C9RefNum, focusable.FocusModeVolume);
                     }
 
-                    if (result == FocusModeVolumeOutcome.ApplyButtonVolume)
+                    if (result == FocusModeVolumeOutcome.SetToStandard)
                     {
                         request.Add(focusable.C9RefNum, focusable.Volume);
                     }
@@ -703,7 +703,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
                 {
                     CalculateFocusMode();
 
-                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.FocusMode, value ? FunctionState.Active : FunctionState.Inactive);
+                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.FocusMode, value ? FunctionState.On : FunctionState.Off);
                     _buttonBoardService.Factory.CurrentMode.Refresh(_buttonBoardService);
                     _logService.Kpi("Focus Mode: " + (value ? "On" : "Off"));
                 }
@@ -856,7 +856,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
 
                 // The dial pad is opened in calling mode on leg one's device as it was before any
                 // swap above.
-                _traderDialPadService.ExecuteOpenDialPadAction(new DialToneDialPadActionResult { ActionMode = DialPadActionMode.Calling, TargetDevice = conferenceDevice }, _connectionStore.GetAllConnections());
+                _traderDialPadService.ExecuteOpenDialPadAction(new DialToneDialPadActionResult { ActionMode = DialPadActionMode.Conference, TargetDevice = conferenceDevice }, _connectionStore.GetAllConnections());
 
                 _connectionStore.AssignConfTransferRequest(legOneConnection, cdtConfRequest);
                 _connectionStore.AssignConfTransferRequest(legTwoConnection, cdtConfRequest);
@@ -891,7 +891,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
                     }
 
                     cdtConfRequest.SfuSocketIds.Add(legTwoModel.C9RefNum, new SfuInfo(legTwoModel.ConferenceSession.Pid, legTwoModel.ConferenceSession.SocketId, legTwoModel.Me.Pid));
-                    cdtConfRequest.SfuMode = legOneConnection.IsSfu ? SfuMode.Existing : SfuMode.New;
+                    cdtConfRequest.SfuMode = legOneConnection.IsSfu ? SfuMode.JoinSfu : SfuMode.CreateSfu;
                 }
 
                 cdtConfRequest.ConferenceAction = cdtConfRequest.SfuMode != SfuMode.None ? CdtInstantMessageService.CdtConferenceAction.AddCall : CdtInstantMessageService.CdtConferenceAction.Merge;
@@ -951,7 +951,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
                 _connectionStore.AssignConfTransferRequest(legOneConnection, cdtConfRequest);
                 _connectionStore.AssignConfTransferRequest(legTwoConnection, cdtConfRequest);
 
-                _traderDialPadService.ExecuteOpenDialPadAction(new DialToneDialPadActionResult { ActionMode = DialPadActionMode.Calling, TargetDevice = conferenceDevice }, _connectionStore.GetAllConnections());
+                _traderDialPadService.ExecuteOpenDialPadAction(new DialToneDialPadActionResult { ActionMode = DialPadActionMode.Conference, TargetDevice = conferenceDevice }, _connectionStore.GetAllConnections());
 
                 _cloudHubService.UpdateCallWell(_traderDialPadService.GetCallWellItemByDevice(legOneConnection.Device));
 
@@ -1008,7 +1008,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
                 }
 
                 // The mode follows only leg one's SFU state, whatever the earlier branches chose.
-                cdtConfRequest.SfuMode = legOneConnection.IsSfu ? SfuMode.Existing : SfuMode.New; // since various permutations of inviteip are possible we want to force the issue here
+                cdtConfRequest.SfuMode = legOneConnection.IsSfu ? SfuMode.JoinSfu : SfuMode.CreateSfu; // since various permutations of inviteip are possible we want to force the issue here
                 cdtConfRequest.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.MergeUnsupervised;
 
                 return cdtConfRequest;

@@ -17,30 +17,30 @@ namespace QuabeVia.Components.DialBoard
         }
 
         /// <summary>
-        /// Needs voice recording on and an on-demand option that is not Off; either one alone does
+        /// Needs voice recording on and an on-demand option that is not AlwaysOn; either one alone does
         /// nothing.
         /// </summary>
         public bool RecordingOnDemandEnabled => _userPreferenceCacheService.General.VoiceRecording &&
-                                                _userPreferenceCacheService.General.RecordingOnDemandOption != RecordingOptions.Off;
+                                                _userPreferenceCacheService.General.RecordingOnDemandOption != RecordingOptions.AlwaysOn;
 
         /// <summary>
         /// Looks only at the option, not VoiceRecording, so it can be true while
         /// RecordingOnDemandEnabled is false.
         /// </summary>
-        public bool RecordingOnDemandDefaultOn => _userPreferenceCacheService.General.RecordingOnDemandOption == RecordingOptions.DefaultOn;
+        public bool RecordingOnDemandDefaultOn => _userPreferenceCacheService.General.RecordingOnDemandOption == RecordingOptions.InitiallyOn;
 
         public bool RecordingOnDemandEnabledForButton(IRecordingOnDemandAware button)
         {
             // Other button options turn recording off for that button even when it is enabled
             // globally.
-            return RecordingOnDemandEnabled && (button.ButtonRecordingOption == ButtonRecordingOption.DefaultDisabled 
-                                                || button.ButtonRecordingOption == ButtonRecordingOption.DefaultEnabled);
+            return RecordingOnDemandEnabled && (button.ButtonRecordingOption == ButtonRecordingOption.InitiallyOff 
+                                                || button.ButtonRecordingOption == ButtonRecordingOption.InitiallyOn);
         }
 
         public bool RecordingOnDemandDefaultOnForButton(IRecordingOnDemandAware button)
         {
             // True only when the global setting is on and the button defaults to enabled.
-            return RecordingOnDemandEnabled && button.ButtonRecordingOption == ButtonRecordingOption.DefaultEnabled;
+            return RecordingOnDemandEnabled && button.ButtonRecordingOption == ButtonRecordingOption.InitiallyOn;
         }
 
 

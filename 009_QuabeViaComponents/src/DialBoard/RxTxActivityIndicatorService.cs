@@ -122,7 +122,7 @@ namespace QuabeVia.Components.DialBoard
         {
             // Speaker
             var speakerMicLevel = _audioDeviceManager.Microphone?.IsUsed == true
-                ? _audioControl.GetAudioInputLevel(WebRtcEngineDevice.Speaker)
+                ? _audioControl.GetAudioInputLevel(WebRtcEngineDevice.Primary)
                 : 0;
             // Negative readings are ignored and leave the last reported level in place; equal
             // readings raise no event.
@@ -132,7 +132,7 @@ namespace QuabeVia.Components.DialBoard
                 SpeakerMicLevelChanged?.Invoke(_speakerMicLevel);
             }
 
-            var speakerOutputLevel = _audioControl.GetAudioOutputLevel(WebRtcEngineDevice.Speaker);
+            var speakerOutputLevel = _audioControl.GetAudioOutputLevel(WebRtcEngineDevice.Primary);
             if (speakerOutputLevel >= 0 && _speakerOutputLevel != speakerOutputLevel)
             {
                 _speakerOutputLevel = speakerOutputLevel;
@@ -141,7 +141,7 @@ namespace QuabeVia.Components.DialBoard
 
             // Handset
             var handsetMicLevel = _audioDeviceManager.LeftHandset?.IsUsed == true
-                ? _audioControl.GetAudioInputLevel(WebRtcEngineDevice.Handset)
+                ? _audioControl.GetAudioInputLevel(WebRtcEngineDevice.Left)
                 : 0;
 
             if (handsetMicLevel >= 0 && _handsetMicLevel != handsetMicLevel)
@@ -151,7 +151,7 @@ namespace QuabeVia.Components.DialBoard
             }
             // Right Handset
             var handsetMicLevelR = _audioDeviceManager.RightHandset?.IsUsed == true
-                ? _audioControl.GetAudioInputLevel(WebRtcEngineDevice.HandsetRight)
+                ? _audioControl.GetAudioInputLevel(WebRtcEngineDevice.Right)
                 : 0;
 
             if (handsetMicLevelR >= 0 && _handsetMicLevelR != handsetMicLevelR)
@@ -184,15 +184,15 @@ namespace QuabeVia.Components.DialBoard
             {
                 if (!sdevice)
                 {
-                    _eventAggregator.GetEvent<AudioDeviceFailed>().Publish(WebRtcEngineDevice.Speaker);
+                    _eventAggregator.GetEvent<AudioDeviceFailed>().Publish(WebRtcEngineDevice.Primary);
                 }
                 else if (!rdevice)
                 {
-                    _eventAggregator.GetEvent<AudioDeviceFailed>().Publish(WebRtcEngineDevice.Handset);
+                    _eventAggregator.GetEvent<AudioDeviceFailed>().Publish(WebRtcEngineDevice.Left);
                 }
                 else
                 {
-                    _eventAggregator.GetEvent<AudioDeviceFailed>().Publish(WebRtcEngineDevice.HandsetRight);
+                    _eventAggregator.GetEvent<AudioDeviceFailed>().Publish(WebRtcEngineDevice.Right);
                 }
             }
         }

@@ -52,7 +52,7 @@ namespace QuabeVia.Components.DialBoard
             }
             
             if (iTargetAddresses.Contains(currentDeviceAddress) && buttonEffect == AudioDeviceTarget.Headset) return true;
-            if (uTargetAddresses.Contains(currentDeviceAddress) && buttonEffect == AudioDeviceTarget.LoudSpeaker) return true;
+            if (uTargetAddresses.Contains(currentDeviceAddress) && buttonEffect == AudioDeviceTarget.Mic) return true;
             if (gTargetAddresses.Contains(currentDeviceAddress) && buttonEffect == AudioDeviceTarget.Handset) return true;
             
 

@@ -65,9 +65,9 @@ namespace QuabeVia.Components.ExtensionAppearances
                 var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
                 switch (dialToneProduct)
                 {
-                    case DialPlanProduct.Pbx:
+                    case DialPlanProduct.ClickToCall:
                         return _pbxManager;
-                    case DialPlanProduct.ShoutDown:
+                    case DialPlanProduct.CloudDialTone:
                         return _cdtManager;
                     default:
                         return null;
@@ -79,7 +79,7 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 _pbxManager.OnLogin();
                 // The mode is set after the manager's OnLogin, so collection reads that run from
@@ -87,7 +87,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // raises a notification only when the value changes.
                 ExtensionMode = ExtensionMode.ClickToCall;
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 _cdtManager.OnLogin();
                 ExtensionMode = ExtensionMode.CloudDialTone;
@@ -106,12 +106,12 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 _pbxManager.OnLogoff();
                 ExtensionMode = ExtensionMode.None;
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 _cdtManager.OnLogoff();
                 ExtensionMode = ExtensionMode.None;
@@ -189,11 +189,11 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 _pbxManager.RemoveSpeedDial(c9RefNum);
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 _cdtManager.RemoveSpeedDial(c9RefNum);
             }
@@ -205,11 +205,11 @@ namespace QuabeVia.Components.ExtensionAppearances
             // OutboundExtensions. Other products return null, not an empty sequence.
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 return _pbxManager.GetOutboundExtensions();
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 // Deferred Select: the numbers are read from the collection when the caller
                 // enumerates, not when this method returns.
@@ -227,10 +227,10 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             // The click mode is reset to Standard before the product check, so it is reset even
             // when no conference is completed.
-            _uiClickModeService.ChangeMode(UIClickMode.Standard);
+            _uiClickModeService.ChangeMode(UIClickMode.Normal);
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 // PBX completes only from a CallModel that is Active or in DialToneConference. Any
                 // other connection is ignored without error.
@@ -240,7 +240,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                     _pbxManager.CompleteConference(model);
                 }
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 // The choice between unsupervised and supervised completion is made by the cloud
                 // dial-tone manager. The `as` cast passes null when underlying is not a cloud
@@ -264,10 +264,10 @@ namespace QuabeVia.Components.ExtensionAppearances
         /// <param name="deviceTarget"></param>
         public void InvokeSpeedDial(ISpeedDialViewModel speedDial, AudioDeviceTarget deviceTarget, ICallWellDialPadButtonPad buttonpad)
         {
-            _uiClickModeService.ChangeMode(UIClickMode.Standard);
+            _uiClickModeService.ChangeMode(UIClickMode.Normal);
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 // A view model of the other product's type is ignored without error.
                 if (speedDial is IPbxSpeedDialViewModel vm)
@@ -276,7 +276,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                         callWellDialPadButtonPad: buttonpad);
                 }
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 if (speedDial is ICdtSpeedDialViewModel vm)
                 {
@@ -288,10 +288,10 @@ namespace QuabeVia.Components.ExtensionAppearances
 
         public void InvokeSpeedDial(DrameNix.Contracts.Contacts.IContactInfo contact, AudioDeviceTarget? deviceTarget = null, ICallWellDialPadButtonPad buttonpad = null)
         {
-            _uiClickModeService.ChangeMode(UIClickMode.Standard);
+            _uiClickModeService.ChangeMode(UIClickMode.Normal);
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 // The `as` cast gives null when contact is not a ContactInfo, and null is then
                 // passed to the PBX manager. The button pad is not forwarded on this path.
@@ -299,7 +299,7 @@ namespace QuabeVia.Components.ExtensionAppearances
 
                 _pbxManager.InvokeSpeedDial(pbxContact, null, InvokeSource.User, deviceTarget: deviceTarget);
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 _cdtManager.InvokeSpeedDial(contact, deviceTarget: deviceTarget, buttonpad: buttonpad);
             }
@@ -314,7 +314,7 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 var extensions = _pbxManager.Extensions;
 
@@ -322,7 +322,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // Returns null when no extension matches.
                 return extensions.FirstOrDefault(e => Equals(e.Extension, _pbxManager.GetDefaultRegisteredExtension()));
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 var ext = _cdtManager.GetDefaultOutboundRegisteredExtension();
                 // Falls back to the first registered outbound extension when the manager has no
@@ -340,10 +340,10 @@ namespace QuabeVia.Components.ExtensionAppearances
         public void InvokeNumber(AudioDeviceTarget deviceTarget,
             IAppearanceExtension<IAppearance> extension, string phoneNumber, string preferredAppearance, bool? privacy, bool? recordingOnDemand, bool boxOn = false)
         {
-            _uiClickModeService.ChangeMode(UIClickMode.Standard);
+            _uiClickModeService.ChangeMode(UIClickMode.Normal);
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 // Only a PbxExtensionViewModel dials. For PBX, privacy, recordingOnDemand,
                 // preferredAppearance and boxOn are not forwarded.
@@ -357,7 +357,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                         redialFrom: null);
                 }
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 if (extension is ICdtExtensionViewModel ext)
                 {
@@ -384,7 +384,7 @@ namespace QuabeVia.Components.ExtensionAppearances
             var phoneNumber = toneString.GetPhoneNumber();
 
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 if (phoneNumber != null)
                 {
@@ -396,7 +396,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                     }
                 }
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 if (phoneNumber != null)
                 {
@@ -417,12 +417,12 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             // Returns null when the selected product is neither Pbx nor ShoutDown.
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 return _pbxManager.GetCallModelForDevice(deviceTarget);
             }
 
-            if (dialToneProduct == DialPlanProduct.ShoutDown)
+            if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 return _cdtManager.GetConnectionForDialToneOnDevice(deviceTarget);
             }
@@ -440,12 +440,12 @@ namespace QuabeVia.Components.ExtensionAppearances
             // Returns null for an unsupported product, so callers cannot assume a speed dial was
             // created.
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 return _pbxManager.AddSpeedDial(id);
             }
 
-            if (dialToneProduct == DialPlanProduct.ShoutDown)
+            if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 return _cdtManager.AddSpeedDial(id);
             }
@@ -468,7 +468,7 @@ namespace QuabeVia.Components.ExtensionAppearances
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
 
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 // The call that is active on this device is found first so it can be left out of
                 // the candidates; a pad cannot join a call to itself.
@@ -488,7 +488,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                 return item;
             }
 
-            if (dialToneProduct == DialPlanProduct.ShoutDown)
+            if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 var activeExtension = connections.FirstOrDefault(c => c.Underlying is CdtExtensionAppearanceModel a &&
                                                                       a.AudioDeviceType == target &&
@@ -542,11 +542,11 @@ namespace QuabeVia.Components.ExtensionAppearances
         public void AcceptCallAsync(string callId)
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 _pbxManager.AcceptCallAsync(callId);
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 _cdtManager.AcceptCallAsync(callId);
             }
@@ -555,11 +555,11 @@ namespace QuabeVia.Components.ExtensionAppearances
         public void SilenceCall(string callId)
         {
             var dialToneProduct = _userPreferenceCacheService.General.DialToneProduct;
-            if (dialToneProduct == DialPlanProduct.Pbx)
+            if (dialToneProduct == DialPlanProduct.ClickToCall)
             {
                 _pbxManager.SilenceCall(callId);
             }
-            else if (dialToneProduct == DialPlanProduct.ShoutDown)
+            else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 _cdtManager.SilenceCall(callId);
             }

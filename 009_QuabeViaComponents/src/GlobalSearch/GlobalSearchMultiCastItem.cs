@@ -5,7 +5,6 @@ using DrameNix.Common.Controls.Dialog;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 

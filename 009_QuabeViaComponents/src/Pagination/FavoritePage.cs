@@ -2,7 +2,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
-using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Elements.Pages;
+using C9CloudHub.Elements.Page;
 
 namespace QuabeVia.Components.Pagination
 {

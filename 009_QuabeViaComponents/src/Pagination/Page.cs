@@ -4,9 +4,10 @@ using System.Linq;
 using System.Runtime.Serialization;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
-using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Elements.Pages;
 using Prism.Mvvm;
 using GongSolutions.Wpf.DragDrop;
+using C9CloudHub.Elements.Page;
 
 namespace QuabeVia.Components.Pagination
 {

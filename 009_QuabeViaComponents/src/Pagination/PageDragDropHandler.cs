@@ -39,8 +39,8 @@ namespace QuabeVia.Components.Pagination
 
             var newIndex = pages.IndexOf(_dropTarget);
 
-            // Right means insert after the target, so the index moves past it.
-            if (_dropTarget.PageDropMode == PageDropMode.Right)
+            // After means insert after the target, so the index moves past it.
+            if (_dropTarget.PageDropMode == PageDropMode.After)
             {
                 newIndex++;
             }
@@ -134,8 +134,8 @@ namespace QuabeVia.Components.Pagination
                 // Dragging rightward drops after the target and leftward before it; Drop relies on
                 // this.
                 _dropTarget.PageDropMode = sourceIndex < targetIndex
-                    ? PageDropMode.Right
-                    : PageDropMode.Left;
+                    ? PageDropMode.After
+                    : PageDropMode.Before;
 
                 dropInfo.Effects = System.Windows.DragDropEffects.Move;
             }

@@ -8,6 +8,7 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using GongSolutions.Wpf.DragDrop;
+using DrameNix.Common.Extensions;
 
 namespace QuabeVia.Components.Pagination
 {
@@ -235,7 +236,7 @@ namespace QuabeVia.Components.Pagination
 
             dragInfo.Data = new DragDropData(_dragSource, LocalPaginationService);
             dragInfo.Effects = System.Windows.DragDropEffects.Move;
-            DragDropMode = DragDropMode.Move;
+            DragDropMode = DragDropMode.Item;
             // Flipping pages while dragging is allowed only when the service reports that it can
             // move.
             CanDragToFlipPage = LocalPaginationService.CanMove();
@@ -272,7 +273,7 @@ namespace QuabeVia.Components.Pagination
             // Foreign data, non-move drags, and hovering over one of the dragged buttons are all
             // rejected.
             if (!(dropInfo.Data is DragDropData dragDropData) ||
-                dragDropData.DragDropMode != DragDropMode.Move ||
+                dragDropData.DragDropMode != DragDropMode.Item ||
                 _dragSource.Contains(item))
             {
                 _dragOverEffectResult = System.Windows.DragDropEffects.None;
@@ -327,15 +328,15 @@ namespace QuabeVia.Components.Pagination
 
             if (_dragSource.Count > 1)
             {
-                _dropTarget.SelectedDropMethod = SelectedDropMethod.Insert;
-                _dropTarget.DropMethods = DropMethods.Insert;
+                _dropTarget.SelectedDropMethod = SelectedDropMethod.Shift;
+                _dropTarget.DropMethods = DropMethods.Shift;
             }
             else
             {
-                _dropTarget.DropMethods = DropMethods.Insert;
+                _dropTarget.DropMethods = DropMethods.Shift;
                 _dropTarget.SelectedDropMethod = dropInfo.DropPosition.X <= ((FrameworkElement)dropInfo.VisualTarget).ActualWidth / 2
-                    ? SelectedDropMethod.Insert
-                    : SelectedDropMethod.Insert;
+                    ? SelectedDropMethod.Shift
+                    : SelectedDropMethod.Shift;
             }
             _dragOverEffectResult = System.Windows.DragDropEffects.Move;
             dropInfo.Effects = _dragOverEffectResult;

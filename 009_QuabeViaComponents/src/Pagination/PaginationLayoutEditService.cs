@@ -13,7 +13,6 @@ using DrameNix.Common.Events;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.Community.Pagination.Adapters;
 using QuabeVia.Components.DialBoard.Button;

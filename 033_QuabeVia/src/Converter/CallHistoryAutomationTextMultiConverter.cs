@@ -22,16 +22,16 @@ namespace QuabeVia.Converter
 			string type;
 			switch (callType)
 			{
-				case CallType.RingDown:
+				case CallType.ShoutDown:
 					type = "SD";
 					break;
-				case CallType.AudioBroadcast:
+				case CallType.RingDown:
 					type = "RD";
 					break;
 				case CallType.Intercom:
 					type = "IC";
 					break;
-				case CallType.NoMessageHoot:
+				case CallType.NonMulticastHoot:
 					type = "NMH";
 					break;
 				// Call types without a code produce only the direction part, for example

@@ -26,20 +26,20 @@ namespace QuabeVia.Converter
 
 			switch (item.CallType)
 			{
-				case CallType.RingDown:
+				case CallType.ShoutDown:
 					// FindResource throws if the key is missing from application resources. Every
 					// key used here must exist in the theme dictionaries.
 					return Application.Current.FindResource("Speaker");
-				case CallType.AudioBroadcast:
+				case CallType.RingDown:
 					return Application.Current.FindResource("Bell");
 				case CallType.Intercom:
 					return Application.Current.FindResource("Intercom");
 				case CallType.GroupBroadcast:
 					return Application.Current.FindResource("UserGroup");
-				case CallType.NoMessageHoot:
+				case CallType.NonMulticastHoot:
 					return Application.Current.FindResource("Hoot");
-				case CallType.ShoutDown:
-				case CallType.Announce:
+				case CallType.AudioBroadcast:
+				case CallType.TvAudio:
 					return Application.Current.FindResource("SpeakerBroadcast");
 				// Pbx items are told apart by view-model type. Extension appearances are checked
 				// before speed dials, so an object implementing both gets "ClickToCall".

@@ -12,7 +12,7 @@ namespace QuabeVia.Converter
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			// A null call type is shown with the same "Signal" icon as CallType.Phone.
+			// A null call type is shown with the same "Signal" icon as CallType.None.
 			if (value == null)
 			{
 				return Application.Current.FindResource("Signal");
@@ -23,20 +23,20 @@ namespace QuabeVia.Converter
 			{
 				switch ((CallType) value)
 				{
-					case CallType.Phone:
+					case CallType.None:
 						return Application.Current.FindResource("Signal");
-					case CallType.RingDown:
+					case CallType.ShoutDown:
 						return Application.Current.FindResource("Speaker");
-					case CallType.AudioBroadcast:
+					case CallType.RingDown:
 						return Application.Current.FindResource("Bell");
 					case CallType.Intercom:
 						return Application.Current.FindResource("Intercom");
 					case CallType.GroupBroadcast:
 						return Application.Current.FindResource("UserGroup");
-					case CallType.NoMessageHoot:
+					case CallType.NonMulticastHoot:
 						return Application.Current.FindResource("Hoot");
-					case CallType.ShoutDown:
-					case CallType.Announce:
+					case CallType.AudioBroadcast:
+					case CallType.TvAudio:
 						return Application.Current.FindResource("SpeakerBroadcast");
 					// Pbx and CloudDialTone share one icon here, unlike the dial-pad converter,
 					// which picks an icon by view-model type.

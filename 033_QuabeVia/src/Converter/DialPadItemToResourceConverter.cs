@@ -27,9 +27,9 @@ namespace QuabeVia.Converter
 
             switch (dialPadItem.CallType)
             {
-                case CallType.TvAudio:
+                case CallType.ShoutDown:
                     return Application.Current.FindResource(@"Speaker");
-                case CallType.Pbx:
+                case CallType.RingDown:
                     return Application.Current.FindResource(@"Bell");
                 case CallType.Intercom:
                     return Application.Current.FindResource(@"Intercom");
@@ -40,7 +40,7 @@ namespace QuabeVia.Converter
                 case CallType.AudioBroadcast:
                     return Application.Current.FindResource(@"SpeakerBroadcast");
                 case CallType.CloudDialTone:
-                case CallType.CloudAgentDialTone:
+                case CallType.Pbx:
                     // Speed dial entries of either dial tone kind get the alternate click-to-call
                     // icon, whichever of the two cloud call types they carry.
                     if (dialPadItem is IPbxSpeedDialViewModel || dialPadItem is ICdtSpeedDialViewModel)

@@ -21,9 +21,9 @@ namespace QuabeVia.Converter
                 {
                     // A drag with no target yet still shows an arrow, a different one from insert
                     // and move.
-                    case DropResult.DropSourceButNoTarget:
+                    case DropResult.Undecided:
                         return Application.Current.FindResource(@"AltArrowRight");
-                    case DropResult.CannotDrop:
+                    case DropResult.Invalid:
                         return Application.Current.FindResource(@"NoEntry");
                     // Insert and move share the same arrow, so only the hint text tells them
                     // apart.
@@ -32,7 +32,7 @@ namespace QuabeVia.Converter
                     case DropResult.Move:
                         return Application.Current.FindResource(@"ArrowRight");
                     // Overwrite and swap share one icon, and the hint text separates them.
-                    case DropResult.Overwrite:
+                    case DropResult.Replace:
                         return Application.Current.FindResource(@"Swap");
                     case DropResult.Swap:
                         return Application.Current.FindResource(@"Swap");

@@ -21,15 +21,15 @@ namespace QuabeVia.Converter
                 {
                     // With a source but no target an empty hint is shown, unlike the unchanged
                     // text for unknown values.
-                    case DropResult.DropSourceButNoTarget:
+                    case DropResult.Undecided:
                         return string.Empty;
-                    case DropResult.CannotDrop:
+                    case DropResult.Invalid:
                         return "cannot drop here";
                     case DropResult.Insert:
                         return "insert here";
                     case DropResult.Move:
                         return "move here";
-                    case DropResult.Overwrite:
+                    case DropResult.Replace:
                         return "replace this";
                     case DropResult.Swap:
                         return "swap with this";

@@ -39,13 +39,13 @@ namespace QuabeVia.Converter
 
             switch (availability)
             {
-                case AudioDeviceAvailable.None:
+                case AudioDeviceAvailable.Default:
                     // With no device available the requested target is shown, wrapped as "Default
                     // (...)".
                     return $"Default ({target.ToLongString()})";
-                case AudioDeviceAvailable.Stereo:
-                case AudioDeviceAvailable.CenterOnly:
-                case AudioDeviceAvailable.LeftSpeakerOnly:
+                case AudioDeviceAvailable.Mic:
+                case AudioDeviceAvailable.LeftHandset:
+                case AudioDeviceAvailable.RightHandset:
                     // The shown target is mapped from availability, so it can differ from the
                     // requested target.
                     AudioDeviceTarget presentationTarget = availability.ToAudioDeviceTarget(target);

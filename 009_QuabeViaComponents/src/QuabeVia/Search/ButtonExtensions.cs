@@ -1,6 +1,5 @@
 using DrameNix.Common.DialPadState;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
@@ -9,6 +8,7 @@ using C9CallTypes.Intercom;
 using C9CallTypes.RingDown;
 using C9CallTypes.ShoutDown;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
+using C9CallTypes.Group;
 
 namespace QuabeVia.Search
 {
@@ -91,7 +91,7 @@ namespace QuabeVia.Search
             return false;
         }
 
-        public static bool CanMakeCall(this Group group)
+        public static bool CanMakeCall(this GroupModel group)
         {
             // True when at least one member is state-aware and online; members that are not
             // state-aware never count.

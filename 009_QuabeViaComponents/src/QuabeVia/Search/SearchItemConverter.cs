@@ -14,7 +14,6 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using QuabeVia.Search;
 using DrameNix.Common.Components.Gateway;
 using C9CallTypes.Pbx;

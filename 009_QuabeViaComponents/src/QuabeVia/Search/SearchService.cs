@@ -33,13 +33,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Pbx;
 using C9CallTypes.Intercom;
 using C9CloudHub.Contracts.Services;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
+using C9CallTypes.Group;
 
 namespace QuabeVia.Search
 {
@@ -250,7 +250,7 @@ namespace QuabeVia.Search
             // Item types not listed here cannot be called from search.
             switch (selectedItem.Item)
             {
-                case Group group:
+                case GroupModel group:
                     return group.CanMakeCall();
                 case PbxDialPadViewModelBase pbxSpeedDial:
                     return pbxSpeedDial.CanMakeCall();

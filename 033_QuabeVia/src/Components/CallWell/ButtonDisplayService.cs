@@ -142,7 +142,7 @@ namespace QuabeVia.Components.CallWell
                 // For an open consult DialPad, show and highlight the active Leg
                 dialPadService.ExecuteOpenDialPadAction(dialPadActionResult, connections);
                 var cloudCallWellItemConference = GetAllCallWells().OfType<CloudDialToneCallWellItem>().FirstOrDefault(c => c.DeviceTarget == dialPadService.OpenPosition);
-                cloudCallWellItemConference?.SetLegList();
+                cloudCallWellItemConference?.SetLegList(false);
                 return;
             }
 

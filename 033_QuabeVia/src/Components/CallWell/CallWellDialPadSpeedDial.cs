@@ -54,7 +54,7 @@ namespace QuabeVia.Components.CallWell
             {
                 new ContactSearchModeDescription("Dalmemex", ContactSearchMode.Dalmemex),
                 new ContactSearchModeDescription("Outlook", ContactSearchMode.Outlook),
-                new ContactSearchModeDescription("All Items", ContactSearchMode.None)
+                new ContactSearchModeDescription("All Items", ContactSearchMode.Both)
             };
             SelectedMode = Modes.First();
 

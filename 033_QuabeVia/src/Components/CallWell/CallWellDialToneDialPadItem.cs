@@ -23,6 +23,7 @@ using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IO
 using DrameNix.Contracts;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;
+using C9CallTypes.CloudDialTone;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -55,7 +56,7 @@ namespace QuabeVia.Components.CallWell
             SpeedDialExtensionManagerFactory = speedDialExtensionManagerFactory;
             // The button pad starts in tone generation; OnOpen and OnSync set the mode from each
             // action result.
-            DialPadButtonPad = new CallWellDialPadButtonPad(logService, callWellDialPadButtonPadStrategyFactory, speedDialExtensionManagerFactory, traderDialPadService, DialPadButtonPadMode.ToneGeneration);
+            DialPadButtonPad = new CallWellDialPadButtonPad(logService, callWellDialPadButtonPadStrategyFactory, speedDialExtensionManagerFactory, traderDialPadService, DialPadButtonPadMode.DialTone);
             SpeedDial = new CallWellDialPadSpeedDial(speedDialExtensionManagerFactory, outlookService, traderDialPadService, contactsRepository, searchHelper, _logService);
 
             CompleteConferenceCommand = new DelegateCommand<IConnectionUnderlying>(CompleteConference);
@@ -157,7 +158,7 @@ namespace QuabeVia.Components.CallWell
                 if (dialPadActionResult.IsToneMode)
                 {
                     CanShowSpeedDial = false;
-                    DialPadButtonPad.DialPadMode = DialPadButtonPadMode.ToneGeneration;
+                    DialPadButtonPad.DialPadMode = DialPadButtonPadMode.DialTone;
                     OpenTab = DialPadTab.DialPad;
                     // Tone entry has no preferred line, and boxing on is not allowed.
                     DialPadButtonPad.PreferredLineAppearance = string.Empty;
@@ -166,7 +167,7 @@ namespace QuabeVia.Components.CallWell
                 else
                 {
                     CanShowSpeedDial = true;
-                    DialPadButtonPad.DialPadMode = DialPadButtonPadMode.Extension;
+                    DialPadButtonPad.DialPadMode = DialPadButtonPadMode.NewCall;
                     OpenTab = DialPadTab.DialPad;
                     DialPadButtonPad.SetExtension(dialPadActionResult.Extension);
                     DialPadButtonPad.PreferredLineAppearance = dialPadActionResult.PreferredLineAppearance;
@@ -240,15 +241,15 @@ namespace QuabeVia.Components.CallWell
                 {
                     // Switches only when coming from extension mode, so repeated tone syncs leave
                     // the preferred line alone.
-                    if (DialPadButtonPad.DialPadMode == DialPadButtonPadMode.Extension)
+                    if (DialPadButtonPad.DialPadMode == DialPadButtonPadMode.NewCall)
                     {
-                        DialPadButtonPad.DialPadMode = DialPadButtonPadMode.ToneGeneration;
+                        DialPadButtonPad.DialPadMode = DialPadButtonPadMode.DialTone;
                         DialPadButtonPad.PreferredLineAppearance = string.Empty;
                     }
                 }
                 else
                 {
-                    DialPadButtonPad.DialPadMode = DialPadButtonPadMode.Extension;
+                    DialPadButtonPad.DialPadMode = DialPadButtonPadMode.NewCall;
                     DialPadButtonPad.DisableChangingExtension = dialPadActionResult.DisableChangingExtension;
                     DialPadButtonPad.SetExtension(dialPadActionResult.Extension);
                     DialPadButtonPad.PreferredLineAppearance = dialPadActionResult.PreferredLineAppearance;
@@ -319,9 +320,9 @@ namespace QuabeVia.Components.CallWell
             // No position means nothing is dialing; otherwise the state follows IsToneMode at the
             // time of the call.
             if (openPosition == AudioDeviceTarget.None)
-                DialPadState = DialPadMode.None;
+                DialPadState = DialPadMode.Closed;
             else
-                DialPadState = IsToneMode ? DialPadMode.ToneGeneration : DialPadMode.ExtensionDialing;
+                DialPadState = IsToneMode ? DialPadMode.DialTone : DialPadMode.NewCall;
 
             RefreshDialPadProgressCallWell(openPosition);
         }
@@ -330,9 +331,9 @@ namespace QuabeVia.Components.CallWell
         {
             // Only extension dialing sends typed digits; tone mode sends empty text, and the None
             // state also resets the position to None.
-            if (DialPadState == DialPadMode.ExtensionDialing)
+            if (DialPadState == DialPadMode.NewCall)
                 _cloudHubService.RefreshDialPadProgressCallWell(openPosition, DialPadButtonPad.TextBoxString);
-            else if (DialPadState == DialPadMode.ToneGeneration)
+            else if (DialPadState == DialPadMode.DialTone)
                 _cloudHubService.RefreshDialPadProgressCallWell(openPosition, string.Empty);
             else
                 _cloudHubService.RefreshDialPadProgressCallWell(AudioDeviceTarget.None, string.Empty);

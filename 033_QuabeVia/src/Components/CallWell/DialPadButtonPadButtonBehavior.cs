@@ -100,7 +100,7 @@ namespace QuabeVia.Components.CallWell
         {
             // A right click on the zero button enters a plus sign; on any other button it only
             // focuses the box.
-            if (Digit == DialPadButtonPadButtonEnum.Digit0)
+            if (Digit == DialPadButtonPadButtonEnum.Zero)
             {
                 DigitTextBox.Focus();
                 DigitTextBox.SelectedText = Plus;
@@ -139,15 +139,15 @@ namespace QuabeVia.Components.CallWell
         {
             switch (digit)
             {
-                case DialPadButtonPadButtonEnum.Digit1:
-                case DialPadButtonPadButtonEnum.Digit2:
-                case DialPadButtonPadButtonEnum.Digit3:
-                case DialPadButtonPadButtonEnum.Digit4:
-                case DialPadButtonPadButtonEnum.Digit5:
-                case DialPadButtonPadButtonEnum.Digit6:
-                case DialPadButtonPadButtonEnum.Digit7:
-                case DialPadButtonPadButtonEnum.Digit8:
-                case DialPadButtonPadButtonEnum.Digit9:
+                case DialPadButtonPadButtonEnum.One:
+                case DialPadButtonPadButtonEnum.Two:
+                case DialPadButtonPadButtonEnum.Three:
+                case DialPadButtonPadButtonEnum.Four:
+                case DialPadButtonPadButtonEnum.Five:
+                case DialPadButtonPadButtonEnum.Six:
+                case DialPadButtonPadButtonEnum.Seven:
+                case DialPadButtonPadButtonEnum.Eight:
+                case DialPadButtonPadButtonEnum.Nine:
                     // Relies on Digit1 to Digit9 having the enum values 1 to 9; renumbering the
                     // enum would insert the wrong character.
                     return ((int) digit).ToString();
@@ -155,10 +155,10 @@ namespace QuabeVia.Components.CallWell
                 case DialPadButtonPadButtonEnum.Star:
                     return "*";
 
-                case DialPadButtonPadButtonEnum.Digit0:
+                case DialPadButtonPadButtonEnum.Zero:
                     return "0";
 
-                case DialPadButtonPadButtonEnum.Pound:
+                case DialPadButtonPadButtonEnum.Hash:
                     return "#";
 
                 default:

@@ -215,51 +215,51 @@ namespace QuabeVia.Components.CallWell
                 case Key.D8:
                     // The live keyboard state is read here instead of the modifiers argument, so
                     // the result follows the physical shift keys at the time of the call.
-                    return Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? DialPadButtonPadButtonEnum.Star : DialPadButtonPadButtonEnum.Digit8;
+                    return Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? DialPadButtonPadButtonEnum.Star : DialPadButtonPadButtonEnum.Eight;
 
                 case Key.D3:
-                    return Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? DialPadButtonPadButtonEnum.Pound : DialPadButtonPadButtonEnum.Digit3;
+                    return Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? DialPadButtonPadButtonEnum.Hash : DialPadButtonPadButtonEnum.Three;
 
                 case Key.D1:
                 case Key.NumPad1:
-                    return DialPadButtonPadButtonEnum.Digit1;
+                    return DialPadButtonPadButtonEnum.One;
 
                 case Key.D2:
                 case Key.NumPad2:
-                    return DialPadButtonPadButtonEnum.Digit2;
+                    return DialPadButtonPadButtonEnum.Two;
 
                 case Key.NumPad3:
-                    return DialPadButtonPadButtonEnum.Digit3;
+                    return DialPadButtonPadButtonEnum.Three;
 
                 case Key.D4:
                 case Key.NumPad4:
-                    return DialPadButtonPadButtonEnum.Digit4;
+                    return DialPadButtonPadButtonEnum.Four;
 
                 case Key.D5:
                 case Key.NumPad5:
-                    return DialPadButtonPadButtonEnum.Digit5;
+                    return DialPadButtonPadButtonEnum.Five;
 
                 case Key.D6:
                 case Key.NumPad6:
-                    return DialPadButtonPadButtonEnum.Digit6;
+                    return DialPadButtonPadButtonEnum.Six;
 
                 case Key.D7:
                 case Key.NumPad7:
-                    return DialPadButtonPadButtonEnum.Digit7;
+                    return DialPadButtonPadButtonEnum.Seven;
 
                 case Key.NumPad8:
-                    return DialPadButtonPadButtonEnum.Digit8;
+                    return DialPadButtonPadButtonEnum.Eight;
 
                 case Key.D9:
                 case Key.NumPad9:
-                    return DialPadButtonPadButtonEnum.Digit9;
+                    return DialPadButtonPadButtonEnum.Nine;
 
                 case Key.D0:
                 case Key.NumPad0:
                 // The numeric keypad plus key maps to zero, the same button that enters a plus on
                 // right click.
                 case Key.Add:
-                    return DialPadButtonPadButtonEnum.Digit0;
+                    return DialPadButtonPadButtonEnum.Zero;
 
                 case Key.Multiply:
                     return DialPadButtonPadButtonEnum.Star;
@@ -268,7 +268,7 @@ namespace QuabeVia.Components.CallWell
                     // Shift with the plus/equals key also maps to zero; unshifted it is not a dial
                     // pad key. Because of the shift check above, this key only reaches here when
                     // shift is combined with another modifier.
-                    return Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? DialPadButtonPadButtonEnum.Digit0 : DialPadButtonPadButtonEnum.None;
+                    return Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? DialPadButtonPadButtonEnum.Zero : DialPadButtonPadButtonEnum.None;
 
                 default:
                     return DialPadButtonPadButtonEnum.None;

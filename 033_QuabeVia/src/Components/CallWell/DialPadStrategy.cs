@@ -13,6 +13,8 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Wpf.Components.CallWell;
+using DynamicGroupIntercomDialPadMode = C9CallTypes.Intercom.Wpf.CallWellDialPad.DynamicGroupIntercomDialPadMode;
+using DynamicGroupIntercomDialPadActionResult = C9CallTypes.Intercom.Wpf.CallWellDialPad.DynamicGroupIntercomDialPadActionResult;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -101,18 +103,18 @@ namespace QuabeVia.Components.CallWell
 
 			var actionRes = new DynamicGroupIntercomDialPadActionResult { TargetDevice = device };
 
-			// A second toggle on the same device closes the pad, but a toggle from the mixer never
+			// A second toggle on the same device closes the pad, but a toggle from call history never
 			// closes it and always reopens the dialer.
-			if (isDynamicIntercomDialPadIsOpenAndOnTheSameDevice && toggleFrom != ToggleIntercomDialPadFrom.Mixer)
+			if (isDynamicIntercomDialPadIsOpenAndOnTheSameDevice && toggleFrom != ToggleIntercomDialPadFrom.CallHistory)
 			{
-				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.CloseDialPad;
+				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.Close;
 				returnObj.DialPadResult = actionRes;
 				return returnObj;
 			}
 
-				if (toggleFrom == ToggleIntercomDialPadFrom.Mixer)
+				if (toggleFrom == ToggleIntercomDialPadFrom.CallHistory)
 			{
-				// The mixer path always clears the device, so every active connection there is
+				// The call history path always clears the device, so every active connection there is
 				// moved to the hold or release lists before the dialer opens.
 				var activeConnections = _connectionStore.RemoveActiveConnections(device);
 				foreach (var ac in activeConnections)
@@ -121,7 +123,7 @@ namespace QuabeVia.Components.CallWell
 				}
 
 				actionRes.CallHistoryUsers = users;
-				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.OpenDialer;
+				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.NewCall;
 			}
 			else
 			{
@@ -137,7 +139,7 @@ namespace QuabeVia.Components.CallWell
 
 				if (idc != null)
 				{
-					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.TwoWayIntercom;
+					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.OngoingCall;
 					actionRes.ActiveConnection = idc;
 				}
 				else
@@ -148,7 +150,7 @@ namespace QuabeVia.Components.CallWell
 						SetupHoldOrReleaseResult(device, ac, returnObj, cdtAutoHold);
 					}
 
-					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.OpenDialer;
+					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.NewCall;
 				}
 			}
 
@@ -162,9 +164,9 @@ namespace QuabeVia.Components.CallWell
 
 			// Only an opening dialer is cancelled for a bad device, and it is turned into a close
 			// with a critical notice.
-			if (actionRes.ActionMode == DynamicGroupIntercomDialPadMode.OpenDialer && !isValidTargetDevice)
+			if (actionRes.ActionMode == DynamicGroupIntercomDialPadMode.NewCall && !isValidTargetDevice)
 			{
-				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.CloseDialPad;
+				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.Close;
 				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Error,
 					"Device is not usable");
 			}

@@ -29,7 +29,7 @@ namespace QuabeVia.Components.CallWell
 		{
 			if (!string.IsNullOrEmpty(buttonPad.TextBoxString))
 			{
-				_uiClickModeService.ChangeMode(UIClickMode.None);
+				_uiClickModeService.ChangeMode(UIClickMode.Normal);
 			}
 
 			if (UpdateFromPaste(buttonPad))

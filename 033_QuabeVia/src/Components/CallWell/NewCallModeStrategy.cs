@@ -79,7 +79,7 @@ namespace QuabeVia.Components.CallWell
 				return;
 			}
 
-			_uiClickModeService.ChangeMode(UIClickMode.None);
+			_uiClickModeService.ChangeMode(UIClickMode.Normal);
 			if (UpdateFromPaste(buttonPad))
 			{
 				_soundPlayer.StopDtComfortTone(buttonPadimpl.DialPadService.OpenPosition);
@@ -122,9 +122,9 @@ namespace QuabeVia.Components.CallWell
 			switch (character)
 			{
 				case '#':
-					return DialPadButtonEnumExtensions.ToDualToneValue(DialPadButtonPadButtonEnum.HashKey);
+					return DialPadButtonEnumExtensions.ToDualToneValue(DialPadButtonPadButtonEnum.Hash);
 				case '*':
-					return DialPadButtonEnumExtensions.ToDualToneValue(DialPadButtonPadButtonEnum.StarKey);
+					return DialPadButtonEnumExtensions.ToDualToneValue(DialPadButtonPadButtonEnum.Star);
 				default:
 					return -1;
 			}

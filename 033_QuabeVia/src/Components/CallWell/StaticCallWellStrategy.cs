@@ -19,8 +19,8 @@ namespace QuabeVia.Components.CallWell
 		public StaticCallWellStrategy(ILogService logService, ICloudHubService cloudHubService, ITaskFactory taskFactory)
 		{
 			_micStaticItem = new StaticWellItem(logService, AudioDeviceTarget.Microphone, cloudHubService, taskFactory);
-			_lhsStaticItem = new StaticWellItem(logService, AudioDeviceTarget.LhsHandset, cloudHubService, taskFactory);
-			_rhsStaticItem = new StaticWellItem(logService, AudioDeviceTarget.RhsHandset, cloudHubService, taskFactory);
+			_lhsStaticItem = new StaticWellItem(logService, AudioDeviceTarget.LeftHandset, cloudHubService, taskFactory);
+			_rhsStaticItem = new StaticWellItem(logService, AudioDeviceTarget.RightHandset, cloudHubService, taskFactory);
 		}
 
 		public ICallWellItem Generate(ICallWellItem currentCallWellItem, AudioDeviceTarget device)
@@ -36,9 +36,9 @@ namespace QuabeVia.Components.CallWell
 			{
 				case AudioDeviceTarget.Microphone:
 					return _micStaticItem;
-				case AudioDeviceTarget.LhsHandset:
+				case AudioDeviceTarget.LeftHandset:
 					return _lhsStaticItem;
-				case AudioDeviceTarget.RhsHandset:
+				case AudioDeviceTarget.RightHandset:
 					return _rhsStaticItem;
 				default:
 					// Only the microphone and the two handsets have idle items, and any other

@@ -28,6 +28,8 @@ using QuabeVia.Wpf.Components.CallWell;
 using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
+using DynamicGroupIntercomDialPadMode = C9CallTypes.Intercom.Wpf.CallWellDialPad.DynamicGroupIntercomDialPadMode;
+using DynamicGroupIntercomDialPadActionResult = C9CallTypes.Intercom.Wpf.CallWellDialPad.DynamicGroupIntercomDialPadActionResult;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -169,7 +171,7 @@ namespace QuabeVia.Components.CallWell
         {
             // With no dial tone product and dynamic intercom disabled, every request is ignored,
             // including a close.
-            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.None
+            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.FeatureDisabled
                 && !_dynamicIntercomUserService.Value.DynamicIntercomEnabled
             )
             {

@@ -13,7 +13,7 @@ namespace QuabeVia.Components.DialBoard
         {
             Message = "Auto connect is enabled. Please turn it off to continue.",
             Title   = "Auto connect warning.",
-            Type    = DialogType.Notification
+            Type    = DialogType.Ok
         };
 
 

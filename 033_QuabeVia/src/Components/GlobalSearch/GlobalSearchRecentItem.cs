@@ -7,7 +7,7 @@ namespace QuabeVia.Components.GlobalSearch
   {
     public override bool Selectable => true;
 
-    public override GlobalSearchItemType ItemType => GlobalSearchItemType.RecentSearch;
+    public override GlobalSearchItemType ItemType => GlobalSearchItemType.Recent;
 
     public string SearchTerm { get; }
 

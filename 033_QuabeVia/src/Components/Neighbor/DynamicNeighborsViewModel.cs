@@ -16,6 +16,7 @@ using DrameNix.Common.Services;
 using QuabeVia.Search;
 using Newtonsoft.Json;
 using Prism.Commands;
+using DrameNix.Common.Extensions;
 
 namespace QuabeVia.Components.Neighbor
 {

@@ -37,7 +37,7 @@ namespace QuabeVia.Components.Pagination
 
             // Outside CDT, or with no current extension or no unsaved change, the only rule is a
             // non-empty layout.
-            if (cacheService.General.DialToneProduct != DialPlanProduct.CDT ||
+            if (cacheService.General.DialToneProduct != DialPlanProduct.CloudDialTone ||
                 string.IsNullOrEmpty(currentExtension) || !dirty)
             {
                 return itemsNum > 0;

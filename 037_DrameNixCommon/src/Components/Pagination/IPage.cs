@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using DrameNix.Common.Components.Pagination;
-using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Elements.Pages;
 using GongSolutions.Wpf.DragDrop;
 
 namespace DrameNix.Contracts.Pagination

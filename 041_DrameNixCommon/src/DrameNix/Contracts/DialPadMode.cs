@@ -7,6 +7,9 @@ namespace DrameNix.Contracts
     {
         Closed,
         NewCall,
-        DialTone
+        DialTone,
+
+        // Added from the callers: the dial pad of a dynamic group call, in which the new call pad plays no local key tones.
+        Dynamic
     }
 }

@@ -99,10 +99,10 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
             {
                 new ButtonCreationCallType
                 {
-                    CallType = CallType.Shoutdown,
+                    CallType = CallType.ShoutDown,
                     DisplayName = "Shoutdown",
                     Description = "Audio is received instantly by all participants in the connection, with no ringing or notification.",
-                    IsEnabled = possibleCallTypes.Contains(CallType.Shoutdown)
+                    IsEnabled = possibleCallTypes.Contains(CallType.ShoutDown)
                 },
                 new ButtonCreationCallType
                 {

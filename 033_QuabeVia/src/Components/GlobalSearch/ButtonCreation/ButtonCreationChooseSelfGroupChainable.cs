@@ -22,7 +22,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
 
             // Only shoutdown and ringdown reach this step. Any other call type makes the parameter
             // invalid.
-            if (Parameter.CallType != CallType.Shoutdown && Parameter.CallType != CallType.RingDown)
+            if (Parameter.CallType != CallType.ShoutDown && Parameter.CallType != CallType.RingDown)
             {
                 return false;
             }

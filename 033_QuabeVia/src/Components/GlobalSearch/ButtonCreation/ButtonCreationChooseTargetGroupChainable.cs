@@ -27,7 +27,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                 return false;
             }
 
-            if (Parameter.CallType != CallType.PrivateKey && Parameter.CallType != CallType.VoiceConference)
+            if (Parameter.CallType != CallType.ShoutDown && Parameter.CallType != CallType.RingDown)
             {
                 return false;
             }

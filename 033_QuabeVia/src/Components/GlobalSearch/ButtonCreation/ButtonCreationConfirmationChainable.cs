@@ -15,8 +15,8 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
         protected override bool ParameterSanityCheck()
         {
             if (Parameter == null || Parameter.SelfGroup == null || Parameter.TargetGroup == null ||
-                (Parameter.CallType != CallType.PrivateKey &&
-                 Parameter.CallType != CallType.VoiceConference))
+                (Parameter.CallType != CallType.ShoutDown &&
+                 Parameter.CallType != CallType.RingDown))
             {
                 return false;
             }

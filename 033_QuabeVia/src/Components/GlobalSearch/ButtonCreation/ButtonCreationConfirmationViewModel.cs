@@ -93,7 +93,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                 ToFirmId = Convert.ToInt32(_targetGroup.FirmId),
                 ToGroupId = Convert.ToInt32(_targetGroup.GroupId),
                 ToLabel = _buttonLabelForCounterParty,
-                VcType = _targetCallType == CallType.PrivateKey ? "sPK" : "sVC",
+                VcType = _targetCallType == CallType.ShoutDown ? "sPK" : "sVC",
             };
             _invitationService.CreateInvite(invite);
         }

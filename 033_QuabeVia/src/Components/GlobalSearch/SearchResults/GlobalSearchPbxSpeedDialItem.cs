@@ -72,7 +72,7 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
 
         public override bool Selectable => true;
         public override string ActionButtonText { get; }
-        public override GlobalSearchItemType ItemType => GlobalSearchItemType.PbxSpeedDial;
+        public override GlobalSearchItemType ItemType => GlobalSearchItemType.SpeedDial;
 
         protected override void ExecuteAction()
         {
