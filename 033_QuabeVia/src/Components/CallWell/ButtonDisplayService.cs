@@ -13,6 +13,8 @@ using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.CallWells;
 using DrameNix.Common.DialPadState.UIClickMode;
 using System.Linq;
+using Prism.Mvvm;
+using System.ComponentModel;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -140,7 +142,7 @@ namespace QuabeVia.Components.CallWell
                 // For an open consult DialPad, show and highlight the active Leg
                 dialPadService.ExecuteOpenDialPadAction(dialPadActionResult, connections);
                 var cloudCallWellItemConference = GetAllCallWells().OfType<CloudDialToneCallWellItem>().FirstOrDefault(c => c.DeviceTarget == dialPadService.OpenPosition);
-                cloudCallWellItemConference?.SetLegList();
+                cloudCallWellItemConference?.SetLegList(false);
                 return;
             }
 

@@ -13,6 +13,8 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Wpf.Components.CallWell;
+using DynamicGroupIntercomDialPadMode = C9CallTypes.Intercom.Wpf.CallWellDialPad.DynamicGroupIntercomDialPadMode;
+using DynamicGroupIntercomDialPadActionResult = C9CallTypes.Intercom.Wpf.CallWellDialPad.DynamicGroupIntercomDialPadActionResult;
 
 namespace QuabeVia.Components.CallWell
 {
@@ -34,6 +36,63 @@ namespace QuabeVia.Components.CallWell
 			_audioDeviceManager = audioDeviceManager;
 		}
 
+		/// <summary>
+		/// The dial tone pad: a second toggle on the device where it is open closes it; an active
+		/// cloud dial tone call on the device opens it in tone mode and keeps the call; otherwise the
+		/// device is cleared and the pad opens for a new call on the given extension.
+		/// </summary>
+		public IConnectionResult OnToggleDialPad(DrameNix.Common.CallWell.ITraderDialPadService dialPadService,
+			ToggleDialToneDialPadFrom toggleFrom, AudioDeviceTarget device, string extension, string preferredLineAppearance, bool cdtAutoHold)
+		{
+			var returnObj = new ConnectionRegistrationResult();
+			var actionRes = new DialToneDialPadActionResult { TargetDevice = device };
+
+			if (dialPadService.DialPadItem is DrameNix.Common.CallWell.ICallWellDialToneDialPadItem && dialPadService.OpenPosition == device)
+			{
+				actionRes.ActionMode = DialPadActionMode.Close;
+				returnObj.DialPadResult = actionRes;
+				return returnObj;
+			}
+
+			var cdtCall = _connectionStore.GetAllConnections().OfType<CloudDialToneConnection>()
+				.FirstOrDefault(c => c.Device == device && c.IsActive);
+			if (cdtCall != null)
+			{
+				actionRes.IsToneMode = true;
+			}
+			else
+			{
+				foreach (var ac in _connectionStore.RemoveActiveConnections(device))
+				{
+					SetupHoldOrReleaseResult(device, ac, returnObj, cdtAutoHold);
+				}
+
+				actionRes.Extension = extension;
+				actionRes.PreferredLineAppearance = preferredLineAppearance;
+			}
+
+			actionRes.ActionMode = DialPadActionMode.Open;
+
+			if (!_audioDeviceManager.IsDeviceUsable(device))
+			{
+				_audioDeviceManager.UpdateNotificationsDeviceFailed(device);
+				actionRes.ActionMode = DialPadActionMode.Close;
+				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Error,
+					"Device is not usable");
+			}
+
+			foreach (var dev in _connectionStore.GetAllUsedDevices())
+			{
+				if (!returnObj.DeviceInUse.ContainsKey(dev.Key))
+				{
+					returnObj.DeviceInUse.Add(dev.Key, dev.Value);
+				}
+			}
+
+			returnObj.DialPadResult = actionRes;
+			return returnObj;
+		}
+
 		public ConnectionRegistrationResult OnToggleDynamicGroupIntercomDialPad(DrameNix.Common.CallWell.ITraderDialPadService dialPadService,
 			ToggleIntercomDialPadFrom toggleFrom, AudioDeviceTarget device, IEnumerable<string> users, bool cdtAutoHold)
 		{
@@ -44,18 +103,18 @@ namespace QuabeVia.Components.CallWell
 
 			var actionRes = new DynamicGroupIntercomDialPadActionResult { TargetDevice = device };
 
-			// A second toggle on the same device closes the pad, but a toggle from the mixer never
+			// A second toggle on the same device closes the pad, but a toggle from call history never
 			// closes it and always reopens the dialer.
-			if (isDynamicIntercomDialPadIsOpenAndOnTheSameDevice && toggleFrom != ToggleIntercomDialPadFrom.Mixer)
+			if (isDynamicIntercomDialPadIsOpenAndOnTheSameDevice && toggleFrom != ToggleIntercomDialPadFrom.CallHistory)
 			{
-				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.CloseDialPad;
+				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.Close;
 				returnObj.DialPadResult = actionRes;
 				return returnObj;
 			}
 
-				if (toggleFrom == ToggleIntercomDialPadFrom.Mixer)
+				if (toggleFrom == ToggleIntercomDialPadFrom.CallHistory)
 			{
-				// The mixer path always clears the device, so every active connection there is
+				// The call history path always clears the device, so every active connection there is
 				// moved to the hold or release lists before the dialer opens.
 				var activeConnections = _connectionStore.RemoveActiveConnections(device);
 				foreach (var ac in activeConnections)
@@ -64,7 +123,7 @@ namespace QuabeVia.Components.CallWell
 				}
 
 				actionRes.CallHistoryUsers = users;
-				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.OpenDialer;
+				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.NewCall;
 			}
 			else
 			{
@@ -80,7 +139,7 @@ namespace QuabeVia.Components.CallWell
 
 				if (idc != null)
 				{
-					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.TwoWayIntercom;
+					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.OngoingCall;
 					actionRes.ActiveConnection = idc;
 				}
 				else
@@ -91,7 +150,7 @@ namespace QuabeVia.Components.CallWell
 						SetupHoldOrReleaseResult(device, ac, returnObj, cdtAutoHold);
 					}
 
-					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.OpenDialer;
+					actionRes.ActionMode = DynamicGroupIntercomDialPadMode.NewCall;
 				}
 			}
 
@@ -105,10 +164,10 @@ namespace QuabeVia.Components.CallWell
 
 			// Only an opening dialer is cancelled for a bad device, and it is turned into a close
 			// with a critical notice.
-			if (actionRes.ActionMode == DynamicGroupIntercomDialPadMode.OpenDialer && !isValidTargetDevice)
+			if (actionRes.ActionMode == DynamicGroupIntercomDialPadMode.NewCall && !isValidTargetDevice)
 			{
-				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.CloseDialPad;
-				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Critical,
+				actionRes.ActionMode = DynamicGroupIntercomDialPadMode.Close;
+				actionRes.NotificationActionResult = new NotificationActionResult(DrameNix.Common.Components.Notifications.NotificationLevel.Error,
 					"Device is not usable");
 			}
 
