@@ -22,6 +22,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Services;
 using QuabeVia.Components.Authentication.LoginServices;
 using C9Logging.Contracts;
 

@@ -3,6 +3,8 @@ using QuabeVia.Components.VirtualCtiRemoteControl;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
+using C9ButtonBoard.Wpf.VirtualButtonBoard;
+using C9CloudHub.Wpf.VirtualCloudHub;
 
 namespace QuabeVia.Components.ErrorHandling
 {

@@ -1,5 +1,6 @@
 #region Imports
 
+using System;
 using DrariRia.Dto;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Components.Gateway;
@@ -26,7 +27,6 @@ namespace QuabeVia.Components.RequestInvitation
         #region Methods
 
         Task CreateInvite( OutgoingInvitation outgoingInvitation );
-        Task<bool> CreateIntercomInvite( OutgoingIntercomInvitation outgoingInvitation );
         /// <summary>
         /// Response is wrapped in a status so callers must check it before using the button info.
         /// </summary>
@@ -46,24 +46,29 @@ namespace QuabeVia.Components.RequestInvitation
 
         #region Fields
 
-        ObservableCollection<IConnectionViewModel> Invitations { get; }
+        ObservableCollection<IInvitationConnection> Invitations { get; }
+
+        event EventHandler<IList<IInvitationConnection>> InvitationsChanged;
+        event EventHandler<ButtonsChangedArgs> InvitationButtonsChanged;
+        event EventHandler<IInvitationConnection> InvitationRemoved;
 
         #endregion
 
-        void RemoveInvite( IConnectionViewModel connection );
+        void RemoveInvite( int vcInstId );
+
+        Task<StatusResponse> IgnoreConnection( string vcInstId );
 
         /// <summary>
         /// Builds a button from group and virtual-circuit ids; addToLayout chooses whether it is
         /// also placed on page.
         /// </summary>
         Task<ButtonArr> SetupButton(UserInfo userInfo, string label, int groupId, string groupName,
-            int vcId, string vcType, int vcInstId, string c9RefNum, IPage page, bool addToLayout, bool isP2P,
+            int vcId, string vcType, int vcInstId, string c9RefNum, int toFirmId, IPage page, bool addToLayout, bool isP2P,
             bool globalMuteExcluded = false);
         /// <summary>
         /// Retry is off by default, so a single failure is returned to the caller.
         /// </summary>
         Task<StatusResponse<Group>> GetGroupAsync(int groupId, bool retry = false);
         Task<StatusResponse> GetVcIdAsync(string c9RefNum);
-        ICommand IgnoreIncomingConnection { get; }
     }
 }

@@ -139,11 +139,11 @@ namespace QuabeVia.Components.VoiceRecording
         {
             if (UserPreferenceCacheService?.General?.VoiceRecording == false)
             {
-                UploadStrategy = RecordingStorage.File;
+                UploadStrategy = RecordingStorage.Local;
                 return;
             }
 
-            UploadStrategy = UserPreferenceCacheService?.CallAnalytics?.GetRecordingStorage() ?? RecordingStorage.File;
+            UploadStrategy = UserPreferenceCacheService?.CallAnalytics?.GetRecordingStorage() ?? RecordingStorage.Local;
         }
         protected AutoResetEvent WaitHandler { get; set; }
     }

@@ -129,11 +129,11 @@ namespace QuabeVia.Components.VoiceRecording
         }
 
         /// <summary>
-        /// Only None or Deleted storage may be cleaned up.
+        /// Only None or Uploaded storage may be cleaned up, the states GetUploadedEntries returns.
         /// </summary>
         public static bool CanCleanUp(this RecordingStorage recordingStorage)
         {
-            return recordingStorage == RecordingStorage.None || recordingStorage == RecordingStorage.Deleted;
+            return recordingStorage == RecordingStorage.None || recordingStorage == RecordingStorage.Uploaded;
         }
         
     }

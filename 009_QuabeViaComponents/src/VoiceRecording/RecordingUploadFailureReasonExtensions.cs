@@ -12,15 +12,15 @@ namespace QuabeVia.Components.VoiceRecording
         {
             switch (result)
             {
-                case CallRecordUploadResult.DatabaseQueueNotStarted:
+                case CallRecordUploadResult.FailDatabaseQueueNotStarted:
                     return "databaseQueueNotStarted";
-                case CallRecordUploadResult.UserInfoUnavailable:
+                case CallRecordUploadResult.FailUserInfoUnavailable:
                     return "userInfoUnavailable";
-                case CallRecordUploadResult.RecordingNotForCurrentUser:
+                case CallRecordUploadResult.FailRecordingNotForCurrentUser:
                     return "recordingNotForCurrentUser";
-                case CallRecordUploadResult.FileBytesNull:
+                case CallRecordUploadResult.FailFileBytesNull:
                     return "fileBytesNull";
-                case CallRecordUploadResult.Unauthorized:
+                case CallRecordUploadResult.FailOnAuthentication401:
                     // Unauthorized is reported with its HTTP status so it can be told apart from
                     // other rejections.
                     return "authenticationFailed401";

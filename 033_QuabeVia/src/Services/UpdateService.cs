@@ -118,6 +118,12 @@ namespace QuabeVia.Services
 		}
 
 		/// <summary>
+		/// True when SetUpdateMethod chose an update method, that is when the version manager can
+		/// be created (the interface's member; the class's other part is not in the sources).
+		/// </summary>
+		public bool AreUpdatesEnabled => _updateMethod != null;
+
+		/// <summary>
 		/// Performs auto update of the QuabeVia application
 		/// </summary>
 		/// <param name="version">if version is null update to the latest, else update to specific version</param>

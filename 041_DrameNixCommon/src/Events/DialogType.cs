@@ -33,6 +33,12 @@ namespace DrameNix.Common.Events
         /// <summary>
         /// The name the automation's delete-audio-profile dialog page reads.
         /// </summary>
-        DeleteAudioProfileConfirmation
+        DeleteAudioProfileConfirmation,
+        /// <summary>
+        /// The remote connection approval handler's summary dialogs (a JSON list of multi-line
+        /// messages), which it tells apart from every other type.
+        /// </summary>
+        InfoDialog,
+        WarnDialog
     }
 }

@@ -19,7 +19,7 @@ namespace QuabeVia.Components.RemoteControl.Controllers
     /// Owns the links for a login session: creates and starts them on login, then stops and
     /// disposes them on logoff.
     /// </summary>
-    public class RemoteControllerManager : IRemoteControllerManager, ILoginAware
+    public class RemoteControllerManager : IRemoteControllerManager
     {
         private readonly ILogService _logService;
         

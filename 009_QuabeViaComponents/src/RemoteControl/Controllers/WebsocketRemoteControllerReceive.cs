@@ -74,7 +74,7 @@ namespace QuabeVia.Components.RemoteControl.Controllers
                       receivedMessage.Reject ?? receivedMessage.ActiveStatusRequest ??
                       receivedMessage.InvitationNotification ?? receivedMessage.NeighborNotification ??
                       receivedMessage.DivertNotification ?? receivedMessage.CdtExtensionDivertLists ??
-                      receivedMessage.CdtUserExtensionDiverManagement ?? receivedMessage.ConnectionApprovalState;
+                      (object) receivedMessage.CdtUserExtensionDiverManagement ?? receivedMessage.ConnectionApprovalState;
 
             // A message with no known payload is logged and dropped before any handler sees it.
             if (msg == null)

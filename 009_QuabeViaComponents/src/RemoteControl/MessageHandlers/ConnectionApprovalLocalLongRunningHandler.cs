@@ -89,7 +89,7 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
             var connectionStatus = response.Data.First().StatePerConnection
                 .ToDictionary(
                     state => state.Key,
-                    state => state.Value.ConvertToConnectionState());
+                    state => state.Value.ToConnectionState());
 
             await _paginationService.UpdatePendingButtons(connectionStatus);
             return true;

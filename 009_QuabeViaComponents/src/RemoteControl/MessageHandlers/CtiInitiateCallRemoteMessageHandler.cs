@@ -44,7 +44,7 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
             if (button == null)
             {
                 // An unknown C9RefNum is both rejected to the remote side and logged.
-                _rejectBroadcaster.AppendToSendQueue(remoteEventReceived.GetRejectMessage(RejectionCode.InvalidId, $"A button could not be found for the C9RefNumber {c9RefNum}"));
+                _rejectBroadcaster.AppendToSendQueue(CdtRemoteHandler.GetRejectMessage(remoteEventReceived, RejectionCode.InvalidId, $"A button could not be found for the C9RefNumber {c9RefNum}"));
                 LogService.Warn($"A button could not be found for the C9RefNumber {c9RefNum}");
                 return;
             }

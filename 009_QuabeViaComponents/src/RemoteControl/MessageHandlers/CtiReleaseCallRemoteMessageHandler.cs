@@ -39,7 +39,7 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
             // InvalidId reject.
             if (button == null)
             {
-                _rejectBroadcaster.AppendToSendQueue(remoteEventReceived.GetRejectMessage(RejectionCode.InvalidId, $"A button could not be found for the C9RefNumber {c9RefNum}"));
+                _rejectBroadcaster.AppendToSendQueue(CdtRemoteHandler.GetRejectMessage(remoteEventReceived, RejectionCode.InvalidId, $"A button could not be found for the C9RefNumber {c9RefNum}"));
                 LogService.Warn($"A button could not be found for the C9RefNumber {c9RefNum}");
                 return;
             }

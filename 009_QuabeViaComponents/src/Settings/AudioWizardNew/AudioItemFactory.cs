@@ -8,6 +8,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Services;
 using NLog;
 using Prism.Ioc;
 

@@ -18,25 +18,25 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
         /// <summary>
         /// Maps each audio target to the adapter serving it; targets without an adapter are absent.
         /// </summary>
-        Dictionary<AudioDeviceTarget, WindowAudioDeviceAdapter> GetCloudHubAudioDevices(IEnumerable<WindowAudioDeviceAdapter> devices);
+        Dictionary<AudioDeviceTarget, IWindowAudioDeviceAdapter> GetCloudHubAudioDevices(IEnumerable<IWindowAudioDeviceAdapter> devices);
         /// <summary>
         /// Checks a USB device description, while the next method checks an audio adapter.
         /// </summary>
         bool IsCloudHubDevice(DeviceInfo deviceInfo);
-        bool IsCloudHubAudioDeviceAdapter(WindowAudioDeviceAdapter device);
+        bool IsCloudHubAudioDeviceAdapter(IWindowAudioDeviceAdapter device);
 
         /// <summary>
         /// Returns the audio devices for the input device given.
         /// </summary>
         /// <param name="inputDevices">Full adapter list for all devices connected.</param>
         /// <returns>A list of audio devices (cloudHDX adapters).</returns>
-        Dictionary<AudioDeviceTarget, WindowAudioDeviceAdapter> GetC9InputAudioDevices(IEnumerable<WindowAudioDeviceAdapter> inputDevices, IAudioDeviceManager audioDeviceManager);
+        Dictionary<AudioDeviceTarget, IWindowAudioDeviceAdapter> GetC9InputAudioDevices(IEnumerable<IWindowAudioDeviceAdapter> inputDevices, IAudioDeviceManager audioDeviceManager);
 
         /// <summary>
         /// Returns the audio devices for the output device given.
         /// </summary>
         /// <param name="outputDevices">Full output adapter list for all devices connected.</param>
         /// <returns>A list of audio devices (cloudHDX adapters).</returns>
-        Dictionary<AudioDeviceTarget, WindowAudioDeviceAdapter> GetC9OutputAudioDevices(IEnumerable<WindowAudioDeviceAdapter> outputDevices, IAudioDeviceManager audioDeviceManager);
+        Dictionary<AudioDeviceTarget, IWindowAudioDeviceAdapter> GetC9OutputAudioDevices(IEnumerable<IWindowAudioDeviceAdapter> outputDevices, IAudioDeviceManager audioDeviceManager);
     }
 }

@@ -34,6 +34,9 @@ namespace MineTra.Contracts
         NonSelective = Pbx,
         Hoot = NonMulticastHoot,
         // The blank dial pad item (037) names the call type it has none of.
-        Undefined = None
+        Undefined = None,
+        // The community connection (010) and the button device converter tell a hoot intercom apart
+        // from every other type.
+        HootIntercom = Unknown + 1
     }
 }

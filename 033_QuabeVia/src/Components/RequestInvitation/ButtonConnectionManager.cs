@@ -30,11 +30,11 @@ namespace QuabeVia.Components.RequestInvitation
     using QuabeVia.Components.Authentication;
     using QuabeVia.Components.CloudSFU;
     using QuabeVia.Components.Community;
-    using QuabeVia.Components.CPT;
-    using QuabeVia.Components.Intercom;
-    using QuabeVia.Components.InvitationSubmit;
     using QuabeVia.Events;
+    using DrameNix.Common.Extensions;
+    using Prism.Commands;
     using Prism.Events;
+    using Prism.Mvvm;
 
     /// <summary>
     /// Keeps the desk's connection list in AllConnections and turns user actions into backend
@@ -228,7 +228,7 @@ namespace QuabeVia.Components.RequestInvitation
                                   connection.C9RefNum,
                                   connectionViewModel.FeFirmId,
                                   selectedPage.Page,
-                                  isFriends: true,
+                                  addToLayout: true,
                                   connectionViewModel.IsPeerToPeer,
                                   connection.GlobalMuteExcluded);
 
@@ -263,7 +263,7 @@ namespace QuabeVia.Components.RequestInvitation
             };
             var response = await this._restCallService.PostAsync<ApprovalRequestResponse>(
                                parameters,
-                               errorLog: $"Error when requesting approval for vcinst {connectionViewModel.Connection.VcInstId}");
+                               errorMsgWhenFailDeserialize: $"Error when requesting approval for vcinst {connectionViewModel.Connection.VcInstId}");
 
             // The status is read before checking success, because a failed response can still
             // carry the Denied state in its body. Only the first item is used. Null Data or a null
@@ -450,7 +450,7 @@ namespace QuabeVia.Components.RequestInvitation
             foreach (var connection in tvAudioConnections.NonMulticastTVAudioConnection)
             {
                 var c = new ConnectionViewModel(connection.Map());
-                c.State = connection.ApprovalState.ConvertToConnectionState();
+                c.State = connection.ApprovalState.ToConnectionState();
 
                 var existingButton = existingButtons.FirstOrDefault(b => b.C9RefNum == connection.C9RefNum);
                 c.IsActive = existingButton != null;
@@ -488,7 +488,7 @@ namespace QuabeVia.Components.RequestInvitation
                                 { "cmd", "vcInst" },
                                 { "action", "connection" },
                             };
-            return await this._restCallService.GetAsync<FirmConnectionsWithGroups>(parameters, cancellationTokenSource: cancellationTokenSource);
+            return await this._restCallService.GetAsync<FirmConnectionsWithGroups>(parameters, null, cancellationTokenSource: cancellationTokenSource);
         }
 
         private async Task<StatusResponse<FirmConnectionsWithGroups>> GetHootConnections(CancellationTokenSource cancellationTokenSource)
@@ -498,7 +498,7 @@ namespace QuabeVia.Components.RequestInvitation
                                 { "cmd", "nonMulticastHoot" },
                                 { "action", "connection" },
                             };
-            return await this._restCallService.GetAsync<FirmConnectionsWithGroups>(parameters, cancellationTokenSource: cancellationTokenSource);
+            return await this._restCallService.GetAsync<FirmConnectionsWithGroups>(parameters, null, cancellationTokenSource: cancellationTokenSource);
         }
 
         private async Task<StatusResponse<NonMulticastTVAudioConnections>> GetTvAudioConnections(CancellationTokenSource cancellationTokenSource)
@@ -511,7 +511,7 @@ namespace QuabeVia.Components.RequestInvitation
 
             // TV audio is fetched through the protobuf service. The other three kinds use the REST
             // service.
-            return await this._protobufService.GetAsync<NonMulticastTVAudioConnections>(parameters, cancellationTokenSource: cancellationTokenSource);
+            return await this._protobufService.GetAsync<NonMulticastTVAudioConnections>(parameters, null, cancellationTokenSource: cancellationTokenSource);
         }
 
         private async Task<StatusResponse<IntercomConnectionDto>> GetIntercomConnections(CancellationTokenSource cancellationTokenSource)
@@ -521,7 +521,7 @@ namespace QuabeVia.Components.RequestInvitation
                                 { "cmd", "icmConnection" },
                                 { "action", "connection" },
                             };
-            return await this._restCallService.GetAsync<IntercomConnectionDto>(parameters, cancellationTokenSource: cancellationTokenSource);
+            return await this._restCallService.GetAsync<IntercomConnectionDto>(parameters, null, cancellationTokenSource: cancellationTokenSource);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using C9Logging.Contracts;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.VoiceRecording;
 using NAudio.Wave;
-using static C9CallTypes.Pbx.Contracts.APIs.DistributedRecordingService.Contracts.RecordingExtensions;
+using static QuabeVia.Components.VoiceRecording.RecordingExtensions;
 
 namespace QuabeVia.Components.VoiceRecording
 {
