@@ -272,7 +272,7 @@ namespace QuabeVia.Components.RequestInvitation
                             // The standard endpoint returns both Shoutdown and Ringdown, so both
                             // old call types are dropped before its results are appended.
                             newInvitations = newInvitations
-                                .Where(x => x.CallType != CallType.Shoutdown && x.CallType != CallType.Ringdown)
+                                .Where(x => x.CallType != CallType.ShoutDown && x.CallType != CallType.RingDown)
                                 .Concat(standardToReplaceRingdownWithStandard);
                         }
                         else
@@ -288,7 +288,7 @@ namespace QuabeVia.Components.RequestInvitation
                         {
                             var intercomToReplaceIntercom = DtoToModels(strategyIntercom.Result.Data, existingButtons, pendingButtons);
                             newInvitations = newInvitations
-                                .Where(x => x.CallType != CallType.Icm)
+                                .Where(x => x.CallType != CallType.Intercom)
                                 .Concat(intercomToReplaceIntercom);
                         }
                         else
@@ -322,7 +322,7 @@ namespace QuabeVia.Components.RequestInvitation
                             // first element is read. This line assumes Data is not empty.
                             var standardToReplaceTvAudio = TvAudioDtoToModels(strategyTvAudio.Result.Data.FirstOrDefault(), existingButtons, pendingButtons);
                             newInvitations = newInvitations
-                                .Where(x => x.CallType != CallType.NonMulticastTvAudio)
+                                .Where(x => x.CallType != CallType.TvAudio)
                                 .Concat(standardToReplaceTvAudio);
                         }
                         else
@@ -341,7 +341,7 @@ namespace QuabeVia.Components.RequestInvitation
                     if (!_traderProductTypeService.CurrentProductType.AllowCreateExternalShoutRingConnection)
                     {
                         var userFirmId = _userInfoCacheService.Value.LoginInfo.FirmId;
-                        newInvitations = newInvitations.Where(i => ((i.CallType != CallType.Ringdown) && (i.CallType != CallType.Shoutdown)) || i.FeFirmId == userFirmId);
+                        newInvitations = newInvitations.Where(i => ((i.CallType != CallType.RingDown) && (i.CallType != CallType.ShoutDown)) || i.FeFirmId == userFirmId);
                     }
 
                     // A new collection is assigned instead of mutating the old one, so SetProperty
@@ -391,11 +391,11 @@ namespace QuabeVia.Components.RequestInvitation
                 {
                     switch (result.ApprovalStatus.ToConnectionStateEnum())
                     {
-                        case DialPadState.ConnectionState.Pending:
+                        case DrameNix.Common.DialPadState.ConnectionState.Pending:
                             var mappedButton = result.MapForPendingButton(outgoingInvitation.FromLabel);
-                            _paginationService.AddPendingButtonToPage(new InvitationConnection(mappedButton, null) { State = DialPadState.ConnectionState.Pending }, outgoingInvitation.Page);
+                            _paginationService.AddPendingButtonToPage(new InvitationConnection(mappedButton, null) { State = DrameNix.Common.DialPadState.ConnectionState.Pending }, outgoingInvitation.Page);
                             break;
-                        case DialPadState.ConnectionState.Approved:
+                        case DrameNix.Common.DialPadState.ConnectionState.Approved:
                             await SetupButton(outgoingInvitation.UserInfo, outgoingInvitation.FromLabel, outgoingInvitation.FromGroupId,
                                 outgoingInvitation.FromGroupName, result.VcId, outgoingInvitation.VcType,
                                 result.NearEnd.VcInstId, result.C9RefNum, outgoingInvitation.ToFirmId, outgoingInvitation.Page, true, false);
@@ -487,7 +487,7 @@ namespace QuabeVia.Components.RequestInvitation
                 }
                 else if (!existingButtons.Contains(connection.C9RefNum) &&
                     !pendingButtons.Any(b => string.Equals(b.C9RefNum, connection.C9RefNum, StringComparison.InvariantCultureIgnoreCase)) &&
-                    getConnectionState != DialPadState.ConnectionState.Denied &&
+                    getConnectionState != DrameNix.Common.DialPadState.ConnectionState.Denied &&
                     !(invitation.IntercomInvitationData?.IsIgnored ?? false))
                 {
                     invitation.State = getConnectionState.Value;
@@ -513,13 +513,13 @@ namespace QuabeVia.Components.RequestInvitation
             foreach (var connection in tvAudioConnections.NonMulticastTVAudioConnection)
             {
                 var invitation = new InvitationConnection(connection.Map(), null);
-                invitation.State = connection.ApprovalState.ConvertToConnectionState();
+                invitation.State = connection.ApprovalState.ToConnectionState();
 
                 // Unlike pendingButtons, existingButtons is matched with case-sensitive
                 // List.Contains.
                 if (!existingButtons.Contains(connection.C9RefNum) &&
                     !pendingButtons.Any(b => string.Equals(b.C9RefNum, connection.C9RefNum, StringComparison.InvariantCultureIgnoreCase)) &&
-                    invitation.State != DialPadState.ConnectionState.Denied)
+                    invitation.State != DrameNix.Common.DialPadState.ConnectionState.Denied)
                 {
                     yield return invitation;
                 }
@@ -662,7 +662,7 @@ namespace QuabeVia.Components.RequestInvitation
                     RingToneVolume = 50f,
                     GlobalMuteExcluded = globalMuteExcluded,
                     ReceiveCallState = button.ReceiveCallState,
-                    RecordingOption = _userPreferenceCacheService.General.VoiceRecording ? RecordingOption.RecordingOptionAuto : RecordingOption.RecordingOptionDisabled
+                    RecordingOption = _userPreferenceCacheService.General.VoiceRecording ? RecordingOption.RecordingOn : RecordingOption.RecordingOff
                 };
 
                 // Hoot and TV buttons, recognised by their reference prefix regardless of case,
@@ -688,7 +688,7 @@ namespace QuabeVia.Components.RequestInvitation
 
             // Ringdown and the hoot types are momentary. All other types latch, including buttons
             // whose call type cannot be resolved.
-            if (callType.HasValue && (callType == CallType.Ringdown || callType is CallType.Hoot or CallType.NonMulticastHoot))
+            if (callType.HasValue && (callType == CallType.RingDown || callType is CallType.Hoot or CallType.NonMulticastHoot))
             {
                 newButton.IsLatching = false;
             }
@@ -743,7 +743,7 @@ namespace QuabeVia.Components.RequestInvitation
         {
             var queryStringDict = new Dictionary<string, string> { { "cmd", "button" }, { "c9RefNum", c9RefNum } };
 
-            return await _restCallService.GetAsync<BtnInfo>(queryStringDict, cancellationTokenSource: tokenSource);
+            return await _restCallService.GetAsync<BtnInfo>(queryStringDict, null, cancellationTokenSource: tokenSource);
         }
 
         /// <summary>

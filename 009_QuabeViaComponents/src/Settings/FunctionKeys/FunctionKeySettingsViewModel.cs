@@ -55,17 +55,17 @@ namespace QuabeVia.Components.Settings.FunctionKeys
                 // again writes nothing and leaves Saved as it was.
                 if (SetProperty(ref _defaultFocusVolume, value))
                 {
-                    Saved = SaveStatus.Clear;
+                    Saved = SaveStatus.None;
                     if (PersistDefaultFocusVolume(value))
                     {
                         _logService.Info($"Default Focus Volume set to {value}");
                         // The button store is told of the new volume only after the settings save
                         // reports success.
                         ButtonStore.Value.DefaultFocusVolumeChanged(value);
-                        Saved = SaveStatus.Success;
+                        Saved = SaveStatus.Saved;
                     }
                     else
-                        Saved = SaveStatus.Failure;
+                        Saved = SaveStatus.Failed;
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace QuabeVia.Components.Settings.FunctionKeys
             // from the current one; Saved is reset straight afterwards so opening the page shows
             // no status.
             DefaultFocusVolume = _applicationSettingsCacheService.AudioSettings.DefaultFocusVolume;
-            Saved = SaveStatus.Clear;
+            Saved = SaveStatus.None;
             CanSave = false;
             // The views are rebuilt only when the service hands out a different list instance.
             // While the instance is the same, the existing views and the current selections are
@@ -187,7 +187,7 @@ namespace QuabeVia.Components.Settings.FunctionKeys
         {
             // Picking the key that is already assigned, or clearing the selection, saves nothing.
             if (ReferenceEquals(previousValue, nextValue) || nextValue == null) return;
-            Saved = SaveStatus.Clear;
+            Saved = SaveStatus.None;
             bool success = false;
             // The other two positions keep the service's current keys, so only the target position
             // changes in what is saved.
@@ -223,7 +223,7 @@ namespace QuabeVia.Components.Settings.FunctionKeys
             LeftFunctionKey = _functionKeyService.LeftFunctionKey;
             MiddleFunctionKey = _functionKeyService.MiddleFunctionKey;
             RightFunctionKey = _functionKeyService.RightFunctionKey;
-            Saved = success ? SaveStatus.Success : SaveStatus.Failure;
+            Saved = success ? SaveStatus.Saved : SaveStatus.Failed;
         }
 
         #region SelectionChanged

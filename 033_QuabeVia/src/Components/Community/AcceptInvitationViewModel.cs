@@ -21,6 +21,7 @@ using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.Models;
 
 using QuabeVia.Components.RequestInvitation;
 
@@ -181,7 +182,7 @@ namespace QuabeVia.Components.Community
         {
             if (connection.CallType is CallType.RingDown or CallType.AudioBroadcast)
             {
-                HttpResponseMessage response =
+                StatusResponse response =
                     await InvitationService.IgnoreConnection(connection.Connection.VcInstId.ToString());
 
                 if (response.IsSuccessStatusCode)

@@ -19,6 +19,7 @@ using QuabeVia.Components.RemoteControl.Controllers;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
+using ReleaseCall = DrariRia.Dto.ReleaseCall;
 
 
 namespace QuabeVia.Components.VirtualCtiRemoteControl;
@@ -315,7 +316,7 @@ public class VirtualCtiRemoteControlService : BindableBase, IVirtualCtiRemoteCon
 		
 		// Only phone buttons come from the button store. Cloud lines come from the extensions
 		// below.
-		foreach (var dialPadItem in _buttonStore.Buttons.Where(b => b.CallType == CallType.Phone))
+		foreach (var dialPadItem in _buttonStore.Buttons.Where(b => b.CallType == CallType.Pbx))
 		{
 			AvailableButtons.Add(new VirtualCtiButtonViewModel(this, index, dialPadItem.C9RefNum, false)
 			{

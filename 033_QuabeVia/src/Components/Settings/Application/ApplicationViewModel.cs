@@ -171,7 +171,7 @@ namespace QuabeVia.Components.Settings.Application
       ToggleFlexModeCommand = new DelegateCommand(
         () =>
         {
-          Saved = SaveStatus.SaveNotStarted;
+          Saved = SaveStatus.None;
           _logService.Info($"Flex mode toggled from settings, is flex mode = {!ApplicationService.IsCompactMode}");
           applicationService.IsCompactMode = !ApplicationService.IsCompactMode;
           Saved = SaveStatus.Saved;
@@ -357,12 +357,12 @@ namespace QuabeVia.Components.Settings.Application
         {
           // This toggle saves on its own through the settings cache, outside the shared snapshot
           // and rollback path. The continuation may run off the UI thread.
-          Saved = SaveStatus.SaveNotStarted;
+          Saved = SaveStatus.None;
           _applicationSettingsCacheService.SuppressChangeNeighborSetting = !value;
           _applicationSettingsCacheService
             .SaveAsync()
             .ContinueWith(
-              x => Saved = x.IsFaulted == false && x.Result ? SaveStatus.Saved : SaveStatus.FailedToSave);
+              x => Saved = x.IsFaulted == false && x.Result ? SaveStatus.Saved : SaveStatus.Failed);
         }
       }
     }
@@ -598,13 +598,13 @@ namespace QuabeVia.Components.Settings.Application
     public override void OnLoaded()
     {
       OnUnloaded();
-      Saved = SaveStatus.SaveNotStarted;
+      Saved = SaveStatus.None;
       TraderProductType = TraderProductTypeService.CurrentProductType.DisplayName;
       CopyToClipboard =
         $"Version: {QuabeViaVersion}\nBuild: {BuildNumber}\nSubscription: {TraderProductType}";
       RaisePropertyChanged(nameof(SipStackVersion));
       IsC2CEnabled = _userPreferenceCacheService.General.DialToneProduct ==
-                     DrameNix.Common.Components.UserPreferences.DialPlanProduct.C2CPbx;
+                     DrameNix.Common.Components.UserPreferences.DialPlanProduct.ClickToCall;
 
       IsVoiceRecorded = _userPreferenceCacheService.General.VoiceRecording;
       IsMultiPressEnabled = _userPreferenceCacheService.General.IsMultiPressEnabled;
@@ -654,7 +654,7 @@ namespace QuabeVia.Components.Settings.Application
 
     private void Save()
     {
-      Saved = SaveStatus.SaveNotStarted;
+      Saved = SaveStatus.None;
       Save(JsonConvert.SerializeObject(this));
     }
 
@@ -680,7 +680,7 @@ namespace QuabeVia.Components.Settings.Application
 
       if (saved == false)
       {
-        Saved = SaveStatus.FailedToSave;
+        Saved = SaveStatus.Failed;
         // On failure the backing fields are restored from the last successful snapshot, not from
         // the data that just failed. Any edits queued meanwhile are dropped and no further save is
         // attempted.
@@ -746,7 +746,7 @@ namespace QuabeVia.Components.Settings.Application
           _buttonStore.EnableRemoteActiveButtonFlashing = EnableRemoteActiveButtonFlashing;
 
         CloudHubService.UpdateEnableRemoteActiveButtonFlashing(EnableRemoteActiveButtonFlashing);
-        ButtonBoardService.SyncContext(forceSync: true);
+        ButtonBoardService.SyncContext(syncMapping: true);
       }
       
       _eventAggregator.GetEvent<AlwaysOnTopEvent>().Publish(AlwaysOnTop);

@@ -418,7 +418,7 @@ namespace QuabeVia.Components.Settings.Notifications
 
             if (!success)
             {
-                Saved = SaveStatus.Failure;
+                Saved = SaveStatus.Failed;
                 // On failure the cache is restored from the last saved snapshot and the view
                 // reloaded; edits queued during the save are dropped.
                 RollbackState(JObject.Parse(_savedJson));
@@ -426,7 +426,7 @@ namespace QuabeVia.Components.Settings.Notifications
             }
             else //Save was successful
             {
-                Saved = SaveStatus.Success;
+                Saved = SaveStatus.Saved;
                 _savedJson = currentData;  //Set the last successfully saved data
 
                 //If data has changed since we began our save request, call save again
@@ -484,14 +484,14 @@ namespace QuabeVia.Components.Settings.Notifications
 
             if (result == null || result.Status != 200)
             {
-                Saved = SaveStatus.Failure;
+                Saved = SaveStatus.Failed;
                 // Puts the last saved value back in the cache before the view reloads it.
                 _buttonBoardPreferenceCacheService.ButtonBoard.RxActivityHangTimeSec = (uint)_savedRxActivity;
                 ReloadRxActivity(_savedRxActivity);
              }
             else //Save was successful
             {
-                Saved = SaveStatus.Success;
+                Saved = SaveStatus.Saved;
                 _savedRxActivity = currentData; //Set the last successfully saved data
 
                 //If data has changed since we began our save request, call save again

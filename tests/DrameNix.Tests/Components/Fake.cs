@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace DrameNix.Tests.Components
+{
+    // An interface answered by a function of the member's name and arguments (the type's default
+    // where it gives none); every call is kept.
+    public class Fake : DispatchProxy
+    {
+        public Func<string, object[], object> On = (name, args) => null;
+        public readonly List<(string Name, object[] Args)> Calls = new List<(string, object[])>();
+
+        public static T Of<T>(Func<string, object[], object> on = null)
+        {
+            var proxy = Create<T, Fake>();
+            if (on != null) ((Fake)(object)proxy).On = on;
+            return proxy;
+        }
+
+        public static List<(string Name, object[] Args)> CallsOf(object proxy) => ((Fake)proxy).Calls;
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            lock (Calls) Calls.Add((method.Name, args));
+            var result = On(method.Name, args);
+            return result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void)
+                ? Activator.CreateInstance(method.ReturnType)
+                : result;
+        }
+    }
+}
