@@ -80,19 +80,19 @@ namespace QuabeVia.Services
 		}
 
 		/// <summary>
-		/// Chooses the update method once, at construction. The force-update override wins over the
+		/// Chooses the update method once, at construction. The Squirrel setting wins over the
 		/// per-user MSI setting. If neither flag is set, the method stays null and no version
 		/// manager is ever created.
 		/// </summary>
 		private void SetUpdateMethod()
 		{
-			if (_appSettingsService.Get(BooleanAppSetting.OverrideShowMessageToForceUpdate).GetValueOrDefault())
+			if (_appSettingsService.Get(BooleanAppSetting.IsSquirrel).GetValueOrDefault())
 			{
 				_updateMethod = UpdateMethod.Squirrel;
 				return;
 			}
 
-			if (_appSettingsService.Get(BooleanAppSetting.QuabeViaUsesMsiPerUser).GetValueOrDefault())
+			if (_appSettingsService.Get(BooleanAppSetting.IsMsiPerUser).GetValueOrDefault())
 			{
 				_updateMethod = UpdateMethod.MsiPerUser;
 			}

@@ -14,9 +14,9 @@ namespace QuabeVia.Components.Community
             ButtonLabel   = Connection.ButtonLabel;
 
             var callType = CallType;
-            // A call counts as an external shout ring only for intercom call types where the
-            // connection's firm differs from the far-end firm.
-            IsExternalShoutRing = (callType == MineTra.Contracts.CallType.ImmediateIntercom || callType == MineTra.Contracts.CallType.AudibleIntercom) &&
+            // A call counts as an external shout ring only for hoot and hoot intercom call types
+            // (as in ConnectionViewModel) where the connection's firm differs from the far-end firm.
+            IsExternalShoutRing = (callType == MineTra.Contracts.CallType.Hoot || callType == MineTra.Contracts.CallType.HootIntercom) &&
                                   connection.FirmId != connection.FeFirmId;
 
             IntercomInvitationData = intercomInvitationData;
