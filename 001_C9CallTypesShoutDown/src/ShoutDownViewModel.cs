@@ -181,10 +181,10 @@ namespace C9CallTypes.ShoutDown{
            
             // A non-null argument is taken as a device target and connects Down on that device; a
             // null argument toggles Momentary on the selected device.
-            InvokeAction = (o) => { Invoke(o is not null ? CompositeInvokeMode.Down : CompositeInvokeMode.Momentary, InvokeSource.Press, o as AudioDeviceTarget?); };
-            ReleaseCommand = new DelegateCommand(() => { Invoke(CompositeInvokeMode.Up, InvokeSource.Press); });
+            InvokeAction = (o) => { Invoke(o is not null ? CompositeInvokeMode.Down : CompositeInvokeMode.Momentary, InvokeSource.Ui, o as AudioDeviceTarget?); };
+            ReleaseCommand = new DelegateCommand(() => { Invoke(CompositeInvokeMode.Up, InvokeSource.Ui, null); });
             // The argument must be a boxed bool, or the cast throws.
-            TouchInvokeCommand = new DelegateCommand<object>((pressed) => { UIClickModeService.HardwareInvoke(UIClickModeService,this, (bool)pressed, HardwareType.Touch, IsLatching); });
+            TouchInvokeCommand = new DelegateCommand<object>((pressed) => { UIClickModeService.HardwareInvoke(UIClickModeService,this, (bool)pressed, HardwareType.TouchScreen, IsLatching); });
         }
 
         public ICommand InvokeSignalCommand { get; }
@@ -393,7 +393,7 @@ namespace C9CallTypes.ShoutDown{
             // is cleared when it is on. Setting it here replaces any other button's auto connect.
             UserPreferenceCacheService.General.SpkrAutoConnectVc = !AutoConnect ? C9RefNum : string.Empty;
             string json = UserPreferenceCacheService.General.ToJson();
-            if (!UserPreferenceCacheService.PartialSave(json, UserPreferenceCacheService.General.GetReflectionPath(), SaveTarget.UserPreferences))
+            if (!UserPreferenceCacheService.PartialSave(json, UserPreferenceCacheService.General.GetReflectionPath(), SaveTarget.None))
             {
                 NotificationService.Publish("Auto Connect failed to apply. Please try again.", NotificationLevel.Error);
                 // Rolls the cached preference back when the partial save fails, so the cache
@@ -404,7 +404,7 @@ namespace C9CallTypes.ShoutDown{
 
             RaisePropertyChanged(nameof(AutoConnect));
             // After the flip, enabling connects the line (Down) and disabling releases it (Up).
-            Invoke(AutoConnect ? CompositeInvokeMode.Down : CompositeInvokeMode.Up, InvokeSource.Press);
+            Invoke(AutoConnect ? CompositeInvokeMode.Down : CompositeInvokeMode.Up, InvokeSource.Ui, null);
         }
 
         public override void SoUpdated(SocketObject socketObject){
@@ -474,7 +474,7 @@ namespace C9CallTypes.ShoutDown{
                 // The gateway ring plays only on the signal-off to signal-on edge, and not right
                 // after this user pressed the button.
                 if (!_previousMediaUserSigOn && mememberGatewaySig && !_isMouseDownGwRingerCheck){
-                    _soundPlayer.PlayNotification(new SignalTone("", RingCadence.Gw, 100, C9RefNum));
+                    _soundPlayer.PlayNotification(new SignalTone("", RingCadence.Single, 100, C9RefNum));
                 }
                 else if (_previousMediaUserSigOn && !mememberGatewaySig){
                     _soundPlayer.StopNotification(C9RefNum);
@@ -494,10 +494,10 @@ namespace C9CallTypes.ShoutDown{
             // Updates that stay offline or stay active are logged through the offline filter
             // without state detail. Every other change logs old and new state and the inputs.
             _logService.Info((State.IsOffline && newState.IsOffline) || (State.IsActive && newState.IsActive) ? 
-                    socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.SoUpdatedOfflineFilter) :
+                    socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.IdleOfflineIgnore) :
                     socketObject.SocketObjectRecorder?.GenerateMessage(
                         new{OldState = State.ToString(), Recording = recording, IsBGmute = isBgMute, IsHdst = isHdst, IsRinging,NewState = newState.ToString()}, 
-                        RecordedWhen.SoUpdatedChange),
+                        RecordedWhen.StateMachineResult),
                 Loggers.Kaizen);
             
             // Push-to-talk is released when the line goes offline, unless this button is the auto
@@ -505,7 +505,7 @@ namespace C9CallTypes.ShoutDown{
             if (newState.IsOffline && PushToTalk){
                 if (string.IsNullOrEmpty(UserPreferenceCacheService.General.SpkrAutoConnectVc) ||
                     !UserPreferenceCacheService.General.SpkrAutoConnectVc.Equals(C9RefNum)){
-                    Invoke(CompositeInvokeMode.Up, InvokeSource.Press);
+                    Invoke(CompositeInvokeMode.Up, InvokeSource.Ui, null);
                 }
             }
 
@@ -515,7 +515,7 @@ namespace C9CallTypes.ShoutDown{
             // When the line drops offline, the connection strategy is told through an UnitOffline
             // Up request.
             if (!oldState.IsOffline && newState.IsOffline){
-                ButtonStore.OnConnectionStrategyInvoke<IShoutDownConnection, ShoutDownConnectionResult>(new ShoutDownConnectionRequest(InvokeSource.UnitOffline, this, CompositeInvokeMode.Up, null, AudioDeviceSelected, true));
+                ButtonStore.OnConnectionStrategyInvoke<IShoutDownConnection, ShoutDownConnectionResult>(new ShoutDownConnectionRequest(InvokeSource.Auto, this, CompositeInvokeMode.Up, null, AudioDeviceSelected, true));
             }
 
             // Leaving a talking state (neither active nor offline) for active or offline stops the
@@ -602,7 +602,7 @@ namespace C9CallTypes.ShoutDown{
             // the state changed.
             ShoutDownComplianceRequest complianceRequest = new(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(),
                 UserInfo.SessionId, _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded,
-                UserInfo.UserName, ButtonLabel, LastReceivedSo, socketObject, oldState, newState, C9RecorderReason.ButtonUpdated,
+                UserInfo.UserName, ButtonLabel, LastReceivedSo, socketObject, oldState, newState, C9RecorderReason.SocketObjectReceived,
                 GatewayService, _logService, _refreshLoginService, _callComplianceListener);
             _complianceService.Process(complianceRequest);
 
@@ -724,13 +724,46 @@ namespace C9CallTypes.ShoutDown{
             ButtonBoardService.UpdateButton(C9RefNum, newState, oldState, ButtonLabel, Volume, AudioDeviceType, Priority, false, false);
         }
 
+        /// <summary>
+        /// Lists the other sessions as participants, updates the warning tone and sets the
+        /// button's content: up to two names, otherwise a count.
+        /// </summary>
+        private void SetPresence(SocketObject socketObject, ShoutDownState newState){
+            Participants.Clear();
+            var nonGatewaySessions = socketObject.NonGatewaySessions().ToArray();
+            var me = nonGatewaySessions.FirstOrDefault(x => x.Id.Equals(UserInfo.SessionId));
+            var sessions = socketObject.IsSharedC9(me) ? nonGatewaySessions.Where(x => !x.CType.Equals(4) && !x.CType.Equals(5)) : nonGatewaySessions;
+            var sessionsExceptMe = sessions.Where(x => !x.Id.Equals(UserInfo.SessionId)).ToList();
+            foreach (var session in sessionsExceptMe) Participants.Add(session);
+
+            IsWarningToneActivated = !IsListenOnly && _warningToneService.UpdateSession(C9RefNum, State.IsIBusy || State.IsUBusy || State.IsAllBusy, Volume > 0, AudioDeviceType, Participants.ToList(), InitiallyRecorded);
+
+            if (newState.IsOffline){
+                ButtonContentString = string.Empty;
+            }
+
+            if (newState.IsActive){
+                ButtonContentString = sessionsExceptMe.Count <= 2 ? string.Join(", ", sessionsExceptMe.Take(2).Select(GetName)) : $"{sessionsExceptMe.Count} Subscribers";
+            }
+            else if (newState.IsUBusy || newState.IsAllBusy){
+                var micOnSessions = sessionsExceptMe.Where(x => x.Mic.Equals(MIC_ON)).ToList();
+                if (newState.IsUBusy || micOnSessions.Any()){
+                    ButtonContentString = micOnSessions.Count <= 2 ? string.Join(", ", micOnSessions.Take(2).Select(GetName)) : $"{micOnSessions.Count} Subscribers";
+                }
+            }
+            else if (newState.IsIBusy){
+                var personPlurality = sessionsExceptMe.Count > 1 ? "people" : "person";
+                ButtonContentString = $"Shout Out to {sessionsExceptMe.Count} {personPlurality}";
+            }
+        }
+
         private void UpdateToastNotification(ShoutDownState oldState, ShoutDownState newState){
             // An incoming toast is raised on entering UBusy from anything but AllBusy. It is
             // closed when leaving UBusy.
             if (newState.IsUBusy && !oldState.IsAllBusy){
                 _eventAggregator.GetEvent<IncomingCall>()
                     .Publish(new IncomingCallInfo(CallType.ShoutDown, C9RefNum, ButtonLabel, ButtonContentString,
-                        AllowPopupNotification));
+                        AllowPopupNotification, false));
             }
             else if (!newState.IsUBusy && oldState.IsUBusy){
                 _eventAggregator.GetEvent<IncomingCallCloseToast>().Publish(new IncomingCallCloseToastInfo(C9RefNum));
@@ -748,7 +781,7 @@ namespace C9CallTypes.ShoutDown{
 
             var complianceRequest = new ShoutDownComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(),
                 UserInfo.SessionId, _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded,
-                UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.WaveFileExpired), State, args.FileName, false,C9RecorderReason.WaveFileExpired, GatewayService, _logService,  _refreshLoginService,  _callComplianceListener);
+                UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.WaveFileExpired), State, args.FileName, false,C9RecorderReason.RecordingFileRotate, GatewayService, _logService,  _refreshLoginService,  _callComplianceListener);
             _complianceService.Process(complianceRequest);
         }
 
@@ -762,8 +795,8 @@ namespace C9CallTypes.ShoutDown{
             
             var complianceRequest = new ShoutDownComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(),
                 UserInfo.SessionId, _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded,
-                UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.WaveFileExpiredChan), State, filename, true,
-                C9RecorderReason.WaveFileExpired, GatewayService, _logService,  _refreshLoginService,  _callComplianceListener);
+                UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.ChannelizedWaveFileExpired), State, filename, true,
+                C9RecorderReason.RecordingFileRotate, GatewayService, _logService,  _refreshLoginService,  _callComplianceListener);
             _complianceService.Process(complianceRequest);
         }
         
@@ -773,7 +806,7 @@ namespace C9CallTypes.ShoutDown{
 
         public override void DiagnosticProcessorInvoke(bool? connect = null, AudioDeviceTarget? device = null)
         {
-            Invoke(connect is null ? CompositeInvokeMode.Momentary : (connect.Value ? CompositeInvokeMode.Down : CompositeInvokeMode.Up), InvokeSource.DPAS, device);
+            Invoke(connect is null ? CompositeInvokeMode.Momentary : (connect.Value ? CompositeInvokeMode.Down : CompositeInvokeMode.Up), InvokeSource.DiagnosticProcessor, device);
         }
 
         public void Invoke(CompositeInvokeMode invokeMode, InvokeSource invokeSource, AudioDeviceTarget? audioDeviceTarget = null) => Invoke(invokeMode, invokeSource, false, audioDeviceTarget);
@@ -782,7 +815,7 @@ namespace C9CallTypes.ShoutDown{
         {
             // Any non-hardware invoke clears the pressed flag left by a hardware key-down, so a
             // missed hardware release cannot leave it stuck.
-            if (invokeSource != InvokeSource.HardwareDiagnostic && _isPressedDown) //An added layer of protection to allow hardware to override the _isPressedDown variable if it's true
+            if (invokeSource != InvokeSource.Hardware && _isPressedDown) //An added layer of protection to allow hardware to override the _isPressedDown variable if it's true
                 _isPressedDown = false;
             _logService.Info($"Button pressed state={State}");
             
@@ -833,7 +866,7 @@ namespace C9CallTypes.ShoutDown{
                             // Rejections go back only to remote controllers. A Down that does not
                             // connect is Unauthorized when the outcome says so, Busy when the line
                             // is IBusy or AllBusy, and Failed otherwise.
-                            if (invokeSource == InvokeSource.RemoteControl)
+                            if (invokeSource == InvokeSource.Remote)
                             {
                                 if (invokeMode == CompositeInvokeMode.Down)
                                 {
@@ -918,7 +951,7 @@ namespace C9CallTypes.ShoutDown{
 
         public override string ToString()
         {
-            return $"{base.ToString()}, State: {State.GetState()}, Device: {AudioDeviceType}, HandSet On : {IsHandsetOn}";
+            return $"{base.ToString()}, State: {State}, Device: {AudioDeviceType}, HandSet On : {IsHandsetOn}";
         }
 
         #region Compliance
@@ -932,7 +965,7 @@ namespace C9CallTypes.ShoutDown{
             {
                 var complianceRequest = new ShoutDownComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(), UserInfo.SessionId, 
                     _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded,
-                    UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.LoggedOutOnActivity), stateType, C9RecorderReason.LoggedOutOnActivity,
+                    UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.Logoff), stateType, C9RecorderReason.LogOff,
                     GatewayService, _logService,  _refreshLoginService,  _callComplianceListener);
                 _complianceService.Process(complianceRequest);
             }
@@ -950,7 +983,7 @@ namespace C9CallTypes.ShoutDown{
                 {
                     var complianceRequest = new ShoutDownComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(), UserInfo.SessionId, 
                         _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded,
-                        UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.TerminatedOnButtonDeletion), stateType, C9RecorderReason.TerminatedOnButtonDeletion,
+                        UserInfo.UserName, ButtonLabel, LastReceivedSo.UpdateRecorderReason(IRecorderReason.Unsubscribe), stateType, C9RecorderReason.ButtonDeletion,
                         GatewayService, _logService, _refreshLoginService,  _callComplianceListener);
                     _complianceService.Process(complianceRequest);
                 }
@@ -983,7 +1016,7 @@ namespace C9CallTypes.ShoutDown{
             {
                 if (isKeyDown)
                 {
-                    Invoke(CompositeInvokeMode.Momentary, InvokeSource.HardwareDiagnostic, audioDeviceTarget);
+                    Invoke(CompositeInvokeMode.Momentary, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
             else
@@ -996,7 +1029,7 @@ namespace C9CallTypes.ShoutDown{
                     if (isKeyDown)
                     {
                         ForceLatched = true;
-                        Invoke(CompositeInvokeMode.Momentary, InvokeSource.HardwareDiagnostic, audioDeviceTarget);
+                        Invoke(CompositeInvokeMode.Momentary, InvokeSource.Hardware, audioDeviceTarget);
                     }
                 }
                 else
@@ -1006,14 +1039,14 @@ namespace C9CallTypes.ShoutDown{
                     if (hardwareType != HardwareType.Mouse) _isPressedDown = isKeyDown;
                     if (isKeyDown)
                     {
-                        Invoke(CompositeInvokeMode.Momentary, InvokeSource.HardwareDiagnostic, audioDeviceTarget);
+                        Invoke(CompositeInvokeMode.Momentary, InvokeSource.Hardware, audioDeviceTarget);
                         // True tells the caller a key-down was passed to Invoke on the
                         // non-latching path; every other path returns false.
                         return true;
                     }
 
                     // Non-latching key-up releases the line as a momentary release.
-                    Invoke(CompositeInvokeMode.Up, InvokeSource.HardwareDiagnostic, isMomentaryRelease: true, audioDeviceTarget);
+                    Invoke(CompositeInvokeMode.Up, InvokeSource.Hardware, isMomentaryRelease: true, audioDeviceTarget);
                 }
             }
             return false;
@@ -1021,7 +1054,7 @@ namespace C9CallTypes.ShoutDown{
         
         public void SymphonyInvoke(CompositeInvokeMode invokeMode, AudioDeviceTarget? audioDeviceTarget = null)
         {
-            Invoke(invokeMode, InvokeSource.RealtimePresence, false, audioDeviceTarget);
+            Invoke(invokeMode, InvokeSource.Symphony, false, audioDeviceTarget);
         }
 
         public void RemoteInvoke(CompositeInvokeMode invokeMode, string header, AudioDeviceTarget? audioDeviceTarget = null,  InitiateCall? initiateCallRequest = null, ReleaseCall? releaseCallRequest = null)
@@ -1103,7 +1136,7 @@ namespace C9CallTypes.ShoutDown{
                 }
             }
 
-            Invoke(invokeMode, InvokeSource.RemoteControl, false, audioDeviceTarget, initiateCallRequest, releaseCallRequest);
+            Invoke(invokeMode, InvokeSource.Remote, false, audioDeviceTarget, initiateCallRequest, releaseCallRequest);
         }
         
 

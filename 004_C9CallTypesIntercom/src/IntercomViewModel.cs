@@ -134,9 +134,9 @@ namespace C9CallTypes.Intercom
             SelectReceiveCallCommand = new DelegateCommand(() => { _ = SelectReceiveCallState(); });
             // A non-null argument means a device was chosen, so ConjugateDevice is used. A null
             // argument means ReceiveOnly.
-            InvokeAction = o => Invoke(o != null ? IntercomInvokeMode.ConjugateDevice : IntercomInvokeMode.ReceiveOnly, InvokeSource.Button, o as AudioDeviceTarget?);
+            InvokeAction = o => Invoke(o != null ? IntercomInvokeMode.ConjugateDevice : IntercomInvokeMode.ReceiveOnly, InvokeSource.Ui, o as AudioDeviceTarget?);
             // The parameter must be a bool, because the cast throws on anything else.
-            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.Touch, IsLatching));
+            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.TouchScreen, IsLatching));
             UpdateTargetDevice();
         }
 
@@ -395,7 +395,7 @@ namespace C9CallTypes.Intercom
             {
                 PreConditions = statePreConditions,
                 State = stateChange
-            }, RecordedWhen.AfterTransition), Loggers.Es);
+            }, RecordedWhen.StateMachineResult), Loggers.Es);
 
             var previousState = State;
 
@@ -412,7 +412,7 @@ namespace C9CallTypes.Intercom
                 // Otherwise there is nothing to tear down.
                 if (meActive || myMicOn)
                 {
-                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect)
+                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, IntercomInvokeMode.Disconnect)
                     {
                         ExecuteResult = (result) =>
                         {
@@ -543,7 +543,7 @@ namespace C9CallTypes.Intercom
                         // alert silently.
                         AlertIncomingCall(AllowPopupNotification, playCallReceivedSound: action == ReceiveCallMode.AutoTalk);
 
-                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, action.ToIntercomInvokeMode(), autoActionDevice)
+                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, action.ToIntercomInvokeMode(), autoActionDevice)
                         {
                             ExecuteResult = (r) =>
                             {
@@ -584,7 +584,7 @@ namespace C9CallTypes.Intercom
             // notification sound.
             if (stateChange.AutoDrop)
             {
-                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect));
+                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, IntercomInvokeMode.Disconnect));
 
                 _soundPlayer.StopNotification(C9RefNum);
             }
@@ -666,8 +666,8 @@ namespace C9CallTypes.Intercom
 
             var cr = GetComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(), UserInfo.SessionId, 
                 _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded, UserInfo.UserName,
-                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.WavFileExpired), State, args.FileName,
-                 false, ComplianceRequestReason.WaveFileExpired);
+                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.WaveFileExpired), State, args.FileName,
+                 false, ComplianceRequestReason.RecordingFileRotate);
             ComplianceService.Process(cr);
         }
 
@@ -919,7 +919,7 @@ namespace C9CallTypes.Intercom
             {
                 var cr = GetComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(), UserInfo.SessionId,
                 _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded, UserInfo.UserName,
-                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.IntercomDeleted), State, ComplianceRequestReason.ButtonDeletion);
+                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.Unsubscribe), State, ComplianceRequestReason.ButtonDeletion);
                 ComplianceService.Process(cr);
             }
         }

@@ -162,7 +162,7 @@ namespace C9CallTypes.Intercom
             CallHistoryService = callHistoryService;
             TranscriptionService = transcriptionService;
             _globalMicMuteUsers = new List<string>();
-            ReleaseCommand = new DelegateCommand(() => Invoke(IntercomInvokeMode.Release, InvokeSource.Button));
+            ReleaseCommand = new DelegateCommand(() => Invoke(IntercomInvokeMode.Release, InvokeSource.Ui));
         }
 
         public abstract ReceiveCallMode ReceiveCallState { get; set; }
@@ -265,10 +265,10 @@ namespace C9CallTypes.Intercom
                         AudioDeviceType = AudioDeviceTarget.Microphone;
                         break;
                     case "lhs":
-                        AudioDeviceType = AudioDeviceTarget.LeftHandSetSpeaker;
+                        AudioDeviceType = AudioDeviceTarget.LeftHandset;
                         break;
                     case "rhs":
-                        AudioDeviceType = AudioDeviceTarget.RightHandSetSpeaker;
+                        AudioDeviceType = AudioDeviceTarget.RightHandset;
                         break;
                 }
             }
@@ -326,7 +326,7 @@ namespace C9CallTypes.Intercom
         {
             Invoke(
                 (connect == null) ? IntercomInvokeMode.Click : (bool)connect ? IntercomInvokeMode.Press : IntercomInvokeMode.Release,
-                InvokeSource.ProcessorEmulation,
+                InvokeSource.DiagnosticProcessor,
                 device);
         }
 
@@ -513,7 +513,7 @@ namespace C9CallTypes.Intercom
         {
             if (State.IsUBusy)
             {
-                Invoke(IntercomInvokeMode.Release, InvokeSource.Button);
+                Invoke(IntercomInvokeMode.Release, InvokeSource.Ui);
             }
         }
 

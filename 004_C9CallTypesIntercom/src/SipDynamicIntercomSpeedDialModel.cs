@@ -59,13 +59,13 @@ namespace C9CallTypes.Intercom
             {
                 AudioDeviceTarget? audioDeviceTarget = null;
                 if (o is AudioDeviceTarget deviceTarget) audioDeviceTarget = deviceTarget;
-                Invoke(IntercomInvokeMode.Invoke, InvokeSource.MainWindow, audioDeviceTarget);
+                Invoke(IntercomInvokeMode.Invoke, InvokeSource.Ui, audioDeviceTarget);
             };
             TouchInvokeCommand = new DelegateCommand<object>(pressed =>
             {
                 // Touch goes through the click mode service like a hardware key; the parameter
                 // must be a bool, or the cast throws.
-                UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.touch,
+                UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.TouchScreen,
                     IsLatching);
             });
             ShowAdvancedSettingsCommand = new DelegateCommand(ShowAdvancedSettings);
@@ -126,7 +126,7 @@ namespace C9CallTypes.Intercom
 
 
         public override string C9RefNum { get; }
-        public override CallType CallType => CallType.SipIntercom;
+        public override CallType CallType => CallType.Intercom;
         public override int SortPriority => 2;
 
         public string Number { get; set; }
@@ -310,14 +310,14 @@ namespace C9CallTypes.Intercom
             if (isLatching)
             {
                 if(isKeyDown)
-                    Invoke(IntercomInvokeMode.Invoke, InvokeSource.Speaker, audioDeviceTarget);
+                    Invoke(IntercomInvokeMode.Invoke, InvokeSource.Hardware, audioDeviceTarget);
             }
             else if (_cloudHubService.ButtonStore.IsLatchingEnforced(CallType, isKeyDown, ForceLatched))
             {
                 if (isKeyDown)
                 {
                     ForceLatched = true;
-                    Invoke(IntercomInvokeMode.Invoke, InvokeSource.Speaker, audioDeviceTarget);
+                    Invoke(IntercomInvokeMode.Invoke, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
             else
@@ -326,13 +326,13 @@ namespace C9CallTypes.Intercom
                 // only as long as the key is held.
                 if (isKeyDown)
                 {
-                    Invoke(IntercomInvokeMode.Invoke, InvokeSource.Speaker,
+                    Invoke(IntercomInvokeMode.Invoke, InvokeSource.Hardware,
                         audioDeviceTarget);
                     return true;
                 }
                 else
                 {
-                    Invoke(IntercomInvokeMode.Cancel, InvokeSource.Speaker,
+                    Invoke(IntercomInvokeMode.Cancel, InvokeSource.Hardware,
                         audioDeviceTarget);
                 }
             }

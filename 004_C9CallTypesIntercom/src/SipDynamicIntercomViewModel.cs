@@ -133,7 +133,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
             if (o is AudioDeviceTarget aDT) audioDeviceTarget = aDT;
             else if (o is IntercomInvokeMode action) invocationMode = action;
 
-            Invoke(invocationMode, InvokeSource.KeyDown, audioDeviceTarget);
+            Invoke(invocationMode, InvokeSource.Hardware, audioDeviceTarget);
         };
     }
 
@@ -223,7 +223,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
         TranscriptionService.CreateOrUpdateLocalTranscriptionRequest(ButtonLabel,
             System.IO.Path.GetFileNameWithoutExtension(args.FileName),
             EndUsers.Select(x => x.Name).ToList(),
-            CallType.DynamicIntercom);
+            CallType.Intercom);
         
         var session = LastReceivedSo.Sessions.FirstOrDefault(x => x.Fname.Equals("GATEWAY", StringComparison.InvariantCultureIgnoreCase));
         
@@ -351,7 +351,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
         State = sipIntercomStateChange.State;
         
         if (oldState.IsOffline && State.IsOffline || oldState.IsIdle && State.IsIdle)
-            _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.Current), Loggers.SocketObject);
+            _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.SocketObjectReceived), Loggers.SocketObject);
         else
             _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(new { preConditions, sipIntercomStateChange }), Loggers.SocketObject);
 

@@ -117,11 +117,11 @@ namespace C9CallTypes.Group
 
                 // A chosen device switches the mode to preselect, so the preselected handset or
                 // microphone is used instead of the default.
-                Invoke(o != null ? InvokeMode.CommandInvokeWithPreselect : InvokeMode.CommandInvoke, InvokeSource.UI);
+                Invoke(o != null ? InvokeMode.CommandInvokeWithPreselect : InvokeMode.CommandInvoke, InvokeSource.Ui);
             };
 
             // The pressed argument must be a bool; a different type throws when cast.
-            TouchInvokeCommand = new DelegateCommand<object>(pressed => { UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool) pressed, HardwareType.TouchAware, IsLatching); });
+            TouchInvokeCommand = new DelegateCommand<object>(pressed => { UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool) pressed, HardwareType.TouchScreen, IsLatching); });
         }
 
         public IAudioDeviceManager AudioDeviceManager { get; }
@@ -546,7 +546,7 @@ namespace C9CallTypes.Group
             {
                 if (isKeyDown)
                 {
-                    Invoke(InvokeMode.CommandInvoke, InvokeSource.ButtonBoard, audioDeviceTarget);
+                    Invoke(InvokeMode.CommandInvoke, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
             else if (_buttonStore.IsLatchingEnforced(CallType.PBXShoutdown, isKeyDown, ForceLatched))
@@ -554,7 +554,7 @@ namespace C9CallTypes.Group
                 if (isKeyDown)
                 {
                     ForceLatched = true;
-                    Invoke(InvokeMode.CommandInvoke, InvokeSource.ButtonBoard, audioDeviceTarget);
+                    Invoke(InvokeMode.CommandInvoke, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
             else
@@ -563,12 +563,12 @@ namespace C9CallTypes.Group
                 // for the key down that starts the talk.
                 if (isKeyDown)
                 {
-                    Invoke(InvokeMode.CommandInvoke, InvokeSource.ButtonBoard, audioDeviceTarget);
+                    Invoke(InvokeMode.CommandInvoke, InvokeSource.Hardware, audioDeviceTarget);
                     return true;
 
                 }
 
-                Invoke(InvokeMode.CommandRelease, InvokeSource.ButtonBoard, audioDeviceTarget);
+                Invoke(InvokeMode.CommandRelease, InvokeSource.Hardware, audioDeviceTarget);
             }
 
             return false;

@@ -124,17 +124,17 @@ namespace C9CallTypes.RingDown
             MaxAttributeVolume = new DelegateCommand(() => { RingToneVolume = RingtoneVolumeDefault; });
             IsLatching = true;
             ConnectButtonCommand = new DelegateCommand(Connect);
-            InvokeAction = (o) => { Invoke((o != null) ? RingDownInvokeMode.ForceConnect : RingDownInvokeMode.Connect, InvokeSource.Manual, o as AudioDeviceTarget?); };
+            InvokeAction = (o) => { Invoke((o != null) ? RingDownInvokeMode.ForceConnect : RingDownInvokeMode.Connect, InvokeSource.Ui, o as AudioDeviceTarget?); };
 
             HoldCommand = new DelegateCommand(() =>
             {
                 AudioDeviceManager.HoldRingDown = true;
-                Invoke(RingDownInvokeMode.Connect, InvokeSource.Manual);
+                Invoke(RingDownInvokeMode.Connect, InvokeSource.Ui);
             });
             ReleaseCommand = new DelegateCommand(() =>
             {
-                UIClickModeService.ChangeMode(UIClickMode.Connect);
-                Invoke(RingDownInvokeMode.ReleaseCall, InvokeSource.Manual);
+                UIClickModeService.ChangeMode(UIClickMode.Normal);
+                Invoke(RingDownInvokeMode.ReleaseCall, InvokeSource.Ui);
             });
             InvokeSignalCommand = new DelegateCommand(
                 () =>
@@ -152,7 +152,7 @@ namespace C9CallTypes.RingDown
         private void Connect()
         {
             if (State.IsIdle || State.IsURing || State.IsPRing || State.IsUHold || State.IsUBusy)
-                Invoke(RingDownInvokeMode.Connect, InvokeSource.Manual);
+                Invoke(RingDownInvokeMode.Connect, InvokeSource.Ui);
         }
 
         public DateTime HoldStartTime
@@ -175,8 +175,7 @@ namespace C9CallTypes.RingDown
                 { "cmd", "V3Button" }
             };
 
-            var response = await ProtobufService.PutAsync<userButtonArrList>(queryValues, request, cacheType: null,
-                showSpinner: true);
+            var response = await ProtobufService.PutAsync<userButtonArrList>(queryValues, request);
 
             LogSettingsResult(response);
 
@@ -486,9 +485,9 @@ namespace C9CallTypes.RingDown
             State = retValue.State;
             
             if (oldState.IsOffline && State.IsOffline || oldState.IsIdle && State.IsIdle)
-                _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.StateUnchanged), Loggers.Csv);
+                _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.IdleOfflineIgnore), Loggers.Csv);
             else
-                _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(new { states, retValue }, RecordedWhen.StateChanged), Loggers.Csv);
+                _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(new { states, retValue }, RecordedWhen.StateMachineResult), Loggers.Csv);
 
             if (PreviousState.IsOffline == false && PreviousState.IsIdle == false)
                 if (State.IsOffline || State.IsIdle)
@@ -600,7 +599,7 @@ namespace C9CallTypes.RingDown
             {
                 // CloudDialTone auto drop to avoid occupying line when a ringdown disconnect out of band, (G2 100778).
                 ButtonStore.OnConnectionStrategyInvoke<IRingDownConnection, RingDownConnectionResult>(new RingDownConnectionRequest(
-                    InvokeSource.AutoDrop,
+                    InvokeSource.Auto,
                     AudioDeviceManager,
                     this,
                     RingDownInvokeMode.ReleaseCall,
@@ -650,7 +649,7 @@ namespace C9CallTypes.RingDown
                     ButtonLabel,
                     (farEndSession != null ? farEndSession.Uname : ButtonContentString) ?? "",
                     AllowPopupNotification,
-                    isStationCallCapable: true));
+                    isActionable: true));
                 UpdateTargetDevice();
             }
         }
@@ -710,7 +709,7 @@ namespace C9CallTypes.RingDown
             IEnumerable<Session> agents = validSessions;
             if (socketObject.IsSharedC9(me))
             {
-                agents = validSessions.Where(x => !x.CType.Equals((int)CallSessionType.CloudDialToneUser) && !x.CType.Equals((int)CallSessionType.Internal));
+                agents = validSessions.Where(x => !x.CType.Equals(4) && !x.CType.Equals(5));
             }
 
             if (newState.IsIdle)
@@ -746,7 +745,7 @@ namespace C9CallTypes.RingDown
 
         private void PlayRingbackTone()
         {
-            if (_vdiModeService.VdiMode == VdiMode.ClientAudio)
+            if (_vdiModeService.VdiMode == VdiMode.VdiWorkFromHome)
             {
                 GatewayService.StartPlayToneOnVDI(0, 0, AudioDeviceType);
                 _ringbackTarget = AudioDeviceType;
@@ -758,7 +757,7 @@ namespace C9CallTypes.RingDown
                 {
                     _logService.Warn($"{deviceName} can not be found in ring back tone player list.");
                 }
-                _soundPlayer.PlayRingBack(AudioDeviceType, new RingBackTone(RingBackTone, DrameNix.Common.Components.Ringer.RingCadence.Method, 100.0f, C9RefNum, AudioDeviceType));
+                _soundPlayer.PlayRingBack(AudioDeviceType, new RingBackTone(RingBackTone, DrameNix.Common.Components.Ringer.RingCadence.Continuous, 100.0f, C9RefNum, AudioDeviceType));
             }
             _isRingback = true;
         }
@@ -766,7 +765,7 @@ namespace C9CallTypes.RingDown
         public void StopRingbackTone()
         {
             _isRingback = false;
-            if (_vdiModeService.VdiMode == VdiMode.ClientAudio)
+            if (_vdiModeService.VdiMode == VdiMode.VdiWorkFromHome)
             {
                 GatewayService.StopPlayToneOnVDI(_ringbackTarget);
                 _ringbackTarget = AudioDeviceType;
@@ -888,9 +887,9 @@ namespace C9CallTypes.RingDown
                 if (me.Dev == "mic")
                     deviceTarget = AudioDeviceTarget.Microphone;
                 else if (me.Dev == "lhs")
-                    deviceTarget = AudioDeviceTarget.LHS;
+                    deviceTarget = AudioDeviceTarget.LeftHandset;
                 else if (me.Dev == "rhs")
-                    deviceTarget = AudioDeviceTarget.RHS;
+                    deviceTarget = AudioDeviceTarget.RightHandset;
 
                 _previousDeviceTarget = AudioDeviceType;
                 if (deviceTarget != AudioDeviceType)
@@ -1025,7 +1024,7 @@ namespace C9CallTypes.RingDown
                                 Button.C9RefNum,
                                 true,
                                 Privacy,
-                                HoldTypeEnum.Auto,
+                                HoldTypeEnum.HoldOff,
                                 r.ToConnect.Device);
                             if (IsMuted) 
                             {
@@ -1076,7 +1075,7 @@ namespace C9CallTypes.RingDown
                 _logService.Kpi($"Recording Toggle {(RecordingOnDemand ? "on" : "off")} for Ringdown used from {(source.HasValue ? Enum.GetName(typeof(ToggleRecordingFrom), source) : "unknown")}");
                 if (State.IsIdle || State.IsURing || State.IsPRing || State.IsUHold || State.IsUBusy)
                 {
-                    Invoke(RingDownInvokeMode.Connect, fromCloudHub ? InvokeSource.Hardware : InvokeSource.Manual);
+                    Invoke(RingDownInvokeMode.Connect, fromCloudHub ? InvokeSource.Hardware : InvokeSource.Ui);
                 }
                 else
                 {

@@ -25,7 +25,7 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
     public ShoutDownComplianceActivityRecord(
         IComplianceCallRecord<ShoutDownComplianceRequest, ShoutDownState> parentCallRecord, 
         ShoutDownComplianceRequest request, string crEvent, string crReason, string timeStampNow, long serverTimeEpoch, long serverRoundtrip, string startAction, string stopAction, string users, string micOnUsers)
-         : base(parentCallRecord, request, CallRecordType.SPK, "crSPK", "ptt", crEvent, timeStampNow, serverTimeEpoch, serverRoundtrip)
+         : base(parentCallRecord, request, CallRecordType.Shoutdown, "crSPK", "ptt", crEvent, timeStampNow, serverTimeEpoch, serverRoundtrip)
     {
         _crReason = crReason;
         _startAction = startAction;
@@ -54,7 +54,7 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
                         $",utcOffset={TimeZoneInfo.Local.GetUtcOffset(DateTime.Now)}";
 
         string multiChannelRecording = ParentCallRecord.RecordingChannelizedMode ==
-                                       RecordingChannelizedMode.FullyChannelized
+                                       RecordingChannelizedMode.Channelized
             ? $"multiChannelRecording=true,"
             : string.Empty;
         
@@ -117,7 +117,7 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
                 arSttr.Append($",ext=opus");
             }
         }
-        if (ParentCallRecord.RecordingChannelizedMode == RecordingChannelizedMode.FullyChannelized)
+        if (ParentCallRecord.RecordingChannelizedMode == RecordingChannelizedMode.Channelized)
         {
             arSttr.Append($",multiChannelRecording=true");
         }

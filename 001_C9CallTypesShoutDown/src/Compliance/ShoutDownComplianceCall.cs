@@ -20,11 +20,11 @@ public class ShoutDownComplianceCall : ComplianceCallBase<ShoutDownComplianceReq
 
         var lastCallRecord = ComplianceCallRecords.LastOrDefault();
         if (lastCallRecord == null)
-            return ComplianceForceTerminationReason.ShouldCreateCallRecord;
+            return ComplianceForceTerminationReason.NoCallRecord;
         if (lastCallRecord.IsEnded)
-            return ComplianceForceTerminationReason.LastCallRecordEnded;
+            return ComplianceForceTerminationReason.AlreadyEnd;
         if (!lastCallRecord.ActivityRecords.Any())
-            return ComplianceForceTerminationReason.NoActivityRecordCreated;
+            return ComplianceForceTerminationReason.EmptyCallRecord;
         if(request.ComplianceRequestReason == ComplianceRequestReason.FarEndOtherUUserMutedSpeakerButton)
             return ComplianceForceTerminationReason.FarEndOtherUUserMutedSpeakerButton;
         if(request.ComplianceRequestReason == ComplianceRequestReason.FarEndOtherUUserUnMutedSpeakerButton)

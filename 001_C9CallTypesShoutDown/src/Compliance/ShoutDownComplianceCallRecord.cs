@@ -45,7 +45,7 @@ namespace C9CallTypes.ShoutDown.Compliance
             // toggle or recording file change always starts the follow-on record with that status,
             // whatever the states are.
             if (crTerminationResult != null &&
-                crTerminationResult.TerminationReason == ComplianceForceTerminationReason.ToggleDevice)
+                crTerminationResult.TerminationReason == ComplianceForceTerminationReason.TerminateAsDeviceChange)
             {
                 crEvent = BusyToCrEvent(request);
                 recordingStatus = RecordingStatus.ToggleDevice;
@@ -53,9 +53,9 @@ namespace C9CallTypes.ShoutDown.Compliance
             }
             else if (crTerminationResult != null &&
                      (crTerminationResult.TerminationReason ==
-                      ComplianceForceTerminationReason.RecordingFileChanged ||
+                      ComplianceForceTerminationReason.TerminateAsRecordingRotation ||
                       crTerminationResult.TerminationReason ==
-                      ComplianceForceTerminationReason.Unexpected_RecordingFileChanged))
+                      ComplianceForceTerminationReason.TerminateAsUnexpectedRecordingChange))
             {
                 crEvent = BusyToCrEvent(request);
                 recordingStatus = RecordingStatus.RecordingFileChange;
@@ -134,12 +134,12 @@ namespace C9CallTypes.ShoutDown.Compliance
         {
             if (IsEnded)
             {
-                return ComplianceForceTerminationReason.CallRecordEnded;
+                return ComplianceForceTerminationReason.AlreadyEnd;
             }
 
             if (!ActivityRecords.Any())
             {
-                return ComplianceForceTerminationReason.ActivityRecordsEmpty;
+                return ComplianceForceTerminationReason.EmptyCallRecord;
             }
 
             if (request.PreviousState.IsShoutDownBusyState(request.PreviousIsGatewayUBusySignaledOnly) &&
@@ -147,7 +147,7 @@ namespace C9CallTypes.ShoutDown.Compliance
             {
                 if (Device != request.SelfActiveAudioDevice)
                 {
-                    return ComplianceForceTerminationReason.ToggleDevice;
+                    return ComplianceForceTerminationReason.TerminateAsDeviceChange;
                 }
 
                 // A change between null and empty is not treated as a rotation, because both sides
@@ -161,7 +161,7 @@ namespace C9CallTypes.ShoutDown.Compliance
                         // fatal.
                         if (request.ComplianceRequestReason == ComplianceRequestReason.StartRecording)
                         {
-                            return ComplianceForceTerminationReason.RecordingFileChanged;
+                            return ComplianceForceTerminationReason.TerminateAsRecordingRotation;
                         }
                     }
                 }
@@ -180,7 +180,7 @@ namespace C9CallTypes.ShoutDown.Compliance
                             .Property("c9Ref", request.C9ReferenceNumber)
                             .Property("UserName", request.UserName)
                             .Fatal();
-                        return ComplianceForceTerminationReason.Unexpected_RecordingFileChanged;
+                        return ComplianceForceTerminationReason.TerminateAsUnexpectedRecordingChange;
                     }
                 }
             }
@@ -213,23 +213,23 @@ namespace C9CallTypes.ShoutDown.Compliance
             // leave CompleteProcess unset.
             switch (terminationReason)
             {
-                case ComplianceForceTerminationReason.Unexpected_RecordingFileChanged:
+                case ComplianceForceTerminationReason.TerminateAsUnexpectedRecordingChange:
                     logAttemptingToTerminateCallForUserReason = true;
                     recordingStatus = "recFileChg";
                     crEvent = "0";
                     break;
-                case ComplianceForceTerminationReason.ToggleDevice:
+                case ComplianceForceTerminationReason.TerminateAsDeviceChange:
                     logAttemptingToTerminateCallForUserReason = true;
                     recordingStatus = "toggleDevice";
                     stopAction = "toggleDevice";
                     crEvent = "0";
                     break;
-                case ComplianceForceTerminationReason.RecordingFileChanged:
+                case ComplianceForceTerminationReason.TerminateAsRecordingRotation:
                     logAttemptingToTerminateCallForUserReason = true;
                     recordingStatus = "recFileChg";
                     crEvent = "0";
                     break;
-                case ComplianceForceTerminationReason.UserLoggedOff:
+                case ComplianceForceTerminationReason.TerminateAsLoggingOff:
                     logAttemptingToTerminateCallForUserReason = true;
                     recordingStatus = "logoff";
                     crEvent = "0";
@@ -238,7 +238,7 @@ namespace C9CallTypes.ShoutDown.Compliance
                     // unset so a new record can follow.
                     crTerminationResult.CompleteProcess = true;
                     break;
-                case ComplianceForceTerminationReason.RefreshServiceUnsubscribedButtonEvent:
+                case ComplianceForceTerminationReason.TerminateAsUnsubscribe:
                     logAttemptingToTerminateCallForUserReason = true;
                     recordingStatus = "unsubscribed";
                     crEvent = "0";
@@ -322,7 +322,7 @@ namespace C9CallTypes.ShoutDown.Compliance
 
         private string ObtainStopAction(ShoutDownComplianceRequest request)
         {
-            if (request.ComplianceRequestReason == ComplianceRequestReason.Unsubscribed)
+            if (request.ComplianceRequestReason == ComplianceRequestReason.Unsubscribe)
             {
                 return "UserRelease";
             }

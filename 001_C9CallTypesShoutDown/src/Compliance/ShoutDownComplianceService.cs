@@ -40,7 +40,7 @@ namespace C9CallTypes.ShoutDown.Compliance
         protected override bool ShouldCreateCall(ShoutDownComplianceRequest request)
         {
             return request.CurrentState.IsShoutDownBusyState(request.IsGatewayUBusySignaledOnly) &&
-                   (request.ComplianceRequestReason != ComplianceRequestReason.Unsubscribed);
+                   (request.ComplianceRequestReason != ComplianceRequestReason.Unsubscribe);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace C9CallTypes.Intercom.Compliance
 		protected readonly SocketObject SocketObject;
 
 		public IntercomComplianceActivityRecord(IComplianceCallRecord<IntercomComplianceRequest, IntercomState> parentCallRecord, IntercomComplianceRequest request, string arType, string cr, string crEvent, string timeStampNow, long serverTimeEpoch, long serverRoundtrip)
-			: base(parentCallRecord, request, CallRecordType.Icm, arType, cr, crEvent, timeStampNow, serverTimeEpoch, serverRoundtrip)
+			: base(parentCallRecord, request, CallRecordType.Intercom, arType, cr, crEvent, timeStampNow, serverTimeEpoch, serverRoundtrip)
 		{
 			// The socket snapshot is taken from the request that created this record, so later
 			// requests do not change the users it reports.
@@ -56,7 +56,7 @@ namespace C9CallTypes.Intercom.Compliance
 				}
 			}
 
-			if (ParentCallRecord.RecordingChannelizedMode == RecordingChannelizedMode.Multichannel)
+			if (ParentCallRecord.RecordingChannelizedMode == RecordingChannelizedMode.MultiChannel)
 			{
 				parts.Append(",multiChannelRecording=true");
 			}

@@ -28,23 +28,23 @@ namespace C9CallTypes.Intercom.Compliance
 			// There shouldn't ever be the case where call records aren't created on session start
 			if (callRecord == null)
 			{
-				return ComplianceForceTerminationReason.NoCallRecordExists;
+				return ComplianceForceTerminationReason.NoCallRecord;
 			}
 
 			// There should always have at least one activity record at this point
 			if (callRecord.ActivityRecords.Any() == false)
 			{
-				return ComplianceForceTerminationReason.NoActivityRecordExists;
+				return ComplianceForceTerminationReason.EmptyCallRecord;
 			}
 
-			if (request.ComplianceRequestReason == ComplianceRequestReason.UserLogoff)
+			if (request.ComplianceRequestReason == ComplianceRequestReason.LogOff)
 			{
-				return ComplianceForceTerminationReason.UserHasLoggedOff;
+				return ComplianceForceTerminationReason.TerminateAsLoggingOff;
 			}
 
-			if (request.ComplianceRequestReason == ComplianceRequestReason.UserSessionUnsubscribed)
+			if (request.ComplianceRequestReason == ComplianceRequestReason.Unsubscribe)
 			{
-				return ComplianceForceTerminationReason.UserHasBeenUnsubscribed;
+				return ComplianceForceTerminationReason.TerminateAsUnsubscribe;
 			}
 
 			return ComplianceForceTerminationReason.None;
@@ -60,7 +60,7 @@ namespace C9CallTypes.Intercom.Compliance
 			var lastCallRecord = ComplianceCallRecords.LastOrDefault();
 			// A record is never created on logoff. Otherwise one opens when leaving non-busy for
 			// ringing or busy, or when a ring is answered after the last record already ended.
-			return request.ComplianceRequestReason != ComplianceRequestReason.UserLogoff &&
+			return request.ComplianceRequestReason != ComplianceRequestReason.LogOff &&
 				((request.PreviousState.IsNonBusy() && (request.CurrentState.IsRinging() || request.CurrentState.IsBusy())) ||
 					(lastCallRecord != null && lastCallRecord.IsEnded && request.PreviousState.IsRinging() && request.CurrentState.IsBusy()));
 		}

@@ -28,18 +28,18 @@ namespace C9CallTypes.Intercom.Compliance
 			var endEpisode = false;
 
 			// Answering a ring on a device other than the default device must be recorded as dev=start,crICM=connect,crEvent=AnsweredOnNonDefaultDevice
-			if (crTerminationResult != null && crTerminationResult.TerminationReason == ComplianceForceTerminationReason.PreviousRingAnswered)
+			if (crTerminationResult != null && crTerminationResult.TerminationReason == ComplianceForceTerminationReason.TerminateAsAnsweredOnNonDefaultDevice)
 			{
 				AddActivityRecord(request, GetActivityRecord(this, request, "start", "AnsweredOnNonDefaultDevice", request.RefreshLoginService.LocalTimeEpochMs.ToString(), request.RefreshLoginService.ServerTimeEpochMs, request.RefreshLoginService.ServerRoundtripMs));
 				arType = "connect";
 				crEvent = GetCrEvent(request);
 			}
-			else if (crTerminationResult != null && crTerminationResult.TerminationReason == ComplianceForceTerminationReason.MembershipChange)
+			else if (crTerminationResult != null && crTerminationResult.TerminationReason == ComplianceForceTerminationReason.TerminateAsDeviceChange)
 			{
 				arType = "start";
 				crEvent = "toggleDevice";
 			}
-			else if (crTerminationResult != null && (crTerminationResult.TerminationReason == ComplianceForceTerminationReason.RecordingFileMismatchOnUserLogoff || crTerminationResult.TerminationReason == ComplianceForceTerminationReason.RecordingFileMismatchOnInvalidRecording))
+			else if (crTerminationResult != null && (crTerminationResult.TerminationReason == ComplianceForceTerminationReason.TerminateAsRecordingRotation || crTerminationResult.TerminationReason == ComplianceForceTerminationReason.TerminateAsUnexpectedRecordingChange))
 			{
 				arType = "start";
 				crEvent = "recFileChg";
@@ -135,13 +135,13 @@ namespace C9CallTypes.Intercom.Compliance
 			// Reject requests received after this call record has terminated
 			if (IsEnded)
 			{
-				return ComplianceForceTerminationReason.CallRecordAlreadyTerminated;
+				return ComplianceForceTerminationReason.AlreadyEnd;
 			}
 
 			// There should always have at least one activity record at this point
 			if (ActivityRecords.Any() == false)
 			{
-				return ComplianceForceTerminationReason.NoActivityRecordExists;
+				return ComplianceForceTerminationReason.EmptyCallRecord;
 			}
 
 			if (request.PreviousState.IsBusy() && request.CurrentState.IsBusy())
@@ -149,7 +149,7 @@ namespace C9CallTypes.Intercom.Compliance
 				// Detect and handle when channel changes from speaker to headset while still on call
 				if (Device != request.SelfActiveAudioDevice)
 				{
-					return ComplianceForceTerminationReason.MembershipChange;
+					return ComplianceForceTerminationReason.TerminateAsDeviceChange;
 				}
 
 				// A soft logoff that changes the recording file ends with its own reason. Any
@@ -159,9 +159,9 @@ namespace C9CallTypes.Intercom.Compliance
 					// Detect and handle when recording file is changed after: 1) user logs off, 2) Record New Recording is selected
 					if (string.IsNullOrEmpty(RecordingFile) == false || string.IsNullOrEmpty(request.RecordingFileName) == false)
 					{
-						if (request.ComplianceRequestReason == ComplianceRequestReason.UserSoftLogoff)
+						if (request.ComplianceRequestReason == ComplianceRequestReason.LogOff)
 						{
-							return ComplianceForceTerminationReason.RecordingFileMismatchOnUserLogoff;
+							return ComplianceForceTerminationReason.TerminateAsRecordingRotation;
 						}
 					}
 				}
@@ -182,7 +182,7 @@ namespace C9CallTypes.Intercom.Compliance
 							.Property("UserName", request.UserName)
 							.Fatal();
 
-						return ComplianceForceTerminationReason.RecordingFileMismatchOnInvalidRecording;
+						return ComplianceForceTerminationReason.TerminateAsUnexpectedRecordingChange;
 					}
 				}
 			}
@@ -190,7 +190,7 @@ namespace C9CallTypes.Intercom.Compliance
 			// Answering a ring on a device other than the default device must be recorded as start=dev,connect=icm,crEvent=AnsweredOnNonDefaultDevice
 			if (request.PreviousState.IsURing && request.CurrentState.IsBusy() && Device != request.SelfActiveAudioDevice)
 			{
-				return ComplianceForceTerminationReason.PreviousRingAnswered;
+				return ComplianceForceTerminationReason.TerminateAsAnsweredOnNonDefaultDevice;
 			}
 
 			return ComplianceForceTerminationReason.None;
@@ -213,30 +213,30 @@ namespace C9CallTypes.Intercom.Compliance
 			// Reasons with no case here end the record silently, without a stop activity record.
 			switch (terminationReason)
 			{
-				case ComplianceForceTerminationReason.RecordingFileMismatchOnInvalidRecording:
+				case ComplianceForceTerminationReason.TerminateAsUnexpectedRecordingChange:
 					addActivityRecord = true;
 					crEvent = "recFileChg";
 					break;
-				case ComplianceForceTerminationReason.MembershipChange:
+				case ComplianceForceTerminationReason.TerminateAsDeviceChange:
 					addActivityRecord = true;
 					crEvent = "toggleDevice";
 					break;
-				case ComplianceForceTerminationReason.RecordingFileMismatchOnUserLogoff:
+				case ComplianceForceTerminationReason.TerminateAsRecordingRotation:
 					addActivityRecord = true;
 					crEvent = "recFileChg";
 					break;
-				case ComplianceForceTerminationReason.UserHasLoggedOff:
+				case ComplianceForceTerminationReason.TerminateAsLoggingOff:
 					addActivityRecord = true;
 					// CompleteProcess is set only for logoff and unsubscribe.
 					complianceCallRecordTerminated.CompleteProcess = true;
 					crEvent = "logoff";
 					break;
-				case ComplianceForceTerminationReason.UserHasBeenUnsubscribed:
+				case ComplianceForceTerminationReason.TerminateAsUnsubscribe:
 					addActivityRecord = true;
 					complianceCallRecordTerminated.CompleteProcess = true;
 					crEvent = "unsubscribed";
 					break;
-				case ComplianceForceTerminationReason.PreviousRingAnswered:
+				case ComplianceForceTerminationReason.TerminateAsAnsweredOnNonDefaultDevice:
 					addActivityRecord = true;
 					crEvent = "AnsweredOnNonDefaultDevice";
 					break;

@@ -13,7 +13,7 @@ namespace C9CallTypes.Intercom.Connection
     public class SipIntercomConnectionResponseRequest : ConnectionRequestBase, IConnectionRequest<IConnectionUnderlying, IntercomInvokeMode, SipIntercomConnectionResponseResult>
     {
         public SipIntercomConnectionResponseRequest(IConnectionUnderlying source, IntercomInvokeMode invokeMode, AudioDeviceTarget? targetDevice = null)
-            : base(InvokeSource.NONCSP_AutoAnswer, source.C9RefNum, targetDevice)
+            : base(InvokeSource.Auto, source.C9RefNum, targetDevice)
         {
             Source = source;
             InvokeMode = invokeMode;

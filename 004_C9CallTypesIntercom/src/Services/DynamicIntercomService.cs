@@ -158,8 +158,8 @@ namespace C9CallTypes.Intercom.Services
         {
             // Remove any duplicates that are already rejoined
             CheckForRejoinDuplicates(_applicationSettings.MicDynamicIntercom.C9RefNum, AudioDeviceTarget.Mic);
-            CheckForRejoinDuplicates(_applicationSettings.LhsDynamicIntercom.C9RefNum, AudioDeviceTarget.LhsHeadset);
-            CheckForRejoinDuplicates(_applicationSettings.RhsDynamicIntercom.C9RefNum, AudioDeviceTarget.RhsHeadset);
+            CheckForRejoinDuplicates(_applicationSettings.LhsDynamicIntercom.C9RefNum, AudioDeviceTarget.LeftHandset);
+            CheckForRejoinDuplicates(_applicationSettings.RhsDynamicIntercom.C9RefNum, AudioDeviceTarget.RightHandset);
 
             // Collapses repeated incoming entries to the first one per C9Ref. For example, entries
             // A, B, A become A, B.
@@ -185,13 +185,13 @@ namespace C9CallTypes.Intercom.Services
                 // RejoinLhs
                 if (!string.IsNullOrEmpty(_applicationSettings.LhsDynamicIntercom.C9RefNum))
                 {
-                    RejoinDynamicIntercom(_applicationSettings.LhsDynamicIntercom, RejoinDynamicGroupIntercomMode.Device, AudioDeviceTarget.LhsHeadset);
+                    RejoinDynamicIntercom(_applicationSettings.LhsDynamicIntercom, RejoinDynamicGroupIntercomMode.Device, AudioDeviceTarget.LeftHandset);
                 }
 
                 // RejoinRhs
                 if (!string.IsNullOrEmpty(_applicationSettings.RhsDynamicIntercom.C9RefNum))
                 {
-                    RejoinDynamicIntercom(_applicationSettings.RhsDynamicIntercom, RejoinDynamicGroupIntercomMode.Device, AudioDeviceTarget.RhsHeadset);
+                    RejoinDynamicIntercom(_applicationSettings.RhsDynamicIntercom, RejoinDynamicGroupIntercomMode.Device, AudioDeviceTarget.RightHandset);
                 }
             }));
         }
@@ -208,7 +208,7 @@ namespace C9CallTypes.Intercom.Services
             {
                 _applicationSettings.LhsDynamicIntercom = new DynamicGroupIntercomRejoin();
             }
-            if (_applicationSettings.RhsDynamicIntercom.C9RefNum == c9RefNum && (device == AudioDeviceTarget.Mic || device == AudioDeviceTarget.LhsHeadset))
+            if (_applicationSettings.RhsDynamicIntercom.C9RefNum == c9RefNum && (device == AudioDeviceTarget.Mic || device == AudioDeviceTarget.LeftHandset))
             {
                 _applicationSettings.RhsDynamicIntercom = new DynamicGroupIntercomRejoin();
             }
@@ -222,10 +222,10 @@ namespace C9CallTypes.Intercom.Services
                     case AudioDeviceTarget.Mic:
                         _applicationSettings.MicDynamicIntercom = new DynamicGroupIntercomRejoin();
                         break;
-                    case AudioDeviceTarget.LhsHeadset:
+                    case AudioDeviceTarget.LeftHandset:
                         _applicationSettings.LhsDynamicIntercom = new DynamicGroupIntercomRejoin();
                         break;
-                    case AudioDeviceTarget.RhsHeadset:
+                    case AudioDeviceTarget.RightHandset:
                         _applicationSettings.RhsDynamicIntercom = new DynamicGroupIntercomRejoin();
                         break;
                 }
@@ -305,7 +305,7 @@ namespace C9CallTypes.Intercom.Services
                         save = true;
                     }
                     break;
-                case AudioDeviceTarget.LhsHeadset:
+                case AudioDeviceTarget.LeftHandset:
                     if (_applicationSettings.LhsDynamicIntercom.C9RefNum != c9RefNum)
                     {
                         _applicationSettings.LhsDynamicIntercom.C9RefNum = c9RefNum;
@@ -313,7 +313,7 @@ namespace C9CallTypes.Intercom.Services
                         save = true;
                     }
                     break;
-                case AudioDeviceTarget.RhsHeadset:
+                case AudioDeviceTarget.RightHandset:
                     if (_applicationSettings.RhsDynamicIntercom.C9RefNum != c9RefNum)
                     {
                         _applicationSettings.RhsDynamicIntercom.C9RefNum = c9RefNum;
@@ -354,7 +354,7 @@ namespace C9CallTypes.Intercom.Services
             }
             if (_applicationSettings.LhsDynamicIntercom.C9RefNum == c9RefNum)
             {
-                if (mode == RejoinDynamicGroupIntercomMode.IncomingOrOutgoing || device != AudioDeviceTarget.LhsHeadset)
+                if (mode == RejoinDynamicGroupIntercomMode.IncomingOrOutgoing || device != AudioDeviceTarget.LeftHandset)
                 {
                     _applicationSettings.LhsDynamicIntercom = new DynamicGroupIntercomRejoin();
                     save = true;
@@ -362,7 +362,7 @@ namespace C9CallTypes.Intercom.Services
             }
             if (_applicationSettings.RhsDynamicIntercom.C9RefNum == c9RefNum)
             {
-                if (mode == RejoinDynamicGroupIntercomMode.IncomingOrOutgoing || device != AudioDeviceTarget.RhsHeadset)
+                if (mode == RejoinDynamicGroupIntercomMode.IncomingOrOutgoing || device != AudioDeviceTarget.RightHandset)
                 {
                     _applicationSettings.RhsDynamicIntercom = new DynamicGroupIntercomRejoin();
                     save = true;

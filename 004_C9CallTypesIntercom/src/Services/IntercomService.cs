@@ -185,7 +185,7 @@ namespace C9CallTypes.Intercom.Services
             // The intercom id also identifies the notification, so IntercomStopURing and
             // IntercomSilenceURing must use the same id.
             _soundPlayer.PlayNotification(new IntercomURingTone("CallPendingTone",
-                RingCadence.OneLongRepeating,
+                RingCadence.Continuous,
                 isSilenced ? 0f : IntercomToneVolume(), intercomId, isSilenced));
         }
 
@@ -218,12 +218,12 @@ namespace C9CallTypes.Intercom.Services
 
         public void PlayConfirmationTone(string intercomId, AudioDeviceTarget device)
         {
-            _soundPlayer.QuickPlay("ConfirmationTone", RingCadence.OneLongRepeating, IntercomToneVolume(), device);
+            _soundPlayer.QuickPlay("ConfirmationTone", RingCadence.Continuous, IntercomToneVolume(), device);
         }
 
         public void PlayErrorTone(AudioDeviceTarget audioDevice, string intercomId)
         {
-            _soundPlayer.QuickPlay("ErrorTone", RingCadence.OneLongRepeating, IntercomToneVolume(), audioDevice);
+            _soundPlayer.QuickPlay("ErrorTone", RingCadence.Continuous, IntercomToneVolume(), audioDevice);
         }
 
         /// <summary>

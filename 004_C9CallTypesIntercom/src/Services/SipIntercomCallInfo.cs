@@ -54,7 +54,7 @@ namespace C9CallTypes.Intercom.Services
             set => SetProperty(ref _deviceTarget, value);
         }
 
-        public CallType CallType => CallType.SipIntercom;
+        public CallType CallType => CallType.Intercom;
 
         public string ButtonLabel { get; set; }
 

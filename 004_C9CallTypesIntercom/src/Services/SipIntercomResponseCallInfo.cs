@@ -9,7 +9,7 @@ namespace C9CallTypes.Intercom.Services
     public class SipIntercomResponseCallInfo : IConnectionUnderlying
     {
         public string C9RefNum { get; set; }
-        public CallType CallType => CallType.SipIntercom;
+        public CallType CallType => CallType.Intercom;
 
         public bool GetIsReadyForCallWell()
         {

@@ -516,7 +516,7 @@ namespace QuabeVia.Components.ApiAnalytics
             // called on it.
             string appendNotes = notes + $",tsnow={timeEpochMs}{fileName.ToFailedDeviceInfo()},tsserver={_serverTimeSynchronizer.ServerTimeEpochMs},tsrtt={_serverTimeSynchronizer.ServerRoundtripMs}";
 
-            _dbActivityRecordStringService.Add(userInfo.UserName, CallRecordType.Ring, "cr", "c9client", appendNotes, buttonC9RefNum, endUsers, groupId, buttonLabel, null);
+            _dbActivityRecordStringService.Add(userInfo.UserName, CallRecordType.Ringdown, "cr", "c9client", appendNotes, buttonC9RefNum, endUsers, groupId, buttonLabel, null);
         }
 
         private bool TryAndGenerateCallRecordString(ButtonArr button, string ucId, bool recording, AudioDeviceTarget device, DeviceFailureFlag deviceFailureFlag)

@@ -63,7 +63,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
             // Ring-down rows are grouped by UcId. One group therefore means a single direct-line
             // call, even when it has several rows.
-            var parents = fileRecords.Where(ua => ua.CrType == CallRecordType.RingDown.ToString()).GroupBy(ua => ua.UcId).ToList();
+            var parents = fileRecords.Where(ua => ua.CrType == CallRecordType.Ringdown.ToString()).GroupBy(ua => ua.UcId).ToList();
             var audioStreamUARs = fileRecords.Where(ua => ua.CrType == CallRecordType.ShoutDown.ToString()).ToList();
 
             // If we only have one RD parent and no audio streams, its a RD only.

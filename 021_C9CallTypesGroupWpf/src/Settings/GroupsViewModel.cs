@@ -614,7 +614,7 @@ namespace C9CallTypes.Group.Wpf.Settings
                     var diff = this._userPreferenceCacheService.Gbtn.ToJson();
                     // Only the group-button section is sent, at its reflection path, to the remote
                     // store.
-                    success = await this._userPreferenceCacheService.PartialSaveAsync(diff, this._userPreferenceCacheService.Gbtn.GetReflectionPath(), null, SaveTarget.Remote);
+                    success = await this._userPreferenceCacheService.PartialSaveAsync(diff, this._userPreferenceCacheService.Gbtn.GetReflectionPath(), null, SaveTarget.BroadcastGroups);
                 }
                 catch (Exception e)
                 {

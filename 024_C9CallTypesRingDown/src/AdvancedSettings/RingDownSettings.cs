@@ -139,7 +139,7 @@ namespace C9CallTypes.RingDown.AdvancedSettings
             // Tone and cadence are compared against these loaded values, because the view model's
             // may be null when defaults were used.
             RingCadence = _originalRingCadence = cadence;
-            IsRecorded = ViewModel.ButtonRecordingOption == ButtonRecordingOption.Recorded;
+            IsRecorded = ViewModel.ButtonRecordingOption == ButtonRecordingOption.On;
             _isSetup = false;
             UpdateCanSave();
         }

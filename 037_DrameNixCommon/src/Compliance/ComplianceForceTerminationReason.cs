@@ -22,6 +22,11 @@ namespace DrameNix.Common.Compliance
         Disconnected,
         CallPlacedByMe,
         EsConnected,
-        Undefined = None
+        Undefined = None,
+
+        // Added from the shout-down compliance call: a far-end user muting or unmuting the
+        // speaker button ends the call record.
+        FarEndOtherUUserMutedSpeakerButton,
+        FarEndOtherUUserUnMutedSpeakerButton
     }
 }

@@ -8,6 +8,15 @@ namespace DrameNix.Common.Compliance
         LogOff,
         Unsubscribe,
         RecordingFileRotate,
-        SocketObjectReceived
+        SocketObjectReceived,
+
+        // Added from the call types' callers: the events that their compliance records tell
+        // apart from the ones above.
+        FarEndOtherUUserMutedSpeakerButton,
+        FarEndOtherUUserUnMutedSpeakerButton,
+        StartRecording,
+        ButtonDeletion,
+        ManualEject,
+        Other
     }
 }

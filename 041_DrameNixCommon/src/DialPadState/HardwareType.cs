@@ -7,6 +7,9 @@ namespace DrameNix.Common.DialPadState
     {
         CloudHub,
         ButtonBoard,
-        TouchScreen
+        TouchScreen,
+
+        // Added from the callers: the shout-down button tells a mouse press apart from hardware and touch.
+        Mouse
     }
 }

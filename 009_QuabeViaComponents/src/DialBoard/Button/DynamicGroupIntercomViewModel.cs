@@ -33,6 +33,7 @@ using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Services;
 using DrameNix.Contracts;
 using C9StateMachine;
 using QuabeVia.Components.ApiAnalytics;
@@ -74,7 +75,7 @@ namespace QuabeVia.Components.DialBoard.Button
             _dynamicIntercomRecentsService = dynamicIntercomRecentsService;
             // A non-null argument is treated as an audio device target and opens push-to-talk;
             // null only listens. A non-device argument becomes a null device.
-            InvokeAction = o => Invoke(o!=null ? IntercomInvokeMode.PressToTalk : IntercomInvokeMode.Listen, InvokeSource.Panel, o as AudioDeviceTarget?);
+            InvokeAction = o => Invoke(o!=null ? IntercomInvokeMode.PressToTalk : IntercomInvokeMode.Listen, InvokeSource.Ui, o as AudioDeviceTarget?);
             Members = new ObservableCollection<DynamicGroupCallMember>();
             // Handlers are attached to added members and detached from removed ones, so a removed
             // member no longer raises MembersCollectionUpdated.
@@ -156,7 +157,7 @@ namespace QuabeVia.Components.DialBoard.Button
                 {
                     // The device is passed only when one is already chosen; None becomes null, so
                     // the connection strategy picks one.
-                    ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Button, this, IntercomInvokeMode.PressToTalk, AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
+                    ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Ui, this, IntercomInvokeMode.PressToTalk, AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
                     {
                         ExecuteResult = r =>
                         {

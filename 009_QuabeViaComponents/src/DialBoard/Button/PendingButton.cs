@@ -3,8 +3,10 @@ using DrameNix.Common;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Elements.Buttons;
+using C9CloudHub.Contracts.Services;
 using DrameNix.Common.Models.Groups;
-using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
+using C9CloudHub.Elements.Buttons;
 using QuabeVia.Components.RequestInvitation;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
@@ -43,7 +45,7 @@ namespace QuabeVia.Components.DialBoard.Button
             Connection.CallType ??
                 throw new ArgumentOutOfRangeException(C9RefNum);
 
-        public override ICloudHubButtonCacheItem GenerateCloudHubCache(ICloudHubService cloudHubService) => 
+        public ICloudHubButtonCacheItem GenerateCloudHubCache(ICloudHubService cloudHubService) => 
             new PendingCloudHubButtonCache(
                 this
             );
@@ -58,6 +60,14 @@ namespace QuabeVia.Components.DialBoard.Button
 
         public override bool IsPending =>
             true;
+
+        /// <summary>
+        /// A pending button does not latch, so this call always throws.
+        /// </summary>
+        protected override Task ToggleIsLatching()
+        {
+            throw new NotSupportedException();
+        }
 
         public async Task<ButtonArr> MakeButton(UserInfo userInfo, IPage page)
         {

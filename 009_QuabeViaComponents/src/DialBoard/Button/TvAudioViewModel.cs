@@ -18,12 +18,15 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Elements.Buttons;
+using C9CloudHub.Contracts.Services;
+using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Contracts;
-using QuabeVia.Components.ButtonBoard.CloudHub.Buttons;
+using C9CloudHub.Elements.Buttons;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.RequestInvitation;
@@ -93,7 +96,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         this._containerProvider = containerProvider;
         // A null parameter means a plain press; any other value makes the press latching and is
         // passed as the device only if it is an AudioDeviceTarget.
-        this.InvokeAction = o => this.Invoke(o is null ? CompositeInvokeMode.Default : CompositeInvokeMode.Latching, InvokeSource.LocalUi, o as AudioDeviceTarget?);
+        this.InvokeAction = o => this.Invoke(o is null ? CompositeInvokeMode.Default : CompositeInvokeMode.Latching, InvokeSource.Ui, o as AudioDeviceTarget?);
 
         this.State = TvAudioState.Idle;
         this.PreviousState = TvAudioState.Idle;
@@ -133,7 +136,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         }
     }
 
-    public override ICloudHubButtonCacheItem GenerateCloudHubCache(ICloudHubService cloudHubService)
+    public ICloudHubButtonCacheItem GenerateCloudHubCache(ICloudHubService cloudHubService)
     {
         var ret = new TvAudioCloudHubButtonCache(this);
         ret.Sync(cloudHubService);
@@ -172,11 +175,11 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         // null, clears the device.
         if (me.Dev == "lhs")
         {
-            this.AudioDeviceType = AudioDeviceTarget.LeftHandSideOfTrader;
+            this.AudioDeviceType = AudioDeviceTarget.LeftHandset;
         }
         else if (me.Dev == "rhs")
         {
-            this.AudioDeviceType = AudioDeviceTarget.RightHandSideOfTrader;
+            this.AudioDeviceType = AudioDeviceTarget.RightHandset;
         }
         else
         {
@@ -186,7 +189,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
 
     public override bool IsOffline => this.State == TvAudioState.Offline;
 
-    public override ITraderButtonStateCache GenerateStateCache()
+    public ITraderButtonStateCache GenerateStateCache()
     {
         return null;
     }
@@ -199,6 +202,11 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
     public override IConnectionState GetPreviousState()
     {
         return this.PreviousState;
+    }
+
+    public override void DiagnosticProcessorInvoke(bool? connect = null, AudioDeviceTarget? device = null)
+    {
+        Invoke(connect.HasValue ? (connect.Value ? CompositeInvokeMode.Connect : CompositeInvokeMode.Disconnect) : CompositeInvokeMode.Toggle, InvokeSource.DiagnosticProcessor, device);
     }
 
     public override bool GetPrivacy()
@@ -223,7 +231,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         if (isKeyDown)
         {
             // Only key-down acts; key-up is ignored and the press is always reported as unhandled.
-            this.Invoke(CompositeInvokeMode.Default, InvokeSource.HardwareButtonBoard, audioDeviceTarget);
+            this.Invoke(CompositeInvokeMode.Default, InvokeSource.Hardware, audioDeviceTarget);
         }
 
         return false;

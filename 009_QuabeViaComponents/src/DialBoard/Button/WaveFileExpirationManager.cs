@@ -78,7 +78,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		{
 			// Intercom line calls are excluded here and are managed only through Start and Stop.
 			// ToList takes a copy so that items can be removed while iterating.
-			foreach (var recordedCall in _recordedCalls.Where(k => !k.Key.Contains(CallType.IntercomLine.ConnectionType())).ToList())
+			foreach (var recordedCall in _recordedCalls.Where(k => !k.Key.Contains(CallType.Intercom.ConnectionType())).ToList())
 			{
 				if (activeCalls.All(a => a.Key != recordedCall.Key))
 				{

@@ -84,7 +84,7 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
       var existing = _connectionStore.Match(request.Source.C9RefNum) as TvAudioConnection;
       // An explicit device on the request wins; otherwise the device manager's default for TV
       // audio is used.
-      var targetDevice = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.TVAudio);
+      var targetDevice = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.TvAudio);
 
       // With no audio device, nothing is connected or released and the outcome is InvalidState.
       if (targetDevice == AudioDeviceTarget.None)

@@ -92,9 +92,9 @@ namespace C9CallTypes.Hoot
 
             // A non-null parameter from the view means a specific device was chosen, so it
             // connects; a null parameter toggles.
-            InvokeAction = o => Invoke(o != null ? CompositeInvokeMode.Connect : CompositeInvokeMode.Toggle, InvokeSource.Mouse, o as AudioDeviceTarget?);
+            InvokeAction = o => Invoke(o != null ? CompositeInvokeMode.Connect : CompositeInvokeMode.Toggle, InvokeSource.Ui, o as AudioDeviceTarget?);
 
-            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.Touch, IsLatching));
+            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.TouchScreen, IsLatching));
 
             _eventAggregator = eventAggregator;
             _eventAggregator.GetEvent<GlobalRelease>().Subscribe(_ => OnGlobalRelease(), ThreadOption.BackgroundThread);
@@ -140,24 +140,24 @@ namespace C9CallTypes.Hoot
             if (me.Dev == "lhs")
             {
                 PreviousAudioDevice = this.AudioDeviceType;
-                this.AudioDeviceType = AudioDeviceTarget.lhs;
+                this.AudioDeviceType = AudioDeviceTarget.LeftHandset;
             }
             else if (me.Dev == "rhs")
             {
                 PreviousAudioDevice = this.AudioDeviceType;
-                this.AudioDeviceType = AudioDeviceTarget.rhs;
+                this.AudioDeviceType = AudioDeviceTarget.RightHandset;
             }
             else
             {
                 PreviousAudioDevice = this.AudioDeviceType;
-                this.AudioDeviceType = AudioDeviceTarget.mic;
+                this.AudioDeviceType = AudioDeviceTarget.Mic;
             }
         }
 
         /// <inheritdoc />
         public override void DiagnosticProcessorInvoke(bool? connect = null, AudioDeviceTarget? device = null)
         {
-            Invoke(connect.HasValue ? (connect.Value ? CompositeInvokeMode.Connect : CompositeInvokeMode.Disconnect) : CompositeInvokeMode.Toggle, InvokeSource.DiagnosticProcessorInvoke, device);
+            Invoke(connect.HasValue ? (connect.Value ? CompositeInvokeMode.Connect : CompositeInvokeMode.Disconnect) : CompositeInvokeMode.Toggle, InvokeSource.DiagnosticProcessor, device);
         }
 
         public override bool GetPrivacy()
@@ -406,7 +406,7 @@ namespace C9CallTypes.Hoot
 
         public HootState PreviousState { get; set; }
 
-        public override CallType CallType => CallType.HootNonMulticast;
+        public override CallType CallType => CallType.NonMulticastHoot;
 
         public override int SortPriority => 3;
 
@@ -439,7 +439,7 @@ namespace C9CallTypes.Hoot
             {
                 if (isKeyDown)
                 {
-                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.HardwarePress, audioDeviceTarget);
+                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
             else
@@ -453,13 +453,13 @@ namespace C9CallTypes.Hoot
 
                 if (isKeyDown)
                 {
-                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.HardwarePress, audioDeviceTarget);
+                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.Hardware, audioDeviceTarget);
                     // Returns true only for a non-latching key-down.
                     return true;
                 }
 
                 // Releasing a non-latching key disconnects, which gives push-to-talk behaviour.
-                Invoke(CompositeInvokeMode.Disconnect, InvokeSource.HardwarePress, audioDeviceTarget);
+                Invoke(CompositeInvokeMode.Disconnect, InvokeSource.Hardware, audioDeviceTarget);
             }
 
             return false;
@@ -469,7 +469,7 @@ namespace C9CallTypes.Hoot
         {
             // Any press that isn't a hardware press clears a pending hardware key-down. This keeps
             // a stuck pressed flag from affecting activity display.
-            if (invokeSource != InvokeSource.HardwarePress)
+            if (invokeSource != InvokeSource.Hardware)
             {
                 if (_isPressedDown)
                 {
@@ -484,7 +484,7 @@ namespace C9CallTypes.Hoot
                 return;
             }
 
-            AudioDeviceTarget? selectedDevice = audioDeviceTarget ?? AudioDeviceManager.GetDefaultDevice(CallType.HootNonMulticast);
+            AudioDeviceTarget? selectedDevice = audioDeviceTarget ?? AudioDeviceManager.GetDefaultDevice(CallType.NonMulticastHoot);
 
             if (!Button.IsTalker)
             {
@@ -511,7 +511,7 @@ namespace C9CallTypes.Hoot
                 {
                     if (AudioDeviceManager.LeftHandset?.IsUsable == DeviceUsableMode.Usable)
                     {
-                        selectedDevice = AudioDeviceTarget.lhs;
+                        selectedDevice = AudioDeviceTarget.LeftHandset;
                     }
                     else
                     {
@@ -524,7 +524,7 @@ namespace C9CallTypes.Hoot
                 {
                     if (AudioDeviceManager.RightHandset?.IsUsable == DeviceUsableMode.Usable)
                     {
-                        selectedDevice = AudioDeviceTarget.rhs;
+                        selectedDevice = AudioDeviceTarget.RightHandset;
                     }
                     else
                     {
@@ -537,7 +537,7 @@ namespace C9CallTypes.Hoot
                 {
                     if (AudioDeviceManager.Microphone?.IsUsable == DeviceUsableMode.Usable)
                     {
-                        selectedDevice = AudioDeviceTarget.mic;
+                        selectedDevice = AudioDeviceTarget.Mic;
                     }
                     else
                     {
@@ -580,7 +580,7 @@ namespace C9CallTypes.Hoot
 
         public void SymphonyInvoke(CompositeInvokeMode invokeMode, AudioDeviceTarget? audioDeviceTarget = null)
         {
-            Invoke(invokeMode, InvokeSource.SymphonyRemoteInvoke, audioDeviceTarget);
+            Invoke(invokeMode, InvokeSource.Symphony, audioDeviceTarget);
         }
 
         public AudioDeviceTarget PreviousAudioDevice { get; set; }

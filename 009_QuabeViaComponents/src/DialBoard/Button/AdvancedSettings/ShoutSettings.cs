@@ -6,6 +6,7 @@ using MineTra.Contracts;
 using DrariRia.Dto;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.DialPadState.CloudHub;
+using C9CloudHub.Contracts.Services;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using C9Logging.Contracts;

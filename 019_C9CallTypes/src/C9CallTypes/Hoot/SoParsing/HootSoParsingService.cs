@@ -43,13 +43,13 @@ namespace C9CallTypes.Hoot.SoParsing
 
             if((item.State.IsOffline && stateMachineResult.State.IsOffline) || (item.State.IsActive && stateMachineResult.State.IsActive))
             {
-                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.NoStateChange),
+                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.IdleOfflineIgnore),
                                  Loggers.BroadWorks);
             }
 
             else
             {
-                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(new { preconditions, stateMachineResult }, RecordedWhen.StateChanged),
+                _logService.Info(so.SocketObjectRecorder?.GenerateMessage(new { preconditions, stateMachineResult }, RecordedWhen.StateMachineResult),
                                  Loggers.BroadWorks);
             }
 

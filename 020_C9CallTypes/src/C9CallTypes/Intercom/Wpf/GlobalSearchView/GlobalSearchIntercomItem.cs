@@ -59,7 +59,7 @@ namespace C9CallTypes.Intercom.Wpf.GlobalSearchView
         protected override void ExecuteAction()
         {
             // The intercom is invoked before base.ExecuteAction runs.
-            Underlying.Invoke(IntercomInvokeMode.Invite, InvokeSource.Routed);
+            Underlying.Invoke(IntercomInvokeMode.Invite, InvokeSource.Ui);
 
             base.ExecuteAction();
         }

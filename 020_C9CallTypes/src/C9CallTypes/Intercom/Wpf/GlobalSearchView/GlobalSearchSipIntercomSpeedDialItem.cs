@@ -69,7 +69,7 @@ namespace C9CallTypes.Intercom.Wpf.GlobalSearchView
 
         protected override void ExecuteAction()
         {
-            Underlying.Invoke(C9CallTypes.Intercom.Contracts.IntercomInvokeMode.Invite, InvokeSource.Routed);
+            Underlying.Invoke(C9CallTypes.Intercom.Contracts.IntercomInvokeMode.Invite, InvokeSource.Ui);
 
             base.ExecuteAction();
         }
