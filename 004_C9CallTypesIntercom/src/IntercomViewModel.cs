@@ -5,7 +5,6 @@ using C9CallTypes.Intercom.Connection;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services;
-using C9CallTypes.Intercom.Utility;
 using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using C9CloudHub.Contracts.Services;
@@ -269,6 +268,38 @@ namespace C9CallTypes.Intercom
             IntercomService?.IntercomStopURing(C9RefNum);
         }
 
+        /// <summary>
+        /// Lists the other sessions as participants and sets the button's content: up to two
+        /// names, otherwise a count.
+        /// </summary>
+        private void SetPresence(IntercomState newState, SocketObject socketObject)
+        {
+            Participants.Clear();
+            ButtonContentString = string.Empty;
+
+            if (newState.IsOffline)
+                return;
+
+            foreach (var session in socketObject.Sessions.Where(x => !x.Id.Equals(
+                UserInfo.SessionId, StringComparison.InvariantCultureIgnoreCase) && x.Uname?.StartsWith(C9_CONF) == false))
+                Participants.Add(session);
+
+            if (newState.IsIdle || newState.IsIRing)
+            {
+                ButtonContentString = Participants.Count <= 2 ? string.Join(", ", Participants.Select(GetName)) : CreateSubscriberString(Participants.Count);
+            }
+            else if (newState.IsIBusy)
+            {
+                var participantIBusy = Participants.Where(x => x.Ch.Equals(ChannelActive)).ToList();
+                ButtonContentString = participantIBusy.Count <= 2 ? string.Join(", ", participantIBusy.Take(2).Select(GetName)) : CreateSubscriberString(participantIBusy.Count);
+            }
+            else if (newState.IsUBusy || newState.IsAllBusy || newState.IsURing)
+            {
+                var participantsHaveMicOn = Participants.Where(x => x.Mic.Equals(MicOn)).ToList();
+                ButtonContentString = participantsHaveMicOn.Count <= 2 ? string.Join(", ", participantsHaveMicOn.Select(GetName)) : CreateSubscriberString(participantsHaveMicOn.Count);
+            }
+        }
+
         private string CreateSubscriberString(int count)
         {
             // 1 gives "1 Subscriber"; 0 or 2 give "0 Subscribers" and "2 Subscribers".
@@ -491,7 +522,7 @@ namespace C9CallTypes.Intercom
                 }
             }
 
-            ButtonBoardService.UpdateButton(C9RefNum, State, previousState, ButtonLabel, Volume, AudioDeviceType, Priority, update: false, muteallowed: IsIntercomMute);
+            ButtonBoardService.UpdateButton(C9RefNum, State, previousState, ButtonLabel, Volume, AudioDeviceType, Priority, isPrivate: false, isIcmMute: IsIntercomMute);
 
             // The incoming-call ring starts only on entry from Offline or Idle, not when moving
             // between active states.
@@ -539,9 +570,8 @@ namespace C9CallTypes.Intercom
 
                     if (action.IsAutoAction() && !IntercomService.IsDnd && !IntercomService.IsEditingMode)
                     {
-                        // The call-received sound plays only for AutoTalk. Other auto actions
-                        // alert silently.
-                        AlertIncomingCall(AllowPopupNotification, playCallReceivedSound: action == ReceiveCallMode.AutoTalk);
+                        // Only an auto answer is published as an alert the user need not act on.
+                        AlertIncomingCall(AllowPopupNotification, action == ReceiveCallMode.AutoAnswer);
 
                         ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, action.ToIntercomInvokeMode(), autoActionDevice)
                         {
@@ -574,7 +604,7 @@ namespace C9CallTypes.Intercom
                     }
                     else // push the U Ring button.
                     {
-                        AlertIncomingCall(AllowPopupNotification, playCallReceivedSound: false);
+                        AlertIncomingCall(AllowPopupNotification, false);
                         IntercomService.IntercomCallURing(C9RefNum, Priority, RingtoneSilenced);
                     }
                 }
@@ -589,11 +619,11 @@ namespace C9CallTypes.Intercom
                 _soundPlayer.StopNotification(C9RefNum);
             }
 
-            TryPlayConfirmationTone(C9RefNum);
+            TryPlayConfirmationTone(C9RefNum, false, false);
             
-            // With AutoTalk the call is answered automatically, so the incoming-call toast is left
+            // With AutoAnswer the call is answered automatically, so the incoming-call toast is left
             // for that path. Every other mode closes it on AllBusy.
-            if (stateChange.State.IsAllBusy && GetAutoAction() != ReceiveCallMode.AutoTalk)
+            if (stateChange.State.IsAllBusy && GetAutoAction() != ReceiveCallMode.AutoAnswer)
             {
                 EventAggregator.GetEvent<IncomingCallCloseToast>()?.Publish(new IncomingCallCloseToastInfo(C9RefNum));
             }

@@ -31,7 +31,7 @@ using Prism.Commands;
 
 namespace C9CallTypes.Intercom
 {
-    public class SipDynamicIntercomSpeedDialModel : DialPadItem, ISipDynamicIntercomSpeedDialModel
+    public class SipDynamicIntercomSpeedDialModel : DialPadItem, ISipDynamicIntercomSpeedDialModel, IHardwareButtonPressAware
     {
         private readonly ILogService _logService;
         private readonly IDynamicIntercomService _dynamicIntercomService;
@@ -110,7 +110,7 @@ namespace C9CallTypes.Intercom
             // The server stores label and latching together, so the current label is sent with
             // every latching change.
             var response =
-                await _restCallService.PutAsync<SipDynamicIntercomStaticButton>(parameters);
+                await _restCallService.PutAsync<SipDynamicIntercomStaticButton>(parameters, null);
             if (!response.IsSuccessStatusCode)
             {
                 IsLatching = !IsLatching;

@@ -9,7 +9,6 @@ using C9CallTypes.Intercom.Contracts.ActivityRecord;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
-using C9CallTypes.Intercom.Utility;
 using C9Logging.Contracts;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
@@ -311,7 +310,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
                 // the next call does not start muted.
                 if (!oldState.IsOffline && !oldState.IsIdle && IsMuted && AllowMute)
                 {
-                    GatewayService.MuteChannel(C9RefNum);
+                    GatewayService.MuteChannel(C9RefNum, false);
                 }
             }
 
@@ -353,7 +352,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
         if (oldState.IsOffline && State.IsOffline || oldState.IsIdle && State.IsIdle)
             _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(null, RecordedWhen.SocketObjectReceived), Loggers.SocketObject);
         else
-            _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(new { preConditions, sipIntercomStateChange }), Loggers.SocketObject);
+            _logService.Info(socketObject.SocketObjectRecorder?.GenerateMessage(new { preConditions, sipIntercomStateChange }, RecordedWhen.StateMachineResult), Loggers.SocketObject);
 
         // Once an outgoing call has reached Idle it counts as established, so Dispose will not
         // play the error tone or publish the failure notification.
@@ -492,7 +491,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
             }
             else
             {
-                AlertIncomingCall(AllowPopupNotification);
+                AlertIncomingCall(AllowPopupNotification, false);
                 IntercomService.IntercomCallURing(C9RefNum, Priority, RingtoneSilenced);
                 _intercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
             }
@@ -601,7 +600,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
 
     public override ReceiveCallMode ReceiveCallState
     {
-        get => IntercomService.IsSipDynamicAutoAnswer ? ReceiveCallMode.AutoAnswer : ReceiveCallMode.Alert;
+        get => IntercomService.IsSipDynamicAutoAnswer ? ReceiveCallMode.AutoAnswer : ReceiveCallMode.Ring;
         set
         {
             // No-op
@@ -707,7 +706,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
 
             // In auto-answer mode the subscription opens the channel directly, with the mic on
             // only for Talk mode.
-            if (ReceiveCallState != ReceiveCallMode.Alert)
+            if (ReceiveCallState != ReceiveCallMode.Ring)
             {
                 GatewayService.RunOnGatewayQueue(eventGateWay =>
                 {

@@ -294,7 +294,7 @@ namespace C9CallTypes.Group
                 {
                     DeviceInUse = PushToTalk;
                     _cloudHubService.UpdateButton(this, false);
-                    _functionKeyService.UpdateFunctionKeyState(((int)BroadcastGroupCode).GetFunctionKeyOfGroup(), value ? FunctionState.InteractionActive : FunctionState.InteractionIdle);
+                    _functionKeyService.UpdateFunctionKeyState(((int)BroadcastGroupCode).GetFunctionKeyOfGroup(), value ? FunctionState.On : FunctionState.Off);
                 }
 
                 // Clearing ForceLatched on release stops an enforced latch from carrying over to

@@ -18,6 +18,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using C9StateMachine;
 using Prism.Events;
+using DynamicGroupIntercomViewModel = QuabeVia.Components.DialBoard.Button.DynamicGroupIntercomViewModel;
 
 namespace C9CallTypes.Intercom.ActivityRecord
 {
@@ -126,7 +127,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             string buttonName = GetButtonName(viewModelType, button.ButtonLabel);
 
             // Both On and OnOverride count as recorded, which is written as rOpt=1.
-            bool isRecorded = button.RecordingOption == RecordingOption.OnOverride || button.RecordingOption == RecordingOption.On;
+            bool isRecorded = button.RecordingOption == RecordingOption.InitiallyOn || button.RecordingOption == RecordingOption.RecordingOn;
 
             // The order here is very important. They need to be checked from the most complicated condition to the least complicated condition.
             // AR_STOP_USER, AR_STOP_AUTO should always be spitted out when the overall gateway state is idle. It will show the cause of idling.
@@ -225,7 +226,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             var iface = audioDeviceTarget.ToiFace();
             string callButtonType = GetCallButtonType(viewModelType);
             string buttonName = GetButtonName(viewModelType, button.ButtonLabel);
-            bool isRecorded = button.RecordingOption == RecordingOption.OnOverride || button.RecordingOption == RecordingOption.On;
+            bool isRecorded = button.RecordingOption == RecordingOption.InitiallyOn || button.RecordingOption == RecordingOption.RecordingOn;
 
             string rolloverArgs = string.Empty;
             // Dynamic intercom types share a fixed button name, so vcName carries the c9RefNum to
@@ -236,7 +237,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             }
 
             string participnatNote = ConstructParticipantNote(previousSO, callButtonType, farendNumber, farendName);
-            SocketObjectRecorder sor = new SocketObjectRecorder(c9RefNum, RecorderReason.BusinessEvent);
+            SocketObjectRecorder sor = new SocketObjectRecorder(c9RefNum, RecorderReason.SocketObjectEvent);
             // The stop entry reuses the old record body. The following start entry always gets a
             // freshly generated body, with a new ts, under the same ucId.
             if (_activeArRecords.ContainsKey(c9RefNum))
@@ -351,7 +352,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             string opusString = _userPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
 
             int iface = audioDeviceTargetAfter.ToiFace();
-            bool isRecorded = button.RecordingOption == RecordingOption.OnOverride || button.RecordingOption == RecordingOption.On;
+            bool isRecorded = button.RecordingOption == RecordingOption.InitiallyOn || button.RecordingOption == RecordingOption.RecordingOn;
             
             TryAndGenerateCallRecordString(c9RefNum, buttonName, button.VcId, button.VcInstId, audioDeviceTargetAfter, ucId, callButtonType, isRecorded, socketObject.DeviceFailureFlag);
 
@@ -413,7 +414,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
                 }
 
                 string notes = "cr=stop,crEvent=UserRelease,"+ dICMString+ opusString+"iface=" + ifaceString + "," + arString;
-                UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, notes, endUsers, string.Empty, new SocketObjectRecorder(c9RefNum, RecorderReason.AutomaticallyStopped));
+                UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, notes, endUsers, string.Empty, new SocketObjectRecorder(c9RefNum, RecorderReason.GlobalRelease));
             }
         }
 
@@ -597,7 +598,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
 
             _dbActivityRecordStringService.Add(
                 userInfo.UserName, 
-                CallRecordType.Action, 
+                CallRecordType.Intercom, 
                 "cr" + callButtonType.ToUpper(),  
                 "c9client", 
                 notes + $",tsnow={timestampMsNow}{fileName.ToFailedDeviceInfo()},tsserver={_refreshLoginService.ServerTimeEpochMs},tsrtt={_refreshLoginService.ServerRoundtripMs}",  

@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
-using C9CallTypes.Intercom.Utility;
 using C9CloudHub.Contracts.Services;
 using C9Logging.Contracts;
 using DrariRia.Dto;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.Models;
 using System.Collections.Generic;

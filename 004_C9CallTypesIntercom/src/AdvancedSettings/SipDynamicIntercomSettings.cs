@@ -89,7 +89,7 @@ namespace C9CallTypes.Intercom.AdvancedSettings
                 {"action", "sip"}
             };
 
-            var response = await _restcallService.PutAsync<SipDynamicIntercomStaticButton>(queryParams);
+            var response = await _restcallService.PutAsync<SipDynamicIntercomStaticButton>(queryParams, null);
             if (response.IsSuccessStatusCode)
             {
                 ViewModel.ApplySettings(this);  

@@ -5,6 +5,7 @@ using C9Logging.Contracts;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Concurrency;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,6 @@
 using C9CallTypes.Intercom.Connection;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Services;
-using C9CallTypes.Intercom.Utility;
 using C9CloudHub.Contracts.Services;
 using C9Logging.Contracts;
 using MineTra.Contracts;

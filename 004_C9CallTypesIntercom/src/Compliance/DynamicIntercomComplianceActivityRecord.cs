@@ -49,7 +49,7 @@ namespace C9CallTypes.Intercom.Compliance
             }
 
             // The multichannel flag is added only in multi-channel mode and omitted otherwise.
-            if (ParentCallRecord.RecordingChannelizedMode == MineTra.Contracts.RecordingChannelizedMode.Multi)
+            if (ParentCallRecord.RecordingChannelizedMode == MineTra.Contracts.RecordingChannelizedMode.MultiChannel)
             {
                 requestValue.Append(",multiChannelRecording=true");
             }

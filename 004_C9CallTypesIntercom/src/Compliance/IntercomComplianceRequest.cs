@@ -27,7 +27,7 @@ namespace C9CallTypes.Intercom.Compliance
 			{
 				SelfActiveAudioDevice = audioDeviceManager.IntercomDefaultDevice == AudioDeviceTarget.None ||
 				                        audioDeviceManager.IntercomDefaultDevice == AudioDeviceTarget.Default
-					? AudioDeviceTarget.PhoneHandset
+					? AudioDeviceTarget.LeftHandset
 					: audioDeviceManager.IntercomDefaultDevice;
 			}
 		}

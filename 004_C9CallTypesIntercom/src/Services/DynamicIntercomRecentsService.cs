@@ -8,7 +8,6 @@ using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom.Services.UserService;
-using C9CallTypes.Intercom.Utility;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;

@@ -440,9 +440,9 @@ namespace C9CallTypes.Intercom.Services
             // throw on StartsWith.
             if (string.Equals(msg.Im, SipIcmIm, StringComparison.InvariantCultureIgnoreCase) && msg.Ref.StartsWith("SIPDICM_"))
             {
-                // Only Requesting counts as a connect request. Every other status on a matching
+                // Only Ok counts as a connect request. Every other status on a matching
                 // lock message is treated as a disconnect.
-                if (msg.Status == InstantMessageStatus.Requesting)
+                if (msg.Status == InstantMessageStatus.Ok)
                 {
                     // peer (on remote system) requesting to connect to you
                     var buttonStore = ButtonStore.Value;
@@ -856,7 +856,7 @@ namespace C9CallTypes.Intercom.Services
                 VcInstId = 0,
                 Sfu = 0,
                 LastUpdated = $"{DateTime.Now:yyyy-MM-ddTHH:mm:ss}.000+000",
-                RecordingOption = UserPreferenceCacheService.General.VoiceRecording ? RecordingOption.UserEnabled : RecordingOption.Disabled
+                RecordingOption = UserPreferenceCacheService.General.VoiceRecording ? RecordingOption.RecordingOn : RecordingOption.RecordingOff
             };
         }
 
@@ -876,7 +876,7 @@ namespace C9CallTypes.Intercom.Services
                 VcInstId = 0,
                 Sfu = 0,
                 LastUpdated = $"{DateTime.Now:yyyy-MM-ddTHH:mm:ss}.000+000",
-                RecordingOption = UserPreferenceCacheService.General.VoiceRecording ? RecordingOption.UserEnabled : RecordingOption.Disabled
+                RecordingOption = UserPreferenceCacheService.General.VoiceRecording ? RecordingOption.RecordingOn : RecordingOption.RecordingOff
             };
         }
 

@@ -128,7 +128,7 @@ namespace C9CallTypes.Intercom.Services
 
                 //Notify and update buttonboard when DND is enabled/disabled
                 _buttonBoardService.OnIntercomDnDChanged(_isDnd);
-                _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.DoNotDisturb, value ? FunctionState.Active : FunctionState.Inactive);
+                _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.DndIntercom, value ? FunctionState.On : FunctionState.Off);
 
                 if (_isDnd)
                 {
@@ -196,7 +196,7 @@ namespace C9CallTypes.Intercom.Services
 
         public void IntercomCallIRing(string intercomId, AudioDeviceTarget device)
         {
-            _soundPlayer.PlayRingBack(device, new RingBackTone("CallWaitingTone", RingCadence.TwoShortLong, IntercomToneVolume(), intercomId, device));
+            _soundPlayer.PlayRingBack(device, new RingBackTone("CallWaitingTone", RingCadence.Continuous, IntercomToneVolume(), intercomId, device));
         }
 
         public void IntercomStopIRing(string intercomId)
@@ -236,7 +236,7 @@ namespace C9CallTypes.Intercom.Services
 
             var jsonString = _userPreferenceCacheService.General.ToJson();
             var success = await _userPreferenceCacheService.PartialSaveAsync(jsonString,
-                _userPreferenceCacheService.General.GetReflectionPath(_userPreferenceCacheService.General));
+                _userPreferenceCacheService.General.GetReflectionPath());
 
             if (!success)
             {
@@ -267,7 +267,7 @@ namespace C9CallTypes.Intercom.Services
 
             var jsonString = _userPreferenceCacheService.General.ToJson();
             var success = await _userPreferenceCacheService.PartialSaveAsync(jsonString,
-                _userPreferenceCacheService.General.GetReflectionPath(_userPreferenceCacheService.General));
+                _userPreferenceCacheService.General.GetReflectionPath());
 
             if (!success)
             {
@@ -289,7 +289,7 @@ namespace C9CallTypes.Intercom.Services
 
             var jsonString = _userPreferenceCacheService.General.ToJson();
             return await _userPreferenceCacheService.PartialSaveAsync(jsonString,
-                _userPreferenceCacheService.General.GetReflectionPath(_userPreferenceCacheService.General));
+                _userPreferenceCacheService.General.GetReflectionPath());
         }
 
         public void RegisterListener(IIntercomListener listener)

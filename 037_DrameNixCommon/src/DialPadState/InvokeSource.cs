@@ -34,6 +34,9 @@ namespace DrameNix.Common.DialPadState
         P2P,
         Pbx,
         PbxMenuItem,
-        User
+        User,
+
+        // Added from the callers: the dynamic intercom service tells a redial apart.
+        Redial
     }
 }

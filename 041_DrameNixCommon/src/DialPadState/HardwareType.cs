@@ -9,7 +9,9 @@ namespace DrameNix.Common.DialPadState
         ButtonBoard,
         TouchScreen,
 
-        // Added from the callers: the shout-down button tells a mouse press apart from hardware and touch.
-        Mouse
+        // Added from the callers: the shout-down button tells a mouse press, the SIP dynamic
+        // intercom a phone press, apart from the others.
+        Mouse,
+        Phone
     }
 }

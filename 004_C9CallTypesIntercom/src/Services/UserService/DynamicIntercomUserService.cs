@@ -30,6 +30,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.Models;
 using QuabeVia.Components.Authentication.LoginServices;
+using QuabeVia.Components.DynamicIntercom;
 #nullable enable
 namespace C9CallTypes.Intercom.Services.UserService;
 
@@ -253,7 +254,7 @@ public class DynamicIntercomUserService : BindableBase, IDynamicIntercomUserServ
         }
         // User names are de-duplicated before the request. Every entry in usersForStatusUpdate is
         // still updated from the shared result afterwards.
-        var resultTask = GetDynamicIntercomUsersStatuses(usersForStatusUpdate.DistinctBy(u => u.UserName).Select(u => u.UserName).ToList(),
+        var resultTask = GetDynamicIntercomUsersStatuses(ListExtensions.DistinctBy(usersForStatusUpdate, u => u.UserName).Select(u => u.UserName).ToList(),
             cancellationTokenSource);
         // The extra 60 second delay bounds the wait even though the status request has its own
         // timeout. If the delay wins, every user in the batch is set to ServerError.

@@ -243,7 +243,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
             FilteredList = new ObservableCollection<IDynamicIntercomUser>();
             Recents = new ObservableCollection<DynamicIntercomRecent>();
             Button = null;
-            _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.IntercomCallWell, FunctionState.Off);
+            _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.DynamicIntercom, FunctionState.Off);
 
             if (fromC9Device)
             {
@@ -268,7 +268,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
 
             if (dlgActionResult.ActionMode == DynamicGroupIntercomDialPadMode.NewCall)
             {
-                _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.IntercomCallWell, FunctionState.Active);
+                _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.DynamicIntercom, FunctionState.On);
 
                 Recents = new ObservableCollection<DynamicIntercomRecent>(_dynamicIntercomRecentsService.GetRecents());
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using C9CallTypes.Intercom.Wpf.Community;
-using DrameNix.Common.Components.ConnectionAmountControl;
 
 namespace C9CallTypes.Intercom.Wpf.IntercomInvite;
 
