@@ -7,6 +7,7 @@ using DrariRia.Dto;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.DialPadState.CloudHub;
 using C9CloudHub.Contracts.Services;
+using DrameNix.Common.Events;
 using DrameNix.Common.Services;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
@@ -153,7 +154,7 @@ namespace C9CallTypes.ShoutDown.AdvancedSettings
             }
         }
 
-        public bool IsAudioDeviceSelectedDefault => AudioDeviceSelected == AudioDeviceAvailable.NoPreference;
+        public bool IsAudioDeviceSelectedDefault => AudioDeviceSelected == AudioDeviceAvailable.Default;
 
         public bool IsLatching
         {
@@ -244,7 +245,7 @@ namespace C9CallTypes.ShoutDown.AdvancedSettings
             {
                 var canDisable =
                     _dialogService.ShowDialog("Auto Connect",
-                        "Do you wish to disable auto connect feature?");
+                        "Do you wish to disable auto connect feature?", DialogType.YesNo);
 
                 // A dialog result of false or null both count as a cancel. The flag makes the next
                 // CanClose return false, so the dialog stays open.
