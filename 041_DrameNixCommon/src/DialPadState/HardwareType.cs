@@ -10,8 +10,9 @@ namespace DrameNix.Common.DialPadState
         TouchScreen,
 
         // Added from the callers: the shout-down button tells a mouse press, the SIP dynamic
-        // intercom a phone press, apart from the others.
+        // intercom a phone press and the hoot button an up event apart from the others.
         Mouse,
-        Phone
+        Phone,
+        Up
     }
 }

@@ -10,6 +10,11 @@ using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Hoot;
 using C9CallTypes.RingDown;
 using C9CallTypes.ShoutDown;
+using C9CallTypes.TvAudio;
+using CdtExtensionAppearanceModel = C9CallTypes.CloudDialTone.CdtExtensionAppearanceModel;
+using CdtSpeedDialModel = C9CallTypes.CloudDialTone.CdtSpeedDialModel;
+using CdtBoxOnExtensionAppearanceModel = C9CallTypes.CloudDialTone.CdtBoxOnExtensionAppearanceModel;
+using IPbxSpeedDialViewModel = C9CallTypes.Pbx.Contracts.IPbxSpeedDialViewModel;
 
 namespace QuabeVia.Components.DialBoard.Button
 {

@@ -1,4 +1,4 @@
-namespace QuabeVia.Components.DialBoard.Button;
+namespace C9CallTypes.TvAudio;
 
 using MineTra.Contracts;
 using C9CallTypes.CloudDialTone.Contracts;
@@ -18,16 +18,14 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DialPadState.CloudHub;
-using C9CloudHub.Contracts.Elements.Buttons;
 using C9CloudHub.Contracts.Services;
-using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
 using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.DialPadState.UIClickMode;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Contracts;
-using C9CloudHub.Elements.Buttons;
 using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
+using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.DialBoard.ConnectionStrategy;
 using QuabeVia.Components.RequestInvitation;
 using C9ButtonBoard.Contracts;
@@ -96,7 +94,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         this._containerProvider = containerProvider;
         // A null parameter means a plain press; any other value makes the press latching and is
         // passed as the device only if it is an AudioDeviceTarget.
-        this.InvokeAction = o => this.Invoke(o is null ? CompositeInvokeMode.Default : CompositeInvokeMode.Latching, InvokeSource.Ui, o as AudioDeviceTarget?);
+        this.InvokeAction = o => this.Invoke(o is null ? CompositeInvokeMode.Toggle : CompositeInvokeMode.Connect, InvokeSource.Ui, o as AudioDeviceTarget?);
 
         this.State = TvAudioState.Idle;
         this.PreviousState = TvAudioState.Idle;
@@ -136,14 +134,6 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         }
     }
 
-    public ICloudHubButtonCacheItem GenerateCloudHubCache(ICloudHubService cloudHubService)
-    {
-        var ret = new TvAudioCloudHubButtonCache(this);
-        ret.Sync(cloudHubService);
-
-        return ret;
-    }
-
     public override int SortPriority => 8;
 
     public override void ShowAdvancedSettings()
@@ -151,7 +141,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         throw new NotSupportedException();
     }
 
-    public override void ApplySettings(AdvancedSettings.Settings settings)
+    public override void ApplySettings(QuabeVia.Components.DialBoard.Button.AdvancedSettings.Settings settings)
     {
         throw new NotSupportedException();
     }
@@ -188,11 +178,6 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
     }
 
     public override bool IsOffline => this.State == TvAudioState.Offline;
-
-    public ITraderButtonStateCache GenerateStateCache()
-    {
-        return null;
-    }
 
     public override IConnectionState GetCurrentState()
     {
@@ -231,7 +216,7 @@ public class TvAudioViewModel : ButtonViewModel, ITvAudioViewModel
         if (isKeyDown)
         {
             // Only key-down acts; key-up is ignored and the press is always reported as unhandled.
-            this.Invoke(CompositeInvokeMode.Default, InvokeSource.Hardware, audioDeviceTarget);
+            this.Invoke(CompositeInvokeMode.Toggle, InvokeSource.Hardware, audioDeviceTarget);
         }
 
         return false;

@@ -30,7 +30,7 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
       InvokeMode = invokeMode;
     }
 
-    public override ConnectionStrategyType StrategyType => ConnectionStrategyType.TVAudioStrategy;
+    public override ConnectionStrategyType StrategyType => ConnectionStrategyType.TvAudio;
 
     protected override string GetRequestLogDetails()
     {
@@ -86,17 +86,17 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
       // audio is used.
       var targetDevice = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.TvAudio);
 
-      // With no audio device, nothing is connected or released and the outcome is InvalidState.
+      // With no audio device, nothing is connected or released and the outcome is InvalidDeviceTarget.
       if (targetDevice == AudioDeviceTarget.None)
       {
-        return new TvAudioConnectionResult() { Outcome = ConnectionResultOutcome.InvalidState };
+        return new TvAudioConnectionResult() { Outcome = ConnectionResultOutcome.InvalidDeviceTarget };
       }
 
       var result = new TvAudioConnectionResult();
       if (existing is null)
       {
-        // A first connection is created regardless of invoke mode, even Exit or Monitor.
-        result.ToConnect = _connectionStore.CreateTVAudioConnection(targetDevice, request.Source, request.InvokeMode);
+        // A first connection is created regardless of invoke mode, even Disconnect or Toggle.
+        result.ToConnect = (TvAudioConnection)_connectionStore.CreateTVAudioConnection(targetDevice, request.Source, request.InvokeMode);
         // Track feature usage adoption
         _logService.Kpi("TVAudio Broadcast used");
       }
@@ -104,18 +104,18 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
       {
         switch (request.InvokeMode)
         {
-          case CompositeInvokeMode.Activate:
+          case CompositeInvokeMode.Connect:
             {
-              // Activate on an existing feed replaces it with a new connection on the target
+              // Connect on an existing feed replaces it with a new connection on the target
               // device; the old one is removed without being added to ToRelease.
               _connectionStore.RemoveConnection(existing);
-              result.ToConnect = _connectionStore.CreateTVAudioConnection(targetDevice, request.Source, request.InvokeMode);
+              result.ToConnect = (TvAudioConnection)_connectionStore.CreateTVAudioConnection(targetDevice, request.Source, request.InvokeMode);
               result.IsSwitchingDevice = true;
               break;
             }
-          // Exit and Monitor both close an open feed.
-          case CompositeInvokeMode.Exit:
-          case CompositeInvokeMode.Monitor:
+          // Disconnect and Toggle both close an open feed.
+          case CompositeInvokeMode.Disconnect:
+          case CompositeInvokeMode.Toggle:
             {
               _connectionStore.RemoveConnection(existing);
               result.ToRelease.Add(existing);
@@ -130,6 +130,6 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
       return result;
     }
 
-    public override ConnectionStrategyType StrategyType => ConnectionStrategyType.TVAudioStrategy;
+    public override ConnectionStrategyType StrategyType => ConnectionStrategyType.TvAudio;
   }
 }

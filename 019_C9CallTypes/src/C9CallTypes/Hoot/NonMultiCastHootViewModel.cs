@@ -305,11 +305,11 @@ namespace C9CallTypes.Hoot
 
         private void SetCallHistory(SocketObject socketObject)
         {
-            // LastFirst names have the form "last(first)". The text between the parentheses is
+            // LastNameAndUserName names have the form "last(first)". The text between the parentheses is
             // compared with the local user name, so this user's own open mic is left out. Only
             // non-gateway sessions with the mic "on" count as remote talkers, and they are
-            // reported by their First-format name.
-            List<string> remoteSubscribers = socketObject.NonGatewaySessions().Where(x => x.Mic.Equals(MIC_ON)).ToList().Where(x => GetName(x.Uid, UserNameDisplayFormat.LastFirst).Split('(')[1].Split(')')[0] != UserInfo.UserName).Select(x => GetName(x.Uid, UserNameDisplayFormat.First)).ToList();
+            // reported by their LastName-format name.
+            List<string> remoteSubscribers = socketObject.NonGatewaySessions().Where(x => x.Mic.Equals(MIC_ON)).ToList().Where(x => GetName(x.Uid, UserNameDisplayFormat.LastNameAndUserName).Split('(')[1].Split(')')[0] != UserInfo.UserName).Select(x => GetName(x.Uid, UserNameDisplayFormat.LastName)).ToList();
             _callHistoryService.UpdateNonMulticastHootHistory(C9RefNum, this.ButtonLabel, PreviousState, State, GetCurrentSubscribers(socketObject), remoteSubscribers, this.Button.MaxTalkers);
         }
 
@@ -353,15 +353,15 @@ namespace C9CallTypes.Hoot
 
             switch (displayFormat)
             {
-                case UserNameDisplayFormat.LastFirstAlias:
+                case UserNameDisplayFormat.LastNameAndUserId:
                     // Virtual users have no alias form, so null is returned for them instead of a
                     // "name(uid)" string.
                     return VIRTUAL_USERS.Keys.Contains(uid) ? null : $"{lastName}({uid})";
-                case UserNameDisplayFormat.LastFirst:
+                case UserNameDisplayFormat.LastNameAndUserName:
                     return $"{lastName}({firstName})";
-                case UserNameDisplayFormat.FirstLast:
+                case UserNameDisplayFormat.UserName:
                     return firstName;
-                case UserNameDisplayFormat.First:
+                case UserNameDisplayFormat.LastName:
                     return lastName;
                 case UserNameDisplayFormat.None:
                     return string.Empty;
@@ -488,8 +488,8 @@ namespace C9CallTypes.Hoot
 
             if (!Button.IsTalker)
             {
-                NotificationService.Publish("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warn, displayToast: true);
-                CloudHubService.ShowBanner("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warn, true);
+                NotificationService.Publish("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warning);
+                CloudHubService.ShowBanner("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warning, true);
                 EventAggregator.GetEvent<BB24ListenerOnlyToastEvent>()?.Publish(new NotificationToastData() {Title = "Not a Talker", Detail = "Hoots are available for Talkers only.", Tag = "BB24_Hoot_Listener"});
             }
             else
@@ -499,7 +499,7 @@ namespace C9CallTypes.Hoot
                 // user is refused. The preselected device is released so it doesn't stay reserved.
                 if (this.GetCurrentTalkers().Count() >= MaximumTalkerCount && (State.IsActive || State.IsUBusy))
                 {
-                    NotificationService.Publish("Maximum number of Hoot talkers currently speaking.", NotificationLevel.Warn, displayToast: true);
+                    NotificationService.Publish("Maximum number of Hoot talkers currently speaking.", NotificationLevel.Warning);
                     AudioDeviceManager.ReleaseDevicePreselect();
                     return;
                 }
@@ -515,7 +515,7 @@ namespace C9CallTypes.Hoot
                     }
                     else
                     {
-                        NotificationService.Publish("Hoot cannot be used without a left handset set up.", NotificationLevel.Warn, displayToast: true);
+                        NotificationService.Publish("Hoot cannot be used without a left handset set up.", NotificationLevel.Warning);
                         AudioDeviceManager.ReleaseDevicePreselect();
                         return;
                     }
@@ -528,7 +528,7 @@ namespace C9CallTypes.Hoot
                     }
                     else
                     {
-                        NotificationService.Publish("Hoot cannot be used without a right handset set up.", NotificationLevel.Warn, displayToast: true);
+                        NotificationService.Publish("Hoot cannot be used without a right handset set up.", NotificationLevel.Warning);
                         AudioDeviceManager.ReleaseDevicePreselect();
                         return;
                     }
@@ -541,7 +541,7 @@ namespace C9CallTypes.Hoot
                     }
                     else
                     {
-                        NotificationService.Publish("Hoot cannot be used without a microphone set up.", NotificationLevel.Warn, displayToast: true);
+                        NotificationService.Publish("Hoot cannot be used without a microphone set up.", NotificationLevel.Warning);
                         AudioDeviceManager.ReleaseDevicePreselect();
                         return;
                     }

@@ -7,6 +7,9 @@ namespace DrameNix.Common.DialPadState.Models {
         LastName,
         LastNameAndUserName,
         FirmName,
-        LastNameAndUserId
+        LastNameAndUserId,
+
+        // Added from the callers: the hoot button names no one under this format.
+        None
     }
 }

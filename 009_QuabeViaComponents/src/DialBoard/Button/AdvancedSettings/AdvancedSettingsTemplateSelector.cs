@@ -2,6 +2,7 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings;
 
 using System.Windows;
 using System.Windows.Controls;
+using C9CallTypes.CloudDialTone.AdvancedSettings;
 using C9CallTypes.Pbx.AdvancedSettings;
 using C9CallTypes.Group.AdvancedSettings;
 using C9CallTypes.Hoot.AdvancedSettings;

@@ -72,19 +72,19 @@ namespace C9CallTypes.Hoot.SoParsing
             if (me.Dev == "lhs")
             {
                 item.PreviousAudioDevice = item.AudioDeviceType;
-                item.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.leftSpeaker;
+                item.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.LeftHandset;
             }
 
             else if (me.Dev == "rhs")
             {
                 item.PreviousAudioDevice = item.AudioDeviceType;
-                item.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.rightSpeaker;
+                item.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.RightHandset;
             }
 
             else
             {
                 item.PreviousAudioDevice = item.AudioDeviceType;
-                item.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.transducer;
+                item.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.Mic;
             }
         }
     }

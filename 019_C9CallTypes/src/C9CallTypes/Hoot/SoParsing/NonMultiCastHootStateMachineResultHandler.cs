@@ -128,7 +128,7 @@ namespace C9CallTypes.Hoot.SoParsing
 
             if (session == null)
             {
-                viewModel.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.invalid;
+                viewModel.AudioDeviceType = MineTra.Contracts.AudioDeviceTarget.None;
             }
         }
 

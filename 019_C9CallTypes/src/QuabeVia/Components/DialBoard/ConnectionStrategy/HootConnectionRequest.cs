@@ -18,7 +18,7 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
         /// before any property is set.
         /// </summary>
         public HootConnectionRequest(INonMultiCastHootViewModel source, CompositeInvokeMode invokeMode, AudioDeviceTarget? targetDevice)
-            : base(InvokeSource.HootDialPad, source.C9RefNum, targetDevice)
+            : base(InvokeSource.DialPad, source.C9RefNum, targetDevice)
         {
             Source = source;
             InvokeMode = invokeMode;

@@ -33,8 +33,8 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
         public override HootConnectionResult Execute(HootConnectionRequest request)
         {
             // A device given on the request wins; otherwise falls back to the default device for
-            // regular calls.
-            var device = request.TargetDevice ?? _audioDeviceManager.GetDefaultDevice(CallType.Regular);
+            // hoot calls.
+            var device = request.TargetDevice ?? _audioDeviceManager.GetDefaultDevice(CallType.Hoot);
             // With no usable device, stop before connecting and tell the caller to show an audio
             // error.
             if (device == AudioDeviceTarget.None)
