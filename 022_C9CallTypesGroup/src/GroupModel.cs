@@ -502,7 +502,7 @@ namespace C9CallTypes.Group
             RefreshSubscribers();
         }
 
-        public override CallType CallType => CallType.PBXBroadcastGroup;
+        public override CallType CallType => CallType.GroupBroadcast;
 
         public bool DeviceInUse
         {

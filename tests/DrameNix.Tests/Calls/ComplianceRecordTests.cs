@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using C9CallTypes.Intercom.Compliance;
 using C9CallTypes.ShoutDown.Compliance;
 using C9Logging.Contracts;
 using C9StateMachine;
 using DrameNix.Common.Components.ActivityRecord;
+using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Compliance;
 using DrameNix.Common.Concurrency;
 using MineTra.Contracts.Gateway.Models;
+using System.Linq;
 using Xunit;
 
 namespace DrameNix.Tests.Calls
@@ -101,6 +104,33 @@ namespace DrameNix.Tests.Calls
 
             call.Process(Request(So("on"), So("off"), ShoutDownState.IBusy, ShoutDownState.Active, listener), null);
             Assert.Equal(ComplianceForceTerminationReason.AlreadyEnd, call.ShouldForceTerminate(muted));
+        }
+            private static SocketObject Icm(string dev) => new SocketObject
+        {
+            SoName = "ICM1",
+            Sessions = new[] { new Session { Id = "s1", Uname = "me", Unamef = "me", Uid = 1, Mic = "on", Ch = "active", Dev = dev },
+                new Session { Id = "s2", Uname = "far", Unamef = "far", Uid = 2, Mic = "on", Ch = "active" } }
+        };
+
+        private static IntercomComplianceRequest Intercom(SocketObject before, SocketObject after, IntercomState from, IntercomState to, Listener listener) =>
+            new IntercomComplianceRequest("ICM1", "20", "21", "us", "1.0", false, true, "me", "Icm", before, after, from, to,
+                ComplianceRequestReason.SocketObjectReceived, Make<IGatewayService>(), Make<ILogService>(), Make<IRefreshLoginService>(), listener, Make<IAudioDeviceManager>());
+
+        [Fact]
+        public void AnIntercomDeviceChangeWhileBusyStopsTheRecordAsToggleDevice()
+        {
+            var service = new IntercomComplianceService();
+            var listener = new Listener();
+            service.LogOn();
+
+            service.Process(Intercom(Icm("lhs"), Icm("lhs"), IntercomState.Idle, IntercomState.AllBusy, listener));
+            var first = listener.Records.Cast<IComplianceActivityRecord<IntercomComplianceRequest, IntercomState>>().ToList();
+            Assert.NotEmpty(first);
+
+            service.Process(Intercom(Icm("lhs"), Icm("rhs"), IntercomState.AllBusy, IntercomState.AllBusy, listener));
+            var stop = Assert.Single(listener.Records.Cast<IComplianceActivityRecord<IntercomComplianceRequest, IntercomState>>().Skip(first.Count));
+            Assert.Equal(("stop", "toggleDevice"), (stop.Cr, stop.CrEvent));
+            Assert.True(stop.ParentCallRecord.IsEnded);
         }
     }
 }

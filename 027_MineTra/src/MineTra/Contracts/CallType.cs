@@ -29,11 +29,14 @@ namespace MineTra.Contracts
         Normal = RingDown,
         PushToTalk = Intercom,
         OutgoingPlaceCall = Pbx,
-        GroupBroadcast = Group,
         ConferenceHost = Intercom,
         NonSelective = Pbx,
         Hoot = NonMulticastHoot,
         // The blank dial pad item (037) names the call type it has none of.
-        Undefined = None
+        Undefined = None,
+        // The group broadcast button and the composite line: the CloudHub history row tells them
+        // apart from Group and ShoutDown.
+        GroupBroadcast = Unknown + 1,
+        Composite = Unknown + 2
     }
 }
