@@ -16,11 +16,11 @@ namespace QuabeVia.Components.DialBoard.Button
                 // null c9ref passes when the toggle reference is also null.
                 return c9ref == micCanToggleC9Ref;
             }
-            else if (currentDevice == AudioDeviceTarget.LeftHandset)
+            else if (currentDevice == AudioDeviceTarget.Lhs)
             {
                 return c9ref == lhsCanToggleC9Ref;
             }
-            else if (currentDevice == AudioDeviceTarget.RightHandset)
+            else if (currentDevice == AudioDeviceTarget.Rhs)
             {
                 return c9ref == rhsCanToggleC9Ref;
             }

@@ -147,7 +147,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
                 bool? dialogResult = _dialogService.Value.ShowDialog(
                     "Remove User",
                     "Do you wish to remove the user from the call",
-                    DialogType.OKCancel);
+                    DialogType.OkCancel);
 
                 // A cancelled or dismissed dialog gives null or false, and GetValueOrDefault
                 // treats both as "no".
@@ -171,7 +171,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
                 TraderDialPadService.Close();
 
                 DynamicIntercomUserService.OnGroupDynamicIntercomCall(users,
-                    openPosition: openPosition);
+                    InvokeSource.CallWellDialPad, device: openPosition);
 
                 // The log wording follows the first user only, so a mixed list is logged by its
                 // first entry.
@@ -315,7 +315,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
                 string rules = _searchHelper.ApplyFilterRules(searchText);
                 var users = DynamicIntercomUserService.Search(rules) as IEnumerable<IDynamicIntercomUser>;
                 FilteredList = new ObservableCollection<IDynamicIntercomUser>();
-                FilteredList.AddRange(users);
+                foreach (var user in users) FilteredList.Add(user);
                 return;
             }
 
@@ -389,7 +389,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
                     : $"Dynamic Intercom started from dialpad via {initiatedFrom}. Number of users called: {usersToCall.Count}");
 
             DynamicIntercomUserService.OnGroupDynamicIntercomCall(usersToCall,
-                openPosition: openPosition);
+                InvokeSource.CallWellDialPad, device: openPosition);
         }
         /// <summary>
         /// Skips duplicates and unselectable users. This path does not check MaxParticipants.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DrameNix.Common.DialPadState;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -46,16 +47,16 @@ namespace C9CallTypes.Intercom.Wpf.GlobalSearchView
             CallIntercomCommand = new DelegateCommand(() =>
             {
                 _logService.Kpi("Dynamic intercom initiated from global search result.");
-                _dynamicIntercomUserService.OnGroupDynamicIntercomCall(new List<IDynamicIntercomUser> {Underlying});
+                _dynamicIntercomUserService.OnGroupDynamicIntercomCall(new List<IDynamicIntercomUser> {Underlying}, InvokeSource.Ui);
                 // Both actions close the search view once the request has been made.
-                closable.CloseCommand.Execute(CloseSource.Routed);
+                closable.CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
             });
 
             AddIntercomCommand = new DelegateCommand(() =>
             {
                 _logService.Kpi("Intercom button created from global search result.");
-                _dynamicIntercomUserService.CreateIntercomButton(new List<IDynamicIntercomUser> { Underlying });
-                closable.CloseCommand.Execute(CloseSource.Routed);
+                _dynamicIntercomUserService.CreateIntercomButton(new List<IDynamicIntercomUser> { Underlying }, false);
+                closable.CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
             });
         }
 

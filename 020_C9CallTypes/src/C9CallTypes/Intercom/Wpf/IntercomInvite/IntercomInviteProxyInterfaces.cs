@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using C9CallTypes.Intercom.Wpf.Community;
 
 namespace C9CallTypes.Intercom.Wpf.IntercomInvite;
 

@@ -23,7 +23,7 @@ namespace C9CallTypes.Intercom.Wpf.IntercomInvite
 			string lastName,
 			string userName, 
 			string fullName,
-			IIntercomInviteViewModel viewModel) : base(id, type: 1)
+			IIntercomInviteViewModel viewModel) : base(id, 1)
 		{
 			_viewModel = viewModel;
 			FirstName = firstName;
