@@ -92,9 +92,9 @@ namespace C9CallTypes.Hoot
 
             // A non-null parameter from the view means a specific device was chosen, so it
             // connects; a null parameter toggles.
-            InvokeAction = o => Invoke(o != null ? CompositeInvokeMode.Connect : CompositeInvokeMode.Toggle, InvokeSource.Mouse, o as AudioDeviceTarget?);
+            InvokeAction = o => Invoke(o != null ? CompositeInvokeMode.Connect : CompositeInvokeMode.Toggle, InvokeSource.Ui, o as AudioDeviceTarget?);
 
-            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.Touch, IsLatching));
+            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.TouchScreen, IsLatching));
 
             _eventAggregator = eventAggregator;
             _eventAggregator.GetEvent<GlobalRelease>().Subscribe(_ => OnGlobalRelease(), ThreadOption.BackgroundThread);
@@ -140,24 +140,24 @@ namespace C9CallTypes.Hoot
             if (me.Dev == "lhs")
             {
                 PreviousAudioDevice = this.AudioDeviceType;
-                this.AudioDeviceType = AudioDeviceTarget.lhs;
+                this.AudioDeviceType = AudioDeviceTarget.LeftHandset;
             }
             else if (me.Dev == "rhs")
             {
                 PreviousAudioDevice = this.AudioDeviceType;
-                this.AudioDeviceType = AudioDeviceTarget.rhs;
+                this.AudioDeviceType = AudioDeviceTarget.RightHandset;
             }
             else
             {
                 PreviousAudioDevice = this.AudioDeviceType;
-                this.AudioDeviceType = AudioDeviceTarget.mic;
+                this.AudioDeviceType = AudioDeviceTarget.Mic;
             }
         }
 
         /// <inheritdoc />
         public override void DiagnosticProcessorInvoke(bool? connect = null, AudioDeviceTarget? device = null)
         {
-            Invoke(connect.HasValue ? (connect.Value ? CompositeInvokeMode.Connect : CompositeInvokeMode.Disconnect) : CompositeInvokeMode.Toggle, InvokeSource.DiagnosticProcessorInvoke, device);
+            Invoke(connect.HasValue ? (connect.Value ? CompositeInvokeMode.Connect : CompositeInvokeMode.Disconnect) : CompositeInvokeMode.Toggle, InvokeSource.DiagnosticProcessor, device);
         }
 
         public override bool GetPrivacy()
@@ -305,11 +305,11 @@ namespace C9CallTypes.Hoot
 
         private void SetCallHistory(SocketObject socketObject)
         {
-            // LastFirst names have the form "last(first)". The text between the parentheses is
+            // LastNameAndUserName names have the form "last(first)". The text between the parentheses is
             // compared with the local user name, so this user's own open mic is left out. Only
             // non-gateway sessions with the mic "on" count as remote talkers, and they are
-            // reported by their First-format name.
-            List<string> remoteSubscribers = socketObject.NonGatewaySessions().Where(x => x.Mic.Equals(MIC_ON)).ToList().Where(x => GetName(x.Uid, UserNameDisplayFormat.LastFirst).Split('(')[1].Split(')')[0] != UserInfo.UserName).Select(x => GetName(x.Uid, UserNameDisplayFormat.First)).ToList();
+            // reported by their LastName-format name.
+            List<string> remoteSubscribers = socketObject.NonGatewaySessions().Where(x => x.Mic.Equals(MIC_ON)).ToList().Where(x => GetName(x.Uid, UserNameDisplayFormat.LastNameAndUserName).Split('(')[1].Split(')')[0] != UserInfo.UserName).Select(x => GetName(x.Uid, UserNameDisplayFormat.LastName)).ToList();
             _callHistoryService.UpdateNonMulticastHootHistory(C9RefNum, this.ButtonLabel, PreviousState, State, GetCurrentSubscribers(socketObject), remoteSubscribers, this.Button.MaxTalkers);
         }
 
@@ -353,15 +353,15 @@ namespace C9CallTypes.Hoot
 
             switch (displayFormat)
             {
-                case UserNameDisplayFormat.LastFirstAlias:
+                case UserNameDisplayFormat.LastNameAndUserId:
                     // Virtual users have no alias form, so null is returned for them instead of a
                     // "name(uid)" string.
                     return VIRTUAL_USERS.Keys.Contains(uid) ? null : $"{lastName}({uid})";
-                case UserNameDisplayFormat.LastFirst:
+                case UserNameDisplayFormat.LastNameAndUserName:
                     return $"{lastName}({firstName})";
-                case UserNameDisplayFormat.FirstLast:
+                case UserNameDisplayFormat.UserName:
                     return firstName;
-                case UserNameDisplayFormat.First:
+                case UserNameDisplayFormat.LastName:
                     return lastName;
                 case UserNameDisplayFormat.None:
                     return string.Empty;
@@ -406,7 +406,7 @@ namespace C9CallTypes.Hoot
 
         public HootState PreviousState { get; set; }
 
-        public override CallType CallType => CallType.HootNonMulticast;
+        public override CallType CallType => CallType.NonMulticastHoot;
 
         public override int SortPriority => 3;
 
@@ -439,7 +439,7 @@ namespace C9CallTypes.Hoot
             {
                 if (isKeyDown)
                 {
-                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.HardwarePress, audioDeviceTarget);
+                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
             else
@@ -453,13 +453,13 @@ namespace C9CallTypes.Hoot
 
                 if (isKeyDown)
                 {
-                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.HardwarePress, audioDeviceTarget);
+                    Invoke(CompositeInvokeMode.Toggle, InvokeSource.Hardware, audioDeviceTarget);
                     // Returns true only for a non-latching key-down.
                     return true;
                 }
 
                 // Releasing a non-latching key disconnects, which gives push-to-talk behaviour.
-                Invoke(CompositeInvokeMode.Disconnect, InvokeSource.HardwarePress, audioDeviceTarget);
+                Invoke(CompositeInvokeMode.Disconnect, InvokeSource.Hardware, audioDeviceTarget);
             }
 
             return false;
@@ -469,7 +469,7 @@ namespace C9CallTypes.Hoot
         {
             // Any press that isn't a hardware press clears a pending hardware key-down. This keeps
             // a stuck pressed flag from affecting activity display.
-            if (invokeSource != InvokeSource.HardwarePress)
+            if (invokeSource != InvokeSource.Hardware)
             {
                 if (_isPressedDown)
                 {
@@ -484,12 +484,12 @@ namespace C9CallTypes.Hoot
                 return;
             }
 
-            AudioDeviceTarget? selectedDevice = audioDeviceTarget ?? AudioDeviceManager.GetDefaultDevice(CallType.HootNonMulticast);
+            AudioDeviceTarget? selectedDevice = audioDeviceTarget ?? AudioDeviceManager.GetDefaultDevice(CallType.NonMulticastHoot);
 
             if (!Button.IsTalker)
             {
-                NotificationService.Publish("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warn, displayToast: true);
-                CloudHubService.ShowBanner("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warn, true);
+                NotificationService.Publish("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warning);
+                CloudHubService.ShowBanner("Not a Talker. Hoots are available for Talkers only.", NotificationLevel.Warning, true);
                 EventAggregator.GetEvent<BB24ListenerOnlyToastEvent>()?.Publish(new NotificationToastData() {Title = "Not a Talker", Detail = "Hoots are available for Talkers only.", Tag = "BB24_Hoot_Listener"});
             }
             else
@@ -499,7 +499,7 @@ namespace C9CallTypes.Hoot
                 // user is refused. The preselected device is released so it doesn't stay reserved.
                 if (this.GetCurrentTalkers().Count() >= MaximumTalkerCount && (State.IsActive || State.IsUBusy))
                 {
-                    NotificationService.Publish("Maximum number of Hoot talkers currently speaking.", NotificationLevel.Warn, displayToast: true);
+                    NotificationService.Publish("Maximum number of Hoot talkers currently speaking.", NotificationLevel.Warning);
                     AudioDeviceManager.ReleaseDevicePreselect();
                     return;
                 }
@@ -511,11 +511,11 @@ namespace C9CallTypes.Hoot
                 {
                     if (AudioDeviceManager.LeftHandset?.IsUsable == DeviceUsableMode.Usable)
                     {
-                        selectedDevice = AudioDeviceTarget.lhs;
+                        selectedDevice = AudioDeviceTarget.LeftHandset;
                     }
                     else
                     {
-                        NotificationService.Publish("Hoot cannot be used without a left handset set up.", NotificationLevel.Warn, displayToast: true);
+                        NotificationService.Publish("Hoot cannot be used without a left handset set up.", NotificationLevel.Warning);
                         AudioDeviceManager.ReleaseDevicePreselect();
                         return;
                     }
@@ -524,11 +524,11 @@ namespace C9CallTypes.Hoot
                 {
                     if (AudioDeviceManager.RightHandset?.IsUsable == DeviceUsableMode.Usable)
                     {
-                        selectedDevice = AudioDeviceTarget.rhs;
+                        selectedDevice = AudioDeviceTarget.RightHandset;
                     }
                     else
                     {
-                        NotificationService.Publish("Hoot cannot be used without a right handset set up.", NotificationLevel.Warn, displayToast: true);
+                        NotificationService.Publish("Hoot cannot be used without a right handset set up.", NotificationLevel.Warning);
                         AudioDeviceManager.ReleaseDevicePreselect();
                         return;
                     }
@@ -537,11 +537,11 @@ namespace C9CallTypes.Hoot
                 {
                     if (AudioDeviceManager.Microphone?.IsUsable == DeviceUsableMode.Usable)
                     {
-                        selectedDevice = AudioDeviceTarget.mic;
+                        selectedDevice = AudioDeviceTarget.Mic;
                     }
                     else
                     {
-                        NotificationService.Publish("Hoot cannot be used without a microphone set up.", NotificationLevel.Warn, displayToast: true);
+                        NotificationService.Publish("Hoot cannot be used without a microphone set up.", NotificationLevel.Warning);
                         AudioDeviceManager.ReleaseDevicePreselect();
                         return;
                     }
@@ -580,7 +580,7 @@ namespace C9CallTypes.Hoot
 
         public void SymphonyInvoke(CompositeInvokeMode invokeMode, AudioDeviceTarget? audioDeviceTarget = null)
         {
-            Invoke(invokeMode, InvokeSource.SymphonyRemoteInvoke, audioDeviceTarget);
+            Invoke(invokeMode, InvokeSource.Symphony, audioDeviceTarget);
         }
 
         public AudioDeviceTarget PreviousAudioDevice { get; set; }

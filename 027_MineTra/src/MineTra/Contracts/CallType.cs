@@ -29,7 +29,6 @@ namespace MineTra.Contracts
         Normal = RingDown,
         PushToTalk = Intercom,
         OutgoingPlaceCall = Pbx,
-        GroupBroadcast = Group,
         ConferenceHost = Intercom,
         NonSelective = Pbx,
         Hoot = NonMulticastHoot,
@@ -37,6 +36,10 @@ namespace MineTra.Contracts
         Undefined = None,
         // The community connection (010) and the button device converter tell a hoot intercom apart
         // from every other type.
-        HootIntercom = Unknown + 1
+        HootIntercom = Unknown + 1,
+        // The group broadcast button and the composite line: the CloudHub history row tells them
+        // apart from Group and ShoutDown.
+        GroupBroadcast = Unknown + 2,
+        Composite = Unknown + 3
     }
 }
