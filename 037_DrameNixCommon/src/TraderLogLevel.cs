@@ -6,6 +6,17 @@ namespace DrameNix.Common{
         None  = 0,
         Info  = 1,
         Warn  = 2,
-        Error = 3
+        Error = 3,
+
+        // Members below are added from the callers: the same levels under the names they use
+        // (Debug is below Info, so it is not logged; Critical and Fatal log as errors).
+        Low = Info,
+        Medium = Warn,
+        High = Error,
+        Information = Info,
+        Warning = Warn,
+        Debug = None,
+        Critical = Error,
+        Fatal = Error
     }
 }

@@ -108,7 +108,7 @@ namespace DrameNix.Common.Compliance
             MeCurrentSession = lastSocketObject?.Sessions.MatchUserSession(userName);
 
             RecordingFileName = recordingFileName;
-            RecordingChannelizedMode = isChannelized ? RecordingChannelizedMode.Channelized : RecordingChannelizedMode.NonChannelized;
+            RecordingChannelizedMode = isChannelized ? RecordingChannelizedMode.Channelized : RecordingChannelizedMode.MultiChannel;
             SelfActiveAudioDevice = lastSocketObject.GetDeviceOf(userName);
         }
 
@@ -153,7 +153,7 @@ namespace DrameNix.Common.Compliance
             MeCurrentSession = lastSocketObject?.Sessions.MatchUserSession(userName);
 
             RecordingFileName = string.Empty;
-            RecordingChannelizedMode = RecordingChannelizedMode.Undefined;
+            RecordingChannelizedMode = RecordingChannelizedMode.None;
             SelfActiveAudioDevice = lastSocketObject.GetDeviceOf(userName);
         }
 

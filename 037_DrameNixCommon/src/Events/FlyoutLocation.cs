@@ -11,6 +11,7 @@ namespace DrameNix.Common.Events
 		Bottom,
 
 		// Members below are added from the callers.
-		Dialog
+		Dialog,
+		Position_Right = Right
 	}
 }

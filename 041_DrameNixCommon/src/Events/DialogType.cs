@@ -33,6 +33,13 @@ namespace DrameNix.Common.Events
         /// <summary>
         /// The name the automation's delete-audio-profile dialog page reads.
         /// </summary>
-        DeleteAudioProfileConfirmation
+        DeleteAudioProfileConfirmation,
+
+        // Members below are added from the callers: the same dialogs under the names they use
+        // (the re-login with a countdown, and the one that tells the program will exit).
+        ReloginDialog = ReLoginBeDisconnect,
+        ReloginDialog_OK = ExitBeDisconnect,
+        OkDialog = Ok,
+        OK = Ok
     }
 }

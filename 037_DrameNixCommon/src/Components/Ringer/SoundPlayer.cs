@@ -58,7 +58,7 @@ namespace DrameNix.Common.Components.Ringer
 		/// </summary>
 		private readonly Dictionary<AudioDeviceTarget, int> _comfortToneMediaIds = new Dictionary<AudioDeviceTarget, int>
 			{
-				{AudioDeviceTarget.DefaultSpeaker, 0}, {AudioDeviceTarget.LeftHandset, 0}, {AudioDeviceTarget.RightHandset, 0}
+				{AudioDeviceTarget.Speaker, 0}, {AudioDeviceTarget.LeftHandset, 0}, {AudioDeviceTarget.RightHandset, 0}
 			};
 
 		private AudioDeviceTarget _notificationDevice;
@@ -238,7 +238,7 @@ namespace DrameNix.Common.Components.Ringer
             {
                 // TryStop both matches and stops, so only the first ringer that accepts the id is
                 // stopped and removed.
-                var ringer = AllRingers.FirstOrDefault(c => c.TryStop(_audioControl, ringerId));
+                var ringer = AllRingers.FirstOrDefault(c => c.TryStop(_audioControl, ringerId, false));
                 if (ringer != null)
                 {
                     AllRingers.Remove(ringer);
@@ -293,7 +293,7 @@ namespace DrameNix.Common.Components.Ringer
         {
             // Runs directly on the caller's thread, outside the queue; notifications are skipped
             // so only ring-back entries are stopped.
-            var ringer = AllRingers.FirstOrDefault(c => !c.IsNotification && c.TryStop(_audioControl, ringerId));
+            var ringer = AllRingers.FirstOrDefault(c => !c.IsNotification && c.TryStop(_audioControl, ringerId, false));
             if (ringer != null)
                 AllRingers.Remove(ringer);
         }
@@ -304,7 +304,7 @@ namespace DrameNix.Common.Components.Ringer
         /// <param name="ringerId"></param>
         public void StopSignalRingBackImmediate(string ringerId)
         {
-            var ringer = AllRingers.OfType<SignalRingBackTone>().FirstOrDefault(c => c.TryStop(_audioControl, ringerId));
+            var ringer = AllRingers.OfType<SignalRingBackTone>().FirstOrDefault(c => c.TryStop(_audioControl, ringerId, false));
             if (ringer != null)
                 AllRingers.Remove(ringer);
         }
@@ -329,7 +329,7 @@ namespace DrameNix.Common.Components.Ringer
         {
             _notificationQueue.Enqueue(() =>
             {
-                var ringer = AllRingers.FirstOrDefault(c => c.TryStop(_audioControl, ringerId));
+                var ringer = AllRingers.FirstOrDefault(c => c.TryStop(_audioControl, ringerId, false));
                 if (ringer != null)
                     AllRingers.Remove(ringer);
             });
@@ -369,7 +369,7 @@ namespace DrameNix.Common.Components.Ringer
             if (device == AudioDeviceTarget.BusyWithNoActiveCall)
                 device = _notificationDevice;
 
-            return _audioControl.PlayFileAsMicrophone(isEnabled: true, devIndex: device, filePath: _ringtones[ringTone], loop: ringCadence == RingCadence.Continuous, fadeDown: false, volume: volume / 100);
+            return _audioControl.PlayFileAsMicrophone(true, device, _ringtones[ringTone], ringCadence == RingCadence.Continuous, false, volume / 100);
         }
 
         public void QuickStop(AudioDeviceTarget device, int mediaId)
@@ -422,12 +422,12 @@ namespace DrameNix.Common.Components.Ringer
             {
                 _notificationQueue.Enqueue(() =>
                 {
-                    // Playing notifications are restarted without fade so they move to the new
+                    // Playing notifications are paused and restarted so they move to the new
                     // device at once.
                     _notificationDevice = newDevice;
                     foreach (var n in AllRingers.Where(r => r.IsNotification && r.PlayState == PlayState.Playing))
                     {
-                        n.TryStop(_audioControl, n.RingerId, noFade: true);
+                        n.TryStop(_audioControl, n.RingerId, tempPause: true);
                         n.Play(this, _audioControl, _audioDeviceManager);
                     }
                 });
@@ -468,7 +468,7 @@ namespace DrameNix.Common.Components.Ringer
                         // that connection can take it over.
                         if (!makingSpaceForNewConnection)
                         {
-                            playRinger.TryStop(_audioControl, playRinger.RingerId, noFade: true);
+                            playRinger.TryStop(_audioControl, playRinger.RingerId, tempPause: true);
                             playRinger.Play(this, _audioControl, _audioDeviceManager);
                         }
                     }
@@ -523,7 +523,7 @@ namespace DrameNix.Common.Components.Ringer
 
                 //Stop anything that is currently playing
                 foreach (var ringer in AllRingers.Where(r => r.PlayState == PlayState.Playing))
-                    ringer.TryStop(_audioControl, ringer.RingerId);
+                    ringer.TryStop(_audioControl, ringer.RingerId, false);
                 // Cleared after stopping so no playing ringer is left without an entry to stop it
                 // by.
                 AllRingers.Clear();

@@ -10,6 +10,11 @@ namespace DrameNix.Common.Components.UserPreferences
         ClickToCall = 2,
 
         // Members below are added from the callers: the same values under the names they use.
-        PbxContactCenter = ClickToCall
+        PbxContactCenter = ClickToCall,
+        Pbx = ClickToCall,
+        PBX = ClickToCall,
+        CloudCallCenter = ClickToCall,
+        CDT = CloudDialTone,
+        NONE = FeatureDisabled
     }
 }

@@ -1,5 +1,5 @@
 using DrameNix.Common.Components.Notifications;
-using DrameNix.Common.DialPadState.CloudHub.Packet;
+using C9CloudHub.Contracts.Packets;
 
 namespace DrameNix.Common.DialPadState.CloudHub
 {

@@ -1,3 +1,4 @@
+using C9CloudHub.Contracts;
 using C9UsbLibrary.Events;
 using System;
 using System.Threading;

@@ -1,3 +1,5 @@
+using C9CloudHub.Contracts;
+
 namespace DrameNix.Common.DialPadState.CloudHub
 {
     /// <summary>

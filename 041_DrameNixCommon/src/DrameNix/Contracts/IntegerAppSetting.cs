@@ -19,6 +19,9 @@ namespace DrameNix.Contracts
 
         // Members below are added from the callers.
         HoldTimeInSecs,
-        SipRTPPortNumber
+        SipRTPPortNumber,
+        RtpMax = TempMaxRpcPort,
+        RtpMin = TempMinRpcPort,
+        NewHoldRecordExpiryInSeconds = TransferHoldToHoldInSeconds
     }
 }

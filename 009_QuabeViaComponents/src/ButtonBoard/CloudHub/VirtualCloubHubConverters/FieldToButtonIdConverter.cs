@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using DrameNix.Common.DialPadState.CloudHub.Packet;
+using C9CloudHub.Contracts.Packets;
 
 namespace QuabeVia.Components.ButtonBoard.CloudHub.VirtualCloubHubConverters
 {

@@ -1,3 +1,6 @@
+using C9CloudHub.Contracts;
+using C9CloudHub.Contracts.Packets;
+
 namespace DrameNix.Common.DialPadState.CloudHub.Packet {
     /// <summary>
     /// Raw bytes received from one device component, together with the parsed keys packet.
