@@ -12,6 +12,13 @@ namespace C9CloudHub.Contracts
 		public const int BlinkCycle = 75;
 		public const int BlinkRate = 3;
 		public const int HoldRecallBlinkRate = 4;
+		// Field lengths of a button packet (ButtonUsbPacket), named as the button caches read them.
+		public const int DoubleLiningLength = Constants.BUTTON_LABEL_MAX_CHARS;
+		public const int DetailLength = Constants.BUTTON_DETAILS_MAX_CHARS;
+		public const int InfoLeftLength = Constants.BUTTON_LEFT_INFO_MAX_CHARS;
+		public const int InfoRightTextLength = Constants.BUTTON_RIGHT_INFO_MAX_CHARS;
+		public const int InfoLeftIconLength = Constants.BUTTON_LEFT_MAX_ICONS;
+		public const int InfoRightIconLength = Constants.BUTTON_RIGHT_MAX_ICONS;
 
 		#region Convertions
 		static void ConvertColors()

@@ -124,11 +124,11 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
 
         private IList<IWindowAudioDeviceAdapter> GetC9Devices(IEnumerable<IWindowAudioDeviceAdapter> devices, string[] knownDeviceKeywords)
         {
-            // A device qualifies only if its name contains every keyword, and the match is
-            // case-sensitive. Sorting by name keeps the first-match and left/right picks stable
+            // A device qualifies only if its name contains every keyword of a non-empty list, and
+            // the match is case-sensitive. Sorting by name keeps the first-match and left/right picks stable
             // across enumerations.
             return devices
-                .Where(i => knownDeviceKeywords.All(k => i.Name.Contains(k)))
+                .Where(i => knownDeviceKeywords.Length > 0 && knownDeviceKeywords.All(k => i.Name.Contains(k)))
                 .OrderBy(p => p.Name)
                 .ToList();
         }

@@ -17,9 +17,9 @@ namespace QuabeVia.Components.Settings.ButtonBoard
         {
             if (value is bool boolValue && boolValue)
             {
-                return Application.Current.FindResource(MetroPalette.HighlightBrush);
+                return System.Windows.Application.Current.FindResource(MetroPalette.HighlightBrush);
             }
-            return Application.Current.FindResource(MetroPalette.TransparentBrush);
+            return System.Windows.Application.Current.FindResource(MetroPalette.TransparentBrush);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -204,7 +204,7 @@ namespace C9CloudHub.Elements.Buttons
 			// Privacy is false with no call. The display number call below is made even when
 			// callModel is null.
 			var isPrivacy = callModel is not null && callModel.GetPbxSpeedDialPrivacy(cloudHubService.Storage.IsCisco);
-			var content = callModel.CallModelDisplayNumber(Underlying.Contact);
+			var content = C2CExtensions.CallModelDisplayNumber(callModel, Underlying.Contact, null);
 
 			if (!Equals(_callModel, callModel))
 			{
@@ -272,7 +272,7 @@ namespace C9CloudHub.Elements.Buttons
 			{
 				// On hold, ShouldRememberDevice decides whether the key shows the call's own
 				// device or the default PBX device.
-				var tempTarget = cloudHubService.Storage.ShouldRememberDevice.ToPbxDeviceTarget(
+				var tempTarget = C2CExtensions.ToPbxDeviceTarget(cloudHubService.Storage.ShouldRememberDevice,
 					callModel.CallState,
 					cloudHubService.Storage.DefaultDeviceLookUp[CallType.Pbx],
 					callModel.DeviceTarget);

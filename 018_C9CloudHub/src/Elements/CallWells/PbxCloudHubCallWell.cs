@@ -140,7 +140,7 @@ namespace C9CloudHub.Elements.CallWells
 					result |= CloudHubCallWellSyncResult.RefreshNavigators;
 				}
 
-				var info1 = callModel.ConnectedNumber.CallWellDisplayNumber(callModel.DialedNumber, callModel.IsConference);
+				var info1 = C2CExtensions.CallWellDisplayNumber(callModel.ConnectedNumber, callModel.DialedNumber, callModel.IsConference);
 
 				if (Info1 != info1)
 				{
@@ -151,7 +151,7 @@ namespace C9CloudHub.Elements.CallWells
 				// The extension and instance text is shown only while the slot is ready; otherwise
 				// Info3 is cleared.
 				var info3 = IsReady
-					? callModel.Extension + callModel.ExtendedSipInstances.InstanceConverter(callModel.CallInstanceId, callModel.NonCiscoDisplayInstanceId)
+					? callModel.Extension + C2CExtensions.InstanceConverter(callModel.ExtendedSipInstances, callModel.CallInstanceId, callModel.NonCiscoDisplayInstanceId)
 					: string.Empty;
 
 				if (Info3 != info3)

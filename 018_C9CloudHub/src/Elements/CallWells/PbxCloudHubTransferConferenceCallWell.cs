@@ -104,7 +104,7 @@ namespace C9CloudHub.Elements.CallWells
                     retResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
-                var newInfo1 = pbxCallModel.ConnectedNumber.CallWellDisplayNumber(pbxCallModel.DialedNumber, pbxCallModel.IsConference);
+                var newInfo1 = C2CExtensions.CallWellDisplayNumber(pbxCallModel.ConnectedNumber, pbxCallModel.DialedNumber, pbxCallModel.IsConference);
                 if (Info1 != newInfo1)
                 {
                     Info1 = newInfo1;
@@ -115,7 +115,7 @@ namespace C9CloudHub.Elements.CallWells
                 // becomes ready redraws them.
                 var newInfo3 = !IsReady
                 ? string.Empty
-                : pbxCallModel.Extension + pbxCallModel.ExtendedSipInstances.InstanceConverter(pbxCallModel.CallInstanceId, pbxCallModel.NonCiscoDisplayInstanceId);
+                : pbxCallModel.Extension + C2CExtensions.InstanceConverter(pbxCallModel.ExtendedSipInstances, pbxCallModel.CallInstanceId, pbxCallModel.NonCiscoDisplayInstanceId);
                 if (Info3 != newInfo3)
                 {
                     Info3 = newInfo3;

@@ -3,6 +3,7 @@
 using System;
 using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Wpf.Settings;
+using DrameNix.Contracts.Services;
 using Prism.Ioc;
 
 #endregion

@@ -25,7 +25,7 @@ namespace DrameNix.Common.Components.Audio
                               string.Equals(guid, "default", StringComparison.InvariantCultureIgnoreCase);
 
             // A known-device flag is set only when the name contains every keyword in its list.
-            // The match is case-sensitive, and an empty name never matches.
+            // The match is case-sensitive; an empty name, or the empty gooseneck list, never matches.
             IsCloudHubMic = !string.IsNullOrEmpty(_name) &&
                             KnownDevices.CloudHubInternal.All(k => _name.Contains(k));
 
@@ -35,7 +35,7 @@ namespace DrameNix.Common.Components.Audio
             IsCloudHubRhs = !string.IsNullOrEmpty(_name) &&
                             KnownDevices.CloudHubRightHandset.All(k => _name.Contains(k));
 
-            IsC9GooseNeck = !string.IsNullOrEmpty(_name) &&
+            IsC9GooseNeck = !string.IsNullOrEmpty(_name) && KnownDevices.C9GooseNeckMicrophoneKeywords.Length > 0 &&
                             KnownDevices.C9GooseNeckMicrophoneKeywords.All(k => _name.Contains(k));
 
             IsC9Handset = !string.IsNullOrEmpty(_name) &&

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using DrameNix.Common;
 using DrameNix.Common.Converters;
 
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
@@ -14,9 +15,9 @@ namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The value must be a boxed CallButtonTypes; any other type makes the cast throw.
-            if ((CallButtonTypes) value == CallButtonTypes.Separator ||
-                (CallButtonTypes) value == CallButtonTypes.GoToPage)
+            // The value must be a boxed CallButtonType; any other type makes the cast throw.
+            if ((CallButtonType) value == CallButtonType.Separator ||
+                (CallButtonType) value == CallButtonType.GoToPage)
                 return Visibility.Collapsed;
             return Visibility.Visible;
         }
