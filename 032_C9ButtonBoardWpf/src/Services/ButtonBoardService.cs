@@ -49,7 +49,7 @@ using Prism.Ioc;
 
 namespace C9ButtonBoard.Wpf.Services
 {
-    public class ButtonBoardService : IButtonBoardService, IButtonPressedService, IDisposable
+    public partial class ButtonBoardService : IButtonBoardService, IButtonPressedService, IDisposable
     {
         private readonly ILogService _logService;
         private readonly IUsbServiceNew _usbServiceNew;

@@ -340,7 +340,7 @@ namespace C9CloudHub.Elements.CallWells
                 {
                     cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.Cloudhub);
+                        recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.Cloudhub, true);
 
                         //*only* this should have the side effect of sending us back to Mode 1
                         if (isRecordingOnDemandMode)
@@ -402,7 +402,7 @@ namespace C9CloudHub.Elements.CallWells
             }
 
             //telling the state machine to toggle device...
-            Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.CycleDevice, target);
+            Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.CycleDevice, target, HardwareType.CloudHub);
         }
 
         public void HoldButtonPress(ICloudHubService cloudHubService)
@@ -454,7 +454,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             if (Underlying.LineAppearance?.ClickHandlerMode.IsStandard ?? false)
             {
-                Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.Standard);
+                Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.Standard, null, HardwareType.CloudHub);
             }
         }
 

@@ -163,7 +163,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 if (Underlying.Leg2Call.ClickHandlerMode.IsStandard)
                 {
-                    Underlying.Leg2Call.Invoke(CloudDialToneInvokeMode.Release);
+                    Underlying.Leg2Call.Invoke(CloudDialToneInvokeMode.Release, null, HardwareType.CloudHub);
                 }
             });
         }

@@ -399,7 +399,7 @@ namespace C9CloudHub.Elements.CallWells
                         // recording-on-demand mode returns the hub to Main.
                         cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(() =>
                         {
-                            recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.HardwareButton, true);
+                            recordingOnDemandAware.ToggleRecording(ToggleRecordingFrom.Cloudhub, true);
 
                             if (isRecordingOnDemandMode)
                             {
@@ -496,7 +496,7 @@ namespace C9CloudHub.Elements.CallWells
         {
             if (Underlying.LineAppearance?.ClickHandlerMode.IsStandard == true)
             {
-                Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.Clear, hardwareType: HardwareType.CloudHub);
+                Underlying.LineAppearance.Invoke(CloudDialToneInvokeMode.Clear, null, HardwareType.CloudHub);
             }
         }
 

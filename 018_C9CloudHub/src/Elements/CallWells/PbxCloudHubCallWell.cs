@@ -206,10 +206,10 @@ namespace C9CloudHub.Elements.CallWells
 		    }
 
 		    // Exactly one device is marked preselected before the toggle; any target other than
-		    // Consolidated or Left falls to the right handset.
+		    // Microphone or Left falls to the right handset.
 		    switch (target)
 		    {
-			    case AudioDeviceTarget.Consolidated:
+			    case AudioDeviceTarget.Microphone:
 				    Underlying.PbxManager.AudioDeviceManager.IsMicrophonePreselected = true;
 					break;
 
@@ -231,7 +231,7 @@ namespace C9CloudHub.Elements.CallWells
             cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(() =>
             {
                 // A connection that is conferencing is held even when CanHold would refuse it.
-                if (((PbxConnection)(object)Underlying.UnderlyingConnection).InvokeMode == PbxInvokeMode.Conferencing
+                if (((PbxConnection)(object)Underlying.UnderlyingConnection).InvokeMode == PbxInvokeMode.Conference
                     || Underlying.PbxManager.CanHold(Underlying.DisplayedCall))
                 {
                     Underlying.PbxManager.HoldPbx(Underlying.DisplayedCall, InvokeSource.User);

@@ -142,7 +142,7 @@ namespace C9CloudHub.Elements.CallWells
                 });
             }
 
-            _logService.Kpi($"Privacy key used on Pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Privacy key used on Pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         public override void CloudHubRightCallWellPress(ICloudHubService cloudHubService, bool isPressed)
@@ -164,7 +164,7 @@ namespace C9CloudHub.Elements.CallWells
                     Underlying.PbxManager.ToggleMute(Underlying.Leg2Call);
                 }
             });
-            _logService.Kpi($"Mute key used on pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Mute key used on pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace C9CloudHub.Elements.CallWells
                 }
             });
 
-            _logService.Kpi($"Release key used on Pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Release key used on Pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         public override bool IsMatched(IDialPadItem item)
@@ -209,7 +209,7 @@ namespace C9CloudHub.Elements.CallWells
             var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
             if (mode != DeviceUsableMode.Usable)
             {
-                ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];
+                ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
             }
             else
             {
@@ -254,7 +254,7 @@ namespace C9CloudHub.Elements.CallWells
         protected override void SetVolume(ICloudHubService cloudHubService, int volume, bool increasing)
         {
             Underlying.Leg2Call.Volume = volume;
-            _logService.Kpi($"Volume {(increasing ? "Up" : "Down")} key pressed in active state on {nameof(CloudHub)}");
+            _logService.Kpi($"Volume {(increasing ? "Up" : "Down")} key pressed in active state on {nameof(HardwareType.CloudHub)}");
         }
 
         protected override int MaxVolume => 100;

@@ -97,7 +97,7 @@ namespace C9CloudHub.Elements.CallWells
                 // When no dial-tone dial pad item exists, Info3 is sent as an empty array.
                 packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes(12, true) ?? (new byte[] { });
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
-                packet.RightIcon = CloudHubSettings.Btn.Backspace;
+                packet.RightIcon = (byte)CloudHubSettings.Icon.Backspace;
                 return packet;
             }
             else
@@ -114,7 +114,7 @@ namespace C9CloudHub.Elements.CallWells
         /// </summary>
         public override void CloudHubLeftCallWellPress(ICloudHubService cloudHubService, bool isPressed)
         {
-            _logService.Kpi($"Privacy key used on Pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Privacy key used on Pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         public override void CloudHubRightCallWellPress(ICloudHubService cloudHubService, bool isPressed)
@@ -131,7 +131,7 @@ namespace C9CloudHub.Elements.CallWells
                 .Dispatcher
                 .BeginInvoke(() =>
                 {
-                    _logService.Kpi($"Backspace key used on {nameof(CloudHub)}.");
+                    _logService.Kpi($"Backspace key used on {nameof(HardwareType.CloudHub)}.");
                     cloudHubService.DialPadDelete(DeviceTarget);
                 });
             }
@@ -142,7 +142,7 @@ namespace C9CloudHub.Elements.CallWells
             // Release on the held row clears dial pad entry only and does not hang up either leg.
             cloudHubService.ClearDialPad(Underlying.DeviceTarget);
 
-            _logService.Kpi($"Release key used on Pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Release key used on Pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         protected override int VolumeStep => 9;
@@ -181,7 +181,7 @@ namespace C9CloudHub.Elements.CallWells
             var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IHold];
             if (mode != DeviceUsableMode.Usable)
             {
-                ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];
+                ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
             }
             else
             {
