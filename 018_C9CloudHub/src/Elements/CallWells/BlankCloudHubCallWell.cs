@@ -1,6 +1,5 @@
 using C9CallTypes.CloudDialTone.CallWell;
 using C9CallTypes.Intercom.CallWell;
-using C9CallTypes.RingDown.CallWell;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Packets;
