@@ -104,7 +104,7 @@ namespace C9CloudHub.Elements.CallWells
                     retResult |= CloudHubCallWellSyncResult.RefreshUi;
                 }
 
-                var newInfo1 = pbxCallModel.ConnectedNumber.CallWellDisplayNumber(pbxCallModel.DialedNumber, pbxCallModel.IsConference);
+                var newInfo1 = C2CExtensions.CallWellDisplayNumber(pbxCallModel.ConnectedNumber, pbxCallModel.DialedNumber, pbxCallModel.IsConference);
                 if (Info1 != newInfo1)
                 {
                     Info1 = newInfo1;
@@ -115,7 +115,7 @@ namespace C9CloudHub.Elements.CallWells
                 // becomes ready redraws them.
                 var newInfo3 = !IsReady
                 ? string.Empty
-                : pbxCallModel.Extension + pbxCallModel.ExtendedSipInstances.InstanceConverter(pbxCallModel.CallInstanceId, pbxCallModel.NonCiscoDisplayInstanceId);
+                : pbxCallModel.Extension + C2CExtensions.InstanceConverter(pbxCallModel.ExtendedSipInstances, pbxCallModel.CallInstanceId, pbxCallModel.NonCiscoDisplayInstanceId);
                 if (Info3 != newInfo3)
                 {
                     Info3 = newInfo3;
@@ -142,7 +142,7 @@ namespace C9CloudHub.Elements.CallWells
                 });
             }
 
-            _logService.Kpi($"Privacy key used on Pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Privacy key used on Pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         public override void CloudHubRightCallWellPress(ICloudHubService cloudHubService, bool isPressed)
@@ -164,7 +164,7 @@ namespace C9CloudHub.Elements.CallWells
                     Underlying.PbxManager.ToggleMute(Underlying.Leg2Call);
                 }
             });
-            _logService.Kpi($"Mute key used on pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Mute key used on pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace C9CloudHub.Elements.CallWells
                 }
             });
 
-            _logService.Kpi($"Release key used on Pbx call on {nameof(CloudHub)}.");
+            _logService.Kpi($"Release key used on Pbx call on {nameof(HardwareType.CloudHub)}.");
         }
 
         public override bool IsMatched(IDialPadItem item)
@@ -209,7 +209,7 @@ namespace C9CloudHub.Elements.CallWells
             var ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.IBusy];
             if (mode != DeviceUsableMode.Usable)
             {
-                ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Off];
+                ledToSend = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Offline];
             }
             else
             {
@@ -254,7 +254,7 @@ namespace C9CloudHub.Elements.CallWells
         protected override void SetVolume(ICloudHubService cloudHubService, int volume, bool increasing)
         {
             Underlying.Leg2Call.Volume = volume;
-            _logService.Kpi($"Volume {(increasing ? "Up" : "Down")} key pressed in active state on {nameof(CloudHub)}");
+            _logService.Kpi($"Volume {(increasing ? "Up" : "Down")} key pressed in active state on {nameof(HardwareType.CloudHub)}");
         }
 
         protected override int MaxVolume => 100;
