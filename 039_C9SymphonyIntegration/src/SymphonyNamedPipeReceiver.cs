@@ -203,7 +203,7 @@ namespace C9SymphonyIntegration
             // below.
             switch (setIntercomAudioDevice.Target)
             {
-                case Protocol.AudioDeviceTarget.Microphone:
+                case Protocol.AudioDeviceTarget.Mic:
                     target = _audioDeviceManager.Microphone;
                     break;
                 case Protocol.AudioDeviceTarget.LeftHandset:

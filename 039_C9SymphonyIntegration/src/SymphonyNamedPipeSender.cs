@@ -474,20 +474,20 @@ namespace C9SymphonyIntegration
         }
 
         /// <summary>
-        /// Targets that have no protocol counterpart become AudioDeviceTargetNone.
+        /// Targets that have no protocol counterpart become Unspecified.
         /// </summary>
         private AudioDeviceTarget ConvertToSymTarget(MineTra.Contracts.AudioDeviceTarget target)
         {
             switch (target)
             {
                 case MineTra.Contracts.AudioDeviceTarget.Microphone:
-                    return AudioDeviceTarget.Microphone;
+                    return AudioDeviceTarget.Mic;
                 case MineTra.Contracts.AudioDeviceTarget.LeftHandset:
                     return AudioDeviceTarget.LeftHandset;
                 case MineTra.Contracts.AudioDeviceTarget.RightHandset:
                     return AudioDeviceTarget.RightHandset;
             }
-            return AudioDeviceTarget.AudioDeviceTargetNone;
+            return AudioDeviceTarget.Unspecified;
         }
 
         private AudioItem CreateAudioItem(IAudioItem item)

@@ -226,8 +226,8 @@ namespace MineTra.Components.Gateway
 
         public int GetRpcPort()
         {
-            var minPort = _appSettingsService.Get(IntegerAppSetting.RPC_PORT_RANGE_MIN);
-            var maxPort = _appSettingsService.Get(IntegerAppSetting.RPC_PORT_RANGE_MAX);
+            var minPort = _appSettingsService.Get(IntegerAppSetting.TempMinRpcPort);
+            var maxPort = _appSettingsService.Get(IntegerAppSetting.TempMaxRpcPort);
             // Default port, used when either setting is missing or the range check falls through
             // to the warning.
             int port = 50051;

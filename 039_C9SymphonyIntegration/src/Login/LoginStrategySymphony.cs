@@ -25,7 +25,6 @@ namespace C9SymphonyIntegration.Login
     using MineTra.Components.Gateway;
     using MineTra.Contracts;
     using DalbeDex.Common.Components.Services.DirectoryServices;
-    using DalbeDex.Common.Components.Services.ExtensionServices;
     using DrameNix.Common;
     using DrameNix.Common.Authentication;
     using DrameNix.Common.Compliance;
@@ -36,7 +35,6 @@ namespace C9SymphonyIntegration.Login
     using DrameNix.Common.Components.CallHistory;
     using DrameNix.Common.Components.ConnectionAmountControl;
     using DrameNix.Common.Components.Core;
-    using DrameNix.Common.Components.Diagnostics;
     using DrameNix.Common.Components.Extension;
     using DrameNix.Common.Components.Gateway;
     using DrameNix.Common.Components.MediaLogUpload;
@@ -54,7 +52,6 @@ namespace C9SymphonyIntegration.Login
     using DrameNix.Common.Models;
     using DrameNix.Common.ProductType;
     using DrameNix.Common.RemoteControl;
-    using DrameNix.Common.Repository;
     using DrameNix.Common.Services;
     using DrameNix.Contracts;
     using DrameNix.Contracts.Pagination;

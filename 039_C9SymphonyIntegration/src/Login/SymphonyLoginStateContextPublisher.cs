@@ -143,7 +143,7 @@ namespace C9SymphonyIntegration.Login
                 case SymphonyLoginStatusCode.None: return Protocol.SymphonyLoginStatusCode.None;
                 case SymphonyLoginStatusCode.TransientError: return Protocol.SymphonyLoginStatusCode.TransientError;
                 case SymphonyLoginStatusCode.FatalError: return Protocol.SymphonyLoginStatusCode.FatalError;
-                case SymphonyLoginStatusCode.AllRetryFailed: return Protocol.SymphonyLoginStatusCode.AllRetryFailed;
+                case SymphonyLoginStatusCode.AllRetryFailed: return Protocol.SymphonyLoginStatusCode.AllRetriesFailed;
                 case SymphonyLoginStatusCode.LoginProcessCancelled: return Protocol.SymphonyLoginStatusCode.LoginProcessCancelled;
                 case SymphonyLoginStatusCode.Success: return Protocol.SymphonyLoginStatusCode.Success;
                 // Any value without a case here maps to Unspecified rather than throwing.

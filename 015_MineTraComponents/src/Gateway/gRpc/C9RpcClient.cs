@@ -279,7 +279,7 @@ namespace MineTra.Components.Gateway.gRpc
                         {
                             VdiVirtualChannel.Instance.Reset();
                             VdiVirtualChannel.Instance.WriteObjectAsJson(packet, typeof(C9CtxAuthCmd));
-                            packet = (C9CtxAuthCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxAuthCmd), timeoutMs: 5000);
+                            packet = (C9CtxAuthCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxAuthCmd), timeout: 5000);
                         });
                         
                         // The task reassigns packet. A null packet means the read returned
@@ -514,10 +514,10 @@ namespace MineTra.Components.Gateway.gRpc
                     }
 
                     // media proxy 
-                    if (_proxyAdapter.ProxyInfo.EnableMineTraRpcProxy)
+                    if (_proxyAdapter.ProxyInfo.EnableC9MediaRpcProxy)
                     {
                         new LogEventBuilder(_logService).Message("Media Proxy enabled").Info();
-                        var mineTraProxy = ConnectionProvider.MineTraRpcProxy?.GetProxy(url);
+                        var mineTraProxy = ConnectionProvider.C9MediaRpcProxy?.GetProxy(url);
                         if (mineTraProxy != null && mineTraProxy != url)
                         {
                             new LogEventBuilder(_logService).Message("Media Proxy found").Info();
@@ -528,9 +528,9 @@ namespace MineTra.Components.Gateway.gRpc
                         {
                             new LogEventBuilder(_logService)
                                 .Message("Media Proxy enabled but not valid, media will run with no proxy")
-                                .Property("mediaProxyConfigured", $"{ConnectionProvider.MineTraRpcProxy != null}")
-                                .Property("mineTraRpcProxyAddress", _proxyAdapter.ProxyInfo.MineTraRpcProxyAddress)
-                                .Property("mineTraRpcProxyPort", $"{_proxyAdapter.ProxyInfo.MineTraRpcProxyPort}")
+                                .Property("mediaProxyConfigured", $"{ConnectionProvider.C9MediaRpcProxy != null}")
+                                .Property("mineTraRpcProxyAddress", _proxyAdapter.ProxyInfo.C9MediaRpcProxyAddress)
+                                .Property("mineTraRpcProxyPort", $"{_proxyAdapter.ProxyInfo.C9MediaRpcProxyPort}")
                                 .Info();
                             packetCreateProxy.ProxyAddress = "";
                             packetCreateProxy.ProxyPort = 0;
@@ -558,7 +558,7 @@ namespace MineTra.Components.Gateway.gRpc
                     var task = Task.Run(() =>
                     {
                         VdiVirtualChannel.Instance.WriteObjectAsJson(packetCreateProxy, typeof(C9CtxCreateProxyCmd));
-                        packetCreateProxy = (C9CtxCreateProxyCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxCreateProxyCmd), timeoutMs: 5000);
+                        packetCreateProxy = (C9CtxCreateProxyCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxCreateProxyCmd), timeout: 5000);
                     });
                     // The delay uses the proxy cancellation token. If the proxy reports "closed"
                     // during this wait, the delay is cancelled, WhenAny returns the delay, and the
@@ -573,7 +573,7 @@ namespace MineTra.Components.Gateway.gRpc
                     {
                         throw new Exception("Failure to create gRpc server proxy.");
                     }
-                    if (!_grpcProxy.StartProxy())
+                    if (!_grpcProxy.StartProxy(0))
                     {
                         throw new Exception("Failure to create gRpc client proxy.");
                     }
@@ -617,7 +617,7 @@ namespace MineTra.Components.Gateway.gRpc
                             if (!_rpcProxyCancellationSrc.IsCancellationRequested)
                             {
                                 VdiVirtualChannel.Instance.WriteObjectAsJson(packet, typeof(C9CtxInitProxyCmd));
-                                packet = (C9CtxInitProxyCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxInitProxyCmd), timeoutMs: 5000);
+                                packet = (C9CtxInitProxyCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxInitProxyCmd), timeout: 5000);
                                 if (packet != null && packet.Messages != null)
                                 {
                                     foreach (var m in packet.Messages)
@@ -800,7 +800,7 @@ namespace MineTra.Components.Gateway.gRpc
                     {
                         VdiVirtualChannel.Instance.WriteObjectAsJson(packet, typeof(C9CtxAuthCmd));
                         // GetVersion take longer on NETSCALER STA
-                        packet = (C9CtxAuthCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxAuthCmd), timeoutMs: 8000);
+                        packet = (C9CtxAuthCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxAuthCmd), timeout: 8000);
                     });
                     // taskExpired is set only when the 10 s delay finished without cancellation,
                     // so a cancelled start is told apart from a timeout.
@@ -1266,7 +1266,7 @@ namespace MineTra.Components.Gateway.gRpc
                     {
                         VdiVirtualChannel.Instance.Reset();
                         VdiVirtualChannel.Instance.WriteObjectAsJson(packet, typeof(C9CtxAuthCmd));
-                        packet = (C9CtxAuthCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxAuthCmd), timeoutMs: 5000);
+                        packet = (C9CtxAuthCmd)VdiVirtualChannel.Instance.ReadObjectFromJson(typeof(C9CtxAuthCmd), timeout: 5000);
                     });
                     // Task.Wait and the read both use 5000 ms, so a slow reply can lose the race.
                     // packet is reassigned inside the task, so a late reply may still be replacing
@@ -1831,7 +1831,7 @@ namespace MineTra.Components.Gateway.gRpc
             {
                 await _mediaService.RequestStream.WriteAsync(new MediaApi
                 {
-                    Api = MineTraAPI.kMediaServiceShutdown, ArgumentsInJson = ""
+                    Api = C9MediaAPI.C9MediaAPI.kMediaServiceShutdown, ArgumentsInJson = ""
                 });
                 await _mediaService.RequestStream.CompleteAsync();
             }

@@ -37,13 +37,13 @@ namespace DrameNix.Common.Components.ActivityRecord
         }
 
         /// <summary>
-        /// Builds the comma-separated key=value call-record string. Ondemand and Selective give
+        /// Builds the comma-separated key=value call-record string. InitiallyOff and InitiallyOn give
         /// rOpt=1 and all other options give 0, which matches ActivityRecord's "rOpt" check. The
         /// utcOffset comes from the local zone at the moment of the call, for example "01:00:00".
         /// </summary>
         protected virtual string GenerateCallRecordString(string vcType, int vcId, int vcInstId, RecordingOption buttonRecordingOption, string callRecordId)
         {
-            var buttonRecordingOptionInt = buttonRecordingOption == RecordingOption.Ondemand || buttonRecordingOption == RecordingOption.Selective
+            var buttonRecordingOptionInt = buttonRecordingOption == RecordingOption.InitiallyOff || buttonRecordingOption == RecordingOption.InitiallyOn
                 ? "1"
                 : "0";
 

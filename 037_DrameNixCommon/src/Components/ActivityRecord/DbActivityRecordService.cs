@@ -89,8 +89,8 @@ namespace DrameNix.Common.Components.ActivityRecord
                             {
                                 _recordingTracker[c9RefNum] = recordingFileName;
                                 _callRecordReconciliationService.Reconcile(
-                                    Event.ArState,
-                                    $"event={Event.ArState}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\"",
+                                    Event.Argenerated,
+                                    $"event={Event.Argenerated}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\"",
                                     recordingFileName);
                             }
                         }
@@ -98,8 +98,8 @@ namespace DrameNix.Common.Components.ActivityRecord
                         {
                             _recordingTracker.Add(c9RefNum, recordingFileName);
                             _callRecordReconciliationService.Reconcile(
-                                Event.ArState,
-                                $"event={Event.ArState}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\"",
+                                Event.Argenerated,
+                                $"event={Event.Argenerated}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\"",
                                 recordingFileName);
                         }
                     }
@@ -109,8 +109,8 @@ namespace DrameNix.Common.Components.ActivityRecord
                     {
                         if (!string.IsNullOrEmpty(recordingFileName))
                         {
-                            _callRecordReconciliationService.Reconcile(Event.Error,
-                                $"event={Event.Error}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\"",
+                            _callRecordReconciliationService.Reconcile(Event.ArGenerationFailed,
+                                $"event={Event.ArGenerationFailed}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\"",
                                 recordingFileName);
                         }
                         _logService.Error($"Unable to insert to db=sqlite, table=Activity_Records_V2,type={arType},note={{{notes}}},recordingStorage={{{recordingStorage}}}");
@@ -123,8 +123,8 @@ namespace DrameNix.Common.Components.ActivityRecord
                 // updated, so a later entry with the same file will try again.
                 if (!string.IsNullOrEmpty(recordingFileName))
                 {
-                    _callRecordReconciliationService.Reconcile(Event.Error,
-                        $"event={Event.Error}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\" exceptionMessage={e.Message}",
+                    _callRecordReconciliationService.Reconcile(Event.ArGenerationFailed,
+                        $"event={Event.ArGenerationFailed}, trigger={nameof(DbActivityRecordService)}, args\"arType={arType}, recordingFileName={recordingFileName}\" exceptionMessage={e.Message}",
                         recordingFileName);
                 }
                 _logService.Error(e, $"Unable to insert to db=sqlite, table=Activity_Records_V2,type={arType},note={{{notes}}},recordingStorage={{{recordingStorage}}}");

@@ -9,6 +9,9 @@ namespace MineTra.Contracts.Gateway.Models
         StateMachineResult = 1,
         IdleOfflineIgnore = 2,
         ActivityRecordGenerate = 3,
-        UserLogin = 4
+        UserLogin = 4,
+
+        // Added from the callers: a received socket object under the name the button load step uses.
+        Received = SocketObjectReceived
     }
 }

@@ -18,6 +18,9 @@ namespace MineTra.Contracts.Gateway.Models
         /// <summary>
         /// Unsubscribe is 9; the next new reason should take 10.
         /// </summary>
-        Unsubscribe = 9
+        Unsubscribe = 9,
+
+        // Added from the callers: the socket object event under the name the button load step uses.
+        SoMessage = SocketObjectEvent
     }
 }
