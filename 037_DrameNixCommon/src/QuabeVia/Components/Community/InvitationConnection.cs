@@ -14,9 +14,9 @@ namespace QuabeVia.Components.Community
             ButtonLabel   = Connection.ButtonLabel;
 
             var callType = CallType;
-            // A call counts as an external shout ring only for intercom call types where the
-            // connection's firm differs from the far-end firm.
-            IsExternalShoutRing = (callType == MineTra.Contracts.CallType.ImmediateIntercom || callType == MineTra.Contracts.CallType.AudibleIntercom) &&
+            // A call counts as an external shout ring only for shout-down and ring-down call types
+            // where the connection's firm differs from the far-end firm.
+            IsExternalShoutRing = (callType == MineTra.Contracts.CallType.ShoutDown || callType == MineTra.Contracts.CallType.RingDown) &&
                                   connection.FirmId != connection.FeFirmId;
 
             IntercomInvitationData = intercomInvitationData;
