@@ -38,8 +38,6 @@ namespace MineTra.Contracts
         Unknown = None,
         NoAudioPossible = None,
         // The CloudHub modes (018) pick the default target, the enum's default value, when every slot is blank.
-        Default = Mic,
-        // The sound player's notification device list names the primary device so.
-        DefaultSpeaker = Mic
+        Default = Mic
     }
 }
