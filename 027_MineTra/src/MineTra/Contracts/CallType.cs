@@ -34,9 +34,6 @@ namespace MineTra.Contracts
         NonSelective = Pbx,
         Hoot = NonMulticastHoot,
         // The blank dial pad item (037) names the call type it has none of.
-        Undefined = None,
-        // The SIP intercom's call info and response strategy (004); its request strategy takes
-        // the intercom's target device.
-        SipIntercom = Intercom
+        Undefined = None
     }
 }

@@ -8,11 +8,5 @@ namespace MineTra.Contracts
         Channelized,
         MultiChannel,
         None,
-
-        // Added from the callers: the multichannel mode under the names the compliance records
-        // use (each writes multiChannelRecording=true for it).
-        FullyChannelized = MultiChannel,
-        Multichannel = MultiChannel,
-        Multi = MultiChannel
     }
 }
