@@ -13,6 +13,7 @@ namespace C9AutomationTests
         [Theory]
         [InlineData(CloudHubSettings.Icon.Hoot_BLUE_SMALL_MUTE, VirtualCloudHubIconType.HootMuted, VirtualCloudHubIconColor.Blue, VirtualCloudHubIconSize.Small)]
         [InlineData(CloudHubSettings.Icon.Speaker_WHITE_SMALL, VirtualCloudHubIconType.Speaker, VirtualCloudHubIconColor.White, VirtualCloudHubIconSize.Small)]
+        [InlineData(CloudHubSettings.Icon.Dialpad_BLUE_SMALL_MUTE, VirtualCloudHubIconType.DialPadMuted, VirtualCloudHubIconColor.Blue, VirtualCloudHubIconSize.Small)]
         [InlineData(CloudHubSettings.Icon.Speaker_WHITE_LARGE, VirtualCloudHubIconType.SpeakerQuieter, VirtualCloudHubIconColor.White, VirtualCloudHubIconSize.Large)]
         public void An_icon_reads_as_type_colour_and_size(CloudHubSettings.Icon icon, VirtualCloudHubIconType type, VirtualCloudHubIconColor color, VirtualCloudHubIconSize size)
         {

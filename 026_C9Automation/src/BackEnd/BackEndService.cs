@@ -826,8 +826,8 @@ namespace C9Automation.BackEnd
 
             var portalResult = portalClient.ContactsUpdateV2((int)user.Id, profile.ToContact(sharedContactResult));
 
-            // A null result or a false Status both count as failure.
-            if (portalResult == null || !portalResult.Status)
+            // A null result, or one without the id of the saved contact, counts as failure.
+            if (portalResult == null || portalResult.Id == 0)
             {
                 throw new Exception("Could not update contact");
             }

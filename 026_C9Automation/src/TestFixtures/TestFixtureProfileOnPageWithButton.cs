@@ -194,7 +194,7 @@ namespace C9Automation.TestFixtures
     /// </summary>
     internal override Item ToItem(string itemId)
     {
-      return new Item() { Type = ItemType.Userbutton, ItemId = itemId };
+      return new Item() { Type = ItemType.Button, ItemId = itemId };
     }
   }
 }

@@ -734,7 +734,7 @@ namespace C9Automation.TestFixtures
                             // is not checked here.
                             if (item.ItemId == cdtUserExtension.Value.Id.ToString())
                             {
-                                item.Type = ItemType.None;
+                                item.Type = ItemType.Blank;
                                 // Type and ItemId are reset together, which leaves the slot empty
                                 // rather than pointing at a deleted extension.
                                 item.ItemId = string.Empty; // Note - This is done b/c unless the Type and ItemId are set blank, it will not allow the data to be saved. i.e "invalid data"
@@ -743,13 +743,13 @@ namespace C9Automation.TestFixtures
                     }
 
                     //remove pages that have no buttons
-                    foreach (Page page in userPages.Pages.Where(page => page.Items.Count(item => item.Type == ItemType.None) >= 16).ToArray())
+                    foreach (Page page in userPages.Pages.Where(page => page.Items.Count(item => item.Type == ItemType.Blank) >= 16).ToArray())
                         userPages.Pages.Remove(page);
 
                     // The pages are saved after empty pages were dropped. Those pages were found
                     // first and copied into an array, so removing them does not change the
                     // sequence being looped over. A page counts as empty when at least 16 of its
-                    // items have type None. This includes items emptied just above, so a page
+                    // items have type Blank. This includes items emptied just above, so a page
                     // whose only buttons were this extension is removed.
                     Utils.Attempt(() => BackEndService.UpdateUserPages(cdtUserExtension.Value.User, userPages), maxAttempts: BackEndAttemps);
                 }

@@ -203,7 +203,7 @@ namespace C9Automation.TestFixtures
         {
             return new Item
             {
-                Type = ItemType.CdtUserExtension,
+                Type = ItemType.CDT,
                 ItemId = itemId,
             };
         }

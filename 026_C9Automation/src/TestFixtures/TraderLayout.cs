@@ -120,7 +120,7 @@ namespace C9Automation.TestFixtures
             if (UserPages.Pages.Count == 0)
                 UserPages.Pages.Add(BlankPage());
             var lastPage = UserPages.Pages.Last();
-            if (lastPage.Items.Any(item => item.Type != ItemType._) && lastPage.Name != string.Empty)
+            if (lastPage.Items.Any(item => item.Type != ItemType.Blank) && lastPage.Name != string.Empty)
             {
                 lastPage = BlankPage();
                 UserPages.Pages.Add(lastPage);
@@ -175,7 +175,7 @@ namespace C9Automation.TestFixtures
             // A page counts as empty when it has no items or only items of type _; named empty
             // pages are removed too.
             UserPages.Pages.RemoveAll(
-                page => page.Items.Count == 0 || page.Items.All(item => item.Type == ItemType._));
+                page => page.Items.Count == 0 || page.Items.All(item => item.Type == ItemType.Blank));
 
             while (UserPages.Pages.Count < DefaultPageNumber)
             {
@@ -205,7 +205,7 @@ namespace C9Automation.TestFixtures
                 // Only the current page is searched, so an empty slot on an earlier page is
                 // ignored once the loop has moved on.
                 var pageItem =
-                    UserPages.Pages[pageNumber].Items.FirstOrDefault(candidate => candidate.Type == ItemType._);
+                    UserPages.Pages[pageNumber].Items.FirstOrDefault(candidate => candidate.Type == ItemType.Blank);
 
                 if (pageItem == null)
                 {
@@ -235,7 +235,7 @@ namespace C9Automation.TestFixtures
             // Counts filled buttons, not list length, so a page of 16 empty items still has 16
             // free slots.
             int emptyButtons = PageSize -
-                               page.Items.Count(item => item.Type != ItemType._);
+                               page.Items.Count(item => item.Type != ItemType.Blank);
             if (emptyButtons < items.Length)
                 throw new Exception(
                     string.Format("There are not enough empty buttons on the page: needed {0}, actual {1}",
@@ -248,7 +248,7 @@ namespace C9Automation.TestFixtures
 
             foreach (var item in items)
             {
-                while (page.Items[index].Type != ItemType._)
+                while (page.Items[index].Type != ItemType.Blank)
                 {
                     index++;
                     // Slots are added one at a time as the scan passes the end, so the page grows
@@ -282,7 +282,7 @@ namespace C9Automation.TestFixtures
 
             foreach (var item in items)
             {
-                while (UserPages.Pages[pageIndex].Items[itemIndex].Type != ItemType._)
+                while (UserPages.Pages[pageIndex].Items[itemIndex].Type != ItemType.Blank)
                 {
                     itemIndex++;
                     // Wraps to the next page once PageSize slots are passed, adding a page when
@@ -326,7 +326,7 @@ namespace C9Automation.TestFixtures
                 // Only the first matching instance on the page is cleared, and the slot stays in
                 // place, so the buttons after it keep their positions.
                 UserPages.Pages[pageNumber - 1].Items[indexOfItem.IndexOfItemInPage].ItemId = string.Empty;
-                UserPages.Pages[pageNumber - 1].Items[indexOfItem.IndexOfItemInPage].Type = ItemType._;
+                UserPages.Pages[pageNumber - 1].Items[indexOfItem.IndexOfItemInPage].Type = ItemType.Blank;
             }
 
 
@@ -363,7 +363,7 @@ namespace C9Automation.TestFixtures
                 {
                     if (predicate(item))
                     {
-                        item.Type = ItemType._;
+                        item.Type = ItemType.Blank;
                         item.ItemId = string.Empty;
                     }
                 }
@@ -460,7 +460,7 @@ namespace C9Automation.TestFixtures
         {
             for (var i = 0; i < page.Items.Count; i++)
             {
-                if (page.Items[i].Type == ItemType._)
+                if (page.Items[i].Type == ItemType.Blank)
                 {
                     // Replaces the empty slot object rather than copying fields into it.
                     page.Items[i] = item;
@@ -541,7 +541,7 @@ namespace C9Automation.TestFixtures
         {
             // ItemId is set to an empty string rather than left unset, to match what the remove
             // methods write.
-            return new Item {ItemId = string.Empty, Type = ItemType._};
+            return new Item {ItemId = string.Empty, Type = ItemType.Blank};
         }
 
         private static Page FillInPage(Page page)

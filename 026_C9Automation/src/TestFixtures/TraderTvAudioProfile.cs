@@ -53,9 +53,11 @@ namespace C9Automation.TestFixtures
 
         internal override Item ToItem(string itemId)
         {
+            // The program's page layout saves a TV audio item as Blank with the button's id
+            // (PaginationService.ConvertItemToType has no other type for it).
             return new Item
             {
-                Type = ItemType.TV_AUDIO,
+                Type = ItemType.Blank,
                 ItemId = itemId
             };
         }

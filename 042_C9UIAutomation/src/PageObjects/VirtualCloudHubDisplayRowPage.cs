@@ -103,7 +103,7 @@ namespace C9UIAutomation.PageObjects
                 // icon happens to be on screen.
                 if(!(this is IVirtualCloudHubDisplayRowCallWellPage))
                     throw new Exception("invalid row type");
-                return GetRightIconDescription().IconType == VirtualCloudHubIconType.Mute;
+                return GetRightIconDescription().IconType.ToString().EndsWith("Muted");
             }
         }
 

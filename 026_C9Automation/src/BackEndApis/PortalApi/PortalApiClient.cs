@@ -490,12 +490,22 @@ namespace C9Automation.BackEndApis.PortalApi
         #region UserPages
         internal UserPages UpdatePagesForUser(int userId, UserPages userPages)
         {
-            return ProtobufSend<UserPages, UserPages>(HttpMethod.Put, $"/c9portalws/v3/users/{userId}/pages", userPages);
+            return OfUser(userId, ProtobufSend<UserPages, UserPages>(HttpMethod.Put, $"/c9portalws/v3/users/{userId}/pages", userPages));
         }
 
         internal UserPages GetPagesForUser(int userId)
         {
-            return ProtobufSend<UserPages>(HttpMethod.Get, $"/c9portalws/v3/users/{userId}/pages");
+            return OfUser(userId, ProtobufSend<UserPages>(HttpMethod.Get, $"/c9portalws/v3/users/{userId}/pages"));
+        }
+
+        /// <summary>
+        /// The program's page layout names no user: pages that the back end answered are the
+        /// path's user's, and a failed call leaves UserId zero.
+        /// </summary>
+        private UserPages OfUser(int userId, UserPages userPages)
+        {
+            if (LastStatusCode == System.Net.HttpStatusCode.OK) userPages.UserId = userId;
+            return userPages;
         }
 
         internal UserPages DeletePagesForUser(int userId)

@@ -533,11 +533,7 @@ namespace DrameNix.Common.Automation
         MicrophoneMuted,
         Close,
         SpeakerQuieter,
-        SpeakerLouder,
-        /// <summary>
-        /// The name a page object of another version reads.
-        /// </summary>
-        Mute
+        SpeakerLouder
     }
 
     /// <summary>

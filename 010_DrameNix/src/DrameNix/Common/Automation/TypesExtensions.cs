@@ -839,7 +839,7 @@ namespace DrameNix.Common.Automation
                     }
 
                     break;
-                case "DialPad":
+                case "Dialpad":
                     iconType = flashMode ? VirtualCloudHubIconType.DialPadMuted : VirtualCloudHubIconType.DialPad;
                     break;
                 case "SpeakerBroadcast":
