@@ -1,6 +1,7 @@
 // Stands in for the back end's endpoints that the C9Automation clients call (ManagementApiClient,
 // PortalAuthenticator and the portal's CDT calls, OAuthAuthenticator, InternalUserServiceClient,
-// AuditApiClient); paths, verbs and JSON names are those of the clients' requests and models.
+// AuditApiClient, PortalApiClient's pages and buttons); paths, verbs and JSON names are those of the
+// clients' requests and models, and the protobuf ones are kept as the bytes the client sends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using Google.Protobuf;
+using Google.Protobuf.WellKnownTypes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
@@ -27,6 +30,8 @@ namespace C9Automation.BackEnd
         private readonly Dictionary<int, JsonObject> _connections = new();
         private readonly Dictionary<long, JsonObject> _groups = new();
         private readonly Dictionary<int, JsonObject> _cdtExtensions = new();
+        private readonly Dictionary<int, byte[]> _userPages = new();
+        private readonly Dictionary<int, (int UserId, byte[] Button)> _buttons = new();
         private readonly HashSet<string> _serviceTokens = new();
         private readonly Dictionary<string, int> _sessions = new();
         private readonly Dictionary<string, (string Session, string Challenge, bool Confirmed)> _codes = new();
@@ -269,6 +274,59 @@ namespace C9Automation.BackEnd
                 lock (_lock) return Results.Json(new JsonObject { ["status"] = jobId == "delete-" + id && !_cdtExtensions.ContainsKey(id) ? "SUCCESS" : "FAILED", ["errors"] = new JsonObject() });
             });
 
+            // Portal: a user's page layout (UserPages), as the client last saved it.
+            app.MapGet("/c9portalws/v3/users/{id:int}/pages", (int id) =>
+            {
+                lock (_lock) return _users.ContainsKey(id) ? Protobuf(_userPages.GetValueOrDefault(id) ?? Array.Empty<byte>()) : Results.NotFound();
+            });
+            app.MapPut("/c9portalws/v3/users/{id:int}/pages", async (HttpContext c, int id) =>
+            {
+                var pages = await Bytes(c);
+                lock (_lock)
+                {
+                    if (!_users.ContainsKey(id)) return Results.NotFound();
+                    _userPages[id] = pages;
+                    return Protobuf(pages);
+                }
+            });
+
+            // Portal: a user's buttons (userButtonArr); a new one gets its id, field 1 (an Int32Value),
+            // and the answers are a userButtonArrList, its buttons in field 1.
+            app.MapGet("/c9portalws/v3/users/{id:int}/v3buttons", (int id) => Buttons(b => b.UserId == id));
+            app.MapGet("/c9portalws/v3/v3buttons/{buttonId:int}", (int buttonId) => Buttons(b => IdOf(b.Button) == buttonId));
+            app.MapPost("/c9portalws/v3/users/{id:int}/v3buttons", async (HttpContext c, int id) =>
+            {
+                var button = await Bytes(c);
+                var buttonId = NextId();
+                lock (_lock)
+                {
+                    if (!_users.ContainsKey(id)) return Results.NotFound();
+                    // A field given twice takes its last value, so the id appended here is the button's.
+                    _buttons[buttonId] = (id, button.Concat(Field(1, new Int32Value { Value = buttonId }.ToByteString())).ToArray());
+                }
+                return Buttons(b => IdOf(b.Button) == buttonId);
+            });
+            app.MapPut("/c9portalws/v3/users/{id:int}/v3buttons", async (HttpContext c, int id) =>
+            {
+                var button = await Bytes(c);
+                var buttonId = IdOf(button) ?? 0;
+                lock (_lock)
+                {
+                    if (!_buttons.TryGetValue(buttonId, out var old) || old.UserId != id) return Results.NotFound();
+                    _buttons[buttonId] = (id, button);
+                }
+                return Buttons(b => b.UserId == id);
+            });
+            app.MapDelete("/c9portalws/v3/users/{id:int}/v3buttons/{buttonId:int}", (int id, int buttonId) =>
+            {
+                lock (_lock)
+                {
+                    if (!_buttons.TryGetValue(buttonId, out var old) || old.UserId != id) return Results.NotFound();
+                    _buttons.Remove(buttonId);
+                }
+                return Buttons(b => b.UserId == id);
+            });
+
             // Audit API: who has signed in to the portal.
             app.MapGet("/external/apis/userPresence", () =>
             {
@@ -393,6 +451,45 @@ namespace C9Automation.BackEnd
         {
             var text = await new StreamReader(c.Request.Body).ReadToEndAsync();
             return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text) as JsonObject ?? new JsonObject();
+        }
+
+        private IResult Buttons(Func<(int UserId, byte[] Button), bool> predicate)
+        {
+            lock (_lock) return Protobuf(_buttons.Values.Where(predicate).SelectMany(b => Field(1, ByteString.CopyFrom(b.Button))).ToArray());
+        }
+
+        /// <summary>
+        /// The button's id: field 1, an Int32Value; the last one given wins.
+        /// </summary>
+        private static int? IdOf(byte[] button)
+        {
+            int? id = null;
+            var input = new CodedInputStream(button);
+            for (var tag = input.ReadTag(); tag != 0; tag = input.ReadTag())
+            {
+                if (tag == WireFormat.MakeTag(1, WireFormat.WireType.LengthDelimited)) id = Int32Value.Parser.ParseFrom(input.ReadBytes()).Value;
+                else input.SkipLastField();
+            }
+            return id;
+        }
+
+        private static byte[] Field(int number, ByteString value)
+        {
+            var stream = new MemoryStream();
+            var output = new CodedOutputStream(stream);
+            output.WriteTag(number, WireFormat.WireType.LengthDelimited);
+            output.WriteBytes(value);
+            output.Flush();
+            return stream.ToArray();
+        }
+
+        private static IResult Protobuf(byte[] message) => Results.Bytes(message, "application/x-protobuf");
+
+        private static async Task<byte[]> Bytes(HttpContext c)
+        {
+            var stream = new MemoryStream();
+            await c.Request.Body.CopyToAsync(stream);
+            return stream.ToArray();
         }
 
         private static string Base64Url(byte[] data) => Convert.ToBase64String(data).Replace("+", "-").Replace("/", "_").TrimEnd('=');

@@ -70,20 +70,20 @@ namespace C9AutomationTests
         }
 
         [Fact]
-        public void Cdt_extensions_of_the_firm_reach_its_users()
+        public void Cdt_extensions_of_the_firm_reach_its_users_until_their_delete_job_ends()
         {
             using var backEnd = new BackEndRun();
             backEnd.AddPortalUser();
             var ann = backEnd.NewUser("ann");
-            // PortalApiClient.CreateCdtExtension's request, through the library's portal client.
-            var portal = new PortalClient(backEnd.Config, new PortalAuthenticator(backEnd.Config));
-            var created = portal.Send<CdtExtensionCreateResponse, CdtExtensionCreateRequest>(HttpMethod.Post, "/c9portalws/v3/cdtextension",
-                new CdtExtensionCreateRequest { ExtensionNum = "2201", DisplayName = "Sales line", DirectInwardDial = "+442071234567", FirmId = "7", PbxId = 3 });
+            var portal = new PortalApiClient(backEnd.Config);
+            var created = portal.CreateCdtExtension(new CdtExtensionCreateRequest { ExtensionNum = "2201", DisplayName = "Sales line", DirectInwardDial = "+442071234567", FirmId = "7", PbxId = 3 });
 
             var extension = backEnd.Management().GetUsersCdtExtensions(ann).CdtSettings.Extensions.Single();
             Assert.Equal((created.Data.Id, "Sales line"), ((int)extension.ExtensionId, extension.ButtonLabel));
-            Assert.False(string.IsNullOrEmpty(portal.Send<CdtDeleteResponse>(HttpMethod.Delete, $"/c9portalws/v3/cdtextension/{created.Data.Id}/updating").JobId));
+            portal.DeleteCdtExtension(created.Data.Id);
             Assert.Empty(backEnd.Management().GetUsersCdtExtensions(ann).CdtSettings.Extensions);
+            // An extension the back end does not hold starts no job, so there is nothing to wait for.
+            portal.DeleteCdtExtension(created.Data.Id);
         }
 
         [Fact]

@@ -547,7 +547,8 @@ namespace C9Automation.BackEnd
             InternalUserServiceClient internalUserServiceClient = new InternalUserServiceClient(new ApiSettings {
                 Environment = authCreds.ApiSettings.Environment,
                 BlueGreen = authCreds.ApiSettings.BlueGreen,
-                Region = authCreds.ApiSettings.Region
+                Region = authCreds.ApiSettings.Region,
+                BaseUrl = authCreds.ApiSettings.BaseUrl
             });
 
             Dictionary<string, object> result = internalUserServiceClient.AddTestUser(userDto, password);

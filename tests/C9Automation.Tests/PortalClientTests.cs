@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using C9Automation.BackEndApis.PortalApi;
+using C9Automation.Configuration;
+using C9Automation.TestFixtures;
+using DrariRia.Dto;
+using Xunit;
+
+namespace C9AutomationTests
+{
+    /// <summary>
+    /// The portal's protobuf jobs of the library: a user's page layout and buttons.
+    /// </summary>
+    public class PortalClientTests
+    {
+        [Fact]
+        public void A_layout_is_saved_filled_to_its_page_size_and_read_back_for_its_user()
+        {
+            using var backEnd = new BackEndRun();
+            backEnd.AddPortalUser();
+            ConfigurationService.EnvironmentConfig = backEnd.Config;
+            var user = new TraderUser(new TraderFirm(7), backEnd.NewUser("ann"));
+            new TraderLayout(user).AddItems(new Item { Type = ItemType.Button, ItemId = "41" }).Save(user);
+
+            var layout = new TraderLayout(user);
+            Assert.Equal(((int)user.Id, 16), (layout.UserPages.UserId, layout.UserPages.Pages.Single().Items.Count));
+            Assert.Equal("41", layout.FindItem(item => item.Type == ItemType.Button).ItemId);
+            // A user the back end does not hold has no layout.
+            Assert.Throws<Exception>(() => new TraderLayout(new TraderUser(new TraderFirm(7), 4242)));
+        }
+
+        [Fact]
+        public void Buttons_get_an_id_and_are_updated_and_deleted_per_user()
+        {
+            using var backEnd = new BackEndRun();
+            backEnd.AddPortalUser();
+            var portal = new PortalApiClient(backEnd.Config);
+            var ann = backEnd.NewUser("ann");
+            portal.CreateButton(ann, new userButtonArr { ButtonLabel = "Bob", VcId = 41 });
+
+            var button = portal.GetButtonByUserId(ann).UserButtonArrs.Single();
+            button.ButtonLabel = "Bob desk";
+            portal.UpdateButton(ann, button);
+            Assert.Equal("Bob desk", portal.GetButtonById(button.Id.Value).UserButtonArrs.Single().ButtonLabel);
+            Assert.Empty(portal.DeleteButton(ann, button.Id.Value).UserButtonArrs);
+        }
+    }
+}
