@@ -165,6 +165,16 @@ namespace C9Automation.BackEnd
                     .Select(b => (JsonNode)new JsonObject { ["buttonId"] = b["buttonId"]?.DeepClone(), ["buttonLabel"] = b["buttonLabel"]?.DeepClone() });
                 return Results.Json(new JsonObject { ["version"] = "1.1", ["buttons"] = new JsonArray(buttons.ToArray()) });
             });
+            app.MapPost("/external/apis/users/logout", async (HttpContext c) =>
+            {
+                var ids = ((await Body(c))["userIds"] as JsonArray ?? new JsonArray()).Select(x => (int)x).ToHashSet();
+                lock (_lock)
+                {
+                    foreach (var token in _portalTokens.Where(t => ids.Contains(t.Value)).Select(t => t.Key).ToList()) _portalTokens.Remove(token);
+                    foreach (var token in _sessions.Where(t => ids.Contains(t.Value)).Select(t => t.Key).ToList()) _sessions.Remove(token);
+                }
+                return Results.Json(new JsonObject { ["status"] = 0, ["statusMsg"] = "OK", ["data"] = new JsonObject { ["requestId"] = NextId().ToString() } });
+            });
             app.MapMethods("/external/apis/users/{id:int}/activate", new[] { "PATCH" }, (int id) => SetActive(id, true));
             app.MapPut("/external/apis/users/{id:int}/deactivate", (int id) => SetActive(id, false));
             app.MapDelete("/external/apis/users/delete/{id:int}", (int id) =>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using C9Automation.BackEnd;
 using C9Automation.BackEndApis.PortalApi;
 using C9Automation.Configuration;
 using C9Automation.TestFixtures;
@@ -9,9 +11,11 @@ using Xunit;
 namespace C9AutomationTests
 {
     /// <summary>
-    /// The portal's protobuf jobs of the library: a user's page layout and buttons.
+    /// The fixtures' back-end jobs as BackEndService joins the clients: a user's page layout and
+    /// buttons through the portal, a user's teardown. They share ConfigurationService's environment,
+    /// so they stay in this one class, which runs its tests one after another.
     /// </summary>
-    public class PortalClientTests
+    public class BackEndServiceTests
     {
         [Fact]
         public void A_layout_is_saved_filled_to_its_page_size_and_read_back_for_its_user()
@@ -43,6 +47,21 @@ namespace C9AutomationTests
             portal.UpdateButton(ann, button);
             Assert.Equal("Bob desk", portal.GetButtonById(button.Id.Value).UserButtonArrs.Single().ButtonLabel);
             Assert.Empty(portal.DeleteButton(ann, button.Id.Value).UserButtonArrs);
+        }
+
+        [Fact]
+        public void A_deleted_user_is_signed_out_and_found_no_more()
+        {
+            using var backEnd = new BackEndRun();
+            var id = backEnd.AddPortalUser();
+            ConfigurationService.EnvironmentConfig = backEnd.Config;
+            new PortalApiClient(backEnd.Config).GetPagesForUser(id);
+            Assert.True(BackEndService.IsAnyUserLoggedIn(7, new List<long> { 4242, id }));
+
+            var user = new TraderUser(new TraderFirm(7), id);
+            BackEndService.DeleteUser(user);
+            Assert.False(BackEndService.IsAnyUserLoggedIn(7, new List<long> { id }));
+            Assert.False(BackEndService.UserExists(user));
         }
     }
 }
