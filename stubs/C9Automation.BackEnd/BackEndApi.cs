@@ -284,6 +284,24 @@ namespace C9Automation.BackEnd
                 lock (_lock) return Results.Json(new JsonObject { ["status"] = jobId == "delete-" + id && !_cdtExtensions.ContainsKey(id) ? "SUCCESS" : "FAILED", ["errors"] = new JsonObject() });
             });
 
+            // Portal: a user's settings as the portal edits them (PortalApiClient.UpdateUser, a UserDto):
+            // names, the product under the management API's code for it (appType is the number of the
+            // library's ProductType) and the dial-tone product.
+            app.MapPut("/c9portalws/v3/users/{id:int}", async (HttpContext c, int id) =>
+            {
+                var dto = await Body(c);
+                lock (_lock)
+                {
+                    if (!_users.TryGetValue(id, out var user)) return Results.NotFound();
+                    var personal = (JsonObject)user["personalSettings"];
+                    var application = (JsonObject)user["applicationSettings"];
+                    foreach (var field in new[] { "firstName", "lastName" }.Where(f => dto[f] != null)) personal[field] = dto[field].DeepClone();
+                    if (dto["appType"] != null) application["applicationType"] = new[] { "TRADER_ENT", "TRADER_PRO", "TRADER_INT", "TRADER_AMB" }[(int)dto["appType"]];
+                    if (dto["dialToneProducts"] != null) application["dialtoneProduct"] = dto["dialToneProducts"].DeepClone();
+                    return Results.Json(new JsonObject { ["statusCode"] = 0, ["statusMessage"] = "OK", ["data"] = new JsonArray(new JsonObject { ["userId"] = id }) });
+                }
+            });
+
             // Portal: a user's page layout (UserPages), as the client last saved it.
             app.MapGet("/c9portalws/v3/users/{id:int}/pages", (int id) =>
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using C9Automation.BackEnd;
+using C9Automation.BackEndApis.Domain.User;
 using C9Automation.BackEndApis.PortalApi;
 using C9Automation.Configuration;
 using C9Automation.TestFixtures;
@@ -47,6 +48,22 @@ namespace C9AutomationTests
             portal.UpdateButton(ann, button);
             Assert.Equal("Bob desk", portal.GetButtonById(button.Id.Value).UserButtonArrs.Single().ButtonLabel);
             Assert.Empty(portal.DeleteButton(ann, button.Id.Value).UserButtonArrs);
+        }
+
+        [Fact]
+        public void A_user_fixture_is_made_from_its_profile_and_torn_down_by_dispose()
+        {
+            using var backEnd = new BackEndRun();
+            backEnd.AddPortalUser();
+            ConfigurationService.EnvironmentConfig = backEnd.Config;
+            var profile = new TraderUserProfile().WithProductType(ProductType.Professional).WithDialToneProductSetTo(DialToneProducts.CloudDialTone);
+            TestFixtureService.SetupFirm(TraderFirms.FirmA, new TraderFirm(7)).CreateUser((TraderUsers)1, profile);
+            var user = TestFixtureService.GetUser((TraderUsers)1);
+            Assert.True(BackEndService.UserExists(user));
+            Assert.Equal(user.Id, new TraderLayout(user).UserPages.UserId);
+
+            TestFixtureService.Dispose();
+            Assert.False(BackEndService.UserExists(user));
         }
 
         [Fact]
