@@ -23,6 +23,7 @@ namespace C9Automation.BackEnd
         private readonly object _lock = new object();
         private readonly Dictionary<string, string> _apiKeys;
         private readonly Dictionary<string, string> _oauthClients;
+        private readonly Dictionary<string, string> _keyFirms;
         private readonly Dictionary<int, JsonObject> _users = new();
         private readonly Dictionary<int, JsonObject> _deletedUsers = new();
         private readonly Dictionary<string, string> _passwords = new();
@@ -41,6 +42,7 @@ namespace C9Automation.BackEnd
         public BackEndApi(IConfiguration configuration)
         {
             _apiKeys = configuration.GetSection("ApiKeys").GetChildren().ToDictionary(s => s["ApiKey"], s => s["Secret"]);
+            _keyFirms = configuration.GetSection("ApiKeys").GetChildren().ToDictionary(s => s["ApiKey"], s => s["FirmId"]);
             _oauthClients = configuration.GetSection("OAuthCredentials").GetChildren().ToDictionary(s => s["Id"], s => s["Secret"]);
         }
 
@@ -165,6 +167,9 @@ namespace C9Automation.BackEnd
                     .Select(b => (JsonNode)new JsonObject { ["buttonId"] = b["buttonId"]?.DeepClone(), ["buttonLabel"] = b["buttonLabel"]?.DeepClone() });
                 return Results.Json(new JsonObject { ["version"] = "1.1", ["buttons"] = new JsonArray(buttons.ToArray()) });
             });
+            // Management API: the firm of the calling key (SearchFirms).
+            app.MapGet("/external/apis/firms", (HttpContext c) =>
+                Results.Json(new JsonObject { ["version"] = "1", ["firmId"] = long.Parse(_keyFirms[c.Request.Headers.Authorization.ToString().Substring(11).Split(':')[0]]) }));
             app.MapPost("/external/apis/users/logout", async (HttpContext c) =>
             {
                 var ids = ((await Body(c))["userIds"] as JsonArray ?? new JsonArray()).Select(x => (int)x).ToHashSet();

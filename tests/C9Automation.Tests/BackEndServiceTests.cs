@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using C9Automation.BackEnd;
 using C9Automation.BackEndApis.Domain.User;
 using C9Automation.BackEndApis.PortalApi;
 using C9Automation.Configuration;
+using C9Automation.Sessions.CredIdentifiers;
 using C9Automation.TestFixtures;
 using DrariRia.Dto;
 using Xunit;
@@ -79,6 +81,27 @@ namespace C9AutomationTests
             BackEndService.DeleteUser(user);
             Assert.False(BackEndService.IsAnyUserLoggedIn(7, new List<long> { id }));
             Assert.False(BackEndService.UserExists(user));
+        }
+    
+
+        [Fact]
+        public void A_user_set_is_reserved_when_none_of_its_users_is_signed_in()
+        {
+            using var backEnd = new BackEndRun();
+            var busy = backEnd.AddPortalUser();
+            ConfigurationService.EnvironmentConfig = backEnd.Config;
+            new PortalApiClient(backEnd.Config).GetPagesForUser(busy);
+            var ann = backEnd.NewUser("ann");
+            File.WriteAllText(Path.Combine(System.Environment.CurrentDirectory, "UserSetCollection.json"), $$"""
+                { "dev1": { "trader": [
+                  { "Identifier": "busy", "Users": [ { "FirmId": 7, "Id": {{busy}}, "Username": "portal.admin" } ] },
+                  { "Identifier": "free", "Users": [ { "FirmId": 7, "Id": {{ann}}, "Username": "ann", "Password": "secret" } ] } ] } }
+                """);
+
+            var userSets = new UserSetService(UserSetType.Trader);
+            Assert.Equal("free", userSets.UserSetPool.ValidUserSetOnTaskCompletion().Identifier);
+            var trader = userSets.GetTraderUser(CredIdentifier.Trader0);
+            Assert.Equal((ann, "ann", "secret"), ((int)trader.Id, trader.Username, trader.Password));
         }
     }
 }
