@@ -270,6 +270,12 @@ namespace C9Automation.BackEnd
                 }
             });
 
+            // Portal: a group deleted; PortalApiClient.DeleteGroup reads the text of a boolean.
+            app.MapDelete("/c9portalws/v3/groups/{id:long}", (long id) =>
+            {
+                lock (_lock) return Results.Text(_groups.Remove(id) ? "true" : "false", "application/json");
+            });
+
             // Portal: CDT extensions (PortalApiClient's CreateCdtExtension, DeleteCdtExtension).
             app.MapPost("/c9portalws/v3/cdtextension", async (HttpContext c) =>
             {

@@ -53,19 +53,21 @@ namespace C9AutomationTests
         }
 
         [Fact]
-        public void A_user_fixture_is_made_from_its_profile_and_torn_down_by_dispose()
+        public void A_user_made_from_its_profile_in_a_group_fixture_is_torn_down_with_it_by_dispose()
         {
             using var backEnd = new BackEndRun();
             backEnd.AddPortalUser();
             ConfigurationService.EnvironmentConfig = backEnd.Config;
-            var profile = new TraderUserProfile().WithProductType(ProductType.Professional).WithDialToneProductSetTo(DialToneProducts.CloudDialTone);
-            TestFixtureService.SetupFirm(TraderFirms.FirmA, new TraderFirm(7)).CreateUser((TraderUsers)1, profile);
+            TestFixtureService.SetupFirm(TraderFirms.FirmA, new TraderFirm(7)).CreateGroup((TraderGroups)1, new TraderGroupProfile().WithName("Rates desk"))
+                .CreateUser((TraderUsers)1, new TraderUserProfile().WithProductType(ProductType.Professional).WithDialToneProductSetTo(DialToneProducts.CloudDialTone).InGroup((TraderGroups)1));
             var user = TestFixtureService.GetUser((TraderUsers)1);
-            Assert.True(BackEndService.UserExists(user));
+            var group = TestFixtureService.GetGroup((TraderGroups)1);
+            Assert.Equal(user.Id, BackEndService.GetGroupUsers(group).Single().Id);
             Assert.Equal(user.Id, new TraderLayout(user).UserPages.UserId);
 
             TestFixtureService.Dispose();
             Assert.False(BackEndService.UserExists(user));
+            Assert.Null(BackEndService.GetGroup(new TraderFirm(7), group.Id).Name);
         }
 
         [Fact]
