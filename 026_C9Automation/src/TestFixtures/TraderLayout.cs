@@ -172,7 +172,7 @@ namespace C9Automation.TestFixtures
 
         public TraderLayout RemoveEmptyPages()
         {
-            // A page counts as empty when it has no items or only items of type _; named empty
+            // A page counts as empty when it has no items or only items of type Blank; named empty
             // pages are removed too.
             UserPages.Pages.RemoveAll(
                 page => page.Items.Count == 0 || page.Items.All(item => item.Type == ItemType.Blank));
