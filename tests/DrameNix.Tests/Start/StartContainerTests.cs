@@ -1,7 +1,9 @@
 using DrameNix;
 using C9Theme;
+using DrameNix.Common.Components.Core;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Models;
+using DrameNix.Common.Wpf.Config;
 using Prism.Ioc;
 using Prism.Unity;
 using Xunit;
@@ -15,10 +17,11 @@ namespace DrameNix.Tests.Start
         {
             var container = new UnityContainerExtension();
             var parameters = new ApplicationParameters(null, null, 0, null, false, false, false, null, false, false, null, null, false, null, null, false, false, false, null, false, null, null, null, null);
-            Bootstrapper.ActivateServices(container, Bootstrapper.RegisterServices(container, new DispatcherProvider(null), null, null, parameters));
+            Bootstrapper.ActivateServices(container, Bootstrapper.RegisterServices(container, new DispatcherProvider(null), new AppSettingsService(), null, parameters));
 
             Assert.Same(parameters, container.Resolve<IApplicationParameters>());
             Assert.NotNull(container.Resolve<IEnvironmentService>());
+            Assert.NotNull(container.Resolve<IAssemblyService>());
         }
     }
 }
