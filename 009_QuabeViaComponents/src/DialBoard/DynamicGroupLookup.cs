@@ -17,14 +17,14 @@ namespace QuabeVia.Components.DialBoard
         }
 
         /// <summary>
-        /// Counts items only in groups bound to ALL, SPKR or MIC, so groups with target NONE add
+        /// Counts items only in groups bound to a device, so groups with target None add
         /// nothing.
         /// </summary>
         public int GetCountOfTargetDevice()
         {
-            return Values.Where(v => v.TargetDevice == AudioDeviceTarget.ALL ||
-                                     v.TargetDevice == AudioDeviceTarget.SPKR ||
-                                     v.TargetDevice == AudioDeviceTarget.MIC)
+            return Values.Where(v => v.TargetDevice == AudioDeviceTarget.Mic ||
+                                     v.TargetDevice == AudioDeviceTarget.LeftHandset ||
+                                     v.TargetDevice == AudioDeviceTarget.RightHandset)
                 .Sum(v => v.RegisteredItems.Count);
         }
 
@@ -37,7 +37,7 @@ namespace QuabeVia.Components.DialBoard
             foreach (var val in Values)
             {
                 val.RegisteredItems.Clear();
-                val.TargetDevice = AudioDeviceTarget.NONE;
+                val.TargetDevice = AudioDeviceTarget.None;
             }
         }
 
@@ -61,10 +61,10 @@ namespace QuabeVia.Components.DialBoard
         /// </summary>
         public DynamicGroupLookup RemoveItemFromGroup(string key)
         {
-            var groupForDevice = Values.FirstOrDefault(v => v.RegisteredItems.ContainsKey(key) && v.TargetDevice == AudioDeviceTarget.NONE);
+            var groupForDevice = Values.FirstOrDefault(v => v.RegisteredItems.ContainsKey(key) && v.TargetDevice == AudioDeviceTarget.None);
             if (groupForDevice == null)
             {
-                groupForDevice = Values.FirstOrDefault(v => v.RegisteredItems.ContainsKey(key) && v.TargetDevice != AudioDeviceTarget.NONE);
+                groupForDevice = Values.FirstOrDefault(v => v.RegisteredItems.ContainsKey(key) && v.TargetDevice != AudioDeviceTarget.None);
             }
             if (groupForDevice != null && groupForDevice.RegisteredItems.TryRemove(key, out _))
             {
@@ -80,7 +80,7 @@ namespace QuabeVia.Components.DialBoard
         /// </summary>
         public void ClearFromOtherGroup(string c9RefNum, AudioDeviceTarget audioDeviceType)
         {
-            foreach (var otherGroup in Values.Where(v => v.TargetDevice != audioDeviceType && v.TargetDevice != AudioDeviceTarget.NONE && v.RegisteredItems.ContainsKey(c9RefNum)))
+            foreach (var otherGroup in Values.Where(v => v.TargetDevice != audioDeviceType && v.TargetDevice != AudioDeviceTarget.None && v.RegisteredItems.ContainsKey(c9RefNum)))
             {
                 otherGroup.RegisteredItems.TryRemove(c9RefNum, out _);
             }
@@ -102,7 +102,7 @@ namespace QuabeVia.Components.DialBoard
         {
             Key = key;
             RegisteredItems = new ConcurrentDictionary<string, ButtonViewModel>();
-            TargetDevice = AudioDeviceTarget.NONE;
+            TargetDevice = AudioDeviceTarget.None;
         }
     }
 }

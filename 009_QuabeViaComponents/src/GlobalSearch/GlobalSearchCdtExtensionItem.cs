@@ -58,7 +58,7 @@ namespace QuabeVia.Components.GlobalSearch
             // dial-tone device is usable.
             if (_audioDeviceManager.IsDeviceUsable(_audioDeviceManager.CloudDialToneDefaultDevice))
             {
-                _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.Search, _audioDeviceManager.CloudDialToneDefaultDevice, Underlying.ExtensionNumber);
+                _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.Other, _audioDeviceManager.CloudDialToneDefaultDevice, Underlying.ExtensionNumber);
                 base.ExecuteAction();
             }
         }

@@ -59,7 +59,7 @@ namespace QuabeVia.Components.GlobalSearch
             // stays open, because the base action is skipped too.
             if (_audioDeviceManager.IsPbxDefaultDeviceUsable())
             {
-                _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.Search, _audioDeviceManager.PbxDefaultDevice, Underlying.ExtensionNumber, null);
+                _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.Other, _audioDeviceManager.PbxDefaultDevice, Underlying.ExtensionNumber, null);
                 base.ExecuteAction();
             }
         }
