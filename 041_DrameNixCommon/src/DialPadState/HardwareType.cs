@@ -7,6 +7,12 @@ namespace DrameNix.Common.DialPadState
     {
         CloudHub,
         ButtonBoard,
-        TouchScreen
+        TouchScreen,
+
+        // Added from the callers: the shout-down button tells a mouse press, the SIP dynamic
+        // intercom a phone press and the hoot button an up event apart from the others.
+        Mouse,
+        Phone,
+        Up
     }
 }
