@@ -5,7 +5,6 @@ using C9CallTypes.Intercom.Connection;
 using C9CallTypes.Intercom.Contracts.Connection;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services;
-using C9CallTypes.Intercom.Utility;
 using C9ButtonBoard.Contracts.Services;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
 using C9CloudHub.Contracts.Services;
@@ -134,9 +133,9 @@ namespace C9CallTypes.Intercom
             SelectReceiveCallCommand = new DelegateCommand(() => { _ = SelectReceiveCallState(); });
             // A non-null argument means a device was chosen, so ConjugateDevice is used. A null
             // argument means ReceiveOnly.
-            InvokeAction = o => Invoke(o != null ? IntercomInvokeMode.ConjugateDevice : IntercomInvokeMode.ReceiveOnly, InvokeSource.Button, o as AudioDeviceTarget?);
+            InvokeAction = o => Invoke(o != null ? IntercomInvokeMode.ConjugateDevice : IntercomInvokeMode.ReceiveOnly, InvokeSource.Ui, o as AudioDeviceTarget?);
             // The parameter must be a bool, because the cast throws on anything else.
-            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.Touch, IsLatching));
+            TouchInvokeCommand = new DelegateCommand<object>(pressed => UIClickModeService.HardwareInvoke(UIClickModeService, this, (bool)pressed, HardwareType.TouchScreen, IsLatching));
             UpdateTargetDevice();
         }
 
@@ -269,6 +268,38 @@ namespace C9CallTypes.Intercom
             IntercomService?.IntercomStopURing(C9RefNum);
         }
 
+        /// <summary>
+        /// Lists the other sessions as participants and sets the button's content: up to two
+        /// names, otherwise a count.
+        /// </summary>
+        private void SetPresence(IntercomState newState, SocketObject socketObject)
+        {
+            Participants.Clear();
+            ButtonContentString = string.Empty;
+
+            if (newState.IsOffline)
+                return;
+
+            foreach (var session in socketObject.Sessions.Where(x => !x.Id.Equals(
+                UserInfo.SessionId, StringComparison.InvariantCultureIgnoreCase) && x.Uname?.StartsWith(C9_CONF) == false))
+                Participants.Add(session);
+
+            if (newState.IsIdle || newState.IsIRing)
+            {
+                ButtonContentString = Participants.Count <= 2 ? string.Join(", ", Participants.Select(GetName)) : CreateSubscriberString(Participants.Count);
+            }
+            else if (newState.IsIBusy)
+            {
+                var participantIBusy = Participants.Where(x => x.Ch.Equals(ChannelActive)).ToList();
+                ButtonContentString = participantIBusy.Count <= 2 ? string.Join(", ", participantIBusy.Take(2).Select(GetName)) : CreateSubscriberString(participantIBusy.Count);
+            }
+            else if (newState.IsUBusy || newState.IsAllBusy || newState.IsURing)
+            {
+                var participantsHaveMicOn = Participants.Where(x => x.Mic.Equals(MicOn)).ToList();
+                ButtonContentString = participantsHaveMicOn.Count <= 2 ? string.Join(", ", participantsHaveMicOn.Select(GetName)) : CreateSubscriberString(participantsHaveMicOn.Count);
+            }
+        }
+
         private string CreateSubscriberString(int count)
         {
             // 1 gives "1 Subscriber"; 0 or 2 give "0 Subscribers" and "2 Subscribers".
@@ -395,7 +426,7 @@ namespace C9CallTypes.Intercom
             {
                 PreConditions = statePreConditions,
                 State = stateChange
-            }, RecordedWhen.AfterTransition), Loggers.Es);
+            }, RecordedWhen.StateMachineResult), Loggers.Es);
 
             var previousState = State;
 
@@ -412,7 +443,7 @@ namespace C9CallTypes.Intercom
                 // Otherwise there is nothing to tear down.
                 if (meActive || myMicOn)
                 {
-                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect)
+                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, IntercomInvokeMode.Disconnect)
                     {
                         ExecuteResult = (result) =>
                         {
@@ -491,7 +522,7 @@ namespace C9CallTypes.Intercom
                 }
             }
 
-            ButtonBoardService.UpdateButton(C9RefNum, State, previousState, ButtonLabel, Volume, AudioDeviceType, Priority, update: false, muteallowed: IsIntercomMute);
+            ButtonBoardService.UpdateButton(C9RefNum, State, previousState, ButtonLabel, Volume, AudioDeviceType, Priority, isPrivate: false, isIcmMute: IsIntercomMute);
 
             // The incoming-call ring starts only on entry from Offline or Idle, not when moving
             // between active states.
@@ -539,11 +570,10 @@ namespace C9CallTypes.Intercom
 
                     if (action.IsAutoAction() && !IntercomService.IsDnd && !IntercomService.IsEditingMode)
                     {
-                        // The call-received sound plays only for AutoTalk. Other auto actions
-                        // alert silently.
-                        AlertIncomingCall(AllowPopupNotification, playCallReceivedSound: action == ReceiveCallMode.AutoTalk);
+                        // Only an auto answer is published as an alert the user need not act on.
+                        AlertIncomingCall(AllowPopupNotification, action == ReceiveCallMode.AutoAnswer);
 
-                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, action.ToIntercomInvokeMode(), autoActionDevice)
+                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, action.ToIntercomInvokeMode(), autoActionDevice)
                         {
                             ExecuteResult = (r) =>
                             {
@@ -574,7 +604,7 @@ namespace C9CallTypes.Intercom
                     }
                     else // push the U Ring button.
                     {
-                        AlertIncomingCall(AllowPopupNotification, playCallReceivedSound: false);
+                        AlertIncomingCall(AllowPopupNotification, false);
                         IntercomService.IntercomCallURing(C9RefNum, Priority, RingtoneSilenced);
                     }
                 }
@@ -584,16 +614,16 @@ namespace C9CallTypes.Intercom
             // notification sound.
             if (stateChange.AutoDrop)
             {
-                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Event, this, IntercomInvokeMode.Disconnect));
+                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this, IntercomInvokeMode.Disconnect));
 
                 _soundPlayer.StopNotification(C9RefNum);
             }
 
-            TryPlayConfirmationTone(C9RefNum);
+            TryPlayConfirmationTone(C9RefNum, false, false);
             
-            // With AutoTalk the call is answered automatically, so the incoming-call toast is left
+            // With AutoAnswer the call is answered automatically, so the incoming-call toast is left
             // for that path. Every other mode closes it on AllBusy.
-            if (stateChange.State.IsAllBusy && GetAutoAction() != ReceiveCallMode.AutoTalk)
+            if (stateChange.State.IsAllBusy && GetAutoAction() != ReceiveCallMode.AutoAnswer)
             {
                 EventAggregator.GetEvent<IncomingCallCloseToast>()?.Publish(new IncomingCallCloseToastInfo(C9RefNum));
             }
@@ -666,8 +696,8 @@ namespace C9CallTypes.Intercom
 
             var cr = GetComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(), UserInfo.SessionId, 
                 _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded, UserInfo.UserName,
-                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.WavFileExpired), State, args.FileName,
-                 false, ComplianceRequestReason.WaveFileExpired);
+                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.WaveFileExpired), State, args.FileName,
+                 false, ComplianceRequestReason.RecordingFileRotate);
             ComplianceService.Process(cr);
         }
 
@@ -919,7 +949,7 @@ namespace C9CallTypes.Intercom
             {
                 var cr = GetComplianceRequest(C9RefNum, Button.VcId.ToString(), Button.VcInstId.ToString(), UserInfo.SessionId,
                 _assemblyService.GetArVersion(), UserPreferenceCacheService.Codec.OpusVad, InitiallyRecorded, UserInfo.UserName,
-                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.IntercomDeleted), State, ComplianceRequestReason.ButtonDeletion);
+                ButtonLabel, LastReceivedSo.UpdateRecorderReason(RecorderReason.Unsubscribe), State, ComplianceRequestReason.ButtonDeletion);
                 ComplianceService.Process(cr);
             }
         }

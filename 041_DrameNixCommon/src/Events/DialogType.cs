@@ -39,6 +39,13 @@ namespace DrameNix.Common.Events
         /// messages), which it tells apart from every other type.
         /// </summary>
         InfoDialog,
-        WarnDialog
+        WarnDialog,
+
+        // Members below are added from the callers: the same dialogs under the names they use
+        // (the re-login with a countdown, and the one that tells the program will exit).
+        ReloginDialog = ReLoginBeDisconnect,
+        ReloginDialog_OK = ExitBeDisconnect,
+        OkDialog = Ok,
+        OK = Ok
     }
 }
