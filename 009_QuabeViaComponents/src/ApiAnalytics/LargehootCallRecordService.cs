@@ -27,7 +27,7 @@ namespace QuabeVia.Components.ApiAnalytics
         /// </summary>
         private const int OrphanMinutesDelay = 10;
 
-        protected override CallRecordType CallRecordType => CallRecordType.LargeHoot;
+        protected override CallRecordType CallRecordType => CallRecordType.Largehoot;
 
         public LargehootCallRecordService(ILogService logService, IDbActivityRecordService dbActivityRecordService, IDatabaseQueueManager databaseQueueManager, IUserPreferenceCacheService userPreferenceCacheService, ICallRecordUploadRetryService callRecordUploadRetryService, IUserInfoCacheService userInfoCacheService, IEventAggregator eventAggregator, ICallRecordHttpClient callRecordHttpClient, IApplicationSettingsCacheService applicationSettingsCacheService, ICallRecordNotificationService callRecordNotificationService, ISystemIOService ioService, IRecordingLocationService recordingLocationService, IInvitationService invitationService, IAudioProfileStore audioProfileStore) : base(logService, dbActivityRecordService, databaseQueueManager, userPreferenceCacheService, callRecordUploadRetryService, userInfoCacheService, eventAggregator, callRecordHttpClient, applicationSettingsCacheService, callRecordNotificationService, ioService, recordingLocationService, invitationService, audioProfileStore)
         {
@@ -52,7 +52,7 @@ namespace QuabeVia.Components.ApiAnalytics
             // Records are matched to the file by a filename prefix. The first match supplies the
             // interface and the base timestamp.
             var uarsWithId = fileRecords.Where(uar => uar.File != null && uar.File.StartsWith(filenameWithoutExtension)).ToList(); // Get all activity records that belong on this file
-            var uarsLargehoot = fileRecords.Where(ua => ua.CrType == CallRecordType.LargeHoot.ToString()).ToList(); // Get all large hoot records within the file
+            var uarsLargehoot = fileRecords.Where(ua => ua.CrType == CallRecordType.Largehoot.ToString()).ToList(); // Get all large hoot records within the file
 
             if (uarsLargehoot.Any())
             {
