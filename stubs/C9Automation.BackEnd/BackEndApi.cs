@@ -1,6 +1,7 @@
 // Stands in for the back end's endpoints that the C9Automation clients call (ManagementApiClient,
 // PortalAuthenticator and the portal's CDT calls, OAuthAuthenticator, InternalUserServiceClient,
-// AuditApiClient); paths, verbs and JSON names are those of the clients' requests and models.
+// AuditApiClient, PortalApiClient's pages and buttons); paths, verbs and JSON names are those of the
+// clients' requests and models, and the protobuf ones are kept as the bytes the client sends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using Google.Protobuf;
+using Google.Protobuf.WellKnownTypes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
@@ -20,6 +23,7 @@ namespace C9Automation.BackEnd
         private readonly object _lock = new object();
         private readonly Dictionary<string, string> _apiKeys;
         private readonly Dictionary<string, string> _oauthClients;
+        private readonly Dictionary<string, string> _keyFirms;
         private readonly Dictionary<int, JsonObject> _users = new();
         private readonly Dictionary<int, JsonObject> _deletedUsers = new();
         private readonly Dictionary<string, string> _passwords = new();
@@ -27,6 +31,8 @@ namespace C9Automation.BackEnd
         private readonly Dictionary<int, JsonObject> _connections = new();
         private readonly Dictionary<long, JsonObject> _groups = new();
         private readonly Dictionary<int, JsonObject> _cdtExtensions = new();
+        private readonly Dictionary<int, byte[]> _userPages = new();
+        private readonly Dictionary<int, (int UserId, byte[] Button)> _buttons = new();
         private readonly HashSet<string> _serviceTokens = new();
         private readonly Dictionary<string, int> _sessions = new();
         private readonly Dictionary<string, (string Session, string Challenge, bool Confirmed)> _codes = new();
@@ -36,6 +42,7 @@ namespace C9Automation.BackEnd
         public BackEndApi(IConfiguration configuration)
         {
             _apiKeys = configuration.GetSection("ApiKeys").GetChildren().ToDictionary(s => s["ApiKey"], s => s["Secret"]);
+            _keyFirms = configuration.GetSection("ApiKeys").GetChildren().ToDictionary(s => s["ApiKey"], s => s["FirmId"]);
             _oauthClients = configuration.GetSection("OAuthCredentials").GetChildren().ToDictionary(s => s["Id"], s => s["Secret"]);
         }
 
@@ -160,6 +167,19 @@ namespace C9Automation.BackEnd
                     .Select(b => (JsonNode)new JsonObject { ["buttonId"] = b["buttonId"]?.DeepClone(), ["buttonLabel"] = b["buttonLabel"]?.DeepClone() });
                 return Results.Json(new JsonObject { ["version"] = "1.1", ["buttons"] = new JsonArray(buttons.ToArray()) });
             });
+            // Management API: the firm of the calling key (SearchFirms).
+            app.MapGet("/external/apis/firms", (HttpContext c) =>
+                Results.Json(new JsonObject { ["version"] = "1", ["firmId"] = long.Parse(_keyFirms[c.Request.Headers.Authorization.ToString().Substring(11).Split(':')[0]]) }));
+            app.MapPost("/external/apis/users/logout", async (HttpContext c) =>
+            {
+                var ids = ((await Body(c))["userIds"] as JsonArray ?? new JsonArray()).Select(x => (int)x).ToHashSet();
+                lock (_lock)
+                {
+                    foreach (var token in _portalTokens.Where(t => ids.Contains(t.Value)).Select(t => t.Key).ToList()) _portalTokens.Remove(token);
+                    foreach (var token in _sessions.Where(t => ids.Contains(t.Value)).Select(t => t.Key).ToList()) _sessions.Remove(token);
+                }
+                return Results.Json(new JsonObject { ["status"] = 0, ["statusMsg"] = "OK", ["data"] = new JsonObject { ["requestId"] = NextId().ToString() } });
+            });
             app.MapMethods("/external/apis/users/{id:int}/activate", new[] { "PATCH" }, (int id) => SetActive(id, true));
             app.MapPut("/external/apis/users/{id:int}/deactivate", (int id) => SetActive(id, false));
             app.MapDelete("/external/apis/users/delete/{id:int}", (int id) =>
@@ -250,6 +270,12 @@ namespace C9Automation.BackEnd
                 }
             });
 
+            // Portal: a group deleted; PortalApiClient.DeleteGroup reads the text of a boolean.
+            app.MapDelete("/c9portalws/v3/groups/{id:long}", (long id) =>
+            {
+                lock (_lock) return Results.Text(_groups.Remove(id) ? "true" : "false", "application/json");
+            });
+
             // Portal: CDT extensions (PortalApiClient's CreateCdtExtension, DeleteCdtExtension).
             app.MapPost("/c9portalws/v3/cdtextension", async (HttpContext c) =>
             {
@@ -267,6 +293,77 @@ namespace C9Automation.BackEnd
             app.MapGet("/c9portalws/v3/cdtextension/{id:int}/deletestatus/{jobId}", (int id, string jobId) =>
             {
                 lock (_lock) return Results.Json(new JsonObject { ["status"] = jobId == "delete-" + id && !_cdtExtensions.ContainsKey(id) ? "SUCCESS" : "FAILED", ["errors"] = new JsonObject() });
+            });
+
+            // Portal: a user's settings as the portal edits them (PortalApiClient.UpdateUser, a UserDto):
+            // names, the product under the management API's code for it (appType is the number of the
+            // library's ProductType) and the dial-tone product.
+            app.MapPut("/c9portalws/v3/users/{id:int}", async (HttpContext c, int id) =>
+            {
+                var dto = await Body(c);
+                lock (_lock)
+                {
+                    if (!_users.TryGetValue(id, out var user)) return Results.NotFound();
+                    var personal = (JsonObject)user["personalSettings"];
+                    var application = (JsonObject)user["applicationSettings"];
+                    foreach (var field in new[] { "firstName", "lastName" }.Where(f => dto[f] != null)) personal[field] = dto[field].DeepClone();
+                    if (dto["appType"] != null) application["applicationType"] = new[] { "TRADER_ENT", "TRADER_PRO", "TRADER_INT", "TRADER_AMB" }[(int)dto["appType"]];
+                    if (dto["dialToneProducts"] != null) application["dialtoneProduct"] = dto["dialToneProducts"].DeepClone();
+                    return Results.Json(new JsonObject { ["statusCode"] = 0, ["statusMessage"] = "OK", ["data"] = new JsonArray(new JsonObject { ["userId"] = id }) });
+                }
+            });
+
+            // Portal: a user's page layout (UserPages), as the client last saved it.
+            app.MapGet("/c9portalws/v3/users/{id:int}/pages", (int id) =>
+            {
+                lock (_lock) return _users.ContainsKey(id) ? Protobuf(_userPages.GetValueOrDefault(id) ?? Array.Empty<byte>()) : Results.NotFound();
+            });
+            app.MapPut("/c9portalws/v3/users/{id:int}/pages", async (HttpContext c, int id) =>
+            {
+                var pages = await Bytes(c);
+                lock (_lock)
+                {
+                    if (!_users.ContainsKey(id)) return Results.NotFound();
+                    _userPages[id] = pages;
+                    return Protobuf(pages);
+                }
+            });
+
+            // Portal: a user's buttons (userButtonArr); a new one gets its id, field 1 (an Int32Value),
+            // and the answers are a userButtonArrList, its buttons in field 1.
+            app.MapGet("/c9portalws/v3/users/{id:int}/v3buttons", (int id) => Buttons(b => b.UserId == id));
+            app.MapGet("/c9portalws/v3/v3buttons/{buttonId:int}", (int buttonId) => Buttons(b => IdOf(b.Button) == buttonId));
+            app.MapPost("/c9portalws/v3/users/{id:int}/v3buttons", async (HttpContext c, int id) =>
+            {
+                var button = await Bytes(c);
+                var buttonId = NextId();
+                lock (_lock)
+                {
+                    if (!_users.ContainsKey(id)) return Results.NotFound();
+                    // A field given twice takes its last value, so the id appended here is the button's.
+                    _buttons[buttonId] = (id, button.Concat(Field(1, new Int32Value { Value = buttonId }.ToByteString())).ToArray());
+                }
+                return Buttons(b => IdOf(b.Button) == buttonId);
+            });
+            app.MapPut("/c9portalws/v3/users/{id:int}/v3buttons", async (HttpContext c, int id) =>
+            {
+                var button = await Bytes(c);
+                var buttonId = IdOf(button) ?? 0;
+                lock (_lock)
+                {
+                    if (!_buttons.TryGetValue(buttonId, out var old) || old.UserId != id) return Results.NotFound();
+                    _buttons[buttonId] = (id, button);
+                }
+                return Buttons(b => b.UserId == id);
+            });
+            app.MapDelete("/c9portalws/v3/users/{id:int}/v3buttons/{buttonId:int}", (int id, int buttonId) =>
+            {
+                lock (_lock)
+                {
+                    if (!_buttons.TryGetValue(buttonId, out var old) || old.UserId != id) return Results.NotFound();
+                    _buttons.Remove(buttonId);
+                }
+                return Buttons(b => b.UserId == id);
             });
 
             // Audit API: who has signed in to the portal.
@@ -393,6 +490,45 @@ namespace C9Automation.BackEnd
         {
             var text = await new StreamReader(c.Request.Body).ReadToEndAsync();
             return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text) as JsonObject ?? new JsonObject();
+        }
+
+        private IResult Buttons(Func<(int UserId, byte[] Button), bool> predicate)
+        {
+            lock (_lock) return Protobuf(_buttons.Values.Where(predicate).SelectMany(b => Field(1, ByteString.CopyFrom(b.Button))).ToArray());
+        }
+
+        /// <summary>
+        /// The button's id: field 1, an Int32Value; the last one given wins.
+        /// </summary>
+        private static int? IdOf(byte[] button)
+        {
+            int? id = null;
+            var input = new CodedInputStream(button);
+            for (var tag = input.ReadTag(); tag != 0; tag = input.ReadTag())
+            {
+                if (tag == WireFormat.MakeTag(1, WireFormat.WireType.LengthDelimited)) id = Int32Value.Parser.ParseFrom(input.ReadBytes()).Value;
+                else input.SkipLastField();
+            }
+            return id;
+        }
+
+        private static byte[] Field(int number, ByteString value)
+        {
+            var stream = new MemoryStream();
+            var output = new CodedOutputStream(stream);
+            output.WriteTag(number, WireFormat.WireType.LengthDelimited);
+            output.WriteBytes(value);
+            output.Flush();
+            return stream.ToArray();
+        }
+
+        private static IResult Protobuf(byte[] message) => Results.Bytes(message, "application/x-protobuf");
+
+        private static async Task<byte[]> Bytes(HttpContext c)
+        {
+            var stream = new MemoryStream();
+            await c.Request.Body.CopyToAsync(stream);
+            return stream.ToArray();
         }
 
         private static string Base64Url(byte[] data) => Convert.ToBase64String(data).Replace("+", "-").Replace("/", "_").TrimEnd('=');

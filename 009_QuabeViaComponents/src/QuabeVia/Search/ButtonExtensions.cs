@@ -1,6 +1,5 @@
 using DrameNix.Common.DialPadState;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
@@ -8,6 +7,8 @@ using System.Linq;
 using C9CallTypes.Intercom;
 using C9CallTypes.RingDown;
 using C9CallTypes.ShoutDown;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
+using C9CallTypes.Group;
 
 namespace QuabeVia.Search
 {
@@ -50,7 +51,7 @@ namespace QuabeVia.Search
             return !mc.Subscribed && !mc.Subscribing && !mc.Reconnecting;
         }
 
-        public static bool CanMakeCall(this QuabeVia.Components.Pbx.PbxDialPadViewModelBase pbx)
+        public static bool CanMakeCall(this C9CallTypes.Pbx.PbxDialPadViewModelBase pbx)
         {
             // Needs a registered PBX and no call already on this dial pad.
             return pbx.PbxManager.IsRegistered && pbx.CallModel == null;
@@ -90,7 +91,7 @@ namespace QuabeVia.Search
             return false;
         }
 
-        public static bool CanMakeCall(this Group group)
+        public static bool CanMakeCall(this GroupModel group)
         {
             // True when at least one member is state-aware and online; members that are not
             // state-aware never count.

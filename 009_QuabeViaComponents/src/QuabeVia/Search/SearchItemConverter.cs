@@ -14,11 +14,11 @@ using QuabeVia.Components.Cdt;
 using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.Pbx;
 using C9CallTypes.AudioBroadcast;
-using QuabeVia.Components.Broadcast;
 using QuabeVia.Search;
 using DrameNix.Common.Components.Gateway;
 using C9CallTypes.Pbx;
 using C9CallTypes.Intercom;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 
 namespace QuabeVia.Search
 {

@@ -34,9 +34,12 @@ namespace MineTra.Contracts
         Hoot = NonMulticastHoot,
         // The blank dial pad item (037) names the call type it has none of.
         Undefined = None,
+        // The community connection (010) and the button device converter tell a hoot intercom apart
+        // from every other type.
+        HootIntercom = Unknown + 1,
         // The group broadcast button and the composite line: the CloudHub history row tells them
         // apart from Group and ShoutDown.
-        GroupBroadcast = Unknown + 1,
-        Composite = Unknown + 2
+        GroupBroadcast = Unknown + 2,
+        Composite = Unknown + 3
     }
 }
