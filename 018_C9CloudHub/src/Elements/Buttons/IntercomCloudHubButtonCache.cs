@@ -1,6 +1,6 @@
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
-using C9CallTypes.Intercom.Utility;
+using DrameNix.Common.DialPadState;
 using C9CloudHub.Contracts;
 using static C9CloudHub.Contracts.CloudHubSettings;
 using C9CloudHub.Contracts.Packets;

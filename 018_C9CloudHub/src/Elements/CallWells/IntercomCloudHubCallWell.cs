@@ -13,7 +13,6 @@ using C9CloudHub.Navigators;
 using MineTra.Contracts;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.Components.Audio;
-using C9CallTypes.Intercom.Utility;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.Models;
