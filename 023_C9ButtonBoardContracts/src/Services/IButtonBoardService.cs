@@ -77,7 +77,7 @@ namespace C9ButtonBoard.Contracts.Services
         void OnIntercomDnDChanged(bool isDnd);
         void OnDialPadStateChanged(DialPadMode mode);
         void OnC2CPrivacyChanged(bool isOn);
-        void SyncContext(bool forceSync = true);
+        void SyncContext(bool syncMapping = true);
         /// <summary>
         /// A null list keeps what is stored; an empty list clears it.
         /// </summary>
