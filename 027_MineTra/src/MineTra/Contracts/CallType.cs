@@ -40,6 +40,9 @@ namespace MineTra.Contracts
         // The group broadcast button and the composite line: the CloudHub history row tells them
         // apart from Group and ShoutDown.
         GroupBroadcast = Unknown + 2,
-        Composite = Unknown + 3
+        Composite = Unknown + 3,
+        // The connection count controller (037) keeps a count of its own for a sharing connection,
+        // beside intercom, shout-down, ring-down and TV audio.
+        Sharing = Unknown + 4
     }
 }
