@@ -18,9 +18,9 @@ namespace DrameNix.Common.ProductType
     {
         #region ITraderProductType
 
-        public ProductType ProductType => DrameNix.Common.ProductType.ProductType.Desk;
+        public virtual ProductType ProductType => DrameNix.Common.ProductType.ProductType.Desk;
 
-        public string DisplayName => "Desk";
+        public virtual string DisplayName => "Desk";
 
         public bool ShouldDisplayPageNavigation => true;
 
