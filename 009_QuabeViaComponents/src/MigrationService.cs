@@ -54,9 +54,9 @@ namespace QuabeVia.Components
                 !string.IsNullOrEmpty(audioSettings.HandsetOutputDevice) &&
                 !string.IsNullOrEmpty(audioSettings.HandsetOutputDeviceGuid);
 
-            // PBX devices move into handset slots only for Skype for Business. Other products keep
+            // PBX devices move into handset slots only for click-to-call (PBX). Other products keep
             // the PBX mapping as it is and rely on hasHandset alone.
-            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.SkypeForBusiness)
+            if (_userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall)
             {
                 var hasPbxDevice =
                     !string.IsNullOrEmpty(audioSettings.PbxInputDevice) &&

@@ -73,7 +73,7 @@ namespace QuabeVia
             builder.RegisterType<DynamicIntercomRecentsService>().As<IDynamicIntercomRecentsService>().SingleInstance();
             builder.RegisterType<RingDownAttributeService>().As<IRingdownAttributeService>().SingleInstance();
             builder.RegisterType<BroadcastService>().As<IBroadcastService>().SingleInstance();
-            builder.RegisterType<PlaybackService>().As<IPlaybackService>().SingleInstance();
+            builder.RegisterType<PlaybackService>().As<QuabeVia.Components.IPlaybackService>().SingleInstance();
             builder.RegisterType<TranscriptionService>().As<ITranscriptionService>().SingleInstance();
             builder.RegisterType<SfuService>().As<ISfuService>().SingleInstance();
             builder.RegisterType<ButtonBoardManager>().As<IButtonBoardManager>().SingleInstance();
@@ -82,7 +82,7 @@ namespace QuabeVia
             // per-dependency lifetime would split that state.
             builder.RegisterType<PbxButtonBoardLocationCalculator>().As<IPbxButtonBoardLocationCalculator>()
                 .SingleInstance();
-            builder.RegisterType<IntercomActivityRecordService>().As<IIntercomActivityRecordService>().SingleInstance();
+            builder.RegisterType<IntercomActivityRecordService>().As<C9CallTypes.Intercom.Contracts.ActivityRecord.IIntercomActivityRecordService>().SingleInstance();
             builder.RegisterType<RingDownActivityRecordService>().As<IRingDownActivityRecordService>().SingleInstance();
             builder.RegisterType<IpMonitor>().As<IIpMonitor>().SingleInstance();
             builder.RegisterType<CloudDialToneActivityRecordService>().As<ICloudDialToneActivityRecordService>()

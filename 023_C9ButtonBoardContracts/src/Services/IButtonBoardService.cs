@@ -75,6 +75,7 @@ namespace C9ButtonBoard.Contracts.Services
         void ToggleDialPad(ToggleDialToneDialPadFrom toggleFrom, AudioDeviceTarget device, string extension);
         void ToggleDynamicGroupIntercomDialPad(AudioDeviceTarget device);
         void OnIntercomDnDChanged(bool isDnd);
+        void OnC2CDnDChanged(bool isOn);
         void OnDialPadStateChanged(DialPadMode mode);
         void OnC2CPrivacyChanged(bool isOn);
         void SyncContext(bool syncMapping = true);

@@ -3,6 +3,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.OS;
 using DrameNix.Common.Components.Ringer;
 using DrameNix.Common.UserInterfaceControl;
+using DrameNix.Contracts.Services;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.ButtonBoard;
 using QuabeVia.Components.DialBoard;

@@ -326,9 +326,9 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     if (!cancellationTokenSource.IsCancellationRequested &&
                         localCancellationTokenSource.IsCancellationRequested)
                     {
-                        // MCE sessions get a timeout message from the gateway service instead of
+                        // Work-from-home VDI sessions get a timeout message from the gateway service instead of
                         // the generic controller message.
-                        if (_vdiModeService.VdiMode == VdiMode.Mce)
+                        if (_vdiModeService.VdiMode == VdiMode.VdiWorkFromHome)
                         {
                             return loginResult.TimedOut(
                                 $"user={privateUserInfo.UserName} description={_gatewayService.GetVdiConnectionTimoutMessage()}."
@@ -398,8 +398,8 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                         _dynamicNeighborService.OnLogin();
 
 
-                        // MCE sessions wait two seconds here before the remaining services start.
-                        if (_vdiModeService.VdiMode == VdiMode.Mce)
+                        // Work-from-home VDI sessions wait two seconds here before the remaining services start.
+                        if (_vdiModeService.VdiMode == VdiMode.VdiWorkFromHome)
                         {
                             await _taskFactory.Delay(TimeSpan.FromSeconds(2),
                                 localCancellationTokenSource.Token);

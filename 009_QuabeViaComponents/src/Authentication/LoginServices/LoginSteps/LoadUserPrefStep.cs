@@ -550,14 +550,14 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
     public static partial class LoginStepResultExtension
     {
         /// <summary>
-        /// Always asks the state machine to retry. In VDI client mode, the user sees the
+        /// Always asks the state machine to retry. In work-from-home VDI mode, the user sees the
         /// description text and not the stage name.
         /// </summary>
         public static LoginStepResult<T> TimedOut<T>(this LoginStepResult<T> result, string message, string stage, VdiMode vdiMode)
         {
             if (result == null) result = new LoginStepResult<T>();
             result.ResultCode = LoginStepResultCode.TimeOut;
-            if (vdiMode == VdiMode.VdiClient)
+            if (vdiMode == VdiMode.VdiWorkFromHome)
             {
                 var index = string.IsNullOrEmpty(message) ? -1 : message.IndexOf("description=", StringComparison.Ordinal);
                 // 12 is the length of "description=", so the failed reason is the text after that

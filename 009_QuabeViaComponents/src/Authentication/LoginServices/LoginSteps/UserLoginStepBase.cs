@@ -124,14 +124,14 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
         protected virtual Dictionary<string, string> PrepareParameter(Dictionary<string, string> parameter, bool useOAuth2)
         {
             // The notes value carries the client version and VDI mode, for example
-            // "trader_version=x&vdi_type=MediaSvc&vdi_version=y". vdi_version is added only in
-            // MediaSvc mode.
+            // "trader_version=x&vdi_type=VdiWorkFromHome&vdi_version=y". vdi_version is added only in
+            // VdiWorkFromHome mode.
             string foo =
                 "trader_version="
                 + _assemblyService.GetLoginVersion().Trim();
             foo = $"{foo}&vdi_type={_vdiModeService.VdiMode}";
             // Only applicable to vdi but non disruptive number
-            if (_vdiModeService.VdiMode == VdiMode.MediaSvc)
+            if (_vdiModeService.VdiMode == VdiMode.VdiWorkFromHome)
             {
                 foo = foo + "&vdi_version=" + _vdiModeService.MediaServiceVersion;
             }
