@@ -81,7 +81,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
             // The call is started before the wave file timer is initialised and awaited after it,
             // so both run at the same time.
             var grpcLoginTask = _eventGatewayFactory.PublicGatewayService.GrpcLogin(
-                userInfoCache.UserId,
+                userInfoCache.LoginInfo.UserId,
                 userInfoCache.UserName,
                 userInfoCache.SessionId,
                 "TraderCS",
@@ -89,7 +89,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                 timeoutSpan,
                 localCancellationTokenSource.Token);
 
-            await _waveFileExpiringTimer.Initialize();
+            _waveFileExpiringTimer.Initialize();
 
             var grpcLoginResult = await grpcLoginTask;
 
@@ -109,13 +109,13 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                 localCancellationTokenSource.Dispose();
                 stepResult.ResultCode = LoginStepResultCode.Failed;
                 stepResult.FailedReason = "Grpc login failed";
-                stepResult.LogMessage.Message = $"userId={userInfoCache.UserId} userName={userInfoCache.UserName} sessionId={userInfoCache.SessionId} description={stepResult.FailedReason} reason={grpcLoginResult}";
+                stepResult.LogMessage.Message = $"userId={userInfoCache.LoginInfo.UserId} userName={userInfoCache.UserName} sessionId={userInfoCache.SessionId} description={stepResult.FailedReason} reason={grpcLoginResult}";
                 stepResult.LogMessage.TraderLogLevel = DrameNix.Common.TraderLogLevel.Warning;
                 return stepResult;
             }
 
             stepResult.ResultCode = LoginStepResultCode.Success;
-            var msg = $"userId={userInfoCache.UserId} userName={userInfoCache.UserName} sessionId={userInfoCache.SessionId} description=";
+            var msg = $"userId={userInfoCache.LoginInfo.UserId} userName={userInfoCache.UserName} sessionId={userInfoCache.SessionId} description=";
             msg += $"grpc login - success. ";
             // Worked example: UseIceForVoice true gives "Turn probing for all calls"; false with
             // UseIceForHootAndHoler true gives "Turn probing for hoot and holler"; both false
