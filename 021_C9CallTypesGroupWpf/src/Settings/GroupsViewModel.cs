@@ -466,7 +466,7 @@ namespace C9CallTypes.Group.Wpf.Settings
                 }
             }
 
-            this.Saved = SaveStatus.Default;
+            this.Saved = SaveStatus.None;
             return base.OnUnloaded();
         }
 
@@ -605,7 +605,7 @@ namespace C9CallTypes.Group.Wpf.Settings
                 this.SetGroup(g);
             }
 
-            this.Saved = SaveStatus.Default;
+            this.Saved = SaveStatus.None;
             if (this._userInfoCacheService?.Value != null)
             {
                 var success = false;
@@ -635,7 +635,7 @@ namespace C9CallTypes.Group.Wpf.Settings
                 }
                 else
                 {
-                    this.Saved = SaveStatus.Error;
+                    this.Saved = SaveStatus.Failed;
                 }
             }
         }

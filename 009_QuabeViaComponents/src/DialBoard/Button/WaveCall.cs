@@ -47,7 +47,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		}
 
 		private string GetKey()
-			=> $"{_callType.ConnectionType()}|{(int) Device}";
+			=> $"{CallButtonTypes.ConnectionType(_callType)}|{(int) Device}";
 
 		public override void Start()
 		{
@@ -84,7 +84,7 @@ namespace QuabeVia.Components.DialBoard.Button
 								return;
 							}
 
-							var nativeCallType = _callType.NativeAppBridgeCallType();
+							var nativeCallType = CallButtonTypes.NativeAppBridgeCallType(_callType);
 
 							try
 							{

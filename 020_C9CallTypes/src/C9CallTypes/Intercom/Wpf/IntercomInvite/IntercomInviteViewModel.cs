@@ -81,7 +81,7 @@ public class IntercomInviteViewModel : BindableBase, IIntercomInviteViewModel
                                                },
                                                () => SelectedItems.Any());
 
-        _eventAggregator.GetEvent<IntercomRecentInvite>().Subscribe(OnAddRecentAsButton, ThreadOption.UIThread);
+        _eventAggregator.GetEvent<C9CallTypes.Intercom.Events.IntercomRecentInvite>().Subscribe(OnAddRecentAsButton, ThreadOption.UIThread);
 
         CreateInviteCommand = new DelegateCommand(() =>
                                                   {
@@ -95,7 +95,7 @@ public class IntercomInviteViewModel : BindableBase, IIntercomInviteViewModel
                                                       // Counts the current user too, so at most 49
                                                       // invitees can be chosen against the limit of 50.
                                                       var itemcountStatus = itemCount <= 50;
-                                                      var connectionStatus = intercomStatus == ResultStatus.Success;
+                                                      var connectionStatus = intercomStatus == ResultStatus.CanAdd;
 
                                                       // The can-execute check also rebuilds the error text
                                                       // each time it runs, so error display follows
