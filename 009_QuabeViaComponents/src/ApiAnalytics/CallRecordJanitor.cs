@@ -49,9 +49,9 @@ namespace QuabeVia.Components.ApiAnalytics
 				return;
 			}
 			_recordingPath = recordingPath;
-			var uarCleanupSchedule = _appSettingsService.Get(StringAppSetting.ApiAnalyticsUarCleanupStartTimeEndTime);
-			var uarSleepIntervalInMins = _appSettingsService.Get(IntegerAppSetting.UarSleepInterval);
-			var uarRecordAgeInDays = _appSettingsService.Get(IntegerAppSetting.UarRecordAgeInDays);
+			var uarCleanupSchedule = _appSettingsService.Get(StringAppSetting.CrJanitorLocalTimeRange);
+			var uarSleepIntervalInMins = _appSettingsService.Get(IntegerAppSetting.CrJanitorSleepIntervalMinutes);
+			var uarRecordAgeInDays = _appSettingsService.Get(IntegerAppSetting.CrJanitorOldRecordAgeInDays);
 			var startEndSplit = uarCleanupSchedule?.Split("-".ToCharArray());
 
 			if (uarSleepIntervalInMins == null || startEndSplit?.Length != 2)

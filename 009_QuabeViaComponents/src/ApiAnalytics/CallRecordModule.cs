@@ -5,6 +5,7 @@ using C9CallTypes.Pbx.ActivityRecord;
 using DrameNix.Common;
 using DrameNix.Common.Components.ActivityRecord;
 using DrameNix.Common.Components.Core;
+using DrameNix.Common.Components.MediaLogUpload;
 using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Models;

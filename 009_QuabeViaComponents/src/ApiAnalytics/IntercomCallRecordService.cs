@@ -94,7 +94,7 @@ namespace QuabeVia.Components.ApiAnalytics
             {
                 "Initiated",
                 "recFileChg"
-            }.Concat(IntercomActivityRecordService.LocalAnswered).ToList();
+            }.Concat(C9CallTypes.Intercom.ActivityRecord.IntercomActivityRecordService.LocalAnswered).ToList();
 
             // LocalAnswered events count as starts, so a locally answered call is paired like an
             // initiated one.
@@ -162,7 +162,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
             // Local answer events are reported as "Answered"; this runs after CreateCallRecord, so
             // only the activity record gets the new name.
-            if (IntercomActivityRecordService.LocalAnswered.Contains(startRecord.CrEvent))
+            if (C9CallTypes.Intercom.ActivityRecord.IntercomActivityRecordService.LocalAnswered.Contains(startRecord.CrEvent))
             {
                 startRecord.CrEvent = "Answered";
             }

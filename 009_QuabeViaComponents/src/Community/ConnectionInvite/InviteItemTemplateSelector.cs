@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using C9CallTypes.Intercom.Wpf.IntercomInvite;
 
 namespace QuabeVia.Components.Community.ConnectionInvite
 {

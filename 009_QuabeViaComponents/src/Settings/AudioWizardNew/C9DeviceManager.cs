@@ -40,7 +40,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
             if (c9Inputs.Count > 0)
             {
                 // With several gooseneck matches, the first by name wins.
-                results.Add(AudioDeviceTarget.Input, c9Inputs.First());
+                results.Add(AudioDeviceTarget.Mic, c9Inputs.First());
             }
 
             // A single handset always goes to the left, whatever was chosen before.
@@ -80,7 +80,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
 
             if (cloudHubInput.Count > 0)
             {
-                results.Add(AudioDeviceTarget.Input, cloudHubInput.First());
+                results.Add(AudioDeviceTarget.Mic, cloudHubInput.First());
             }
             if (cloudHubLeftHandset.Count > 0)
             {

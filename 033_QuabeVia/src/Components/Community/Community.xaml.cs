@@ -37,7 +37,7 @@ namespace QuabeVia.Components.Community
         {
             if (e.Key == Key.Escape && _communityFlyOutService.IsFlyOutShown)
             {
-                _communityFlyOutService.CloseCommand.Execute(CloseSource.CloseButton);
+                _communityFlyOutService.CloseCommand.Execute(CloseSource.KeyboardShortcut);
             }
         }
     }

@@ -536,7 +536,7 @@ namespace QuabeVia.Components.RequestInvitation
                 AllConnections.Add(connection);
             }
 
-            if (connection.State == ConnectionState.Approved || connection.State == ConnectionState.Invited)
+            if (connection.State == ConnectionState.Approved || connection.State == ConnectionState.Unapproved)
             {
                 _buttonPositionViewModel.Setup(connection, ButtonPositionalMode.Invitation);
                 _eventAggregator.GetEvent<OpenChildWindow>().Publish(typeof(ButtonPositionView));

@@ -35,7 +35,7 @@ namespace QuabeVia.Components.RequestInvitation
             if (connectionState is ConnectionState)
             {
                 var state = (ConnectionState) connectionState;
-                if (state == ConnectionState.Connected)
+                if (state == ConnectionState.Approved)
                 {
                     return "DONE";
                 }

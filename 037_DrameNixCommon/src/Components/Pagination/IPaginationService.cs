@@ -85,7 +85,7 @@ namespace DrameNix.Contracts.Pagination
         Task UpdatePendingButtons(IDictionary<string, ConnectionState> connectionStates,
             bool doUpdateNewOnly = false);
 
-        void AddPendingButtonToPage(IConnectionViewModel connectionViewModel, IPage page);
+        void AddPendingButtonToPage(IInvitationConnection connectionViewModel, IPage page);
 
         /// <summary>
         /// Counts pending buttons of the given call type.

@@ -114,7 +114,7 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                 SelectedButtonType = "sPK";
                 MySelectedGroup = MyGroups.FirstOrDefault(x => x.FirmId == selectedGroup.FirmId && x.GroupId == selectedGroup.GroupId);
             }
-            else if(result != ResultStatus.Allowed)
+            else if(result != ResultStatus.CanAdd)
             {
                 ConnectionCreationMode = ConnectionCreationMode.RingDownOnly;
                 SelectedButtonType = "sVC";

@@ -283,7 +283,7 @@ namespace QuabeVia.Components.Community.Contacts
         {
             bool? descardChanges = _dialogService.ShowDialog("Unsaved changes",
                 "Unsaved changes will be lost. Do you wish to proceed?",
-                DialogType.ConfirmMessageBox);
+                DialogType.OkCancel);
             if (descardChanges.GetValueOrDefault())
             {
                 return true; // the user confirmed to lose the changes

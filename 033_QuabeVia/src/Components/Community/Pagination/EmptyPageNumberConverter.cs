@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Data;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.Pbx.Contracts;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.Converters;
 using DrameNix.Contracts.Pagination;
 

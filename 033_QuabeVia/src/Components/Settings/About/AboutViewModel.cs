@@ -119,7 +119,7 @@ namespace QuabeVia.Components.Settings.About
         private void OnCloseFlyout()
         {
             // Closes only the settings flyout.
-            _eventAggregator.GetEvent<CloseFlyout>().Publish(FlyoutLocation.SettingsFlyOut);
+            _eventAggregator.GetEvent<CloseFlyout>().Publish(FlyoutLocation.Right);
         }
 
         private void OnPrevious()
