@@ -526,7 +526,7 @@ namespace QuabeVia.Components.RequestInvitation
 
         /// <summary>
         /// Adds the incoming connection to AllConnections if its ref is new, matching
-        /// case-sensitively. The position window opens only for Approved or Invited connections, so
+        /// case-sensitively. The position window opens only for Approved or Unapproved connections, so
         /// other states are just recorded.
         /// </summary>
         private void OnActionIncomingConnection(QuabeVia.Components.Community.ConnectionViewModel connection)
