@@ -526,7 +526,7 @@ namespace QuabeVia.Components.RequestInvitation
 
         /// <summary>
         /// Adds the incoming connection to AllConnections if its ref is new, matching
-        /// case-sensitively. The position window opens only for Approved or Invited connections, so
+        /// case-sensitively. The position window opens only for Approved or Unapproved connections, so
         /// other states are just recorded.
         /// </summary>
         private void OnActionIncomingConnection(QuabeVia.Components.Community.ConnectionViewModel connection)
@@ -536,7 +536,7 @@ namespace QuabeVia.Components.RequestInvitation
                 AllConnections.Add(connection);
             }
 
-            if (connection.State == ConnectionState.Approved || connection.State == ConnectionState.Invited)
+            if (connection.State == ConnectionState.Approved || connection.State == ConnectionState.Unapproved)
             {
                 _buttonPositionViewModel.Setup(connection, ButtonPositionalMode.Invitation);
                 _eventAggregator.GetEvent<OpenChildWindow>().Publish(typeof(ButtonPositionView));
