@@ -25,6 +25,7 @@ using C9CallTypes.ShoutDown;
 using C9CallTypes.TvAudio;
 using DrameNix.Common.CallWell;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.Models;
 using DrameNix.Contracts.Pagination;
 
 namespace C9CloudHub.Elements

@@ -2,6 +2,7 @@ using C9CloudHub.Contracts.Elements.Pages;
 using C9CloudHub.Contracts.Services;
 using C9CloudHub.Elements.CallWells;
 using C9CallTypes.CloudDialTone.CallWell;
+using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using DrameNix.Common.DialPadState;
 

@@ -43,6 +43,9 @@ namespace MineTra.Contracts
         Composite = Unknown + 3,
         // The connection count controller (037) keeps a count of its own for a sharing connection,
         // beside intercom, shout-down, ring-down and TV audio.
-        Sharing = Unknown + 4
+        Sharing = Unknown + 4,
+        // The CloudHub service updates an outgoing page's default device with an unpolled page's.
+        OutgoingPage = Unknown + 5,
+        UnpolledOutgoingPageOrIC = Unknown + 6
     }
 }
