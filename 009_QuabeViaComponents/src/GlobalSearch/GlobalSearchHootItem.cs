@@ -3,6 +3,7 @@ using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Contracts;
 using QuabeVia.Components.Authentication.LoginServices;
@@ -49,7 +50,7 @@ namespace QuabeVia.Components.GlobalSearch
         protected override void ExecuteAction()
         {
             // The button is invoked before the base action runs.
-            Underlying.Invoke(CompositeInvokeMode.Dial);
+            Underlying.Invoke(CompositeInvokeMode.Connect, InvokeSource.Ui);
             base.ExecuteAction();
         }
     }

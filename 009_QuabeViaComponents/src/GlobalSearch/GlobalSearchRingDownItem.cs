@@ -3,6 +3,7 @@ using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Contracts;
 using C9StateMachine;
@@ -48,7 +49,7 @@ namespace QuabeVia.Components.GlobalSearch
         protected override void ExecuteAction()
         {
             // The ring-down is dialled before the base action runs.
-            Underlying.Invoke(RingDownInvokeMode.Dial);
+            Underlying.Invoke(RingDownInvokeMode.Connect, InvokeSource.Ui);
             base.ExecuteAction();
         }
     }

@@ -3,6 +3,7 @@ using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.Dialog;
+using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Contracts;
 using C9StateMachine;
@@ -47,7 +48,7 @@ namespace QuabeVia.Components.GlobalSearch
         protected override void ExecuteAction()
         {
             // The shout-down is dialled before the base action runs.
-            Underlying.Invoke(CompositeInvokeMode.Dial);
+            Underlying.Invoke(CompositeInvokeMode.Down, InvokeSource.Ui);
             base.ExecuteAction();
         }
 

@@ -281,7 +281,7 @@ namespace QuabeVia.Components.DialBoard
         /// </summary>
         private async Task Initialize()
         {
-            IsDialToneEnabled = UserPreferenceCacheService.General.DialToneProduct != DialPlanProduct.None;
+            IsDialToneEnabled = UserPreferenceCacheService.General.DialToneProduct != DialPlanProduct.FeatureDisabled;
 
             _buttonFactory.CreateAndSetupButtons();
             await PaginationService.InitialiseAsync();
@@ -302,7 +302,7 @@ namespace QuabeVia.Components.DialBoard
                 // below. With 650 ring downs, the last 50 are initialised and never subscribed.
                 ring.InitializeGateway(
                     UserPreferenceCacheService.General.GlobalMute,
-                    _privacyService.IsPrivacyDefaultOn);
+                    _privacyService.IsPrivacyDefaultOn, false, false);
             }
 
             var settings = UserPreferenceCacheService.General;
@@ -321,7 +321,7 @@ namespace QuabeVia.Components.DialBoard
                 foreach (var group in groups)
                 {
                     var items = group
-                        .Select(r => r.ToBatchSubscribeItem())
+                        .Select(r => r.ToBatchSubscribeItem(false))
                         .ToList();
 
                     _gatewayService.SubscribeMultipleRingdowns(items, group.Key);
@@ -462,7 +462,7 @@ namespace QuabeVia.Components.DialBoard
 
             // Cloud dial tone extensions follow the same batch-or-individual choice as the other
             // lines. The CDT buttons are refreshed after they subscribe.
-            if (UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CD)
+            if (UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudDialTone)
             {
                 if (subscribeAfterGateway)
                 {

@@ -332,7 +332,7 @@ namespace QuabeVia.Components.DialBoard
             {
                 if (SetProperty(ref _selectedViewModel, value))
                 {
-                    if (value is not ButtonPadViewModel)
+                    if (value is not QuabeVia.Components.DialBoard.ButtonPadViewModel)
                     {
                         _cloudHubService.TryCancelAdjustVolumeMode();
                     }

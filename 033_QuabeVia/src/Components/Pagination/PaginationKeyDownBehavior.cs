@@ -105,9 +105,7 @@ namespace QuabeVia.Components.Pagination
 
 			if (e.Key == Key.Down)
 			{
-				// Down calls PageNavigation with no argument, Up passes false; both rely on the
-				// service to move the selection.
-				PaginationService.PageNavigation();
+				PaginationService.PageNavigation(true);
 			}
 			else if (e.Key == Key.Up)
 			{

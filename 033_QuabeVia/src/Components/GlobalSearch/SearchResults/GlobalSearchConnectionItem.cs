@@ -44,7 +44,7 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
         // The second argument is true for anything other than an external shout ring, so the limit
         // check differs between the two.
         var status = connectionCountController.GetStatus(callType.Value, !underlying.IsExternalShoutRing);
-        this.CanExecuteAction = status == ResultStatus.OK;
+        this.CanExecuteAction = status == ResultStatus.CanAdd;
         // When the limit is reached, the action stays visible but disabled, and the tooltip
         // explains why.
         if (this.CanExecuteAction == false)
@@ -62,7 +62,7 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
 
     public override string ActionButtonText => "Add";
 
-    public override GlobalSearchItemType ItemType => GlobalSearchItemType.Button;
+    public override GlobalSearchItemType ItemType => GlobalSearchItemType.Connection;
 
     protected override void ExecuteAction()
     {
