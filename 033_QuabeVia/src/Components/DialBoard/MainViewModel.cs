@@ -771,7 +771,7 @@ namespace QuabeVia.Components.DialBoard
         public void OnGlobalRelease(bool fromBB = false)
         {
             EventAggregator.GetEvent<CloseFlyout>().Publish(FlyoutLocation.BottomRight);
-            _uiClickModeService.ChangeMode(UIClickMode.Default);
+            _uiClickModeService.ChangeMode(UIClickMode.Normal);
             ButtonStore.GlobalRelease(fromBB);
             _logService.Kpi("Global Release");
         }
@@ -958,7 +958,7 @@ namespace QuabeVia.Components.DialBoard
                         var list = DynamicIntercomUserService.Search(pushToTalk.DialDigits).ToList();
                         if (list.Any())
                         {
-                            DynamicIntercomUserService.OnGroupDynamicIntercomCall(new List<IDynamicIntercomUser> { list.OfType<IDynamicIntercomUser>().FirstOrDefault() }, InvokeSource.UI, "");
+                            DynamicIntercomUserService.OnGroupDynamicIntercomCall(new List<IDynamicIntercomUser> { list.OfType<IDynamicIntercomUser>().FirstOrDefault() }, InvokeSource.Ui, "");
                             return;
                         }
 
@@ -1009,44 +1009,44 @@ namespace QuabeVia.Components.DialBoard
                             {
                                 if (button1.FirstOrDefault().ExtensionViewModel != null && button1.FirstOrDefault().State != CdtState.AllBusy && button1.FirstOrDefault().State != CdtState.Active)
                                 {
-                                    _cdtManager.InvokeNumber(button1.FirstOrDefault().ExtensionViewModel, pushToTalk.DialDigits, InvokeSource.Diagnostics, device: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), c9RefNum: pushToTalk.Vcname);
+                                    _cdtManager.InvokeNumber(button1.FirstOrDefault().ExtensionViewModel, pushToTalk.DialDigits, InvokeSource.DiagnosticProcessor, device: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), c9RefNum: pushToTalk.Vcname);
                                 }
                             }
                             else
                             {
-                                _cdtManager.InvokeLineAppearance(button1.FirstOrDefault(), InvokeSource.Diagnostics, CloudDialToneInvokeMode.None, device: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device));
+                                _cdtManager.InvokeLineAppearance(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor, CloudDialToneInvokeMode.None, device: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device));
                             }
                         }
 
                         if (pushToTalk.Property == "HoldCall")
                         {
-                            _cdtManager.HoldCall(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                            _cdtManager.HoldCall(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                         }
 
                         if (pushToTalk.Property == "TransferHold")
                         {
-                            _cdtManager.TransferHold(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                            _cdtManager.TransferHold(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                         }
 
                         if (pushToTalk.Property == "TransferHoldAndDial")
                         {
-                            _cdtManager.TransferHold(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                            _cdtManager.TransferHold(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                             ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallAppearance, (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), dialString: pushToTalk.DialDigits);
                         }
 
                         if (pushToTalk.Property == "CompleteTransfer")
                         {
-                            _cdtManager.CompleteTransfer(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                            _cdtManager.CompleteTransfer(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                         }
 
                         if (pushToTalk.Property == "ConferenceHold")
                         {
-                            _cdtManager.ConferenceHold(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                            _cdtManager.ConferenceHold(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                         }
 
                         if (pushToTalk.Property == "ConferenceHoldAndDial")
                         {
-                            _cdtManager.ConferenceHold(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                            _cdtManager.ConferenceHold(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                             ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallAppearance, (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), dialString: pushToTalk.DialDigits);
                         }
 
@@ -1054,11 +1054,11 @@ namespace QuabeVia.Components.DialBoard
                         {
                             if (_cdtManager.UseUnsupervisedConference)
                             {
-                                _cdtManager.CompleteUnsupervisedConference(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                                _cdtManager.CompleteUnsupervisedConference(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                             }
                             else
                             {
-                                _cdtManager.CompleteConference(button1.FirstOrDefault(), InvokeSource.Diagnostics);
+                                _cdtManager.CompleteConference(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
                             }
                         }
 
@@ -1403,7 +1403,7 @@ namespace QuabeVia.Components.DialBoard
             if (!string.IsNullOrEmpty(_userPreferenceCacheService.General.SpkrAutoConnectVc) &&
                 button.C9RefNum.Equals(_userPreferenceCacheService.General.SpkrAutoConnectVc) && !button.PushToTalk)
             {
-                button.Invoke(CompositeInvokeMode.None, InvokeSource.AutoConnect);
+                button.Invoke(CompositeInvokeMode.None, InvokeSource.Auto);
             }
         }
 
@@ -1532,7 +1532,7 @@ namespace QuabeVia.Components.DialBoard
             }
 
             // The click mode is reset to Default even when the switch was vetoed.
-            _uiClickModeService.ChangeMode(UIClickMode.Default);
+            _uiClickModeService.ChangeMode(UIClickMode.Normal);
             return !unloadCancelled;
         }
 
