@@ -7,6 +7,7 @@ using System.Windows.Data;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.Pbx.Contracts;
 using DrameNix.Common.Converters;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 
 #endregion
