@@ -8,6 +8,7 @@ using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.Pbx.Contracts;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.Converters;
+using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 
 #endregion
