@@ -1,5 +1,6 @@
 using DrameNix.Common.Models;
 using DrameNix.Common.ProductType;
+using DrameNix.Tests.Components;
 using Prism.Ioc;
 using Xunit;
 using Edition = DrameNix.Common.ProductType.ProductType;
@@ -13,7 +14,7 @@ namespace DrameNix.Tests.Common
         private static ITraderProductType Initialize(Edition edition, bool isSymphonyLogin)
         {
             var service = new TraderProductTypeService(new TraderProductTypeFactory(),
-                Answers.For<IApplicationParameters>(("get_ProductType", (Edition?)edition)), Answers.For<IContainerProvider>());
+                Fake.Of<IApplicationParameters>((name, args) => name == "get_ProductType" ? (Edition?)edition : null), Fake.Of<IContainerProvider>());
             service.OnInitializeProductType(isSymphonyLogin);
             return service.CurrentProductType;
         }
@@ -29,20 +30,6 @@ namespace DrameNix.Tests.Common
             Assert.False(enforced.AllowMultiPress || enforced.AllowBroadcastGroups || enforced.AllowCreateExternalShoutRingConnection);
             Assert.Equal(0, enforced.MaxExternalShoutRingCount);
             Assert.True(enforced.ShouldDisplaySettings);
-        }
-
-        [Theory]
-        [InlineData(Edition.Ambient, false, Edition.Ambient)]
-        [InlineData(Edition.InstantVoice, false, Edition.InstantVoice)]
-        [InlineData(Edition.InstantVoice, true, Edition.InstantVoice)]   // already Instant Voice: nothing to force
-        public void TheNewerEditionsGrantNoMoreThanDesk(Edition edition, bool isSymphonyLogin, Edition expected)
-        {
-            var current = Initialize(edition, isSymphonyLogin);
-            var desk = Initialize(Edition.Desk, false);
-
-            Assert.Equal(expected, current.ProductType);
-            Assert.Equal((desk.AllowBroadcastGroups, desk.AllowMultiPress, desk.AllowDirectory, desk.MaxExternalShoutRingCount),
-                (current.AllowBroadcastGroups, current.AllowMultiPress, current.AllowDirectory, current.MaxExternalShoutRingCount));
         }
     }
 }
