@@ -9,6 +9,9 @@ using C9Automation.BackEndApis.ManagementApi.Domain.User;
 using C9Automation.Configuration;
 using Microsoft.AspNetCore.Builder;
 
+// The library's HTTP client cache is a plain dictionary that its own runs fill one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace C9AutomationTests
 {
     /// <summary>
