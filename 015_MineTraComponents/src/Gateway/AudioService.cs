@@ -216,8 +216,7 @@ namespace MineTra.Components.Gateway
                 return userPrefValue;
             }
 
-            // Maps 4 to 1, 5 to 2 and 6 to 3. This path never returns AEC0, because the result is
-            // at least 1.
+            // Maps 4 to 1, 5 to 2 and 6 to 3.
             if (userPrefValue < 7)
             {
                 // Translated by subtracting 3.

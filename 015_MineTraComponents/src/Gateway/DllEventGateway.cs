@@ -897,7 +897,7 @@ namespace MineTra.Components.Gateway
             try
             {
                 return _gateway?.ConnectToCh(vcname, pttenable, false, HoldTypeEnum.NORMAL,
-                    device) ?? -1;
+                    device, false, false) ?? -1;
             }
             catch (Exception e)
             {
@@ -914,7 +914,7 @@ namespace MineTra.Components.Gateway
             try
             {
                 return _gateway?.ConnectToCh(vcname, pttenable, privacyEnable, holdType,
-                    device) ?? -1;
+                    device, false, false) ?? -1;
             }
             catch (Exception e)
             {

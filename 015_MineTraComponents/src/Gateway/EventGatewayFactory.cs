@@ -31,9 +31,9 @@ namespace MineTra.Components.Gateway
         /// </summary>
         public void Initialize()
         {
-            // In recording mode events travel over the RPC gateway, and the native gateway is kept
-            // separately for the recording side.
-            if (_vdiModeService.VdiMode == VdiMode.Rec)
+            // In VDI (the mode whose RPC port and proxy RpcEventGateway uses) events travel over the
+            // RPC gateway, and the native gateway is kept separately for the recording side.
+            if (_vdiModeService.VdiMode == VdiMode.VdiWio)
             {
                 EventGateway = _containerProvider.Resolve<IEventGateway>(GatewayType.Rpc.ToString());
                 EventGatewayForVdiRec = _containerProvider.Resolve<IEventGateway>(GatewayType.Native.ToString());
@@ -46,7 +46,7 @@ namespace MineTra.Components.Gateway
 
         public IEventGateway EventGateway { get; private set; }
         /// <summary>
-        /// Set only in recording mode; null in every other mode.
+        /// Set only in VDI mode; null in every other mode.
         /// </summary>
         public IEventGateway EventGatewayForVdiRec { get; private set; }
     }

@@ -1008,7 +1008,7 @@ namespace MineTra.Components.Gateway
                             {
                                 if (!string.IsNullOrWhiteSpace(diagnostic.Error))
                                 {
-                                    _notificationService.Publish(diagnostic.Error, NotificationLevel.Error, isFading: true);
+                                    _notificationService.Publish(diagnostic.Error, NotificationLevel.Error, persist: false);
                                 }
                                 else
                                 {
@@ -1026,7 +1026,7 @@ namespace MineTra.Components.Gateway
 
                                     message.Append(diagnostic.Value);
 
-                                    _notificationService.Publish(message.ToString(), NotificationLevel.Error, isFading: true);
+                                    _notificationService.Publish(message.ToString(), NotificationLevel.Error, persist: false);
                                 }
                             });
                     }
@@ -1144,16 +1144,16 @@ namespace MineTra.Components.Gateway
                     new LogEventBuilder(_logService).Message("OnICADisconnected").Info(Loggers.LogFile);
                     break;
                 case "OnAuthenticationTimeout":
-                    _notificationService.Publish("Media Service is disconnecting: Authentication timeout", NotificationLevel.Error, isFading: true);
+                    _notificationService.Publish("Media Service is disconnecting: Authentication timeout", NotificationLevel.Error, persist: false);
                     new LogEventBuilder(_logService).Message("GRPC service has disconnected: Authentication Timeout").Error();
                     break;
                 case "OnSlowResponsive":
-                    _notificationService.Publish("Slow connection over media service", NotificationLevel.Warning, isFading: true);
+                    _notificationService.Publish("Slow connection over media service", NotificationLevel.Warning, persist: false);
                     new LogEventBuilder(_logService).Message("GRPC connection is in slow responsive, potential congestion in network or message queue").Error();
                     break;
                 case "GRpcRecoveryDone":
                     Reconnecting = false;
-                    _notificationService.Publish("GRpc connection regained", NotificationLevel.Info, isFading: true);
+                    _notificationService.Publish("GRpc connection regained", NotificationLevel.Info, persist: false);
                     new LogEventBuilder(_logService).Message("GRpc recovery done").Info();
                     _eventAggregator.GetEvent<GRpcRecoveryDone>().Publish(eventArg.ArgString2);
                     break;
@@ -1162,7 +1162,7 @@ namespace MineTra.Components.Gateway
                     break;
                 case "GRpcRecoveryStart":
                     Reconnecting = true;
-                    _notificationService.Publish("GRpc connection lost, recovery process starting", NotificationLevel.Error, isFading: true);
+                    _notificationService.Publish("GRpc connection lost, recovery process starting", NotificationLevel.Error, persist: false);
                     new LogEventBuilder(_logService).Message("GRpc recovery started").Info();
                     break;
                 case "AudioDeviceMajorFailureDetailed":
@@ -1293,7 +1293,7 @@ namespace MineTra.Components.Gateway
                 return;
             }
 
-            _callRecordReconciliationService.Reconcile(Event.OnSendSyslog, $"event={Event.OnSendSyslog}, trigger={eventArg.ArgString1}, args={eventArg.ArgString2}", file.Value, RecordingStorage.Default, 0, 0, 0);
+            _callRecordReconciliationService.Reconcile(Event.OnSendSyslog, $"event={Event.OnSendSyslog}, trigger={eventArg.ArgString1}, args={eventArg.ArgString2}", file.Value, DrariRia.Dto.RecordingStorage.Unknown, 0, 0, 0);
         }
 
         private SocketObject GetSocketObject(Arguments eventArg)

@@ -10,5 +10,9 @@ namespace MineTra.Contracts
         KeepActive,
         KeepOnFirstUsage,
         ActiveOnUsage,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        DoNothing = 3,
+        DoNotRestrict = 4
     }
 }

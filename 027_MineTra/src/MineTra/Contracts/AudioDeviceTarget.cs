@@ -38,6 +38,15 @@ namespace MineTra.Contracts
         Unknown = None,
         NoAudioPossible = None,
         // The CloudHub modes (018) pick the default target, the enum's default value, when every slot is blank.
-        Default = Mic
+        Default = Mic,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        Primary = Mic,
+        SPK = Mic,
+        RX0 = LeftHandset,
+        RX1 = RightHandset,
+        kBttn = Mic,
+        kSpeaker = LeftHandset,
+        kSpeakerRight = RightHandset
     }
 }

@@ -27,5 +27,16 @@ namespace MineTra.Contracts
         C9_Intercom = 8,
 
         C9_CloudDialTone = 12,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        kShoutdown = C9_Shout,
+        kPhone = C9_Ring,
+        kIntercom = C9_Intercom,
+        kTvAudio = C9_TvAudio,
+        kCdt = C9_CloudDialTone,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        INBOUND = 13,
+        Broadcast = 14
     }
 }

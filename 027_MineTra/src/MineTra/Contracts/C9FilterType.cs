@@ -13,6 +13,12 @@ namespace MineTra.Contracts
         C9_Highshelf,
 
         // Added from the callers: the peaking filter under the name the native bridge uses.
-        PEAK = C9_Peaking
+        PEAK = C9_Peaking,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        kLoudnessEqualizer = C9_Peaking,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        NotchFilter = 6
     }
 }

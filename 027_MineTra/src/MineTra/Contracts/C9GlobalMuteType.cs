@@ -7,6 +7,13 @@ namespace MineTra.Contracts
         /// </summary>
         NoMute = 0,
         HandsetMute = 1,
-        MicrophoneMute = 2
+        MicrophoneMute = 2,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        kUngroup = NoMute,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        kGlobalMute = 3,
+        kIcmMute = 4
     }
 }

@@ -8,5 +8,8 @@ namespace MineTra.Contracts
         Desktop,        // Electron (Windows/Macos/Linux).
         MobileHeadless, // iOS, Android, ChromeOs.
         Other,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        SoClassic = 3
     }
 }

@@ -46,6 +46,9 @@ namespace MineTra.Contracts
         Sharing = Unknown + 4,
         // The CloudHub service updates an outgoing page's default device with an unpolled page's.
         OutgoingPage = Unknown + 5,
-        UnpolledOutgoingPageOrIC = Unknown + 6
+        UnpolledOutgoingPageOrIC = Unknown + 6,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        Shoutdown = ShoutDown
     }
 }

@@ -8,6 +8,13 @@ namespace MineTra.Contracts
         GRPCException,
         AuthenticationFailure,
         UserInfoNull,
-        Success
+        Success,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        OK = Success,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        OtherError = 4,
+        RpcOpenStreamError = 5
     }
 }

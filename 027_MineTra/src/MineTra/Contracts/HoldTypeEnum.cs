@@ -9,6 +9,10 @@ namespace MineTra.Contracts
         Hold,
         TransferHold,
         ConferenceHold,
-        HoldOff
+        HoldOff,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        NORMAL = HoldOff,
+        eHoldNow = Hold
     }
 }

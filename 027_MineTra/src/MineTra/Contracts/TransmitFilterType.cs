@@ -12,6 +12,10 @@ namespace MineTra.Contracts
         /// <summary>
         /// A count sentinel rather than a real filter; it equals the number of filters above it.
         /// </summary>
-        kTX_FILTER_NUM_FITLERS
+        kTX_FILTER_NUM_FITLERS,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        Equalizer = 5,
+        NoiseReduction = 6
     }
 }

@@ -21,6 +21,22 @@ namespace MineTra.Contracts
         /// </summary>
         RawPrimary = 3,
         RawLeft= 4,
-        RawRight=5
+        RawRight=5,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        kPrimarySpeaker = Primary,
+        kSecondarySpeaker = Left,
+        kRightHandset = Right,
+        kSecondarySpeakerRaw = RawLeft,
+        kRightHandsetRaw = RawRight,
+        AudioProfilePrimary = Primary,
+        AudioProfileLeft = Left,
+        AudioProfileRight = Right,
+        DMPrimary = RawPrimary,
+        DMLeft = RawLeft,
+        DMRight = RawRight,
+        SpeakerDevice = Primary,
+        HandsetDeviceLeft = Left,
+        HandsetDeviceRight = Right
     }
 }

@@ -29,7 +29,17 @@ namespace DrameNix.Common.Components.Gateway
         Vdi,
         NotVDI = NoneVdi,
         WorkFromOffice = VdiInOffice,
-        ON = VdiInOffice
+        ON = VdiInOffice,
+
+        // Added from the callers: the VDI mode service (015) and the gateway name these same modes
+        // so. Native is the mode without VDI; VdiWio is the in-office VDI mode, the one whose mode
+        // and RPC proxy flag the splash screen hands to the settings (ApplicationSettingfileManager
+        // takes only NotVDI and WorkFromOffice) and in which the gateway validates and recovers the
+        // RPC link; a stored VdiServerWio is turned into Native without probing, as ForceNoneVdi.
+        Native = NoneVdi,
+        VdiWio = VdiInOffice,
+        Validated = VdiInOffice,
+        VdiServerWio = ForceNoneVdi
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.

@@ -24,6 +24,9 @@ namespace MineTra.Contracts.Gateway.Models
         PCM16_8000 = C9_L16_8k,
         PCM16_16000 = C9_L16_16k,
         OPUS = C9_Opus,
-        Opus = C9_Opus
+        Opus = C9_Opus,
+
+        // Added from the callers: the gateway (015) names these same values so.
+        G711_ULAW = C9_PCMU
     }
 }

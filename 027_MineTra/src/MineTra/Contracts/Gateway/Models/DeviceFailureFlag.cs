@@ -21,5 +21,10 @@ namespace MineTra.Contracts.Gateway.Models
         LhsOutputError = 8,
         RhsInputError = 16,
         RhsOutputError = 32,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        SipRinging = 64,
+        SipOk = 128,
+        SipOther = 256
     }
 }

@@ -12,6 +12,9 @@ namespace MineTra.Contracts.Gateway.Models
         UserLogin = 4,
 
         // Added from the callers: a received socket object under the name the button load step uses.
-        Received = SocketObjectReceived
+        Received = SocketObjectReceived,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        After = 5
     }
 }

@@ -21,6 +21,9 @@ namespace MineTra.Contracts.Gateway.Models
         Unsubscribe = 9,
 
         // Added from the callers: the socket object event under the name the button load step uses.
-        SoMessage = SocketObjectEvent
+        SoMessage = SocketObjectEvent,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        None = 10
     }
 }
