@@ -49,5 +49,11 @@ namespace MineTra.Components.Gateway
         /// Set only in VDI mode; null in every other mode.
         /// </summary>
         public IEventGateway EventGatewayForVdiRec { get; private set; }
+
+        /// <summary>
+        /// The gateway service the login step signs in through. Resolved when read, as the gateway
+        /// service itself takes this factory.
+        /// </summary>
+        public IGatewayService PublicGatewayService => _containerProvider.Resolve<IGatewayService>();
     }
 }

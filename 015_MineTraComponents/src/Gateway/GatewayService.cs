@@ -1857,6 +1857,17 @@ namespace MineTra.Components.Gateway
 
         #region gRPC supporting calls
 
+        /// <summary>
+        /// The login step's gRPC sign-in: starts the audio engine for the cached user on a token
+        /// source that follows the step's cancellation. The source is not disposed here, as the RPC
+        /// gateway keeps it for its stream.
+        /// </summary>
+        public Task<GrpcLoginCode> GrpcLogin(int userId, string userName, string sessionId, string clientName, string clientVersion, TimeSpan timeout, CancellationToken cancellationToken)
+        {
+            new LogEventBuilder(_logService).Message("GrpcLogin").Property("userId", userId.ToString()).Property("userName", userName).Property("sessionId", sessionId).Property("client", clientName).Property("version", clientVersion).Property("timeout", timeout.ToString()).Info();
+            return StartAudioEngineAsync(_userInfoCacheService.Value, _eventGateway, _taskFactory.StartNew, CancellationTokenSource.CreateLinkedTokenSource(cancellationToken));
+        }
+
         public async Task<GrpcLoginCode> StartAudioEngineAsync(IUserInfo userInfo,
                                                                 IEventGateway eventGateway,
                                                                 Func<Action, Task> taskFactory,
