@@ -7,6 +7,7 @@ using DrameNix.Contracts;
 using DrameNix.Tests.Components;
 using MineTra.Components.Gateway;
 using MineTra.Contracts;
+using MineTra.Contracts.Gateway.Models;
 using Prism.Events;
 using Xunit;
 
@@ -64,6 +65,20 @@ namespace DrameNix.Tests.Media
         {
             var port = Vdi(0, 50060, 50050).GetRpcPort();
             Assert.InRange(port, 50050, 50059);
+        }
+
+        // The engine's socket object message, as the gateway and the socket object log reader parse it.
+        [Fact]
+        public void ASocketObjectIsReadFromTheEngineMessageAndOneWithoutCallsIsNone()
+        {
+            var so = GatewayService.Parse("[{\"soName\":\"rDN-1\",\"stat\":2,\"deviceFailureFlag\":3,\"globalMicMuteUsers\":[\"ann\"]},{\"users\":[]}]");
+
+            Assert.Equal("rDN-1", so.SoName);
+            Assert.Equal(2, so.Stat);
+            Assert.Equal(DeviceFailureFlag.MicInputError | DeviceFailureFlag.MicOutputError, so.DeviceFailureFlag);
+            Assert.Equal(new[] { "ann" }, so.GlobalMicMuteUsers);
+            Assert.Empty(so.GlobalHsMuteUsers);
+            Assert.Null(GatewayService.Parse("[{\"soName\":\"rDN-1\"}]"));
         }
 
         [Fact]
