@@ -23,6 +23,11 @@ namespace C9LocalController.Protocol {
     [pbr::OriginalName("INTERCOM_USER_STATUS_DND")] Dnd = 4,
     [pbr::OriginalName("INTERCOM_USER_STATUS_REQUESTING")] Requesting = 5,
     [pbr::OriginalName("INTERCOM_USER_STATUS_ERROR")] Error = 6,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    Busy = 7,
+    OnCall = 8,
+    Paging = 9,
+    VoiceMail = 10,
   }
 
 }

@@ -16,6 +16,9 @@ namespace C9LocalController.Protocol {
     [pbr::OriginalName("INVOKE_MODE_UNSPECIFIED")] Unspecified = 0,
     [pbr::OriginalName("INVOKE_MODE_CONNECT")] Connect = 1,
     [pbr::OriginalName("INVOKE_MODE_RELEASE")] Release = 2,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    Shei = 3,
+    Shan = 4,
   }
 
 }

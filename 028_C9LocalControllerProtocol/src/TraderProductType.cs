@@ -13,6 +13,9 @@ namespace C9LocalController.Protocol {
     [pbr::OriginalName("TRADER_PRODUCT_TYPE_ENTERPRISE")] Enterprise = 10,
     [pbr::OriginalName("TRADER_PRODUCT_TYPE_PROFESSIONAL")] Professional = 11,
     [pbr::OriginalName("TRADER_PRODUCT_TYPE_INSTANT_VOICE")] InstantVoice = 14,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    Titan = 15,
+    Smartkey = 16,
   }
 
 }

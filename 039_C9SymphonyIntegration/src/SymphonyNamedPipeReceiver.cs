@@ -270,11 +270,11 @@ namespace C9SymphonyIntegration
 
         public void SetIntercomAutoAnswer(SetIntercomAutoAnswer setIntercomAutoAnswer)
         {
-            // AutoAnswer false maps to DiscardCalls whatever HalfDuplex says; half duplex answers
-            // speakers only, full duplex mic and speaker.
+            // AutoAnswer false maps to Ring whatever HalfDuplex says; half duplex answers on the
+            // speaker only (AutoSpeaker), full duplex mic and speaker (AutoAnswer).
             var autoAnswerMode = setIntercomAutoAnswer.AutoAnswer
-                ? (setIntercomAutoAnswer.HalfDuplex ? ReceiveCallMode.SpeakersOnly : ReceiveCallMode.MicAndSpeaker)
-                : ReceiveCallMode.DiscardCalls;
+                ? (setIntercomAutoAnswer.HalfDuplex ? ReceiveCallMode.AutoSpeaker : ReceiveCallMode.AutoAnswer)
+                : ReceiveCallMode.Ring;
             _intercomService.OnSetDynamicIntercomAutoAnswer(autoAnswerMode);
         }
 

@@ -102,12 +102,12 @@ namespace C9SymphonyIntegration
 
         private TraderProductType CreateTraderProductType(ProductType productType)
         {
-            // None maps to Trader, Omn, Je2 and CHD map to Titan, and every other value, including
-            // any added later, falls to Smartkey.
+            // Unspecified maps to Enterprise, Omn, Je2 and CHD map to Titan, and every other value,
+            // including any added later, falls to Smartkey.
             switch (productType)
             {
-                case ProductType.None:
-                    return TraderProductType.Trader;
+                case ProductType.Unspecified:
+                    return TraderProductType.Enterprise;
                 case ProductType.Omn:
                 case ProductType.Je2:
                 case ProductType.CHD:
@@ -118,8 +118,8 @@ namespace C9SymphonyIntegration
         }
 
         /// <summary>
-        /// Any mode other than None means auto answer. Half duplex is set only for Hfd, so Hfd
-        /// reports both flags as true.
+        /// Any mode other than Ring means auto answer. Half duplex is set only for AutoSpeaker, so
+        /// AutoSpeaker reports both flags as true.
         /// </summary>
         public void SendIntercomAutoAnswer(ReceiveCallMode receiveCallMode)
         {
@@ -127,8 +127,8 @@ namespace C9SymphonyIntegration
             {
                 IntercomAutoAnswer = new IntercomAutoAnswer
                 {
-                    AutoAnswer = receiveCallMode != ReceiveCallMode.None,
-                    HalfDuplex = receiveCallMode == ReceiveCallMode.Hfd
+                    AutoAnswer = receiveCallMode != ReceiveCallMode.Ring,
+                    HalfDuplex = receiveCallMode == ReceiveCallMode.AutoSpeaker
                 }
             };
 
@@ -445,8 +445,8 @@ namespace C9SymphonyIntegration
             {
                 case DynamicIntercomUserStatus.Offline:
                     return IntercomUserStatus.Offline;
-                case DynamicIntercomUserStatus.Online:
-                    return IntercomUserStatus.Online;
+                case DynamicIntercomUserStatus.Available:
+                    return IntercomUserStatus.Available;
                 case DynamicIntercomUserStatus.Busy:
                     return IntercomUserStatus.Busy;
                 case DynamicIntercomUserStatus.On_Call:

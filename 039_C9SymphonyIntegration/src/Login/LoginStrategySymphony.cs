@@ -417,8 +417,8 @@ namespace C9SymphonyIntegration.Login
                 this.LoginStateContextPublisher
                     .WithBuilder<ISymphonyLoginStateContextPublisher>()
                     .Publish(SymphonyLoginStatusCode.None)
-                    .Publish(LoginProgressState.Initializing)
-                    .Publish(LoginStatus.None, false)
+                    .Publish(LoginProgressState.LoggingIn)
+                    .Publish(LoginStatus.LoggedOff, false)
                     .Publish(string.Empty, false)
                     .PublishAll();
 
@@ -429,7 +429,7 @@ namespace C9SymphonyIntegration.Login
                     this.LoginStateContextPublisher
                         .WithBuilder<ISymphonyLoginStateContextPublisher>()
                         .Publish(SymphonyLoginStatusCode.Success)
-                        .Publish(LoginProgressState.Completing)
+                        .Publish(LoginProgressState.LoggedIn)
                         .Publish(string.Empty, false)
                         .PublishAll();
 
@@ -460,15 +460,15 @@ namespace C9SymphonyIntegration.Login
 
                 // Cancellation takes priority over the Retry flag. A cancelled attempt reports
                 // LoginProcessCancelled with the manager's cancel reason. Other failures report
-                // TryAgain or LoginFailure with the step's failure reason.
+                // TransientError or FatalError with the step's failure reason.
                 this.LoginStateContextPublisher
                     .WithBuilder<ISymphonyLoginStateContextPublisher>()
                     .Publish(
                         result.ResultCode == LoginStepResultCode.Cancelled
                             ? SymphonyLoginStatusCode.LoginProcessCancelled
                             : result.Retry
-                                ? SymphonyLoginStatusCode.TryAgain
-                                : SymphonyLoginStatusCode.LoginFailure)
+                                ? SymphonyLoginStatusCode.TransientError
+                                : SymphonyLoginStatusCode.FatalError)
                     .Publish(result.ResultCode == LoginStepResultCode.Cancelled ? loginManager.CancelReason : result.FailedReason, true)
                     .PublishAll();
 
@@ -485,13 +485,13 @@ namespace C9SymphonyIntegration.Login
 
                 // Undoes whatever the failed attempt had started before anything is retried. REST
                 // logout and cancellation are not requested for this login cleanup.
-                await loginManager.DoLogout(message, isShutDown: false, logoutRest: false, tryCancel: false, isLoginCleanup: true);
+                await loginManager.DoLogout(message, isShutDown: false, logoutRest: false, tryCancel: false);
 
                 // Without allowRetry, or when the step asks for neither kind of retry, the loop
                 // ends after this attempt.
                 if ((result.Retry || result.RetryWithCache) && allowRetry)
                 {
-                    this.LoginStateContextPublisher.Publish(LoginProgressState.Initializing);
+                    this.LoginStateContextPublisher.Publish(LoginProgressState.LoggingIn);
                     try
                     {
                         // A cache retry waits CachedLoginWaitTime and skips the normal
@@ -509,7 +509,7 @@ namespace C9SymphonyIntegration.Login
                         this.LoginStateContextPublisher
                             .WithBuilder<ISymphonyLoginStateContextPublisher>()
                             .Publish(SymphonyLoginStatusCode.LoginProcessCancelled)
-                            .Publish(LoginProgressState.WaitingForLogin)
+                            .Publish(LoginProgressState.NotLoggedIn)
                             .Publish(loginManager.CancelReason, true)
                             .PublishAll();
                         break;
@@ -522,18 +522,18 @@ namespace C9SymphonyIntegration.Login
             }
 
             // Reached with counter 4 whenever the loop ended during or after the third attempt.
-            // That case publishes AllRetryFailed instead of a plain return to WaitingForLogin.
+            // That case publishes AllRetryFailed instead of a plain return to NotLoggedIn.
             if (counter == 4)
             {
                 this.LoginStateContextPublisher.WithBuilder<ISymphonyLoginStateContextPublisher>()
                     .Publish(SymphonyLoginStatusCode.AllRetryFailed)
                     .Publish("Failed to login, all retry attempts consumed", true)
-                    .Publish(LoginProgressState.WaitingForLogin)
+                    .Publish(LoginProgressState.NotLoggedIn)
                     .PublishAll();
             }
             else
             {
-                this.LoginStateContextPublisher.Publish(LoginProgressState.WaitingForLogin);
+                this.LoginStateContextPublisher.Publish(LoginProgressState.NotLoggedIn);
             }
 
             // Runs on every path that did not succeed, cancellation included.
@@ -673,48 +673,48 @@ namespace C9SymphonyIntegration.Login
             var timeoutTask = this._taskFactory.Delay(TimeSpan.FromSeconds(60));
             Stopwatch watch = Stopwatch.StartNew();
 
-            // Must be called on the UI thread. From any other thread nothing is torn down and None
+            // Must be called on the UI thread. From any other thread nothing is torn down and NotRan
             // is returned.
             if (!this._dispatcherProvider.Dispatcher.CheckAccess())
             {
                 this._logService.Error("Logoff must be started from UI thread");
-                return LogOffResult.None;
+                return LogOffResult.NotRan;
             }
 
             // A repeated logout while login is still initializing cancels that login instead of
             // logging off, provided the login can be cancelled. Otherwise the full logoff
             // continues.
-            if (tryCancel && this.LoginStateContext.LoginProgressState == LoginProgressState.Initializing)
+            if (tryCancel && this.LoginStateContext.LoginProgressState == LoginProgressState.LoggingIn)
             {
                 this._logService.Error("Logout requested more than once. INVESTIGATE");
 
                 if (this.LoginStateContext.CanCancel)
                 {
                     loginManager.Cancel(message);
-                    return LogOffResult.None;
+                    return LogOffResult.NotRan;
                 }
             }
 
-            this.LoginStateContextPublisher.Publish(LoginProgressState.LoggingOff);
+            this.LoginStateContextPublisher.Publish(LoginProgressState.LoggingOut);
 
             // Cloud Hub
-            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.CloudHubServices))
+            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.LoggedIn))
             {
                 var cloudHubStep = await this._cloudHubLogoffStep.StartAsync(isShutDown);
                 LoginManager.LogMessage(this._logService, cloudHubStep, "Logoff Cloud hub");
             }
 
             // Gateway Services
-            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.GatewayAndSfu))
+            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.LoggedInGateway))
             {
                 var step4 = this._gatewayLogoffStep.Logoff();
                 LoginManager.LogMessage(this._logService, step4, "Logoff Gateway");
             }
 
             // Services Logoff
-            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.CloudHubServices))
+            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.LoggedIn))
             {
-                // Gated on the CloudHubServices flag, the same flag as the CloudHub step. PBX is
+                // Gated on the LoggedIn flag, the same flag as the CloudHub step. PBX is
                 // stopped before the remaining services.
                 if (this._userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.Pbx)
                 {
@@ -724,9 +724,8 @@ namespace C9SymphonyIntegration.Login
                         this._pbxStartManager.OnApplicationShutDown();
                     }
 
-                    // Also blocks the PBX start command, so a start queued at login cannot restart
-                    // PBX during logoff.
-                    this._pbxStartManager.StopPbx(disableStartPbxCommand: true);
+                    // Torn down fully, back to Unregistered, as the default strategy's logoff does.
+                    this._pbxStartManager.StopPbx(tearDown: true);
                 }
 
                 this.SymphonyIntegrationManager.OnLogOff();
@@ -745,12 +744,12 @@ namespace C9SymphonyIntegration.Login
                 {
                     this._logService.Error("Logoff Services step timed out");
                     // A timeout returns at once. The user logoff, the connection provider logoff
-                    // and the WaitingForLogin state are all skipped.
-                    return LogOffResult.WithErrors;
+                    // and the NotLoggedIn state are all skipped.
+                    return LogOffResult.TimedOut;
                 }
             }
 
-            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.LoggedIn))
+            if (this.LoginStateContext.LoginStatus.HasFlag(LoginStatus.LoggedInRest))
             {
                 // logoutRest is passed through, so the caller decides whether the back end is also
                 // logged out.
@@ -765,7 +764,7 @@ namespace C9SymphonyIntegration.Login
                 else
                 {
                     this._logService.Error("Logoff Services step timed out");
-                    return LogOffResult.WithErrors;
+                    return LogOffResult.TimedOut;
                 }
             }
 
@@ -775,15 +774,15 @@ namespace C9SymphonyIntegration.Login
             watch.Stop();
             var elapsedMs = watch.ElapsedMilliseconds;
 
-            // Reset to WaitingForLogin with no status only when logoff has fully completed.
+            // Reset to NotLoggedIn and LoggedOff only when logoff has fully completed.
             this.LoginStateContextPublisher.WithBuilder()
-                .Publish(LoginProgressState.WaitingForLogin)
-                .Publish(LoginStatus.None, false)
+                .Publish(LoginProgressState.NotLoggedIn)
+                .Publish(LoginStatus.LoggedOff, false)
                 .PublishAll();
 
             this._logService.Info($"Logoff took {elapsedMs}ms");
 
-            return LogOffResult.Success;
+            return LogOffResult.Completed;
         }
 
         /// <summary>

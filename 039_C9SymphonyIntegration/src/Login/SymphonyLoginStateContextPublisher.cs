@@ -156,11 +156,11 @@ namespace C9SymphonyIntegration.Login
             switch(loginProgress)
             {
                 case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.None: return Protocol.LoginProgressState.None;
-                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Initial: return Protocol.LoginProgressState.Initial;
-                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Login: return Protocol.LoginProgressState.Login;
-                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Authenticate: return Protocol.LoginProgressState.Authenticate;
-                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Authorize: return Protocol.LoginProgressState.Authorize;
-                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Retrieving: return Protocol.LoginProgressState.Retrieving;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.NotLoggedIn: return Protocol.LoginProgressState.NotLoggedIn;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.LoggingIn: return Protocol.LoginProgressState.LoggingIn;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.LoggedIn: return Protocol.LoginProgressState.LoggedIn;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.LoggingOut: return Protocol.LoginProgressState.LoggingOut;
+                case QuabeVia.Components.Authentication.LoginServices.Context.LoginProgressState.Cancelling: return Protocol.LoginProgressState.Cancelling;
                 // Any value without a case here maps to Unspecified.
                 default: return Protocol.LoginProgressState.Unspecified;
             }
@@ -169,14 +169,14 @@ namespace C9SymphonyIntegration.Login
         private Protocol.LoginStatus ConvertLoginStatus(QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus loginStatus)
         {
             // Matching is on exact values, so a combined status built by append that equals no
-            // single case maps to None.
+            // single case maps to Unspecified.
             switch(loginStatus)
             {
-                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.Success: return Protocol.LoginStatus.Success;
-                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.Failed: return Protocol.LoginStatus.Failed;
-                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.Cancelled: return Protocol.LoginStatus.Cancelled;
-                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.CancelFailed: return Protocol.LoginStatus.CancelFailed;
-                default: return Protocol.LoginStatus.None;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.LoggedOff: return Protocol.LoginStatus.LoggedOff;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.LoggedInRest: return Protocol.LoginStatus.LoggedInRest;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.LoggedInGateway: return Protocol.LoginStatus.LoggedInGateway;
+                case QuabeVia.Components.Authentication.LoginServices.LoginSteps.LoginStatus.LoggedIn: return Protocol.LoginStatus.LoggedIn;
+                default: return Protocol.LoginStatus.Unspecified;
             }
         }
     }

@@ -103,7 +103,7 @@ namespace C9SymphonyIntegration.Login
                 // call; the finally block always removes it again, even on an exception.
                 _restCallService.ConnectionProvider.SetAuthenticationHeader(getSymphonyTokenResult.Data);
                 StatusResponse<T> statusReponse =
-                    await _restCallService.GetAsync<T>(parameter: parameter, onDeserializeErrorMessage: "Error on Deserializing result from login Rest call.", cancellationTokenSource: cancellationTokenSource);
+                    await _restCallService.GetAsync<T>(parameters: parameter, errorMsgWhenFailDeserialize: "Error on Deserializing result from login Rest call.", cancellationTokenSource: cancellationTokenSource);
                 // Status checks run from most to least specific: 407 is tried before the general
                 // 400 to 499 range, so it maps to Retry and not to OtherLogonFailure.
                 if (statusReponse.Status != 200)

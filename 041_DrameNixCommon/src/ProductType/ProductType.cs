@@ -16,6 +16,18 @@ namespace DrameNix.Common.ProductType
         InstantVoiceEnforced = 98,
 
         // unspecified is 99 as backend INT value
-        Unspecified = 99
+        Unspecified = 99,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        Sales = 100,
+        Admin = 101,
+        Breeze = 102,
+        Standard = 103,
+        Mars = 104,
+        ScalableTrader = 105,
+        SeniorMso = 106,
+        Omn = 107,
+        Je2 = 108,
+        CHD = 109
     }
 }

@@ -19,5 +19,11 @@ namespace MineTra.Contracts
         /// A second gateway, kept apart from the primary one, used for recording in VDI mode.
         /// </summary>
         IEventGateway EventGatewayForVdiRec { get; }
+
+        /// <summary>
+        /// The gateway service through which the login step signs the user in to the media
+        /// gateway over gRPC.
+        /// </summary>
+        DrameNix.Common.Components.Gateway.IGatewayService PublicGatewayService { get; }
     }
 }

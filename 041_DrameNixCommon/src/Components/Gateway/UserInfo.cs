@@ -107,6 +107,16 @@ namespace DrameNix.Common.Components.Gateway
         public ReadOnlySettings ReadOnlySettings { get; set; }
 
         /// <summary>
+        /// ICE (TURN probing) for all calls, as the back end's setup data gives it.
+        /// </summary>
+        public bool UseIceForVoice { get; set; }
+
+        /// <summary>
+        /// ICE (TURN probing) for hoot and holler calls only, as the back end's setup data gives it.
+        /// </summary>
+        public bool UseIceForHootAndHoler { get; set; }
+
+        /// <summary>
         /// Throws a NullReferenceException if ReadOnlySettings has not been set. The comparison is
         /// case-sensitive.
         /// </summary>

@@ -61,6 +61,11 @@ namespace DrameNix.Common.Components.Gateway
         Task<GrpcLoginCode> StartAudioEngineAsync(IUserInfo userInfo, IEventGateway eventGateway, Func<Action, Task> taskFactory, CancellationTokenSource cancellationTokenSource);
 
         /// <summary>
+        /// Signs the user in to the media gateway over gRPC (the login step's audio engine start).
+        /// </summary>
+        Task<GrpcLoginCode> GrpcLogin(int userId, string userName, string sessionId, string clientName, string clientVersion, TimeSpan timeout, CancellationToken cancellationToken);
+
+        /// <summary>
         /// Logoffs the webrtc media service gateway.
         /// </summary>
         void Logoff();
