@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.IO.Pipes;
 using System.Threading.Tasks;
 using C9CallTypes.Intercom.Contracts.Services;
@@ -12,6 +13,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
+using DrameNix.Common.DialPadState.Models;
 using DrameNix.Common.Models;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.Services;
@@ -53,6 +55,28 @@ namespace DrameNix.Tests.Symphony
             for (var i = 0; i < 100 && cache.SymphonyToken == null; i++) await Task.Delay(50);
 
             Assert.Equal("jwt-1", cache.SymphonyToken);
+        }
+    
+        // Symphony's auto-answer switch and the console's intercom receive-call mode map both
+        // ways: off is Ring, half duplex AutoSpeaker, full duplex AutoAnswer.
+        [Theory]
+        [InlineData(false, false, ReceiveCallMode.Ring)]
+        [InlineData(true, true, ReceiveCallMode.AutoSpeaker)]
+        [InlineData(true, false, ReceiveCallMode.AutoAnswer)]
+        public void Auto_answer_maps_to_the_receive_call_mode_and_back(bool autoAnswer, bool halfDuplex, ReceiveCallMode mode)
+        {
+            var intercom = Fake.Of<IIntercomService>();
+            new SymphonyNamedPipeReceiver(null, null, null, null, null, intercom, null, null, null, null, null, null, null)
+                .SetIntercomAutoAnswer(new SetIntercomAutoAnswer { AutoAnswer = autoAnswer, HalfDuplex = halfDuplex });
+
+            Assert.Equal(mode, Fake.CallsOf(intercom).Single(c => c.Name == "OnSetDynamicIntercomAutoAnswer").Args[0]);
+
+            Response sent = null;
+            var server = Fake.Of<INamedPipeServer>((name, args) => name == "Publish" ? sent = (Response)args[0] : name == "get_IsConnected" ? true : null);
+            var queue = Fake.Of<IConcurrentActionPriorityQueue>((name, args) => { if (name == "Enqueue") ((Action)args[0])(); return null; });
+            new SymphonyNamedPipeSender(null, server, null, queue, null, null).SendIntercomAutoAnswer(mode);
+
+            Assert.Equal((autoAnswer, halfDuplex), (sent.IntercomAutoAnswer.AutoAnswer, sent.IntercomAutoAnswer.HalfDuplex));
         }
     }
 }
