@@ -20,6 +20,10 @@ namespace C9LocalController.Protocol {
     [pbr::OriginalName("BUTTON_TYPE_SHOUT_DOWN")] ShoutDown = 1,
     [pbr::OriginalName("BUTTON_TYPE_INTERCOM")] Intercom = 2,
     [pbr::OriginalName("BUTTON_TYPE_HOOT")] Hoot = 3,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    // The pending request button reports push-to-talk and line requests.
+    Ptt = 4,
+    Line = 5,
   }
 
 }

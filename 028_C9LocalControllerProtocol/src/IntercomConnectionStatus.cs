@@ -20,6 +20,10 @@ namespace C9LocalController.Protocol {
     [pbr::OriginalName("INTERCOM_CONNECTION_STATUS_CONNECTING")] Connecting = 1,
     [pbr::OriginalName("INTERCOM_CONNECTION_STATUS_RINGING")] Ringing = 2,
     [pbr::OriginalName("INTERCOM_CONNECTION_STATUS_CONNECTED")] Connected = 3,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    // The intercom button reports a participant who left and one still pending.
+    Disconnected = 4,
+    Pending = 5,
   }
 
 }

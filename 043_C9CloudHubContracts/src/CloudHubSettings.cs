@@ -19,6 +19,11 @@ namespace C9CloudHub.Contracts
 		public const int InfoRightTextLength = Constants.BUTTON_RIGHT_INFO_MAX_CHARS;
 		public const int InfoLeftIconLength = Constants.BUTTON_LEFT_MAX_ICONS;
 		public const int InfoRightIconLength = Constants.BUTTON_RIGHT_MAX_ICONS;
+		// Named as the intercom and TV-audio button caches read them: the fully opaque left info
+		// that the other caches write as 255, and the button packet header (COMPONENT_BUTTON, 1).
+		public const byte OpacityOpaque = 255;
+		public enum IntercomHeaders { Button = DeviceComponent.COMPONENT_BUTTON }
+		public enum TvAudioHeaders { Button = DeviceComponent.COMPONENT_BUTTON }
 
 		#region Convertions
 		static void ConvertColors()
@@ -170,7 +175,15 @@ namespace C9CloudHub.Contracts
 					Color.AmberBackgroundColor)},
             {
                 ConnectionStateKey.Highlighted, new CloudHubLed(
-					Color.GREEN, Color.WHITE, Intensity.High)}
+					Color.GREEN, Color.WHITE, Intensity.High)},
+			// No part gives the release key or a muted line a colour; these two are this build's
+			// own, so that their lookups find an entry.
+			{
+				ConnectionStateKey.Release, new CloudHubLed(
+					Color.RED)},
+			{
+				ConnectionStateKey.Mute, new CloudHubLed(
+					Color.RED)}
 		};
 
 		/// <summary>

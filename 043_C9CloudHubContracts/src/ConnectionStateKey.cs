@@ -63,6 +63,13 @@ namespace C9CloudHub.Contracts
         /// <summary>
         /// Highlighted
         /// </summary>
-        Highlighted
+        Highlighted,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The LED cache names the release key's own light; the call wells name the muted line's
+        // light as Mute and as Muted.
+        Release,
+        Mute,
+        Muted = Mute
     }
 }

@@ -112,7 +112,7 @@ namespace C9CloudHub.Elements
             switch (callModel.CallState)
             {
                 case C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.CallUiStates.Busy:
-                    if (callModel.CallStartAction == C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.CallStartAction.PbxResume)
+                    if (callModel.CallStartAction == C9CallTypes.Pbx.Contracts.Services.PbxServices.Models.CallStartAction.Resume)
                         isResume = true;
 
                     state.IsConnectionStateAllBusy = true;
@@ -151,9 +151,9 @@ namespace C9CloudHub.Elements
         {
             var state = new CallConnectionState();
 
-            // Idle or offline is set only when the EA call well is selected, and stays set
+            // Idle or offline is set only when no call well is selected, and stays set
             // alongside any state flag set below.
-            if (storage.SelectedCallWell == SelectedCallWell.Ea)
+            if (storage.SelectedCallWell == MineTra.Contracts.AudioDeviceTarget.None)
             {
                 if (cdtManager.IsRegistered)
                     state.IsConnectionStateIdle = true;

@@ -43,6 +43,10 @@ namespace C9CallTypes.Pbx.Contracts.Connection
         ExclusiveHold = TransferHold,
         Conference = ConferenceHold,
         JoinConference = ConferenceHold,
-        ForceRelease = Error
+        ForceRelease = Error,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The CloudHub transfer call well releases a one-touch leg without asking first.
+        OneTouch = 13
     }
 }

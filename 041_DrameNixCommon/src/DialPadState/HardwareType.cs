@@ -13,6 +13,10 @@ namespace DrameNix.Common.DialPadState
         // intercom a phone press and the hoot button an up event apart from the others.
         Mouse,
         Phone,
-        Up
+        Up,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The CloudHub ring-down call well holds with a terminating press.
+        ButtonPressTerminate
     }
 }

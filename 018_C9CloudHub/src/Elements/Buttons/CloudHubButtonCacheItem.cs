@@ -21,6 +21,10 @@ namespace C9CloudHub.Elements.Buttons
 
         public abstract object ToSymButtonState(ICloudHubService cloudHubService);
 
+        // The label and detail lengths of a button packet, as the intercom and TV-audio caches name them.
+        protected const int ButtonLabelSize = CloudHubSettings.DoubleLiningLength;
+        protected const int ButtonContentSize = CloudHubSettings.DetailLength;
+
         protected CloudHubButtonCacheItem(S underlying)
         {
             Underlying = underlying;

@@ -144,7 +144,7 @@ namespace C9CloudHub.Elements.Buttons
             else if (ConnectionState.Equals(HootState.UBusy))
                 output.ConnectionState = ProtocolConnectionState.UBusy;
             else // standby and online are essentially the same thing in this context
-                output.ConnectionState = ProtocolConnectionState.Standby;
+                output.ConnectionState = ProtocolConnectionState.Idle;
 
             return output;
         }

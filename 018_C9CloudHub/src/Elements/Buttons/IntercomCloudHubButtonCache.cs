@@ -242,7 +242,7 @@ namespace C9CloudHub.Elements.Buttons
             C9LocalController.Protocol.ButtonState buttonState = new C9LocalController.Protocol.ButtonState()
             {
                 C9RefNumber = Underlying.C9RefNum,
-                Type = C9LocalController.Protocol.ButtonType.IntercomButton,
+                Type = C9LocalController.Protocol.ButtonType.Intercom,
                 IsMuted = IsMuted,
                 Volume = Volume,
                 Device = AudioDeviceTarget.ToShortString(),
@@ -285,7 +285,7 @@ namespace C9CloudHub.Elements.Buttons
                         p.ConnectionStatus = C9LocalController.Protocol.IntercomConnectionStatus.Pending;
                         break;
                     default:
-                        p.ConnectionStatus = C9LocalController.Protocol.IntercomConnectionStatus.None;
+                        p.ConnectionStatus = C9LocalController.Protocol.IntercomConnectionStatus.Unspecified;
                         break;
                 }
 
@@ -324,18 +324,18 @@ namespace C9CloudHub.Elements.Buttons
             // calling busy
             else if (ConnectionState.Equals(IntercomState.IBusy))
             {
-                buttonState.ConnectionState = C9LocalController.Protocol.ConnectionState.Ibusy;
+                buttonState.ConnectionState = C9LocalController.Protocol.ConnectionState.IBusy;
             }
             // connected
             else if (ConnectionState.Equals(IntercomState.UBusy))
             {
-                buttonState.ConnectionState = C9LocalController.Protocol.ConnectionState.Ubusy;
+                buttonState.ConnectionState = C9LocalController.Protocol.ConnectionState.UBusy;
             }
             // default
             else
             {
                 // Unknown states still report a device, taken from the global default.
-                buttonState.ConnectionState = C9LocalController.Protocol.ConnectionState.Unknown;
+                buttonState.ConnectionState = C9LocalController.Protocol.ConnectionState.Unspecified;
 
                 // use global settings as this userID's dial grid device selector may not correspond
                 buttonState.Device = cloudHubService.Storage.DefaultDeviceLookUp[CallType.Intercom].ToShortString();

@@ -84,7 +84,7 @@ namespace C9CloudHub.Elements.Buttons
 				Detail = Pending,
 				IsMuted = false,
 				Volume = Volume,
-				ConnectionState = C9LocalController.Protocol.ConnectionState.Pending,
+				ConnectionState = C9LocalController.Protocol.ConnectionState.Requesting,
 				Device = string.Empty
 			};
 			return symButton;

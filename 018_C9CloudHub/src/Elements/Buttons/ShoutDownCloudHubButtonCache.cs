@@ -173,7 +173,7 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (this.ConnectionState.Equals(ShoutDownState.Active))
             {
-                symButtonState.ConnectionState = ProtoConnectionState.Shouting;
+                symButtonState.ConnectionState = ProtoConnectionState.Active;
                 // Active reports the storage default for shoutdown, while the busy states report
                 // the cached device target.
                 symButtonState.Device = cloudHubService.Storage.DefaultDeviceLookUp[CallType.ShoutDown].ToShortString();
@@ -185,12 +185,12 @@ namespace C9CloudHub.Elements.Buttons
             }
             else if (this.ConnectionState.Equals(ShoutDownState.UBusy))
             {
-                symButtonState.ConnectionState = ProtoConnectionState.UListen;
+                symButtonState.ConnectionState = ProtoConnectionState.UBusy;
                 symButtonState.Device = AudioDeviceTargetExtensions.ToShortString(this.AudioDeviceTarget);
             }
             else
             {
-                symButtonState.ConnectionState = ProtoConnectionState.Online;
+                symButtonState.ConnectionState = ProtoConnectionState.Idle;
             }
 
             return symButtonState;

@@ -301,14 +301,14 @@ namespace C9CloudHub.Elements.CallWells
         }
 
         /// <summary>
-        /// In the CConfM state machine, shows "multi" when any second conference leg is on a
+        /// In the Leg1Supervisor state machine (the conference leg one that holds the leg twos), shows "multi" when any second conference leg is on a
         /// different extension, and the plain extension otherwise. Other states give extension,
         /// "x", instance, for example "1234x2".
         /// </summary>
         protected virtual string GetExtensionInfo(string extension, string instanceString)
         {
             var lineAppearance = Underlying.LineAppearance;
-            return lineAppearance.StateMachine == CloudDialToneStateMachine.CConfM
+            return lineAppearance.StateMachine == CloudDialToneStateMachine.Leg1Supervisor
                 ? lineAppearance.ConferenceLegTwos.Any(x => x.ExtensionViewModel.ExtensionNumber != extension)
                     ? "multi"
                     : extension

@@ -173,7 +173,7 @@ namespace C9CloudHub.Elements.CallWells
                 // the dispatcher, so it sees the state at that time.
                 if (
                     appModel != null
-                    && appModel.StateMachine == CloudDialToneStateMachine.Connect
+                    && appModel.StateMachine == CloudDialToneStateMachine.Normal
                     && appModel.PeerBoxOnState == CdtBoxState.Standard
                     && appModel.SelfBoxOnState == CdtBoxState.Standard
                 )

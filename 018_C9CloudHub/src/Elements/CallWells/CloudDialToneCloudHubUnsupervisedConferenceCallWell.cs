@@ -650,7 +650,7 @@ namespace C9CloudHub.Elements.CallWells
             }
             else if (((IConnectionState)sharedConnectionState).IsConnectionStateIBusy || ((IConnectionState)sharedConnectionState).IsConnectionStateRing || ((IConnectionState)sharedConnectionState).IsConnectionStateAllBusy)
             {
-                cloudHubLed = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Watching];
+                cloudHubLed = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
             }
 
             return cloudHubLed;

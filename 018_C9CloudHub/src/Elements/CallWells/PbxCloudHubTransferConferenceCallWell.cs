@@ -182,7 +182,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 // OneTouch connections are released without asking CanHangUpLeg2; every other mode
                 // must pass that check.
-                if (Underlying.Leg2Connection.InvokeMode == PbxInvokeMode.OneTouch
+                if (((C9CallTypes.Pbx.Connection.PbxConnection)Underlying.Leg2Connection).InvokeMode == PbxInvokeMode.OneTouch
                     || Underlying.PbxManager.CanHangUpLeg2(Underlying.Leg2Call))
                 {
                     Underlying.PbxManager.ReleasePbx(Underlying.Leg2Call, InvokeSource.Hardware);

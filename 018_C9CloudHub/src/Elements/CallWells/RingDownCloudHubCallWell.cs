@@ -160,7 +160,7 @@ namespace C9CloudHub.Elements.CallWells
                     // privacy key is available. Otherwise the press toggles privacy.
                     if (isInRecordingOnDemand && (isInRecordingOnDemandMode || !isUsingPrivacyKey))
                     {
-                        Underlying.Button.ToggleRecording(ToggleRecordingFrom.Cloudhub);
+                        Underlying.Button.ToggleRecording(ToggleRecordingFrom.Cloudhub, true);
 
                         if (isInRecordingOnDemandMode)
                         {
@@ -211,7 +211,7 @@ namespace C9CloudHub.Elements.CallWells
 
         public override void ReleaseButtonPress(ICloudHubService cloudHubService)
         {
-            cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(() => { Underlying.Button.Invoke(RingDownInvokeMode.Release); });
+            cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(() => { Underlying.Button.Invoke(RingDownInvokeMode.Release, InvokeSource.Hardware); });
             _logService.Kpi("Release key used on Ringdown call on CloudHub.");
         }
 

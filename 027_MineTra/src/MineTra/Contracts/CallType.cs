@@ -46,6 +46,15 @@ namespace MineTra.Contracts
         Sharing = Unknown + 4,
         // The CloudHub service updates an outgoing page's default device with an unpolled page's.
         OutgoingPage = Unknown + 5,
-        UnpolledOutgoingPageOrIC = Unknown + 6
+        UnpolledOutgoingPageOrIC = Unknown + 6,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The CloudHub pending button and volume pages: a push-to-talk request (apart from an
+        // intercom), private and private-sub lines and user media; Line is the PBX line.
+        Ptt = Unknown + 7,
+        Private = Unknown + 8,
+        PrivateSub = Unknown + 9,
+        UserMedia = Unknown + 10,
+        Line = Pbx
     }
 }

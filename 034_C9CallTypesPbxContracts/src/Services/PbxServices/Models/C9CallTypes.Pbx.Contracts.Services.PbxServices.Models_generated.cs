@@ -531,7 +531,17 @@ namespace C9CallTypes.Pbx.Contracts.Services.PbxServices.Models
         HoldToConference = ConferenceHold,
         CiscoTransferTrying = TransferPlaceHold,
         TransferOnHold = TransferPlaceHold,
-        Idle = None
+        Idle = None,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The CloudHub context (018) maps a PBX call: BusyOut is the connected call (Online), the
+        // private and un-held busy states and the two outgoing ringing states are apart from it.
+        BusyOut = Online,
+        BusyPrivate = Transferring + 1,
+        BusyOutPrivate = Transferring + 2,
+        BusyUnHeld = Transferring + 3,
+        RingingOutTrying = Transferring + 4,
+        RingingOutProgressing = Transferring + 5
     }
 
     /// <summary>
