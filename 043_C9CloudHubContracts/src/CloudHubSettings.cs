@@ -270,6 +270,16 @@ namespace C9CloudHub.Contracts
 			{ Color.BannerSuccessHalo,3045185},
 			{ Color.BannerWarningHalo,8872719},
 			{ Color.BannerErrorHalo,8459779},
+			// The banner (018) names its colours apart; the older banner (037) gives them: black fill,
+			// white text, and per level the halo as the icon's blink and the level colour as border.
+			{ Color.BannerFill,0},
+			{ Color.BannerText,16777215},
+			{ Color.InfoBlink,3045185},
+			{ Color.InfoBorder,5036388},
+			{ Color.WarningBlink,8872719},
+			{ Color.WarningBorder,16756992},
+			{ Color.ErrorBlink,8459779},
+			{ Color.ErrorBorder,15865666},
 			{ Color.WHITE,16777215},
 			{ Color.SILVER,12632256},
 			{ Color.GRAY,8421504},
@@ -414,7 +424,7 @@ namespace C9CloudHub.Contracts
             MAX,
 
 			// Names the CloudHub elements (018) use that no part gives a value in Colors; a lookup of
-			// one of them in Colors finds no entry.
+			// one of them in Colors finds no entry (but the banner's eight, given as the older banner gives them).
 			BannerFill, BannerText, BlinkingBlue, BlinkingOrange, BlinkingRed, BlinkingTealPriority,
 			BlinkingTealSolid, BlinkingYellow, BoxOnGreen, BrightBlue, BrightGray, BrightMangenta,
 			BrightOrange, BrightPurple, BrightRed, BrightTeal, BrightTurquoise, BrightWhite, calling,

@@ -48,17 +48,17 @@ namespace C9CloudHub.Elements
             switch (Level)
             {
                 case NotificationLevel.Info:
-                    bannerPacket.Icon = (byte)CloudHubSettings.Icon.Info;
+                    bannerPacket.Icon = (byte)CloudHubSettings.Icon.BannerSuccess_SMALL;
                     bannerPacket.BlinkIconBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.InfoBlink];
                     bannerPacket.BorderColor = CloudHubSettings.Colors[CloudHubSettings.Color.InfoBorder];
                     break;
                 case NotificationLevel.Warning:
-                    bannerPacket.Icon = (byte)CloudHubSettings.Icon.Warning;
+                    bannerPacket.Icon = (byte)CloudHubSettings.Icon.BannerWarning_SMALL;
                     bannerPacket.BlinkIconBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.WarningBlink];
                     bannerPacket.BorderColor = CloudHubSettings.Colors[CloudHubSettings.Color.WarningBorder];
                     break;
                 case NotificationLevel.Error:
-                    bannerPacket.Icon = (byte)CloudHubSettings.Icon.Error;
+                    bannerPacket.Icon = (byte)CloudHubSettings.Icon.BannerError_SMALL;
                     bannerPacket.BlinkIconBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.ErrorBlink];
                     bannerPacket.BorderColor = CloudHubSettings.Colors[CloudHubSettings.Color.ErrorBorder];
                     break;
