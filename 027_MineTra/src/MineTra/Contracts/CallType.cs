@@ -49,6 +49,14 @@ namespace MineTra.Contracts
         UnpolledOutgoingPageOrIC = Unknown + 6,
 
         // Added from the callers: the gateway (015) names these same values so.
-        Shoutdown = ShoutDown
+        Shoutdown = ShoutDown,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The CloudHub pending button and volume pages: a push-to-talk request (apart from an
+        // intercom), private and private-sub lines and user media; Line is the PBX line.
+        Ptt = Unknown + 7,
+        Private = Unknown + 8,
+        PrivateSub = Unknown + 9,
+        UserMedia = Unknown + 10,
+        Line = Pbx
     }
 }
