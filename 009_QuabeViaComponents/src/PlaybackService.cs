@@ -108,7 +108,7 @@ namespace QuabeVia.Components
                         _cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             // Turns off Replay button states across VDIs.
-                            _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Replay, FunctionState.Off);
+                            _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Playback, FunctionState.Off);
                         }));
                     }
                 }
@@ -260,7 +260,7 @@ namespace QuabeVia.Components
                     _cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Turns off Replay button states across VDIs.
-                        _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Replay, FunctionState.Off);
+                        _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.Playback, FunctionState.Off);
                     }));
                     return;
                 }

@@ -27,6 +27,9 @@ namespace DrariRia.Dto {
     [pbr::OriginalName("Event_Unknown", PreferredAlias = false)] Unknown = 0,
     // Members below are added from the callers.
     Update = 11,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    // The wave file expiry and the channelized wave call report a file about to be rotated.
+    AboutToRotateFile = 12,
   }
 
 }

@@ -446,7 +446,7 @@ namespace QuabeVia.Components.ApiAnalytics
             {
                 // Cleanup applies only when recordings are stored on the local server. Otherwise
                 // the table is left as it is.
-                if (GetUploadStrategy() != RecordingStorage.LocalServer)
+                if (GetUploadStrategy() != RecordingStorage.Local)
                 {
                     return;
                 }
@@ -495,7 +495,7 @@ namespace QuabeVia.Components.ApiAnalytics
             // CleanupUploadRetries does nothing.
             if (_userPreferenceCacheService?.General == null || !_userPreferenceCacheService.General.VoiceRecording)
             {
-                return RecordingStorage.Unspecified;
+                return RecordingStorage.Unset;
             }
             return _userPreferenceCacheService.CallAnalytics.GetRecordingStorage();
         }

@@ -171,7 +171,7 @@ namespace QuabeVia.Components.Broadcast
                 {
                     // Does nothing unless the broadcast preference is on, and then Clients stays
                     // null.
-                    var response = await _loginDataManager.Value.LoadBroadcastChannelsAsync(_loginDataManager.Value.LoggedInWithCachedData);
+                    var response = await _loginDataManager.Value.LoadBroadcastChannelsAsync(_loginDataManager.Value.LoggedInWithCachedData, new CancellationTokenSource());
                     if (response.IsSuccessStatusCode && response.Data != null)
                     {
                         Clients = response.Data.Select(x => new MulticastClient(x, _gatewayService, this, _audioDeviceManager, _cloudHubService, _uiClickModeService, _logService)).OfType<IMulticastClient>().ToList();
@@ -323,12 +323,12 @@ namespace QuabeVia.Components.Broadcast
         {
             // The default device is read even when a device is given; it is restored on the
             // channel once the channel is left.
-            var targetDevice = device ?? _audioDeviceManager.GetTargetDevice(CallType.Broadcast);
-            var defaultDevice = _audioDeviceManager.GetTargetDevice(CallType.Broadcast);
+            var targetDevice = device ?? _audioDeviceManager.GetTargetDevice(CallType.AudioBroadcast);
+            var defaultDevice = _audioDeviceManager.GetTargetDevice(CallType.AudioBroadcast);
             lock (_syncRoot)
             {
                 // Don't allow connection until audio device is specified
-                if (targetDevice == AudioDeviceTarget.Unspecified && !client.Subscribed)
+                if (targetDevice == AudioDeviceTarget.None && !client.Subscribed)
                 {
                     _notificationService.Publish("Failed to connect to channel, due to unspecified device error.",
                         NotificationLevel.Error);

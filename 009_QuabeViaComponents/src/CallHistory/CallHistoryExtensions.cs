@@ -141,12 +141,12 @@ namespace QuabeVia.Components.CallHistory
                 SpeedDial = callHistoryEntry.ShowFavorite
             };
 
-            if (callHistoryEntry.CallType == CallType.HuntGroup || callHistoryEntry.CallType == CallType.Shout)
+            if (callHistoryEntry.CallType == CallType.HuntGroup || callHistoryEntry.CallType == CallType.ShoutDown)
             {
                 result.Extension = callHistoryEntry.ExtensionNumber ?? string.Empty;
             }
 
-            if (callHistoryEntry.CallType == CallType.Shout)
+            if (callHistoryEntry.CallType == CallType.ShoutDown)
             {
                 result.AdditionalInfo = callHistoryEntry.CallerIdInfo ?? string.Empty;
             }
@@ -166,7 +166,7 @@ namespace QuabeVia.Components.CallHistory
                 result.Callers = string.Join(",", callHistoryEntry.AdhocIcmUsers ?? Enumerable.Empty<string>());
             }
             else if (callHistoryEntry.CallType == CallType.HuntGroup ||
-                     callHistoryEntry.CallType == CallType.Shout)
+                     callHistoryEntry.CallType == CallType.ShoutDown)
             {
                 result.CallDetail = callHistoryEntry.PreferredNumber ?? string.Empty;
             }
@@ -182,8 +182,8 @@ namespace QuabeVia.Components.CallHistory
 
             var isSipDIntercom = string.Equals(callHistoryType[0], SipDynamicIntercomType);
 
-            Enum.TryParse<CallType>(callHistoryType[0], true, out var callType);
-            Enum.TryParse<CallHistoryDirection>(callHistoryType[1], true, out var callDirection);
+            System.Enum.TryParse<CallType>(callHistoryType[0], true, out var callType);
+            System.Enum.TryParse<CallHistoryDirection>(callHistoryType[1], true, out var callDirection);
             if (isSipDIntercom)
             {
                 var sipDynamicIntercom = new SipDynamicIntercomCallHistoryEntry(dynamicIntercomService)
@@ -205,7 +205,7 @@ namespace QuabeVia.Components.CallHistory
                 return sipDynamicIntercom;
             }
 
-            if (callType == CallType.Shout)
+            if (callType == CallType.ShoutDown)
             {
                 var entry = new CallHistoryEntry()
                 {

@@ -59,9 +59,7 @@ namespace QuabeVia.Components.CallHistory
 				_notificationService.ToastOrPublish( errorMessage
 					, NotificationLevel.Error
 					, "Redial Failed"
-					, "Button: " + entry.ButtonLabel
-					, priority: true
-					, isCallManagerInteraction: invokeSource == InvokeSource.SpeedDial );
+					, "Button: " + entry.ButtonLabel );
 				// show to admin for redial cdt failure
 				_cloudHubService.ShowBanner( errorMessage, NotificationLevel.Error, true );
 				return;
@@ -71,10 +69,10 @@ namespace QuabeVia.Components.CallHistory
 				entry.PreferredNumber, invokeSource,
 				_cdtManager.PrivacyService.IsPrivacyDefaultOn,
 				default,
-				_audioDeviceManager.GetTargetDevice( CallType.Cloud ),
+				_audioDeviceManager.GetTargetDevice( CallType.CloudDialTone ),
 				default,
 				entry.ExtensionNumber,
-				l10nSafe: entry );
+				redialFrom: entry );
 		}
 
 		/// <summary>
@@ -107,9 +105,7 @@ namespace QuabeVia.Components.CallHistory
 				_notificationService.ToastOrPublish( "SIP Dynamic Intercom farEnd User cannot be retrieved"
 					, NotificationLevel.Error
 					, "Redial Failed"
-					, "Button: " + entry.ButtonLabel
-					, priority: true
-					, isCallManagerInteraction: invokeSource == InvokeSource.SpeedDial );
+					, "Button: " + entry.ButtonLabel );
 				_cloudHubService.ShowBanner( "SIP Dynamic Intercom farEnd User cannot be retrieved", NotificationLevel.Error, true );
 				return;
 			}

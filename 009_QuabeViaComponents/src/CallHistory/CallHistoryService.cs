@@ -232,7 +232,7 @@ namespace QuabeVia.Components.CallHistory
             _cloudHubService = cloudHubService;
             foreach (var item in Enum.GetValues(typeof(CallHistoryCallType)))
             {
-                if (((CallHistoryCallType)item) == CallHistoryCallType.None)
+                if (((CallHistoryCallType)item) == CallHistoryCallType.All)
                 {
                     continue;
                 }
@@ -381,7 +381,7 @@ namespace QuabeVia.Components.CallHistory
         /// </summary>
         public bool OnRedial(ICallHistoryEntry entry, InvokeSource invokeSource)
         {
-            if (invokeSource == InvokeSource.Click)
+            if (invokeSource == InvokeSource.Ui)
             {
                 if (entry != null && entry.IsDynamicIntercom)
                 {
@@ -445,7 +445,7 @@ namespace QuabeVia.Components.CallHistory
             {
                 // PBX redial uses the default audio device and the default registered extension,
                 // not the line the call was made on.
-                if (entry != null && entry.CallType == CallType.PbxLan)
+                if (entry != null && entry.CallType == CallType.Pbx)
                 {
                     _pbxManager.InvokeNumber(_audioDeviceManager.PbxDefaultDevice, _pbxManager.GetDefaultRegisteredExtension(),
                         entry.PreferredNumber, PbxConnectType.Redial, invokeSource, entry);
@@ -468,7 +468,7 @@ namespace QuabeVia.Components.CallHistory
                     // exactly one of the two branches runs.
                     if (entry.AdhocIcmUsers.Count() > 1)
                     {
-                        _buttonStore.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.Recent, AudioDeviceTarget.None, entry.AdhocIcmUsers);
+                        _buttonStore.ToggleDynamicGroupIntercomDialPad(ToggleIntercomDialPadFrom.CallHistory, AudioDeviceTarget.None, entry.AdhocIcmUsers);
                     }
                 }
                 else if (entry != null && entry.CallType == CallType.CloudDialTone)
@@ -617,11 +617,11 @@ namespace QuabeVia.Components.CallHistory
 
             if (isSipIntercom)
             {
-                return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.DynamicIntercom)) && OnStatusFilter(chs);
+                return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.DIntercom)) && OnStatusFilter(chs);
             }
             else if (isInbndCall)
             {
-                return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.InboundCall)) && OnStatusFilter(chs);
+                return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.Intercom)) && OnStatusFilter(chs);
             }
             else
             {
@@ -632,15 +632,15 @@ namespace QuabeVia.Components.CallHistory
 
                 switch (chs.CallType)
                 {
-                    case CallType.PbxLan:
-                        return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.OutboundCall));
+                    case CallType.Pbx:
+                        return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.Pbx));
                     case CallType.CloudDialTone:
                         return _selectedCallTypes.Contains(GetDescription(CallHistoryCallType.CloudDialTone)) && OnExtensionFilter(chs);
                     default:
                         // Other call types are matched by converting each selected description
                         // back to a CallHistoryCallType and comparing it to the entry's CallType.
                         // This assumes the two enums share values.
-                        return _selectedCallTypes.Select(GetEnumValueFromDescription<CallHistoryCallType>).Contains(chs.CallType);
+                        return _selectedCallTypes.Select(GetEnumValueFromDescription<CallHistoryCallType>).Contains((CallHistoryCallType)chs.CallType);
                 }
             }
         }
@@ -651,26 +651,26 @@ namespace QuabeVia.Components.CallHistory
         }
 
         /// <summary>
-        /// "Received" here means missed. "Answered" means incoming and not missed, so a failed or
-        /// busy incoming call also counts as answered.
+        /// "Missed" means missed. "Received" means incoming and not missed, so a failed or busy
+        /// incoming call also counts as received.
         /// </summary>
         private bool OnStatusFilter(ICallHistoryEntry chs)
         {
             switch (SelectedCallHistoryStatus)
             {
-                case CallHistoryStatus.Received:
+                case CallHistoryStatus.Missed:
                     if (chs.IsMissed)
                     {
                         return true;
                     }
                     break;
-                case CallHistoryStatus.Outgoing:
+                case CallHistoryStatus.Initiated:
                     if (chs.IsOutgoing)
                     {
                         return true;
                     }
                     break;
-                case CallHistoryStatus.Answered:
+                case CallHistoryStatus.Received:
                     if (!chs.IsOutgoing && !chs.IsMissed)
                     {
                         return true;
@@ -1008,7 +1008,7 @@ namespace QuabeVia.Components.CallHistory
                 // Ring calls start picked up only if they are ringing or busy at start.
                 // HasBeenPickedUp is set after the dispatcher post, so the first display may not
                 // show it.
-                entry = CallHistoryExtensions.ToCallHistoryEntry(CallType.Ring, newState.IsIRing, label, subscribers, callers);
+                entry = CallHistoryExtensions.ToCallHistoryEntry(CallType.RingDown, newState.IsIRing, label, subscribers, callers);
                 _currentEntry[c9ref] = entry;
 
                 _dispatcherProvider.Dispatcher.BeginInvoke(
@@ -1093,7 +1093,7 @@ namespace QuabeVia.Components.CallHistory
             // and ends on the reverse. Busy-to-busy changes only refresh the callers.
             if ((oldState.IsActive || oldState.IsOffline) && (newState.IsIBusy || newState.IsUBusy))
             {
-                entry = CallHistoryExtensions.ToCallHistoryEntry(CallType.Shout, newState.IsIBusy, label, callers);
+                entry = CallHistoryExtensions.ToCallHistoryEntry(CallType.ShoutDown, newState.IsIBusy, label, callers);
                 _currentEntry[c9ref] = entry;
 
                 _dispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
@@ -1471,7 +1471,7 @@ namespace QuabeVia.Components.CallHistory
             var contact = _contactsRepository.Contacts.FirstOrDefault(c => c.IsMatchingPhoneNumber(entry.PreferredNumber));
             // The favourite button is offered only for PBX and dial tone calls that did not fail
             // and whose number matches no contact.
-            entry.ShowFavorite = !entry.IsFailed && (entry.CallType == CallType.PbxLan || entry.CallType == CallType.CloudDialTone) && contact == null;
+            entry.ShowFavorite = !entry.IsFailed && (entry.CallType == CallType.Pbx || entry.CallType == CallType.CloudDialTone) && contact == null;
             _dispatcherProvider.Dispatcher.Invoke(
                                                   new Action(
                                                              () =>

@@ -286,7 +286,7 @@ public class TranscriptionService : BindableBase, ITranscriptionService
         // Transcription stays on only when the preference is set and recordings are stored on the
         // server, alone or with local storage.
         this.IsTranscriptionEnabled = this._userPreferenceCacheService.General.Transcription &&
-                (storage == RecordingStorage.Both || storage == RecordingStorage.Server);
+                (storage == RecordingStorage.Both || storage == RecordingStorage.Cloud);
         this.AllowEdit = this._userPreferenceCacheService.General.Annotation;
 
         if (this.IsTranscriptionEnabled && string.IsNullOrEmpty(this._transcriptionUri))

@@ -80,11 +80,11 @@ namespace QuabeVia.Components.VoiceRecording
                 _logService.Warn($"{wavFileCount} .wav files present in recording directory. Current version of trader does not support upload of .wav files. Downgrade required.");
 
             // Office VDI waits 15 s before a file counts as ready; elsewhere it waits 5 s.
-            ProcessWaitTimeInOutSecs = _vdiModeService.VdiMode == VdiMode.OfficeVdi ? ProcessWaitTimeOutSecsInOfficeVdi : ProcessWaitTimeOutSecsDefault;
+            ProcessWaitTimeInOutSecs = _vdiModeService.VdiMode == VdiMode.VdiInOffice ? ProcessWaitTimeOutSecsInOfficeVdi : ProcessWaitTimeOutSecsDefault;
 
             // The indicator list is seeded from the files and pending call records before the
             // polling thread starts.
-            IList<ICallRecord> callRecords = _callRecordManager.GetAllPendingCallRecords().ToList();
+            List<ICallRecord> callRecords = _callRecordManager.GetAllPendingCallRecords().ToList();
 
             _recordingIndicatorService.InitialiseListOnLogon(filesInRecordingFolder, callRecords);
 
@@ -146,8 +146,13 @@ namespace QuabeVia.Components.VoiceRecording
                                 MediaDurationMilliseconds = GetTotalDurationInMilliseconds(file)
                             };
                             FileInfo i = new FileInfo(file);
-                            _callRecordReconciliationService.Reconcile(Event.RecordingFileUploadReceived, $"event={Event.RecordingFileUploadReceived}, trigger={nameof(C9WavFileProcessor)}, args=\"recordingFileName={i.Name}, playbackDuration={recordingFileQueueItem.MediaDurationMilliseconds}, transmittedSpeechDuration={recordingFileQueueItem.TransmittedSpeechDuration}, receivedSpeechDuration={recordingFileQueueItem.ReceivedSpeechDuration}\"",
-                                i.Name, recordingFileQueueItem.RecordingStorage, recordingFileQueueItem.MediaDurationMilliseconds, recordingFileQueueItem.TransmittedSpeechDuration, recordingFileQueueItem.ReceivedSpeechDuration);
+                            _callRecordReconciliationService.Reconcile(Event.RecordingReady, $"event={Event.RecordingReady}, trigger={nameof(C9WavFileProcessor)}, args=\"recordingFileName={i.Name}, playbackDuration={recordingFileQueueItem.MediaDurationMilliseconds}, transmittedSpeechDuration={recordingFileQueueItem.TransmittedSpeechDuration}, receivedSpeechDuration={recordingFileQueueItem.ReceivedSpeechDuration}\"",
+                                i.Name, recordingFileQueueItem.RecordingStorage switch
+                                {
+                                    DrameNix.Common.Models.RecordingStorage.Local => DrariRia.Dto.RecordingStorage.Local,
+                                    DrameNix.Common.Models.RecordingStorage.CloudAndLocal => DrariRia.Dto.RecordingStorage.CloudAndLocal,
+                                    _ => DrariRia.Dto.RecordingStorage.Unknown
+                                }, recordingFileQueueItem.MediaDurationMilliseconds, recordingFileQueueItem.TransmittedSpeechDuration, recordingFileQueueItem.ReceivedSpeechDuration);
                             // Enqueued after reconciliation, so the received event is recorded
                             // before the upload can start.
                             _blockingFileCollection.Enqueue(recordingFileQueueItem);
@@ -163,8 +168,8 @@ namespace QuabeVia.Components.VoiceRecording
                                     .Property("Recording", file.ToFileName()).Info();
                             }
 
-                            _callRecordReconciliationService.Reconcile(Event.RecordingFileUploadFailed, $"event={Event.RecordingFileUploadFailed}, trigger={nameof(C9WavFileProcessor)}, args=\"recordingFileName={fileName}\"",
-                                fileName, RecordingStorage.None, 0, 0, 0);
+                            _callRecordReconciliationService.Reconcile(Event.RecordingFailedToReady, $"event={Event.RecordingFailedToReady}, trigger={nameof(C9WavFileProcessor)}, args=\"recordingFileName={fileName}\"",
+                                fileName, DrariRia.Dto.RecordingStorage.Unknown, 0, 0, 0);
 
                             // Waits ErrorWaitTime ms after each failed file; the file stays in
                             // place and is tried again on the next pass.
@@ -182,8 +187,8 @@ namespace QuabeVia.Components.VoiceRecording
                 catch (Exception x)
                 {
                     _logService.Error(x, $"C9Wav queue error. message=\"{x.Message}\"");
-                    _callRecordReconciliationService.Reconcile(Event.RecordingFileUploadFailed, $"event={Event.RecordingFileUploadFailed}, trigger={nameof(C9WavFileProcessor)}, args=\"recordingFileName={fileName}\"",
-                        fileName, RecordingStorage.None, 0, 0, 0);
+                    _callRecordReconciliationService.Reconcile(Event.RecordingFailedToReady, $"event={Event.RecordingFailedToReady}, trigger={nameof(C9WavFileProcessor)}, args=\"recordingFileName={fileName}\"",
+                        fileName, DrariRia.Dto.RecordingStorage.Unknown, 0, 0, 0);
                 }
             }
         }

@@ -116,24 +116,23 @@ namespace QuabeVia.Components.VoiceRecording
                         if (recording.FileExists())
                         {
                             var uploadResult = Upload(recording);
-                            if (uploadResult == CallRecordUploadResult.Uploaded)
+                            if (uploadResult == CallRecordUploadResult.Success)
                             {
                                 attempt = 0;
                                 _callRecordReconciliationService.Reconcile(
-                                    Event.RecordingCloudUploaded,
-                                    $"event={Event.RecordingCloudUploaded}, trigger={nameof(CloudUploadProcessor)}, args\"recordingFileName={recordingFileName}\"",
+                                    Event.RecordingUploadCloud,
+                                    $"event={Event.RecordingUploadCloud}, trigger={nameof(CloudUploadProcessor)}, args\"recordingFileName={recordingFileName}\"",
                                     recordingFileName,
-                                    DrameNix.Common.Models.RecordingStorage.All,
-                                    anyAmount: 0,
-                                    failureAmount: 0,
-                                    uploadedAmount: 0);
+                                    DrariRia.Dto.RecordingStorage.CloudAndLocal,
+                                    playbackDuration: 0,
+                                    transmittedSpeechDuration: 0,
+                                    receivedSpeechDuration: 0);
                                 continue;               // carry on without any retry backoff - clean results for cloud upload
                             }
                             // Stays 0 for every result except the temporary ones, so the Delay at
                             // the end of the block returns at once for those.
                             var delayMs = (double)0;
-                            if (uploadResult == CallRecordUploadResult.FailedToInitialiseUarFromFile ||
-                                uploadResult == CallRecordUploadResult.NoUarsFound)
+                            if (uploadResult == CallRecordUploadResult.FailTransient)
                             {
                                 // The attempt is capped at 5, so the delay never exceeds 2^4 *
                                 // 60000 = 960000 ms, which is 16 minutes.
@@ -146,7 +145,7 @@ namespace QuabeVia.Components.VoiceRecording
                                 ReconcileUploadFailure(recording, recordingFileName, uploadResult.ToFailureReason(),
                                     $" uploadResult={uploadResult} attempt={attempt}");
                             }
-                            else if (uploadResult == CallRecordUploadResult.DifferentUser)
+                            else if (uploadResult == CallRecordUploadResult.FailRecordingNotForCurrentUser)
                             {
                                 // Recording of someone else on a shared machine: hold it back for a day
                                 // but keep its queue entry.
@@ -221,9 +220,9 @@ namespace QuabeVia.Components.VoiceRecording
         private void ReconcileUploadFailure(DrameNix.Common.Models.RecordingFileQueueItem recordingFile, string fileName, string failureReason,
             string additionalLogContext = "")
         {
-            const DrameNix.Common.Models.RecordingStorage uploadFailureReadAmount = DrameNix.Common.Models.RecordingStorage.All;
+            const DrariRia.Dto.RecordingStorage uploadFailureReadAmount = DrariRia.Dto.RecordingStorage.CloudAndLocal;
             var failureLogContext =
-                $"event={Event.RecordingCloudUploadProcessorFailure}, trigger={nameof(CloudUploadProcessor)}, " +
+                $"event={Event.RecordingUploadFailedCloud}, trigger={nameof(CloudUploadProcessor)}, " +
                 $"args\"recordingFileName={fileName}\", failureReason={failureReason}, " +
                 $"uploadStatus={recordingFile?.UploadStatus}{additionalLogContext}";
             // For a null recordingFile, the null-conditional in the context string above keeps the
@@ -235,13 +234,13 @@ namespace QuabeVia.Components.VoiceRecording
             }
 
             _callRecordReconciliationService.Reconcile(
-                Event.RecordingCloudUploadProcessorFailure,
+                Event.RecordingUploadFailedCloud,
                 $"{failureLogContext}, reconciliationState={NewFailureState}",
                 fileName,
                 uploadFailureReadAmount,
-                anyAmount: 0,
-                failureAmount: 0,
-                uploadedAmount: 0);
+                playbackDuration: 0,
+                transmittedSpeechDuration: 0,
+                receivedSpeechDuration: 0);
             MarkUploadFailureReported(recordingFile, failureReason);
         }
 
@@ -313,11 +312,11 @@ namespace QuabeVia.Components.VoiceRecording
         {
             if (!_databaseQueueManager.IsStarted)
             {
-                return CallRecordUploadResult.DatabaseQueueNotStarted;
+                return CallRecordUploadResult.FailDatabaseQueueNotStarted;
             }
             if (_userInfoCacheService?.Value == null)
             {
-                return CallRecordUploadResult.UserInfoUnavailable;
+                return CallRecordUploadResult.FailUserInfoUnavailable;
             }
 
             var fileName = SystemIo.PathGetFileName(recordingFile.Path);
@@ -325,18 +324,18 @@ namespace QuabeVia.Components.VoiceRecording
             // skips this check.
             if (fileName != null && !fileName.Contains("-" + _userInfoCacheService.Value.UserName + "-"))
             {
-                return CallRecordUploadResult.DifferentUser;
+                return CallRecordUploadResult.FailRecordingNotForCurrentUser;
             }
             if (recordingFile.FileBytes == null)
             {
                 _logService.Error("FileBytes NULL " + recordingFile.LogPath + ", failureReason=fileBytesNull");
-                return CallRecordUploadResult.FileBytesNull;
+                return CallRecordUploadResult.FailFileBytesNull;
             }
 
             _logService.Info($@"File size in bytes={recordingFile.FileBytes.Length} {recordingFile.LogPath}");
 
             var result = _callRecordManager.ProcessRecording(recordingFile);
-            if (result == CallRecordUploadResult.Uploaded)
+            if (result == CallRecordUploadResult.Success)
             {
                 PostProcessCloudUpload(recordingFile);
             }

@@ -195,13 +195,13 @@ namespace QuabeVia.Components.VoiceRecording
                 if (success)
                 {
                     _callRecordReconciliationService.Reconcile(
-                        Event.RecordingDatabaseUploaded,
-                        $"event={Event.RecordingDatabaseUploaded}, trigger={nameof(LocalRecordingProcessor)}, args\"recordingFileName={fileName}\"",
+                        Event.RecordingUploadLocal,
+                        $"event={Event.RecordingUploadLocal}, trigger={nameof(LocalRecordingProcessor)}, args\"recordingFileName={fileName}\"",
                         fileName,
-                        DrameNix.Common.Models.RecordingStorage.All,
-                        anyAmount: 0,
-                        failureAmount: 0,
-                        uploadedAmount: 0);
+                        DrariRia.Dto.RecordingStorage.CloudAndLocal,
+                        playbackDuration: 0,
+                        transmittedSpeechDuration: 0,
+                        receivedSpeechDuration: 0);
                     // Status is updated only after reconciliation, so the entry is not peeked
                     // again once the upload is recorded.
                     _blockingFileCollection.UpdateLocalUploadStatus(recordingFile);  
@@ -228,9 +228,9 @@ namespace QuabeVia.Components.VoiceRecording
         private void ReconcileUploadFailure(DrameNix.Common.Models.RecordingFileQueueItem recordingFile, string fileName, string failureReason,
             string additionalLogContext = "")
         {
-            const DrameNix.Common.Models.RecordingStorage uploadFailureReadAmount = DrameNix.Common.Models.RecordingStorage.All;
+            const DrariRia.Dto.RecordingStorage uploadFailureReadAmount = DrariRia.Dto.RecordingStorage.CloudAndLocal;
             var failureLogContext =
-                $"event={Event.RecordingDatabaseUploaderFailure}, trigger={nameof(LocalRecordingProcessor)}, " +
+                $"event={Event.RecordingUploadFailedLocal}, trigger={nameof(LocalRecordingProcessor)}, " +
                 $"args\"recordingFileName={fileName}\", failureReason={failureReason}, " +
                 $"uploadStatus={recordingFile.UploadStatus}{additionalLogContext}";
             if (recordingFile.IsLocalUploadFailureReportedFor(failureReason))
@@ -241,13 +241,13 @@ namespace QuabeVia.Components.VoiceRecording
             }
 
             _callRecordReconciliationService.Reconcile(
-                Event.RecordingDatabaseUploaderFailure,
+                Event.RecordingUploadFailedLocal,
                 $"{failureLogContext}, reconciliationState={NewFailureState}",
                 fileName,
                 uploadFailureReadAmount,
-                anyAmount: 0,
-                failureAmount: 0,
-                uploadedAmount: 0);
+                playbackDuration: 0,
+                transmittedSpeechDuration: 0,
+                receivedSpeechDuration: 0);
             // The reported reason is stored both in memory and in the queue, so a later peek
             // returns an entry that already carries it.
             recordingFile.LocalUploadFailureReportedReason = failureReason;
@@ -278,7 +278,7 @@ namespace QuabeVia.Components.VoiceRecording
         {
             // Entries already uploaded or with no storage pending count as success without calling
             // the service.
-            if (recordingFile.UploadStatus == RecordingStorage.Uploaded || recordingFile.UploadStatus == RecordingStorage.None)
+            if (recordingFile.UploadStatus == DrameNix.Common.Models.RecordingStorage.Uploaded || recordingFile.UploadStatus == DrameNix.Common.Models.RecordingStorage.None)
             {
                 return true;
             }

@@ -158,7 +158,7 @@ namespace QuabeVia.Components.VoiceRecording
                         DisableButtons();
                         // ShowDialog blocks here until the user answers; a null result counts as
                         // not accepted.
-                        if (_dialogService.ShowDialog(RecordingPendingErrorTitle, RecordingPendingErrorMessage)
+                        if (_dialogService.ShowDialog(RecordingPendingErrorTitle, RecordingPendingErrorMessage, DialogType.Ok)
                             .GetValueOrDefault())
                         {
                             NotifyPendingRecordings = true;
@@ -284,9 +284,9 @@ namespace QuabeVia.Components.VoiceRecording
         {
             switch (_recordingStorage)
             {
-                case RecordingStorage.LocalDrive:
+                case RecordingStorage.Local:
                     return _blockingFileCollection.Count();
-                case RecordingStorage.MediaGateway:
+                case RecordingStorage.Cloud:
                 case RecordingStorage.Both:
                 {
                     var recordingsInUploadRetry = _callRecordUploadRetryService.RecordingNames().Select(Path.GetFileNameWithoutExtension);
@@ -406,8 +406,7 @@ namespace QuabeVia.Components.VoiceRecording
                 {
                     var recorded = i.Key;
                     _gatewayService.SubscribeMultipleRingdowns(
-                        i.Select(r => r.ToBatchSubscribeItem(false)).ToList(),
-                        _userPreferenceCacheService.General.GlobalMute, recorded);
+                        i.Select(r => r.ToBatchSubscribeItem(false)).ToList(), recorded);
                 }
             }
 

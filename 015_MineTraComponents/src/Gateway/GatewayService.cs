@@ -1293,7 +1293,7 @@ namespace MineTra.Components.Gateway
                 return;
             }
 
-            _callRecordReconciliationService.Reconcile(Event.OnSendSyslog, $"event={Event.OnSendSyslog}, trigger={eventArg.ArgString1}, args={eventArg.ArgString2}", file.Value, RecordingStorage.Default, 0, 0, 0);
+            _callRecordReconciliationService.Reconcile(Event.OnSendSyslog, $"event={Event.OnSendSyslog}, trigger={eventArg.ArgString1}, args={eventArg.ArgString2}", file.Value, DrariRia.Dto.RecordingStorage.Unknown, 0, 0, 0);
         }
 
         private SocketObject GetSocketObject(Arguments eventArg)

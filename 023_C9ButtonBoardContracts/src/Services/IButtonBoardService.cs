@@ -86,6 +86,8 @@ namespace C9ButtonBoard.Contracts.Services
         void RefreshPbx(bool isRegistered, bool isCisco);
         void RefreshCdt();
         void OnLogOff();
+        void UpdateReplay(bool replaying);
+        void ConnectToDevice();
         void UpdateGroup(string groupRef, string groupName, bool ptt);
         void InitializeCdt(IList<IDialPadItem> speedDials, IList<IAppearanceExtension<IAppearance>> extensions);
         void CreateCdtButtonCaches(IAppearanceExtension<IAppearance> extension);

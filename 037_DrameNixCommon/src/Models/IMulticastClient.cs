@@ -10,7 +10,7 @@ namespace DrameNix.Common.Models
     /// Contract for a multicast audio client that also acts as a dial-pad item, carries
     /// subscription flags, and must be disposed.
     /// </summary>
-    public interface IMulticastClient : ISubscrible, IDialPadItem, IDisposable
+    public interface IMulticastClient : ISubscrible, IDialPadItem, IDisposable, IMediaMulticastClient
     {
         /// <summary>
         /// Mutable so the owner can count and reset failed connection attempts.

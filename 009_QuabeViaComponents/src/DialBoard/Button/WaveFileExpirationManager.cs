@@ -225,6 +225,6 @@ namespace QuabeVia.Components.DialBoard.Button
 			}
 		}
 
-		private void SendReconciliationEvent(string fileName) => _callRecordReconciliationService.Reconcile(Event.AboutToRotateFile, $"event={Event.AboutToRotateFile}, trigger=WaveFileExpirationManager, args={fileName}", fileName, RecordingStorage.Unknown);
+		private void SendReconciliationEvent(string fileName) => _callRecordReconciliationService.Reconcile(Event.AboutToRotateFile, $"event={Event.AboutToRotateFile}, trigger=WaveFileExpirationManager, args={fileName}", fileName, DrariRia.Dto.RecordingStorage.Unknown);
 	}
 }

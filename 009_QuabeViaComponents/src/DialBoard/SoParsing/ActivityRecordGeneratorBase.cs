@@ -50,9 +50,8 @@ namespace QuabeVia.Components.DialBoard.SoParsing
         protected virtual string GenerateCallRecordString(string vcType, int vcId, int vcInstId,
             RecordingOption buttonRecordingOption, string callRecordId)
         {
-            // rOpt is "1" when the button records received audio, either Rx alone or Both, and "0"
-            // otherwise.
-            var recordingOption = buttonRecordingOption == RecordingOption.Rx || buttonRecordingOption == RecordingOption.Both
+            // rOpt is "1" when the button records, on or initially on, and "0" otherwise.
+            var recordingOption = buttonRecordingOption == RecordingOption.RecordingOn || buttonRecordingOption == RecordingOption.InitiallyOn
                 ? "1"
                 : "0";
             // The offset is taken for the current local time, so it follows daylight saving at the

@@ -79,10 +79,10 @@ namespace QuabeVia.Components.DialBoard.SoParsing
             activityRecordable.HasDid = HasDidUser(currentSocketObject.Sessions);
             activityRecordable.RemoteUsers = GetRemoteUsersAsText(currentSocketObject.Sessions);
             var activeUsersList = string.Join(";",
-                activeUsers.Select(e => activityRecordable.GetName(e.Uid, UserNameDisplayFormat.DefaultWithNt)));
+                activeUsers.Select(e => activityRecordable.GetName(e.Uid, UserNameDisplayFormat.LastNameAndUserId)));
             // Throws if the local user has no session in the current object, because .Uid is read
             // from the match directly.
-            var userName = activityRecordable.GetName(currentSocketObject.Sessions.MatchUserSession(UserInfoCacheService.Value.UserName).Uid, UserNameDisplayFormat.DefaultWithNt);
+            var userName = activityRecordable.GetName(currentSocketObject.Sessions.MatchUserSession(UserInfoCacheService.Value.UserName).Uid, UserNameDisplayFormat.LastNameAndUserId);
 
             // In AllBusy the local user is prepended to the far-end list. In IBusy the list is
             // replaced by the local user alone. IBusy is checked second, so it wins if both flags
@@ -207,7 +207,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
                 var notExcludeMe = GetUsersAsText(socketObject.Sessions, activityRecordable);
                 var activeUsers = GetActiveUsers(socketObject.Sessions).ToList();
                 var activeUsersList = string.Join(";",
-                    activeUsers.Select(e => activityRecordable.GetName(e.Uid, UserNameDisplayFormat.DefaultWithNt)));
+                    activeUsers.Select(e => activityRecordable.GetName(e.Uid, UserNameDisplayFormat.LastNameAndUserId)));
                 if (state.IsAllBusy)
                 {
                     // Same AllBusy/IBusy rule as in GenerateActivityRecord, but it uses the raw
@@ -223,7 +223,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
                 var activeUserList = GetFarEndUsersFromSessions(activeUsers, activityRecordable).ToList();
                 var byteSequenceConfigParameter = UserPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
                 var multiChannelRecordingTag = isMultiChannelRecording ? "multiChannelRecording=true," : string.Empty;
-                var failureDevice = MatchesDevice(socketObject.DeviceFailureFlag, audioDeviceTarget);
+                var failureDevice = socketObject.DeviceFailureFlag.MatchesDevice(audioDeviceTarget);
                 var audioDeviceFailureTag = "audioDeviceFailure=" + (failureDevice ? "true" : "false") + ",";
                 // The stop entry carries no file, crActive or users fields. Only the start entry
                 // names the new file.
@@ -272,7 +272,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
         {
             return sessions.Select(s => new FarEndUserInformation()
             {
-                Name = viewModel.GetName(s.Uid, UserNameDisplayFormat.DefaultWithNt),
+                Name = viewModel.GetName(s.Uid, UserNameDisplayFormat.LastNameAndUserId),
                 FirmName = s.Fname
             });
         }
@@ -289,7 +289,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
         {
             // Each mic-on user is suffixed with "*". For example, two talkers give "A*;B*".
             var result = sessions.ExcludeGateway().ExcludeConference().ExcludeVirtualUsers().MicOnSessions();
-            return result == null ? string.Empty : string.Join(";", result.Select(t => viewModel.GetName(t.Uid, UserNameDisplayFormat.DefaultWithNoPrefixWithNickname) + "*" ));
+            return result == null ? string.Empty : string.Join(";", result.Select(t => viewModel.GetName(t.Uid, UserNameDisplayFormat.LastName) + "*" ));
         }
 
         private string GetRemoteUsersAsText(Session[] sessions)
@@ -326,7 +326,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
         {
             var byteSequenceConfigParameter = UserPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
             var multiChannelRecordingTag = isMultiChannelRecording ? "multiChannelRecording=true," : string.Empty;
-            var failureDevice = MatchesDevice(deviceFailureFlag, device);
+            var failureDevice = deviceFailureFlag.MatchesDevice(device);
             var audioDeviceFailureTag = $"audioDeviceFailure={(failureDevice ? "true" : "false")},";
 
             // Only CallStart and ptt produce entries; any other crType is silently ignored.
@@ -395,7 +395,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
             // string.
             notes += fileName.ToFailedDeviceInfo();
 
-            _dbActivityRecordStringService.Add(UserInfoCacheService.Value.UserName, CallRecordType.Incoming, "crHOOT",
+            _dbActivityRecordStringService.Add(UserInfoCacheService.Value.UserName, CallRecordType.Hoot, "crHOOT",
                 C9_CLIENT,
                 notes, viewModel.C9RefNum,
                 activeUserList.ToList(), chatId,

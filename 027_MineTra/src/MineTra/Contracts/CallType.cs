@@ -46,6 +46,10 @@ namespace MineTra.Contracts
         Sharing = Unknown + 4,
         // The CloudHub service updates an outgoing page's default device with an unpolled page's.
         OutgoingPage = Unknown + 5,
-        UnpolledOutgoingPageOrIC = Unknown + 6
+        UnpolledOutgoingPageOrIC = Unknown + 6,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The call history records' hunt group type (CallHistoryExtensions).
+        HuntGroup = Unknown + 7
     }
 }

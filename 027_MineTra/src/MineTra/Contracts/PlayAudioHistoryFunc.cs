@@ -12,6 +12,13 @@ namespace MineTra.Contracts
         /// <summary>
         /// The value 10 is fixed; new commands must avoid it.
         /// </summary>
-        Enable=10
+        Enable=10,
+
+        // Members below are added from the callers: the same commands under the names they use
+        // (the playback service's rewind is the engine's repeat).
+        PLAYBACK_STOP = Stop,
+        PLAYBACK_PLAY = Play,
+        PLAYBACK_BACKWARDS = Repeat,
+        PLAYBACK_SKIP = Skip
     }
 }

@@ -11,6 +11,8 @@ using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.Events;
+using DrameNix.Common.Extensions;
+using DrameNix.Common.DialPadState;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;
 using Prism.Events;
@@ -101,7 +103,7 @@ namespace QuabeVia.Components.CallHistory
 			CallHistoryService.OnCallTypeFilterChanged(e);
 			// The extension filter only matters for outgoing-call entries, so it is shown only
 			// while that type is selected.
-			ShowExtensionFilterBox = SelectedItems.Contains(GetDescription(CallHistoryCallType.CallOut));
+			ShowExtensionFilterBox = SelectedItems.Contains(GetDescription(CallHistoryCallType.CloudDialTone));
 		}
 
 		static string GetDescription(Enum e)
@@ -154,7 +156,7 @@ namespace QuabeVia.Components.CallHistory
                 // assumed zero.
                 if (SetProperty(ref _visibleTab, value))
                 {
-                    if (value == CallHistoryTab.All)
+                    if (value == CallHistoryTab.CallHistory)
                     {
                         CallHistoryService.ResetUnseenCallHistoryCount();
                         NoOfMissedCalls = CallHistoryService.GetUnseenCallHistoryCount();
@@ -268,31 +270,31 @@ namespace QuabeVia.Components.CallHistory
 		{
 			AudioHistoryEnabled = _userPreferenceCacheService.General.AudioHistoryEnable;
 			_isCdtEnabled = _userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CDT;
-			_isC2cEnabled = _userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.C2C;
+			_isC2cEnabled = _userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall;
 
 			// Call types for dial-tone products the user lacks are dropped from both the offered
 			// list and the selection, so they cannot stay filtered in.
 			if (!_isCdtEnabled)
 			{
-				var productName = GetDescription(CallHistoryCallType.CallOut);
+				var productName = GetDescription(CallHistoryCallType.CloudDialTone);
 				CallHistoryCallTypes.Remove(productName);
 				SelectedItems.Remove(productName);
 			}
 
 			if (!_isC2cEnabled)
 			{
-				var productName = GetDescription(CallHistoryCallType.CallTrader);
+				var productName = GetDescription(CallHistoryCallType.Pbx);
 				CallHistoryCallTypes.Remove(productName);
 				SelectedItems.Remove(productName);
 			}
 
 			if (AudioHistoryEnabled)
-				Task.Factory.StartNew(() => _audioControl.PlayAudioHistory(PlayAudioHistoryFunc.Start));
+				Task.Factory.StartNew(() => _audioControl.PlayAudioHistory(PlayAudioHistoryFunc.Enable, 0));
 		}
 
 		public async Task LoadExtensionDivertStatusesAsync()
 		{
-			if (SpeedDialExtensionManagerFactory.ExtensionMode == ExtensionMode.CDT)
+			if (SpeedDialExtensionManagerFactory.ExtensionMode == ExtensionMode.CloudDialTone)
 			{
 				await CdtManager.LoadExtensionDivertStatus();
 				RefreshAllCdtExtensionsDiverting();
@@ -301,7 +303,7 @@ namespace QuabeVia.Components.CallHistory
 
 		private void OnRedial(ICallHistoryEntry entry)
 		{
-			CallHistoryService.OnRedial(entry);
+			CallHistoryService.OnRedial(entry, InvokeSource.Ui);
 			CloseCommand?.Execute(null);
 		}
 

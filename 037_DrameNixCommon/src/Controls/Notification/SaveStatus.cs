@@ -9,6 +9,8 @@ namespace DrameNix.Common.Controls.Notification
         // Members below are added from the callers.
         Invalid,
         Valid,
-        WaitingForConnect
+        WaitingForConnect,
+        // The call history panel's divert result.
+        Succeeded = Saved
     }
 }
