@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using C9Logging.Contracts;
+using DrameNix.Common;
+using DrameNix.Common.Components.ActivityRecord;
+using DrameNix.Common.Components.Core;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.OS;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Components.VoiceRecording;
+using DrameNix.Common.Concurrency;
+using DrameNix.Common.Models;
+using DrameNix.Tests.Components;
+using DrariRia.Dto;
+using QuabeVia.Components.Transcription;
+using QuabeVia.Components.VoiceRecording;
+using Xunit;
+
+namespace DrameNix.Tests.VoiceRecording
+{
+    // The cloud upload processor takes recordings from the upload queue, uploads the user's own
+    // through the call record manager and reports the outcome to the reconciliation service.
+    public class CloudUploadProcessorTests
+    {
+        private readonly ICallRecordReconciliationService _reconciliation = Fake.Of<ICallRecordReconciliationService>();
+        private readonly ITranscriptionService _transcription = Fake.Of<ITranscriptionService>();
+
+        // The queue hands out the given items one after the other, then stays empty.
+        private static IBlockingFileCollection Queue(params RecordingFileQueueItem[] items)
+        {
+            var next = new Queue<RecordingFileQueueItem>(items);
+            return Fake.Of<IBlockingFileCollection>((name, args) =>
+            {
+                if (name != "TryGetNextRecording") return null;
+                lock (next)
+                {
+                    if (next.Count == 0) return false;
+                    args[0] = next.Dequeue();
+                    return true;
+                }
+            });
+        }
+
+        private List<(string Name, object[] Args)> Run(IBlockingFileCollection queue, CallRecordUploadResult uploadResult, Func<List<(string Name, object[] Args)>, bool> done)
+        {
+            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice" });
+            var database = Fake.Of<IDatabaseQueueManager>((name, args) => name == "get_IsStarted" ? (object)true : null);
+            var manager = Fake.Of<ICallRecordManager>((name, args) => uploadResult);
+            var disk = Fake.Of<ISystemIOService>((name, args) => Path.GetFileName((string)args[0]));
+            var processor = new CloudUploadProcessor(Fake.Of<ILogService>(), null, disk, user, database, queue, _transcription,
+                null, new TplTaskFactory(), manager, Fake.Of<ICallRecordingUploadService>(), _reconciliation);
+
+            processor.Initialize(Path.GetTempPath());
+            var calls = Fake.CallsOf(queue);
+            for (var i = 0; i < 200 && !done(calls); i++) Thread.Sleep(50);
+            processor.Dispose();
+            lock (calls) return calls.ToList();
+        }
+
+        private List<object[]> Reconciled() => Fake.CallsOf(_reconciliation).Select(c => c.Args).ToList();
+
+        [Fact]
+        public void TheUsersRecordingIsUploadedMarkedAndSentToTranscription()
+        {
+            var recording = new RecordingFileQueueItem { Id = 1, Path = "r-alice-1.opus", FileBytes = new byte[] { 1, 2 } };
+
+            var calls = Run(Queue(recording), CallRecordUploadResult.Success, c => Fake.CallsOf(_reconciliation).Any());
+
+            Assert.Contains(calls, c => c.Name == "UpdateCloudUploadStatus" && c.Args[0] == recording);
+            Assert.Contains(Fake.CallsOf(_transcription), c => c.Name == "PrepareTranscriptionRequest" && (int)c.Args[1] == 2);
+            var reconciled = Assert.Single(Reconciled());
+            Assert.Equal(Event.RecordingUploadCloud, reconciled[0]);
+            Assert.Equal(DrariRia.Dto.RecordingStorage.CloudAndLocal, reconciled[3]);
+        }
+
+        [Fact]
+        public void AnotherUsersRecordingIsHeldBackADayAndAFailureIsReportedOnceWithAGrowingBackoff()
+        {
+            var others = new RecordingFileQueueItem { Id = 1, Path = "r-bob-1.opus", FileBytes = new byte[] { 1 } };
+            var unreadable = new RecordingFileQueueItem { Id = 2, Path = Path.Combine(Path.GetTempPath(), "r-alice-2.opus") };
+            File.WriteAllBytes(unreadable.Path, new byte[] { 1 });
+
+            var calls = Run(Queue(others, unreadable, unreadable), CallRecordUploadResult.Success,
+                c => c.Count(x => x.Name == "UpdateQueueTimeStamp") == 3);
+
+            var delays = calls.Where(c => c.Name == "UpdateQueueTimeStamp").Select(c => ((long)c.Args[0], (int)c.Args[1]));
+            Assert.Equal(new[] { (1L, 86400), (2L, 60), (2L, 120) }, delays);
+            var reconciled = Assert.Single(Reconciled());
+            Assert.Equal(Event.RecordingUploadFailedCloud, reconciled[0]);
+            Assert.Contains("failureReason=fileBytesNull", (string)reconciled[1]);
+            File.Delete(unreadable.Path);
+        }
+    }
+}
