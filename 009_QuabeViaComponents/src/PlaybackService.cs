@@ -40,7 +40,7 @@ namespace QuabeVia.Components
         }
     }
 
-    public class PlaybackService : BindableBase, IPlaybackService
+    public class PlaybackService : BindableBase, IPlaybackService, DrameNix.Common.Components.Audio.IPlaybackService
     {
         /// <summary>
         /// The length of history, in seconds, asked for on play and rewind, and the reference for

@@ -16,7 +16,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
     /// state change type.
     /// </summary>
     public abstract class
-        ActivityRecordGeneratorBase<T, M, S> : IActivityRecordGenerator<T, M, S>
+        ActivityRecordGeneratorBase<T, M, S> : DrameNix.Contracts.ActivityRecord.IActivityRecordGenerator<T, M, S>
         where T : IConnectionState
         where M : IActivityRecordable
     {
