@@ -21,9 +21,10 @@ using Xunit;
 
 namespace DrameNix.Tests.VoiceRecording
 {
-    // The cloud upload processor takes recordings from the upload queue, uploads the user's own
-    // through the call record manager and reports the outcome to the reconciliation service.
-    public class CloudUploadProcessorTests
+    // The upload processors take recordings from the upload queue, upload the user's own (to the
+    // cloud through the call record manager, or to the local analytics service) and report the
+    // outcome to the reconciliation service.
+    public class UploadProcessorTests
     {
         private readonly ICallRecordReconciliationService _reconciliation = Fake.Of<ICallRecordReconciliationService>();
         private readonly ITranscriptionService _transcription = Fake.Of<ITranscriptionService>();
@@ -34,7 +35,7 @@ namespace DrameNix.Tests.VoiceRecording
             var next = new Queue<RecordingFileQueueItem>(items);
             return Fake.Of<IBlockingFileCollection>((name, args) =>
             {
-                if (name != "TryGetNextRecording") return null;
+                if (name != "TryGetNextRecording" && name != "TryPeek") return null;
                 lock (next)
                 {
                     if (next.Count == 0) return false;
@@ -44,20 +45,24 @@ namespace DrameNix.Tests.VoiceRecording
             });
         }
 
-        private List<(string Name, object[] Args)> Run(IBlockingFileCollection queue, CallRecordUploadResult uploadResult, Func<List<(string Name, object[] Args)>, bool> done)
-        {
-            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice" });
-            var database = Fake.Of<IDatabaseQueueManager>((name, args) => name == "get_IsStarted" ? (object)true : null);
-            var manager = Fake.Of<ICallRecordManager>((name, args) => uploadResult);
-            var disk = Fake.Of<ISystemIOService>((name, args) => Path.GetFileName((string)args[0]));
-            var processor = new CloudUploadProcessor(Fake.Of<ILogService>(), null, disk, user, database, queue, _transcription,
-                null, new TplTaskFactory(), manager, Fake.Of<ICallRecordingUploadService>(), _reconciliation);
+        private static readonly ISystemIOService Disk = Fake.Of<ISystemIOService>((name, args) => Path.GetFileName((string)args[0]));
+        private static readonly IUserInfoCacheService User = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice" });
+        private static readonly IDatabaseQueueManager Database = Fake.Of<IDatabaseQueueManager>((name, args) => name == "get_IsStarted" ? (object)true : null);
 
+        private static List<(string Name, object[] Args)> Wait(AbstractFileProcessor processor, IBlockingFileCollection queue, Func<List<(string Name, object[] Args)>, bool> done)
+        {
             processor.Initialize(Path.GetTempPath());
             var calls = Fake.CallsOf(queue);
             for (var i = 0; i < 200 && !done(calls); i++) Thread.Sleep(50);
             processor.Dispose();
             lock (calls) return calls.ToList();
+        }
+
+        private List<(string Name, object[] Args)> Run(IBlockingFileCollection queue, CallRecordUploadResult uploadResult, Func<List<(string Name, object[] Args)>, bool> done)
+        {
+            var manager = Fake.Of<ICallRecordManager>((name, args) => uploadResult);
+            return Wait(new CloudUploadProcessor(Fake.Of<ILogService>(), null, Disk, User, Database, queue, _transcription,
+                null, new TplTaskFactory(), manager, Fake.Of<ICallRecordingUploadService>(), _reconciliation), queue, done);
         }
 
         private List<object[]> Reconciled() => Fake.CallsOf(_reconciliation).Select(c => c.Args).ToList();
@@ -92,6 +97,22 @@ namespace DrameNix.Tests.VoiceRecording
             Assert.Equal(Event.RecordingUploadFailedCloud, reconciled[0]);
             Assert.Contains("failureReason=fileBytesNull", (string)reconciled[1]);
             File.Delete(unreadable.Path);
+        }
+
+        [Fact]
+        public void TheUsersRecordingIsUploadedToTheLocalServiceUnderItsCallRecordType()
+        {
+            var recording = new RecordingFileQueueItem { Id = 1, Path = "icm-alice-1.opus", FileBytes = new byte[] { 1 } };
+            var local = Fake.Of<ILocalUploadService>((name, args) => true);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { LocalRecordingUri = "http://analytics" } : null);
+            var queue = Queue(recording);
+
+            var calls = Wait(new LocalRecordingProcessor(Fake.Of<ILogService>(), preferences, Disk, User, local, Database, queue,
+                null, new TplTaskFactory(), _reconciliation), queue, c => c.Any(x => x.Name == "UpdateLocalUploadStatus"));
+
+            Assert.Equal(new object[] { recording, CallRecordType.Intercom, "http://analytics" }, Assert.Single(Fake.CallsOf(local)).Args);
+            var reconciled = Assert.Single(Reconciled());
+            Assert.Equal(Event.RecordingUploadLocal, reconciled[0]);
         }
     }
 }
