@@ -29,6 +29,8 @@ namespace DrariRia.Dto {
     Update = 11,
     // Added from the callers: no part holds these values; their numbers are this build's own.
     OnSendSyslog = 12,
+    // The wave file expiry and the channelized wave call report a file about to be rotated.
+    AboutToRotateFile = 13,
   }
 
 }

@@ -57,6 +57,9 @@ namespace MineTra.Contracts
         Private = Unknown + 8,
         PrivateSub = Unknown + 9,
         UserMedia = Unknown + 10,
-        Line = Pbx
+        Line = Pbx,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The call history records' hunt group type (CallHistoryExtensions).
+        HuntGroup = Unknown + 11
     }
 }
