@@ -17,6 +17,7 @@ namespace QuabeVia.Components.ErrorHandling
     using System.Reflection;
     using C9ButtonBoard.Contracts;
     using DrameNix.Common.ErrorHandling;
+    using DrameNix.Common.Wpf.Command;
     using C9Theme;
     using System;
     using System.Threading.Tasks;
@@ -75,7 +76,7 @@ namespace QuabeVia.Components.ErrorHandling
             this.OpenCloudHubCommand = new DelegateCommand(
             () =>
             {
-                virtualCloudHubService.TryOpen();
+                virtualCloudHubService.TryInitializeDevice();
                 // The type check guards the cast, so a different ICommand behind CloseCommand is
                 // skipped instead of throwing.
                 if (CloseCommand is DelegateCommand closeCommand)
@@ -91,7 +92,7 @@ namespace QuabeVia.Components.ErrorHandling
             this.OpenPathViewerCommand = new DelegateCommand(
                 () =>
                     {
-                        this._dialogService.Show(nameof(Components.PathViewer.PathDisplayer), null, null);
+                        this._dialogService.Show(nameof(PathDisplayer), null, null);
                         ((DelegateCommand) CloseCommand).Execute();
                     });
 

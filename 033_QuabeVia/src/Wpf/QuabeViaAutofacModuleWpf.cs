@@ -58,6 +58,8 @@ using DrameNix.Common.Components.AutoUpdate;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Common.DialPadState;
 using DrameNix.Contracts.Pagination;
+using GlobalSearchItemFactory = QuabeVia.Components.GlobalSearch.SearchResults.GlobalSearchItemFactory;
+using IGlobalSearchItemFactory = QuabeVia.Components.GlobalSearch.SearchResults.IGlobalSearchItemFactory;
 
 namespace QuabeVia.Wpf
 {

@@ -354,7 +354,7 @@ namespace QuabeVia.Components.Settings.AudioDeviceProfile
             // above, and only the notice is added.
             if (!audioDeviceManager.AllDevicesSetToC9())
             {
-                _notificationService.Publish("DORBEDEX Devices partially restored. Not all DORBEDEX Devices were detected");
+                _notificationService.Publish("DORBEDEX Devices partially restored. Not all DORBEDEX Devices were detected", NotificationLevel.Warning);
                 return;
             }
         }

@@ -1417,16 +1417,17 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                 && !AllDevicesSetToCloudHub())
             {
                 _notificationService.PublishMultiOptionClickableCountDownNotification(
-                    message: "Would you like to set your Audio Devices to be the CloudHub default devices? ",
-                    optionLeftLabel: "Yes ",
-                    action1: () =>
+                    title: "Would you like to set your Audio Devices to be the CloudHub default devices? ",
+                    optionText: "Yes ",
+                    optionCommand: () =>
                     {
                         _logService.Kpi("Set Audio Devices to Cloudhub default devices chosen.");
                         SetCloudHubDevices();
                     },
-                    level: NotificationLevel.Warn,
-                    optionRightLabel: "No ",
-                    timeSpan: TimeSpan.FromSeconds(10),
+                    closeCommand: null,
+                    notificationLevel: NotificationLevel.Warn,
+                    closeText: "No ",
+                    delay: TimeSpan.FromSeconds(10),
                     persist: true);
             }
         }
@@ -1583,7 +1584,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
             _userPreferenceCacheService.General.DefaultCloudDialToneDevice = profile.DefaultCloudDialToneDevice;
             Audio audio = _userPreferenceCacheService.Audio;
             AudioSpkr audioSpkr = _userPreferenceCacheService.AudioSpkr;
-            Pbx pbx = _userPreferenceCacheService.Pbx;
+            var pbx = _userPreferenceCacheService.Pbx;
             audio.HsInputDevice = profile.HandsetInputDevice;
             audio.HsInputDeviceGuid = profile.HandsetInputDeviceGuid;
 

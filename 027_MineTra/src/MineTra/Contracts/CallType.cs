@@ -46,6 +46,8 @@ namespace MineTra.Contracts
         Sharing = Unknown + 4,
         // The CloudHub service updates an outgoing page's default device with an unpolled page's.
         OutgoingPage = Unknown + 5,
-        UnpolledOutgoingPageOrIC = Unknown + 6
+        UnpolledOutgoingPageOrIC = Unknown + 6,
+        // The audio wizard's and the button creation's name for the shout-down.
+        Shoutdown = ShoutDown
     }
 }

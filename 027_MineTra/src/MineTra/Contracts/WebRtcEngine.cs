@@ -10,6 +10,10 @@ namespace MineTra.Contracts
         /// Explicit values of 1 and 2; WebRtcEngineDevice.Left and Right reuse them.
         /// </summary>
         RingdownEngine=1,
-        ShoutdownEngine=2
+        ShoutdownEngine=2,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // The audio profiles' items name it for all three desktop devices.
+        Desktop = 3
     }
 }

@@ -21,6 +21,22 @@ namespace MineTra.Contracts
         /// </summary>
         RawPrimary = 3,
         RawLeft= 4,
-        RawRight=5
+        RawRight=5,
+
+        // Added from the callers: the audio wizard's and profiles' names for the same devices
+        // (the primary is the speaker/shout-down microphone, left and right the ring-down
+        // handsets); the input meters read the Raw variants.
+        Microphone = Primary,
+        Speaker = Primary,
+        Shoutdown = Primary,
+        LeftHandset = Left,
+        LeftHandSet = Left,
+        RingdownLhs = Left,
+        RightHandset = Right,
+        RightHandSet = Right,
+        RingdownRhs = Right,
+        MicrophoneNoiseReductionLevel = RawPrimary,
+        LeftHandsetNoiseReductionLevel = RawLeft,
+        RightHandsetNoiseReductionLevel = RawRight
     }
 }

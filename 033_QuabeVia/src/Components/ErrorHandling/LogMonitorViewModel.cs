@@ -131,7 +131,7 @@ namespace QuabeVia.Components.ErrorHandling
 			});
 			OpenPathViewerCommand = new DelegateCommand(() =>
 			{
-				_dialogService.Show("PathDisplayer");
+				_dialogService.Show("PathDisplayer", null, null);
 				CloseCommand.Execute(null);
 			});
 			OpenTraderMonitorCommand = new DelegateCommand(() =>

@@ -10,6 +10,7 @@ using C9CallTypes.CloudDialTone.Wpf.Settings;
 using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.Pbx.Wpf.Settings;
 using C9ButtonBoard.Wpf.Settings;
+using CloudHubVersionMismatchSettingsViewModel = QuabeVia.Components.Settings.CloudHub.CloudHubVersionMismatchSettingsViewModel;
 
 namespace QuabeVia.Components.Settings
 {

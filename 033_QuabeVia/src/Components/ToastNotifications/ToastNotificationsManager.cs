@@ -20,9 +20,11 @@ using QuabeVia.Components.DialBoard.Button;
 using QuabeVia.Components.ExtensionAppearances;
 using JetBrains.Annotations;
 using Microsoft.Toolkit.Uwp.Notifications;
+using Windows.UI.Notifications;
 using Prism.Events;
 using ConcurrentCollectionExtensions = DrameNix.Common.Concurrency.CollectionExtensions;
-using NuGetCollectionExtensions = NuGet.CollectionExtensions;
+using LogOffBalloonCloseAction = DrameNix.Common.Components.Core.LogOffBalloonCloseAction;
+using NuGetCollectionExtensions = DrameNix.Common.Extensions.CollectionExtensions;
 
 namespace QuabeVia.Components.ToastNotifications {
     public class ToastNotificationsManager: IToastNotificationsManager {
@@ -250,10 +252,10 @@ namespace QuabeVia.Components.ToastNotifications {
 
             switch (button) {
                 case C9CallTypes.Intercom.Contracts.IIntercomViewModel intercom:
-                    intercom.Invoke(C9CallTypes.Intercom.Contracts.IntercomInvokeMode.Answer, InvokeSource.UserClick);
+                    intercom.Invoke(C9CallTypes.Intercom.Contracts.IntercomInvokeMode.Answer, InvokeSource.User);
                     break;
                 case C9CallTypes.RingDown.Contracts.IRingDownViewModel ringDown:
-                    ringDown.Invoke(C9CallTypes.RingDown.Contracts.RingDownInvokeMode.AutoAnswer, InvokeSource.UserClick);
+                    ringDown.Invoke(C9CallTypes.RingDown.Contracts.RingDownInvokeMode.AutoAnswer, InvokeSource.User);
                     break;
 
                 default:
@@ -278,9 +280,9 @@ namespace QuabeVia.Components.ToastNotifications {
                 return;
             }
 
-            // Action strings that do not parse fall into Unknown and are only logged.
+            // Action strings that do not parse fall into None and are only logged.
             if (!Enum.TryParse(action, out ToastAction parsedAction)) {
-                parsedAction = ToastAction.Unknown;
+                parsedAction = ToastAction.None;
             }
 
             switch (parsedAction) {
@@ -463,7 +465,7 @@ namespace QuabeVia.Components.ToastNotifications {
                                                      "action",
                                                      ToastAction.AcceptDialTone));
 
-            var toast = CreateIncomingCallToast(toastContentBuilder, dialToneCallInfo.CallId, CallType.CloudDT.ToString());
+            var toast = CreateIncomingCallToast(toastContentBuilder, dialToneCallInfo.CallId, CallType.CloudDialTone.ToString());
             ShowToast(toast);
         }
 
@@ -622,7 +624,7 @@ namespace QuabeVia.Components.ToastNotifications {
         {
             _logoffToastVisible = false;
             if (args.Reason == ToastDismissalReason.UserCanceled) {
-                _logOffScheduler.OnNotificationBalloonClosing(LogOffBalloonCloseAction.Cancel);
+                _logOffScheduler.OnNotificationBalloonClosing(LogOffBalloonCloseAction.Close);
             }
         }
     }

@@ -16,6 +16,9 @@ namespace C9Logging.Contracts
         Fatal = 5,
         Off = 6,
         Warning = Warn,
-        Verbose = Trace
+        Verbose = Trace,
+        // The audio items log device changes at Roll; NLog takes only its own ordinals, so it is
+        // the info level.
+        Roll = Info
     }
 }

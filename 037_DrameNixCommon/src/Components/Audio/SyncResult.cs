@@ -28,6 +28,30 @@ namespace DrameNix.Common.Components.Audio
         /// 16 | 32 = 48. For example, 48 | 64 = 112 means both devices are missing and the
         /// gooseneck was defaulted.
         /// </summary>
-        NoDevicesAvailable = InputNotAvailable | OutputNotAvailable
+        NoDevicesAvailable = InputNotAvailable | OutputNotAvailable,
+
+        // Added from the callers: the audio profiles' and the notices' names for the same results.
+        NoAudioChange = None,
+        MicInput = InputDefaulted,
+        MicOutput = OutputDefaulted,
+        MicInputFailed = InputNotAvailable,
+        MicOutputFailed = OutputNotAvailable,
+        Input = InputDefaulted,
+        Output = OutputDefaulted,
+        Mixed = InputOutputDefaulted,
+        NotAvailable = NoDevicesAvailable,
+        MicInputDefault = InputDefaulted,
+        MicOutputDefault = OutputDefaulted,
+        MicInputDefaultOutputDefault = InputOutputDefaulted,
+        DefaultDevices = CloudHubDefaulted,
+        MicInputNotAvailable = InputNotAvailable,
+        MicOutputNotAvailable = OutputNotAvailable,
+        MicInputDecoder = InputCloudHub,
+        MicOutputDecoder = OutputCloudHub,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        MicInputOutputDefault = 128,
+        MicInputOutputDecoder = 256,
+        MicOutputInputDefault = 512
     }
 }

@@ -14,6 +14,8 @@ namespace DrameNix.Common.Components.Notifications
         // The CloudHub banner (018) names the level the older banner (037) shows as Success.
         Info = Success,
         Information = Info,
-        Informational = Info
+        Informational = Info,
+        // The audio wizard's name for the warning level.
+        Warn = Warning
     }
 }

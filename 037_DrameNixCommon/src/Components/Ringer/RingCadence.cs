@@ -15,6 +15,8 @@ namespace DrameNix.Common.Components.Ringer
 		Continuous,
 
 		// Members below are added from the callers: the same values under the names they use.
-		Repeat = Continuous
+		Repeat = Continuous,
+		// The audio wizard plays its error tone once.
+		One = Single
 	}
 }

@@ -15,6 +15,8 @@ namespace DrameNix.Common.Components.UserPreferences
         PBX = ClickToCall,
         CloudCallCenter = ClickToCall,
         CDT = CloudDialTone,
-        NONE = FeatureDisabled
+        NONE = FeatureDisabled,
+        // The audio wizard's name for the PBX (click-to-call) product.
+        SwitchUs = ClickToCall
     }
 }

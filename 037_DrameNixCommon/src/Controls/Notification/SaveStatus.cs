@@ -9,6 +9,9 @@ namespace DrameNix.Common.Controls.Notification
         // Members below are added from the callers.
         Invalid,
         Valid,
-        WaitingForConnect
+        WaitingForConnect,
+        // The audio profile store hides and shows its success banner with these.
+        NotVisible = None,
+        Visible = Saved
     }
 }

@@ -143,7 +143,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                             AssociatedObject.SetBinding(Selector.SelectedItemProperty, microphoneSelectedBinding);
                             // The picker is disabled while the device is in use, because IsUsed is
                             // inverted.
-                            AssociatedObject.SetBinding(IsEnabledProperty, new Binding("IsUsed")
+                            AssociatedObject.SetBinding(UIElement.IsEnabledProperty, new Binding("IsUsed")
                             {
                                 Source = AudioDeviceManager.Microphone,
                                 Converter = ReverseBooleanConverter.Default
@@ -161,7 +161,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                             };
 
                             AssociatedObject.SetBinding(Selector.SelectedItemProperty, leftHandsetSelectedBinding);
-                            AssociatedObject.SetBinding(IsEnabledProperty, new Binding("IsUsed")
+                            AssociatedObject.SetBinding(UIElement.IsEnabledProperty, new Binding("IsUsed")
                             {
                                 Source = AudioDeviceManager.LeftHandset,
                                 Converter = ReverseBooleanConverter.Default
@@ -179,7 +179,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                             };
 
                             AssociatedObject.SetBinding(Selector.SelectedItemProperty, rightHandsetSelectedBinding);
-                            AssociatedObject.SetBinding(IsEnabledProperty, new Binding("IsUsed")
+                            AssociatedObject.SetBinding(UIElement.IsEnabledProperty, new Binding("IsUsed")
                             {
                                 Source = AudioDeviceManager.RightHandset,
                                 Converter = ReverseBooleanConverter.Default

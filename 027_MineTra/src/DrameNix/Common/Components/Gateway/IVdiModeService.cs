@@ -29,7 +29,9 @@ namespace DrameNix.Common.Components.Gateway
         Vdi,
         NotVDI = NoneVdi,
         WorkFromOffice = VdiInOffice,
-        ON = VdiInOffice
+        ON = VdiInOffice,
+        // The audio volume service's name for the same mode.
+        On = ON
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.

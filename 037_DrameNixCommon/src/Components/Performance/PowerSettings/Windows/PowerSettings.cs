@@ -56,7 +56,34 @@ namespace DrameNix.Common.Components.Performance.PowerSettings.Windows
         UnattendedTimeOut,
         DeviceIdlePolicy,
         ConsoleLock,
-        AllowNetworkingDuringStandBy
+        AllowNetworkingDuringStandBy,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        // PowerConfig logs them from the active plan.
+        SLEEPAFTER_1,
+        DISKSPINDOWN_1,
+        VIDEOTIMEOUT_1,
+        VIDEODIM_1,
+        VIDEOBRIGHTNESS_1,
+        VIDEOBRIGHTNESSDIMMED_1,
+        VIDEOFADE_1,
+        ADAPTIVEBRIGHTNESS_1,
+        HEATINGPOLICY_1,
+        COOLINGPOLICY_1,
+        FORCEPASSIVECOOLING_2,
+        DYNAMICTHERMALCOOLINGLEVEL_1,
+        RECOVERYBIOSREQUIRED,
+        RECOVERYBIOSMESSAGE,
+        RECOVERYDRIVERREQUIRED,
+        INITIALB0CLOCKFREQUENCY,
+        MINCORESPEED_1,
+        MAXCORESPEED_1,
+        SOCCORESPEED_1,
+        FSB1CORESPEED_1,
+        FSB2CORESPEED_1,
+        FSB3CORESPEED_1,
+        MAXCORES_1,
+        HYBRIDCOMPLETIONMARGIN_1
     }
 
 
