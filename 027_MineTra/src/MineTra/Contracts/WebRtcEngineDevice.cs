@@ -37,6 +37,21 @@ namespace MineTra.Contracts
         DMRight = RawRight,
         SpeakerDevice = Primary,
         HandsetDeviceLeft = Left,
-        HandsetDeviceRight = Right
+        HandsetDeviceRight = Right,
+        // Added from the callers: the audio wizard's and profiles' names for the same devices
+        // (the primary is the speaker/shout-down microphone, left and right the ring-down
+        // handsets); the input meters read the Raw variants.
+        Microphone = Primary,
+        Speaker = Primary,
+        Shoutdown = Primary,
+        LeftHandset = Left,
+        LeftHandSet = Left,
+        RingdownLhs = Left,
+        RightHandset = Right,
+        RightHandSet = Right,
+        RingdownRhs = Right,
+        MicrophoneNoiseReductionLevel = RawPrimary,
+        LeftHandsetNoiseReductionLevel = RawLeft,
+        RightHandsetNoiseReductionLevel = RawRight
     }
 }

@@ -11,6 +11,9 @@ namespace DrameNix.Common.Controls.Notification
         Valid,
         WaitingForConnect,
         // The call history panel's divert result.
-        Succeeded = Saved
+        Succeeded = Saved,
+        // The audio profile store hides and shows its success banner with these.
+        NotVisible = None,
+        Visible = Saved
     }
 }

@@ -39,7 +39,9 @@ namespace DrameNix.Common.Components.Gateway
         Native = NoneVdi,
         VdiWio = VdiInOffice,
         Validated = VdiInOffice,
-        VdiServerWio = ForceNoneVdi
+        VdiServerWio = ForceNoneVdi,
+        // The audio volume service's name for the same mode.
+        On = ON
     }
     /// <summary>
     /// Sets up and reports the VDI mode and the RPC proxy details.
