@@ -76,7 +76,7 @@ namespace QuabeVia.Components.DialBoard.Button
     public interface IPendingButton : IPendingAware, IUiButtonPressAware, IMultiActionSearchToggle, ISearchResult,
         IIdSpecific, IDisposable, INotifiable, ICallType, IDialPadItem, INotifyPropertyChanged
     {
-        IConnectionViewModel Connection { get; }
+        IInvitationConnection Connection { get; }
 
         Task<ButtonArr> MakeButton(UserInfo userInfo, IPage page);
     }
@@ -373,7 +373,26 @@ namespace QuabeVia.Components.GlobalSearch
         Contact,
         CommunityUser,
         CommunityGroup,
-        OpenEnhancedDirectorySearch
+        OpenEnhancedDirectorySearch,
+        // The extension result (033) tells a registered extension from an unregistered one.
+        PbxExtension = Extension,
+        BroadcastExtension = Extension,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        PendingOpenLine = OpenEnhancedDirectorySearch + 1,
+        PendingOneToOne,
+        PendingIntercom,
+        PendingSpeedDial,
+        RingDownChannel,
+        RingDownContact,
+        AudioBroadcastChannel,
+        IntercomContact,
+        GroupBroadcastContact,
+        NoMessageHootChannel,
+        AnnounceContact,
+        PbxContact,
+        CloudDialToneContact,
+        CloudDialToneSpeedDial,
+        ButtonBoard
     }
 
     public interface IGlobalSearchButtonItem : IGlobalSearchItem

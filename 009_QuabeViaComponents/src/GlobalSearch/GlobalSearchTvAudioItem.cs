@@ -9,6 +9,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
+using C9CallTypes.TvAudio;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 
 namespace QuabeVia.Components.GlobalSearch

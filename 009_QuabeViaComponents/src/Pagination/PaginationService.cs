@@ -275,6 +275,21 @@ namespace QuabeVia.Components.Pagination
             }
         }
 
+        /// <summary>
+        /// The favorite page first, then the normal pages.
+        /// </summary>
+        public IEnumerable<IPage> AllPages
+        {
+            get
+            {
+                yield return FavoritePage;
+                foreach (var page in Pages)
+                {
+                    yield return page;
+                }
+            }
+        }
+
         public int NumberOfPagesDisplayed
         {
             get => _numberOfPagesDisplayed;
@@ -1011,7 +1026,7 @@ namespace QuabeVia.Components.Pagination
             var pendingButtons = new List<IPendingButton>();
             foreach (var connection in pendingConnections)
             {
-                pendingButtons.Add(new PendingButton(connection, _invitationService.Value));
+                pendingButtons.Add(new PendingButton(connection.ToInvitationConnection(), _invitationService.Value));
             }
 
             AllItems.AddRange(pendingButtons.Select(btn => new PaginationItem(btn, _paginationLayoutEditService)));
@@ -1573,7 +1588,7 @@ namespace QuabeVia.Components.Pagination
             }
         }
 
-        public void AddPendingButtonToPage(IConnectionViewModel connectionViewModel, IPage page)
+        public void AddPendingButtonToPage(IInvitationConnection connectionViewModel, IPage page)
         {
             var pendingButton = new PendingButton(connectionViewModel, _invitationService.Value);
             // The returned task is not awaited, so the save inside AddItem finishes after this

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
 using QuabeVia.Components.Neighbor;
+using QuabeVia.Components.Settings.CloudHub;
 using C9CloudHub.Wpf;
 
 namespace QuabeVia.Converter

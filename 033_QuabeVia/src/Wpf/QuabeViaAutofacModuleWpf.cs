@@ -151,7 +151,7 @@ namespace QuabeVia.Wpf
             builder.RegisterType<Cloud9DeviceInteropService>().As<ICloud9DeviceInteropService>().SingleInstance();
             builder.RegisterType<OutlookService>().As<IOutlookService>().SingleInstance();
             builder.RegisterType<GlobalSearchViewModel>().As<IGlobalSearchViewModel>().SingleInstance();
-            builder.RegisterType<GlobalSearchItemFactory>().As<IGlobalSearchItemFactory>().SingleInstance();
+            builder.RegisterType<GlobalSearchItemFactory>().As<QuabeVia.Components.GlobalSearch.SearchResults.IGlobalSearchItemFactory>().SingleInstance();
             builder.RegisterType<ChainableService>().As<IChainableService>().SingleInstance();
             builder.RegisterType<UpdateService>().As<IUpdateService>().SingleInstance();
             // The API module loads last, after every WPF registration above.

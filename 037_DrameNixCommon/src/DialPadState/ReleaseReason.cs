@@ -74,7 +74,9 @@ namespace DrameNix.Common.DialPadState
     /// <summary>
     /// Where a dial tone dial pad was opened from.
     /// </summary>
-    public enum ToggleDialToneDialPadFrom { IdleLineAppearance, Other, CallWell, Dialog }
+    public enum ToggleDialToneDialPadFrom { IdleLineAppearance, Other, CallWell, Dialog,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        CallAppearance }
 
     /// <summary>
     /// Where an intercom dial pad was opened from.

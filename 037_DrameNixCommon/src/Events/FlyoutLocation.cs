@@ -12,6 +12,8 @@ namespace DrameNix.Common.Events
 
 		// Members below are added from the callers.
 		Dialog,
-		Position_Right = Right
+		Position_Right = Right,
+		// Added from the callers: no part holds these values; their numbers are this build's own.
+		BottomRight
 	}
 }

@@ -36,5 +36,8 @@ namespace DrameNix.Common.FunctionKeys {
         DynamicGroupIntercom = DynamicIntercom,
         Silence = SilenceMode,
         Playback = PlaybackAudioRecording,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        MasterMute = 20,
     }
 }

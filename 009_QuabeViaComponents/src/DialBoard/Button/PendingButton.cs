@@ -24,7 +24,7 @@ namespace QuabeVia.Components.DialBoard.Button
         private readonly IInvitationService _invitationService;
 
         public PendingButton(
-            IConnectionViewModel connectionViewModel,
+            IInvitationConnection connectionViewModel,
             IInvitationService invitationService
         )
         {
@@ -56,7 +56,7 @@ namespace QuabeVia.Components.DialBoard.Button
         public override int SortPriority =>
             int.MaxValue;
 
-        public IConnectionViewModel Connection { get; }
+        public IInvitationConnection Connection { get; }
 
         public override bool IsPending =>
             true;

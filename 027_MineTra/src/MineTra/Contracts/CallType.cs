@@ -46,6 +46,13 @@ namespace MineTra.Contracts
         Sharing = Unknown + 4,
         // The CloudHub service updates an outgoing page's default device with an unpolled page's.
         OutgoingPage = Unknown + 5,
-        UnpolledOutgoingPageOrIC = Unknown + 6
+        UnpolledOutgoingPageOrIC = Unknown + 6,
+        // The directory and pending search results (033) name shout-down and ring-down as the open
+        // line and the one-to-one line; the main view model names the audio broadcast Broadcast.
+        OpenLine = ShoutDown,
+        OneToOne = RingDown,
+        Broadcast = AudioBroadcast,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        SpeedDial = Unknown + 7
     }
 }

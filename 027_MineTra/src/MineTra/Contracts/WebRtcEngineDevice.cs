@@ -21,6 +21,10 @@ namespace MineTra.Contracts
         /// </summary>
         RawPrimary = 3,
         RawLeft= 4,
-        RawRight=5
+        RawRight=5,
+        // Added from the callers: the main view model names the speaker and the two handsets.
+        Speaker = Primary,
+        Handset = Left,
+        HandsetRight = Right
     }
 }

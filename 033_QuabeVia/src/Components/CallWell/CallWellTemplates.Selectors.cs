@@ -7,6 +7,7 @@ using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.Intercom;
 using C9CallTypes.Intercom.CallWell;
 using C9CallTypes.Pbx.CallWell;
+using QuabeVia.Components.DialBoard.Button;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CallTypes.RingDown.CallWell;

@@ -55,19 +55,19 @@ namespace QuabeVia.Components.DialBoard
             {
                 // The press is forwarded as true. Each use is logged as a KPI with the key's
                 // current label.
-                FunctionKeyService.LeftFunctionKey.PressButton(true);
+                FunctionKeyService.LeftFunctionKey.PressButton(true, false);
                 _logService.Kpi($"Left function key '{FunctionKeyService.LeftFunctionKey.Label}' used on UI.");
             });
 
             Function2Command = new DelegateCommand(() =>
             {
-                FunctionKeyService.MiddleFunctionKey.PressButton(true);
+                FunctionKeyService.MiddleFunctionKey.PressButton(true, false);
                 _logService.Kpi($"Middle function key '{FunctionKeyService.MiddleFunctionKey.Label}' used on UI.");
             });
 
             Function3Command = new DelegateCommand(() =>
             {
-                FunctionKeyService.RightFunctionKey.PressButton(true);
+                FunctionKeyService.RightFunctionKey.PressButton(true, false);
                 _logService.Kpi($"Right function key '{FunctionKeyService.RightFunctionKey.Label}' used on UI.");
             });
             

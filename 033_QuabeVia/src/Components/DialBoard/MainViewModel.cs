@@ -76,6 +76,7 @@ using QuabeVia.Components.GlobalSearch;
 using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.Settings;
 using QuabeVia.Components.Settings.Notifications;
+using QuabeVia.Components.Settings.CloudHub;
 using QuabeVia.Components.Transcription;
 using QuabeVia.Components.VoiceRecording;
 using QuabeVia.Events;
@@ -471,7 +472,7 @@ namespace QuabeVia.Components.DialBoard
                 // The master-mute function key lamp follows only real changes of the flag.
                 if (SetProperty(ref _isMasterMuted, value))
                 {
-                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.MasterMute, value ? FunctionState.Active : FunctionState.Inactive);
+                    _functionKeyService.UpdateFunctionKeyState(MappedFunctionKey.MasterMute, value ? FunctionState.On : FunctionState.Off);
                 }
             }
         }
@@ -553,13 +554,13 @@ namespace QuabeVia.Components.DialBoard
         {
             foreach (var group in result.ToRelease.SelectMany(x => x.Match(CallType.ShoutDown)).Select(x => (IButtonDialPadItem)x.Underlying).GroupBy(x => x.AudioDeviceSelected.ToAudioDeviceTarget(AudioDeviceManager.IncomingCallDevice)))
             {
-                _gatewayService.ShoutdownConnect(group.Select(x => x.C9RefNum).ToArray(), connect: false, audioDeviceTarget: group.Key);
+                _gatewayService.ShoutdownConnect(group.Select(x => x.C9RefNum).ToArray(), false, group.Key);
             }
 
             var hootsToRelease = result.ToReleaseId(CallType.Hoot);
             if(hootsToRelease.Any())
             {
-                _gatewayService.HootConnect(hootsToRelease, connect: false, audioDeviceTarget: AudioDeviceManager.IncomingHootDevice);
+                _gatewayService.HootConnect(hootsToRelease, false, AudioDeviceManager.IncomingHootDevice);
             }
 
             foreach (var broadcastToRelease in result.ToReleaseId(CallType.AudioBroadcast))
@@ -587,7 +588,7 @@ namespace QuabeVia.Components.DialBoard
             // their privacy setting and device.
             foreach (var ringDownToHold in result.ToHold.OfType<RingDownConnection>())
             {
-                _gatewayService.RingdownConnect(ringDownToHold.Id, true, ((RingDownViewModel)ringDownToHold.Underlying).Privacy, device: ringDownToHold.Device);
+                _gatewayService.RingdownConnect(ringDownToHold.Id, true, ((RingDownViewModel)ringDownToHold.Underlying).Privacy, HoldTypeEnum.Hold, ringDownToHold.Device);
             }
 
             // Group push-to-talk is turned off with target -1. OnButtonDeleted passes the same -1
@@ -724,7 +725,7 @@ namespace QuabeVia.Components.DialBoard
 
             // An empty session list with both flags off clears any warning tone tied to this
             // button.
-            _warningToneService.UpdateSession(buttonViewModel.C9RefNum, false, false, (AudioDeviceTarget)(-1), new List<Session>());
+            _warningToneService.UpdateSession(buttonViewModel.C9RefNum, false, false, (AudioDeviceTarget)(-1), new List<Session>(), false);
             _cloudHubService.RemoveButton(buttonViewModel);
         }
 
@@ -1009,12 +1010,12 @@ namespace QuabeVia.Components.DialBoard
                             {
                                 if (button1.FirstOrDefault().ExtensionViewModel != null && button1.FirstOrDefault().State != CdtState.AllBusy && button1.FirstOrDefault().State != CdtState.Active)
                                 {
-                                    _cdtManager.InvokeNumber(button1.FirstOrDefault().ExtensionViewModel, pushToTalk.DialDigits, InvokeSource.DiagnosticProcessor, device: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), c9RefNum: pushToTalk.Vcname);
+                                    _cdtManager.InvokeNumber(button1.FirstOrDefault().ExtensionViewModel, pushToTalk.DialDigits, InvokeSource.DiagnosticProcessor, deviceTarget: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), preferredAppearance: pushToTalk.Vcname);
                                 }
                             }
                             else
                             {
-                                _cdtManager.InvokeLineAppearance(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor, CloudDialToneInvokeMode.None, device: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device));
+                                _cdtManager.InvokeLineAppearance(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor, CloudDialToneInvokeMode.None, audioDeviceTarget: (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device));
                             }
                         }
 
@@ -1031,7 +1032,7 @@ namespace QuabeVia.Components.DialBoard
                         if (pushToTalk.Property == "TransferHoldAndDial")
                         {
                             _cdtManager.TransferHold(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
-                            ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallAppearance, (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), dialString: pushToTalk.DialDigits);
+                            ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallAppearance, (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), null, pushToTalk.DialDigits);
                         }
 
                         if (pushToTalk.Property == "CompleteTransfer")
@@ -1047,7 +1048,7 @@ namespace QuabeVia.Components.DialBoard
                         if (pushToTalk.Property == "ConferenceHoldAndDial")
                         {
                             _cdtManager.ConferenceHold(button1.FirstOrDefault(), InvokeSource.DiagnosticProcessor);
-                            ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallAppearance, (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), dialString: pushToTalk.DialDigits);
+                            ButtonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.CallAppearance, (AudioDeviceTarget)Convert.ToInt32(pushToTalk.Device), null, pushToTalk.DialDigits);
                         }
 
                         if (pushToTalk.Property == "CompleteConference")
@@ -1484,7 +1485,7 @@ namespace QuabeVia.Components.DialBoard
 
         public async Task<LogOffResult> ShutDown(bool logoutRest = true)
         {
-            return await _loginManager.Value.DoLogout("Logout User Shutdown", false, false, ForceLogoff: true, LogoutRest: logoutRest);
+            return await _loginManager.Value.DoLogout("Logout User Shutdown", false, false, true, logoutRest);
         }
 
         public ICommand ToggleSearchCommand { get; }
@@ -1609,7 +1610,7 @@ namespace QuabeVia.Components.DialBoard
             var button = ButtonStore.Buttons.OfType<IRecordingOnDemandAwareButton>().FirstOrDefault(b => string.Equals(b.C9RefNum, e.SoName, StringComparison.InvariantCultureIgnoreCase));
             if (button != null)
             {
-                var sor = new SocketObjectRecorder(e.SoName, RecorderReason.PbxRecorded);
+                var sor = new SocketObjectRecorder(e.SoName, RecorderReason.RecordingOnDemandChanged);
                 _logService.Info(sor.GenerateMessage(e, RecordedWhen.Received), Loggers.Dev);
                 e.SocketObjectRecorder = sor;
             }

@@ -107,7 +107,7 @@ namespace QuabeVia.Components.GlobalSearch
         //check if the id is valid, otherwise show a message to the user
         if (createdContactId < 0)
         {
-          _notificationService.Publish("Contact creation failed.");
+          _notificationService.Publish("Contact creation failed.", NotificationLevel.Error);
           closable.CloseCommand.Execute(CloseSource.GlobalSearch);
           return;
         }

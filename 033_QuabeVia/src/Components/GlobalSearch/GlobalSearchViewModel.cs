@@ -13,12 +13,13 @@ using DrameNix.Common.Community;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.EnhancedDirectory;
+using DrameNix.Common.Extensions;
 using DrameNix.Common.Models;
 using DrameNix.Common.Models.Directory;
 using DrameNix.Common.Models.Groups;
 using DrameNix.Common.ProductType;
 using DrameNix.Common.Wpf.Services;
-using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
+using IOutlookService = DrameNix.Common.Wpf.Services.IOutlookService;
 using DrameNix.Contracts.Contacts;
 using DrameNix.Contracts.Pagination;
 using QuabeVia.Components.Community;
@@ -55,7 +56,7 @@ namespace QuabeVia.Components.GlobalSearch
         private readonly IApplicationSizeService _applicationSizeService;
         private readonly IDispatcherProvider _dispatcherProvider;
         private readonly IPaginationService _paginationService;
-        private readonly IGlobalSearchItemFactory _globalSearchItemFactory;
+        private readonly SearchResults.IGlobalSearchItemFactory _globalSearchItemFactory;
         private readonly IButtonStore _buttonsStore;
         private bool _isSearchOngoing;
         /// <summary>
@@ -128,7 +129,7 @@ namespace QuabeVia.Components.GlobalSearch
             IButtonConnectionManager buttonConnectionManager,
             IDispatcherProvider dispatcherProvider,
             IPaginationService paginationService,
-            IGlobalSearchItemFactory globalSearchItemFactory,
+            SearchResults.IGlobalSearchItemFactory globalSearchItemFactory,
             IButtonStore buttonsStore,
             IApplicationSettingsCacheService applicationSettingsCacheService,
             IDynamicIntercomUserService dynamicIntercomUserService,
@@ -242,7 +243,7 @@ namespace QuabeVia.Components.GlobalSearch
                 // closes, so the highlight is visible on the page that is then shown.
                 _paginationService.UpdatePageOne(paginationSearchResult.Page, false);
                 paginationSearchResult.PaginationItem.Item.Notified = true;
-                CloseDialog(CloseSource.NavigatedAway);
+                CloseDialog(CloseSource.NavigateAway);
             }
         }
 
@@ -339,7 +340,7 @@ namespace QuabeVia.Components.GlobalSearch
                 case IGlobalSearchButtonItem actionItem:
                     // The Enter key respects the same conditions that show the action button, so
                     // it cannot trigger an action the row does not offer.
-                    if (actionItem.CanExecuteAction && actionItem.ShouldDisplayActionButton) actionItem.ExecuteActionCommand.Execute();
+                    if (actionItem.CanExecuteAction && actionItem.ShouldDisplayActionButton) actionItem.ExecuteActionCommand.Execute(null);
                     break;
                 case GlobalSearchRecentItem recentSearch:
                     _logService.Kpi($"Global search recent search term {recentSearch} clicked.");
@@ -352,14 +353,14 @@ namespace QuabeVia.Components.GlobalSearch
                 case GlobalSearchContactItem contactSearchResult:
                     contactSearchResult.CallContactCommand.Execute(contactSearchResult.Underlying.PreferredNumber);
                     break;
-                case IGlobalSearchCommunityItem group:
-                    if (group.CanExecuteAction) group.ExecuteActionCommand.Execute();
+                case SearchResults.IGlobalSearchCommunityItem group:
+                    if (group.CanExecuteAction) group.ExecuteActionCommand.Execute(null);
                     break;
                 // The dialog is closed before the redirect runs, so the redirected view is not
                 // covered by the search popup.
                 case GlobalSearchRedirectItemBase globalSearchRedirectItemBase:
-                    CloseCommand.Execute(CloseSource.None);
-                    globalSearchRedirectItemBase.ExecuteActionCommand.Execute();
+                    CloseCommand.Execute(CloseSource.ClickOnRedirectOption);
+                    globalSearchRedirectItemBase.ExecuteActionCommand.Execute(null);
                     break;
             }
         }
@@ -452,7 +453,7 @@ namespace QuabeVia.Components.GlobalSearch
             // This REST query asks for the current user's own groups. Directory results are later
             // built against these groups.
             var parameters = new Dictionary<string, string> { { "cmd", "group" }, { "action", "user" } };
-            _allSelfGroupTask = _restCallService.GetAsync<Group>(parameters)
+            _allSelfGroupTask = _restCallService.GetAsync<Group>(parameters, "Error getting the user's groups")
                 .ContinueWith(t =>
             {
                 if (t.IsCompleted)
@@ -533,19 +534,19 @@ namespace QuabeVia.Components.GlobalSearch
             // The unboxing cast throws if closeSource is not a CloseSource.
             switch ((CloseSource)closeSource)
             {
-                case CloseSource.TabPressed:
+                case CloseSource.KeyboardShortcut:
                     _logService.Kpi("Global search closed via Esc key");
                     break;
 
-                case CloseSource.OutsideClick:
+                case CloseSource.OutsideMouseClick:
                     _logService.Kpi("Global search closed via outside mouse click");
                     break;
 
-                case CloseSource.NavigatedAway:
+                case CloseSource.NavigateAway:
                     _logService.Kpi("Global search closed by navigating away");
                     break;
 
-                case CloseSource.OnLogOff:
+                case CloseSource.AppLogOut:
                     _logService.Kpi("App logged out, global search closed.");
                     break;
             }
@@ -581,7 +582,7 @@ namespace QuabeVia.Components.GlobalSearch
         /// </summary>
         public void OnLogOff()
         {
-            _dispatcherProvider.Dispatcher.BeginInvoke(() => CloseDialog(CloseSource.OnLogOff));
+            _dispatcherProvider.Dispatcher.BeginInvoke(() => CloseDialog(CloseSource.AppLogOut));
         }
 
         private void CloseDialog(object source)

@@ -147,7 +147,7 @@ namespace QuabeVia.Components.Neighbor
                             new ObservableCollection<DynamicNeighbor>(list);
                         DynamicNeighborService.SerializedData =
                             JsonConvert.SerializeObject(DynamicNeighborService.DynamicNeighbors.OrderBy((n) => n.UserName));
-                       DynamicNeighborService.RefreshNeighborsIntoMedia(dynamicNeighborService.DynamicNeighbors, blfUpdate: false);
+                       DynamicNeighborService.RefreshNeighborsIntoMedia(dynamicNeighborService.DynamicNeighbors, false);
                         DynamicNeighborService.UpdateSelectable(SelectedNeighbors);
                         DynamicNeighborService.IsNeighborEnabled = DynamicNeighborService.DynamicNeighbors.Any(n => n.IsEnabled);
                         DynamicNeighborService.AnyNeighborSettingOn = DynamicNeighborService.IsNeighborEnabled;
@@ -343,7 +343,7 @@ namespace QuabeVia.Components.Neighbor
                 {
                     _notificationService.Publish("Neighbors have been refreshed with latest data",
                         NotificationLevel.Info);
-                    DynamicNeighborService.RefreshNeighborsIntoMedia(DynamicNeighborService.DynamicNeighbors, blfUpdate: false);
+                    DynamicNeighborService.RefreshNeighborsIntoMedia(DynamicNeighborService.DynamicNeighbors, false);
                 }
 
                 DynamicNeighborService.SerializedData = newData;

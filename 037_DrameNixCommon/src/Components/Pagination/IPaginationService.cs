@@ -23,6 +23,10 @@ namespace DrameNix.Contracts.Pagination
         ObservableCollection<IPaginationItem> Items { get; set; }
         IEnumerable<IPage> Pages { get; }
         /// <summary>
+        /// The favorite page, then the normal pages.
+        /// </summary>
+        IEnumerable<IPage> AllPages { get; }
+        /// <summary>
         /// Number of pages shown at the same time.
         /// </summary>
         int NumberOfPagesDisplayed { get; set; }        

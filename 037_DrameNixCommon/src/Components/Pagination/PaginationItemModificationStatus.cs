@@ -7,6 +7,8 @@ namespace DrameNix.Common.Components.Pagination
     {
         Assigned,
         Unassigned,
-        Pending
+        Pending,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        Added
     }
 }

@@ -10,6 +10,8 @@ namespace DrameNix.Common.Components.UserPreferences
     /// <summary>
     /// None is the default when a save is not tied to a particular area.
     /// </summary>
-    public enum SaveTarget { None, ButtonBoard, BroadcastGroups}
+    public enum SaveTarget { None, ButtonBoard, BroadcastGroups,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        Persisted, Memory }
 
 }

@@ -3,7 +3,8 @@ using System.Runtime.Serialization;
 using DrameNix.Common.Components.Pagination;
 using DrameNix.Contracts.Pagination;
 using DrameNix.Common.Controls.AutoComplete;
-using QuabeVia.Components.Pbx;
+using C9CallTypes.Pbx.Contracts;
+using C9CallTypes.Pbx.Utility;
 using Prism.Mvvm;
 
 namespace QuabeVia.Components.Community.Pagination.Adapters

@@ -9,7 +9,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
     public class ButtonCreationParameter
     {
         public ButtonCreationParameter(ButtonCreationUser self, ButtonCreationFirmGroup selfGroup, ButtonCreationUser targetUser, ButtonCreationFirmGroup targetGroup,
-            bool isSameFirm, CallType callType)
+            bool isSameFirm, CallType callType = CallType.None)
         {
             Self = self;
             TargetUser = targetUser;

@@ -120,7 +120,7 @@ public class GlobalSearchDirectoryGroupItem : GlobalSearchDirectoryItemBase<Dire
 
   public override bool Selectable => true;
 
-  public override GlobalSearchItemType ItemType => GlobalSearchItemType.Group;
+  public override GlobalSearchItemType ItemType => GlobalSearchItemType.CommunityGroup;
 
   protected override void ViewInDirectory()
   {
@@ -172,7 +172,7 @@ public class GlobalSearchDirectoryGroupItem : GlobalSearchDirectoryItemBase<Dire
       this.MemberIds,
       IsInternal);
 
-    var param = new ButtonCreationParameter(self, feGroup: selectedFeGroup, isInternal:IsInternal);
+    var param = new ButtonCreationParameter(self, null, null, selectedFeGroup, IsInternal);
     this._chainableService.Launch(param);
   }
 }

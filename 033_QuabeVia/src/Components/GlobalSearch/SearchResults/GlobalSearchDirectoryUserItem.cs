@@ -102,7 +102,7 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
         }
 
         public override bool Selectable => true;
-        public override GlobalSearchItemType ItemType => GlobalSearchItemType.UserDirectory;
+        public override GlobalSearchItemType ItemType => GlobalSearchItemType.CommunityUser;
 
         public string FullName { get; }
         public List<string> GroupIds { get; }
@@ -178,11 +178,11 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
 
             // Sender and call type stay null so the chain's steps can pick them.
             _chainableService
-                .Launch(new ButtonCreationParameter(from: self,
-                                                    sender: null,
-                                                    receiver: target,
-                                                    chosenCallType: null,
-                                                    isInternal: IsInternal));
+                .Launch(new ButtonCreationParameter(self,
+                                                    null,
+                                                    target,
+                                                    null,
+                                                    IsInternal));
         }
     }
 }

@@ -147,7 +147,7 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
                 // otherwise nothing is toggled, but the base action still runs.
                 case ICdtExtensionViewModel cloudDialToneExtension when cloudDialToneExtension.IsRegistered &&
                                                                         _audioDeviceManager.IsDeviceUsable(_audioDeviceManager.CloudDialToneDefaultDevice):
-                    _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.OpenDialPad,
+                    _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.Other,
                                                        _audioDeviceManager.CloudDialToneDefaultDevice,
                                                        Underlying.ExtensionNumber);
                     break;
@@ -155,7 +155,7 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
                 case IPbxExtensionViewModel pbxExtension when pbxExtension.IsRegistered:
                     if (_audioDeviceManager.IsDeviceUsable(_audioDeviceManager.PbxDefaultDevice))
                     {
-                        _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.OpenDialPad,
+                        _buttonStore.ToggleDialToneDialPad(ToggleDialToneDialPadFrom.Other,
                                                            _audioDeviceManager.PbxDefaultDevice,
                                                            Underlying.ExtensionNumber);
                     }

@@ -9,7 +9,7 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
     /// Tells the dial pad which mode to open in, plus optional history users and the active
     /// connection.
     /// </summary>
-    public class DynamicGroupIntercomDialPadActionResult : DialPadActionResultBase
+    public class DynamicGroupIntercomDialPadActionResult : DialPadActionResultBase, IDialPadActionResult
     {
         public DynamicGroupIntercomDialPadActionResult()
         {
