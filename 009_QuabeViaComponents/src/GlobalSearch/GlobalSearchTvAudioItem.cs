@@ -44,7 +44,7 @@ namespace QuabeVia.Components.GlobalSearch
         protected override void ExecuteAction()
         {
             // The channel is invoked before the base action runs.
-            Underlying.Invoke(CompositeInvokeMode.Dial);
+            Underlying.Invoke(CompositeInvokeMode.Connect, DrameNix.Common.DialPadState.InvokeSource.Ui);
             base.ExecuteAction();
         }
     }
