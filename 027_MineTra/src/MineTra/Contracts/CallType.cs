@@ -60,6 +60,13 @@ namespace MineTra.Contracts
         Line = Pbx,
         // Added from the callers: no part holds these values; their numbers are this build's own.
         // The call history records' hunt group type (CallHistoryExtensions).
-        HuntGroup = Unknown + 11
+        HuntGroup = Unknown + 11,
+        // The directory and pending search results (033) name shout-down and ring-down as the open
+        // line and the one-to-one line; the main view model names the audio broadcast Broadcast.
+        OpenLine = ShoutDown,
+        OneToOne = RingDown,
+        Broadcast = AudioBroadcast,
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        SpeedDial = Unknown + 12
     }
 }

@@ -52,6 +52,9 @@ namespace MineTra.Contracts
         RingdownRhs = Right,
         MicrophoneNoiseReductionLevel = RawPrimary,
         LeftHandsetNoiseReductionLevel = RawLeft,
-        RightHandsetNoiseReductionLevel = RawRight
+        RightHandsetNoiseReductionLevel = RawRight,
+        // Added from the callers: the main view model names the two handsets.
+        Handset = Left,
+        HandsetRight = Right
     }
 }
