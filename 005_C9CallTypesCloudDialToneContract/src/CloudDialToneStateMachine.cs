@@ -19,5 +19,10 @@ namespace C9CallTypes.CloudDialTone.Contracts
         BoxOn,
 
         Unsupervised,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        Active,
+        GroupListen,
+        PrivateHold,
     }
 }

@@ -27,6 +27,8 @@ namespace DrariRia.Dto {
     [pbr::OriginalName("Event_Unknown", PreferredAlias = false)] Unknown = 0,
     // Members below are added from the callers.
     Update = 11,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    AboutToRotateFile = 12,
   }
 
 }

@@ -34,7 +34,7 @@ namespace QuabeVia.Components.CallWell
                 var intercomVm = e.NewValue != null ? e.NewValue as IIntercomViewModelBase : e.OldValue as IIntercomViewModelBase;
                 // Single-station intercoms get their own menu, with the intercom model as its data
                 // context.
-                if (intercomVm != null && intercomVm.IntercomType == IntercomType.SingleStationIcm)
+                if (intercomVm != null && intercomVm.IntercomType == IntercomType.Standard)
                 {
                     var intercomContextMenu = grid.FindResource("IntercomContextMenu") as ContextMenu;
                     if (intercomContextMenu != null)
@@ -54,7 +54,7 @@ namespace QuabeVia.Components.CallWell
                 {
                     // A SIP dynamic intercom gets a menu only when it is linked, and that menu
                     // binds to its speed dial, not to the intercom itself.
-                    if (intercomVm is SipDynamicIntercomViewModel svm && svm.Linked)
+                    if (intercomVm is C9CallTypes.Intercom.SipDynamicIntercomViewModel svm && svm.Linked)
                     {
                         var intercomContextMenu = grid.FindResource("SipDynamicIntercomContextMenu") as ContextMenu;
                         if (intercomContextMenu != null)

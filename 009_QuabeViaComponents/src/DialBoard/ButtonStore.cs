@@ -894,7 +894,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
                     cdtConfRequest.SfuMode = legOneConnection.IsSfu ? SfuMode.JoinSfu : SfuMode.CreateSfu;
                 }
 
-                cdtConfRequest.ConferenceAction = cdtConfRequest.SfuMode != SfuMode.None ? CdtInstantMessageService.CdtConferenceAction.AddCall : CdtInstantMessageService.CdtConferenceAction.Merge;
+                cdtConfRequest.ConferenceAction = cdtConfRequest.SfuMode != SfuMode.None ? CdtInstantMessageService.CdtConferenceAction.ConnectSfu : CdtInstantMessageService.CdtConferenceAction.Start;
 
                 return cdtConfRequest;
             });
@@ -1009,7 +1009,7 @@ connection.InvokeMode == PbxInvokeMode.Held));
 
                 // The mode follows only leg one's SFU state, whatever the earlier branches chose.
                 cdtConfRequest.SfuMode = legOneConnection.IsSfu ? SfuMode.JoinSfu : SfuMode.CreateSfu; // since various permutations of inviteip are possible we want to force the issue here
-                cdtConfRequest.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.MergeUnsupervised;
+                cdtConfRequest.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.ConnectMeeting;
 
                 return cdtConfRequest;
             });
@@ -1040,12 +1040,12 @@ connection.InvokeMode == PbxInvokeMode.Held));
                 // entries.
                 if (!splitConnection.IsSfu)
                 {
-                    request.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.Split;
+                    request.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.Disconnect;
                 }
                 else
                 {
                     request.ConferenceId = splitConnection.ConferenceId;
-                    request.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.RemoveCall;
+                    request.ConferenceAction = CdtInstantMessageService.CdtConferenceAction.DisconnectSfu;
                     request.SfuSocketIds.Add(split.C9RefNum, new SfuInfo(split.ConferenceSession.Pid, split.ConferenceSession.SocketId, split.Me.Pid, splitConnection.SocketId));
 
                     // When the split leg is the parent's last child connection, the parent's own
@@ -1063,11 +1063,11 @@ connection.InvokeMode == PbxInvokeMode.Held));
 
         private void GenerateKpiForUnsupervisedConferenceMerge(ICdtExtensionAppearanceModel legOneModel, ICdtExtensionAppearanceModel legTwoModel)
         {
-            // Reverse means only leg two is still Offered. Forward means neither leg is Offered.
-            // Otherwise leg one is Offered, and that case is logged as adding to an existing
-            // conference.
-            var reverse = legTwoModel.StateMachine == CloudDialToneStateMachine.Offered && legOneModel.StateMachine != CloudDialToneStateMachine.Offered;
-            var forward = legOneModel.StateMachine != CloudDialToneStateMachine.Offered && legTwoModel.StateMachine != CloudDialToneStateMachine.Offered;
+            // Reverse means only leg two is already in an unsupervised conference. Forward means
+            // neither leg is. Otherwise leg one is, and that case is logged as adding to an
+            // existing conference.
+            var reverse = legTwoModel.StateMachine == CloudDialToneStateMachine.Unsupervised && legOneModel.StateMachine != CloudDialToneStateMachine.Unsupervised;
+            var forward = legOneModel.StateMachine != CloudDialToneStateMachine.Unsupervised && legTwoModel.StateMachine != CloudDialToneStateMachine.Unsupervised;
             var legTwoIsOnHold = legTwoModel.State.IsIHold || legTwoModel.State.IsAllHold;
             // Leg two counts as active only while it is busy on a different audio device type from
             // leg one.

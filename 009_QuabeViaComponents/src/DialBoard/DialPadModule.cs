@@ -141,7 +141,7 @@ namespace QuabeVia.Components.DialBoard
 
             // Register NonMultiCast Hoot ActivityRecordGenerator
             builder.RegisterType<NonMultiCastHootActivityRecordGenerator>()
-                .As<IActivityRecordGenerator<HootState, NonMultiCastHootViewModel, NonMultiCastHootStateChange>>().SingleInstance();
+                .As<DrameNix.Contracts.ActivityRecord.IActivityRecordGenerator<HootState, NonMultiCastHootViewModel, NonMultiCastHootStateChange>>().SingleInstance();
 
             // UIClickMode
             builder.RegisterType<UIClickModeService>().As<IUIClickModeService>().SingleInstance();

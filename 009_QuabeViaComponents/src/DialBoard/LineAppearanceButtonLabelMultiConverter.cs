@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Data;
 using DrameNix.Common.Converters;
 using QuabeVia.Components.Pbx;
+using C9CallTypes.Pbx.Utility;
 
 namespace QuabeVia.Components.DialBoard
 {

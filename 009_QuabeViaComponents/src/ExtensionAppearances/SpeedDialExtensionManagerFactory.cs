@@ -247,11 +247,11 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // appearance model.
                 if (_cdtManager.UseUnsupervisedConference)
                 {
-                    _cdtManager.CompleteUnsupervisedConference(underlying as ICdtExtensionAppearanceModel);
+                    _cdtManager.CompleteUnsupervisedConference(underlying as ICdtExtensionAppearanceModel, InvokeSource.User);
                 }
                 else
                 {
-                    _cdtManager.CompleteConference(underlying as ICdtExtensionAppearanceModel);
+                    _cdtManager.CompleteConference(underlying as ICdtExtensionAppearanceModel, InvokeSource.User);
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                 if (speedDial is ICdtSpeedDialViewModel vm)
                 {
                     // Without a button pad, recordingOnDemand is passed as null rather than false.
-                    _cdtManager.InvokeSpeedDial(vm, CloudDialToneInvokeMode.Dial9, deviceTarget: deviceTarget, buttonpad: buttonpad, contactAlwaysBoxOn: vm.Contact.AlwaysBoxOn, recordingOnDemand: buttonpad?.RecordingOnDemand);
+                    _cdtManager.InvokeSpeedDial(vm, CloudDialToneInvokeMode.Dial9, InvokeSource.User, deviceTarget: deviceTarget, buttonpad: buttonpad, boxOn: vm.Contact.AlwaysBoxOn, recordingOnDemand: buttonpad?.RecordingOnDemand);
  }
 }
         }
@@ -301,7 +301,7 @@ namespace QuabeVia.Components.ExtensionAppearances
             }
             else if (dialToneProduct == DialPlanProduct.CloudDialTone)
             {
-                _cdtManager.InvokeSpeedDial(contact, deviceTarget: deviceTarget, buttonpad: buttonpad);
+                _cdtManager.InvokeSpeedDial(contact, InvokeSource.User, deviceTarget: deviceTarget, buttonpad: buttonpad);
             }
         }
 
@@ -353,7 +353,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                         extension: ext.Extension,
                         number: phoneNumber,
                         connectType: PbxConnectType.Invoke,
-                        invokeSource: InvokeSource.ExtensionInput,
+                        invokeSource: InvokeSource.DialPad,
                         redialFrom: null);
                 }
             }
@@ -362,10 +362,10 @@ namespace QuabeVia.Components.ExtensionAppearances
                 if (extension is ICdtExtensionViewModel ext)
                 {
                     _cdtManager.InvokeNumber(extension: ext, phoneNumber,
-                        source: InvokeSource.ExtensionInput,
+                        invokeSource: InvokeSource.DialPad,
                         privacy: privacy,
                         recordingOnDemand: recordingOnDemand,
-                        target: deviceTarget,
+                        deviceTarget: deviceTarget,
                         preferredAppearance: preferredAppearance,
                         boxOn: boxOn);
                 }
@@ -508,8 +508,8 @@ namespace QuabeVia.Components.ExtensionAppearances
                         c => c.Underlying is CdtExtensionAppearanceModel model
                              && (c.Device != target || !c.IsActive)
                              && IsValidActiveCallForLeg2(model, activeExtension)
-                             && model.SelfBoxOnState == CdtBoxState.Off
-                             && model.PeerBoxOnState == CdtBoxState.Off
+                             && model.SelfBoxOnState == CdtBoxState.Standard
+                             && model.PeerBoxOnState == CdtBoxState.Standard
                              && (model.State.IsAllBusy || model.State.IsIHold || model.State.IsAllHold)));
 
                 return item;

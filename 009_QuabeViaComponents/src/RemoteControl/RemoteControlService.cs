@@ -216,7 +216,7 @@ namespace QuabeVia.Components.RemoteControl
                     var list = _buttonStore.Buttons.Where(x => x.IsBusy).OfType<IRemoteStatusTracker>();
                     var message = new ActiveStatus
                     {
-                        TsNow = _refreshLoginService?.CallRecordTime ?? 0
+                        TsNow = _refreshLoginService?.LocalTimeEpochMs ?? 0
                     };
                     message.ActiveStatusRequest = request;
                     message.ActiveCalls.Add(list.Select(b => b.GetRemoteStatus()));

@@ -66,7 +66,7 @@ namespace QuabeVia.Components.DialBoard.Button
 								var fileToReconcile = (string.IsNullOrEmpty(_button.LastReceivedSo?.RecFilename) ? _button.LastReceivedSo?.RecFilenameChannelized : _button.LastReceivedSo?.RecFilename) ?? "Recording File Not Found";
 								// The reconciliation event is sent before rotating, so it names
 								// the file that is about to close.
-								_callRecordReconciliationService.Reconcile(Event.AboutToRotateFile, $"event={Event.AboutToRotateFile}, trigger=WaveCallChannelized, args={fileToReconcile}", fileToReconcile, RecordingStorage.Unknown);
+								_callRecordReconciliationService.Reconcile(Event.AboutToRotateFile, $"event={Event.AboutToRotateFile}, trigger=WaveCallChannelized, args={fileToReconcile}", fileToReconcile, DrariRia.Dto.RecordingStorage.Unknown);
 
 								var fileName = GatewayService.RotateChannelizedRecordingFile(_c9Ref, (int) Device);
 								if (string.IsNullOrEmpty(fileName))

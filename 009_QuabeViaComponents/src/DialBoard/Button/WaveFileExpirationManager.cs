@@ -78,7 +78,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		{
 			// Intercom line calls are excluded here and are managed only through Start and Stop.
 			// ToList takes a copy so that items can be removed while iterating.
-			foreach (var recordedCall in _recordedCalls.Where(k => !k.Key.Contains(CallType.Intercom.ConnectionType())).ToList())
+			foreach (var recordedCall in _recordedCalls.Where(k => !k.Key.Contains(CallButtonTypes.ConnectionType(CallType.Intercom))).ToList())
 			{
 				if (activeCalls.All(a => a.Key != recordedCall.Key))
 				{
@@ -91,9 +91,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		{
 			// DistinctBy keeps the first button for each key, so two buttons on the same line and
 			// device share one loop.
-			var activeCalls = buttons
-				.Select(WaveCall)
-				.DistinctBy(p => p.Key)
+			var activeCalls = ListExtensions.DistinctBy(buttons.Select(WaveCall), p => p.Key)
 				.ToList();
 
 			StopInactiveDialpadWaveCallDevices(activeCalls);
@@ -124,7 +122,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		{
 			_gatewayService.RunOnGatewayQueue(_ =>
 			{
-				var key = $"{callType.ConnectionType()}|{(int)device}";
+				var key = $"{CallButtonTypes.ConnectionType(callType)}|{(int)device}";
 
 				if (_recordedCalls.All(b => b.Key != key))
 				{
@@ -138,7 +136,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		{
 			_gatewayService.RunOnGatewayQueue(_ =>
 			{
-				var key = $"{callType.ConnectionType()}|{(int)device}";
+				var key = $"{CallButtonTypes.ConnectionType(callType)}|{(int)device}";
 
 				// Only a WaveCall is matched, so a channelized entry whose key happens to be the
 				// same is never stopped here.
@@ -204,7 +202,7 @@ namespace QuabeVia.Components.DialBoard.Button
 			}
 
 			// This uses the connection-type key, so it matches only non-channelized entries.
-			var key = $"{button.CallType.ConnectionType()}|{(int)button.AudioDeviceType}";
+			var key = $"{CallButtonTypes.ConnectionType(button.CallType)}|{(int)button.AudioDeviceType}";
 
 			var call = _recordedCalls.FirstOrDefault(r => r.Key == key);
 			if (call != null)
@@ -225,6 +223,6 @@ namespace QuabeVia.Components.DialBoard.Button
 			}
 		}
 
-		private void SendReconciliationEvent(string fileName) => _callRecordReconciliationService.Reconcile(Event.AboutToRotateFile, $"event={Event.AboutToRotateFile}, trigger=WaveFileExpirationManager, args={fileName}", fileName, RecordingStorage.Unknown);
+		private void SendReconciliationEvent(string fileName) => _callRecordReconciliationService.Reconcile(Event.AboutToRotateFile, $"event={Event.AboutToRotateFile}, trigger=WaveFileExpirationManager, args={fileName}", fileName, DrariRia.Dto.RecordingStorage.Unknown);
 	}
 }

@@ -35,7 +35,7 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
 
             // Enabled only when the state is busy, the box button is on but its lamp is off, and
             // the click mode is Standard.
-            return cdtState.IsUBusy && boxButtonState == CdtBoxState.BoxOn && boxLampState == CdtBoxState.BoxLampOff &&
+            return cdtState.IsUBusy && boxButtonState == CdtBoxState.BoxOn && boxLampState == CdtBoxState.Standard &&
                    Equals(mode, ClickHandlerMode.Standard);
         }
 

@@ -76,7 +76,7 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
             }
 
             // A dynamic intercom button shows its menu only once it is linked.
-            if(values[2] is SipDynamicIntercomViewModel sipDynamicIntercomViewModel)
+            if(values[2] is C9CallTypes.Intercom.SipDynamicIntercomViewModel sipDynamicIntercomViewModel)
             {
                 if(!sipDynamicIntercomViewModel.Linked)
                 {

@@ -3,6 +3,7 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
     using MineTra.Contracts;
     using DrameNix.Common.Converters;
     using QuabeVia.Components.DialBoard.Button;
+    using C9CallTypes.ShoutDown.Utility;
     using System;
     using System.Globalization;
     using System.Windows;

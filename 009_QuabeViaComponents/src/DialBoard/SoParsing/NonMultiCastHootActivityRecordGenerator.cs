@@ -223,7 +223,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
                 var activeUserList = GetFarEndUsersFromSessions(activeUsers, activityRecordable).ToList();
                 var byteSequenceConfigParameter = UserPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
                 var multiChannelRecordingTag = isMultiChannelRecording ? "multiChannelRecording=true," : string.Empty;
-                var failureDevice = MatchesDevice(socketObject.DeviceFailureFlag, audioDeviceTarget);
+                var failureDevice = socketObject.DeviceFailureFlag.MatchesDevice(audioDeviceTarget);
                 var audioDeviceFailureTag = "audioDeviceFailure=" + (failureDevice ? "true" : "false") + ",";
                 // The stop entry carries no file, crActive or users fields. Only the start entry
                 // names the new file.
@@ -326,7 +326,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
         {
             var byteSequenceConfigParameter = UserPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
             var multiChannelRecordingTag = isMultiChannelRecording ? "multiChannelRecording=true," : string.Empty;
-            var failureDevice = MatchesDevice(deviceFailureFlag, device);
+            var failureDevice = deviceFailureFlag.MatchesDevice(device);
             var audioDeviceFailureTag = $"audioDeviceFailure={(failureDevice ? "true" : "false")},";
 
             // Only CallStart and ptt produce entries; any other crType is silently ignored.
@@ -395,7 +395,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
             // string.
             notes += fileName.ToFailedDeviceInfo();
 
-            _dbActivityRecordStringService.Add(UserInfoCacheService.Value.UserName, CallRecordType.Incoming, "crHOOT",
+            _dbActivityRecordStringService.Add(UserInfoCacheService.Value.UserName, CallRecordType.Hoot, "crHOOT",
                 C9_CLIENT,
                 notes, viewModel.C9RefNum,
                 activeUserList.ToList(), chatId,

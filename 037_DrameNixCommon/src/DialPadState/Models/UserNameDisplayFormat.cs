@@ -10,6 +10,10 @@ namespace DrameNix.Common.DialPadState.Models {
         LastNameAndUserId,
 
         // Added from the callers: the hoot button names no one under this format.
-        None
+        None,
+
+        // Added from the callers: no part holds these values; their numbers are this build's own.
+        DefaultWithNt,
+        DefaultWithNoPrefixWithNickname
     }
 }
