@@ -19,7 +19,7 @@ namespace QuabeVia.Components.DialBoard.Button
     /// Stands in on the dial board while an invitation is pending and is always reported as
     /// pending.
     /// </summary>
-    public class PendingButton : DialPadItem, IHardwareButtonPressAware, IPendingButton
+    public class PendingButton : DialPadItem, IHardwareButtonPressAware, IPendingButton, DrameNix.Common.DialPadState.IPendingButton
     {
         private readonly IInvitationService _invitationService;
 
@@ -58,6 +58,8 @@ namespace QuabeVia.Components.DialBoard.Button
 
         public IConnectionViewModel Connection { get; }
 
+        public int FeFirmId => Connection.FeFirmId;
+
         public override bool IsPending =>
             true;
 
@@ -73,8 +75,9 @@ namespace QuabeVia.Components.DialBoard.Button
         {
             Connection connection = Connection.Connection;
 
-            // The shared-link flag is always false here, while peer-to-peer and global-mute
-            // exclusion come from the pending connection.
+            // The button is not added to the layout here (the pagination service puts it in the
+            // pending button's place), while peer-to-peer and global-mute exclusion come from the
+            // pending connection.
             return await _invitationService.SetupButton(
                 userInfo,
                 ButtonLabel,
@@ -84,9 +87,10 @@ namespace QuabeVia.Components.DialBoard.Button
                 CallButtonTypes.VcType(C9RefNum),
                 connection.VcInstId,
                 C9RefNum,
+                FeFirmId,
                 page,
-                isLinkedSharer: false,
-                isPeerToPeer: Connection.IsPeerToPeer,
+                addToLayout: false,
+                isP2P: Connection.IsPeerToPeer,
                 connection.GlobalMuteExcluded
             );
         }

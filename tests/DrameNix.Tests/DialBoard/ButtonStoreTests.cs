@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using C9CallTypes.CloudDialTone.Connection;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
+using C9CallTypes.CloudDialTone.Services;
+using C9CallTypes.Intercom.Connection;
+using C9CallTypes.Intercom.Contracts.Connection;
+using DrameNix.Common.Concurrency;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
+using DrameNix.Tests.Components;
+using MineTra.Contracts;
+using MineTra.Contracts.Gateway.Models;
+using QuabeVia.Components.DialBoard;
+using Xunit;
+
+namespace DrameNix.Tests.DialBoard
+{
+    public class ButtonStoreTests
+    {
+        private readonly List<IConnectionRequest> _executed = new List<IConnectionRequest>();
+        private readonly IntercomConnectionResult _result = new IntercomConnectionResult();
+
+        // The store as DialPadModule joins it: its connection store and queue are the program's own,
+        // and one strategy is registered for the given type.
+        private ButtonStore Store(ConnectionStrategyType registered, ConnectionStore connections = null)
+        {
+            var strategy = Fake.Of<IConnectionStrategy>((name, args) =>
+            {
+                if (name != nameof(IConnectionStrategy.Execute)) return registered;
+                _executed.Add((IConnectionRequest)args[0]);
+                return _result;
+            });
+            var strategies = Fake.Of<IConnectionStrategyFactory>((name, args) => new Dictionary<ConnectionStrategyType, IConnectionStrategy> { [registered] = strategy });
+            var args = typeof(ButtonStore).GetConstructors()[0].GetParameters().Select(p =>
+                p.ParameterType == typeof(IConnectionStore) ? connections ?? new ConnectionStore()
+                : p.ParameterType == typeof(IConcurrentActionQueueFactory) ? new ConcurrentActionQueueFactory()
+                : p.ParameterType == typeof(IConnectionStrategyFactory) ? strategies
+                : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray();
+            return (ButtonStore)Activator.CreateInstance(typeof(ButtonStore), args);
+        }
+
+        private static IConnectionRequest<IntercomConnectionResult> Request(ConnectionStrategyType type, Action<IntercomConnectionResult> onResult) =>
+            Fake.Of<IConnectionRequest<IntercomConnectionResult>>((name, args) => name switch
+            {
+                "get_StrategyType" => type,
+                "get_AwaitQueueTask" => true,
+                "get_ExecuteResult" => onResult,
+                _ => null
+            });
+
+        [Fact]
+        public void APressRunsOnTheStrategyOfItsTypeAndItsResultGoesBackToTheButton()
+        {
+            IntercomConnectionResult received = null;
+            var request = Request(ConnectionStrategyType.Intercom, r => received = r);
+
+            Assert.True(Store(ConnectionStrategyType.Intercom).OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(request));
+
+            Assert.Same(request, Assert.Single(_executed));
+            Assert.Same(_result, received);
+        }
+
+        [Fact]
+        public void APressWithNoStrategyForItsTypeIsRefused()
+        {
+            var request = Request(ConnectionStrategyType.ShoutDown, r => throw new InvalidOperationException());
+
+            Assert.False(Store(ConnectionStrategyType.Intercom).OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(request));
+
+            Assert.Empty(_executed);
+        }
+
+        [Fact]
+        public async Task SplittingALegOffAConferenceNotOnAnSfuAsksForTheDisconnectThatTheOtherSideTakesAsASplit()
+        {
+            var connections = new ConnectionStore();
+            var legOne = Fake.Of<ICdtExtensionAppearanceModel>((name, args) => name == "get_C9RefNum" ? "LA-1" : null);
+            var legTwo = Fake.Of<ICdtExtensionAppearanceModel>((name, args) => name == "get_C9RefNum" ? "LA-2" : null);
+            var conference = (CloudDialToneConnection)connections.CreateCloudDialToneConnection(AudioDeviceTarget.Microphone, legOne, CloudDialToneInvokeMode.Connect);
+            conference.Add(new CloudDialToneConnection(legTwo, AudioDeviceTarget.Microphone, CloudDialToneInvokeMode.Connect));
+
+            var split = (CdtConferenceSplitRequest)await Store(ConnectionStrategyType.Intercom, connections).GetRequestParameterForConferenceSplit(legTwo);
+
+            Assert.Same(legOne, split.LegOneModel);
+            Assert.True(new InstantMessage { CdtConferenceAction = CdtInstantMessageService.GetActionString(split.ConferenceAction) }.IsSplitLegTwo());
+        }
+    }
+}
