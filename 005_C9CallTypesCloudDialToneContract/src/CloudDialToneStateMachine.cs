@@ -21,7 +21,6 @@ namespace C9CallTypes.CloudDialTone.Contracts
         Unsupervised,
 
         // Added from the callers: no part holds these values; their numbers are this build's own.
-        Active,
         GroupListen,
         PrivateHold,
     }

@@ -520,20 +520,21 @@ namespace QuabeVia.Components.ExtensionAppearances
         }
 
         /// <summary>
-        /// Decides whether target may be the second leg. An Active target always qualifies.
-        /// GroupListen or PrivateHold qualifies only when an Active appearance is already live on
-        /// the device. Every other state is rejected, including when current is null.
+        /// Decides whether target may be the second leg. A target on the normal (not conferenced)
+        /// state machine always qualifies. GroupListen or PrivateHold qualifies only when a normal
+        /// appearance is already live on the device. Every other state is rejected, including when
+        /// current is null.
         /// </summary>
         private bool IsValidActiveCallForLeg2(CdtExtensionAppearanceModel target, CdtExtensionAppearanceModel current)
         {
-            if (target.StateMachine == CloudDialToneStateMachine.Active)
+            if (target.StateMachine == CloudDialToneStateMachine.Normal)
             {
                 return true;
             }
             else if (target.StateMachine == CloudDialToneStateMachine.GroupListen || target.StateMachine == CloudDialToneStateMachine.PrivateHold)
             {
                 // GroupListen and PrivateHold - must be active regardless
-                return current != null && current.StateMachine == CloudDialToneStateMachine.Active;
+                return current != null && current.StateMachine == CloudDialToneStateMachine.Normal;
             }
 
             return false;
