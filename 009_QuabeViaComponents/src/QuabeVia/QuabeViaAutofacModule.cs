@@ -73,7 +73,11 @@ namespace QuabeVia
             builder.RegisterType<DynamicIntercomRecentsService>().As<IDynamicIntercomRecentsService>().SingleInstance();
             builder.RegisterType<RingDownAttributeService>().As<IRingdownAttributeService>().SingleInstance();
             builder.RegisterType<BroadcastService>().As<IBroadcastService>().SingleInstance();
-            builder.RegisterType<PlaybackService>().As<QuabeVia.Components.IPlaybackService>().SingleInstance();
+            // One playback service serves the call history and, through CommonModule's FunctionService,
+            // the function keys: both interfaces map to the one singleton.
+            builder.RegisterType<PlaybackService>().RegisterSingleton();
+            builder.ContainerRegistry.Register(typeof(QuabeVia.Components.IPlaybackService), typeof(PlaybackService), null);
+            builder.ContainerRegistry.Register(typeof(DrameNix.Common.Components.Audio.IPlaybackService), typeof(PlaybackService), null);
             builder.RegisterType<TranscriptionService>().As<ITranscriptionService>().SingleInstance();
             builder.RegisterType<SfuService>().As<ISfuService>().SingleInstance();
             builder.RegisterType<ButtonBoardManager>().As<IButtonBoardManager>().SingleInstance();
