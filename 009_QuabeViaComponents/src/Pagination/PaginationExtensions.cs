@@ -28,6 +28,13 @@ namespace QuabeVia.Components.Pagination
             return paginationService.ApplicationSizeService.MaximumPages > paginationService.Pages.Count();
         }
 
+        public static bool FavoriteHasSpace(this IPage favoritePage)
+        {
+            // The favorite page keeps at least two empty float slots, so it has space while more
+            // than two are left.
+            return favoritePage.Items.Count(p => p.IsFloat && p.IsBlank) > 2;
+        }
+
         private static IEnumerable<IPage> ToPages(IPaginationService paginationService)
         {
             // The favorite page is appended to a copy, so the service's page list stays unchanged.

@@ -38,6 +38,9 @@ using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.Pbx.Services.PbxServices;
 using C9CallTypes.Pbx.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
+using IPbxExtensionAppearanceViewModel = C9CallTypes.Pbx.Contracts.IPbxExtensionAppearanceViewModel;
+using IAutoCompletable = DrameNix.Common.Controls.AutoComplete.IAutoCompletable;
 
 #nullable disable
 namespace QuabeVia.Components.Pagination
@@ -309,7 +312,7 @@ namespace QuabeVia.Components.Pagination
     /// </summary>
     private CdtAppearancePageSelectionMode CheckPageSpaces()
     {
-      CdtAppearancePageSelectionMode spaces = CdtAppearancePageSelectionMode.None;
+      CdtAppearancePageSelectionMode spaces = CdtAppearancePageSelectionMode.Pages;
       if (this.CurrentExtension == null)
         return spaces;
       List<IPage> list1 = this._paginationService.Pages.ToList<IPage>();
@@ -323,9 +326,9 @@ namespace QuabeVia.Components.Pagination
       // spaces plus the appearances already provisioned exceed the extension's appearance count.
       bool flag = num1 + provisionedCdtAppearances > num2;
       if (this._paginationService.ApplicationSizeService.MaximumPages > list1.Count & flag)
-        spaces = CdtAppearancePageSelectionMode.None;
+        spaces = CdtAppearancePageSelectionMode.Pages;
       else
-        spaces = num1 < this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>() - provisionedCdtAppearances ? CdtAppearancePageSelectionMode.PreSelect : CdtAppearancePageSelectionMode.Lock;
+        spaces = num1 < this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>() - provisionedCdtAppearances ? CdtAppearancePageSelectionMode.Buttons : CdtAppearancePageSelectionMode.NoSpace;
       return spaces;
     }
 
@@ -541,7 +544,7 @@ namespace QuabeVia.Components.Pagination
           // Returns false when every appearance is placed, which stops the recursion.
           if (model == null)
             return false;
-          page.Replace(paginationItem, (IPaginationItem) new PaginationItem((object) model, (IPaginationLayoutEditService) this));
+          page.Replace(paginationItem, (IPaginationItem) new PaginationItem(model, (IPaginationLayoutEditService) this));
         }
       }
       return true;
@@ -561,7 +564,7 @@ namespace QuabeVia.Components.Pagination
         // take that extension's next appearance.
         if (this._selectedAutoCompletableItem?.PaginationItem.Item is ICdtExtensionAppearanceModel pageAppearanceModel)
           this.CurrentExtension = pageAppearanceModel.ExtensionViewModel;
-        PaginationItem paginationItem = new PaginationItem((object) this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
+        PaginationItem paginationItem = new PaginationItem(this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
         page1.InsertNewItem(index1, (IPaginationItem) paginationItem);
         this.CalculateCdtLineAppearances();
         this.RefreshCdtLineAppearances((IList<IPage>) this.Pages);
@@ -571,7 +574,7 @@ namespace QuabeVia.Components.Pagination
       }
       else if (this._selectedAutoCompletableItem?.PaginationItem.Item is IPbxExtensionAppearanceViewModel itemAppearanceViewModel)
       {
-        PaginationItem paginationItem = new PaginationItem((object) itemAppearanceViewModel.ExtensionViewModel.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
+        PaginationItem paginationItem = new PaginationItem(itemAppearanceViewModel.ExtensionViewModel.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
         page1.InsertNewItem(index1, (IPaginationItem) paginationItem);
         this.CalculateAppearanceInstances();
         this.RefreshLineAppearances((IList<IPage>) this.Pages);
@@ -732,7 +735,7 @@ namespace QuabeVia.Components.Pagination
 
     private void RefreshCdtLineAppearances(IList<IPage> allPages)
     {
-      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Cdt)
+      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.CDT)
         return;
       foreach (ICdtExtensionViewModel extension in (IEnumerable<ICdtExtensionViewModel>) this._cdtManager.Extensions)
       {
@@ -763,7 +766,7 @@ namespace QuabeVia.Components.Pagination
 
     private void RefreshLineAppearances(IList<IPage> allPages)
     {
-      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Lcl)
+      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Pbx)
         return;
       foreach (IPbxExtensionViewModel extension in (IEnumerable<IPbxExtensionViewModel>) this._pbxManager.Extensions)
       {
@@ -793,7 +796,7 @@ namespace QuabeVia.Components.Pagination
           // On other PBX types, the extension reorders its own appearance list from layout order.
           // Distinct drops an item that appears twice by reference.
           List<IPbxExtensionAppearanceViewModel> list = allPages.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).ToList<IPaginationItem>().Distinct<IPaginationItem>().Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.Item is IPbxExtensionAppearanceViewModel appearanceViewModel && appearanceViewModel.ExtensionViewModel == extension)).Select<IPaginationItem, IDialPadItem>((Func<IPaginationItem, IDialPadItem>) (p => p.Item)).ToList<IDialPadItem>().OfType<IPbxExtensionAppearanceViewModel>().ToList<IPbxExtensionAppearanceViewModel>();
-          extension.ReOrderLineAppearances((IList<IPbxExtensionAppearanceViewModel>) list);
+          extension.ReOrderLineAppearances(list);
         }
       }
     }
@@ -807,7 +810,7 @@ namespace QuabeVia.Components.Pagination
     {
       if (enterEditMode)
       {
-        this._uiClickModeService.ChangeMode(UIClickMode.Edit);
+        this._uiClickModeService.ChangeMode(UIClickMode.Normal);
         this._logService.Kpi("Edit Mode function used");
       }
       this.IsEditingMode = enterEditMode;
@@ -824,7 +827,7 @@ namespace QuabeVia.Components.Pagination
 
     private void SetupCdtLineAppearancePages()
     {
-      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Cdt)
+      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.CDT)
         return;
       // Picker layout: the placeholder at 0, the favorite page at 1, then the selectable pages,
       // and a new-page entry last that is enabled only if CanAddPage allows it.
@@ -854,7 +857,7 @@ namespace QuabeVia.Components.Pagination
       // Order for the add-button list: Internal, Sip, Other, Audio, Hoot, PBX appearances, PBX
       // speed dials, CDT appearances, CDT speed dials, None and TvAudio, then by label within each
       // group.
-      foreach (IPaginationItem paginationItem1 in this._paginationService.AllItems.OrderByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Internal)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Sip)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Other)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Audio)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Hoot)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxExtensionAppearanceViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtExtensionAppearanceModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.None)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.TvAudio)).ThenBy<IPaginationItem, string>((Func<IPaginationItem, string>) (s => s.Item.ButtonLabel)).ToList<IPaginationItem>())
+      foreach (IPaginationItem paginationItem1 in this._paginationService.AllItems.OrderByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.ShoutDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.RingDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Intercom)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.GroupBroadcast)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Hoot)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxExtensionAppearanceViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtExtensionAppearanceModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.None)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.TvAudio)).ThenBy<IPaginationItem, string>((Func<IPaginationItem, string>) (s => s.Item.ButtonLabel)).ToList<IPaginationItem>())
       {
         IPaginationItem paginationItem = paginationItem1;
         IDialPadItem dialPadItem1 = paginationItem.Item;
@@ -898,7 +901,7 @@ namespace QuabeVia.Components.Pagination
 
     private void CalculateAppearanceInstances()
     {
-      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Lcl)
+      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Pbx)
         return;
       // Only non-float placements count. An extension stays selectable while it has fewer
       // placements than its NumberOfAppearance.
@@ -916,7 +919,7 @@ namespace QuabeVia.Components.Pagination
 
     private void CalculateCdtLineAppearances()
     {
-      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.Cdt)
+      if (this._userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.CDT)
         return;
       List<IPaginationItem> allItems = this.Pages.Where<IPage>((Func<IPage, bool>) (p => !p.IsBlank)).SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).ToList<IPaginationItem>();
       foreach (IPaginationItemAdapter paginationItemAdapter in this.AllPaginationItems.Where<IPaginationItemAdapter>((Func<IPaginationItemAdapter, bool>) (p => p.PaginationItem.Item is ICdtExtensionAppearanceModel)))
@@ -1100,14 +1103,14 @@ namespace QuabeVia.Components.Pagination
           IDialPadItem dialPadItem1 = paginationItem.Item;
           switch (dialPadItem1.CallType)
           {
-            case CallType.Internal:
-            case CallType.Sip:
+            case CallType.ShoutDown:
+            case CallType.RingDown:
               await this._buttonConnectionManager.Value.Unsubscribe(paginationItem.Id);
               continue;
-            case CallType.Audio:
+            case CallType.GroupBroadcast:
               await this._buttonConnectionManager.Value.Unsubscribe(paginationItem.Id);
               continue;
-            case CallType.Other:
+            case CallType.Intercom:
               if (!(dialPadItem1 is ISipDynamicIntercomSpeedDialModel intercomSpeedDial))
               {
                 await this._buttonConnectionManager.Value.Unsubscribe(paginationItem.Id);
@@ -1125,7 +1128,7 @@ namespace QuabeVia.Components.Pagination
                 this._pbxManager.RemoveSpeedDial(pbxSpeedDialViewModel.C9RefNum);
               }
               continue;
-            case CallType.Cdt:
+            case CallType.CloudDialTone:
               if (paginationItem.Item is ICdtSpeedDialViewModel speedDialViewModel)
               {
                 this._paginationService.AllItems.Remove(paginationItem);

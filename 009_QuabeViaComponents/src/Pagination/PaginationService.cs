@@ -33,7 +33,7 @@ using QuabeVia.Components.RequestInvitation;
 using QuabeVia.Components.Pagination;
 using C9ButtonBoard.Contracts;
 using C9ButtonBoard.Contracts.Services;
-using NuGet;
+using DrameNix.Common.Extensions;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using Prism.Commands;
 using Prism.Mvvm;
@@ -44,6 +44,11 @@ using C9Logging.Contracts;
 using C9CallTypes.AudioBroadcast.Contracts;
 using C9CloudHub.Contracts.Services;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
+using C9CallTypes.CloudDialTone;
+using C9CallTypes.Group.Contracts;
+using IPendingButton = DrameNix.Common.DialPadState.IPendingButton;
+using IPbxExtensionAppearanceViewModel = C9CallTypes.Pbx.Contracts.IPbxExtensionAppearanceViewModel;
 
 namespace QuabeVia.Components.Pagination
 {
@@ -52,6 +57,7 @@ namespace QuabeVia.Components.Pagination
     {
         private readonly ILogService _logService;
         private readonly IButtonStore _buttonStore;
+        private readonly IGroupStore _groupStore;
         private readonly IBroadcastService _broadcastService;
         private readonly IRestCallService _restCallService;
         private readonly ISpeedDialExtensionManagerFactory _speedDialExtensionManagerFactory;
@@ -93,6 +99,7 @@ namespace QuabeVia.Components.Pagination
         public PaginationService(
             ILogService logService,
             IButtonStore buttonStore,
+            IGroupStore groupStore,
             IBroadcastService broadcastService,
             IRestCallService restCallService,
             IApplicationSizeService applicationSizeService,
@@ -116,6 +123,7 @@ namespace QuabeVia.Components.Pagination
             _logService = logService;
             ApplicationSizeService = applicationSizeService;
             _buttonStore = buttonStore;
+            _groupStore = groupStore;
             _broadcastService = broadcastService;
             _restCallService = restCallService;
             _speedDialExtensionManagerFactory = speedDialExtensionManagerFactory;
@@ -144,9 +152,6 @@ namespace QuabeVia.Components.Pagination
             DisplayedPages = new ObservableCollection<IPage>();
             PageNextCommand = new DelegateCommand(() => PageNext(false));
             PagePreviousCommand = new DelegateCommand(() => PagePrevious(false));
-
-            //Setup Cloud hub
-            _cloudHubService.RegisterPaginationService(this);
         }
 
         private void PagePrevious(bool disableCloudHubModeCancel)
@@ -392,13 +397,13 @@ namespace QuabeVia.Components.Pagination
             }
 
             //Get Available Buttons
-            foreach (var item in _buttonStore.Buttons.OfType<IDialPadItem>().Union(_buttonStore.Groups))
+            foreach (var item in _buttonStore.Buttons.OfType<IDialPadItem>().Union(_groupStore.Groups))
             {
                 AllItems.Add(new PaginationItem(item, _paginationLayoutEditService));
             }
 
             //Get Available Extensions
-            if (_speedDialExtensionManagerFactory.ExtensionMode != ExtensionMode.Off)
+            if (_speedDialExtensionManagerFactory.ExtensionMode != ExtensionMode.None)
             {
                 foreach (var sd in _speedDialExtensionManagerFactory.SpeedDials)
                 {
@@ -562,7 +567,7 @@ namespace QuabeVia.Components.Pagination
                 FavoritePage.AddItem(newItem);
                 UpdatePages(_pages, null, FavoritePage);
 
-                _notificationService.Publish("Button added on Favorite Page.");
+                _notificationService.Publish("Button added on Favorite Page.", NotificationLevel.Success);
             }
             else
             {
@@ -573,7 +578,7 @@ namespace QuabeVia.Components.Pagination
                     page.AddItem(newItem);
                     UpdatePages(_pages, null, FavoritePage);
 
-                    _notificationService.Publish($"Button added on page {page.Number}.");
+                    _notificationService.Publish($"Button added on page {page.Number}.", NotificationLevel.Success);
                 }
                 else if (_pages.Count < ApplicationSizeService.MaximumPages)
                 {
@@ -582,7 +587,7 @@ namespace QuabeVia.Components.Pagination
 
                     UpdatePages(_pages, null, FavoritePage);
 
-                    _notificationService.Publish("Button added on a new page.");
+                    _notificationService.Publish("Button added on a new page.", NotificationLevel.Success);
                 }
             }
 
@@ -642,7 +647,7 @@ namespace QuabeVia.Components.Pagination
             button.UnsubscribeFromChannel();
             (button as IRemoteStatusTracker)?.RemoteButtonDeleted();
             _buttonStore.RemoveButton(button);
-            _buttonBoardService.ButtonDeleted(button, _buttonStore);
+            _buttonBoardService.ButtonDeleted(button);
             button.Dispose();
         }
 
@@ -710,7 +715,7 @@ namespace QuabeVia.Components.Pagination
                 AddItemIntoFlexMode(item);
             }
 
-            _notificationService.Publish("Box-On added to button layout.");
+            _notificationService.Publish("Box-On added to button layout.", NotificationLevel.Success);
 
             UpdatePages(_pages, targetPage, favPage: FavoritePage);
         }
@@ -1129,7 +1134,7 @@ namespace QuabeVia.Components.Pagination
             }
 
             //Add broadcast
-            var broadcastItems = AllItems.Where(x => x.Item.CallType == CallType.BroadcastTo).ToList();
+            var broadcastItems = AllItems.Where(x => x.Item.CallType == CallType.AudioBroadcast).ToList();
             _logService.Info($"Migrating Audio Broadcast. {broadcastItems.Count} channels.");
             pages.AddRange(ItemsToPages(broadcastItems, "Broadcast"));
 
@@ -1372,15 +1377,15 @@ namespace QuabeVia.Components.Pagination
             switch (item.Item.CallType)
             {
                 case CallType.None: return ItemType.Blank;
-                case CallType.Audio: case CallType.Video: case CallType.ScreenShare: case CallType.IncomingAudioCall: return ItemType.Button;
-                case CallType.GroupAudio: return item.Item is ISipDynamicIntercomSpeedDialModel ? ItemType.DynamicIntercom : ItemType.Button;
-                case CallType.IntercomTo: return item.Item is IPbxExtensionAppearanceViewModel ? ItemType.PBX : ItemType.SpeedDial;
-                case CallType.BoxOn:
+                case CallType.ShoutDown: case CallType.RingDown: case CallType.NonMulticastHoot: case CallType.TvAudio: case CallType.GroupBroadcast: return ItemType.Button;
+                case CallType.Intercom: return item.Item is ISipDynamicIntercomSpeedDialModel ? ItemType.DynamicIntercom : ItemType.Button;
+                case CallType.Pbx: return item.Item is IPbxExtensionAppearanceViewModel ? ItemType.PBX : ItemType.SpeedDial;
+                case CallType.CloudDialTone:
                     if (item.Item is CdtBoxOnExtensionAppearanceModel boxOn)
                         return boxOn.Underlying.BoxOnInfo?.SpeedDial != null ? ItemType.SpeedDial : ItemType.Blank;
                     return item.Item is ICdtExtensionAppearanceModel ? ItemType.CDT : ItemType.SpeedDial;
-                case CallType.BroadcastTo: return ItemType.BroadcastTo;
-                case CallType.DistributedIntercom: return ItemType.C2C;
+                case CallType.AudioBroadcast: return ItemType.BroadcastTo;
+                case CallType.HootIntercom: return ItemType.C2C;
                 default: return ItemType.Blank;
             }
         }
@@ -1402,7 +1407,7 @@ namespace QuabeVia.Components.Pagination
         {
             // Broadcast channels are left out of the displayed items; favorite float slots are
             // skipped.
-            foreach (var pageItem in DisplayedPages.SelectMany(p => p.Items).Where(i => i.Item.CallType != CallType.BroadcastTo))
+            foreach (var pageItem in DisplayedPages.SelectMany(p => p.Items).Where(i => i.Item.CallType != CallType.AudioBroadcast))
             {
                 yield return pageItem.Item;
             }
@@ -1516,7 +1521,7 @@ namespace QuabeVia.Components.Pagination
                 // its id (case-insensitive) and its connection state is Live; otherwise, unless
                 // the state is still Pending, it is removed.
                 if (pendingButtonItem != null && !AllItems.Any(i => string.Equals(i.Id, pendingButton.Id, StringComparison.InvariantCultureIgnoreCase) && i != pendingButton) &&
-                    connectionStates.Any(i => string.Equals(i.Key, pendingButtonItem.C9RefNum, StringComparison.InvariantCultureIgnoreCase) && i.Value == ConnectionState.Live))
+                    connectionStates.Any(i => string.Equals(i.Key, pendingButtonItem.C9RefNum, StringComparison.InvariantCultureIgnoreCase) && i.Value == ConnectionState.Approved))
                 {
                     //Make button
                     var page = GetPage(pendingButton.Id);
