@@ -308,7 +308,7 @@ namespace QuabeVia.Components.Pagination
 
     /// <summary>
     /// Decides how the page picker behaves for placing the current CDT extension's appearances. It
-    /// returns None when no extension is current.
+    /// returns Pages when no extension is current.
     /// </summary>
     private CdtAppearancePageSelectionMode CheckPageSpaces()
     {
@@ -322,7 +322,7 @@ namespace QuabeVia.Components.Pagination
       // spaces per page, that is 2 × 24 = 48; with 5 blanks, 48 − 5 = 43.
       int num1 = Math.Abs((this._paginationService.ApplicationSizeService.MaximumPages - list1.Count) * PaginationService.SpacesPerPage - list1.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.IsBlank)));
       int num2 = this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>();
-      // Page choice stays open (None) only while another page can still be added and the free
+      // Page choice stays open (Pages) only while another page can still be added and the free
       // spaces plus the appearances already provisioned exceed the extension's appearance count.
       bool flag = num1 + provisionedCdtAppearances > num2;
       if (this._paginationService.ApplicationSizeService.MaximumPages > list1.Count & flag)

@@ -1518,7 +1518,7 @@ namespace QuabeVia.Components.Pagination
             {
                 var pendingButtonItem = pendingButton.Item as IPendingButton;
                 // A pending item becomes a real button only when no other item in AllItems shares
-                // its id (case-insensitive) and its connection state is Live; otherwise, unless
+                // its id (case-insensitive) and its connection state is Approved; otherwise, unless
                 // the state is still Pending, it is removed.
                 if (pendingButtonItem != null && !AllItems.Any(i => string.Equals(i.Id, pendingButton.Id, StringComparison.InvariantCultureIgnoreCase) && i != pendingButton) &&
                     connectionStates.Any(i => string.Equals(i.Key, pendingButtonItem.C9RefNum, StringComparison.InvariantCultureIgnoreCase) && i.Value == ConnectionState.Approved))
