@@ -52,6 +52,8 @@ public partial class App : PrismApplication
         containerRegistry.RegisterSingleton<IShellVisibilityService, ShellVisibilityService>();
         containerRegistry.RegisterSingleton<IShellViewModel, ShellViewModel>();
         containerRegistry.RegisterDialog<PathDisplayer, PathDisplayerViewModel>();
+        // No module registers the program's dialog service, which the layout editor and many views take.
+        containerRegistry.RegisterSingleton<DrameNix.Common.Services.IDialogService, DrameNix.Common.Services.DialogService>();
     }
 
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
