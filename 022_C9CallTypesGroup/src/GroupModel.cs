@@ -423,7 +423,7 @@ namespace C9CallTypes.Group
 
                 // The saved group holds the current member buttons in Members order, with each
                 // one's selection, label and latching mode, and replaces the stored button list.
-                var response = await _protobufService.PutAsync(parameters, group, (string)null, true, (string)null, false, (CancellationTokenSource)null);
+                var response = await _protobufService.PutAsync<BroadcastGroup>(parameters, group, (string)null, true, (string)null, false, (CancellationTokenSource)null);
                 if (!response.IsSuccessStatusCode)
                 {
                     IsLatching = !IsLatching;
@@ -462,16 +462,16 @@ namespace C9CallTypes.Group
                 {
                     if (c?.ToConnect != null)
                     {
-                        // Only PBX shoutdown lines are connected, as a single call given all their
-                        // ids; live-listen groups in the same result are unmuted instead of
+                        // Only shout-down lines are connected, as a single call given all their
+                        // ids; boxed-on lines in the same result are unmuted instead of
                         // connected.
-                        var cc = c.ToConnect.Match(CallType.PBXShoutdown).ToList();
+                        var cc = c.ToConnect.Match(CallType.ShoutDown).ToList();
 
                         _gatewayService.ShoutdownConnect(cc.Select(x => x.Id).ToArray(), true, c.ToConnect.Device);
 
                         foreach (var call in cc.Select(p => p.Underlying).OfType<ShoutDownViewModel>()) call.AudioDeviceType = c.ToConnect.Device;
 
-                        foreach (var liveListenGroup in c.ToConnect.Match(CallType.LiveListenGroup).ToList()) _gatewayService.MuteChannel(liveListenGroup.Underlying.C9RefNum, false);
+                        foreach (var liveListenGroup in c.ToConnect.Match(CallType.BoxOnCloudDialTone).ToList()) _gatewayService.MuteChannel(liveListenGroup.Underlying.C9RefNum, false);
 
                         // PushToTalk is set only after the connection request is issued, which
                         // also drives DeviceInUse and the function key state.
@@ -549,7 +549,7 @@ namespace C9CallTypes.Group
                     Invoke(InvokeMode.CommandInvoke, InvokeSource.Hardware, audioDeviceTarget);
                 }
             }
-            else if (_buttonStore.IsLatchingEnforced(CallType.PBXShoutdown, isKeyDown, ForceLatched))
+            else if (_buttonStore.IsLatchingEnforced(CallType.ShoutDown, isKeyDown, ForceLatched))
             {
                 if (isKeyDown)
                 {

@@ -16,6 +16,10 @@ namespace DrariRia.Dto {
     [pbr::OriginalName("Ring")] Ring = 1,
     [pbr::OriginalName("AutoAnswer")] AutoAnswer = 2,
     [pbr::OriginalName("AutoSpeaker")] AutoSpeaker = 3,
+    // Added from the callers: no part holds these values; their numbers are this build's own.
+    // The invitation service sends them by name as a new intercom button's receive state.
+    AutoAnswerBroadcast = 4,
+    Undefined = 5,
   }
 
 }

@@ -9,7 +9,7 @@ namespace QuabeVia.Components.Community
         public void Load(C9DependencyBuilderHost builder)
         {
             // Community module
-            _ = builder.RegisterType<CommunityViewModel>().As<ICommunityViewModel>().SingleInstance().AutoActivate();
+            builder.RegisterType<CommunityViewModel>().As<ICommunityViewModel>().SingleInstance().AutoActivate();
             // Registered without a lifetime, so each resolve gets a new view.
             _ = builder.RegisterType<QuabeVia.Components.Community.Community>();
 
@@ -23,8 +23,8 @@ namespace QuabeVia.Components.Community
 
             // Connection Invite module
             _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.CreateConnectionViewModel>().As<QuabeVia.Components.Community.ConnectionInvite.ICreateConnectionViewModel>().SingleInstance();
-            _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.IntercomInviteService>().As<QuabeVia.Components.Community.ConnectionInvite.IIntercomInviteService>().SingleInstance();
-            _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.IntercomInviteViewModel>().As<QuabeVia.Components.Community.ConnectionInvite.IIntercomInviteViewModel>().SingleInstance();
+            _ = builder.RegisterType<C9CallTypes.Intercom.Wpf.IntercomInvite.IntercomInviteService>().As<C9CallTypes.Intercom.Wpf.IntercomInvite.IIntercomInviteService>().SingleInstance();
+            _ = builder.RegisterType<C9CallTypes.Intercom.Wpf.IntercomInvite.IntercomInviteViewModel>().As<C9CallTypes.Intercom.Wpf.IntercomInvite.IIntercomInviteViewModel>().SingleInstance();
             // This duplicates the registration above. The last registration for an interface wins
             // by default, so the result is still one singleton.
             _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.CreateConnectionViewModel>().As<QuabeVia.Components.Community.ConnectionInvite.ICreateConnectionViewModel>().SingleInstance();
@@ -33,7 +33,7 @@ namespace QuabeVia.Components.Community
             _ = builder.RegisterType<AcceptInvitationViewModel>().As<IAcceptInvitationViewModel>().SingleInstance();
 
             // Sip Dynamic Intercom button
-            _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.SipDynamicIntercomConfirmationViewModel>().As<QuabeVia.Components.Community.ConnectionInvite.ISipDynamicIntercomConfirmationViewModel>().SingleInstance();
+            _ = builder.RegisterType<C9CallTypes.Intercom.Wpf.IntercomInvite.SipDynamicIntercomConfirmationViewModel>().As<C9CallTypes.Intercom.Wpf.IntercomInvite.ISipDynamicIntercomConfirmationViewModel>().SingleInstance();
 
             // My Connection module
             _ = builder.RegisterType<MyConnectionsViewModel>().As<IMyConnectionsViewModel>().SingleInstance();
@@ -45,7 +45,7 @@ namespace QuabeVia.Components.Community
             _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.NewConnection>();
 
             // Update button module
-            _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.IntercomConfirmationViewModel>().As<QuabeVia.Components.Community.ConnectionInvite.IIntercomConfirmationViewModel>().SingleInstance();
+            _ = builder.RegisterType<C9CallTypes.Intercom.Wpf.IntercomInvite.IntercomConfirmationViewModel>().As<C9CallTypes.Intercom.Wpf.IntercomInvite.IIntercomConfirmationViewModel>().SingleInstance();
             // The confirmation view itself is a singleton, so only one instance exists for the
             // app's lifetime.
             _ = builder.RegisterType<QuabeVia.Components.Community.ConnectionInvite.IntercomConfirmationView>().As<QuabeVia.Components.Community.ConnectionInvite.IIntercomConfirmationView>().SingleInstance();

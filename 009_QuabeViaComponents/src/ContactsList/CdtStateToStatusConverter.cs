@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Data;
 using DrameNix.Common.Converters;
 using C9StateMachine;
+using QuabeVia.Converter;
 
 namespace QuabeVia.Components.ContactsList
 {

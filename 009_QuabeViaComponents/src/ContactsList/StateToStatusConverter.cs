@@ -2,7 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using DrameNix.Common.Converters;
-using DrameNix.Common.Pbx.Models;
+using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
+using QuabeVia.Converter;
 using C9StateMachine;
 
 namespace QuabeVia.Components.ContactsList

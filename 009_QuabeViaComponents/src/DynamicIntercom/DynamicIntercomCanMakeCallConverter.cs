@@ -34,10 +34,10 @@ namespace QuabeVia.Components.DynamicIntercom
 	public static class DynamicIntercomExtension
 	{
 		/// <summary>
-		/// Only Idle and Ringing users can be called.
+		/// Only Idle and Available users can be called.
 		/// </summary>
 		public static bool CanMakeOutgoingCall(this DynamicIntercomUserStatus status) {
-			return status == DynamicIntercomUserStatus.Idle || status == DynamicIntercomUserStatus.Ringing;
+			return status == DynamicIntercomUserStatus.Idle || status == DynamicIntercomUserStatus.Available;
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace C9CallTypes.Group.Wpf.GlobalSearchView
         protected override void ExecuteAction()
         {
             // The group is invoked first; the base action then runs, which may close the search.
-            base.Underlying.Invoke(InvokeMode.Invoke);
+            base.Underlying.Invoke(InvokeMode.Invoke, InvokeSource.Ui);
             base.ExecuteAction();
         }
     }

@@ -36,7 +36,7 @@ namespace C9CallTypes.Group.Connection
 
             var result = new GroupConnectionResult();
 			// Save the actual device here before we mess around with it
-            var device = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.Internal);
+            var device = request.TargetDevice ?? _audioDeviceManager.GetTargetDevice(CallType.Intercom);
 
 			// None always fails; otherwise the device must be usable only when no group connection
 			// exists yet.
@@ -77,14 +77,14 @@ namespace C9CallTypes.Group.Connection
         public override ConnectionStrategyType StrategyType => ConnectionStrategyType.Search;
 
         /// <summary>
-        /// Yields the other devices in order Handset, Speaker, Ptt; e.g. Speaker gives Handset then
-        /// Ptt.
+        /// Yields the other devices in order Handset, Speaker, right handset; e.g. Speaker gives
+        /// Handset then the right handset.
         /// </summary>
         protected IEnumerable<AudioDeviceTarget> GetDevicesExcept(AudioDeviceTarget device)
         {
             if (device != AudioDeviceTarget.Handset) yield return AudioDeviceTarget.Handset;
             if (device != AudioDeviceTarget.Speaker) yield return AudioDeviceTarget.Speaker;
-            if (device != AudioDeviceTarget.Ptt) yield return AudioDeviceTarget.Ptt;
+            if (device != AudioDeviceTarget.RightHandset) yield return AudioDeviceTarget.RightHandset;
         }
     }
 }

@@ -45,5 +45,7 @@ namespace DrameNix.Common.Models
         global::DrameNix.Common.ProductType.ProductType? ProductType { get; }
 
         string StreetLinxApi { get; }
+
+        string StreetLinxDirectory { get; }
     }
 }

@@ -19,6 +19,7 @@ using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Extensions;
 using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.Models;
 using DrameNix.Common.Models.Groups;
@@ -240,9 +241,9 @@ namespace QuabeVia.Components.Community
 			{
 				// Group mode is the catch-all: anything that is not intercom, hoot or TV audio
 				// counts as a group connection.
-				if (conn.C9RefNum.GetCallType() == CallType.Intercom ||
-				    conn.C9RefNum.GetCallType() == CallType.Hoot ||
-				    conn.C9RefNum.GetCallType() == CallType.TvAudio || _suppressFreshView)
+				if (CallButtonTypes.GetCallType(conn.C9RefNum) == CallType.Intercom ||
+				    CallButtonTypes.GetCallType(conn.C9RefNum) == CallType.Hoot ||
+				    CallButtonTypes.GetCallType(conn.C9RefNum) == CallType.TvAudio || _suppressFreshView)
 				{
 					return false;
 				}
@@ -285,7 +286,7 @@ namespace QuabeVia.Components.Community
 			// the first one in this order wins.
 			if (IsIntercomConnections)
 			{
-				if (conn.C9RefNum.GetCallType() != CallType.Intercom)
+				if (CallButtonTypes.GetCallType(conn.C9RefNum) != CallType.Intercom)
 				{
 					return false;
 				}
@@ -325,7 +326,7 @@ namespace QuabeVia.Components.Community
 			// reference number.
 			if (IsTvAudioConnections)
 			{
-				if (conn.C9RefNum.GetCallType() != CallType.TvAudio)
+				if (CallButtonTypes.GetCallType(conn.C9RefNum) != CallType.TvAudio)
 				{
 					return false;
 				}
@@ -333,7 +334,7 @@ namespace QuabeVia.Components.Community
 
 			if (IsHootConnections)
 			{
-				if (conn.C9RefNum.GetCallType() != CallType.Hoot)
+				if (CallButtonTypes.GetCallType(conn.C9RefNum) != CallType.Hoot)
 				{
 					return false;
 				}

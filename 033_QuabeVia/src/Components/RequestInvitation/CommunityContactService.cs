@@ -82,7 +82,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
         _taskFactory = taskFactory;
         SpeedDialExtensionManagerFactory = speedDialExtensionManagerFactory;
         // After every add, update or delete, the full contact list is pushed to the button board.
-        ContactListChanged += items => buttonBoardService.RefreshPbx(items);
+        ContactListChanged += items => buttonBoardService.RefreshPbx(items, null);
         buttonPositionViewModel.Init(this);
         AddOutlookAsCloud9ContactCommand = new DelegateCommand<ContactInfoWrapper>(async contact => await AddToCloud9ContactAsync(contact));
         SubscribeCommand = new DelegateCommand<ContactInfoWrapper>(async c => await ProvisionSpeedDial(c));
@@ -91,7 +91,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
         // by one entry per share-target filter.
         Filters = new List<ContactFilterMode>
             {
-                new("All")
+                new("All", null)
             }
             .Concat(ContactShareTargetExtensions.ContactsFilters.Select(mode => new ContactFilterMode(mode.ToStringExt(), mode)))
             .ToList();
@@ -378,7 +378,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
         // IsFavorite marks a successful creation. AddToCloud9ContactAsync reads it to decide
         // whether the contact stopped being a mail-client contact.
         contact.IsFavorite = true;
-        _notificationService.Publish("Contact created successfully!");
+        _notificationService.Publish("Contact created successfully!", NotificationLevel.Success);
         
         var contactWrapper = new ContactInfoWrapper(contact, selectedPage?.Page, contact.IsOwned(_userInfoCacheService));
         if (createSpeedDial)
@@ -441,7 +441,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
             return false;
         }
         
-        _notificationService.Publish("Contact edited successfully!");
+        _notificationService.Publish("Contact edited successfully!", NotificationLevel.Success);
         
         var speedDial = _paginationService.GetPage(contact.Key);
         var contactWrapper = new ContactInfoWrapper(contact, speedDial, contact.IsOwned(_userInfoCacheService));
@@ -466,7 +466,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
         // Nothing is reloaded.
         contact.Contact.SharedToUsers = contact.Contact.SharedToUsers.Concat(userTargets).OrderBy(x => x.Name).ToList();
         contact.Contact.SharedToGroups = contact.Contact.SharedToGroups.Concat(groupTargets).OrderBy(x => x.Name).ToList();
-        _notificationService.Publish("Contact shared successfully!");
+        _notificationService.Publish("Contact shared successfully!", NotificationLevel.Success);
         
         AddOrUpdateContactEntry(contact);
         return true;
@@ -534,7 +534,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
             _notificationService.Publish("Contact deletion failed.", NotificationLevel.Error);
             return;
         }
-        _notificationService.Publish("Contact deleted successfully!");
+        _notificationService.Publish("Contact deleted successfully!", NotificationLevel.Success);
         // The speed dial is removed only after the server delete succeeds, so a failed delete
         // leaves the button in place.
         await _paginationService.RemoveSpeedDial(contact.Contact.Key);
@@ -571,7 +571,7 @@ public class CommunityContactService : BindableBase, ICommunityContactService
         }
         catch (Exception e)
         {
-            _notificationService.Publish("Contact was not saved. Please try again");
+            _notificationService.Publish("Contact was not saved. Please try again", NotificationLevel.Error);
             _logService.Error(e, $"Unable to create contact from outlook contact");
             return null;
         }

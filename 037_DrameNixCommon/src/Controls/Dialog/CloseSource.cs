@@ -13,6 +13,10 @@ namespace DrameNix.Common.Controls.Dialog
 
 		NavigateAway,
 
-		AppLogOut
+		AppLogOut,
+
+		// Added from the callers: no part holds these values; their numbers are this build's own.
+		// The contact editor closes through its cancel button.
+		Cancel
 	}
 }

@@ -85,7 +85,7 @@ namespace DrameNix.Common.DialPadState
             InvokeMode connectionMode) where T : IConnection
         {
             IConnection connection;
-            if (item.CallType == CallType.Group)
+            if (item.CallType == CallType.GroupBroadcast)
                 connection = new GroupConnection(item, deviceTarget);
             else
                 throw new ArgumentOutOfRangeException();

@@ -313,7 +313,7 @@ namespace QuabeVia.Components.Community.ConnectionInvite
             {
                 { "cmd", "groupList" },
             };
-            var response = await _restCallService.GetAsync<Group>(requestData);
+            var response = await _restCallService.GetAsync<Group>(requestData, null);
             IsLoadingGroups = false;
             return response;
         }
@@ -518,7 +518,7 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                 group.FirmId == _userInfoCacheService.Value.LoginInfo.FirmId);
 
             _chainableService.Launch(new ButtonCreationParameter(self, null, null, otherUserGroup,
-                group.FirmId == _userInfoCacheService.Value.LoginInfo.FirmId));
+                group.FirmId == _userInfoCacheService.Value.LoginInfo.FirmId, CallType.None));
         }
 
         private void SelectCommunity(FirmCommunityViewModel community)

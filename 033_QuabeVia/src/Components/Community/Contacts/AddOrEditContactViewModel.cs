@@ -240,7 +240,7 @@ namespace QuabeVia.Components.Community.Contacts
 					// (false or null) returns before the finally block sets _isSaved. The form
 					// then stays open and the unsaved-changes prompt still applies.
 					if ((existingContact.SharedToGroupIds.Any() || existingContact.SharedToUserIds.Any() || existingContact.FirmShared)
-						&& _dialogService.ShowDialog($"Confirm editing contact information for \"{existingContact.FullName}\"", "Changing this contact’s information will update it for everyone it’s currently shared with. Are you sure you want to continue?", DialogType.ConfirmCancel) != true)
+						&& _dialogService.ShowDialog($"Confirm editing contact information for \"{existingContact.FullName}\"", "Changing this contact’s information will update it for everyone it’s currently shared with. Are you sure you want to continue?", DialogType.OkCancel) != true)
 					{
 						return;
 					}
@@ -357,7 +357,7 @@ namespace QuabeVia.Components.Community.Contacts
 			{
 				return true;
 			}
-			else if (_dialogService.ShowDialog("Unsaved changes", "Unsaved changes will be lost. Do you wish to proceed?", DialogType.ConfirmCancel) == true)
+			else if (_dialogService.ShowDialog("Unsaved changes", "Unsaved changes will be lost. Do you wish to proceed?", DialogType.OkCancel) == true)
 			{
 				return true;
 			}

@@ -152,7 +152,7 @@ namespace QuabeVia.Components.Community.Contacts
 
             bool? confirmDelete = _dialogService.ShowDialog($"Confirm deleting contact \"{DisplayName}\"",
                 "This action will permanently delete the contact from your list. Are you sure you want to proceed?",
-                DrameNix.Common.Events.DialogType.DeleteMessageBox);
+                DrameNix.Common.Events.DialogType.CancelDelete);
 
             // A null result from a dismissed dialog counts as "no".
             if (!confirmDelete.GetValueOrDefault())

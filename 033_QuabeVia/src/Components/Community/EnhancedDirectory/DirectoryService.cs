@@ -59,9 +59,9 @@ namespace QuabeVia.Components.Community.EnhancedDirectory
             _connectionCountController = connectionCountController;
             _audioDeviceManager = audioDeviceManager;
             _productTypeService = productTypeService;
-            // Starts with a Blank request so NavigationRequest is never null before the first
+            // Starts with an OpenDefault request so NavigationRequest is never null before the first
             // navigation.
-            NavigationRequest = new EnhancedDirectoryNavigationRequest(EnhancedDirectoryNavigationRequestType.Blank, string.Empty);
+            NavigationRequest = new EnhancedDirectoryNavigationRequest(EnhancedDirectoryNavigationRequestType.OpenDefault, string.Empty);
         }
 
         private readonly IChainableService _chainableService;
@@ -99,8 +99,8 @@ namespace QuabeVia.Components.Community.EnhancedDirectory
             var cloudDialToneExtension = _speedDialExtensionManagerFactory.GetDefaultRegisteredExtension();
 
             // A call needs both a registered default extension and a dial tone product other than
-            // None; otherwise only a warning is logged.
-            if (cloudDialToneExtension == null || _userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.None)
+            // FeatureDisabled; otherwise only a warning is logged.
+            if (cloudDialToneExtension == null || _userPreferenceCacheService.General.DialToneProduct == DialPlanProduct.FeatureDisabled)
             {
                 // The extension part of the message is empty when an extension exists and only the
                 // product is missing.
@@ -108,14 +108,14 @@ namespace QuabeVia.Components.Community.EnhancedDirectory
                 return;
             }
 
-            _speedDialExtensionManagerFactory.InvokeNumber(_audioDeviceManager.CloudDialToneDefaultDevice, cloudDialToneExtension, numberToDial, string.Empty);
+            _speedDialExtensionManagerFactory.InvokeNumber(_audioDeviceManager.CloudDialToneDefaultDevice, cloudDialToneExtension, numberToDial, string.Empty, null, null);
         }
 
         public void ViewInDirectory(string stlxId)
         {
             // The request is set before the view changes so the community screen finds it when it
             // is shown.
-            NavigationRequest = new EnhancedDirectoryNavigationRequest(EnhancedDirectoryNavigationRequestType.NavigateToItem, stlxId);
+            NavigationRequest = new EnhancedDirectoryNavigationRequest(EnhancedDirectoryNavigationRequestType.OpenById, stlxId);
             _mainViewModel.Value.CloseOpenInterfacesAndChangeView(_communityViewModel.Value);
         }
 
@@ -124,7 +124,7 @@ namespace QuabeVia.Components.Community.EnhancedDirectory
         /// </summary>
         public async Task OpenInEnhancedDirectorySearch(string searchQuery)
         {
-            NavigationRequest = new EnhancedDirectoryNavigationRequest(EnhancedDirectoryNavigationRequestType.SearchQuery, searchQuery);
+            NavigationRequest = new EnhancedDirectoryNavigationRequest(EnhancedDirectoryNavigationRequestType.Search, searchQuery);
             _mainViewModel.Value.CloseOpenInterfacesAndChangeView(_communityViewModel.Value);
         }
 
@@ -199,7 +199,7 @@ namespace QuabeVia.Components.Community.EnhancedDirectory
 
                 // A configured application parameter wins; otherwise the URL of the API named
                 // "enhancedDirectoryApp" is used, and LoginUrl is null when neither exists.
-                LoginUrl = _applicationSettingsCacheService.ApplicationParameters.PelreVexDirectory ?? _userInfoCacheService.Value.Apis.FirstOrDefault(x => x.Name == "enhancedDirectoryApp")?.Url;
+                LoginUrl = _applicationSettingsCacheService.ApplicationParameters.StreetLinxDirectory ?? _userInfoCacheService.Value.Apis.FirstOrDefault(x => x.Name == "enhancedDirectoryApp")?.Url;
 
                 // Availability comes from the live check, not from the user setting; a mismatch
                 // between the two is only logged.

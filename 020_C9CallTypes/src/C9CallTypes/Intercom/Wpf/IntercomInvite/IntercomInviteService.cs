@@ -83,7 +83,7 @@ public class IntercomInviteService : IIntercomInviteService, IDisposable
     }
 
     /// <summary>
-    /// True only when the server reports a pending or connected circuit and the matching button was
+    /// True only when the server reports a pending or approved circuit and the matching button was
     /// placed; any other approval status yields false.
     /// </summary>
     public async Task<bool> CreateIntercomInvite(OutgoingIntercomInvitation outgoingInvitation)
@@ -111,7 +111,7 @@ public class IntercomInviteService : IIntercomInviteService, IDisposable
                 _paginationService.AddPendingButtonToPage(pendingButtonItem, outgoingInvitation.Page);
                 return true;
 
-            case ConnectionState.Connected:
+            case ConnectionState.Approved:
                 var setupButtonItem = await _invitationService.SetupButton(_userInfoCacheService.Value,
                                                                            outgoingInvitation.FromLabel,
                                                                            responseData.VirtualCircuit.GroupId,
@@ -145,7 +145,7 @@ public class IntercomInviteService : IIntercomInviteService, IDisposable
         // caller returns false.
         if (!representativeGroupIds.Any() && !recipientUserIds.Any())
         {
-            _notificationService.Publish(FailedCreateInviteMessage, NotificationLevel.Error, visible: true);
+            _notificationService.Publish(FailedCreateInviteMessage, NotificationLevel.Error);
             return new StatusResponse<IcmConnectionResponse>();
         }
 
@@ -170,7 +170,7 @@ public class IntercomInviteService : IIntercomInviteService, IDisposable
         // A success status with no rows is still shown to the user as a failure.
         if (!response.IsSuccessStatusCode || response.Data?.FirstOrDefault() == null)
         {
-            _notificationService.Publish(FailedCreateInviteMessage, NotificationLevel.Error, visible: true);
+            _notificationService.Publish(FailedCreateInviteMessage, NotificationLevel.Error);
         }
 
         return response;
