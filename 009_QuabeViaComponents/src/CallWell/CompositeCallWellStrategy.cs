@@ -40,7 +40,7 @@ namespace QuabeVia.Components.CallWell
                 .Where(x => x.Device == device
                             && (
                                 x.ConnectionType == CallType.ShoutDown
-                                || x.ConnectionType == CallType.Group
+                                || x.ConnectionType == CallType.GroupBroadcast
                                 || x.ConnectionType == CallType.NonMulticastHoot
                                 || x.ConnectionType == CallType.BoxOnCloudDialTone
                               )

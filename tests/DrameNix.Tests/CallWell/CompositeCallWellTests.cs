@@ -45,7 +45,7 @@ namespace DrameNix.Tests.CallWell
         public void The_shout_down_group_hoot_and_box_on_calls_of_a_device_share_one_composite_well_that_is_kept_while_they_stay()
         {
             var shout = Call(CallType.ShoutDown, AudioDeviceTarget.LeftHandset);
-            var group = Call(CallType.Group, AudioDeviceTarget.LeftHandset);
+            var group = Call(CallType.GroupBroadcast, AudioDeviceTarget.LeftHandset);
             var hoot = Call(CallType.NonMulticastHoot, AudioDeviceTarget.LeftHandset);
             var boxOn = Call(CallType.BoxOnCloudDialTone, AudioDeviceTarget.LeftHandset);
             var strategy = Strategy();
@@ -55,7 +55,7 @@ namespace DrameNix.Tests.CallWell
                 shout, group, hoot, boxOn,
                 Call(CallType.Intercom, AudioDeviceTarget.LeftHandset),
                 Call(CallType.ShoutDown, AudioDeviceTarget.RightHandset),
-                Call(CallType.Group, AudioDeviceTarget.LeftHandset, active: false)
+                Call(CallType.GroupBroadcast, AudioDeviceTarget.LeftHandset, active: false)
             }, AudioDeviceTarget.LeftHandset);
 
             Assert.Equal(new[] { shout, group, hoot, boxOn }, well.Items);
