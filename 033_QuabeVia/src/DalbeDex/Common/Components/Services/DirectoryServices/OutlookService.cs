@@ -1,14 +1,11 @@
 using System;
 using C9Logging.Contracts;
-using DalbeDex.Common.Exceptions;
 using DrameNix.Common;
-using DrameNix.Common.Analytics;
 using DrameNix.Common.Community;
 using DrameNix.Common.Wpf.Services;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Concurrency;
 using DrameNix.Common.Components.Core;
-using DrameNix.Common.Contracts.Services;
 using DrameNix.Contracts;
 using DrameNix.Common.Events;
 using DrameNix.Common.ProductType;
@@ -25,9 +22,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.DialPadState;
-using DrameNix.Common.Utilities;
 
 using Application = Microsoft.Office.Interop.Outlook.Application;
+using ContactInfo = DalbeDex.Common.Models.ContactInfo;
 
 namespace DalbeDex.Common.Components.Services.DirectoryServices
 {
