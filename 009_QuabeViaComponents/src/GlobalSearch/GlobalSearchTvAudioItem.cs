@@ -9,6 +9,7 @@ using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.DialBoard.Button;
 using C9Logging.Contracts;
 using C9CallTypes.Composite.Contracts;
+using C9CallTypes.TvAudio;
 using QuabeVia.Components.GlobalSearch.SearchResults;
 
 namespace QuabeVia.Components.GlobalSearch
@@ -43,7 +44,7 @@ namespace QuabeVia.Components.GlobalSearch
         protected override void ExecuteAction()
         {
             // The channel is invoked before the base action runs.
-            Underlying.Invoke(CompositeInvokeMode.Dial);
+            Underlying.Invoke(CompositeInvokeMode.Connect, DrameNix.Common.DialPadState.InvokeSource.Ui);
             base.ExecuteAction();
         }
     }

@@ -14,8 +14,10 @@ namespace DrameNix.Common.Controls.Dialog
 		NavigateAway,
 
 		AppLogOut,
-
 		// Added from the callers: no part holds these values; their numbers are this build's own.
+		GlobalSearch,
+		Default,
+		AnswerButton,
 		// The contact editor closes through its cancel button.
 		Cancel
 	}
