@@ -593,7 +593,7 @@ namespace QuabeVia.Components.DialBoard
 
             // Group push-to-talk is turned off with target -1. OnButtonDeleted passes the same -1
             // when clearing warning-tone state.
-            foreach (var groupToRelease in result.ToRelease.SelectMany(x => x.Match(CallType.Group)).OfType<GroupConnection>().ToArray())
+            foreach (var groupToRelease in result.ToRelease.SelectMany(x => x.Match(CallType.GroupBroadcast)).OfType<GroupConnection>().ToArray())
             {
                 ((IGroupDialPadItem)groupToRelease.Underlying).UpdateGroupPushToTalk(false, (AudioDeviceTarget)(-1));
             }
