@@ -17,6 +17,8 @@ namespace DrameNix.Common.Controls.Dialog
 		// Added from the callers: no part holds these values; their numbers are this build's own.
 		GlobalSearch,
 		Default,
-		AnswerButton
+		AnswerButton,
+		// The contact editor closes through its cancel button.
+		Cancel
 	}
 }
