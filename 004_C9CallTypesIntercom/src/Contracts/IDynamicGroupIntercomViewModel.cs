@@ -1,4 +1,4 @@
-// Stands in for the dynamic group intercom button contract: the members its callers (DynamicGroupCallMember, DynamicIntercomService) use.
+// Stands in for the dynamic group intercom button contract: the members its callers (DynamicGroupCallMember, DynamicIntercomService) use; DynamicGroupIntercomViewModel implements it.
 using System.Collections.ObjectModel;
 
 namespace C9CallTypes.Intercom.Contracts
@@ -7,6 +7,6 @@ namespace C9CallTypes.Intercom.Contracts
     {
         int ConnectionTimeOutInSeconds { get; }
 
-        ObservableCollection<IDynamicGroupCallMember> Members { get; }
+        ObservableCollection<DynamicGroupCallMember> Members { get; }
     }
 }

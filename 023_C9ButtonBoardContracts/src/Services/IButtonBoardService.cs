@@ -88,6 +88,7 @@ namespace C9ButtonBoard.Contracts.Services
         void OnLogOff();
         void UpdateReplay(bool replaying);
         void ConnectToDevice();
+        void InitializeButtonAndGroupStates();
         void UpdateGroup(string groupRef, string groupName, bool ptt);
         void InitializeCdt(IList<IDialPadItem> speedDials, IList<IAppearanceExtension<IAppearance>> extensions);
         void CreateCdtButtonCaches(IAppearanceExtension<IAppearance> extension);

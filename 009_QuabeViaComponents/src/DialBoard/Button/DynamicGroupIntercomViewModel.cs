@@ -48,10 +48,16 @@ using C9Logging.Contracts;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom;
+using C9CallTypes.Intercom.Compliance;
+using C9CallTypes.Intercom.Connection;
+using DrameNix.Common.Compliance;
+using C9CallTypes.Intercom.Contracts.Connection;
+using DrameNix.Common.Extensions;
+using IIntercomActivityRecordService = C9CallTypes.Intercom.Contracts.ActivityRecord.IIntercomActivityRecordService;
 
 namespace QuabeVia.Components.DialBoard.Button
 {
-    public class DynamicGroupIntercomViewModel : IntercomViewModel, IDynamicIntercom, IDisposable
+    public class DynamicGroupIntercomViewModel : IntercomViewModel, IDynamicIntercom, IDynamicGroupIntercomViewModel, IDisposable
     {
         private bool _disposed;
         private bool _callEstablished;
@@ -60,22 +66,25 @@ namespace QuabeVia.Components.DialBoard.Button
         private readonly IDynamicIntercomUserService _dynamicIntercomUserService;
         private readonly IDynamicIntercomService _dynamicIntercomService;
         private readonly IDynamicIntercomRecentsService _dynamicIntercomRecentsService;
+        private readonly IIntercomActivityRecordService _intercomActivityRecordService;
         public const int ConnectionTimeOutInSeconds = 6;
+        int IDynamicGroupIntercomViewModel.ConnectionTimeOutInSeconds => ConnectionTimeOutInSeconds;
         private CancellationTokenSource _adhocDestructionTokenSource;
         private ObservableCollection<DynamicGroupCallMember> _members;
 
         public event Action MembersCollectionUpdated;
 
-        public DynamicGroupIntercomViewModel(ILogService logService, IEventAggregator eventAggregator, IRefreshLoginService refreshLoginService, IGatewayService gatewayService, IAudioControl audioControl, IButtonBoardService buttonBoardService, IApplicationSettingsCacheService applicationSettingsCacheService, IUserPreferenceCacheService userPreferenceCacheService, ISoundPlayer soundPlayer, IAssemblyService assemblyService, IAudioDeviceManager audioDeviceManager, IButtonStore buttonStore, ITaskFactory taskFactory, ICallHistoryService callHistoryService, IWaveFileExpirationManager waveFileExpiringTimer, ITranscriptionService transcriptionService, IDispatcherProvider dispatcherProvider, IIntercomActivityRecordService intercomActivityRecordService, IIntercomService intercomService, IInvitationService invitationService, IDialogService dialogServicePrism, IProtobufService protobufService, INotificationService notificationService, IButtonBoardPreferenceCacheService buttonBoardPreferenceCacheService, ICloudHubService cloudHubService, IPaginationLayoutEditService paginationLayoutEditService, IPaginationFloatManager paginationFloatManager, IRestCallService restCallService, IDynamicIntercomUserService dynamicIntercomUserService, IDynamicIntercomService dynamicIntercomService, IWarningToneService warningToneService, IDynamicIntercomRecentsService dynamicIntercomRecentsService, IUIClickModeService uiClickModeService) : base(logService, eventAggregator, refreshLoginService, gatewayService, audioControl, buttonBoardService, applicationSettingsCacheService, userPreferenceCacheService, soundPlayer, assemblyService, audioDeviceManager, buttonStore, taskFactory, callHistoryService, waveFileExpiringTimer, transcriptionService, dispatcherProvider, intercomActivityRecordService, intercomService, invitationService, dialogServicePrism, protobufService, notificationService, buttonBoardPreferenceCacheService, cloudHubService, paginationLayoutEditService, paginationFloatManager, restCallService, warningToneService, uiClickModeService)
+        public DynamicGroupIntercomViewModel(ILogService logService, IEventAggregator eventAggregator, IRefreshLoginService refreshLoginService, IGatewayService gatewayService, IAudioControl audioControl, IButtonBoardService buttonBoardService, IApplicationSettingsCacheService applicationSettingsCacheService, IUserPreferenceCacheService userPreferenceCacheService, ISoundPlayer soundPlayer, IAssemblyService assemblyService, IAudioDeviceManager audioDeviceManager, IButtonStore buttonStore, ITaskFactory taskFactory, ICallHistoryService callHistoryService, IWaveFileExpirationManager waveFileExpiringTimer, ITranscriptionService transcriptionService, IDispatcherProvider dispatcherProvider, IIntercomActivityRecordService intercomActivityRecordService, IIntercomService intercomService, IInvitationService invitationService, DrameNix.Common.Services.IDialogService dialogServicePrism, IProtobufService protobufService, INotificationService notificationService, IButtonBoardPreferenceCacheService buttonBoardPreferenceCacheService, ICloudHubService cloudHubService, IPaginationLayoutEditService paginationLayoutEditService, IPaginationFloatManager paginationFloatManager, IRestCallService restCallService, IDynamicIntercomUserService dynamicIntercomUserService, IDynamicIntercomService dynamicIntercomService, IWarningToneService warningToneService, IDynamicIntercomRecentsService dynamicIntercomRecentsService, IUIClickModeService uiClickModeService, ICallComplianceListener callComplianceListener, IComplianceService<IntercomComplianceRequest, IntercomState> intercomComplianceService) : base(logService, eventAggregator, refreshLoginService, gatewayService, audioControl, buttonBoardService, applicationSettingsCacheService, userPreferenceCacheService, soundPlayer, assemblyService, audioDeviceManager, buttonStore, taskFactory, callHistoryService, waveFileExpiringTimer, transcriptionService, dispatcherProvider, intercomService, invitationService, dialogServicePrism, protobufService, notificationService, buttonBoardPreferenceCacheService, cloudHubService, paginationFloatManager, warningToneService, uiClickModeService, callComplianceListener, intercomComplianceService)
         {
             _gatewayService = gatewayService;
             _intercomService = intercomService;
             _dynamicIntercomUserService = dynamicIntercomUserService;
             _dynamicIntercomService = dynamicIntercomService;
             _dynamicIntercomRecentsService = dynamicIntercomRecentsService;
+            _intercomActivityRecordService = intercomActivityRecordService;
             // A non-null argument is treated as an audio device target and opens push-to-talk;
             // null only listens. A non-device argument becomes a null device.
-            InvokeAction = o => Invoke(o!=null ? IntercomInvokeMode.PressToTalk : IntercomInvokeMode.Listen, InvokeSource.Ui, o as AudioDeviceTarget?);
+            InvokeAction = o => Invoke(o!=null ? IntercomInvokeMode.ConjugateDevice : IntercomInvokeMode.ReceiveOnly, InvokeSource.Ui, o as AudioDeviceTarget?);
             Members = new ObservableCollection<DynamicGroupCallMember>();
             // Handlers are attached to added members and detached from removed ones, so a removed
             // member no longer raises MembersCollectionUpdated.
@@ -157,7 +166,7 @@ namespace QuabeVia.Components.DialBoard.Button
                 {
                     // The device is passed only when one is already chosen; None becomes null, so
                     // the connection strategy picks one.
-                    ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Ui, this, IntercomInvokeMode.PressToTalk, AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
+                    ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Ui, this, IntercomInvokeMode.IntercomAutoAnswer, AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
                     {
                         ExecuteResult = r =>
                         {
@@ -167,7 +176,7 @@ namespace QuabeVia.Components.DialBoard.Button
                                 AudioDeviceType = r.ToConnect.Device;
                                 SubscribeToButton(enableAudioHistory, true, true, (int)r.ToConnect.Device);
                                 CallDurationStartTime = DateTime.Now;
-                                IntercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
+                                _intercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
                             }
                         }
                     });
@@ -177,13 +186,13 @@ namespace QuabeVia.Components.DialBoard.Button
             {
                 // Microphone-on is decided by the receive mode read when this runs, which can come
                 // from DND or the global dynamic setting.
-                var requireMic = ReceiveCallState == ReceiveCallMode.ReceiveMicOn;
-                if (ReceiveCallState != ReceiveCallMode.IgnoreCall)
+                var requireMic = ReceiveCallState == ReceiveCallMode.AutoAnswer;
+                if (ReceiveCallState != ReceiveCallMode.Ring)
                 {
                     GatewayService.RunOnGatewayQueue(eventGateWay =>
                     {
-                        ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.CloudHubOrDeeplink, this,
-                            requireMic ? IntercomInvokeMode.PressToTalkOpenMicInvite : IntercomInvokeMode.PressToTalkInvite,
+                        ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.Auto, this,
+                            requireMic ? IntercomInvokeMode.IntercomAutoAnswer : IntercomInvokeMode.IntercomAutoSpeaker,
                             AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
                         {
                             ExecuteResult = r =>
@@ -194,10 +203,10 @@ namespace QuabeVia.Components.DialBoard.Button
                                     AudioDeviceType = r.ToConnect.Device;
                                     // The microphone is on only when the strategy chose
                                     // push-to-talk. Otherwise the channel is active but muted.
-                                    SubscribeToButton(enableAudioHistory, true, r.ToConnect.IntercomMode == IntercomMode.PressToTalk, (int)r.ToConnect.Device);
+                                    SubscribeToButton(enableAudioHistory, true, r.ToConnect.InvokeMode == IntercomMode.TalkListen, (int)r.ToConnect.Device);
                                     AutoAnswerInvoked = true;
                                     CallDurationStartTime = DateTime.Now;
-                                    IntercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
+                                    _intercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
                                 }
                                 else
                                 {
@@ -264,12 +273,10 @@ namespace QuabeVia.Components.DialBoard.Button
             // ManageMembers only queues its work on the dispatcher, so Members may not yet reflect
             // farEndUsers when the base transition and the code below read it.
             ManageMembers(farEndUsers);
-            var transition = base.TransitionState(meActive, myMicOn, farEndCount, farEndActive, farMicOn, socketObject, activeUserChange, farEndUsers);
-
-            // The previous state is captured before it is overwritten. It is needed below to
-            // detect two offline states in a row.
+            // The previous state is captured before the base transition overwrites it. It is
+            // needed below to detect two offline states in a row.
             var oldState = State;
-            State = transition.State;
+            var transition = base.TransitionState(meActive, myMicOn, farEndCount, farEndActive, farMicOn, socketObject, activeUserChange, farEndUsers);
 
             if (!transition.State.IsOffline)
             {
@@ -288,14 +295,16 @@ namespace QuabeVia.Components.DialBoard.Button
                 }
             }
 
-            if (transition.Actions.Contains(TransitionAction.ArStartAccept) && !transition.Actions.Contains(TransitionAction.StopRung))
+            // The state machine gives no actions: a call accepted without ringing goes from
+            // Offline or Idle straight into a busy state.
+            if ((oldState.IsOffline || oldState.IsIdle) && (State.IsIBusy || State.IsUBusy || State.IsAllBusy))
             {
-                AlertIncomingCall(AllowPopupNotification, ReceiveCallState == ReceiveCallMode.ReceiveMicOn);
+                AlertIncomingCall(AllowPopupNotification, ReceiveCallState == ReceiveCallMode.AutoAnswer);
             }
             
             if (IsOutgoing)
             {
-                DoOutgoingActions(transition, socketObject);
+                DoOutgoingActions(transition, socketObject, oldState);
             }
             else
             {
@@ -317,7 +326,8 @@ namespace QuabeVia.Components.DialBoard.Button
 
             // The state machine can also ask for disposal directly, whatever the direction of the
             // call.
-            if (transition.Actions.Contains(TransitionAction.AdhocDispose))
+            // A call that was up and has gone offline is over.
+            if (!oldState.IsOffline && State.IsOffline)
             {
                 Dispose();
             }
@@ -331,9 +341,19 @@ namespace QuabeVia.Components.DialBoard.Button
 
         protected override void UpdateIntercomHistory(IntercomState oldState, IList<string> subscribers, StateChange transition, List<Session> farEndUsers)
         {
-            CallHistoryService.UpdateIntercomHistory(C9RefNum, CallHistoryLabel, oldState, State, IsOutgoing, subscribers, Members.Where(x => x.UserName != UserInfo.UserName && x.ConnectedStatus == DynamicIntercomConnectionStatus.Connected).Select(x => x.FullName).ToList(), transition.Actions, IntercomType, Members.Where(x => x.UserName != UserInfo.UserName && x.ConnectedStatus == DynamicIntercomConnectionStatus.Connected).Select(y => y.UserName).ToList(), Note);
+            CallHistoryService.UpdateIntercomHistory(C9RefNum, CallHistoryLabel, oldState, State, IsOutgoing, subscribers, Members.Where(x => x.UserName != UserInfo.UserName && x.ConnectedStatus == DynamicIntercomConnectionStatus.Connected).Select(x => x.FullName).ToList(), HistoryActions(oldState, State), IntercomType, Members.Where(x => x.UserName != UserInfo.UserName && x.ConnectedStatus == DynamicIntercomConnectionStatus.Connected).Select(y => y.UserName).ToList(), Note);
         }
         
+        private static TransitionAction[] HistoryActions(IntercomState oldState, IntercomState newState)
+        {
+            // As the base class does: start on leaving Offline or Idle, end on returning to either.
+            return new[] { (oldState.IsOffline || oldState.IsIdle) && !newState.IsIdle && !newState.IsOffline
+                ? TransitionAction.HsStart
+                : !oldState.IsOffline && !oldState.IsIdle && (newState.IsIdle || newState.IsOffline)
+                    ? TransitionAction.HsEnd
+                    : TransitionAction.HsUpdate };
+        }
+
         private void ManageMembers(ICollection<Session> endUsers)
         {
             // All member changes are queued to the dispatcher because Members raises UI-bound
@@ -384,7 +404,7 @@ namespace QuabeVia.Components.DialBoard.Button
             }));
         }
 
-        private void DoOutgoingActions(StateChange transition, SocketObject socketObject)
+        private void DoOutgoingActions(StateChange transition, SocketObject socketObject, IntercomState oldState)
         {
             // Ringing or busy means the far end was reached. Dispose then skips the offline error
             // tone and notification.
@@ -393,7 +413,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 _callEstablished = true;
             }
 
-            if (transition.Actions.Contains(TransitionAction.AdHocPtt))
+            // The call came up out of Offline in a state where the local user is not talking.
+            if (oldState.IsOffline && (transition.State.IsIdle || transition.State.IsUBusy || transition.State.IsURing))
             {
                 AutoPushToTalk();
             }
@@ -407,7 +428,7 @@ namespace QuabeVia.Components.DialBoard.Button
         {
             GatewayService.RunOnGatewayQueue(delegate (IEventGateway eventGateWay)
             {
-                ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.DialPad, this, IntercomInvokeMode.PressToTalk, AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
+                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(InvokeSource.DialPad, this, IntercomInvokeMode.IntercomAutoAnswer, AudioDeviceTarget.None != AudioDeviceType ? AudioDeviceType : (AudioDeviceTarget?)null)
                 {
                     ExecuteResult = r =>
                     {
@@ -415,9 +436,9 @@ namespace QuabeVia.Components.DialBoard.Button
                         {
                             _logService.Info($"Calling GatewayService.IntercomConnect Device={r.ToConnect.Device}, C9RefNum={Button.C9RefNum}");
                             AudioDeviceType = r.ToConnect.Device;
-                            GatewayService.IntercomConnect(Button, r.ToConnect.IntercomMode == IntercomMode.PressToTalk, r.ToConnect.Device);
+                            GatewayService.IntercomConnect(Button, r.ToConnect.InvokeMode == IntercomMode.TalkListen, r.ToConnect.Device);
                             CallDurationStartTime = DateTime.Now;
-                            IntercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
+                            _intercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
                         }
                     }
                 });
@@ -466,7 +487,7 @@ namespace QuabeVia.Components.DialBoard.Button
             get
             {
                 // DND takes priority and turns every incoming dynamic call into IgnoreCall.
-                return _intercomService.IsDnd ? ReceiveCallMode.IgnoreCall : _intercomService.DynamicReceiveCallState;
+                return _intercomService.IsDnd ? ReceiveCallMode.Ring : _intercomService.DynamicReceiveCallState;
             }
 
             // Writes are discarded. The value always comes from DND and the intercom service's
@@ -482,9 +503,9 @@ namespace QuabeVia.Components.DialBoard.Button
             switch (RejoinMode)
             {
                 case RejoinDynamicGroupIntercomMode.Incoming:
-                    return ReceiveCallMode.IgnoreCall;
+                    return ReceiveCallMode.Ring;
                 case RejoinDynamicGroupIntercomMode.Connected:
-                    return ReceiveCallMode.ReceiveMicOff;
+                    return ReceiveCallMode.AutoSpeaker;
                 default:
                     return ReceiveCallState;
             }
@@ -571,7 +592,7 @@ namespace QuabeVia.Components.DialBoard.Button
                 user.Id,
                 user.SocketId,
                 user.UserVersion,
-                DynamicIntercomConnectionStatus.Invited,
+                DynamicIntercomConnectionStatus.Pending,
                 GlobalMicMuteUsers.Contains(user.UserName));
         }
 
@@ -621,7 +642,7 @@ namespace QuabeVia.Components.DialBoard.Button
             return user.FirstName + " " + user.Uname;
         }
 
-        protected override void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (_disposed)
             {
@@ -657,7 +678,7 @@ namespace QuabeVia.Components.DialBoard.Button
             DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
             {
                 ButtonStore.RemoveButton(this);
-                ButtonBoardService.ButtonDeleted(this, ButtonStore);
+                ButtonBoardService.ButtonDeleted(this);
                 CloudHubService.RemoveButton(this);
             }));
         }
@@ -673,7 +694,7 @@ namespace QuabeVia.Components.DialBoard.Button
             // stop.
             if (State.IsIRing || State.IsIBusy || State.IsAllBusy || State.IsUBusy)
             {
-                IntercomActivityRecordService.UpdateIntercomActivityRecord(IntercomState.Offline, State, Button, new[] { TransitionAction.ArStopAuto }, LastReceivedSo, GetType(), AudioDeviceType, EndUsers, false, ref AutoAnswerInvoked, ref UcId);
+                _intercomActivityRecordService.UpdateIntercomActivityRecord(IntercomState.Offline, State, Button, new[] { TransitionAction.ArStopAuto }, LastReceivedSo, GetType(), AudioDeviceType, EndUsers, false, ref AutoAnswerInvoked, ref UcId);
             }
         }
 
@@ -683,7 +704,7 @@ namespace QuabeVia.Components.DialBoard.Button
             GC.SuppressFinalize(this);
         }
 
-        public override IntercomType IntercomType => IntercomType.DynamicGroupIntercom;
+        public override IntercomType IntercomType => IntercomType.DynamicGroup;
 
         protected override int GetVolumeFromSettings()
         {
@@ -696,16 +717,16 @@ namespace QuabeVia.Components.DialBoard.Button
             _logService.Info("AdHoc Button pressed");
 
             // Presses are ignored while offline, while the gateway is reconnecting, or while
-            // dropping.
-            if (State.IsOffline || _gatewayService.Reconnecting || Dropping)
+            // the click mode is disabled.
+            if (State.IsOffline || _gatewayService.Reconnecting || ClickHandlerMode.IsDisabled)
             {
-                _logService.Info($"AdHoc Button ignored state={State} dropping={Dropping}");
+                _logService.Info($"AdHoc Button ignored state={State} ClickHandlerMode={ClickHandlerMode}");
                 return;
             }
             #region From Client
             GatewayService.RunOnGatewayQueue(delegate (IEventGateway eventGateWay)
             {
-                ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
+                ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
                 {
                     ExecuteResult = r =>
                     {
@@ -717,16 +738,16 @@ namespace QuabeVia.Components.DialBoard.Button
                             if (r.IsSwitchingDevice)
                             {
                                 _logService.Info($"Calling GatewayService.SwitchDevice Device={r.ToConnect.Device}, C9RefNum={C9RefNum}");
-                                IntercomActivityRecordService.ToggleDeviceStop(Button, AudioDeviceType, GetType(), EndUsers);
+                                _intercomActivityRecordService.ToggleDeviceStop(Button, AudioDeviceType, GetType(), EndUsers, LastReceivedSo);
                                 _gatewayService.SwitchDevice(C9RefNum, r.ToConnect.Device);
                                 DeviceToggling = true;
                             }
                             else
                             {
                                 AudioDeviceType = r.ToConnect.Device;
-                                GatewayService.IntercomConnect(Button, r.ToConnect.IntercomMode == IntercomMode.PressToTalk, r.ToConnect.Device);
+                                GatewayService.IntercomConnect(Button, r.ToConnect.InvokeMode == IntercomMode.TalkListen, r.ToConnect.Device);
                                 CallDurationStartTime = DateTime.Now;
-                                IntercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
+                                _intercomActivityRecordService.SetGatewayUcId(C9RefNum, ref UcId);
                             }
                         }
                     }
