@@ -19,6 +19,7 @@ using QuabeVia.Components.ButtonBoard.Usb.FloatCache;
 
 using Icon = C9CloudHub.Contracts.CloudHubSettings.Icon;
 using C9CallTypes.Intercom;
+using QuabeVia.Components.DialBoard.Button;
 
 namespace C9CloudHub.Elements.Buttons
 {
@@ -71,7 +72,7 @@ namespace C9CloudHub.Elements.Buttons
                 dynamicUnderlying.MembersCollectionUpdated += () =>
                 {
                     // Replaced as a whole list, for the same reason as the session snapshot.
-                    _callMembersSnapshot = dynamicUnderlying.Members.ToList();
+                    _callMembersSnapshot = dynamicUnderlying.Members.ToList<IDynamicGroupCallMember>();
                 };
             }
         }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using C9CallTypes.Intercom.Contracts;
 using C9CallTypes.Intercom.Wpf.Utility;
 using DrameNix.Common.DialPadState;
+using QuabeVia.Components.DialBoard.Button;
 
 // ReSharper disable once CheckNamespace
 namespace C9CallTypes.Intercom.Wpf.Utility;
