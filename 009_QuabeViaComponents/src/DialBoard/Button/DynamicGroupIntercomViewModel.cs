@@ -324,9 +324,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 }
             }
 
-            // The state machine can also ask for disposal directly, whatever the direction of the
+            // A call that was up and has gone offline is over, whatever the direction of the
             // call.
-            // A call that was up and has gone offline is over.
             if (!oldState.IsOffline && State.IsOffline)
             {
                 Dispose();
@@ -486,7 +485,7 @@ namespace QuabeVia.Components.DialBoard.Button
         {
             get
             {
-                // DND takes priority and turns every incoming dynamic call into IgnoreCall.
+                // DND takes priority and turns every incoming dynamic call into Ring, which is not answered.
                 return _intercomService.IsDnd ? ReceiveCallMode.Ring : _intercomService.DynamicReceiveCallState;
             }
 
