@@ -23,6 +23,11 @@ namespace QuabeVia.Components.Pagination
 
         public override int Number => -1;
 
+        /// <summary>
+        /// Two empty float slots are held back.
+        /// </summary>
+        public override int AvailableSpace => Items.Count(p => p.IsFloat && p.IsBlank) - 2;
+
         public override string Name
         {
             get => "FAVORITES";

@@ -103,6 +103,8 @@ namespace QuabeVia.Components.Pagination
         /// </summary>
         public bool HasSpace => Items.Any(x => x.IsBlank);
 
+        public virtual int AvailableSpace => Items.Count(p => p.IsBlank);
+
         /// <summary>
         /// An empty Items list counts as blank.
         /// </summary>

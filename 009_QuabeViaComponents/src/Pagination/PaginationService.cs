@@ -46,9 +46,11 @@ using C9CloudHub.Contracts.Services;
 using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.CallWellDialPad;
 using C9CallTypes.CloudDialTone;
+using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.Group.Contracts;
 using IPendingButton = DrameNix.Common.DialPadState.IPendingButton;
 using IPbxExtensionAppearanceViewModel = C9CallTypes.Pbx.Contracts.IPbxExtensionAppearanceViewModel;
+using IPbxExtensionViewModel = C9CallTypes.Pbx.Contracts.IPbxExtensionViewModel;
 
 namespace QuabeVia.Components.Pagination
 {
@@ -76,6 +78,7 @@ namespace QuabeVia.Components.Pagination
         private readonly Lazy<IInvitationService> _invitationService;
         private Lazy<IConnectionCountController> _connectionCountController;
         private Lazy<ILoginDataManager> _loginDataManager;
+        private readonly Lazy<ICdtManager> _cdtManager;
         private readonly ISfuService _sfuService;
         private ObservableCollection<IPage> _pages;
 
@@ -146,6 +149,7 @@ namespace QuabeVia.Components.Pagination
             _invitationService = new Lazy<IInvitationService>(() => container.Resolve<IInvitationService>());
             _connectionCountController = new Lazy<IConnectionCountController>(() => container.Resolve<IConnectionCountController>());
             _loginDataManager = new Lazy<ILoginDataManager>(() => container.Resolve<ILoginDataManager>());
+            _cdtManager = new Lazy<ICdtManager>(() => container.Resolve<ICdtManager>());
 
             AllItems = new ObservableCollection<IPaginationItem>();
             _pages = new ObservableCollection<IPage>();
@@ -554,6 +558,159 @@ namespace QuabeVia.Components.Pagination
         public void GoNextPageFromCloudHub(bool disableModeChange)
         {
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(() => PageNext(disableModeChange)));
+        }
+
+        /// <summary>
+        /// Counts the free slots on the target page, or a full page when there is no target, plus
+        /// a full page for every page still allowed.
+        /// </summary>
+        public bool CanFitAppearancesInLayout(IAppearanceExtension<IAppearance> extension, IPage targetPage)
+        {
+            var availablePage = targetPage?.AvailableSpace ?? SpacesPerPage;
+            var freePagespaces = (ApplicationSizeService.MaximumPages - Pages.Count()) * SpacesPerPage;
+            return extension.Appearances.Count() <= availablePage + freePagespaces;
+        }
+
+        /// <summary>
+        /// Only CDT and PBX extensions are supported; any other kind throws.
+        /// </summary>
+        public void AddExtensionToLayout(IAppearanceExtension<IAppearance> extension, IPage targetPage)
+        {
+            switch (extension)
+            {
+                case ICdtExtensionViewModel cdtExtension:
+                    AssignCdtItemsToLayout(targetPage, cdtExtension);
+                    break;
+                case IPbxExtensionViewModel pbxExtension:
+                    AssignPbxItemToPage(targetPage, pbxExtension);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(extension), extension, null);
+            }
+
+            UpdatePages(Pages.ToList(), null, FavoritePage);
+        }
+
+        /// <summary>
+        /// Fills the blank slots of the starting page, then adds blank pages, after the current
+        /// page or at the end, while appearances remain.
+        /// </summary>
+        private void AssignCdtItemsToLayout(IPage firstPage, ICdtExtensionViewModel cdtExtension)
+        {
+            var pages = Pages.ToList();
+            var allPagesList = new List<IPage>() { FavoritePage }.Concat(pages).ToList();
+            var page = firstPage;
+
+            while (AssignCdtItemsToPage(page, allPagesList, cdtExtension) && cdtExtension?.GetNextAppearance(allPagesList) != null)
+            {
+                var blankPage = Page.CreateBlankPage(SpacesPerPage, _paginationLayoutEditService);
+
+                if (page != null && page.Number > 0)
+                {
+                    // A favorite starting page puts the new page at the front of the normal pages.
+                    var indexToAdd = page.IsFavorite ? 0 : pages.IndexOf(page) + 1;
+                    pages.Insert(indexToAdd, blankPage);
+                }
+                else
+                {
+                    blankPage.Number = pages.Count + 1;
+                    pages.Add(blankPage);
+                }
+
+                page = blankPage;
+                allPagesList = new List<IPage>() { FavoritePage }.Concat(pages).ToList();
+            }
+
+            Pages = pages;
+            RefreshCdtLineAppearances(AllPages.ToList());
+        }
+
+        /// <summary>
+        /// Returns false only when the extension has no more appearances to place.
+        /// </summary>
+        private bool AssignCdtItemsToPage(IPage page, IList<IPage> allPages, ICdtExtensionViewModel extension)
+        {
+            if (page == null)
+                return true;
+
+            foreach (var spot in page.Items.ToList().Where(i => i.IsBlank))
+            {
+                if (page.AvailableSpace == 0)
+                    return true;
+
+                var appearanceForLayout = extension?.GetNextAppearance(allPages);
+
+                if (appearanceForLayout == null)
+                    return false;
+
+                page.Replace(spot, new PaginationItem(appearanceForLayout, _paginationLayoutEditService));
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Places only the next unplaced PBX appearance, adding a new page when no target is given.
+        /// </summary>
+        private void AssignPbxItemToPage(IPage targetPage, IPbxExtensionViewModel pbxExtension)
+        {
+            var appearanceForLayout = pbxExtension.GetNextAppearance(AllPages);
+
+            if (appearanceForLayout == null)
+                return;
+
+            var page = targetPage;
+
+            if (page == null)
+            {
+                var pages = Pages.ToList();
+                page = Page.CreateBlankPage(SpacesPerPage, _paginationLayoutEditService);
+                page.Number = pages.Count + 1;
+                pages.Add(page);
+                Pages = pages;
+            }
+
+            var paginationItemBlank = page.Items.FirstOrDefault(x => x.IsBlank);
+
+            if (paginationItemBlank == null)
+                return;
+
+            page.Replace(paginationItemBlank, new PaginationItem(appearanceForLayout, _paginationLayoutEditService));
+        }
+
+        /// <summary>
+        /// Refills each CDT extension's slots in order from AllItems so pages show the current
+        /// appearance objects.
+        /// </summary>
+        private void RefreshCdtLineAppearances(IList<IPage> allPages)
+        {
+            if (_userPreferenceCacheService.General.DialToneProduct != DialPlanProduct.CDT)
+                return;
+
+            foreach (var extension in _cdtManager.Value.Extensions)
+            {
+                var i = 0;
+                var replacement = AllItems.Where(p => p.Item is ICdtExtensionAppearanceModel a &&
+                                                a.ExtensionViewModel == extension).ToList();
+
+                if (!replacement.Any())
+                    continue;
+
+                foreach (var page in allPages.Where(p => p.Items.Any(x => !x.IsFloat && x.Item is ICdtExtensionAppearanceModel a && a.ExtensionViewModel == extension)))
+                {
+                    for (var y = 0; y < page.Items.Count; y++)
+                    {
+                        if (!page.Items[y].IsFloat &&
+                            page.Items[y].Item is ICdtExtensionAppearanceModel paginationExtension &&
+                            paginationExtension.ExtensionViewModel == extension &&
+                            replacement.Count > i)
+                        {
+                            page.Items[y] = replacement[i];
+                            i++;
+                        }
+                    }
+                }
+            }
         }
 
         public async Task AddItem(IDialPadItem item, IPage targetPage)

@@ -271,7 +271,7 @@ namespace QuabeVia.Components.RequestInvitation
                         
                         // Provisioned status and subscription are updated only after a successful
                         // save; the KPI below is logged either way.
-                        if (await _paginationService.SaveAsync())
+                        if (await _paginationService.SaveAsync(_paginationService.Pages.ToList()))
                         {
                             if (Extension is ICdtExtensionViewModel cdtExtensionViewModel)
                             {

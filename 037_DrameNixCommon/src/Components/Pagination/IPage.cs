@@ -28,6 +28,11 @@ namespace DrameNix.Contracts.Pagination
         /// </summary>
         bool HasSpace { get; }
 
+        /// <summary>
+        /// Number of blank slots on the page.
+        /// </summary>
+        int AvailableSpace { get; }
+
         bool IsBlank { get; }
 
         void DeleteItem(IPaginationItem targetItem);

@@ -99,5 +99,12 @@ namespace DrameNix.Contracts.Pagination
         void InitData(UserPages userPage);
 
         Task AddItem(IDialPadItem dialPadItem, IPage selectedPagePage);
+
+        /// <summary>
+        /// Whether all the extension's appearances fit on the target page and the pages still allowed.
+        /// </summary>
+        bool CanFitAppearancesInLayout(IAppearanceExtension<IAppearance> extension, IPage targetPage);
+
+        void AddExtensionToLayout(IAppearanceExtension<IAppearance> extension, IPage targetPage);
     }
 }
