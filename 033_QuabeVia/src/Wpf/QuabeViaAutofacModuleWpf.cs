@@ -9,7 +9,7 @@ using DrameNix.Common;
 using DrameNix.Common.Components;
 using DrameNix.Common.UserInterfaceControl;
 using DrameNix.Common.Wpf.Services;
-using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
+using IOutlookService = DrameNix.Common.Wpf.Services.IOutlookService;
 using DrameNix.Contracts.Services;
 using DrameNix.Common.EnhancedDirectory;
 using QuabeVia.Components;

@@ -12,7 +12,7 @@ using DrameNix.Common.CallWell;
 using DrameNix.Common.Community;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.Wpf.Services;
-using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
+using IOutlookService = DrameNix.Common.Wpf.Services.IOutlookService;
 using DrameNix.Contracts.Contacts;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;

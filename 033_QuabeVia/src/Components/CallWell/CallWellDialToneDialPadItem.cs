@@ -19,7 +19,7 @@ using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Wpf.Services;
-using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
+using IOutlookService = DrameNix.Common.Wpf.Services.IOutlookService;
 using DrameNix.Contracts;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;

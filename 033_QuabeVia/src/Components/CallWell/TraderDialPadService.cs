@@ -20,7 +20,7 @@ using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.FunctionKeys;
 using DrameNix.Common.Models;
 using DrameNix.Common.Wpf.Services;
-using IOutlookService = DalbeDex.Common.Components.Services.DirectoryServices.IOutlookService;
+using IOutlookService = DrameNix.Common.Wpf.Services.IOutlookService;
 using QuabeVia.Components.CallWell;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;

@@ -24,7 +24,6 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.DialPadState;
 
 using Application = Microsoft.Office.Interop.Outlook.Application;
-using ContactInfo = DalbeDex.Common.Models.ContactInfo;
 
 namespace DalbeDex.Common.Components.Services.DirectoryServices
 {
@@ -33,7 +32,7 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
     /// entries the client can dial. Outlook is reached through COM, so the folder and application
     /// objects it holds must be released before they are replaced or disposed.
     /// </summary>
-    public class OutlookService : BindableBase, IOutlookService, IDisposable
+    public class OutlookService : BindableBase, DrameNix.Common.Wpf.Services.IOutlookService, IDisposable
     {        
         private readonly ILogService _logService;
         private readonly ITaskFactory _taskFactory;
