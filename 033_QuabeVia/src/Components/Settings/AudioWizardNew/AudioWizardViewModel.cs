@@ -42,8 +42,6 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
 
         public IC9DeviceManager C9DeviceManager { get; }
 
-        public IAudioProfileStore AudioProfileStore => _audioProfileService.AudioProfileStore;
-
         public ICommand RestartMediaCommand { get; set; }
 
         public ICommand PlaySpeakerOutputCommand { get; }
