@@ -87,7 +87,7 @@ namespace DrameNix.Common.Components.Core
         /// </summary>
         public string GetNativeAppBridgeVersion() => FileVersionInfo.GetVersionInfo(@"x64/NativeAppBridge.dll").FileVersion;
 
-        public string GetLocation() => Assembly.GetEntryAssembly()?.Location;
+        public string GetLocation() => Environment.ProcessPath;
 
         public string GetLoginVersion()
         {

@@ -119,7 +119,7 @@ namespace DrameNix.Common.Components.AutoUpdate
             {
                 _ioService.CreateDirectory(AutoUpdaterPath);
                 var currentDirectory = _ioService.PathGetDirectoryName(AssemblyService.GetLocation());
-                foreach (var file in _ioService.DirectoryGetFiles(currentDirectory).Where(x => x.Contains("AutoUpdater.Wpf.exe") || x.Contains("AutoUpdater.Core.dll") || x.Contains("C9Theme.dll")))
+                foreach (var file in _ioService.DirectoryGetFiles(currentDirectory).Where(x => x.Contains("AutoUpdater.Wpf.") || x.Contains("AutoUpdater.Core.dll") || x.Contains("C9Theme.dll")))
                 {
                     _ioService.FileCopy(file, _ioService.PathCombine(AutoUpdaterPath, _ioService.PathGetFileName(file)), overwrite: true);
                 }
