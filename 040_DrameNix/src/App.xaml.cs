@@ -2,11 +2,11 @@ namespace DrameNix;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 using DrameNix.Common;
 using DrameNix.Common.DispatcherProvider;
-using DrameNix.Common.Models;
 using DrameNix.Common.Wpf.Config;
 
 using QuabeVia;
@@ -31,9 +31,8 @@ public partial class App : PrismApplication
 
     protected override void RegisterTypes(IContainerRegistry containerRegistry)
     {
-        // No start-up options are given: no user, no password and no token, so the login flow asks
-        // for them.
-        var applicationParameters = new ApplicationParameters(null, null, 0, null, false, false, false, null, false, false, null, null, false, null, null, false, false, false, null, false, null, null, null, null);
+        // The options that the program's callers pass on its command line.
+        var applicationParameters = Bootstrapper.ReadApplicationParameters(Environment.GetCommandLineArgs().Skip(1).ToArray());
         var dispatcherProvider = new DispatcherProvider(new WpfDispatcher(this.Dispatcher));
         var appSettingsService = new AppSettingsService();
         var logService = Bootstrapper.CreateLogService(dispatcherProvider, appSettingsService);

@@ -2,6 +2,8 @@ namespace DrameNix;
 
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Security;
 
 using C9Logging.Contracts;
 
@@ -29,6 +31,38 @@ public static class Bootstrapper
     public static ILogService CreateLogService(IDispatcherProvider dispatcherProvider, IAppSettingsService appSettingsService)
     {
         return new LogService(dispatcherProvider, appSettingsService, NLog.LogLevel.Debug);
+    }
+
+    /// <summary>
+    ///     Reads the options that the program's callers pass: the relaunch after an update
+    ///     (<c>-r &lt;rest server&gt; -s:&lt;sso token&gt;</c>), the Squirrel restart (<c>-s:&lt;sso token&gt;</c>)
+    ///     and the automation library (<c>-a</c>, <c>-r &lt;rest server&gt;</c>, <c>-b &lt;bearer server&gt;</c>,
+    ///     <c>-u &lt;user&gt; -p &lt;password&gt;</c>). Any other argument is passed over, and what is not given
+    ///     keeps its default.
+    /// </summary>
+    public static ApplicationParameters ReadApplicationParameters(string[] args)
+    {
+        string userName = null, restServer = null, ssoToken = null, bearerServer = null;
+        SecureString password = null;
+        var automationMode = false;
+        for (var i = 0; i < args.Length; i++)
+        {
+            var value = i + 1 < args.Length ? args[i + 1] : null;
+            switch (args[i])
+            {
+                case "-a": automationMode = true; break;
+                case "-r": restServer = value; i++; break;
+                case "-b": bearerServer = value; i++; break;
+                case "-u": userName = value; i++; break;
+                case "-p": password = new NetworkCredential(string.Empty, value).SecurePassword; i++; break;
+                default:
+                    if (args[i].StartsWith("-s:"))
+                        ssoToken = args[i].Substring(3);
+                    break;
+            }
+        }
+
+        return new ApplicationParameters(userName, password, 0, restServer, false, false, false, ssoToken, false, automationMode, null, null, false, null, bearerServer, false, false, false, null, false, null, null, null, null);
     }
 
     /// <summary>
