@@ -21,6 +21,7 @@ namespace QuabeVia.Components.ApiAnalytics
             // AutoActivate builds these singletons when the container starts, not on first use.
             builder.RegisterType<CallRecordHttpClient>().As<ICallRecordHttpClient>().SingleInstance().AutoActivate();
             builder.RegisterType<CallRecordUploadRetryService>().As<ICallRecordUploadRetryService>().SingleInstance().AutoActivate();
+            builder.RegisterType<RecordingMetadataService>().As<IRecordingMetadataService>().SingleInstance();
 
             // Each call record service is a singleton keyed by its CallRecordType name. Resolving
             // one needs the exact enum string, e.g. "Pbx".

@@ -96,23 +96,26 @@ namespace DrameNix.Common.Components.ActivityRecord
         }
 
         /// <summary>
-        /// Builds one call record from every UcId/Ts group whose File starts with the base name.
-        /// Returns null when nothing matches, and returns the partly filled record if reading
-        /// fails.
+        /// Builds one call record for the file from the UcId/Ts groups whose File starts with the
+        /// base name. Returns null when nothing matches, and returns the partly filled record if
+        /// reading fails.
         /// </summary>
         public ICallRecord GetCallRecord(string fileName)
         {
-            var callRecord = new CallRecord(_logService);
+            var callRecord = new CallRecord { RecordingFile = fileName };
             try
             {
                 var metadata = GetMetatadataByFile(fileName);
                 if (!metadata.Any())
                     return null;
 
-                // Each group adds all of its rows in Id order, tagged with CrType and ArType from
-                // that group's row.
+                // The call record keeps no notes: it takes the keys of the file's groups, the last
+                // group's last.
                 foreach (var md in metadata)
-                    callRecord.AddNotes(GetMetaData(md.UcId, md.Ts).ToList(), md.CrType, md.ArType);
+                {
+                    callRecord.UcId = md.UcId;
+                    callRecord.Ts = md.Ts;
+                }
             }
             catch (Exception ex)
             {
