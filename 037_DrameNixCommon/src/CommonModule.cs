@@ -5,6 +5,7 @@ using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.ConnectionAmountControl;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Components.FileDownload;
+using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Components.MediaLogUpload;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Components.NPS;
@@ -52,6 +53,7 @@ namespace DrameNix.Common
             builder.RegisterType<MediaLogService>().As<IMediaLogService>().SingleInstance();
             builder.RegisterType<MediaLogUploader>().As<IMediaLogUploader>().SingleInstance();
             builder.RegisterType<MediaLogArchiveFactory>().As<IMediaLogArchiveFactory>().SingleInstance();
+            builder.RegisterType<LogFileUploadService>().As<DrameNix.Contracts.ILogFileUploadService>().SingleInstance();
             // Both archivers implement the same interface, so they are told apart by name; each
             // name is the class name.
             builder.RegisterType<MediaLogArchiveStandard>().As<IMediaLogArchiver>().SingleInstanceNamed(nameof(MediaLogArchiveStandard));
