@@ -1,12 +1,26 @@
+using System;
+using System.IO;
+using System.Linq;
+using C9ButtonBoard.Contracts.Services;
+using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
+using C9ButtonBoard.Contracts.Services.Mapping;
+using C9Logging.Contracts;
 using DrameNix;
-using C9Theme;
 using DrameNix.Common;
-using DrameNix.Common.Components.Core;
+using DrameNix.Common.Components.ApplicationConfiguration;
+using DrameNix.Common.Components.CallHistory;
 using DrameNix.Common.DispatcherProvider;
-using DrameNix.Common.Models;
+using DrameNix.Common.SocketObjectMonitor;
 using DrameNix.Common.Wpf.Config;
+using DrameNix.Contracts.Pagination;
+using DrameNix.Tests.Pbx;
+using Prism.Events;
 using Prism.Ioc;
+using Prism.Regions;
 using Prism.Unity;
+using QuabeVia.Components.VoiceRecording;
+using QuabeVia.Wpf;
+using QuabeVia.Wpf.Components.CallWell;
 using Unity;
 using Xunit;
 
@@ -15,23 +29,48 @@ namespace DrameNix.Tests.Start
     public class StartContainerTests
     {
         [Fact]
-        public void The_start_registers_the_root_service_of_each_job()
+        public void The_start_builds_every_service_whose_building_needs_no_WPF()
         {
+            // Prism's application registers its own services before the program's RegisterTypes.
             var container = new UnityContainerExtension();
-            var parameters = new ApplicationParameters(null, null, 0, null, false, false, false, null, false, false, null, null, false, null, null, false, false, false, null, false, null, null, null, null);
-            var autoActiveTypes = Bootstrapper.RegisterServices(container, new DispatcherProvider(null), new AppSettingsService(), null, parameters);
-            new C9DependencyBuilderHost(container, new C9ServiceLocator(), container, ref autoActiveTypes).RegisterModule<QuabeVia.QuabeViaAutofacModule>();
-            Bootstrapper.ActivateServices(container, new System.Collections.Generic.List<System.Type>());
+            container.RegisterSingleton<IEventAggregator, EventAggregator>();
+            container.RegisterSingleton<IRegionManager, RegionManager>();
+            var autoActiveTypes = Bootstrapper.RegisterServices(container, new DispatcherProvider(null), new AppSettingsService(), CallManagerTests.Fake.Of<ILogService>(), Bootstrapper.ReadApplicationParameters(new string[0]));
+            var builder = new C9DependencyBuilderHost(container, new C9ServiceLocator(), container, ref autoActiveTypes);
+            builder.RegisterModule<QuabeVia.QuabeViaAutofacModule>();
+            // 033's QuabeViaAutofacModuleWpf needs WPF to load: its modules that load without it. What its other
+            // modules and the App register and the services here take stands in throwing, as WPF does here.
+            builder.RegisterModule<VoiceRecordingModuleWpf>();
+            builder.RegisterModule<CallWellModuleWpf>();
+            builder.RegisterModule<C9SymphonyIntegration.SymphonyIntegrationModule>();
+            builder.RegisterModule<QuabeViaAutofacModuleApi>();
+            foreach (var type in new[] { typeof(ISocketObjectMonitorService), typeof(IButtonBoardService), typeof(IButtonBoardMappingService), typeof(IButtonBoardPreferenceService), typeof(IPaginationService), typeof(ICallHistoryService), typeof(IShellVisibilityService) })
+                container.Instance.RegisterFactory(type, _ => throw new PlatformNotSupportedException("WPF"));
+            builder.RegisterModule<C9CallTypes.Pbx.PbxModule>();
+            container.Resolve<IApplicationSettingsCacheService>().Load();
 
-            Assert.Same(parameters, container.Resolve<IApplicationParameters>());
-            Assert.NotNull(container.Resolve<IEnvironmentService>());
-            Assert.NotNull(container.Resolve<IAssemblyService>());
-            // The jobs' roots that the program's module registers: media, sign-in, CloudHub, the button store, recording.
-            Assert.True(container.Instance.IsRegistered<DrameNix.Common.Components.Gateway.IGatewayService>());
-            Assert.True(container.Instance.IsRegistered<QuabeVia.Components.Authentication.LoginServices.ILoginManager>());
-            Assert.True(container.Instance.IsRegistered<C9CloudHub.Contracts.Services.ICloudHubService>());
-            Assert.True(container.Instance.IsRegistered<DrameNix.Common.DialPadState.IButtonStore>());
-            Assert.True(container.Instance.IsRegistered<DrameNix.Common.Components.RecordingIndicator.IRecordingIndicatorService>());
+            // As CreateShell does, the auto-activated services first; then every registration.
+            var services = autoActiveTypes.Select(type => (type, (string)null))
+                .Concat(container.Instance.Registrations.Where(r => !r.RegisteredType.IsGenericTypeDefinition).Select(r => (r.RegisteredType, r.Name)));
+
+            Assert.Empty(services.Select(service => Build(container, service.Item1, service.Item2)).Where(failure => failure != null));
+        }
+
+        /// <summary>Null when the service is built, or when building it needs WPF or a Windows-only library.</summary>
+        private static string Build(IContainerProvider container, Type type, string name)
+        {
+            try
+            {
+                container.Resolve(type, name);
+                return null;
+            }
+            catch (Exception e)
+            {
+                for (var inner = e; inner != null; inner = inner.InnerException)
+                    if (inner is PlatformNotSupportedException || inner is DllNotFoundException || (inner as FileNotFoundException)?.FileName?.StartsWith("Presentation") == true)
+                        return null;
+                return $"{type} [{name}]: {e.Message}";
+            }
         }
     }
 }
