@@ -1,7 +1,8 @@
 // Stands in for the button board service's constructor, which no part holds: it takes what the
-// fields and properties of ButtonBoardService.cs read, resolves the stores and the master volume
-// lazily from the container, and subscribes the handlers that the class holds (USB device changes,
-// the PBX exclusive-mode error, power mode changes, which Dispose unsubscribes).
+// fields and properties of ButtonBoardService.cs read (the action queue from the synchronizer, as
+// UsbServiceNew does), gives the USB service its board service, resolves the stores and the master
+// volume lazily from the container, and subscribes the handlers that the class holds (USB device
+// changes, the PBX exclusive-mode error, power mode changes, which Dispose unsubscribes).
 using System;
 using C9ButtonBoard.Contracts.Modes;
 using C9ButtonBoard.Contracts.Services;
@@ -36,7 +37,7 @@ namespace C9ButtonBoard.Wpf.Services
     public partial class ButtonBoardService
     {
         public ButtonBoardService(ILogService logService, IUsbServiceNew usbServiceNew, IButtonBoardCacheGenerator buttonBoardCacheGenerator,
-                                  IConcurrentActionPriorityQueue concurrentActionPriorityQueue, IVirtualButtonBoardService virtualButtonBoardService,
+                                  IVirtualButtonBoardService virtualButtonBoardService,
                                   IContainerProvider containerProvider, INotificationService notificationService, IDndService dndService,
                                   ITraderProductTypeService productTypeService, IButtonBoardMappingService mappingService, IButtonStateService stateService,
                                   IButtonBoardButtonStorage storage, IPbxButtonBoardLocationCalculator pbxCalculator, IFloatServiceNew floatService,
@@ -47,9 +48,10 @@ namespace C9ButtonBoard.Wpf.Services
         {
             _logService = logService;
             _usbServiceNew = usbServiceNew;
+            _usbServiceNew.InitializeContext(this);
             _buttonBoardCacheGenerator = buttonBoardCacheGenerator;
             _locker = new object();
-            _concurrentActionPriorityQueue = concurrentActionPriorityQueue;
+            _concurrentActionPriorityQueue = buttonBoardSynchronizer.ConcurrentActionPriorityQueue;
             _virtualButtonBoardService = virtualButtonBoardService;
             _containerProvider = containerProvider;
             _notificationService = notificationService;
