@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 
 using DrameNix.Common;
+using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.DispatcherProvider;
 using DrameNix.Common.Wpf.Config;
 
@@ -45,14 +46,16 @@ public partial class App : PrismApplication
         builder.RegisterModule<PbxModule>();
         containerRegistry.RegisterSingleton<IApplicationSizeService, ApplicationSizeService>();
         containerRegistry.RegisterSingleton<ILoginDependencySetupService, LoginDependencySetupService>();
-        // The login views are registered for the login type the settings give, before the shell is
-        // created.
-        this.Container.Resolve<ILoginDependencySetupService>().Setup(builder);
         containerRegistry.RegisterSingleton<IShellVisibilityService, ShellVisibilityService>();
         containerRegistry.RegisterSingleton<IShellViewModel, ShellViewModel>();
         containerRegistry.RegisterDialog<PathDisplayer, PathDisplayerViewModel>();
         // No module registers the program's dialog service, which the layout editor and many views take.
         containerRegistry.RegisterSingleton<DrameNix.Common.Services.IDialogService, DrameNix.Common.Services.DialogService>();
+        // The settings are loaded before anything built from here on reads them.
+        this.Container.Resolve<IApplicationSettingsCacheService>().Load();
+        // The login views are registered for the login type the settings give, before the shell is
+        // created; they take the shell's services registered above.
+        this.Container.Resolve<ILoginDependencySetupService>().Setup(builder);
     }
 
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
