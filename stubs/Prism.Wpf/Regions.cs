@@ -1,5 +1,6 @@
 // Stands in for the regions of the Prism.Wpf package (Prism.Regions): IRegionManager and RegionManager with the
-// RegionName attached property. A region shows one view at a time in the ContentControl named for it.
+// RegionName attached property. A region shows one view at a time in the ContentControl named for it, the first
+// host of that name to be loaded.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,9 +49,17 @@ namespace Prism.Regions
             if (!(d is ContentControl host) || !(e.NewValue is string name))
                 return;
 
-            Hosts[name] = host;
-            if (ActiveViews.TryGetValue(name, out var view))
-                host.Content = view;
+            // As in Prism, the region is created once its host is loaded, and a region already created keeps
+            // its host: a host that is never shown takes no region.
+            host.Loaded += (sender, args) =>
+            {
+                if (Hosts.ContainsKey(name))
+                    return;
+
+                Hosts[name] = host;
+                if (ActiveViews.TryGetValue(name, out var view))
+                    host.Content = view;
+            };
         }
 
         public IRegionManager RegisterViewWithRegion(string regionName, Func<object> getContentDelegate)
