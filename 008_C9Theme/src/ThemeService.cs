@@ -87,15 +87,15 @@ public class ThemeService : BindableBase, IThemeService
             {
                 case ThemeMode.Dark:
                     newResource = new ResourceDictionary
-                        { Source = new Uri("pack://application:,,,/C9Theme;component/Brushes/DarkBrushes.xaml", UriKind.RelativeOrAbsolute) };
+                        { Source = new Uri("pack://application:,,,/DrameNix;component/008_C9Theme/src/Brushes/DarkBrushes.xaml", UriKind.RelativeOrAbsolute) };
                     break;
                 case ThemeMode.Classic:
                     newResource = new ResourceDictionary
-                        { Source = new Uri("pack://application:,,,/C9Theme;component/Brushes/ClassicBrushes.xaml", UriKind.RelativeOrAbsolute) };
+                        { Source = new Uri("pack://application:,,,/DrameNix;component/008_C9Theme/src/Brushes/ClassicBrushes.xaml", UriKind.RelativeOrAbsolute) };
                     break;
                 default:
                     newResource = new ResourceDictionary
-                        { Source = new Uri("pack://application:,,,/C9Theme;component/Brushes/LightBrushes.xaml", UriKind.RelativeOrAbsolute) };
+                        { Source = new Uri("pack://application:,,,/DrameNix;component/008_C9Theme/src/Brushes/LightBrushes.xaml", UriKind.RelativeOrAbsolute) };
                     break;
             }
         }

@@ -9,13 +9,15 @@ namespace QuabeVia.Wpf
 {
     /// <summary>
     /// Registers the theme service over the application's resources, so a theme picked in the
-    /// settings applies to every window.
+    /// settings applies to every window; at start it applies the default theme and accent.
     /// </summary>
     public class WpfUiModule : IC9ServiceModule
     {
         public void Load(C9DependencyBuilderHost builder)
         {
-            builder.RegisterInstance(new ThemeService(Application.Current.Resources)).As<IThemeService>();
+            var themeService = new ThemeService(Application.Current.Resources);
+            themeService.Init();
+            builder.RegisterInstance(themeService).As<IThemeService>();
         }
     }
 }
