@@ -2,11 +2,12 @@ namespace DrameNix;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 using DrameNix.Common;
+using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.DispatcherProvider;
-using DrameNix.Common.Models;
 using DrameNix.Common.Wpf.Config;
 
 using QuabeVia;
@@ -31,9 +32,8 @@ public partial class App : PrismApplication
 
     protected override void RegisterTypes(IContainerRegistry containerRegistry)
     {
-        // No start-up options are given: no user, no password and no token, so the login flow asks
-        // for them.
-        var applicationParameters = new ApplicationParameters(null, null, 0, null, false, false, false, null, false, false, null, null, false, null, null, false, false, false, null, false, null, null, null, null);
+        // The options that the program's callers pass on its command line.
+        var applicationParameters = Bootstrapper.ReadApplicationParameters(Environment.GetCommandLineArgs().Skip(1).ToArray());
         var dispatcherProvider = new DispatcherProvider(new WpfDispatcher(this.Dispatcher));
         var appSettingsService = new AppSettingsService();
         var logService = Bootstrapper.CreateLogService(dispatcherProvider, appSettingsService);
@@ -46,14 +46,16 @@ public partial class App : PrismApplication
         builder.RegisterModule<PbxModule>();
         containerRegistry.RegisterSingleton<IApplicationSizeService, ApplicationSizeService>();
         containerRegistry.RegisterSingleton<ILoginDependencySetupService, LoginDependencySetupService>();
-        // The login views are registered for the login type the settings give, before the shell is
-        // created.
-        this.Container.Resolve<ILoginDependencySetupService>().Setup(builder);
         containerRegistry.RegisterSingleton<IShellVisibilityService, ShellVisibilityService>();
         containerRegistry.RegisterSingleton<IShellViewModel, ShellViewModel>();
         containerRegistry.RegisterDialog<PathDisplayer, PathDisplayerViewModel>();
         // No module registers the program's dialog service, which the layout editor and many views take.
         containerRegistry.RegisterSingleton<DrameNix.Common.Services.IDialogService, DrameNix.Common.Services.DialogService>();
+        // The settings are loaded before anything built from here on reads them.
+        this.Container.Resolve<IApplicationSettingsCacheService>().Load();
+        // The login views are registered for the login type the settings give, before the shell is
+        // created; they take the shell's services registered above.
+        this.Container.Resolve<ILoginDependencySetupService>().Setup(builder);
     }
 
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
