@@ -1,8 +1,9 @@
 // Stands in for ApplicationSizeService, which no part holds: the shell's layout store behind
 // IApplicationSizeService, written from its callers (the shell, the main view model, the dial pad and
 // button display services, the pagination services and the virtual CloudHub window). No part gives
-// its layout values or a size calculator of this version, so the sizes hold what the callers set,
-// the page limits and community sizes stay at their defaults and Calculator is null.
+// its layout values, so the sizes hold what the callers set and what the size calculator of the mode
+// (037's PageModeSizeCalculator or CompactModeSizeCalculator) works out; the page limits are this
+// build's and the community sizes stay at their defaults.
 namespace DrameNix.Common
 {
     using System.Collections.ObjectModel;
@@ -11,12 +12,18 @@ namespace DrameNix.Common
     using System.Windows.Input;
 
     using DrameNix.Common.Components.ApplicationConfiguration;
+    using DrameNix.Common.Components.Notifications;
+    using DrameNix.Common.DispatcherProvider;
 
     using Prism.Commands;
+    using Prism.Ioc;
     using Prism.Mvvm;
 
     public class ApplicationSizeService : BindableBase, IApplicationSizeService
     {
+        private readonly IDispatcherProvider _dispatcherProvider;
+        private readonly INotificationService _notificationService;
+        private readonly IContainerProvider _containerProvider;
         private double _compactCallWellToggleAreaHeight;
         private Thickness _compactCallWellToggleAreaMargin;
         private bool _isCompactMode;
@@ -55,8 +62,14 @@ namespace DrameNix.Common
         // The settings' default ratio (WindowSettings.Ratio), until a caller selects another.
         private double _selectedRatio = 1.0;
 
-        public ApplicationSizeService()
+        public ApplicationSizeService(IDispatcherProvider dispatcherProvider, INotificationService notificationService, IContainerProvider containerProvider)
         {
+            this._dispatcherProvider = dispatcherProvider;
+            this._notificationService = notificationService;
+            this._containerProvider = containerProvider;
+            // The pagination asks the calculator from its first layout on; it is run (Initialise) when
+            // the trader's window is sized.
+            this.Calculator = new PageModeSizeCalculator(this, dispatcherProvider, notificationService, containerProvider);
             this.Ratios = new ObservableCollection<double>(ApplicationSettings.Ratios);
             this.ToggleCallWellVisibilityCommand = new DelegateCommand(() => this.ShowCallWell = !this.ShowCallWell);
         }
@@ -123,9 +136,13 @@ namespace DrameNix.Common
 
         public double PageHeight { get => this._pageHeight; set => this.SetProperty(ref this._pageHeight, value); }
 
-        public int MaximumPages { get; }
+        // No part gives the page limits; these are this build's: at least the three pages that the
+        // widest window holds (the calculator's ApplicationMaxWidth, and the minimum of 3 that
+        // PaginationService's MakeBlankPages tells of), at most the 10 pages that the layout editor's
+        // CDT page count tells of.
+        public int MaximumPages { get; } = 10;
 
-        public int MinimumPages { get; }
+        public int MinimumPages { get; } = 3;
 
         public Thickness CommunityMargin { get; }
 
@@ -145,17 +162,26 @@ namespace DrameNix.Common
 
         public double CalculatedPageWidth { get => this._calculatedPageWidth; set => this.SetProperty(ref this._calculatedPageWidth, value); }
 
-        public IApplicationSizeCalculator Calculator { get; }
+        public IApplicationSizeCalculator Calculator { get; private set; }
 
         public double ScreenWidth { get => this._screenWidth; set => this.SetProperty(ref this._screenWidth, value); }
 
         public double ScreenHeight { get => this._screenHeight; set => this.SetProperty(ref this._screenHeight, value); }
 
+        /// <summary>
+        ///     The calculator of the mode, compact or pages, sizes the window (made anew when asked or
+        ///     when the mode has changed).
+        /// </summary>
         public Size Initialise(double currentWidth, double currentHeight, double ratio, bool updateCalculator = false)
         {
-            this.ApplicationRememberedWidth = currentWidth;
-            this.ApplicationRememberedHeight = currentHeight;
-            return new Size(currentWidth, currentHeight);
+            if (updateCalculator || this.Calculator is CompactModeSizeCalculator != this.IsCompactMode)
+            {
+                this.Calculator = this.IsCompactMode
+                    ? new CompactModeSizeCalculator(this, this._dispatcherProvider, this._notificationService, this._containerProvider)
+                    : new PageModeSizeCalculator(this, this._dispatcherProvider, this._notificationService, this._containerProvider);
+            }
+
+            return this.Calculator.Initialise(currentWidth, currentHeight);
         }
 
         /// <summary>

@@ -94,17 +94,23 @@ public class ShellVisibilityService : IShellVisibilityService
     public void OnLogOff() => this.InitLoginPageWindowSize();
 
     /// <summary>
-    ///     The trader's window takes back the size it had before the login page.
+    ///     The trader's window takes back the size it had before the login page (its own the first
+    ///     time), which the size calculator keeps at least at its minimum, setting the pages that fit.
     /// </summary>
     public void InitShellWindowSize()
     {
         if (this.ShellWindow == null)
             return;
         this.ShellWindow.SizeToContent = SizeToContent.Manual;
-        if (this.ApplicationSizeService.ApplicationRememberedWidth > 0 && this.ApplicationSizeService.ApplicationRememberedHeight > 0)
+        var remembered = this.ApplicationSizeService.ApplicationRememberedWidth > 0 && this.ApplicationSizeService.ApplicationRememberedHeight > 0;
+        var size = this.ApplicationSizeService.Initialise(
+            remembered ? this.ApplicationSizeService.ApplicationRememberedWidth : this.ShellWindow.ActualWidth,
+            remembered ? this.ApplicationSizeService.ApplicationRememberedHeight : this.ShellWindow.ActualHeight,
+            this.ApplicationSizeService.SelectedRatio);
+        if (size.Width > 0 && size.Height > 0)
         {
-            this.ShellWindow.Width = this.ApplicationSizeService.ApplicationRememberedWidth;
-            this.ShellWindow.Height = this.ApplicationSizeService.ApplicationRememberedHeight;
+            this.ShellWindow.Width = size.Width;
+            this.ShellWindow.Height = size.Height;
         }
     }
 
