@@ -57,6 +57,9 @@ namespace DrameNix.Common.Components.Core
             _proxyAdapter = proxyAdapter;
             _applicationSettingsCacheService = applicationSettingsCacheService;
             _applicationParameters = applicationParameters;
+            // The proxy page reads and resets the proxy before any login, so the adapter knows the
+            // settings from the start; each login reads them again (PreLogin).
+            _proxyAdapter.Init(applicationSettingsCacheService);
             SubmitCommand = new DelegateCommand(OnSubmit);
             WindowClosedCommand = new DelegateCommand(() => ShowWindow = false);
         }
