@@ -18,7 +18,7 @@ namespace DrameNix.Common.Models
         Azure = Cloud,
         Both = CloudAndLocal,
         Uploaded = Done,
-        RemoteOnly = Cloud,
+        RemoteOnly = Local,
         RemoteOrCloud = CloudAndLocal,
         C9Dir = Local,
         CustomDir = Local

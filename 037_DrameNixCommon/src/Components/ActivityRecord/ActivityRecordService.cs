@@ -119,8 +119,8 @@ namespace DrameNix.Common.Components.ActivityRecord
 
             _dbActivityRecordService.AddV2(_userName, arType, notes, _recordingStorage, connectionId);
             
-            // Only remote storage modes also write the UAR entry. Local-only users get just the
-            // queued activity record.
+            // Only the modes that record locally also write the UAR entry, which the local
+            // recording services read. Cloud-only users get just the queued activity record.
             if (_recordingStorage == RecordingStorage.RemoteOrCloud || _recordingStorage == RecordingStorage.RemoteOnly)
             {
                 // A missing or non-numeric group id is stored as 0 rather than failing the add.
