@@ -75,8 +75,8 @@ namespace DrameNix.Common.Components.ActivityRecord
                     cmd.Parameters.Add("@Notes", DbType.String).Value = notes;
                     cmd.Parameters.Add("@RecordingStorage", DbType.String).Value = recordingStorage;
                     cmd.Parameters.Add("@C9RefNum", DbType.String).Value = c9RefNum;
-                    cmd.Parameters.Add("@ucId", DbType.String).Value = ucId;
-                    cmd.Parameters.Add("@ts", DbType.String).Value = ts;
+                    cmd.Parameters.Add("@UcId", DbType.String).Value = ucId;
+                    cmd.Parameters.Add("@Ts", DbType.String).Value = ts;
                     var numOfInserts = _databaseQueueManager.ExecuteNonQuery(cmd);
                     // Reconciliation runs only after a row is actually inserted, and only when the
                     // file for this C9RefNum differs from the last one tracked. For example, a
@@ -445,7 +445,7 @@ namespace DrameNix.Common.Components.ActivityRecord
             {
                 // Only the given user's entries for this call are returned.
                 const string sqlCmd = "SELECT * FROM Activity_Records_V2 WHERE UcId=@UcId AND Ts=@Ts AND User=@User";
-                return _databaseQueueManager.Query<ActivityRecord>(sqlCmd, new {ucId, ts, user});
+                return _databaseQueueManager.Query<ActivityRecord>(sqlCmd, new { UcId = ucId, Ts = ts, User = user });
             }
             catch (Exception e)
             {
@@ -460,7 +460,7 @@ namespace DrameNix.Common.Components.ActivityRecord
             try
             {
                 const string sqlCmd = "SELECT * FROM Activity_Records_V2 WHERE C9RefNum=@C9Ref";
-                return _databaseQueueManager.Query<ActivityRecord>(sqlCmd, new { c9Ref });
+                return _databaseQueueManager.Query<ActivityRecord>(sqlCmd, new { C9Ref = c9Ref });
             }
             catch (Exception e)
             {
