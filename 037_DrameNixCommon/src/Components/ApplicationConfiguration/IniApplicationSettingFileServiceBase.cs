@@ -181,7 +181,7 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
         {
             var dirInfo = new DirectoryInfo(directoryPath);
             var iniFiles = dirInfo.GetFiles(fileName + "*.ini")
-                .OrderBy(f => f.Name);
+                .OrderBy(f => f.Name, StringComparer.Ordinal);
             foreach(var f in iniFiles)
             {
                 yield return f;
