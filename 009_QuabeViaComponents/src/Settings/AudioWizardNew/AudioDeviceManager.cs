@@ -1424,10 +1424,10 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                         _logService.Kpi("Set Audio Devices to Cloudhub default devices chosen.");
                         SetCloudHubDevices();
                     },
-                    closeCommand: null,
+                    closeCommand: () => { },
                     notificationLevel: NotificationLevel.Warn,
                     closeText: "No ",
-                    delay: TimeSpan.FromSeconds(10),
+                    countDown: 10,
                     persist: true);
             }
         }
