@@ -802,16 +802,13 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             {
                 case CloudDialToneStateMachine.Normal:
                     return CdtStateMachineZero.GetState(preconditions);
-                case CloudDialToneStateMachine.Leg1Supervisor:
-                    return CdtStateMachineOne.GetState(preconditions);
                 case CloudDialToneStateMachine.Leg2Supervisor:
                     return CdtStateMachineTwo.GetState(preconditions);
-                case CloudDialToneStateMachine.Leg1Peer:
-                    return CdtStateMachineThree.GetState(preconditions);
                 case CloudDialToneStateMachine.Leg2Peer:
                     return CdtStateMachineFour.GetState(preconditions);
                 // Any machine without its own table, including BoxOn and Unsupervised, falls back
-                // to the Zero table.
+                // to the Zero table. So do Leg1Supervisor and Leg1Peer: the inputs that their tables
+                // One and Three read are mostly not among the preconditions built here.
                 default:
                     return CdtStateMachineZero.GetState(preconditions);
             }

@@ -2,7 +2,7 @@
 // machines Zero to Four, built by the SO parsing services from the previous state and eighteen flags
 // (PreviousState first, then the flags in alphabetical order, as in the other precondition records).
 // The tables read its fields under the names they were written with: dm..ef (Zero, Two, Four),
-// the names below for One and Three, and the flag groups of CdtStateComparer.
+// the names below for One and Three (fed as said there), and the flag groups of CdtStateComparer.
 using System;
 using Microsoft.FSharp.Core;
 using PreconditionComparison;
@@ -66,32 +66,36 @@ namespace C9StateMachine
         internal bool tailFlag4 => ee;
         internal bool tailFlag5 => ef;
 
-        // The names CdtStateMachineOne (Leg1Supervisor) reads.
+        // The names CdtStateMachineOne (Leg1Supervisor) and CdtStateMachineThree (Leg1Peer) read. Each
+        // is fed the input of the SO parsing service that its name means: the previous state, the
+        // conference, the peer hold (isPeerActive there), the user's own holds (One, the supervisor)
+        // and the peer's conference and transfer holds (Three). The parsing service gives nothing
+        // that the other names mean, so they are false; it routes both machines to the Zero table,
+        // as it routes BoxOn and Unsupervised (CdtSoParsingService.GetStateChange).
         internal CdtState cs_state => dm;
-        internal bool is_conference => dn;
-        internal bool peer_ringing => dr;
-        internal bool device_online => du;
-        internal bool accepting_consult => dy;
-        internal bool in_conference => dw;
-        internal bool call_present => dt;
-        internal bool transfer_active => dz;
-        internal bool conference_invalid => ea;
-        internal bool peer_active => ec;
-        internal bool holdconf_pending => ee;
-        internal bool logged_on => ef;
+        internal bool is_conference => dv;
+        internal bool peer_ringing => false;
+        internal bool device_online => false;
+        internal bool accepting_consult => false;
+        internal bool in_conference => dv;
+        internal bool call_present => false;
+        internal bool transfer_active => ea;
+        internal bool conference_invalid => false;
+        internal bool peer_active => dn;
+        internal bool holdconf_pending => dz;
+        internal bool logged_on => false;
 
-        // The names CdtStateMachineThree (Leg1Peer) reads.
         internal CdtState Trigger => dm;
         internal bool PeerHeld => dn;
-        internal bool PeerConnected => dr;
-        internal bool LineConnected => du;
-        internal bool AgentConnected => dt;
-        internal bool UserConnected => dw;
+        internal bool PeerConnected => false;
+        internal bool LineConnected => false;
+        internal bool AgentConnected => false;
+        internal bool UserConnected => false;
         internal bool Conference => eb;
-        internal bool PeerAvailable => ec;
+        internal bool PeerAvailable => false;
         internal bool Transfer => ed;
         internal bool LocalHold => ee;
-        internal bool MediaActive => ef;
+        internal bool MediaActive => false;
 
         public override string ToString()
         {

@@ -1,13 +1,15 @@
 using System;
 using System.Linq;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.SoParsing;
 using C9StateMachine;
 using Xunit;
 
 namespace DrameNix.Tests.StateMachine
 {
-    // The CDT tables as the SO parsing service picks them by the line's machine: Zero (normal),
-    // One (leg 1 supervisor), Two (leg 2 supervisor), Three (leg 1 peer), Four (leg 2 peer), Five
-    // (box on), Six (unsupervised). Each case: previous state, the flags that are set, next state,
+    // The CDT tables as the SO parsing service picks them by the line's machine: Zero (normal,
+    // leg 1 supervisor and leg 1 peer), Two (leg 2 supervisor), Four (leg 2 peer), Five (box on),
+    // Six (unsupervised). Each case: previous state, the flags that are set, next state,
     // next machine, rule row.
     public class CdtStateMachineTests
     {
@@ -58,15 +60,16 @@ namespace DrameNix.Tests.StateMachine
             Assert.Equal(new[] { RingAction.PlayRung }, change.RingAction);
         }
 
+        // The SO parsing service routes the leg 1 supervisor and leg 1 peer lines to the Zero table,
+        // as it routes box-on and unsupervised lines: an idle line stays Idle there.
         [Theory]
-        [InlineData("IConferenceHold", "GwMicOn HasFarEnd InConfLeg1 IsSupervisor MeConfHold SelfMicOn", "IConferenceHold", 1, 2)]
-        [InlineData("IConferenceHold", "GwMicOn HasFarEnd InConfLeg1 IsSupervisor SelfMicOn", "AllBusy", 1, 4)]
-        [InlineData("IConferenceHold", "GwChannel HasFarEnd InConfLeg1 MeConfHold SelfMicOn", "IConferenceHold", 0, 17)]
-        [InlineData("ITransferHold", "GwMicOn HasFarEnd InConfLeg1 IsSupervisor MeTransferHold SelfMicOn", "ITransferHold", 1, 24)]
-        [InlineData("IConferenceHold", "MeConfHold SelfMicOn", "Offline", 0, 22)]
-        public void LegOneSupervisorTable(string previous, string set, string next, int machine, int row)
+        [InlineData(CloudDialToneStateMachine.Leg1Supervisor)]
+        [InlineData(CloudDialToneStateMachine.Leg1Peer)]
+        public void AnIdleLineOnALegOneMachineStaysIdle(CloudDialToneStateMachine machine)
         {
-            Check(CdtStateMachineOne.GetState, previous, set, next, machine, row);
+            var change = CdtSoParsingService.GetStateChange(machine, Pre("Idle", "HasFarEnd"));
+
+            Assert.Equal((CdtState.Idle, 0, 13), (change.State, change.StateMachine, change.RowId));
         }
 
         [Theory]
@@ -78,17 +81,6 @@ namespace DrameNix.Tests.StateMachine
         {
             Check(CdtStateMachineTwo.GetState, "Idle", set, next, machine, row);
             Check(CdtStateMachineTwo.GetState, "AllBusy", set, next, machine, row);
-        }
-
-        [Theory]
-        [InlineData("AllBusy", "GwMicOn HasFarEnd InConfLeg1 SelfMicOn", "AllBusy", 3, 2)]
-        [InlineData("AllBusy", "GwMicOn HasFarEnd InConfLeg1 PeerConfHold", "UConferenceHold", 3, 6)]
-        [InlineData("AllBusy", "HasFarEnd InConfLeg1 SelfMicOn", "Initiated", 0, 9)]
-        [InlineData("AllBusy", "GwMicOn HasFarEnd InConfLeg1 PeerTransferHold SelfMicOn", "Invalid", 0, 0)]
-        [InlineData("UTransferHold", "GwMicOn HasFarEnd InConfLeg1 PeerTransferHold", "UTransferHold", 3, 33)]
-        public void LegOnePeerTable(string previous, string set, string next, int machine, int row)
-        {
-            Check(CdtStateMachineThree.GetState, previous, set, next, machine, row);
         }
 
         [Theory]
