@@ -3,6 +3,7 @@
 // and the result is handled as the store's own toggles and global release handle theirs.
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
@@ -69,10 +70,13 @@ namespace QuabeVia.Components.DialBoard
                 RefreshIsAnyPbxExclusiveHold(registration);
             };
 
-            // A request that asks for it is awaited: the caller goes on only once the queue has run it.
+            // A request that asks for it is awaited: the caller goes on only once the queue has run it,
+            // whether its handlers finished or threw (the queue logs what they throw).
             if (request.AwaitQueueTask)
             {
-                _queue.TaskEnqueue(execute).Wait();
+                var done = new TaskCompletionSource<object>();
+                _queue.Enqueue(() => { try { execute(); } finally { done.SetResult(null); } });
+                done.Task.Wait();
             }
             else
             {

@@ -15,6 +15,7 @@ using DrameNix.Tests.Components;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using QuabeVia.Components.DialBoard;
+using C9Logging.Contracts;
 using Xunit;
 
 namespace DrameNix.Tests.DialBoard
@@ -62,6 +63,19 @@ namespace DrameNix.Tests.DialBoard
 
             Assert.Same(request, Assert.Single(_executed));
             Assert.Same(_result, received);
+        }
+
+        [Fact]
+        public void AnAwaitedPressWhoseHandlerThrowsLetsTheCallerGoOn()
+        {
+            // The queue logs what a handler throws through the program's log service.
+            if (DrameNix.Common.Components.Logging.LogService.Instance == null)
+                typeof(DrameNix.Common.Components.Logging.LogService).GetProperty("Instance").SetValue(null, Fake.Of<ILogService>());
+            var store = Store(ConnectionStrategyType.Intercom);
+            var request = Request(ConnectionStrategyType.Intercom, r => throw new InvalidOperationException());
+
+            Assert.True(Task.Run(() => store.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(request)).Wait(5000));
+            Assert.True(store.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(Request(ConnectionStrategyType.Intercom, r => { })));
         }
 
         [Fact]
