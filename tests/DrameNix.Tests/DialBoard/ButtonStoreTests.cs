@@ -15,7 +15,13 @@ using DrameNix.Tests.Components;
 using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using QuabeVia.Components.DialBoard;
+using C9CallTypes.Composite.Contracts;
+using C9CallTypes.ShoutDown.Connection;
+using C9CallTypes.ShoutDown.Contracts;
 using C9Logging.Contracts;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.UserPreferences;
 using Xunit;
 
 namespace DrameNix.Tests.DialBoard
@@ -27,15 +33,17 @@ namespace DrameNix.Tests.DialBoard
 
         // The store as DialPadModule joins it: its connection store and queue are the program's own,
         // and one strategy is registered for the given type.
-        private ButtonStore Store(ConnectionStrategyType registered, ConnectionStore connections = null)
-        {
-            var strategy = Fake.Of<IConnectionStrategy>((name, args) =>
+        private ButtonStore Store(ConnectionStrategyType registered, ConnectionStore connections = null) =>
+            Store(Fake.Of<IConnectionStrategy>((name, args) =>
             {
                 if (name != nameof(IConnectionStrategy.Execute)) return registered;
                 _executed.Add((IConnectionRequest)args[0]);
                 return _result;
-            });
-            var strategies = Fake.Of<IConnectionStrategyFactory>((name, args) => new Dictionary<ConnectionStrategyType, IConnectionStrategy> { [registered] = strategy });
+            }), connections);
+
+        private static ButtonStore Store(IConnectionStrategy strategy, ConnectionStore connections = null)
+        {
+            var strategies = Fake.Of<IConnectionStrategyFactory>((name, args) => new Dictionary<ConnectionStrategyType, IConnectionStrategy> { [strategy.StrategyType] = strategy });
             var args = typeof(ButtonStore).GetConstructors()[0].GetParameters().Select(p =>
                 p.ParameterType == typeof(IConnectionStore) ? connections ?? new ConnectionStore()
                 : p.ParameterType == typeof(IConcurrentActionQueueFactory) ? new ConcurrentActionQueueFactory()
@@ -63,6 +71,31 @@ namespace DrameNix.Tests.DialBoard
 
             Assert.Same(request, Assert.Single(_executed));
             Assert.Same(_result, received);
+        }
+
+        [Fact]
+        public void AShoutDownReleaseReachesTheGateway()
+        {
+            var devices = Fake.Of<IAudioDeviceManager>((name, args) => name switch
+            {
+                "GetDefaultDevice" => AudioDeviceTarget.Mic,
+                "get_IncomingCallDevice" => AudioDeviceTarget.LeftHandset,
+                "IsDeviceUsable" => true,
+                _ => null
+            });
+            var prefs = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_General" ? new General { IsMultiPressEnabled = true } : name == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
+            var store = Store(new ShoutDownConnectionStrategy(Fake.Of<ILogService>(), new ConnectionStore(), devices, prefs));
+            var gateway = Fake.Of<IGatewayService>();
+            new MainViewModel(gateway, devices, store);
+            var shout = Fake.Of<IShoutDownViewModel>((name, args) => name switch { "get_C9RefNum" => "sd1", "get_CallType" => CallType.ShoutDown, _ => null });
+
+            foreach (var mode in new[] { CompositeInvokeMode.Down, CompositeInvokeMode.Up })
+                store.OnConnectionStrategyInvoke<IShoutDownConnection, ShoutDownConnectionResult>(new ShoutDownConnectionRequest(InvokeSource.Hardware, shout, mode, null, AudioDeviceAvailable.Default));
+
+            // The store runs presses on its queue: the release is on the gateway once the queue has run them.
+            System.Threading.SpinWait.SpinUntil(() => Fake.CallsOf(gateway).Any(c => c.Name == nameof(IGatewayService.ShoutdownConnect)), 5000);
+            var release = Assert.Single(Fake.CallsOf(gateway), c => c.Name == nameof(IGatewayService.ShoutdownConnect));
+            Assert.Equal(new object[] { new[] { "sd1" }, false, AudioDeviceTarget.LeftHandset }, release.Args);
         }
 
         [Fact]

@@ -176,6 +176,18 @@ namespace QuabeVia.Components.DialBoard
 
         public ILoginDataManager LoginDataManager { get; }
 
+        public MainViewModel(
+            IGatewayService gatewayService,
+            IAudioDeviceManager audioDeviceManager,
+            IButtonStore buttonStore)
+        {
+            _gatewayService = gatewayService;
+            AudioDeviceManager = audioDeviceManager;
+            ButtonStore = buttonStore;
+
+            ButtonStore.OnReleaseCall += ButtonStoreOnOnReleaseCall;
+        }
+
         private void ToggleSearch()
         {
             ToggleSearch(GlobalSearchOpenSource.FunctionKey);
@@ -601,6 +613,7 @@ namespace QuabeVia.Components.DialBoard
 
         public void Dispose()
         {
+            ButtonStore.OnReleaseCall -= ButtonStoreOnOnReleaseCall;
         }
 
         /// <summary>
