@@ -113,6 +113,8 @@ namespace DrameNix.Tests.Calls
             Assert.Equal(AudioDeviceTarget.Mic, result.ToConnect.Device);
             Assert.Equal(IntercomMode.Request, result.ToConnect.InvokeMode);
         }
+        // Under the names the button sends: a press (Connect) answers, the toast's AutoAnswer takes
+        // the device, and ReleaseCall hangs up.
         [Fact]
         public void ARingDownLineConnectsOnItsDeviceTakingTheActiveLineThereAndReleaseEndsIt()
         {
@@ -123,12 +125,12 @@ namespace DrameNix.Tests.Calls
             var line1 = Make<IRingDownViewModel>(("get_C9RefNum", "rd1"), ("get_CallType", CallType.RingDown));
             var line2 = Make<IRingDownViewModel>(("get_C9RefNum", "rd2"), ("get_CallType", CallType.RingDown));
 
-            var first = strategy.Execute(new RingDownConnectionRequest(InvokeSource.Ui, devices, line1, RingDownInvokeMode.Active, null, false));
-            var second = strategy.Execute(new RingDownConnectionRequest(InvokeSource.Ui, devices, line2, RingDownInvokeMode.Active, null, false));
+            var first = strategy.Execute(new RingDownConnectionRequest(InvokeSource.Hardware, devices, line1, RingDownInvokeMode.Connect, null, false));
+            var second = strategy.Execute(new RingDownConnectionRequest(InvokeSource.User, devices, line2, RingDownInvokeMode.AutoAnswer, null, false));
 
             Assert.Equal(AudioDeviceTarget.LeftHandset, first.ToConnect.Device);
             Assert.Same(first.ToConnect, second.ToRelease.Single());
-            Assert.Same(second.ToConnect, strategy.Execute(new RingDownConnectionRequest(InvokeSource.Ui, devices, line2, RingDownInvokeMode.Release, null, false)).ToRelease.Single());
+            Assert.Same(second.ToConnect, strategy.Execute(new RingDownConnectionRequest(InvokeSource.Ui, devices, line2, RingDownInvokeMode.ReleaseCall, null, false)).ToRelease.Single());
             Assert.Empty(store.GetAllConnections());
         }
 

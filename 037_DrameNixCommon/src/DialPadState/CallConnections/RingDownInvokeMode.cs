@@ -10,10 +10,15 @@ namespace C9CallTypes.RingDown.Contracts
         Release,
         Hold,
         ForceConnect,
-        ReleaseCall,
-        JustHold,
-        Held,
-        Active,
-        AutoAnswer
+
+        // The modes above under the names their senders and readers use: the button sends Connect
+        // for a press, ForceConnect for a press on a chosen device, AutoAnswer from the toast and
+        // ReleaseCall to hang up; the connection strategy reads Held (a press that toggles the line),
+        // Active (connect, moving the line to the requested device), JustHold and Release.
+        ReleaseCall = Release,
+        JustHold = Hold,
+        Held = Connect,
+        Active = ForceConnect,
+        AutoAnswer = ForceConnect
     }
 }
