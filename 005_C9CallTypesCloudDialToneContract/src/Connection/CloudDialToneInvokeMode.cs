@@ -36,25 +36,11 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Ack,
 
-        Actuate,
-
         Answered,
-
-        AutoConferenceDrop,
-
-        Barge,
-
-        Call,
 
         CallTypeAutoHold,
 
         Canceled,
-
-        Clear,
-
-        CloudComplete,
-
-        CloudConsult,
 
         Cmd,
 
@@ -64,13 +50,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         ConferenceHoldRemote,
 
-        ConferenceIn,
-
         ConferenceSupervisedMerge,
 
         ConferenceUnsupervisedMergeRevert,
-
-        Connected,
 
         Consultation,
 
@@ -82,27 +64,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Controlee,
 
-        CycleDevice,
-
         Default,
 
         Dial9,
-
-        DirectTransfer,
-
-        DisconnectCall,
-
-        DualBoxOn,
-
-        DualLinePickup,
-
-        End,
-
-        EndConference,
-
-        Exclusive,
-
-        ExclusiveHeld,
 
         ExclusiveHold,
 
@@ -116,19 +80,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         FinalizeSfuReject,
 
-        Forced,
-
         Held,
 
-        HoldCall,
-
         InboundCall,
-
-        Informal,
-
-        Join,
-
-        JoinedPickup,
 
         LaOnHold,
 
@@ -142,27 +96,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Local,
 
-        MakeBlindTransfer,
-
         MakeCall,
 
-        MakeConferenceHold,
-
         MergeConferenceJoinee,
-
-        Mic,
-
-        MouseDown,
-
-        New,
-
-        NewIm,
-
-        NewImMove,
-
-        None,
-
-        Normal,
 
         Outbound,
 
@@ -178,19 +114,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Redial,
 
-        ReferTransfer,
-
-        ReferTransferOff,
-
-        ReleaseLegA,
-
         Requested,
 
         Resume,
-
-        ResumeSfu,
-
-        RevertBoxOn,
 
         Secondary,
 
@@ -198,15 +124,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         SelectLine,
 
-        Setup,
-
         StandBy,
 
-        Standard,
-
         StartBoxOn,
-
-        SupervisedPickup,
 
         Swapped,
 
@@ -221,5 +141,56 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         TransferOfferNew,
 
         UnsupervisedConference,
+
+        // The modes above under the names their senders and readers use. A press on a line (the
+        // mouse, a key, the default of InvokeLineAppearance, a remote barge or call) is Pickup, which
+        // the action strategy reads and the unsupervised conference strategy reads as New. Connecting
+        // on a given device (resume, box-on, moving the call, the connection so made) is Connect,
+        // read as ReferTransferOff, NewIm and Connected. A hang-up is Release, read as DirectTransfer.
+        // A hold is Hold, read and set as Informal. The blind transfer and conference holds are
+        // TransferHold and ConferenceHold, read as SupervisedPickup and JoinedPickup (CloudConsult and
+        // CloudComplete) and by the connection as ExclusiveHeld and ConferenceHold. Leaving a
+        // conference is ConferenceSplit, read as ReferTransfer and NewImMove; ending a box-on is
+        // BoxOnRelease, read as DualLinePickup.
+        New = Pickup,
+        MouseDown = Pickup,
+        Normal = Pickup,
+        Barge = Pickup,
+        Call = Pickup,
+        Forced = Pickup,
+        Connected = Connect,
+        ReferTransferOff = Connect,
+        NewIm = Connect,
+        Exclusive = Connect,
+        Setup = Connect,
+        DualBoxOn = Connect,
+        CycleDevice = Connect,
+        Actuate = Connect,
+        None = Connect,
+        DirectTransfer = Release,
+        DisconnectCall = Release,
+        End = Release,
+        Join = Release,
+        ReleaseLegA = Release,
+        Standard = Release,
+        Clear = Release,
+        Mic = Release,
+        AutoConferenceDrop = Release,
+        EndConference = Release,
+        Informal = Hold,
+        HoldCall = Hold,
+        SupervisedPickup = TransferHold,
+        MakeBlindTransfer = TransferHold,
+        ExclusiveHeld = TransferHold,
+        CloudConsult = TransferHold,
+        JoinedPickup = ConferenceHold,
+        MakeConferenceHold = ConferenceHold,
+        CloudComplete = ConferenceHold,
+        ConferenceIn = ConferenceHold,
+        ReferTransfer = ConferenceSplit,
+        NewImMove = ConferenceSplit,
+        ResumeSfu = ConferenceSplit,
+        DualLinePickup = BoxOnRelease,
+        RevertBoxOn = BoxOnRelease
     }
 }
