@@ -27,13 +27,25 @@ public sealed class CrUcid : System.IEquatable<CrUcid>, System.Collections.IStru
         this._tag = _tag;
     }
 
-    public static CrUcid None => _unique_None;
+    public static CrUcid None
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
+        get => _unique_None;
+    }
     public bool IsNone => Tag == 0;
 
-    public static CrUcid Create => _unique_Create;
+    public static CrUcid Create
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 1)]
+        get => _unique_Create;
+    }
     public bool IsCreate => Tag == 1;
 
-    public static CrUcid Clear => _unique_Clear;
+    public static CrUcid Clear
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 2)]
+        get => _unique_Clear;
+    }
     public bool IsClear => Tag == 2;
 
     public int Tag => _tag;
@@ -134,22 +146,46 @@ public sealed class RingAction : System.IEquatable<RingAction>, System.Collectio
         this._tag = _tag;
     }
 
-    public static RingAction None => _unique_None;
+    public static RingAction None
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
+        get => _unique_None;
+    }
     public bool IsNone => Tag == 0;
 
-    public static RingAction PlayRing => _unique_PlayRing;
+    public static RingAction PlayRing
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 1)]
+        get => _unique_PlayRing;
+    }
     public bool IsPlayRing => Tag == 1;
 
-    public static RingAction PlayRingConfLeg1 => _unique_PlayRingConfLeg1;
+    public static RingAction PlayRingConfLeg1
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 2)]
+        get => _unique_PlayRingConfLeg1;
+    }
     public bool IsPlayRingConfLeg1 => Tag == 2;
 
-    public static RingAction PlayRung => _unique_PlayRung;
+    public static RingAction PlayRung
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 3)]
+        get => _unique_PlayRung;
+    }
     public bool IsPlayRung => Tag == 3;
 
-    public static RingAction StopRing => _unique_StopRing;
+    public static RingAction StopRing
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 4)]
+        get => _unique_StopRing;
+    }
     public bool IsStopRing => Tag == 4;
 
-    public static RingAction StopRung => _unique_StopRung;
+    public static RingAction StopRung
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 5)]
+        get => _unique_StopRung;
+    }
     public bool IsStopRung => Tag == 5;
 
     public int Tag => _tag;

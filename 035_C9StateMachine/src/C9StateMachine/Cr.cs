@@ -22,19 +22,39 @@ public sealed class Cr : System.IEquatable<Cr>, System.Collections.IStructuralEq
         this._tag = _tag;
     }
 
-    public static Cr None => _unique_None;
+    public static Cr None
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
+        get => _unique_None;
+    }
     public bool IsNone => Tag == 0;
 
-    public static Cr Start => _unique_Start;
+    public static Cr Start
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 1)]
+        get => _unique_Start;
+    }
     public bool IsStart => Tag == 1;
 
-    public static Cr Stop => _unique_Stop;
+    public static Cr Stop
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 2)]
+        get => _unique_Stop;
+    }
     public bool IsStop => Tag == 2;
 
-    public static Cr Ptt => _unique_Ptt;
+    public static Cr Ptt
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 3)]
+        get => _unique_Ptt;
+    }
     public bool IsPtt => Tag == 3;
 
-    public static Cr Event => _unique_Event;
+    public static Cr Event
+    {
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 4)]
+        get => _unique_Event;
+    }
     public bool IsEvent => Tag == 4;
 
     public int Tag => _tag;

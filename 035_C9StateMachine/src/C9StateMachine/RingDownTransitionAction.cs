@@ -12,28 +12,28 @@ public sealed class RingDownTransitionAction : System.IEquatable<RingDownTransit
 
     internal readonly int _tag;
 
-    public static readonly RingDownTransitionAction ArConnect = new RingDownTransitionAction(0);
-    public static readonly RingDownTransitionAction ArPttAllBusy = new RingDownTransitionAction(1);
-    public static readonly RingDownTransitionAction ArStartAccept = new RingDownTransitionAction(2);
-    public static readonly RingDownTransitionAction ArStartBarge = new RingDownTransitionAction(3);
-    public static readonly RingDownTransitionAction ArStartHold = new RingDownTransitionAction(4);
-    public static readonly RingDownTransitionAction ArStartInit = new RingDownTransitionAction(5);
-    public static readonly RingDownTransitionAction ArStopAuto = new RingDownTransitionAction(6);
-    public static readonly RingDownTransitionAction ArStopHold = new RingDownTransitionAction(7);
-    public static readonly RingDownTransitionAction ArStopPeer = new RingDownTransitionAction(8);
-    public static readonly RingDownTransitionAction ArStopUser = new RingDownTransitionAction(9);
-    public static readonly RingDownTransitionAction AutoDropButtonStore = new RingDownTransitionAction(10);
-    public static readonly RingDownTransitionAction HsEnd = new RingDownTransitionAction(11);
-    public static readonly RingDownTransitionAction HsMissed = new RingDownTransitionAction(12);
-    public static readonly RingDownTransitionAction HsStart = new RingDownTransitionAction(13);
-    public static readonly RingDownTransitionAction HsUpdate = new RingDownTransitionAction(14);
-    public static readonly RingDownTransitionAction PlayRing = new RingDownTransitionAction(15);
-    public static readonly RingDownTransitionAction PlayRung = new RingDownTransitionAction(16);
-    public static readonly RingDownTransitionAction ReceiveCall = new RingDownTransitionAction(17);
-    public static readonly RingDownTransitionAction StopRing = new RingDownTransitionAction(18);
-    public static readonly RingDownTransitionAction StopRung = new RingDownTransitionAction(19);
-    public static readonly RingDownTransitionAction UcidClear = new RingDownTransitionAction(20);
-    public static readonly RingDownTransitionAction UcidCreate = new RingDownTransitionAction(21);
+    public static RingDownTransitionAction ArConnect { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)] get; } = new RingDownTransitionAction(0);
+    public static RingDownTransitionAction ArPttAllBusy { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 1)] get; } = new RingDownTransitionAction(1);
+    public static RingDownTransitionAction ArStartAccept { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 2)] get; } = new RingDownTransitionAction(2);
+    public static RingDownTransitionAction ArStartBarge { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 3)] get; } = new RingDownTransitionAction(3);
+    public static RingDownTransitionAction ArStartHold { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 4)] get; } = new RingDownTransitionAction(4);
+    public static RingDownTransitionAction ArStartInit { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 5)] get; } = new RingDownTransitionAction(5);
+    public static RingDownTransitionAction ArStopAuto { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 6)] get; } = new RingDownTransitionAction(6);
+    public static RingDownTransitionAction ArStopHold { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 7)] get; } = new RingDownTransitionAction(7);
+    public static RingDownTransitionAction ArStopPeer { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 8)] get; } = new RingDownTransitionAction(8);
+    public static RingDownTransitionAction ArStopUser { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 9)] get; } = new RingDownTransitionAction(9);
+    public static RingDownTransitionAction AutoDropButtonStore { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 10)] get; } = new RingDownTransitionAction(10);
+    public static RingDownTransitionAction HsEnd { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 11)] get; } = new RingDownTransitionAction(11);
+    public static RingDownTransitionAction HsMissed { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 12)] get; } = new RingDownTransitionAction(12);
+    public static RingDownTransitionAction HsStart { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 13)] get; } = new RingDownTransitionAction(13);
+    public static RingDownTransitionAction HsUpdate { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 14)] get; } = new RingDownTransitionAction(14);
+    public static RingDownTransitionAction PlayRing { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 15)] get; } = new RingDownTransitionAction(15);
+    public static RingDownTransitionAction PlayRung { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 16)] get; } = new RingDownTransitionAction(16);
+    public static RingDownTransitionAction ReceiveCall { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 17)] get; } = new RingDownTransitionAction(17);
+    public static RingDownTransitionAction StopRing { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 18)] get; } = new RingDownTransitionAction(18);
+    public static RingDownTransitionAction StopRung { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 19)] get; } = new RingDownTransitionAction(19);
+    public static RingDownTransitionAction UcidClear { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 20)] get; } = new RingDownTransitionAction(20);
+    public static RingDownTransitionAction UcidCreate { [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 21)] get; } = new RingDownTransitionAction(21);
 
     internal RingDownTransitionAction(int _tag)
     {
