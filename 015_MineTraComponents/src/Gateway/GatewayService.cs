@@ -973,14 +973,13 @@ namespace MineTra.Components.Gateway
                     break;
                 case "PeerQosFullReports":
                     if (!_enableQosReport) break;
-                    // QoS parsing runs off the queue through a delegate BeginInvoke, so a slow
-                    // report does not hold up other events. These handlers may run concurrently
-                    // with each other.
-                    new Action<string>(SendQosFullReport).BeginInvoke(eventArg.ArgString2, null, null);
+                    // QoS parsing runs off the queue on a task, so a slow report does not hold
+                    // up other events. These handlers may run concurrently with each other.
+                    Task.Run(() => SendQosFullReport(eventArg.ArgString2));
                     break;
                 case "QosServiceReport":
                     if (!_enableQosReport) break;
-                    new Action<string>(ProcessQosServiceReport).BeginInvoke(eventArg.ArgString2, null, null);
+                    Task.Run(() => ProcessQosServiceReport(eventArg.ArgString2));
                     break;
                 case "onWebRtcError":
                     var wraHandler = WebRtcError;
