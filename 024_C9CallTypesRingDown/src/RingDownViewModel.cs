@@ -51,7 +51,7 @@ using Prism.Events;
 
 namespace C9CallTypes.RingDown
 {
-    public class RingDownViewModel : ButtonViewModel, IRingDownViewModel, IRecordingOnDemandAware, IDiagnosticProcessorButtonPressAware, IPriorizable
+    public class RingDownViewModel : ButtonViewModel, IRingDownViewModel, IRecordingOnDemandAware, IDiagnosticProcessorButtonPressAware, IPriorizable, IHardwareButtonPressAware
     {
         public const float RingtoneVolumeDefault = 50.0f;
         private const string Active = "active";

@@ -9,6 +9,13 @@ using C9ButtonBoard.Services;
 using C9ButtonBoard.Services.Mapping;
 using C9Logging.Contracts;
 using C9CallTypes.Group.Contracts;
+using System.Linq;
+using C9ButtonBoard.Contracts.Elements.Buttons;
+using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
+using C9ButtonBoard.Contracts.Services.States;
+using C9CallTypes.RingDown;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Tests.Components;
 using Xunit;
 
 namespace DrameNix.Tests.ButtonBoard
@@ -54,6 +61,31 @@ namespace DrameNix.Tests.ButtonBoard
             new ButtonBoardStandardMode(log).PressButton(0, board, true);
 
             Assert.Equal(new[] { "InvokeButtonPressed(13,True,False)", "HardwarePress(True,ButtonBoard,True,,False)" }, calls);
+        }
+
+        [Fact]
+        public void APressedRingDownKeyReachesTheRingDown()
+        {
+            var logs = Fake.Of<ILogService>();
+            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
+            var ctor = typeof(RingDownViewModel).GetConstructors().Single();
+            var ringDown = ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType == typeof(ILogService) ? logs
+                : of.MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var mapping = Fake.Of<IMapping>((n, a) => n switch { "get_Id" => "rd1", "get_BoardIndex" => 5, "get_IsLatching" => true, _ => null });
+            var cache = Fake.Of<ITraderButtonStateCache>((n, a) => n == "get_ButtonViewModel" ? ringDown : null);
+            var board = Fake.Of<IButtonBoardService>((n, a) => n switch
+            {
+                "get_StateService" => Fake.Of<IButtonStateService>((m, b) => m == "GetButtonStateCache" ? cache : null),
+                "get_MappingService" => Fake.Of<IButtonBoardMappingService>((m, b) => m == "get_Mappings" ? new Dictionary<int, IMapping> { [5] = mapping } : null),
+                "get_AudioDeviceManager" => Fake.Of<IAudioDeviceManager>(),
+                _ => null
+            });
+
+            new ButtonBoardStandardMode(DispatchProxy.Create<ILogService, ButtonBoardConfigurationTests.Server>())
+                .OnTraderButtonPressed(Fake.Of<IButtonBoardButton>((n, a) => n == "get_Mapping" ? mapping : null), board, true);
+
+            // The key reaches the ring-down's invoke, which weighs the press against the line's state.
+            Assert.Contains(Fake.CallsOf(logs), c => c.Name == nameof(ILogService.Info) && c.Args[0] as string == "Button pressed state=Offline");
         }
     }
 }
