@@ -394,12 +394,11 @@ namespace MineTra.Components.Gateway
         }
 
         /// <summary>
-        /// The guard allows volume == Length (31), which then throws IndexOutOfRange when indexed
-        /// later. Valid steps are 0-30. Negative values are not checked here.
+        /// Valid steps are 0-30. Negative values are not checked here.
         /// </summary>
         public int SetChannelOutputVolume(string vcname, int volume)
         {
-            if (volume > LogarithmicScale.Length)
+            if (volume >= LogarithmicScale.Length)
                 throw new ArgumentOutOfRangeException("volume");
 
             _setChannelOutputVolumeObservable.OnNext(new SetChannelOutputVolumeParams
@@ -415,7 +414,7 @@ namespace MineTra.Components.Gateway
         /// </summary>
         public int DirectSetChannelOutputVolume(string vcname, int volume)
         {
-            if (volume > LogarithmicScale.Length)
+            if (volume >= LogarithmicScale.Length)
                 throw new ArgumentOutOfRangeException("volume");
 
             DoSetChannelOutputVolume(new SetChannelOutputVolumeParams
@@ -713,12 +712,12 @@ namespace MineTra.Components.Gateway
         }
 
         /// <summary>
-        /// The "iCM" prefix selects the conservative scale. The same off-by-one range guard as
+        /// The "iCM" prefix selects the conservative scale. The same range guard as
         /// SetChannelOutputVolume applies.
         /// </summary>
         public int SubscribeToChannel(string vcname, int groupId, int volume, C9GlobalMuteType globalMute, bool privacyEnabled, bool audioHistoryEnabled, bool enableRecording, bool isHootTalker)
         {
-            if (volume > LogarithmicScale.Length)
+            if (volume >= LogarithmicScale.Length)
                 throw new ArgumentOutOfRangeException("volume");
 
             _mediaClient?.SubscribeToCh(vcname, groupId.ToString(), vcname.StartsWith("iCM") ? ConservativeLogarithmicScale[volume] : LogarithmicScale[volume] , (int)globalMute, privacyEnabled,audioHistoryEnabled, enableRecording, isHootTalker);

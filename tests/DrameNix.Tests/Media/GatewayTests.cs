@@ -43,6 +43,16 @@ namespace DrameNix.Tests.Media
             Assert.False(service.EstablishVdiMode());
         }
 
+        // The engine's volume tables have 31 steps (0-30): a step past the last is refused where it
+        // is asked, before it is queued for the engine.
+        [Fact]
+        public void AChannelVolumePastTheLastStepIsRefused()
+        {
+            var gateway = new RpcEventGateway(Fake.Of<ILogService>(), Fake.Of<IC9RpcClient>(), Fake.Of<ITaskFactory>(), Fake.Of<IVdiModeService>(), Fake.Of<IApplicationSettingsCacheService>());
+
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => gateway.SetChannelOutputVolume("rDN-1", RpcEventGateway.LogarithmicScale.Length));
+        }
+
         [Fact]
         public void TheInOfficeVdiModeTakesTheOverrideFile()
         {
