@@ -15,10 +15,14 @@ namespace C9CallTypes.Pbx.Contracts.Services.SipServices
         BroadSoft,
         C9,
         Pexip,
-        Polycom,
-        SwitchVox,
-        Twilio,
         Vonage,
-        Zeacom
+        Zeacom,
+
+        // The standard processor's names for the providers that SipConfigSettings sets: the port
+        // goes with the domain for the no-provider (Cisco) setup and Other, the bare domain for
+        // Onsip.
+        Polycom = NoPbxProvider,
+        SwitchVox = Other,
+        Twilio = Onsip
     }
 }
