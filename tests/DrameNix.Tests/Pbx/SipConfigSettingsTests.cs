@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using C9CallTypes.Pbx.Contracts.Services.SipServices;
 using C9CallTypes.Pbx.Services.SipServices;
@@ -5,6 +6,10 @@ using C9Logging.Contracts;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.Pbx;
+using CAbtoPhoneClass = DrameNix.Common.Pbx.CAbtoPhoneClass;
+using ICAbtoPhoneClass = DrameNix.Common.Pbx.ICAbtoPhoneClass;
+using C9CallTypes.Pbx.Services.SipServices.Standard;
+using DrameNix.Tests.Components;
 using Xunit;
 using PbxPreferences = DrameNix.Common.Components.UserPreferences.Pbx;
 
@@ -25,13 +30,37 @@ namespace DrameNix.Tests.Pbx
             };
         }
 
-        private static ISipConfigSettings Setup(PbxPreferences pbx)
+        private static ISipConfigSettings Setup(PbxPreferences pbx) => Setup(pbx, out _);
+
+        private static ISipConfigSettings Setup(PbxPreferences pbx, out IUserPreferenceCacheService preferences)
         {
-            var preferences = DispatchProxy.Create<IUserPreferenceCacheService, Answers>();
+            preferences = DispatchProxy.Create<IUserPreferenceCacheService, Answers>();
             ((Answers)(object)preferences).Pbx = pbx;
             var settings = new SipConfigSettings(DispatchProxy.Create<ILogService, Answers>(), preferences, DispatchProxy.Create<IUserInfoCacheService, Answers>());
             settings.Setup(null);
             return settings;
+        }
+
+        // The standard processor registers an Onsip line with the bare domain and an Other line with
+        // the PBX port: the domain that its registration success is checked against.
+        [Theory]
+        [InlineData("onsip", "pbx.example")]
+        [InlineData("other", "pbx.example:5060")]
+        public void TheStandardProcessorRegistersWithTheDomainOfTheProviderSet(string provider, string regDomain)
+        {
+            var settings = Setup(new PbxPreferences { Provider = provider, Port = "5060" }, out var preferences);
+            var engine = new CAbtoPhoneClass();
+            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
+            var ctor = typeof(AbToPhoneStandardProcessor).GetConstructors().Single();
+            var processor = (AbToPhoneStandardProcessor)ctor.Invoke(ctor.GetParameters().Select(p =>
+                p.ParameterType == typeof(ICAbtoPhoneClass) ? engine
+                : p.ParameterType == typeof(ISipConfigSettings) ? settings
+                : p.ParameterType == typeof(IUserPreferenceCacheService) ? preferences
+                : of.MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+
+            processor.RegisterExtension("100", "user", "pbx.example");
+
+            Assert.Equal(regDomain, engine.Config.RegDomain);
         }
 
         [Fact]
