@@ -8,6 +8,9 @@ using Xunit;
 
 namespace DrameNix.Tests.Settings
 {
+    // The test points the process's local data folder elsewhere, so it runs when no other test runs.
+    [CollectionDefinition(nameof(SettingsFileTests), DisableParallelization = true)]
+    [Collection(nameof(SettingsFileTests))]
     public class SettingsFileTests
     {
         // Each save also writes a backup stamped to the second and keeps five settings files; the
