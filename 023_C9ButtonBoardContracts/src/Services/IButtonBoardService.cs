@@ -65,6 +65,7 @@ namespace C9ButtonBoard.Contracts.Services
 
         void ToggleGlobalMute();
         void SetMasterVolume(int volume);
+        void PreselectionChanged(AudioDeviceTarget deviceTarget);
         /// <summary>
         /// Returns whether the local board is connected; while a cloud hub holds the board it is
         /// false.

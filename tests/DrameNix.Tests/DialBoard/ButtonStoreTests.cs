@@ -86,7 +86,7 @@ namespace DrameNix.Tests.DialBoard
             var prefs = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_General" ? new General { IsMultiPressEnabled = true } : name == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
             var store = Store(new ShoutDownConnectionStrategy(Fake.Of<ILogService>(), new ConnectionStore(), devices, prefs));
             var gateway = Fake.Of<IGatewayService>();
-            new MainViewModel(gateway, devices, store);
+            MainViewModelTests.Main(gateway, devices, store);
             var shout = Fake.Of<IShoutDownViewModel>((name, args) => name switch { "get_C9RefNum" => "sd1", "get_CallType" => CallType.ShoutDown, _ => null });
 
             foreach (var mode in new[] { CompositeInvokeMode.Down, CompositeInvokeMode.Up })

@@ -177,15 +177,218 @@ namespace QuabeVia.Components.DialBoard
         public ILoginDataManager LoginDataManager { get; }
 
         public MainViewModel(
+            ILogService logService,
             IGatewayService gatewayService,
+            ITaskFactory taskFactory,
+            IAudioControl audioControl,
+            IEventAggregator eventAggregator,
+            IButtonFactory buttonFactory,
+            IApplicationSettingsCacheService applicationSettingsCacheService,
+            IUserPreferenceCacheService userPreferenceCacheService,
+            ISoundPlayer soundPlayer,
+            IButtonBoardService buttonBoardService,
+            IRxTxActivityIndicatorService rxTxActivityIndicatorService,
+            IUserInfoCacheService userInfoCacheService,
+            IBroadcastService broadcastService,
+            IDispatcherProvider dispatcherProvider,
             IAudioDeviceManager audioDeviceManager,
-            IButtonStore buttonStore)
+            IWarningToneService warningToneService,
+            IButtonStore buttonStore,
+            ITranscriptionService transcriptionService,
+            IConcurrentActionQueueFactory concurrentActionQueueFactory,
+            IIntercomService intercomService,
+            IDeviceExclusivityService deviceExclusivityService,
+            IPrivacyService privacyService,
+            IDynamicIntercomUserService dynamicIntercomUserService,
+            ISoftLoginService softLoginService,
+            IButtonPadViewModel buttonPadViewModel,
+            ISettingsViewModel settingsViewModel,
+            ICommunityViewModel communityViewModel,
+            ICallHistoryViewModel historyViewModel,
+            ICallHistoryService callHistoryService,
+            IApplicationSizeService applicationSizeService,
+            IPaginationService paginationService,
+            IPbxManager pbxManager,
+            INotificationViewModel notificationViewModel,
+            INpsService npsService,
+            INpsViewModel npsViewModel,
+            ITraderDialPadService traderDialPadService,
+            ICdtManager cdtManager,
+            ISoParsingServiceLocator soParsingServiceLocator,
+            IWaveFileExpirationManager waveFileExpirationManager,
+            IButtonBoardPreferenceCacheService buttonBoardPreferenceCacheService,
+            ICloudHubService cloudHubService,
+            IPaginationLayoutEditService paginationLayoutEditService,
+            IOutlookService outlookService,
+            IDndService dndService,
+            IRecordingStatusService recordingStatusService,
+            IRemoteControllerManager remoteControllerManager,
+            IInvitationService invitationService,
+            ISfuService sfuService,
+            ILoginDataManager loginDataManager,
+            IDynamicIntercomService dynamicIntercomService,
+            IFunctionService functionService,
+            IFunctionKeyService functionKeyService,
+            IUIClickModeService uiClickModeService,
+            IVdiModeService vdiModeService,
+            IFeatureAnnouncementService featureAnnouncementService,
+            IDialogService dialogService,
+            IGroupStore groupStore,
+            ITraderProductTypeService traderProductTypeService,
+            Lazy<ILoginManager> loginManager)
         {
+            _logService = logService;
+            _buttonBoardPreferenceCacheService = buttonBoardPreferenceCacheService;
+            _cloudHubService = cloudHubService;
+            _remoteControllerManager = remoteControllerManager;
+            DynamicIntercomService = dynamicIntercomService;
+            InvitationService = invitationService;
+            DndService = dndService;
+            RecordingStatusService = recordingStatusService;
+            NotificationViewModel = notificationViewModel;
+            NpsViewModel = npsViewModel;
+            _callHistoryService = callHistoryService;
+            _npsService = npsService;
+            _traderDialPadService = traderDialPadService;
+            _cdtManager = cdtManager;
+            _soParsingServiceLocator = soParsingServiceLocator;
+            _waveFileExpirationManager = waveFileExpirationManager;
+            _callHistoryService.RefreshUnseenCallHistoryEvent += OnRefreshMissedCalls;
             _gatewayService = gatewayService;
+            _taskFactory = taskFactory;
+            _gatewayService.SoUpdated += OnSoUpdated;
+            _gatewayService.FakeSoUpdated += GatewayServiceOnFakeSoUpdated;
+            _gatewayService.AudioConnected += GatewayServiceOnAudioConnected;
+            _gatewayService.AudioDeviceFailed += OnAudioDeviceFailed;
+            _gatewayService.AudioDeviceRecovered += OnAudioDeviceRecovered;
+            _gatewayService.AudioDeviceChanged += OnAudioDeviceChanged;
+            _gatewayService.RecordingOnDemandUpdated += OnRecordingOnDemandUpdated;
+            _audioControl = audioControl;
+            EventAggregator = eventAggregator;
+            _buttonFactory = buttonFactory;
+            _userPreferenceCacheService = userPreferenceCacheService;
+            _soundPlayer = soundPlayer;
+            _buttonBoardService = buttonBoardService;
+            _concurrentActionPriorityQueue = concurrentActionQueueFactory.GetOrCreate();
+            _concurrentActionPriorityQueue.Start();
+            _privacyService = privacyService;
+            PaginationService = paginationService;
+            PbxManager = pbxManager;
+            CommunityViewModel = communityViewModel;
+            SettingsViewModel = settingsViewModel;
+            HistoryViewModel = historyViewModel;
+            ApplicationSizeService = applicationSizeService;
+            _applicationSizeService = applicationSizeService;
+            IntercomService = intercomService;
+            SoftLoginService = softLoginService;
+            ButtonPadViewModel = buttonPadViewModel;
+            SelectedViewModel = buttonPadViewModel;
+            OutlookService = outlookService;
+            BroadcastService = broadcastService;
+            _dispatcherProvider = dispatcherProvider;
             AudioDeviceManager = audioDeviceManager;
+            _warningToneService = warningToneService;
+            DeviceExclusivityService = deviceExclusivityService;
+            DynamicIntercomUserService = dynamicIntercomUserService;
             ButtonStore = buttonStore;
+            GroupStore = groupStore;
+            TraderProductTypeService = traderProductTypeService;
+            _loginManager = loginManager;
+            PaginationLayoutEditService = paginationLayoutEditService;
+            LoginDataManager = loginDataManager;
+            _functionService = functionService;
+            _functionKeyService = functionKeyService;
+            _uiClickModeService = uiClickModeService;
+            _vdiModeService = vdiModeService;
+            _featureAnnouncementService = featureAnnouncementService;
+            _dialogService = dialogService;
+
+            _rxTxActivityIndicatorService = rxTxActivityIndicatorService;
+            _userInfoCacheService = userInfoCacheService;
+            _rxTxActivityIndicatorService.HandsetMicLevelChanged += OnHandsetMicLevelChanged;
+            _rxTxActivityIndicatorService.HandsetMicLevelChangedR += OnHandsetMicLevelChangedR;
+            _rxTxActivityIndicatorService.SpeakerMicLevelChanged += OnSpeakerMicLevelChanged;
+            _rxTxActivityIndicatorService.SpeakerInputLevelChanged += OnHandsetLevelChanged;
+            _gatewayService.Exception += OnGatewayServiceException;
+
+            _functionService.ToggleGlobalSearch += ToggleSearch;
+
+            _applicationSettingsCacheService = applicationSettingsCacheService;
+            _sfuService = sfuService;
+
+            // Login completion is handled on a background thread, while button and USB events come
+            // on the UI thread.
+            EventAggregator.GetEvent<LoginCompleted>().Subscribe(OnLoginCompleted, ThreadOption.BackgroundThread);
+            EventAggregator.GetEvent<ButtonCreated>().Subscribe(OnButtonCreated, ThreadOption.UIThread);
+            EventAggregator.GetEvent<ButtonDeleted>().Subscribe(OnButtonDeleted, ThreadOption.UIThread);
+            EventAggregator.GetEvent<ButtonMoved>().Subscribe(OnButtonMoved, ThreadOption.UIThread);
+            EventAggregator.GetEvent<ButtonLabelChanged>().Subscribe(OnButtonLabelChanged, ThreadOption.UIThread);
+            EventAggregator.GetEvent<PushToTalk>().Subscribe(OnPushToTalk, ThreadOption.UIThread);
+            EventAggregator.GetEvent<NewConnectionEvent>().Subscribe(OnNewConnection, ThreadOption.UIThread);
+            EventAggregator.GetEvent<ButtonBoardSignal>().Subscribe(OnButtonBoardSignal, ThreadOption.BackgroundThread);
+            EventAggregator.GetEvent<GlobalRelease>().Subscribe(_ => OnGlobalRelease(), ThreadOption.UIThread);
+            EventAggregator.GetEvent<UsbDeviceChanged>().Subscribe(OnUsbChanged, ThreadOption.UIThread);
+
+            MasterVolumeMuteCommand = new DelegateCommand(() => { MasterVolumeMute(); });
+            GlobalDisconnectCommand = new DelegateCommand(() => { OnGlobalRelease(); });
+            HomeCommand = new DelegateCommand(() => { ChangeSelectedViewModel(ButtonPadViewModel); });
+            CommunityCommand = new DelegateCommand(() => { ToggleSelectedViewModel(CommunityViewModel); });
+            SettingsCommand = new DelegateCommand(() => { ToggleSelectedViewModel(SettingsViewModel); });
+            HistoryCommand = new DelegateCommand(() => { ToggleSelectedViewModel(HistoryViewModel); });
+            CloseViewCommand = new DelegateCommand(() => { ChangeSelectedViewModel(ButtonPadViewModel); });
+            // The settings pages close through the main view's CloseCommand.
+            CloseCommand = CloseViewCommand;
+            ToggleSearchCommand = new DelegateCommand<GlobalSearchOpenSource?>(ToggleSearch);
+            ToggleMasterVolumeCommand = new DelegateCommand(() =>
+            {
+                // The 300 ms window stops the button click that closed the popup from reopening
+                // it.
+                if (!IsMasterVolumeOpen && DateTime.Now - _masterVolumeLastOpenTime > TimeSpan.FromMilliseconds(300))
+                {
+                    IsMasterVolumeOpen = true;
+                }
+                else
+                {
+                    IsMasterVolumeOpen = false;
+                }
+
+                // Either way, any Settings, History or Community page closes.
+                CloseViewCommand.Execute(null);
+            });
+            ToggleDndCommand = new DelegateCommand(() =>
+            {
+                if (!IsDndMenuOpen && DateTime.Now - _dndMenuLastOpenTime > TimeSpan.FromMilliseconds(300))
+                {
+                    IsDndMenuOpen = true;
+                }
+                else
+                {
+                    IsDndMenuOpen = false;
+                }
+
+                CloseViewCommand.Execute(null);
+            });
+            GoToPage = new DelegateCommand<IPage>(ChangePage, page => !page.IsBlank);
+            ToggleDndEnabledCommand = new DelegateCommand(async () => { await DndService.ToggleGlobalDnd(); });
+            TogglePbxDndCommand = new DelegateCommand(DndService.TogglePbxDnd);
+            ToggleIntercomDndCommand = new DelegateCommand(async () => { await DndService.ToggleIntercomDnd(); });
+            SetDynamicIntercomReceiveCallCommand = new DelegateCommand(async () => { await SetDynamicIntercomReceiveCallMode(); });
+            ToggleSipDynamicIcmAutoAnswer = new DelegateCommand(async () => { await ToggleSipDyanamicIntercomAutoAnswer(); });
+            HistoryToContactCommand = new DelegateCommand<ICallHistoryEntry>(OnHistoryToPbxContact);
+
+            HistoryViewModel.CloseCommand = CloseViewCommand;
+
+            SpeakerMicLevel = 0;
+            HandsetMicLevel = 0;
+            HandsetMicLevelR = 0;
+            // Pre-selection changes on audio devices are mirrored to the button board.
+            AudioDeviceManager.OnPreselectedDeviceChanged(x => _buttonBoardService.PreselectionChanged(x));
 
             ButtonStore.OnReleaseCall += ButtonStoreOnOnReleaseCall;
+            _userPreferenceCacheService.UserPreferenceSaved += UserPreferenceCacheServiceOnUserPreferenceSaved;
+            _buttonBoardPreferenceCacheService.ButtonBoardPreferenceSaved += ButtonBoardPreferenceSaved;
+
+            TranscriptionService = transcriptionService;
         }
 
         private void ToggleSearch()
