@@ -16,6 +16,8 @@ using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using QuabeVia.Components.DialBoard;
 using C9CallTypes.Composite.Contracts;
+using C9CallTypes.RingDown.Connection;
+using C9CallTypes.RingDown.Contracts;
 using C9CallTypes.ShoutDown.Connection;
 using C9CallTypes.ShoutDown.Contracts;
 using C9Logging.Contracts;
@@ -96,6 +98,23 @@ namespace DrameNix.Tests.DialBoard
             System.Threading.SpinWait.SpinUntil(() => Fake.CallsOf(gateway).Any(c => c.Name == nameof(IGatewayService.ShoutdownConnect)), 5000);
             var release = Assert.Single(Fake.CallsOf(gateway), c => c.Name == nameof(IGatewayService.ShoutdownConnect));
             Assert.Equal(new object[] { new[] { "sd1" }, false, AudioDeviceTarget.LeftHandset }, release.Args);
+        }
+
+        [Fact]
+        public void ARingDownHangUpDisconnectsItsChannelOnTheGateway()
+        {
+            var devices = Fake.Of<IAudioDeviceManager>((name, args) => name == "GetTargetDevice" ? AudioDeviceTarget.LeftHandset : null);
+            var prefs = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_General" ? new General() : name == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
+            var store = Store(new RingDownConnectionStrategy(new ConnectionStore(), devices, prefs));
+            var gateway = Fake.Of<IGatewayService>();
+            MainViewModelTests.Main(gateway, devices, store);
+            var line = Fake.Of<IRingDownViewModel>((name, args) => name switch { "get_C9RefNum" => "rd1", "get_CallType" => CallType.RingDown, _ => null });
+
+            foreach (var mode in new[] { RingDownInvokeMode.Connect, RingDownInvokeMode.ReleaseCall })
+                store.OnConnectionStrategyInvoke<IRingDownConnection, RingDownConnectionResult>(new RingDownConnectionRequest(InvokeSource.Ui, devices, line, mode, null, false));
+
+            System.Threading.SpinWait.SpinUntil(() => Fake.CallsOf(gateway).Any(c => c.Name == nameof(IGatewayService.DisconnectFromChannel)), 5000);
+            Assert.Equal(new object[] { "rd1", true }, Assert.Single(Fake.CallsOf(gateway), c => c.Name == nameof(IGatewayService.DisconnectFromChannel)).Args);
         }
 
         [Fact]

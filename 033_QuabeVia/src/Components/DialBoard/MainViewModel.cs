@@ -778,6 +778,11 @@ namespace QuabeVia.Components.DialBoard
                 _gatewayService.HootConnect(hootsToRelease, false, AudioDeviceManager.IncomingHootDevice);
             }
 
+            foreach (var ringDownToRelease in result.ToReleaseId(CallType.RingDown))
+            {
+                _gatewayService.DisconnectFromChannel(ringDownToRelease, true);
+            }
+
             foreach (var broadcastToRelease in result.ToReleaseId(CallType.AudioBroadcast))
             {
                 _gatewayService.DisconnectFromChannel(broadcastToRelease, true);
