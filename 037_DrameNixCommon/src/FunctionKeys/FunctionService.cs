@@ -29,6 +29,26 @@ namespace DrameNix.Common.FunctionKeys
         public IUIClickModeService UIClickModeService { get; }
         public IPlaybackService PlaybackService { get; }
 
+        public FunctionService(
+            Lazy<ICloudHubService> cloudHubService,
+            INotificationService notificationService,
+            IDndService dndService,
+            Lazy<IButtonStore> buttonStore,
+            IUserPreferenceCacheService userPreferenceCacheService,
+            IUIClickModeService uiClickModeService,
+            IPlaybackService playbackService,
+            Lazy<IMasterVolumeController> masterVolumeController)
+        {
+            CloudHubService = cloudHubService;
+            NotificationService = notificationService;
+            DndService = dndService;
+            ButtonStore = buttonStore;
+            UserPreferenceCacheService = userPreferenceCacheService;
+            UIClickModeService = uiClickModeService;
+            PlaybackService = playbackService;
+            _masterVolumeController = masterVolumeController;
+        }
+
         public event Action ToggleGlobalSearch;
 
         /// <summary>

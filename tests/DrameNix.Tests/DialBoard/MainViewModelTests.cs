@@ -8,6 +8,7 @@ using C9CallTypes.CloudDialTone.Contracts;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.FunctionKeys;
 using MineTra.Contracts.Gateway.Models;
 using Prism.Events;
 using QuabeVia.Components.DialBoard;
@@ -57,6 +58,22 @@ namespace DrameNix.Tests.DialBoard
             Assert.True(line.IsMuted);
             Assert.Equal(MineTra.Contracts.AudioDeviceTarget.LeftHandset, line.AudioDeviceType);
             Assert.Same(so, line.LastReceivedSo);
+        }
+
+        // The silence-all key's mute (its press, whose hub branch names the WPF dispatcher, does not
+        // run here).
+        [Fact]
+        public void TheFunctionKeysMuteMutesTheMasterVolume()
+        {
+            var keys = Fake.Of<IFunctionKeyService>(out var keysFake);
+            MainViewModel main = null;
+            var functions = Make<FunctionService>(new Lazy<C9CloudHub.Contracts.Services.IMasterVolumeController>(() => main));
+            main = Main(keys, functions);
+
+            functions.ToggleGlobalMute();
+
+            Assert.True(main.IsMasterMuted);
+            Assert.Equal(new object[] { MappedFunctionKey.MasterMute, FunctionState.On }, keysFake.Calls.Single(c => c.Name == nameof(IFunctionKeyService.UpdateFunctionKeyState)).Args);
         }
     }
 }
