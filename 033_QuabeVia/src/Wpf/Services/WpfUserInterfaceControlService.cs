@@ -39,6 +39,24 @@ namespace QuabeVia.Wpf.Services
         private readonly Lazy<IRecordingIndicatorService> _recordingIndicatorService;
         private readonly Lazy<ISystemService> _systemService;
 
+        public WpfUserInterfaceControlService(
+            ILogService logService,
+            IContainerProvider containerProvider,
+            IEventAggregator eventAggregator,
+            Lazy<IMainViewModel> mainViewModel,
+            Lazy<IShellVisibilityService> shellVisibilityService,
+            Lazy<IRecordingIndicatorService> recordingIndicatorService,
+            Lazy<ISystemService> systemService)
+        {
+            _logService = logService;
+            _containerProvider = containerProvider;
+            _eventAggregator = eventAggregator;
+            _mainViewModel = mainViewModel;
+            _shellVisibilityService = shellVisibilityService;
+            _recordingIndicatorService = recordingIndicatorService;
+            _systemService = systemService;
+        }
+
         /// <summary>
         /// Both uses of Value read the same lazily created main view model, so settings opens in
         /// the one main view.
