@@ -15,6 +15,7 @@ using DrameNix.Common.Extensions;
 using DrameNix.Common.DialPadState;
 using QuabeVia.Components.ExtensionAppearances;
 using QuabeVia.Search;
+using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
 using System;
@@ -23,6 +24,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Data;
 using System.Windows.Input;
 using IExtension = C9CallTypes.Pbx.Contracts.Services.ExtensionServices.IExtension;
 using QuabeVia.Components.VoiceRecording;
@@ -64,6 +66,65 @@ namespace QuabeVia.Components.CallHistory
 
 		private readonly ISearchHelper _searchHelper;
 		private readonly ICollectionView _collectionView;
+
+		public CallHistoryViewModel(ILogService logService, IEventAggregator eventAggregator,
+			ICallHistoryService callHistoryService, IAudioControl audioControl,
+			IUserPreferenceCacheService userPreferenceCacheService,
+			IApplicationSettingsCacheService applicationSettingsCacheService,
+			IPlaybackService playbackService, IExtensionService extensionService,
+			ISpeedDialExtensionManagerFactory speedDialExtensionManagerFactory,
+			INotificationService notificationService,
+			IRegionManager regionManager,
+			IPbxManager pbxManager,
+			ICdtManager cdtManager,
+			IRecordingStatusService recordingStatusService)
+		{
+			_logService = logService;
+			PlaybackService = playbackService;
+			ExtensionService = extensionService;
+			SpeedDialExtensionManagerFactory = speedDialExtensionManagerFactory;
+			_eventAggregator = eventAggregator;
+			CallHistoryService = callHistoryService;
+			// The list shows the entries through their default view, filtered by the service and
+			// refreshed whenever the service's filter changes.
+			_collectionView = CollectionViewSource.GetDefaultView(CallHistoryService.Entries);
+			_collectionView.Filter = CallHistoryService.OnFilter;
+			CallHistoryService.RefreshFilterEvent += CallHistoryService_RefreshFilterEvent;
+			_eventAggregator.GetEvent<LoginCompleted>().Subscribe(OnLoginCompleted, ThreadOption.UIThread);
+			_eventAggregator.GetEvent<CloseCallHistory>().Subscribe(Close, ThreadOption.UIThread);
+			_audioControl = audioControl;
+			_userPreferenceCacheService = userPreferenceCacheService;
+			_applicationSettingsCacheService = applicationSettingsCacheService;
+			_notificationService = notificationService;
+			_regionManager = regionManager;
+			_pbxManager = pbxManager;
+			CdtManager = cdtManager;
+			CdtManager.OnCdtExtDivertStatusChanged += RefreshAllCdtExtensionsDiverting;
+			RecordingStatusService = recordingStatusService;
+			CallHistoryCallTypes = new ObservableCollection<string>();
+			foreach (CallHistoryCallType enumItems in Enum.GetValues(typeof(CallHistoryCallType)))
+			{
+				if (enumItems != CallHistoryCallType.All)
+				{
+					CallHistoryCallTypes.Add(GetDescription(enumItems));
+				}
+			}
+			ClearHistoryCommand = new DelegateCommand(ClearHistory);
+			SearchCommand = new DelegateCommand(Search);
+			RedialCommand = new DelegateCommand<ICallHistoryEntry>(OnRedial);
+			SetDivertCommand = new DelegateCommand<IExtension>(SetDivert);
+			SetAllDivertCommand = new DelegateCommand(SetAllDivert);
+			SetCdtDivertCommand = new DelegateCommand<long?>(OnSetCdtDivert);
+			SetAllCdtDivertCommand = new DelegateCommand(OnSetAllCdtDivert);
+			SetCdtDivertTargetCommand = new DelegateCommand<ICdtExtensionViewModel>(OnSetCdtDivertTarget);
+			ResetFilterCommand = new DelegateCommand(ResetFilter);
+
+			SelectedItems = new ObservableCollection<string>(CallHistoryCallTypes);
+			SelectedItems.CollectionChanged += OnSelectedItemsChanged;
+			// Every type starts selected, so the extension box starts visible while the cloud dial
+			// tone type is still in the list.
+			_showExtensionFilterBox = SelectedItems.Contains(GetDescription(CallHistoryCallType.CloudDialTone));
+		}
 
 		private void CallHistoryService_RefreshFilterEvent(object sender, EventArgs e)
 		{
