@@ -11,8 +11,10 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.FunctionKeys;
+using DrameNix.Common.Wpf.Components;
 using DrameNix.Contracts;
 using QuabeVia.Components.DialBoard;
+using Prism.Commands;
 using Prism.Ioc;
 using C9Logging.Contracts;
 
@@ -27,6 +29,7 @@ namespace QuabeVia.Components.Settings.FunctionKeys
         private readonly ILogService _logService;
         private readonly IFunctionKeyService _functionKeyService;
         private readonly IApplicationSettingsCacheService _applicationSettingsCacheService;
+        private readonly Lazy<ICloseableMainView> _mainViewModel;
 
         private ListCollectionView _mappedFunctionKeysL;
         private ListCollectionView _mappedFunctionKeysM;
@@ -38,6 +41,21 @@ namespace QuabeVia.Components.Settings.FunctionKeys
         private bool _cloudHubOn;
         private List<IFunctionKeyHandler> _lastCachedKeys;
         private int _defaultFocusVolume;
+
+        public FunctionKeySettingsViewModel(IContainerProvider containerProvider)
+        {
+            // Services behind Lazy are resolved on first use, not at construction; the others are
+            // resolved here and must already be registered.
+            LoginDataManager = new Lazy<ILoginDataManager>(containerProvider.Resolve<ILoginDataManager>);
+            ButtonStore = new Lazy<IButtonStore>(containerProvider.Resolve<IButtonStore>);
+            _mainViewModel = new Lazy<ICloseableMainView>(containerProvider.Resolve<ICloseableMainView>);
+            _logService = containerProvider.Resolve<ILogService>();
+            _functionKeyService = containerProvider.Resolve<IFunctionKeyService>();
+            _applicationSettingsCacheService = containerProvider.Resolve<IApplicationSettingsCacheService>();
+            LeftKeySelectionCommand = new DelegateCommand<SelectionChangedEventArgs>(LeftKeySelectionChanged);
+            MiddleKeySelectionCommand = new DelegateCommand<SelectionChangedEventArgs>(MiddleKeySelectionChanged);
+            RightKeySelectionCommand = new DelegateCommand<SelectionChangedEventArgs>(RightKeySelectionChanged);
+        }
         
         public Lazy<ILoginDataManager> LoginDataManager { get; }
         public Lazy<IButtonStore> ButtonStore { get; }
@@ -69,6 +87,8 @@ namespace QuabeVia.Components.Settings.FunctionKeys
                 }
             }
         }
+
+        public System.Windows.Input.ICommand CloseViewCommand => _mainViewModel.Value.CloseCommand;
 
         private bool PersistDefaultFocusVolume(int value)
         {
