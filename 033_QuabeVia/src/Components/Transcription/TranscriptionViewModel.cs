@@ -12,6 +12,16 @@ namespace QuabeVia.Components.Transcription
 	{
 		ICollectionView _sourceView;
 
+		public TranscriptionViewModel(ITranscriptionService transcriptionService)
+		{
+			TranscriptionService = transcriptionService;
+			// Submitting and clearing are the service's own commands, handed on to the view.
+			SubmitCommand = TranscriptionService.SubmitCommand;
+			SearchCommand = new DelegateCommand<string>(OnSearch);
+			ClearAllCommand = TranscriptionService.ClearAllCommand;
+			CloseFlyoutCommand = new DelegateCommand(op);
+		}
+
 		/// <summary>
 		/// Case-insensitive substring match on Labels. A null or empty search text removes the
 		/// filter.
