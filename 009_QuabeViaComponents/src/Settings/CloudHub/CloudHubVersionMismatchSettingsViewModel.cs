@@ -20,6 +20,13 @@ namespace QuabeVia.Components.Settings.CloudHub
         private readonly Lazy<IMainViewModel> _mainViewModel;
         private string _currentFirmwareVersion;
 
+        public CloudHubVersionMismatchSettingsViewModel(IContainerProvider containerProvider)
+        {
+            // Resolved on first use: the main view model is built with the settings that hold this page.
+            _mainViewModel = new Lazy<IMainViewModel>(() => containerProvider.Resolve<IMainViewModel>());
+            UpgradeCloudhubCommand = new DelegateCommand(Upgrade);
+        }
+
         public ICommand UpgradeCloudhubCommand { get; }
 
         public string CurrentFirmwareVersion
