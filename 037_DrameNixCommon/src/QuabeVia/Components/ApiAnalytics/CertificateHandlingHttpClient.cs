@@ -24,6 +24,12 @@ namespace QuabeVia.Components.ApiAnalytics
         private bool _clientCertificatesLoaded;
         private bool _clientCertificatesSorted;
 
+        public CertificateHandlingHttpClient()
+            : base(CreateHttpClientHandler(out var handler))
+        {
+            _httpClientHandler = handler;
+        }
+
         /// <summary>
         /// Returns the handler and also hands it back through the out parameter, so a caller can
         /// both pass it to the base constructor and keep a reference to it.
