@@ -61,6 +61,7 @@ namespace DrameNix.Common
         private double _screenHeight;
         // The settings' default ratio (WindowSettings.Ratio), until a caller selects another.
         private double _selectedRatio = 1.0;
+        private bool _isTraderWindowSized;
 
         public ApplicationSizeService(IDispatcherProvider dispatcherProvider, INotificationService notificationService, IContainerProvider containerProvider)
         {
@@ -181,11 +182,13 @@ namespace DrameNix.Common
                     : new PageModeSizeCalculator(this, this._dispatcherProvider, this._notificationService, this._containerProvider);
             }
 
+            this._isTraderWindowSized = true;
             return this.Calculator.Initialise(currentWidth, currentHeight);
         }
 
         /// <summary>
-        ///     The mode follows the window: maximized or not, with the community settings open or not.
+        ///     The mode follows the window: maximized or not, with the community settings open or not;
+        ///     once the trader's window is sized at login, the pages shown follow its width.
         /// </summary>
         public void OnApplicationSizeChanging(double width, double height, bool isMaximized = false)
         {
@@ -193,6 +196,8 @@ namespace DrameNix.Common
             this.ApplicationSizeMode = isMaximized
                 ? (settingsOpen ? ApplicationSizeMode.MaximizedSettings : ApplicationSizeMode.Maximized)
                 : (settingsOpen ? ApplicationSizeMode.Settings : ApplicationSizeMode.Standard);
+            if (this._isTraderWindowSized)
+                this.Calculator.SetPagesVisibility(width);
             this.OnSizeChanged?.Invoke(new Size(width, height), 0, 0);
         }
 
@@ -206,6 +211,7 @@ namespace DrameNix.Common
 
         public void LogOff()
         {
+            this._isTraderWindowSized = false;
             this.ToggleCommunitySettings(false);
         }
 

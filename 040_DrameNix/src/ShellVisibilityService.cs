@@ -91,7 +91,11 @@ public class ShellVisibilityService : IShellVisibilityService
 
     public void OnLoginCompleted() => this.InitShellWindowSize();
 
-    public void OnLogOff() => this.InitLoginPageWindowSize();
+    public void OnLogOff()
+    {
+        this.ApplicationSizeService.LogOff();
+        this.InitLoginPageWindowSize();
+    }
 
     /// <summary>
     ///     The trader's window takes back the size it had before the login page (its own the first
