@@ -36,8 +36,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Ack,
 
-        Answered,
-
         CallTypeAutoHold,
 
         Canceled,
@@ -47,8 +45,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         CompleteConference,
 
         CompleteTransfer,
-
-        ConferenceHoldRemote,
 
         ConferenceSupervisedMerge,
 
@@ -70,8 +66,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         ExclusiveHold,
 
-        ExclusiveHoldLocal,
-
         FailCompleteTransfer,
 
         FinalizeSfu,
@@ -85,10 +79,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         InboundCall,
 
         LaOnHold,
-
-        Leg1,
-
-        Leg2,
 
         LineAppearanceCallPickup,
 
@@ -122,10 +112,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         Select,
 
-        SelectLine,
-
-        StandBy,
-
         StartBoxOn,
 
         Swapped,
@@ -133,8 +119,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         Toggle,
 
         TransferConsultation,
-
-        TransferHoldRemote,
 
         TransferIdleCall,
 
@@ -151,7 +135,13 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         // TransferHold and ConferenceHold, read as SupervisedPickup and JoinedPickup (CloudConsult and
         // CloudComplete) and by the connection as ExclusiveHeld and ConferenceHold. Leaving a
         // conference is ConferenceSplit, read as ReferTransfer and NewImMove; ending a box-on is
-        // BoxOnRelease, read as DualLinePickup.
+        // BoxOnRelease, read as DualLinePickup. The line locked for a dial is connected on its
+        // device too (SelectLine). Leg 1 on its conference or transfer hold is what the store finds
+        // as leg 1 (Leg1, Leg2), stays on its device while leg 2 is dialled there (Answered,
+        // StandBy) and is read by the call well as the held call (ConferenceHoldRemote,
+        // TransferHoldRemote), as the older copies of the store, the line request and the call well
+        // read them; the call well's other held call is leg 1 put back on hold when leg 2's line is
+        // not had (ExclusiveHoldLocal, Held).
         New = Pickup,
         MouseDown = Pickup,
         Normal = Pickup,
@@ -167,6 +157,7 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         CycleDevice = Connect,
         Actuate = Connect,
         None = Connect,
+        SelectLine = Connect,
         DirectTransfer = Release,
         DisconnectCall = Release,
         End = Release,
@@ -183,14 +174,21 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         MakeBlindTransfer = TransferHold,
         ExclusiveHeld = TransferHold,
         CloudConsult = TransferHold,
+        StandBy = TransferHold,
+        TransferHoldRemote = TransferHold,
+        Leg2 = TransferHold,
         JoinedPickup = ConferenceHold,
         MakeConferenceHold = ConferenceHold,
         CloudComplete = ConferenceHold,
         ConferenceIn = ConferenceHold,
+        Answered = ConferenceHold,
+        ConferenceHoldRemote = ConferenceHold,
+        Leg1 = ConferenceHold,
         ReferTransfer = ConferenceSplit,
         NewImMove = ConferenceSplit,
         ResumeSfu = ConferenceSplit,
         DualLinePickup = BoxOnRelease,
-        RevertBoxOn = BoxOnRelease
+        RevertBoxOn = BoxOnRelease,
+        ExclusiveHoldLocal = Held
     }
 }

@@ -22,19 +22,20 @@ namespace DrameNix.Tests.CloudDialTone
             return proxy;
         }
 
-        /// <summary>The manager as its module builds it, with the gateway, the hub, the board and the events it touches here.</summary>
-        private static CdtManager Manager(out Answers gateway, out Answers hub, out Answers board)
+        /// <summary>The manager as its module builds it, with the gateway, the hub, the board, the events and the services given that it touches here.</summary>
+        internal static CdtManager Manager(out Answers gateway, out Answers hub, out Answers board, params object[] services)
         {
             var g = Make<IGatewayService>(out gateway);
             var h = Make<ICloudHubService>(out hub);
             var b = Make<IButtonBoardService>(out board);
             var ctor = typeof(CdtManager).GetConstructors().Single();
             return (CdtManager)ctor.Invoke(ctor.GetParameters().Select(p =>
-                p.ParameterType == typeof(IGatewayService) ? g
+                services.FirstOrDefault(p.ParameterType.IsInstanceOfType)
+                ?? (p.ParameterType == typeof(IGatewayService) ? g
                 : p.ParameterType == typeof(ICloudHubService) ? h
                 : p.ParameterType == typeof(IButtonBoardService) ? b
                 : p.ParameterType == typeof(IEventAggregator) ? new EventAggregator()
-                : (object)null).ToArray());
+                : (object)null)).ToArray());
         }
 
         private static ICdtExtensionViewModel Extension()

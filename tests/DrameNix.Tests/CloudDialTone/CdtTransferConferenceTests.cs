@@ -1,15 +1,30 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
+using C9CallTypes.CloudDialTone.CallWell;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.CloudDialTone.Services;
 using C9Logging.Contracts;
+using C9StateMachine;
+using DalbeDex.Common.Components.Services.DialPlanServices;
+using DrameNix.Common;
+using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.Notifications;
+using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.UIClickMode;
+using DrameNix.Tests.Components;
+using DrameNix.Tests.DialBoard;
+using MineTra.Contracts;
 using MineTra.Contracts.Gateway.Models;
 using Newtonsoft.Json.Linq;
+using QuabeVia.Components.DialBoard;
 using Xunit;
 
 namespace DrameNix.Tests.CloudDialTone
@@ -29,6 +44,7 @@ namespace DrameNix.Tests.CloudDialTone
             {
                 Invoked.Add((method.Name, args));
                 if (method.Name == "SendMessageToPeer") { Sent.Add(args); return (int?)Sent.Count; }
+                if (method.Name == "RunOnGatewayQueue") ((Delegate)args[0]).DynamicInvoke(new object[] { null });
                 return Values.TryGetValue(method.Name, out var v) ? v : null;
             }
         }
@@ -48,6 +64,89 @@ namespace DrameNix.Tests.CloudDialTone
                 ("GatewaySession", new Session { Pid = "gw", SocketId = "gw-socket" }), ("ConferenceSession", new Session { Pid = "conf", SocketId = "conf-socket" })),
             LegTwoModel = Make<ICdtExtensionAppearanceModel>(out _, ("C9RefNum", "CDT_1_2"), ("FarendNumber", "5551234"))
         };
+
+        /// <summary>
+        /// Leg 1 answered and put on its transfer or conference hold, then leg 2 dialled from the dial pad
+        /// on the same device and its line locked by the gateway: the manager and the button store with
+        /// the strategies DialPadModule registers, on the program's connection store, joined as at login.
+        /// </summary>
+        private static (CdtManager Manager, ButtonStore Store, Answers Gateway, ConnectionStore Connections, ICdtExtensionAppearanceModel LegOne, ICdtExtensionAppearanceModel LegTwo) LegTwoDialledOnLegOnesHold(bool conference)
+        {
+            var connections = new ConnectionStore();
+            var devices = Fake.Of<IAudioDeviceManager>((n, a) => n == "GetTargetDevice" ? AudioDeviceTarget.LeftHandset : n == "IsDeviceUsable" ? true : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
+            var store = ButtonStoreTests.Store(connections, new CdtActionStrategy(connections, devices, preferences), new CdtLaConnectionRequestStrategy(connections, devices, preferences),
+                new CdtLaConnectionResponseStrategy(connections, devices), new CdtConfTransferRequestStrategy(connections, devices));
+            var gateway = Make<IGatewayService>(out var sent);
+            var log = Make<ILogService>(out _);
+            var manager = CdtManagerTests.Manager(out _, out _, out _, gateway, log, connections, preferences, new CdtInstantMessageService(log, gateway),
+                Fake.Of<INotificationService>(), Fake.Of<IUIClickModeService>(), Fake.Of<IPrivacyService>(), Fake.Of<IDialPlanService>((n, a) => a[0]));
+            typeof(CdtManager).GetField("_buttonStore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, new Lazy<IButtonStore>(() => store));
+            var release = typeof(ButtonStore).GetEvent(nameof(ButtonStore.OnReleaseCall));
+            release.AddEventHandler(store, Delegate.CreateDelegate(release.EventHandlerType, manager, "ButtonStoreOnOnReleaseCall"));
+
+            ICdtExtensionViewModel extension = null;
+            ICdtExtensionAppearanceModel Line(string id) => Fake.Of<ICdtExtensionAppearanceModel>((n, a) => n switch
+            {
+                "get_C9RefNum" => id, "get_CallType" => CallType.CloudDialTone, "get_AudioDeviceType" => AudioDeviceTarget.LeftHandset,
+                "get_ExtensionViewModel" => extension, "get_State" => CdtState.AllBusy, "get_ConferenceLegTwos" => new List<ICdtExtensionAppearanceModel>(),
+                "get_Me" => new Session { Pid = "me" }, "get_GatewaySession" => new Session { Pid = "gw", SocketId = "gw-socket" },
+                "get_ConferenceSession" => new Session { Pid = "conf", SocketId = "conf-socket" }, _ => null
+            });
+            var (legOne, legTwo) = (Line("CDT_41_1"), Line("CDT_41_2"));
+            extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n switch { "get_SocketId" => "ext-socket", "get_Appearances" => new[] { legOne, legTwo }, _ => null });
+            manager.Extensions.Add(extension);
+
+            store.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(legOne, CloudDialToneInvokeMode.MouseDown, null, InvokeSource.Ui));
+            if (conference) manager.ConferenceHold(legOne, InvokeSource.Ui);
+            else manager.TransferHold(legOne, InvokeSource.Ui);
+            manager.DialPhoneNumber(null, null, null, extension, false, null, "5551234", null, InvokeSource.Ui, null, null).Wait();
+            Drain(store);
+            var lineRequest = connections.GetAllConnections().Single(c => c.Underlying is CdtExtensionAppearanceRequest).Id;
+            var onMessage = (Action<InstantMessage>)sent.Invoked.First(i => i.Item1 == "add_InstantMessage").Item2[0];
+            onMessage(new InstantMessage { Im = InstantMessage.LockAppearanceConfirmationIm, Ref = lineRequest, VcName = "CDT_41_2" });
+            Drain(store);
+            return (manager, store, sent, connections, legOne, legTwo);
+        }
+
+        // The store runs presses in order on its queue: a read queued after them returns once they have run.
+        private static void Drain(ButtonStore store) => Assert.True(store.GetTransferLegOneAndLegTwo().Wait(5000));
+
+        private static void AssertLegOneStaysHeldAndTheCallWellShowsBothLegs(CdtManager manager, Answers gateway, ConnectionStore connections, ICdtExtensionAppearanceModel legOne, ICdtExtensionAppearanceModel legTwo, CloudDialToneInvokeMode hold)
+        {
+            Assert.DoesNotContain("CDT_41_1", gateway.Calls("DisconnectFromChannel"));
+            Assert.Equal(hold, connections.Match<CloudDialToneConnection>("CDT_41_1").InvokeMode);
+            var well = Assert.IsType<CdtTransferConferenceCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null)
+                .Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
+            Assert.Same(legOne, well.Leg1Call);
+            Assert.Same(legTwo, well.Leg2Call);
+        }
+
+        [Fact]
+        public void LegTwoDialledOnLegOnesTransferHoldLeavesLegOneHeldAndTheTransferCompletes()
+        {
+            var (manager, store, gateway, connections, legOne, legTwo) = LegTwoDialledOnLegOnesHold(conference: false);
+            AssertLegOneStaysHeldAndTheCallWellShowsBothLegs(manager, gateway, connections, legOne, legTwo, CloudDialToneInvokeMode.TransferHold);
+
+            manager.CompleteTransfer(legTwo, InvokeSource.Ui);
+            Drain(store);
+
+            var transfer = JObject.Parse((string)gateway.Sent.Last()[3]);
+            Assert.Equal(("attendedTransfer", "CDT_41_2"), ((string)transfer["type"], (string)transfer["target"]));
+        }
+
+        [Fact]
+        public async Task LegTwoDialledOnLegOnesConferenceHoldLeavesLegOneHeldAndTheConferenceCompletes()
+        {
+            var (manager, store, gateway, connections, legOne, legTwo) = LegTwoDialledOnLegOnesHold(conference: true);
+            AssertLegOneStaysHeldAndTheCallWellShowsBothLegs(manager, gateway, connections, legOne, legTwo, CloudDialToneInvokeMode.ConferenceHold);
+
+            await manager.CompleteConference(legTwo, InvokeSource.Ui);
+            Drain(store);
+
+            var conference = JObject.Parse((string)gateway.Sent.Last()[3]);
+            Assert.Equal(("start", "CDT_41_1", "CDT_41_2"), ((string)conference["cdt_conference_action"], (string)conference["base"], (string)conference["target"]));
+        }
 
         [Fact]
         public void ATransferGoesToTheGatewaySessionOfLegOneNamingTheFarEndOrLegTwo()

@@ -32,18 +32,18 @@ namespace DrameNix.Tests.DialBoard
         private readonly IntercomConnectionResult _result = new IntercomConnectionResult();
 
         // The store as DialPadModule joins it: its connection store and queue are the program's own,
-        // and one strategy is registered for the given type.
+        // and the strategies given (or one for the given type) are registered.
         private ButtonStore Store(ConnectionStrategyType registered, ConnectionStore connections = null) =>
-            Store(Fake.Of<IConnectionStrategy>((name, args) =>
+            Store(connections, Fake.Of<IConnectionStrategy>((name, args) =>
             {
                 if (name != nameof(IConnectionStrategy.Execute)) return registered;
                 _executed.Add((IConnectionRequest)args[0]);
                 return _result;
-            }), connections);
+            }));
 
-        private static ButtonStore Store(IConnectionStrategy strategy, ConnectionStore connections = null)
+        internal static ButtonStore Store(ConnectionStore connections, params IConnectionStrategy[] registered)
         {
-            var strategies = Fake.Of<IConnectionStrategyFactory>((name, args) => new Dictionary<ConnectionStrategyType, IConnectionStrategy> { [strategy.StrategyType] = strategy });
+            var strategies = Fake.Of<IConnectionStrategyFactory>((name, args) => registered.ToDictionary(s => s.StrategyType));
             var args = typeof(ButtonStore).GetConstructors()[0].GetParameters().Select(p =>
                 p.ParameterType == typeof(IConnectionStore) ? connections ?? new ConnectionStore()
                 : p.ParameterType == typeof(IConcurrentActionQueueFactory) ? new ConcurrentActionQueueFactory()
@@ -84,7 +84,7 @@ namespace DrameNix.Tests.DialBoard
                 _ => null
             });
             var prefs = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_General" ? new General { IsMultiPressEnabled = true } : name == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
-            var store = Store(new ShoutDownConnectionStrategy(Fake.Of<ILogService>(), new ConnectionStore(), devices, prefs));
+            var store = Store(null, new ShoutDownConnectionStrategy(Fake.Of<ILogService>(), new ConnectionStore(), devices, prefs));
             var gateway = Fake.Of<IGatewayService>();
             new MainViewModel(gateway, devices, store);
             var shout = Fake.Of<IShoutDownViewModel>((name, args) => name switch { "get_C9RefNum" => "sd1", "get_CallType" => CallType.ShoutDown, _ => null });
