@@ -804,11 +804,14 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                     return CdtStateMachineZero.GetState(preconditions);
                 case CloudDialToneStateMachine.Leg2Supervisor:
                     return CdtStateMachineTwo.GetState(preconditions);
+                case CloudDialToneStateMachine.Leg1Peer:
+                    return CdtStateMachineThree.GetState(preconditions);
                 case CloudDialToneStateMachine.Leg2Peer:
                     return CdtStateMachineFour.GetState(preconditions);
                 // Any machine without its own table, including BoxOn and Unsupervised, falls back
-                // to the Zero table. So do Leg1Supervisor and Leg1Peer: the inputs that their tables
-                // One and Three read are mostly not among the preconditions built here.
+                // to the Zero table. So does Leg1Supervisor: table One, fed what the preconditions
+                // built here mean, does not keep the conference and transfer holds that Zero hands
+                // it (see CdtStatePreconditions).
                 default:
                     return CdtStateMachineZero.GetState(preconditions);
             }

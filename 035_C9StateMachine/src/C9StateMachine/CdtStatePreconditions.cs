@@ -66,12 +66,13 @@ namespace C9StateMachine
         internal bool tailFlag4 => ee;
         internal bool tailFlag5 => ef;
 
-        // The names CdtStateMachineOne (Leg1Supervisor) and CdtStateMachineThree (Leg1Peer) read. Each
-        // is fed the input of the SO parsing service that its name means: the previous state, the
-        // conference, the peer hold (isPeerActive there), the user's own holds (One, the supervisor)
-        // and the peer's conference and transfer holds (Three). The parsing service gives nothing
-        // that the other names mean, so they are false; it routes both machines to the Zero table,
-        // as it routes BoxOn and Unsupervised (CdtSoParsingService.GetStateChange).
+        // The names CdtStateMachineOne (Leg1Supervisor) reads. Each is fed the input of the SO
+        // parsing service that its name means: the previous state, the conference, the peer hold
+        // (isPeerActive there) and the user's own holds; the parsing service gives nothing that the
+        // other names mean, so they are false. The parsing service routes Leg1Supervisor lines to the
+        // Zero table (CdtSoParsingService.GetStateChange): so fed, One gives Invalid for every
+        // conference or transfer hold that Zero hands to Leg1Supervisor, and no feed of its names by
+        // what they mean keeps those holds on the next identical SO.
         internal CdtState cs_state => dm;
         internal bool is_conference => dv;
         internal bool peer_ringing => false;
@@ -85,17 +86,20 @@ namespace C9StateMachine
         internal bool holdconf_pending => dz;
         internal bool logged_on => false;
 
+        // The names CdtStateMachineThree (Leg1Peer) reads: the previous state, the peer hold, the
+        // gateway channel, the far end, the gateway mic, leg 1 of the conference, the peer's
+        // conference hold, the peer's mic, the peer's transfer hold, the user's hold and mic.
         internal CdtState Trigger => dm;
         internal bool PeerHeld => dn;
-        internal bool PeerConnected => false;
-        internal bool LineConnected => false;
-        internal bool AgentConnected => false;
-        internal bool UserConnected => false;
+        internal bool PeerConnected => dr;
+        internal bool LineConnected => du;
+        internal bool AgentConnected => dt;
+        internal bool UserConnected => dw;
         internal bool Conference => eb;
-        internal bool PeerAvailable => false;
+        internal bool PeerAvailable => ec;
         internal bool Transfer => ed;
         internal bool LocalHold => ee;
-        internal bool MediaActive => false;
+        internal bool MediaActive => ef;
 
         public override string ToString()
         {

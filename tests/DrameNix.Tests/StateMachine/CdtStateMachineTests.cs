@@ -7,9 +7,9 @@ using Xunit;
 
 namespace DrameNix.Tests.StateMachine
 {
-    // The CDT tables as the SO parsing service picks them by the line's machine: Zero (normal,
-    // leg 1 supervisor and leg 1 peer), Two (leg 2 supervisor), Four (leg 2 peer), Five (box on),
-    // Six (unsupervised). Each case: previous state, the flags that are set, next state,
+    // The CDT tables as the SO parsing service picks them by the line's machine: Zero (normal and
+    // leg 1 supervisor), Two (leg 2 supervisor), Three (leg 1 peer), Four (leg 2 peer), Five (box
+    // on), Six (unsupervised). Each case: previous state, the flags that are set, next state,
     // next machine, rule row.
     public class CdtStateMachineTests
     {
@@ -60,16 +60,18 @@ namespace DrameNix.Tests.StateMachine
             Assert.Equal(new[] { RingAction.PlayRung }, change.RingAction);
         }
 
-        // The SO parsing service routes the leg 1 supervisor and leg 1 peer lines to the Zero table,
-        // as it routes box-on and unsupervised lines: an idle line stays Idle there.
-        [Theory]
-        [InlineData(CloudDialToneStateMachine.Leg1Supervisor)]
-        [InlineData(CloudDialToneStateMachine.Leg1Peer)]
-        public void AnIdleLineOnALegOneMachineStaysIdle(CloudDialToneStateMachine machine)
+        // Zero hands a line whose peer talks on leg 1 of a conference to the leg 1 peer machine as
+        // UBusy; the SO parsing service reads the next identical SO with that machine's table.
+        [Fact]
+        public void AUBusyLineHandedToLegOnePeerStaysUBusyOnTheNextIdenticalSo()
         {
-            var change = CdtSoParsingService.GetStateChange(machine, Pre("Idle", "HasFarEnd"));
+            const string set = "GwChannel GwMicOn HasFarEnd InConfLeg1 PeerMicOn";
+            var handed = CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Normal, Pre("Offline", set));
+            Assert.Equal((CdtState.UBusy, (int)CloudDialToneStateMachine.Leg1Peer), (handed.State, handed.StateMachine));
 
-            Assert.Equal((CdtState.Idle, 0, 13), (change.State, change.StateMachine, change.RowId));
+            var next = CdtSoParsingService.GetStateChange((CloudDialToneStateMachine)handed.StateMachine, Pre("UBusy", set));
+
+            Assert.Equal((CdtState.UBusy, (int)CloudDialToneStateMachine.Leg1Peer, 14), (next.State, next.StateMachine, next.RowId));
         }
 
         [Theory]
