@@ -105,7 +105,7 @@ namespace DrameNix.Tests.DialBoard
         {
             var devices = Fake.Of<IAudioDeviceManager>((name, args) => name == "GetTargetDevice" ? AudioDeviceTarget.LeftHandset : null);
             var prefs = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_General" ? new General() : name == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
-            var store = Store(new RingDownConnectionStrategy(new ConnectionStore(), devices, prefs));
+            var store = Store(null, new RingDownConnectionStrategy(new ConnectionStore(), devices, prefs));
             var gateway = Fake.Of<IGatewayService>();
             MainViewModelTests.Main(gateway, devices, store);
             var line = Fake.Of<IRingDownViewModel>((name, args) => name switch { "get_C9RefNum" => "rd1", "get_CallType" => CallType.RingDown, _ => null });
