@@ -11,7 +11,6 @@ using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Controls.Notification;
 using DrameNix.Common.DialPadState.CloudHub;
 using DrameNix.Common.FunctionKeys;
-using DrameNix.Common.Wpf.Components;
 using DrameNix.Contracts;
 using QuabeVia.Components.DialBoard;
 using Prism.Commands;
@@ -29,7 +28,6 @@ namespace QuabeVia.Components.Settings.FunctionKeys
         private readonly ILogService _logService;
         private readonly IFunctionKeyService _functionKeyService;
         private readonly IApplicationSettingsCacheService _applicationSettingsCacheService;
-        private readonly Lazy<ICloseableMainView> _mainViewModel;
 
         private ListCollectionView _mappedFunctionKeysL;
         private ListCollectionView _mappedFunctionKeysM;
@@ -48,7 +46,6 @@ namespace QuabeVia.Components.Settings.FunctionKeys
             // resolved here and must already be registered.
             LoginDataManager = new Lazy<ILoginDataManager>(containerProvider.Resolve<ILoginDataManager>);
             ButtonStore = new Lazy<IButtonStore>(containerProvider.Resolve<IButtonStore>);
-            _mainViewModel = new Lazy<ICloseableMainView>(containerProvider.Resolve<ICloseableMainView>);
             _logService = containerProvider.Resolve<ILogService>();
             _functionKeyService = containerProvider.Resolve<IFunctionKeyService>();
             _applicationSettingsCacheService = containerProvider.Resolve<IApplicationSettingsCacheService>();
@@ -87,8 +84,6 @@ namespace QuabeVia.Components.Settings.FunctionKeys
                 }
             }
         }
-
-        public System.Windows.Input.ICommand CloseViewCommand => _mainViewModel.Value.CloseCommand;
 
         private bool PersistDefaultFocusVolume(int value)
         {
