@@ -36,8 +36,7 @@ namespace DrameNix.Common.FunctionKeys {
         DynamicGroupIntercom = DynamicIntercom,
         Silence = SilenceMode,
         Playback = PlaybackAudioRecording,
-
-        // Added from the callers: no part holds these values; their numbers are this build's own.
-        MasterMute = 20,
+        // The master volume's mute is what the Silence All key toggles, so its lamp is that key's.
+        MasterMute = SilenceAll,
     }
 }

@@ -60,20 +60,25 @@ namespace DrameNix.Tests.DialBoard
             Assert.Same(so, line.LastReceivedSo);
         }
 
-        // The silence-all key's mute (its press, whose hub branch names the WPF dispatcher, does not
-        // run here).
+        // The Silence All key's mute (its press, whose hub branch names the WPF dispatcher, does not
+        // run here) mutes the master volume and lights the key; a second one unmutes and puts it out.
         [Fact]
-        public void TheFunctionKeysMuteMutesTheMasterVolume()
+        public void TheSilenceAllKeyMutesTheMasterVolumeAndLightsItself()
         {
             var keys = Fake.Of<IFunctionKeyService>(out var keysFake);
             MainViewModel main = null;
             var functions = Make<FunctionService>(new Lazy<C9CloudHub.Contracts.Services.IMasterVolumeController>(() => main));
-            main = Main(keys, functions);
+            var audio = Fake.Of<DrameNix.Common.Components.Audio.IAudioDeviceManager>();
+            ((Fake)(object)audio.AudioProfileService.AudioProfileStore.SelectedAudioProfile).On["get_SpeakerOutputDevice"] = _ => "speaker";
+            main = Main(keys, functions, audio);
 
             functions.ToggleGlobalMute();
-
             Assert.True(main.IsMasterMuted);
-            Assert.Equal(new object[] { MappedFunctionKey.MasterMute, FunctionState.On }, keysFake.Calls.Single(c => c.Name == nameof(IFunctionKeyService.UpdateFunctionKeyState)).Args);
+            Assert.Equal(new object[] { MappedFunctionKey.SilenceAll, FunctionState.On }, keysFake.Calls.Last(c => c.Name == nameof(IFunctionKeyService.UpdateFunctionKeyState)).Args);
+
+            functions.ToggleGlobalMute();
+            Assert.False(main.IsMasterMuted);
+            Assert.Equal(new object[] { MappedFunctionKey.SilenceAll, FunctionState.Off }, keysFake.Calls.Last(c => c.Name == nameof(IFunctionKeyService.UpdateFunctionKeyState)).Args);
         }
     }
 }
