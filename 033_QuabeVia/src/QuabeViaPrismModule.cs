@@ -8,6 +8,7 @@ using QuabeVia.Components.DialBoard;
 using QuabeVia.Components.Settings;
 using QuabeVia.Components.Transcription;
 using QuabeVia.Components.Broadcast;
+using QuabeVia.Components.Authentication;
 
 namespace QuabeVia
 {
@@ -43,6 +44,9 @@ namespace QuabeVia
             _regionManager.RegisterViewWithRegion(RegionName.WorkingRegion, () => _container.Resolve<CallHistoryView>());
             _regionManager.RegisterViewWithRegion(RegionName.RightFlyoutRegion, () => _container.Resolve<BroadcastView>());
             _regionManager.RegisterViewWithRegion(RegionName.RightFlyoutRegion, () => _container.Resolve<TranscriptionView>());
+            // The proxy window, a single instance, is built with the shell as the main window and
+            // shows itself when the connection provider asks for proxy credentials.
+            _container.Resolve<ProxyWindow>();
         }
     }
 }

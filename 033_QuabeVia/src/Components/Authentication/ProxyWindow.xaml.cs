@@ -39,6 +39,25 @@ namespace QuabeVia.Components.Authentication
         {
             _connectionProvider = connectionProvider;
             DataContext = _connectionProvider;
+            ((INotifyPropertyChanged)_connectionProvider).PropertyChanged += ConnectionProviderPropertyChanged;
+        }
+
+        /// <summary>
+        /// A 407 sets ShowWindow, on whichever thread the request ran; the window is shown or hidden
+        /// on its own thread.
+        /// </summary>
+        private void ConnectionProviderPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(IConnectionProvider.ShowWindow))
+            {
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (_connectionProvider.ShowWindow)
+                        Show();
+                    else
+                        Hide();
+                }));
+            }
         }
 
         /// <summary>
