@@ -34,8 +34,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         AssignUnsupervisedConferenceId,
 
-        Ack,
-
         CallTypeAutoHold,
 
         Canceled,
@@ -46,13 +44,7 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         CompleteTransfer,
 
-        ConferenceSupervisedMerge,
-
         ConferenceUnsupervisedMergeRevert,
-
-        Consultation,
-
-        ConsultationAndTransferHold,
 
         ConsultationCall,
 
@@ -87,8 +79,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         Local,
 
         MakeCall,
-
-        MergeConferenceJoinee,
 
         Outbound,
 
@@ -141,7 +131,14 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         // StandBy) and is read by the call well as the held call (ConferenceHoldRemote,
         // TransferHoldRemote), as the older copies of the store, the line request and the call well
         // read them; the call well's other held call is leg 1 put back on hold when leg 2's line is
-        // not had (ExclusiveHoldLocal, Held).
+        // not had (ExclusiveHoldLocal, Held). The store finds leg 1 on its transfer hold for the
+        // transfer key as ConsultationAndTransferHold and leg 2 connected on its device as
+        // Consultation. The supervised conference the manager completes (CompleteConference) is
+        // the request the merge request puts leg 2 under leg 1 for (ConferenceSupervisedMerge), as
+        // the older merge request does; the gateway's answer that the conference started (Ack) is
+        // what the merge response joins the legs on and stores leg 1 as (MergeConferenceJoinee),
+        // one name for both as in the older merge response: the conference call connected on its
+        // device, which the call well shows as the current call.
         New = Pickup,
         MouseDown = Pickup,
         Normal = Pickup,
@@ -158,6 +155,9 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         Actuate = Connect,
         None = Connect,
         SelectLine = Connect,
+        Consultation = Connect,
+        MergeConferenceJoinee = Connect,
+        Ack = Connect,
         DirectTransfer = Release,
         DisconnectCall = Release,
         End = Release,
@@ -177,6 +177,7 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         StandBy = TransferHold,
         TransferHoldRemote = TransferHold,
         Leg2 = TransferHold,
+        ConsultationAndTransferHold = TransferHold,
         JoinedPickup = ConferenceHold,
         MakeConferenceHold = ConferenceHold,
         CloudComplete = ConferenceHold,
@@ -189,6 +190,7 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         ResumeSfu = ConferenceSplit,
         DualLinePickup = BoxOnRelease,
         RevertBoxOn = BoxOnRelease,
-        ExclusiveHoldLocal = Held
+        ExclusiveHoldLocal = Held,
+        ConferenceSupervisedMerge = CompleteConference
     }
 }

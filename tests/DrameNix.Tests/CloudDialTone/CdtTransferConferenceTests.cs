@@ -76,7 +76,7 @@ namespace DrameNix.Tests.CloudDialTone
             var devices = Fake.Of<IAudioDeviceManager>((n, a) => n == "GetTargetDevice" ? AudioDeviceTarget.LeftHandset : n == "IsDeviceUsable" ? true : null);
             var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
             var store = ButtonStoreTests.Store(connections, new CdtActionStrategy(connections, devices, preferences), new CdtLaConnectionRequestStrategy(connections, devices, preferences),
-                new CdtLaConnectionResponseStrategy(connections, devices), new CdtConfTransferRequestStrategy(connections, devices));
+                new CdtLaConnectionResponseStrategy(connections, devices), new CdtConfTransferRequestStrategy(connections, devices), new CdtConfTransferResponseStrategy(connections, preferences, devices));
             var gateway = Make<IGatewayService>(out var sent);
             var log = Make<ILogService>(out _);
             var manager = CdtManagerTests.Manager(out _, out _, out _, gateway, log, connections, preferences, new CdtInstantMessageService(log, gateway),
@@ -127,6 +127,8 @@ namespace DrameNix.Tests.CloudDialTone
         {
             var (manager, store, gateway, connections, legOne, legTwo) = LegTwoDialledOnLegOnesHold(conference: false);
             AssertLegOneStaysHeldAndTheCallWellShowsBothLegs(manager, gateway, connections, legOne, legTwo, CloudDialToneInvokeMode.TransferHold);
+            // The transfer key completes with the legs the store gives: leg 1 on its transfer hold, leg 2 dialled on its device.
+            Assert.Equal(((IDialPadItem)legOne, (IDialPadItem)legTwo), store.GetTransferLegOneAndLegTwo().Result.ToValueTuple());
 
             manager.CompleteTransfer(legTwo, InvokeSource.Ui);
             Drain(store);
@@ -146,6 +148,16 @@ namespace DrameNix.Tests.CloudDialTone
 
             var conference = JObject.Parse((string)gateway.Sent.Last()[3]);
             Assert.Equal(("start", "CDT_41_1", "CDT_41_2"), ((string)conference["cdt_conference_action"], (string)conference["base"], (string)conference["target"]));
+
+            // The gateway's success answer joins leg 2 under leg 1, mutes leg 2's channel and resumes leg 1 as the conference call.
+            var onMessage = (Action<InstantMessage>)gateway.Invoked.First(i => i.Item1 == "add_InstantMessage").Item2[0];
+            var before = gateway.Invoked.Count;
+            onMessage(new InstantMessage { CdtConferenceAction = "start", Result = "success", Ref = (string)conference["ref"], Base = "CDT_41_1", Target = "CDT_41_2" });
+            Drain(store);
+            Assert.Same(legOne, connections.Match<CloudDialToneConnection>("CDT_41_2")?.Parent?.Underlying);
+            Assert.Equal(new[] { ("MuteChannel", "CDT_41_2"), ("DirectSetChannelVolume", "CDT_41_2"), ("CloudDialToneDial", "CDT_41_1") }, gateway.Invoked.Skip(before).Select(i => (i.Item1, (string)i.Item2[0])));
+            var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
+            Assert.Equal((legOne, legTwo), (well.LineAppearance, Assert.Single(well.LegList)));
         }
 
         [Fact]
