@@ -44,8 +44,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
 
         CompleteTransfer,
 
-        ConferenceUnsupervisedMergeRevert,
-
         ConsultationCall,
 
         ConsultationHold,
@@ -59,12 +57,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         ExclusiveHold,
 
         FailCompleteTransfer,
-
-        FinalizeSfu,
-
-        FinalizeSfuFail,
-
-        FinalizeSfuReject,
 
         Held,
 
@@ -81,8 +73,6 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         MakeCall,
 
         Outbound,
-
-        OutboundCall,
 
         Pickup,
 
@@ -138,7 +128,15 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         // the older merge request does; the gateway's answer that the conference started (Ack) is
         // what the merge response joins the legs on and stores leg 1 as (MergeConferenceJoinee),
         // one name for both as in the older merge response: the conference call connected on its
-        // device, which the call well shows as the current call.
+        // device, which the call well shows as the current call. The SFU response reads the same
+        // answer, every socket of a two-extension conference answering success, as FinalizeSfu. The
+        // gateway's failure answer (Cmd: a "failed" start, a socket's reply that is not success) is
+        // what the merge response reverts the merge on (ConferenceUnsupervisedMergeRevert) and the
+        // SFU response releases leg 1 and decouples leg 2 on (FinalizeSfuFail); a socket's missing
+        // reply (Timeout) is the SFU response's other failure (FinalizeSfuReject). Leg 1 held on
+        // that revert, or both legs when the SFU sockets fail, is the call well's other held call
+        // (OutboundCall, Held), which the merge response resumes as leg 2, as the older copy holds
+        // and resumes them as Held.
         New = Pickup,
         MouseDown = Pickup,
         Normal = Pickup,
@@ -158,6 +156,7 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         Consultation = Connect,
         MergeConferenceJoinee = Connect,
         Ack = Connect,
+        FinalizeSfu = Connect,
         DirectTransfer = Release,
         DisconnectCall = Release,
         End = Release,
@@ -191,6 +190,10 @@ namespace C9CallTypes.CloudDialTone.Contracts.Connection
         DualLinePickup = BoxOnRelease,
         RevertBoxOn = BoxOnRelease,
         ExclusiveHoldLocal = Held,
-        ConferenceSupervisedMerge = CompleteConference
+        OutboundCall = Held,
+        ConferenceSupervisedMerge = CompleteConference,
+        ConferenceUnsupervisedMergeRevert = Cmd,
+        FinalizeSfuFail = Cmd,
+        FinalizeSfuReject = Timeout
     }
 }

@@ -16,9 +16,12 @@ using DrameNix.Common;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
+using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.UIClickMode;
+using DrameNix.Common.Models;
 using DrameNix.Tests.Components;
 using DrameNix.Tests.DialBoard;
 using MineTra.Contracts;
@@ -67,40 +70,46 @@ namespace DrameNix.Tests.CloudDialTone
 
         /// <summary>
         /// Leg 1 answered and put on its transfer or conference hold, then leg 2 dialled from the dial pad
-        /// on the same device and its line locked by the gateway: the manager and the button store with
-        /// the strategies DialPadModule registers, on the program's connection store, joined as at login.
+        /// on the same device (on another extension of the user's when otherExtension) and its line locked
+        /// by the gateway: the manager and the button store with the strategies DialPadModule registers,
+        /// on the program's connection store, joined as at login; the back end gives an SFU conference.
         /// </summary>
-        private static (CdtManager Manager, ButtonStore Store, Answers Gateway, ConnectionStore Connections, ICdtExtensionAppearanceModel LegOne, ICdtExtensionAppearanceModel LegTwo) LegTwoDialledOnLegOnesHold(bool conference)
+        private static (CdtManager Manager, ButtonStore Store, Answers Gateway, ConnectionStore Connections, ICdtExtensionAppearanceModel LegOne, ICdtExtensionAppearanceModel LegTwo) LegTwoDialledOnLegOnesHold(bool conference, bool otherExtension = false)
         {
             var connections = new ConnectionStore();
             var devices = Fake.Of<IAudioDeviceManager>((n, a) => n == "GetTargetDevice" ? AudioDeviceTarget.LeftHandset : n == "IsDeviceUsable" ? true : null);
             var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
-            var store = ButtonStoreTests.Store(connections, new CdtActionStrategy(connections, devices, preferences), new CdtLaConnectionRequestStrategy(connections, devices, preferences),
-                new CdtLaConnectionResponseStrategy(connections, devices), new CdtConfTransferRequestStrategy(connections, devices), new CdtConfTransferResponseStrategy(connections, preferences, devices));
-            var gateway = Make<IGatewayService>(out var sent);
             var log = Make<ILogService>(out _);
+            var store = ButtonStoreTests.Store(connections, new CdtActionStrategy(connections, devices, preferences), new CdtLaConnectionRequestStrategy(connections, devices, preferences),
+                new CdtLaConnectionResponseStrategy(connections, devices), new CdtConfTransferRequestStrategy(connections, devices), new CdtConfTransferResponseStrategy(connections, preferences, devices),
+                new CdtSfuConferenceResponseStrategy(log, connections, preferences, devices));
+            var gateway = Make<IGatewayService>(out var sent);
+            var sfu = new SocketResponseInfo { ConferenceId = "SFU_1", SocketIds = { ["CDT_41_1"] = "sfu-socket-1", ["CDT_41_2"] = "sfu-socket-2" } };
             var manager = CdtManagerTests.Manager(out _, out _, out _, gateway, log, connections, preferences, new CdtInstantMessageService(log, gateway),
-                Fake.Of<INotificationService>(), Fake.Of<IUIClickModeService>(), Fake.Of<IPrivacyService>(), Fake.Of<IDialPlanService>((n, a) => a[0]));
+                Fake.Of<INotificationService>(), Fake.Of<IUIClickModeService>(), Fake.Of<IPrivacyService>(), Fake.Of<IDialPlanService>((n, a) => a[0]), Fake.Of<ITaskFactory>(),
+                Fake.Of<IRestCallService>((n, a) => Task.FromResult(new StatusResponse<SocketResponseInfo> { Status = 200, Data = new[] { sfu } })));
             typeof(CdtManager).GetField("_buttonStore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, new Lazy<IButtonStore>(() => store));
             var release = typeof(ButtonStore).GetEvent(nameof(ButtonStore.OnReleaseCall));
             release.AddEventHandler(store, Delegate.CreateDelegate(release.EventHandlerType, manager, "ButtonStoreOnOnReleaseCall"));
 
-            ICdtExtensionViewModel extension = null;
+            ICdtExtensionViewModel extension = null, other = null;
             ICdtExtensionAppearanceModel Line(string id) => Fake.Of<ICdtExtensionAppearanceModel>((n, a) => n switch
             {
                 "get_C9RefNum" => id, "get_CallType" => CallType.CloudDialTone, "get_AudioDeviceType" => AudioDeviceTarget.LeftHandset,
-                "get_ExtensionViewModel" => extension, "get_State" => CdtState.AllBusy, "get_ConferenceLegTwos" => new List<ICdtExtensionAppearanceModel>(),
+                "get_ExtensionViewModel" => id == "CDT_41_2" && otherExtension ? other : extension, "get_State" => CdtState.AllBusy, "get_ConferenceLegTwos" => new List<ICdtExtensionAppearanceModel>(),
                 "get_Me" => new Session { Pid = "me" }, "get_GatewaySession" => new Session { Pid = "gw", SocketId = "gw-socket" },
                 "get_ConferenceSession" => new Session { Pid = "conf", SocketId = "conf-socket" }, _ => null
             });
             var (legOne, legTwo) = (Line("CDT_41_1"), Line("CDT_41_2"));
-            extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n switch { "get_SocketId" => "ext-socket", "get_Appearances" => new[] { legOne, legTwo }, _ => null });
+            extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n switch { "get_SocketId" => "ext-socket", "get_Appearances" => otherExtension ? new[] { legOne } : new[] { legOne, legTwo }, _ => null });
+            other = Fake.Of<ICdtExtensionViewModel>((n, a) => n switch { "get_SocketId" => "other-socket", "get_Appearances" => new[] { legTwo }, _ => null });
             manager.Extensions.Add(extension);
+            if (otherExtension) manager.Extensions.Add(other);
 
             store.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(legOne, CloudDialToneInvokeMode.MouseDown, null, InvokeSource.Ui));
             if (conference) manager.ConferenceHold(legOne, InvokeSource.Ui);
             else manager.TransferHold(legOne, InvokeSource.Ui);
-            manager.DialPhoneNumber(null, null, null, extension, false, null, "5551234", null, InvokeSource.Ui, null, null).Wait();
+            manager.DialPhoneNumber(null, null, null, otherExtension ? other : extension, false, null, "5551234", null, InvokeSource.Ui, null, null).Wait();
             Drain(store);
             var lineRequest = connections.GetAllConnections().Single(c => c.Underlying is CdtExtensionAppearanceRequest).Id;
             var onMessage = (Action<InstantMessage>)sent.Invoked.First(i => i.Item1 == "add_InstantMessage").Item2[0];
@@ -156,6 +165,54 @@ namespace DrameNix.Tests.CloudDialTone
             Drain(store);
             Assert.Same(legOne, connections.Match<CloudDialToneConnection>("CDT_41_2")?.Parent?.Underlying);
             Assert.Equal(new[] { ("MuteChannel", "CDT_41_2"), ("DirectSetChannelVolume", "CDT_41_2"), ("CloudDialToneDial", "CDT_41_1") }, gateway.Invoked.Skip(before).Select(i => (i.Item1, (string)i.Item2[0])));
+            var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
+            Assert.Equal((legOne, legTwo), (well.LineAppearance, Assert.Single(well.LegList)));
+        }
+
+        [Fact]
+        public async Task TheGatewaysFailureAnswerToAConferenceHoldsLegOneAndReleasesLegTwo()
+        {
+            var (manager, store, gateway, connections, legOne, legTwo) = LegTwoDialledOnLegOnesHold(conference: true);
+            await manager.CompleteConference(legTwo, InvokeSource.Ui);
+            Drain(store);
+
+            var conference = JObject.Parse((string)gateway.Sent.Last()[3]);
+            var onMessage = (Action<InstantMessage>)gateway.Invoked.First(i => i.Item1 == "add_InstantMessage").Item2[0];
+            var before = gateway.Invoked.Count;
+            onMessage(new InstantMessage { CdtConferenceAction = "start", Result = "failed", Reason = "bridge busy", Ref = (string)conference["ref"], Base = "CDT_41_1", Target = "CDT_41_2" });
+            Drain(store);
+
+            // The user is told; without AutoHold leg 2 is released, leg 1 is held and the call well shows it as the held call; the legs are unlinked.
+            var notifications = Fake.CallsOf(typeof(CdtManager).GetField("_notificationService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager));
+            Assert.Equal("Failed to start conference. Reason: bridge busy", Assert.Single(notifications).Args[0]);
+            Assert.Equal(new[] { ("MuteChannel", "CDT_41_2"), ("DisconnectFromChannel", "CDT_41_2"), ("CloudDialToneDial", "CDT_41_1") }, gateway.Invoked.Skip(before).Select(i => (i.Item1, (string)i.Item2[0])));
+            Assert.Equal(HoldTypeEnum.Hold, gateway.Invoked.Last().Item2[4]);
+            Assert.Equal(new[] { ("CDT_41_1", CloudDialToneInvokeMode.Held) }, connections.GetAllConnections().OfType<CloudDialToneConnection>().Select(c => (c.Id, c.InvokeMode)));
+            var well = Assert.IsType<CdtTransferConferenceLeg1CallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
+            Assert.Same(legOne, well.Leg1Call);
+            Assert.Null(Fake.CallsOf(legTwo).Last(c => c.Name == "set_ConferenceLegOne").Args[0]);
+        }
+
+        [Fact]
+        public async Task TheSfuSuccessAnswerOfEveryLegJoinsLegsOnTwoExtensions()
+        {
+            var (manager, store, gateway, connections, legOne, legTwo) = LegTwoDialledOnLegOnesHold(conference: true, otherExtension: true);
+            await manager.CompleteConference(legTwo, InvokeSource.Ui);
+            Drain(store);
+
+            var connect = JObject.Parse((string)gateway.Sent.Last()[3]);
+            Assert.Equal(("connectsfu", "SFU_1"), ((string)connect["cdt_conference_action"], (string)connect["conferenceid"]));
+            var onMessage = (Action<InstantMessage>)gateway.Invoked.First(i => i.Item1 == "add_InstantMessage").Item2[0];
+            var before = gateway.Invoked.Count;
+            foreach (var leg in new[] { "CDT_41_1", "CDT_41_2" })
+                onMessage(new InstantMessage { CdtConferenceAction = "connectsfu", Result = "success", Ref = (string)connect["ref"], Base = "CDT_41_1", Target = leg });
+            Drain(store); // the last answer queues the SFU response,
+            Drain(store); // which then runs
+
+            // Leg 2 is under leg 1, its channel stays muted, leg 1 is resumed and the call well shows the conference call.
+            Assert.Same(legOne, connections.Match<CloudDialToneConnection>("CDT_41_2")?.Parent?.Underlying);
+            Assert.Equal(new[] { ("MuteChannel", "CDT_41_2"), ("DirectSetChannelVolume", "CDT_41_2"), ("CloudDialToneDial", "CDT_41_1"), ("DirectSetChannelVolume", "CDT_41_1") },
+                gateway.Invoked.Skip(before).Select(i => (i.Item1, (string)i.Item2[0])));
             var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
             Assert.Equal((legOne, legTwo), (well.LineAppearance, Assert.Single(well.LegList)));
         }
