@@ -1412,7 +1412,7 @@ namespace C9CallTypes.CloudDialTone
                 // Temporary way to have the cancel confrence leg during a regular conference to stay up till they end the call;
                 // Also need this, because when resuting from Mute mode to something else, the mute light does not come back.
                 if (oldStateMachine == CloudDialToneStateMachine.Leg2Supervisor &&
-                    StateMachine == CloudDialToneStateMachine.Leg1Supervisor)
+                    StateMachine == CloudDialToneStateMachine.Normal)
                 {
                     SplitConference = true;
                     ButtonStore.OnConnectionStrategyInvoke<ICloudDialToneConnection, CdtActionResult>(new CdtActionRequest(this, CloudDialToneInvokeMode.ResumeSfu, null, InvokeSource.Ui,

@@ -3,12 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using C9CallTypes.CloudDialTone;
 using C9CallTypes.CloudDialTone.CallWell;
 using C9CallTypes.CloudDialTone.Connection;
 using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.ActivityRecord;
 using C9CallTypes.CloudDialTone.Contracts.Connection;
 using C9CallTypes.CloudDialTone.Contracts.Services;
 using C9CallTypes.CloudDialTone.Services;
+using C9CallTypes.CloudDialTone.SoParsing;
 using C9Logging.Contracts;
 using C9StateMachine;
 using DalbeDex.Common.Components.Services.DialPlanServices;
@@ -158,6 +161,48 @@ namespace DrameNix.Tests.CloudDialTone
             Assert.Equal(new[] { ("MuteChannel", "CDT_41_2"), ("DirectSetChannelVolume", "CDT_41_2"), ("CloudDialToneDial", "CDT_41_1") }, gateway.Invoked.Skip(before).Select(i => (i.Item1, (string)i.Item2[0])));
             var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
             Assert.Equal((legOne, legTwo), (well.LineAppearance, Assert.Single(well.LegList)));
+        }
+
+        // Leg 2's own line, as CdtExtensionModel builds it, takes the state changes the parsing service gives for its
+        // SOs (the service's step that copies the SO's sessions onto the line dispatches to WPF, so they are set here).
+        [Fact]
+        public async Task LegTwosFarEndLeavingTheConferenceReleasesLegTwoAndKeepsLegOne()
+        {
+            var (manager, store, gateway, connections, legOne, legTwo) = LegTwoDialledOnLegOnesHold(conference: true);
+            await manager.CompleteConference(legTwo, InvokeSource.Ui);
+            Drain(store);
+            var start = (string)JObject.Parse((string)gateway.Sent.Last()[3])["ref"];
+            ((Action<InstantMessage>)gateway.Invoked.First(i => i.Item1 == "add_InstantMessage").Item2[0])(
+                new InstantMessage { CdtConferenceAction = "start", Result = "success", Ref = start, Base = "CDT_41_1", Target = "CDT_41_2" });
+
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
+            var extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n is "get_IsProvisioned" or "get_IsRegistered" ? true : n == "get_ExtensionNumber" ? "4002" : null);
+            var lineTwo = Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_2" }, 2);
+            var parser = Build<CdtSoParsingService>(store, gateway, preferences);
+            // Leg 2 answered, then its SO in the conference (gateway channel connected, in the conference as leg 2 under
+            // me, my mic on) and its SO once its far end has hung up (no gateway channel, out of the conference).
+            (lineTwo.Me, lineTwo.ActivePeersFromSoSession) = (new Session { Pid = "me" }, new Session[0]);
+            typeof(CdtExtensionAppearanceModel).GetProperty(nameof(lineTwo.ConferenceSession)).SetValue(lineTwo, new Session { Pid = "conf" });
+            lineTwo.State = CdtState.AllBusy;
+            foreach (var far in new[] { true, false })
+            {
+                var preconditions = new CdtStatePreconditions(lineTwo.State, false, false, false, far, far, far, true, far, false, far, far, false, false, false, false, false, false, true);
+                lineTwo.TransitionState(CdtSoParsingService.GetStateChange(lineTwo.StateMachine, preconditions), new SocketObject(), parser, true, far, false, Fake.Of<ICloudDialToneActivityRecordService>());
+            }
+            Drain(store);
+
+            Assert.Equal(new object[] { "CDT_41_2" }, gateway.Calls("DisconnectFromChannel"));
+            var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
+            Assert.Same(legOne, well.LineAppearance);
+            Assert.Empty(well.LegList);
+        }
+
+        /// <summary>The class built by its constructor with the services given, a stand-in for each other one.</summary>
+        private static T Build<T>(params object[] given)
+        {
+            var ctor = typeof(T).GetConstructors().Single();
+            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
+                ?? typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
         }
 
         [Fact]
