@@ -802,6 +802,8 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             {
                 case CloudDialToneStateMachine.Normal:
                     return CdtStateMachineZero.GetState(preconditions);
+                case CloudDialToneStateMachine.Leg1Supervisor:
+                    return CdtStateMachineOne.GetState(preconditions);
                 case CloudDialToneStateMachine.Leg2Supervisor:
                     return CdtStateMachineTwo.GetState(preconditions);
                 case CloudDialToneStateMachine.Leg1Peer:
@@ -809,9 +811,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 case CloudDialToneStateMachine.Leg2Peer:
                     return CdtStateMachineFour.GetState(preconditions);
                 // Any machine without its own table, including BoxOn and Unsupervised, falls back
-                // to the Zero table. So does Leg1Supervisor: table One, fed what the preconditions
-                // built here mean, does not keep the conference and transfer holds that Zero hands
-                // it (see CdtStatePreconditions).
+                // to the Zero table.
                 default:
                     return CdtStateMachineZero.GetState(preconditions);
             }

@@ -66,25 +66,28 @@ namespace C9StateMachine
         internal bool tailFlag4 => ee;
         internal bool tailFlag5 => ef;
 
-        // The names CdtStateMachineOne (Leg1Supervisor) reads. Each is fed the input of the SO
-        // parsing service that its name means: the previous state, the conference, the peer hold
-        // (isPeerActive there) and the user's own holds; the parsing service gives nothing that the
-        // other names mean, so they are false. The parsing service routes Leg1Supervisor lines to the
-        // Zero table (CdtSoParsingService.GetStateChange): so fed, One gives Invalid for every
-        // conference or transfer hold that Zero hands to Leg1Supervisor, and no feed of its names by
-        // what they mean keeps those holds on the next identical SO.
+        // The names CdtStateMachineOne (Leg1Supervisor) reads, each fed the flag that One's own
+        // branches take it for: the user's own conference hold turns AllBusy to IConferenceHold
+        // (transfer_active), the user's transfer hold keeps ITransferHold (conference_invalid), the
+        // self hold gives IHold (holdconf_pending), the self mic AllBusy (logged_on), and no far end
+        // Offline with AutoDrop (device_online; accepting_consult and in_conference too). The
+        // gateway channel is peer_ringing, the gateway active on leg 1 or one of its leg twos
+        // (gwActive) call_present, the peer hold is_conference and the peer's mic peer_active. So
+        // fed, One's rows that hand the line back to Normal give Zero's change for the same SO
+        // (One 45 = Zero 93, 46 = 94, 14 = 151, 32 = 140), and One keeps the conference holds and
+        // the transfer holds with no peer talking or held that Zero hands it (rows 171 and 173).
         internal CdtState cs_state => dm;
-        internal bool is_conference => dv;
-        internal bool peer_ringing => false;
-        internal bool device_online => false;
-        internal bool accepting_consult => false;
-        internal bool in_conference => dv;
-        internal bool call_present => false;
-        internal bool transfer_active => ea;
-        internal bool conference_invalid => false;
-        internal bool peer_active => dn;
-        internal bool holdconf_pending => dz;
-        internal bool logged_on => false;
+        internal bool is_conference => dn;
+        internal bool peer_ringing => dr;
+        internal bool device_online => du;
+        internal bool accepting_consult => du;
+        internal bool in_conference => du;
+        internal bool call_present => dq;
+        internal bool transfer_active => dz;
+        internal bool conference_invalid => ea;
+        internal bool peer_active => ec;
+        internal bool holdconf_pending => ee;
+        internal bool logged_on => ef;
 
         // The names CdtStateMachineThree (Leg1Peer) reads: the previous state, the peer hold, the
         // gateway channel, the far end, the gateway mic, leg 1 of the conference, the peer's

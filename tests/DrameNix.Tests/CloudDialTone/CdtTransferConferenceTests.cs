@@ -158,6 +158,13 @@ namespace DrameNix.Tests.CloudDialTone
             Assert.Equal(new[] { ("MuteChannel", "CDT_41_2"), ("DirectSetChannelVolume", "CDT_41_2"), ("CloudDialToneDial", "CDT_41_1") }, gateway.Invoked.Skip(before).Select(i => (i.Item1, (string)i.Item2[0])));
             var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
             Assert.Equal((legOne, legTwo), (well.LineAppearance, Assert.Single(well.LegList)));
+
+            // Leg 1's next SO, the conference up with leg 1 as its base and me as its supervisor, me off hold (conference
+            // channel, gateway active, channel, connected and mic on, far end, in conference as leg 1, my mic on), read on
+            // leg 1's machine from its conference hold: the conference call, not Invalid, whose fallback hangs both legs up.
+            var resumed = C9CallTypes.CloudDialTone.SoParsing.CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Leg1Supervisor,
+                new CdtStatePreconditions(CdtState.IConferenceHold, false, true, true, true, true, true, true, true, true, false, true, false, false, false, false, false, false, true));
+            Assert.Equal((CdtState.AllBusy, (int)CloudDialToneStateMachine.Leg1Supervisor), (resumed.State, resumed.StateMachine));
         }
 
         [Fact]

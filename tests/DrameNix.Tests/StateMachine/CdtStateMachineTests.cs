@@ -7,8 +7,8 @@ using Xunit;
 
 namespace DrameNix.Tests.StateMachine
 {
-    // The CDT tables as the SO parsing service picks them by the line's machine: Zero (normal and
-    // leg 1 supervisor), Two (leg 2 supervisor), Three (leg 1 peer), Four (leg 2 peer), Five (box
+    // The CDT tables as the SO parsing service picks them by the line's machine: Zero (normal), One
+    // (leg 1 supervisor), Two (leg 2 supervisor), Three (leg 1 peer), Four (leg 2 peer), Five (box
     // on), Six (unsupervised). Each case: previous state, the flags that are set, next state,
     // next machine, rule row.
     public class CdtStateMachineTests
