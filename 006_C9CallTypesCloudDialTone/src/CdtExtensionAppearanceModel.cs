@@ -1497,7 +1497,7 @@ namespace C9CallTypes.CloudDialTone
             }
 
             // Reset the Hold on the conference leg going back from a conference to a hold state.
-            if (oldStateMachine == CloudDialToneStateMachine.Normal && StateMachine==CloudDialToneStateMachine.Leg1Supervisor &&
+            if (oldStateMachine == CloudDialToneStateMachine.Normal && StateMachine==CloudDialToneStateMachine.Leg2Supervisor &&
                 ConferenceLegOne!=null)
             {
                 CachedVolume = GetVolume();
@@ -1521,7 +1521,7 @@ namespace C9CallTypes.CloudDialTone
             // Cast to the concrete type so its last socket object can be read after
             // ConferenceLegOne is cleared below.
             var oldConferenceLegOne = (CdtExtensionAppearanceModel)ConferenceLegOne;
-            if (oldStateMachine == CloudDialToneStateMachine.Leg1Supervisor && 
+            if (oldStateMachine == CloudDialToneStateMachine.Leg2Supervisor && 
                 StateMachine == CloudDialToneStateMachine.Normal && ConferenceLegOne != null)
             {
                 // On a split only this leg leaves the head and gets its volume back. Without a
@@ -1554,7 +1554,7 @@ namespace C9CallTypes.CloudDialTone
             
             // head gw->subleg active->head inactive: update activity log
             // when subleg drop off, update gw to head, and subleg state transition is active->gw
-            if (oldConferenceLegOne?.StateMachine == CloudDialToneStateMachine.Leg2Supervisor
+            if (oldConferenceLegOne?.StateMachine == CloudDialToneStateMachine.Leg1Supervisor
                 && previousGwChannel && !currentGwChannel)
             {
                 if (ConferenceLegOne != null)

@@ -193,20 +193,37 @@ namespace DrameNix.Tests.CloudDialTone
 
             var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
             var extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n is "get_IsProvisioned" or "get_IsRegistered" ? true : n == "get_ExtensionNumber" ? "4002" : null);
-            var lineTwo = Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_2" }, 2);
+            var (lineOne, lineTwo) = (Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_1" }, 1),
+                Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_2" }, 2));
             var parser = Build<CdtSoParsingService>(store, gateway, preferences);
+            foreach (var line in new[] { lineOne, lineTwo })
+            {
+                (line.Me, line.ActivePeersFromSoSession) = (new Session { Pid = "me" }, new Session[0]);
+                typeof(CdtExtensionAppearanceModel).GetProperty(nameof(line.ConferenceSession)).SetValue(line, new Session { Pid = "conf" });
+            }
+            // Leg 1 (at level 5) resumed in the conference on leg 1's machine; leg 2 (at level 20) linked under it as the merge links them.
+            (lineOne.Volume, lineTwo.Volume) = (5, 20);
+            lineOne.TransitionState(CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Leg1Supervisor, new CdtStatePreconditions(CdtState.IConferenceHold,
+                false, true, true, true, true, true, true, true, true, false, true, false, false, false, false, false, false, true)), new SocketObject { Sessions = new Session[0] }, parser, false, true, false, Fake.Of<ICloudDialToneActivityRecordService>());
+            (lineTwo.ConferenceLegOne = lineOne).ConferenceLegTwos.Add(lineTwo);
             // Leg 2 answered, then its SO in the conference (gateway channel connected, in the conference as leg 2 under
-            // me, my mic on) and its SO once its far end has hung up (no gateway channel, out of the conference).
-            (lineTwo.Me, lineTwo.ActivePeersFromSoSession) = (new Session { Pid = "me" }, new Session[0]);
-            typeof(CdtExtensionAppearanceModel).GetProperty(nameof(lineTwo.ConferenceSession)).SetValue(lineTwo, new Session { Pid = "conf" });
+            // me, my mic on) and its SO once its far end has hung up (no gateway channel, out of the conference). The program
+            // gives the second its last SO's gateway flag, set, and the split then re-parses leg 1's last SO through the
+            // service's full step, which dispatches to WPF; it is given clear here.
             lineTwo.State = CdtState.AllBusy;
+            var volumes = new List<int>();
             foreach (var far in new[] { true, false })
             {
                 var preconditions = new CdtStatePreconditions(lineTwo.State, false, false, false, far, far, far, true, far, false, far, far, false, false, false, false, false, false, true);
-                lineTwo.TransitionState(CdtSoParsingService.GetStateChange(lineTwo.StateMachine, preconditions), new SocketObject(), parser, true, far, false, Fake.Of<ICloudDialToneActivityRecordService>());
+                lineTwo.TransitionState(CdtSoParsingService.GetStateChange(lineTwo.StateMachine, preconditions), new SocketObject(), parser, far, far, false, Fake.Of<ICloudDialToneActivityRecordService>());
+                volumes.Add(lineTwo.Volume);
             }
             Drain(store);
 
+            // Leg 2 plays at leg 1's level in the conference, and once split off it leaves leg 1 with its own level back.
+            Assert.Equal(new[] { 5, 20 }, volumes);
+            Assert.Null(lineTwo.ConferenceLegOne);
+            Assert.Empty(lineOne.ConferenceLegTwos);
             Assert.Equal(new object[] { "CDT_41_2" }, gateway.Calls("DisconnectFromChannel"));
             var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
             Assert.Same(legOne, well.LineAppearance);
