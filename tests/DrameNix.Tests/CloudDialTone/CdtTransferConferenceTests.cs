@@ -171,13 +171,15 @@ namespace DrameNix.Tests.CloudDialTone
             var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
             Assert.Equal((legOne, legTwo), (well.LineAppearance, Assert.Single(well.LegList)));
 
-            // Leg 1's next SO, the conference up with leg 1 as its base and me as its supervisor, me off hold (conference
-            // channel, gateway active, channel, connected and mic on, far end, in conference as leg 1, my mic on), read on
-            // leg 1's machine from its conference hold: the conference call, not Invalid, whose fallback hangs both legs up.
-            var resumed = C9CallTypes.CloudDialTone.SoParsing.CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Leg1Supervisor,
-                new CdtStatePreconditions(CdtState.IConferenceHold, false, true, true, true, true, true, true, true, true, false, true, false, false, false, false, false, false, true));
+            // Leg 1's next SO read on leg 1's machine: the conference call, not Invalid, whose fallback hangs both legs up.
+            var resumed = CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Leg1Supervisor, LegOneResumed);
             Assert.Equal((CdtState.AllBusy, (int)CloudDialToneStateMachine.Leg1Supervisor), (resumed.State, resumed.StateMachine));
         }
+
+        // Leg 1's SO once the gateway has started the conference, with leg 1 as its base and me as its supervisor, me off
+        // hold (conference channel, gateway active, channel, connected and mic on, far end, in conference as leg 1, my mic
+        // on), from its conference hold.
+        private static readonly CdtStatePreconditions LegOneResumed = new CdtStatePreconditions(CdtState.IConferenceHold, false, true, true, true, true, true, true, true, true, false, true, false, false, false, false, false, false, true);
 
         // Leg 2's own line, as CdtExtensionModel builds it, takes the state changes the parsing service gives for its
         // SOs (the service's step that copies the SO's sessions onto the line dispatches to WPF, so they are set here).
@@ -203,8 +205,7 @@ namespace DrameNix.Tests.CloudDialTone
             }
             // Leg 1 (at level 5) resumed in the conference on leg 1's machine; leg 2 (at level 20) linked under it as the merge links them.
             (lineOne.Volume, lineTwo.Volume) = (5, 20);
-            lineOne.TransitionState(CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Leg1Supervisor, new CdtStatePreconditions(CdtState.IConferenceHold,
-                false, true, true, true, true, true, true, true, true, false, true, false, false, false, false, false, false, true)), new SocketObject { Sessions = new Session[0] }, parser, false, true, false, Fake.Of<ICloudDialToneActivityRecordService>());
+            lineOne.TransitionState(CdtSoParsingService.GetStateChange(CloudDialToneStateMachine.Leg1Supervisor, LegOneResumed), new SocketObject { Sessions = new Session[0] }, parser, false, true, false, Fake.Of<ICloudDialToneActivityRecordService>());
             (lineTwo.ConferenceLegOne = lineOne).ConferenceLegTwos.Add(lineTwo);
             // Leg 2 answered, then its SO in the conference (gateway channel connected, in the conference as leg 2 under
             // me, my mic on) and its SO once its far end has hung up (no gateway channel, out of the conference). The program
