@@ -577,7 +577,7 @@ namespace C9CallTypes.ShoutDown{
                             TryUpdateActivitiesList(oldState, newState);
                             DeviceInUse = !newState.IsOffline && !newState.IsActive;
                             RaisePropertyChanged(nameof(State));
-                        });
+                        }, TaskScheduler.FromCurrentSynchronizationContext());
                     }
                     else{
                         SetButtonBoard(newState, oldState);
