@@ -74,6 +74,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
         private readonly IActivityRecordStringService _dbActivityRecordStringService;
         private readonly IAssemblyService _assemblyService;
         private Dictionary<string, string> _activeArRecords = new Dictionary<string, string>();
+        private readonly object _arLock = new object();
         private const string DynamicIntercomButtonName = "Dynamic Intercom";
 
         public IntercomActivityRecordService(
@@ -95,7 +96,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             _assemblyService = assemblyService;
 
             // Global release is handled on a background thread. _activeArRecords is a plain
-            // Dictionary with no locking.
+            // Dictionary, so every access to it is guarded by _arLock.
             eventAggregator.GetEvent<GlobalRelease>().Subscribe(_ => OnGlobalRelease(), ThreadOption.BackgroundThread);
         }
 
@@ -240,10 +241,17 @@ namespace C9CallTypes.Intercom.ActivityRecord
             SocketObjectRecorder sor = new SocketObjectRecorder(c9RefNum, RecorderReason.SocketObjectEvent);
             // The stop entry reuses the old record body. The following start entry always gets a
             // freshly generated body, with a new ts, under the same ucId.
-            if (_activeArRecords.ContainsKey(c9RefNum))
+            string activeRecord;
+            bool hasActive;
+            lock (_arLock)
             {
-                string[] stopCallRecord = SplitArRecord(_activeArRecords[c9RefNum]);
-                _activeArRecords.Remove(button.C9RefNum);
+                hasActive = _activeArRecords.TryGetValue(c9RefNum, out activeRecord);
+                if (hasActive)
+                    _activeArRecords.Remove(button.C9RefNum);
+            }
+            if (hasActive)
+            {
+                string[] stopCallRecord = SplitArRecord(activeRecord);
                 string stopActivityRecord = stopCallRecord[0];
                 string stopNotes = $"cr=stop,crEvent=recFileChg,{rolloverArgs}{participnatNote}{opusString}iface={iface},{stopActivityRecord}";
                 UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, stopNotes, endUsers, recordingFile, sor);
@@ -307,10 +315,23 @@ namespace C9CallTypes.Intercom.ActivityRecord
             string farendName = null)
         {
             string c9RefNum = button.C9RefNum;
-            // The indexer throws KeyNotFoundException if no active record exists for this button.
-            // Callers must pair this with an earlier start.
-            string[] callRecord = SplitArRecord(_activeArRecords[c9RefNum]);
-            _activeArRecords.Remove(button.C9RefNum);
+            // If no active record exists for this button, an error is logged and no stop entry
+            // is written.
+            string activeRecord;
+            bool hasActive;
+            lock (_arLock)
+            {
+                hasActive = _activeArRecords.TryGetValue(c9RefNum, out activeRecord);
+                if (hasActive)
+                    _activeArRecords.Remove(button.C9RefNum);
+            }
+            if (!hasActive)
+            {
+                _logService.Error("Intercom AR: Switching a device with no active Ars. Stop AR is not logged. " +
+                    $"button={button.ButtonLabel} c9RefNum={button.C9RefNum}");
+                return;
+            }
+            string[] callRecord = SplitArRecord(activeRecord);
             string arString = callRecord[0];
             string opusString = _userPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
             int iface = audioDeviceTargetBefore.ToiFace();
@@ -395,14 +416,22 @@ namespace C9CallTypes.Intercom.ActivityRecord
             var opusString = _userPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
             // The keys are copied first because entries are removed while iterating. Removing from
             // a live Keys enumeration would throw.
-            List<string> keys = _activeArRecords.Keys.ToList();
+            List<string> keys;
+            lock (_arLock)
+                keys = _activeArRecords.Keys.ToList();
             List<FarEndUserInformation> endUsers = new List<FarEndUserInformation>();
             foreach (string c9RefNum in keys)
             {
                 // Each stop entry comes only from the stored string, so no button state is needed.
                 // The participant list is empty and the recorder reason is AutomaticallyStopped.
-                string[] callRecord = SplitArRecord(_activeArRecords[c9RefNum]);
-                _activeArRecords.Remove(c9RefNum);
+                string activeRecord;
+                lock (_arLock)
+                {
+                    if (!_activeArRecords.TryGetValue(c9RefNum, out activeRecord))
+                        continue;
+                    _activeArRecords.Remove(c9RefNum);
+                }
+                string[] callRecord = SplitArRecord(activeRecord);
                 string arString = callRecord[0];
                 string buttonName = callRecord[1];
                 string ifaceString = callRecord[2];
@@ -542,7 +571,8 @@ namespace C9CallTypes.Intercom.ActivityRecord
             // the stop notes need the stored body. A later event for the same c9RefNum then finds
             // no record and is skipped.
             if (action == ArAction.UserRelease || action == ArAction.AutoRelease)
-                _activeArRecords.Remove(c9RefNum);
+                lock (_arLock)
+                    _activeArRecords.Remove(c9RefNum);
         }
 
         private string ConstructParticipantNote(SocketObject socketObject, string callButtonType, string farendNumber, string farendName)
@@ -614,10 +644,13 @@ namespace C9CallTypes.Intercom.ActivityRecord
         {
             // A record that is still active is dropped without a stop entry so a new start can
             // replace it. Dictionary.Add would throw on a duplicate key.
-            if (_activeArRecords.ContainsKey(c9RefNum))
+            lock (_arLock)
             {
-                _logService.Error($"Intercom AR: Is active while trying to INIT. button={buttonName} c9RefNum={c9RefNum}");
-                _activeArRecords.Remove(c9RefNum);
+                if (_activeArRecords.ContainsKey(c9RefNum))
+                {
+                    _logService.Error($"Intercom AR: Is active while trying to INIT. button={buttonName} c9RefNum={c9RefNum}");
+                    _activeArRecords.Remove(c9RefNum);
+                }
             }
 
             // Without a ucId nothing is stored. Every later connect, ptt or stop for this button
@@ -629,14 +662,19 @@ namespace C9CallTypes.Intercom.ActivityRecord
             }
 
             string arRecordString = GenerateCallRecordString(c9RefNum, vcId, vcInstId, audioDeviceTarget, ucId, buttonName, callButtonType, isRecorded, deviceFailureFlag);
-            _activeArRecords.Add(c9RefNum, arRecordString);
+            lock (_arLock)
+                _activeArRecords.Add(c9RefNum, arRecordString);
 
             return true;
         }
 
         private bool TryAndGetCallRecordString(string c9RefNum, string buttonName, out string[] recordStringAndLabel, IntercomState newState = null, IntercomState oldState = null)
         {
-            if (!_activeArRecords.ContainsKey(c9RefNum))
+            string activeRecord;
+            bool hasActive;
+            lock (_arLock)
+                hasActive = _activeArRecords.TryGetValue(c9RefNum, out activeRecord);
+            if (!hasActive)
             {
                 if (!(oldState is null) && !oldState.IsIRing) // Sometimes indicator event don't arrive. This usually happen on stop requests. 
                     _logService.Warn($"Intercom AR: Can't find CallRecordString. button={buttonName} c9RefNum={c9RefNum}");
@@ -645,7 +683,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
                 return false;
             }
 
-            recordStringAndLabel = SplitArRecord(_activeArRecords[c9RefNum]);
+            recordStringAndLabel = SplitArRecord(activeRecord);
 
             return true;
         }
