@@ -379,8 +379,8 @@ namespace C9CallTypes.Intercom
             {
                 return;
             }
-            // The label is updated and announced only when it actually changed.
-            if (st.Label != ButtonLabel)
+            // The label is updated and announced only when it is not blank and actually changed.
+            if (!string.IsNullOrWhiteSpace(st.Label) && st.Label != ButtonLabel)
             {
                 ButtonLabel = st.Label;
                 Button.ButtonLabel = ButtonLabel;

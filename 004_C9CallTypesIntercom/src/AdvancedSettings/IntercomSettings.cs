@@ -142,7 +142,7 @@ namespace C9CallTypes.Intercom.AdvancedSettings
             };
             // Label, float, pop-up, priority and latching are sent only when they differ from the
             // view model.
-            if (Label != ViewModel.ButtonLabel)
+            if (!string.IsNullOrWhiteSpace(Label) && Label != ViewModel.ButtonLabel)
             {
                 putRequest.ButtonLabel = Label;
             }
