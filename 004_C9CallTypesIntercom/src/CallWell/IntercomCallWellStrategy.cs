@@ -55,6 +55,12 @@ namespace C9CallTypes.Intercom.CallWell
                     return currentCallWellItem;
                 }
 
+                var existingRequest = currentCallWellItem as IntercomRequestCallWellItem;
+                if (existingRequest != null && ReferenceEquals(existingRequest.Request, connection.Underlying))
+                {
+                    return currentCallWellItem;
+                }
+
                 // SIP dynamic talk-back calls get the request item; every other talk-back
                 // connection gets the standard item.
                 if (connection.Underlying is SipIntercomCallInfo)
