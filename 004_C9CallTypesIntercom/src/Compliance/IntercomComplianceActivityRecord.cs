@@ -39,9 +39,9 @@ namespace C9CallTypes.Intercom.Compliance
 		{
 			StringBuilder parts = new StringBuilder("cr=" + Cr + ",crEvent=" + CrEvent);
 			
-			parts.Append(",crActive=" + SocketObject.Sessions.GetActiveUsersString());
+			parts.Append(",crActive=" + SocketObject?.Sessions.GetActiveUsersString());
 			
-			parts.Append(",users=" + SocketObject.Sessions.GetOnlineUsersString());
+			parts.Append(",users=" + SocketObject?.Sessions.GetOnlineUsersString());
 
 			parts.Append(string.Format(",iface={0}", ParentCallRecord.Device.ToiFace()));
 
