@@ -241,13 +241,13 @@ namespace C9ButtonBoard.Modes
                 }
                 else if (buttonBoardService.Storage.IsPbxRegistered == true)
                 {
-                    // When no transfer is in progress, the most recent active call is passed.
-                    // Last() throws if ActiveCallModels is empty. When a transfer is already in
-                    // progress, a null call model is passed.
+                    // When no transfer is in progress, the most recent active call is passed, or
+                    // none if ActiveCallModels is empty. When a transfer is already in progress, a
+                    // null call model is passed.
                     buttonBoardService.InvokePbxButtonPressed(new PbxButtonPressedParameter
                     {
                         Index = AuxTransferIndex,
-                        CallModel = buttonBoardService.AudioDeviceManager.Transfer ? null : buttonBoardService.Storage.ActiveCallModels.Last()
+                        CallModel = buttonBoardService.AudioDeviceManager.Transfer ? null : buttonBoardService.Storage.ActiveCallModels.LastOrDefault()
                     });
                 }
             }
