@@ -89,13 +89,13 @@ namespace C9CallTypes.Intercom.Services
         /// <summary>
         /// The preference is in decibels and becomes a linear gain times 100, for example -20 dB
         /// gives 10^(-1) * 100 = 10. A preference of zero means unset and falls back to
-        /// DefaultVolume, so 0 dB never gives 100.
+        /// DefaultVolume times 100, so 0 dB never gives 100.
         /// </summary>
         private float IntercomToneVolume()
         {
             return _userPreferenceCacheService.General.IcmTonesVolume != 0
                 ? (float)Math.Pow(10.0, _userPreferenceCacheService.General.IcmTonesVolume / 20f) * 100
-                : DefaultVolume;
+                : DefaultVolume * 100;
         }
 
         public IEnumerable<ReceiveCallMode> ReceiveCallModeTypes { get; }
