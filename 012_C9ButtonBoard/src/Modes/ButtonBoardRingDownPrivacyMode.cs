@@ -158,7 +158,7 @@ namespace C9ButtonBoard.Modes
         {
             if (isKeyDown == true)
             {
-                GoToPage(buttonBoardButton, buttonBoardService, ButtonBoardMode.Silence);
+                GoToPage(buttonBoardButton, buttonBoardService, ButtonBoardMode.RingDownPrivacy);
             }
         }
 

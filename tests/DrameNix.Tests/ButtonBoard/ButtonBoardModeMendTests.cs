@@ -1,5 +1,8 @@
 using System.Linq;
+using C9ButtonBoard.Contracts.Elements.Buttons;
+using C9ButtonBoard.Contracts.Modes;
 using C9ButtonBoard.Contracts.Services;
+using C9ButtonBoard.Contracts.Services.Mapping;
 using C9ButtonBoard.Contracts.Services.Pbx;
 using C9ButtonBoard.Modes;
 using C9ButtonBoard.Services;
@@ -31,5 +34,21 @@ namespace DrameNix.Tests.ButtonBoard
             Assert.Null(pressed.CallModel);
         }
 
+        [Fact]
+        public void AGoToPageKeyInRingDownPrivacyStaysInPrivacy()
+        {
+            var storage = new ButtonBoardButtonStorage();
+            var privacy = Fake.Of<IButtonBoardMode>((n, a) => n == "get_Mode" ? ButtonBoardMode.RingDownPrivacy : null);
+            var factory = Fake.Of<IButtonBoardModeFactory>((n, a) => n == "get_CurrentMode" ? privacy : null);
+            var board = Fake.Of<IButtonBoardService>((n, a) => n switch { "get_Storage" => storage, "get_Factory" => factory, _ => null });
+            var mapping = Fake.Of<IMapping>((n, a) => n == "get_Id" ? "GOTO PAGE-2" : null);
+
+            new ButtonBoardRingDownPrivacyMode(Fake.Of<ILogService>())
+                .OnGoToPagePressed(Fake.Of<IButtonBoardButton>((n, a) => n == "get_Mapping" ? mapping : null), board, true);
+
+            Assert.Equal(2, storage.CurrentPage);
+            Assert.DoesNotContain(Fake.CallsOf(factory), c => c.Name == nameof(IButtonBoardModeFactory.SetCurrentMode));
+            Assert.Contains(Fake.CallsOf(privacy), c => c.Name == nameof(IButtonBoardMode.Refresh));
+        }
     }
 }
