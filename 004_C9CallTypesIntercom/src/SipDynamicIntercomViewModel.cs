@@ -413,7 +413,7 @@ public class SipDynamicIntercomViewModel : IntercomViewModelBase, ISipDynamicInt
             // to recover; otherwise the mismatch is only logged.
             if (meActive || myMicOn)
             {
-                State = hasFarend ? IntercomState.Offline : IntercomState.Idle;
+                State = hasFarend ? IntercomState.Idle : IntercomState.Offline;
                 ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, SipDynamicIntercomConnectionResult>(
                     new SipDynamicIntercomConnectionRequest(this, IntercomInvokeMode.DropOrPower, null)
                     {
