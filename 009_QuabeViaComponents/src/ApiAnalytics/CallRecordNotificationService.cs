@@ -123,8 +123,7 @@ namespace QuabeVia.Components.ApiAnalytics
         }
 
         /// <summary>
-        /// After logoff the field still refers to the disposed source until the next login replaces
-        /// it.
+        /// After logoff the field is cleared until the next login creates a new source.
         /// </summary>
         public void OnLogOff()
         {
@@ -132,6 +131,7 @@ namespace QuabeVia.Components.ApiAnalytics
             {
                 _cts?.Cancel();
                 _cts?.Dispose();
+                _cts = null;
             }
         }
 
@@ -142,15 +142,19 @@ namespace QuabeVia.Components.ApiAnalytics
             // before that can start a concurrent drain.
             if (!_isProcessing)
             {
-                while (await ProcessCallRecordNotifications(cts))
+                try
                 {
-                    _isProcessing = true;
-                    // Throwing here leaves _isProcessing true, so later calls skip draining until
-                    // something resets it.
-                    cts?.Token.ThrowIfCancellationRequested();
+                    while (await ProcessCallRecordNotifications(cts))
+                    {
+                        _isProcessing = true;
+                        // Throwing here ends the drain; _isProcessing is reset below either way.
+                        cts?.Token.ThrowIfCancellationRequested();
+                    }
                 }
-                
-                _isProcessing = false;
+                finally
+                {
+                    _isProcessing = false;
+                }
             }
         }
         

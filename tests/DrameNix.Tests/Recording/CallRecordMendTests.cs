@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using C9Logging.Contracts;
+using DrameNix.Common.Components.ActivityRecord;
+using DrameNix.Common.Components.Core;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.RestCall;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Concurrency;
+using DrameNix.Common.Models;
+using DrameNix.Tests.Components;
+using Prism.Events;
+using QuabeVia.Components.ApiAnalytics;
+using Xunit;
+
+namespace DrameNix.Tests.Recording
+{
+    public class CallRecordMendTests
+    {
+        // A notice added after log-off is sent, and so is the next one.
+        [Fact]
+        public async Task NoticesAddedAfterLogOffAreStillSent()
+        {
+            var pending = 0;
+            var database = Fake.Of<IDatabaseQueueManager>((name, args) =>
+                name == "CreateCommand" ? new SQLiteCommand((string)args[0])
+                : name == "ExecuteNonQuery" && args[0] is SQLiteCommand c ? (c.CommandText.Contains("INSERT") ? ++pending : c.CommandText.Contains("DELETE") ? pending-- : 1)
+                : name == "Query" ? (pending > 0 ? new[] { new CallRecordNotification { FileName = "a" } } : new CallRecordNotification[0])
+                : null);
+            var rest = Fake.Of<IRestCallService>((name, args) => name == "PostAsync" ? Task.FromResult(new StatusResponse<CrnResponse> { Status = 200 }) : null);
+            var service = new CallRecordNotificationService(Fake.Of<ILogService>(), database, rest, new EventAggregator(), Fake.Of<ITaskFactory>());
+
+            service.OnLogin(null);
+            service.OnLogOff();
+            await service.AddRecordingNotification("a", "md5", 200, "OK", "http://127.0.0.1");
+            await service.AddRecordingNotification("b", "md5", 200, "OK", "http://127.0.0.1");
+
+            Assert.Equal(2, Fake.CallsOf(rest).Count(c => c.Name == "PostAsync"));
+        }
+
+    }
+}
