@@ -68,9 +68,9 @@ namespace C9CallTypes.CloudDialTone.CallWell
             {
                 // Only leg 2 is driven by the slider, and only when the value actually changed;
                 // leg 1 keeps its own level.
-                if (SetProperty(ref _volume, value) && Leg2Call != null)
+                if (SetProperty(ref _volume, value) && Leg2Call is IVolumeControl leg2Volume)
                 {
-                    ((IVolumeControl)Leg2Call!).SetVolume(value);
+                    leg2Volume.SetVolume(value);
                 }
             }
         }
