@@ -1453,6 +1453,7 @@ namespace C9CallTypes.CloudDialTone
             if (stateChange.RingAction.Contains(RingAction.StopRing))
             {
                 _soundPlayer.StopNotification(C9RefNum);
+                _soundPlayer.StopRingBack(C9RefNum);
             }
 
             if (stateChange.RingAction.Contains(RingAction.StopRung))
@@ -2497,6 +2498,7 @@ namespace C9CallTypes.CloudDialTone
             _soundPlayer.StopRingBack(C9RefNum);
             _holdRecallTokenSource?.Cancel();
             _holdRecallTokenSource?.Dispose();
+            _holdRecallTokenSource = null;
             StopTransferHoldTimer(false);
             _holdCancelTokenSource?.Dispose();
             State = C9StateMachine.CdtState.Offline;
