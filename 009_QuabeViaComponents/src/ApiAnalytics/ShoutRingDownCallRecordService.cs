@@ -152,8 +152,8 @@ namespace QuabeVia.Components.ApiAnalytics
                 // A stop is any row whose CrEvent is "0", whatever its Cr value.
                 var pttStop = dbUars.FirstOrDefault(x => x.CrEvent == "0");
 
-                // A key with neither a ptt start nor a stop produces no activity.
-                if (pttStart == null && pttStop == null)
+                // A key without a ptt start produces no activity.
+                if (pttStart == null)
                     continue;
 
                 if (pttStart != null)
@@ -200,8 +200,8 @@ namespace QuabeVia.Components.ApiAnalytics
         }
 
         /// <summary>
-        /// Returns null when there are no parent rows, or when any row has neither a start nor a
-        /// stop. In that case the whole call is dropped, not just that row.
+        /// Returns null when there are no parent rows, or when any row has no start. In that case
+        /// the whole call is dropped, not just that row.
         /// </summary>
         private CallRecordBase ProcessRingDown(RecordingFileQueueItem queueItem, List<UniversalActivityRecord> parentRecords, Byte[] fileBytes)
         {
@@ -218,7 +218,7 @@ namespace QuabeVia.Components.ApiAnalytics
                 var uars = DbActivityRecordService.GetUAR(par.UcId, par.Ts).ToList();
                 var start = uars.FirstOrDefault(uar => string.Equals(uar.Cr, "start"));
                 var end = uars.FirstOrDefault(uar => string.Equals(uar.Cr, "stop"));
-                if (start == null && end == null)
+                if (start == null)
                     return null;
 
                 // Either no stop exists or the stop is the start row itself. Either way, a stop is

@@ -42,5 +42,23 @@ namespace DrameNix.Tests.Recording
             Assert.Equal(2, Fake.CallsOf(rest).Count(c => c.Name == "PostAsync"));
         }
 
+        // A ring-down call whose start row is missing gives no record instead of throwing.
+        [Fact]
+        public void ARingDownCallWithAStopButNoStartGivesNoRecord()
+        {
+            var stop = new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "stop", CrEvent = "UserRelease", UcId = "u", Ts = "1", File = "svc-alice-1" };
+            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
+            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? new[] { stop } : null);
+            var ctor = typeof(ShoutRingDownCallRecordService).GetConstructors().Single();
+            var service = (ShoutRingDownCallRecordService)ctor.Invoke(ctor.GetParameters().Select(p =>
+                p.ParameterType == typeof(IUserInfoCacheService) ? user
+                : p.ParameterType == typeof(IDbActivityRecordService) ? records
+                : p.ParameterType == typeof(IEventAggregator) ? new EventAggregator()
+                : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
+
+            Assert.True(service.Process(item, new List<UniversalActivityRecord> { stop }, out var record));
+            Assert.Null(record);
+        }
     }
 }
