@@ -107,6 +107,11 @@ namespace QuabeVia.Components.VoiceRecording
                                 _taskFactory.Delay(TimeSpan.FromMilliseconds(60000), CancellationTokenSource.Token).WaitAndHandleException();
                             }
                         }
+                        else
+                        {
+                            _blockingFileCollection.UpdateLocalUploadStatus(record);
+                            _logService.Error("File missing " + record.LogPath + ", failureReason=fileMissing");
+                        }
                     }
                     else
                     {
@@ -162,9 +167,11 @@ namespace QuabeVia.Components.VoiceRecording
             var user = _userInfoCacheService.Value;
             
             // Files of other users can arrive in the shared recording folder too:
-            // choosing not to upload another user's recording is not a reconciliation failure
+            // choosing not to upload another user's recording is not a reconciliation failure;
+            // it is held back for a day with its queue entry kept
             if (fileName != null && !fileName.Contains("-" + user.UserName + "-"))
             {
+                _blockingFileCollection.UpdateQueueTimeStamp(recordingFile.Id, 24 * 60 * 60);
                 return true;
             }
             if (recordingFile.FileBytes == null)

@@ -114,5 +114,21 @@ namespace DrameNix.Tests.VoiceRecording
             var reconciled = Assert.Single(Reconciled());
             Assert.Equal(Event.RecordingUploadLocal, reconciled[0]);
         }
+
+        // Neither entry is handed out again at once: a missing file is marked done locally, another
+        // user's recording is held back a day with its entry kept.
+        [Fact]
+        public void AMissingRecordingIsMarkedDoneLocallyAndAnotherUsersIsHeldBackADay()
+        {
+            var missing = new RecordingFileQueueItem { Id = 1, Path = Path.Combine(Path.GetTempPath(), "icm-alice-gone.opus") };
+            var others = new RecordingFileQueueItem { Id = 2, Path = "icm-bob-1.opus", FileBytes = new byte[] { 1 } };
+            var queue = Queue(missing, others);
+
+            var calls = Wait(new LocalRecordingProcessor(Fake.Of<ILogService>(), null, Disk, User, Fake.Of<ILocalUploadService>(), Database, queue,
+                null, new TplTaskFactory(), _reconciliation), queue, c => c.Count(x => x.Name.StartsWith("Update")) == 2);
+
+            Assert.Contains(calls, c => c.Name == "UpdateLocalUploadStatus" && c.Args[0] == missing);
+            Assert.Contains(calls, c => c.Name == "UpdateQueueTimeStamp" && (long)c.Args[0] == 2 && (int)c.Args[1] == 86400);
+        }
     }
 }
