@@ -854,19 +854,20 @@ namespace C9CallTypes.Intercom
 
             GatewayService.RunOnGatewayQueue(eventGateWay =>
             {
-                // A press while Idle with no pending delay only starts a 1000 ms delay and sends
-                // no connection request. The next press chains its request to run after that delay
+                // A press while Idle with no pending delay starts a 1000 ms delay and sends its
+                // connection request at once. The next press chains its request to run after that delay
                 // and then clears the delay, so the following press goes straight to the else
                 // branch.
+                var pendingDelay = _delay;
                 if (State.IsIdle && _delay == null)
                 {
                     _delay = TaskFactory.Delay(new TimeSpan(0, 0, 0, 0, 1000));
                 }
-                else if (_delay != null)
+                if (pendingDelay != null)
                 {
                     // The request is sent on the delay's continuation, not on the gateway queue.
                     // ExecuteResult can therefore run after State has changed again.
-                    _delay.ContinueWith(_ =>
+                    pendingDelay.ContinueWith(_ =>
                     {
                         ButtonStore.OnConnectionStrategyInvoke<IIntercomConnection, IntercomConnectionResult>(new IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
                         {

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using C9CallTypes.Intercom;
+using C9CallTypes.Intercom.Contracts;
+using C9CallTypes.Intercom.Services;
+using C9CallTypes.Intercom.Services.UserService;
+using C9StateMachine;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Concurrency;
+using DrameNix.Common.DialPadState;
+using DrameNix.Tests.Components;
+using MineTra.Contracts;
+using Xunit;
+
+namespace DrameNix.Tests.Intercom
+{
+    public class IntercomMendTests
+    {
+        // Builds T through its one constructor from the given fakes, and a fake for every other argument.
+        private static T Build<T>(params object[] given)
+        {
+            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
+            var ctor = typeof(T).GetConstructors().Single();
+            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
+                ?? of.MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+        }
+
+        [Fact]
+        public void A_single_press_on_an_idle_intercom_asks_for_its_connection_at_once()
+        {
+            var store = Fake.Of<IButtonStore>();
+            var gateway = Fake.Of<IGatewayService>((name, args) =>
+            {
+                if (name == "RunOnGatewayQueue") ((Action<IEventGateway>)args[0])(null);
+                return null;
+            });
+            var tasks = Fake.Of<ITaskFactory>((name, args) => name == "Delay" ? new TaskCompletionSource<bool>().Task : null);
+            var intercom = Build<IntercomViewModel>(store, gateway, tasks);
+            intercom.InitializeUserInterface(new UserInfo(), new ButtonArr { C9RefNum = "icm1" });
+            typeof(IntercomViewModelBase).GetProperty(nameof(IntercomViewModelBase.State)).SetValue(intercom, IntercomState.Idle);
+            typeof(IntercomViewModel).GetProperty(nameof(IntercomViewModel.ClickHandlerMode)).SetValue(intercom, ClickHandlerMode.Standard);
+
+            intercom.Invoke(IntercomInvokeMode.ReceiveOnly, InvokeSource.Ui);
+
+            Assert.Single(Fake.CallsOf(store), c => c.Name == "OnConnectionStrategyInvoke");
+        }
+    }
+}
