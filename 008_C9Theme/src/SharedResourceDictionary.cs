@@ -31,7 +31,7 @@ public class SharedResourceDictionary : ResourceDictionary
             {
                 try
                 {
-                    // In the designer the URI is only recorded and nothing is loaded or cached.
+                    // In the designer the URI is recorded and loaded directly, and nothing is cached.
                     _sourceUri = new Uri(value.OriginalString, UriKind.RelativeOrAbsolute);
                 }
                 catch
@@ -39,6 +39,7 @@ public class SharedResourceDictionary : ResourceDictionary
                     //Ignored
                 }
 
+                base.Source = value;
                 return;
             }
 
