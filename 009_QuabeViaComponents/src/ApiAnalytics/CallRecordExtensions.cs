@@ -204,9 +204,9 @@ namespace QuabeVia.Components.ApiAnalytics
             }
 
             // Only the first three letters of the name, uppercased, decide the type, so
-            // "spk_123.mp4" maps to Speakerphone. A name shorter than three characters throws
-            // here.
-            switch (Path.GetFileNameWithoutExtension(fileName).Substring(0, 3).ToUpper())
+            // "spk_123.mp4" maps to Speakerphone. A name shorter than three characters maps to
+            // None.
+            switch (Path.GetFileNameWithoutExtension(fileName).PadRight(3).Substring(0, 3).ToUpper())
             {
                 case CallRecordExtensions.Spk:
                     return CallRecordType.Speakerphone;
