@@ -48,5 +48,18 @@ namespace DrameNix.Tests.Intercom
 
             Assert.Single(Fake.CallsOf(store), c => c.Name == "OnConnectionStrategyInvoke");
         }
+
+        [Fact]
+        public void The_directory_search_finds_a_user_by_a_capitalised_name()
+        {
+            var me = Fake.Of<IUserInfoCacheService>((name, args) => name == "get_Value" ? new UserInfo { UserName = "me" } : null);
+            var service = Build<DynamicIntercomUserService>(me);
+            typeof(DynamicIntercomUserService).GetField("_allUsers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service,
+                new List<DynamicIntercomUser> { new DynamicIntercomUser { UserName = "bob", FirstName = "Bob", LastName = "Brown" } });
+
+            var found = service.Search("Bob B").Cast<DynamicIntercomUser>();
+
+            Assert.Equal("bob", Assert.Single(found).UserName);
+        }
     }
 }

@@ -716,9 +716,8 @@ public class DynamicIntercomUserService : BindableBase, IDynamicIntercomUserServ
 
     private bool MatchSearch(string searchPhrase, string text)
     {
-        // The search phrase is not lowercased here, so a phrase containing uppercase letters
-        // matches nothing.
-        return text.ToLowerInvariant().Contains(searchPhrase);
+        // Both the search phrase and the text are lowercased, so matching ignores case.
+        return text.ToLowerInvariant().Contains(searchPhrase.ToLowerInvariant());
     }
 
     public IEnumerable<ISearchResult> Search(string searchText)
