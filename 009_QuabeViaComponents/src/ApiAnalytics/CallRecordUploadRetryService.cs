@@ -108,11 +108,16 @@ namespace QuabeVia.Components.ApiAnalytics
             _cancellationTokenSource?.Cancel();
             _cancellationTokenSource?.Dispose();
             _cancellationTokenSource = new CancellationTokenSource();
+            var token = _cancellationTokenSource.Token;
 
             Task.Run(() =>
             {
-                RepeatUntilCancelled(RetryFailedUploads);
-            }, _cancellationTokenSource.Token);
+                RepeatUntilCancelled(() =>
+                {
+                    token.ThrowIfCancellationRequested();
+                    return RetryFailedUploads();
+                });
+            }, token);
         }
 
         public bool RecordingServerAvailable
@@ -227,6 +232,7 @@ namespace QuabeVia.Components.ApiAnalytics
                     if (cr.FileBytes.Length == 0)
                     {
                         DeleteRecordingFile(cr);
+                        continue;
                     }
 
                     // On the first failed upload the pass stops, and the caller waits with a
