@@ -226,7 +226,7 @@ namespace QuabeVia.Components.ApiAnalytics
                 // a null list contributes nothing, and entries with connected number "N/A" are
                 // dropped.
                 foreach (var farEndUser in uars
-                .SelectMany(uar => JsonConvert.DeserializeObject<List<CdtFarEndUserInformation>>(uar.FarEndUsers)?
+                .SelectMany(uar => (uar.FarEndUsers == null ? null : JsonConvert.DeserializeObject<List<CdtFarEndUserInformation>>(uar.FarEndUsers))?
                     .Where(farEndUser => farEndUser.ConnectedNumber != "N/A" && collatedUsers.All(a => a.Name != farEndUser.Name))
                     ?? Enumerable.Empty<CdtFarEndUserInformation>()))
                 {
