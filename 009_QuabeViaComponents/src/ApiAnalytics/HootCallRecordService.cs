@@ -131,10 +131,11 @@ namespace QuabeVia.Components.ApiAnalytics
                     // Grab any Hoot start records
                     var uarHootStart = uarsGroup.FirstOrDefault(x => x.CrEvent == "0");
 
-                    // A group forms a span only if it has a ptt entry or a start event ("0").
-                    // Groups with neither are skipped.
+                    // A group forms a span only if it has a ptt entry, since the span is built
+                    // from it. Groups without one are skipped.
                     if (uarPtt != null || uarHootStart != null)
                     {
+                        if (uarPtt == null) continue;
                         if (uarPtt != null)
                         {
                             // With no separate start entry, a start is synthesised from the ptt,
