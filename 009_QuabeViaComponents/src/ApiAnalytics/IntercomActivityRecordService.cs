@@ -45,11 +45,11 @@ namespace QuabeVia.Components.ApiAnalytics
         private const string SipDynamicIntercomButtonName = "SIP Dynamic Intercom";
         protected const string C9_CONF = "c9conf";
         /// <summary>
-        /// Active records keyed by C9RefNum, one per live call. This is a plain Dictionary with no
-        /// lock, but OnGlobalRelease runs on a background thread, so callers must not touch it at
-        /// the same time.
+        /// Active records keyed by C9RefNum, one per live call. This is a plain Dictionary, and
+        /// OnGlobalRelease runs on a background thread, so access to it is guarded by _arLock.
         /// </summary>
         private Dictionary<string, string> _activeArRecords = new Dictionary<string, string>();
+        private readonly object _arLock = new object();
         private const string DynamicIntercomButtonName = "Dynamic Intercom";
 
         /// <summary>
@@ -94,6 +94,8 @@ namespace QuabeVia.Components.ApiAnalytics
         /// </summary>
         private void OnGlobalRelease()
         {
+            lock (_arLock)
+            {
             string opusVad = _userPreferenceCacheService.Codec.OpusVad ? "ext=opus," : "";
             var users = new List<FarEndUserInformation>();
             var activeUiIds = _activeArRecords.Keys.ToList();
@@ -113,6 +115,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
                 string notes = $"cr=stop,crEvent=UserRelease,{vcName},{opusVad}iface={iface},{recordString}";
                 UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, notes, users, string.Empty);
+            }
             }
         }
 
@@ -135,6 +138,8 @@ namespace QuabeVia.Components.ApiAnalytics
             SocketObject socketObject, Type viewModelType, AudioDeviceTarget audioDeviceTarget, List<FarEndUserInformation> endUsers,
             bool activeUserChanged, ref bool autoAnswered, ref string ucId, string farendNumber = null, string farendName = null)
         {
+            lock (_arLock)
+            {
             var callButtonType = GetCallButtonType(viewModelType);
             var buttonName = GetButtonName(viewModelType, button.ButtonLabel);
             var isRecorded = button.RecordingOption == RecordingOption.ClientAndServerRecording ||
@@ -238,6 +243,7 @@ namespace QuabeVia.Components.ApiAnalytics
                     GenerateActivityRecord(ArAction.PttAllBusy, button.C9RefNum, buttonName, button.VcId, button.VcInstId, audioDeviceTarget, socketObject, callButtonType, endUsers, ucId, newState, oldState, farendNumber, farendName, isRecorded);
                 }
             }
+            }
         }
 
 
@@ -282,6 +288,8 @@ namespace QuabeVia.Components.ApiAnalytics
         /// </summary>
         public void RolloverRecordingFileNotification(ButtonArr button, AudioDeviceTarget audioDeviceTarget, string recordingFile, Type viewModelType, List<FarEndUserInformation> endUsers, DeviceFailureFlag deviceFailureFlag, ref string ucId)
         {
+            lock (_arLock)
+            {
             string c9RefNum = button.C9RefNum;
             var split = SplitArRecord(_activeArRecords[c9RefNum]);
             _activeArRecords.Remove(button.C9RefNum);
@@ -315,6 +323,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
             var restartNotes = $"cr=start,crEvent=recFileChg,{vcName},{file}{opusVad}iface={iface},{buttonNumber}";
             UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, restartNotes, endUsers, recordingFile);
+            }
         }
 
         /// <summary>
@@ -617,6 +626,8 @@ namespace QuabeVia.Components.ApiAnalytics
         /// </summary>
         public void ToggleDeviceStop(ButtonArr button, AudioDeviceTarget audioDeviceTargetBefore, Type viewModelType, List<FarEndUserInformation> endUsers)
         {
+            lock (_arLock)
+            {
             var c9RefNum = button.C9RefNum;
             var split = SplitArRecord(_activeArRecords[c9RefNum]);
             _activeArRecords.Remove(button.C9RefNum);
@@ -630,10 +641,13 @@ namespace QuabeVia.Components.ApiAnalytics
 
             var stopNotes = $"cr=stop,crEvent=toggleDevice,{vcName},{opusVad}iface={iface},{recordString}";
             UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, stopNotes, endUsers, string.Empty);
+            }
         }
 
         public void ToggleDeviceStart(ButtonArr button, AudioDeviceTarget audioDeviceTargetAfter, string recordingFile, Type viewModelType, List<FarEndUserInformation> endUsers, DeviceFailureFlag deviceFailureFlag, ref string ucId)
         {
+            lock (_arLock)
+            {
             string c9RefNum = button.C9RefNum;
             var buttonName = GetButtonName(viewModelType, button.ButtonLabel);
             string vcName = $"vcName={button.C9RefNum}";
@@ -659,6 +673,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
             var restartNotes = $"cr=start,crEvent=toggleDevice,{vcName},{file}{opusVad}iface={iface},{buttonNumber}";
             UpdateDbActivityRecord(c9RefNum, buttonName, callButtonType, restartNotes, endUsers, recordingFile);
+            }
 
         }
 
