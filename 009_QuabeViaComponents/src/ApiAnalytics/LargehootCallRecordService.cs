@@ -54,9 +54,9 @@ namespace QuabeVia.Components.ApiAnalytics
             var uarsWithId = fileRecords.Where(uar => uar.File != null && uar.File.StartsWith(filenameWithoutExtension)).ToList(); // Get all activity records that belong on this file
             var uarsLargehoot = fileRecords.Where(ua => ua.CrType == CallRecordType.Largehoot.ToString()).ToList(); // Get all large hoot records within the file
 
-            if (uarsLargehoot.Any())
+            if (uarsLargehoot.Any() && uarsWithId.Any())
             {
-                // Calling First() throws when large hoot records exist but none carries this
+                // Large hoot records are only processed when at least one record carries this
                 // file's name.
                 processedCallRecord = ProcessLargeHoot(queueItem, uarsWithId.First(), uarsLargehoot, queueItem.FileBytes);
             }
