@@ -117,8 +117,8 @@ namespace C9CallTypes.Intercom.Services
         /// <summary>
         /// Builds the speed dials from whatever _sipDynamicButtons holds at login, whether set by
         /// LoadSipButtons or InitData, so one of those must run first. After OnLogOff the field is
-        /// null, so calling this again without reloading would throw. Each call also adds another
-        /// InstantMessage handler.
+        /// an empty list, so calling this again without reloading sets up no speed dials. Each call
+        /// also adds another InstantMessage handler.
         /// </summary>
         public void OnLogin()
         {
@@ -384,7 +384,7 @@ namespace C9CallTypes.Intercom.Services
         public void OnLogOff()
         {
             Registered = false;
-            _sipDynamicButtons = null;
+            _sipDynamicButtons = new List<SipDynamicIntercomStaticButton>();
             SipSpeedDials.Clear();
             _dialPlan = null;
         }
@@ -775,7 +775,7 @@ namespace C9CallTypes.Intercom.Services
         }
 
         /// <summary>
-        /// Only the first DTO is used. An empty Data list would make First() throw.
+        /// Only the first DTO is used. An empty Data list leaves the dial plan null.
         /// </summary>
         public async Task<StatusResponse<SipDynamicIntercomDialPlanDto>> LoadDialPlan()
         {
@@ -785,9 +785,9 @@ namespace C9CallTypes.Intercom.Services
 
             if (response.IsSuccessStatusCode && response.Data != null)
             {
-                var dto = response.Data.First();
-                _dialPlan = dto.dialPlan;
-                if (string.IsNullOrEmpty(dto.dialPlan))
+                var dto = response.Data.FirstOrDefault();
+                _dialPlan = dto?.dialPlan;
+                if (string.IsNullOrEmpty(_dialPlan))
                 {
                     _logService.Warn("Sip Dynamic Intercom Dial Plan empty.");
                 }

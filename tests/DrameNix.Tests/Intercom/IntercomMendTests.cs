@@ -61,5 +61,16 @@ namespace DrameNix.Tests.Intercom
 
             Assert.Equal("bob", Assert.Single(found).UserName);
         }
+
+        [Fact]
+        public void Logging_on_again_after_a_log_off_whose_sip_buttons_did_not_reload_sets_up_no_speed_dials()
+        {
+            var service = Build<DynamicIntercomService>();
+            service.OnLogOff();
+
+            service.OnLogin();
+
+            Assert.Empty(service.SipSpeedDials);
+        }
     }
 }
