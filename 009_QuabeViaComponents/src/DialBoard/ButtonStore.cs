@@ -28,6 +28,7 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
@@ -72,7 +73,7 @@ namespace QuabeVia.Components.DialBoard
         private string _boxOnCanToggleOnRightHandset;
 
         private readonly Subject<object> _releasePreselection = new Subject<object>();
-        private readonly IDictionary<string, ISfuRequest> _requestsWaitingForIMs = new Dictionary<string, ISfuRequest>();
+        private readonly IDictionary<string, ISfuRequest> _requestsWaitingForIMs = new ConcurrentDictionary<string, ISfuRequest>();
 
         public ButtonStore(
             ILogService logService,
@@ -329,7 +330,7 @@ namespace QuabeVia.Components.DialBoard
 
         public void Clear()
         {
-            _buttons.Clear();
+            lock (_buttons) { _buttons.Clear(); }
             // Buttons are cleared right away, but the connection state is reset later on the
             // queue.
             _eventAggregator.GetEvent<MicrophoneStateChanged>().Publish(false);
@@ -467,7 +468,7 @@ namespace QuabeVia.Components.DialBoard
         public void AddButton(IButtonDialPadItem button)
         {
             // The button is added at once, but its focus state is set later on the queue.
-            _buttons.Add(button);
+            lock (_buttons) { _buttons.Add(button); }
             _queue.Enqueue(() =>
             {
                 // Intercom connections count as active only while monitored. All other types count
@@ -490,10 +491,12 @@ namespace QuabeVia.Components.DialBoard
             {
                 // Unlike AddButton, the removal runs on the queue, so it keeps its order with the
                 // connection updates.
-                _buttons.Remove(button);
+                bool pushToTalk;
+                lock (_buttons) { _buttons.Remove(button); }
                 _connectionStore.RemoveConnection(_connectionStore.Match(button.C9RefNum));
                 RefreshDevicesOnDelete();
-                _eventAggregator.GetEvent<MicrophoneStateChanged>().Publish(Buttons.Any(x => x.PushToTalk));
+                lock (_buttons) { pushToTalk = _buttons.Any(x => x.PushToTalk); }
+                _eventAggregator.GetEvent<MicrophoneStateChanged>().Publish(pushToTalk);
                 SetCanToggleDeviceForShout();
                 CalculateFocusMode();
                 CalculateUnsupervisedConference();
@@ -658,7 +661,9 @@ connection.InvokeMode == PbxInvokeMode.Held));
                     .Select(c => c.Id).ToList();
 
                 var request = new Dictionary<string, int>();
-                foreach (var focusable in Buttons.OfType<IFocusModeFocusable>())
+                List<IFocusModeFocusable> focusables;
+                lock (_buttons) { focusables = _buttons.OfType<IFocusModeFocusable>().ToList(); }
+                foreach (var focusable in focusables)
                 {
                     var result = focusable.OnFocusChanged(FocusMode, activeConnectionIds);
                     // Each focusable button either drops to its focus-mode volume or returns to
