@@ -53,6 +53,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.Context
 			private set { SetProperty(ref _isDisplayMessageError, value); }
 		}
 
+		[DataMember]
 		public LoginStatus LoginStatus
 		{
 			get => _loginStatus;
