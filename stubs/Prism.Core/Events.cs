@@ -53,9 +53,9 @@ namespace Prism.Events
 
         public SynchronizationContext SynchronizationContext { get; set; }
 
-        protected SubscriptionToken Subscribe(Delegate action, ThreadOption threadOption)
+        protected SubscriptionToken Subscribe(Delegate action, ThreadOption threadOption, bool keepSubscriberReferenceAlive = false)
         {
-            var subscription = new Subscription(action, threadOption);
+            var subscription = new Subscription(action, threadOption, keepSubscriberReferenceAlive);
             lock (_subscriptions)
                 _subscriptions.Add(subscription);
             return subscription.Token;
@@ -66,7 +66,8 @@ namespace Prism.Events
             List<Subscription> subscriptions;
             lock (_subscriptions)
             {
-                // Subscribers that were collected (the subscriptions hold them weakly) are dropped.
+                // Subscribers that were collected (the subscriptions hold them weakly unless asked to
+                // keep them alive) are dropped.
                 _subscriptions.RemoveAll(s => !s.IsAlive);
                 subscriptions = new List<Subscription>(_subscriptions);
             }
@@ -95,16 +96,16 @@ namespace Prism.Events
         private sealed class Subscription
         {
             private readonly WeakReference _target;
-            private readonly Delegate _staticAction;
+            private readonly Delegate _strongAction;
             private readonly MethodInfo _method;
             private readonly Type _delegateType;
 
-            public Subscription(Delegate action, ThreadOption threadOption)
+            public Subscription(Delegate action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
             {
                 ThreadOption = threadOption;
-                if (action.Target == null)
+                if (action.Target == null || keepSubscriberReferenceAlive)
                 {
-                    _staticAction = action;
+                    _strongAction = action;
                 }
                 else
                 {
@@ -118,12 +119,12 @@ namespace Prism.Events
 
             public ThreadOption ThreadOption { get; }
 
-            public bool IsAlive => _staticAction != null || _target.IsAlive;
+            public bool IsAlive => _strongAction != null || _target.IsAlive;
 
             public Delegate CreateDelegate()
             {
-                if (_staticAction != null)
-                    return _staticAction;
+                if (_strongAction != null)
+                    return _strongAction;
                 var target = _target.Target;
                 return target == null ? null : _method.CreateDelegate(_delegateType, target);
             }
@@ -158,6 +159,11 @@ namespace Prism.Events
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
         {
             return base.Subscribe(action, threadOption);
+        }
+
+        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
+        {
+            return base.Subscribe(action, threadOption, keepSubscriberReferenceAlive);
         }
 
         public void Publish(TPayload payload)

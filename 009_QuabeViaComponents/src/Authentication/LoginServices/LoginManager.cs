@@ -114,7 +114,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
 				// tryCancel is true so a logoff arriving mid-login can cancel the attempt instead
 				// of being ignored.
 				await DoLogout(s.Message, true, s.ClearMessage);
-            }, ThreadOption.UIThread);
+            }, ThreadOption.UIThread, true);
 
             // Received on a background thread, then marshalled to the dispatcher because DoLogin
             // refuses to run off the UI thread.
@@ -128,7 +128,7 @@ namespace QuabeVia.Components.Authentication.LoginServices
 					.Info();
 				
 				_dispatcherProvider.Dispatcher.BeginInvoke(new Func<Task>(() => DoRelogin(s)));
-            }, ThreadOption.BackgroundThread);
+            }, ThreadOption.BackgroundThread, true);
 
             LoginCommand = new DelegateCommand(async () =>
             {
