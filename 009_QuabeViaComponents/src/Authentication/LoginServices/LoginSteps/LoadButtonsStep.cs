@@ -219,6 +219,7 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
 
             _gatewayService.SoMessage += HandleReceivedMessageOnCurrentThread;
 
+            _gatewayService.UpdateSocketId -= OnSocketIdUpdated;
             _gatewayService.UpdateSocketId += OnSocketIdUpdated;
 
             try
@@ -288,16 +289,16 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     var sfuEnabled = _userPreferenceCacheService.General?.SfuEnabled ?? false;
 
                     // The SFU service is always logged on here. Enabled buttons are only set when
-                    // SFU is on in preferences or a non-multicast hoot or TV button exists.
+                    // SFU is on in preferences with a button array, or a non-multicast hoot or TV
+                    // button exists.
                     _sfuService.LogOn();
-                    if (sfuEnabled || subscribedHootButton || subscribedTvAudioButton)
+                    if ((sfuEnabled && _userInfoCacheService.Value.ButtonArr != null) || subscribedHootButton || subscribedTvAudioButton)
                     {
                         // With SFU enabled in preferences, every button whose Sfu flag equals
                         // SfuOn is taken. Otherwise only "hoot" and "tv" buttons with that flag
                         // are taken. For example, a hoot button with Sfu 1 is included, and an
-                        // "intercom" button with Sfu 1 is included only when SFU is enabled. If
-                        // ButtonArr is null while sfuEnabled is true, Where throws, and the catch
-                        // block turns the step into a failure.
+                        // "intercom" button with Sfu 1 is included only when SFU is enabled. A
+                        // null ButtonArr skips this block.
                         var sfuButtons = _userInfoCacheService.Value.ButtonArr.Where(x =>
                             (sfuEnabled || string.Equals(x.VcType, "hoot") || string.Equals(x.VcType, "tv"))
                             && x.Sfu == SfuOn)
