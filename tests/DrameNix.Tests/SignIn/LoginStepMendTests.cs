@@ -21,6 +21,26 @@ namespace DrameNix.Tests.SignIn
     /// <summary>Login steps, data and state built by their own constructors over fakes of the services they take.</summary>
     public class LoginStepMendTests
     {
+        private static T Built<T>(params object[] given)
+        {
+            var ctor = typeof(T).GetConstructors().Single();
+            return (T)ctor.Invoke(ctor.GetParameters()
+                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+        }
+
+        // A successful answer that holds no button board loads no board, as a 404 does, and the
+        // login goes on.
+        [Fact]
+        public async Task An_empty_button_board_answer_loads_no_board()
+        {
+            var boards = Fake.Of<IButtonBoardPreferenceService>((name, _) => Task.FromResult(new StatusResponse<DrariRia.Dto.ButtonBoard> { Status = 200, Data = new DrariRia.Dto.ButtonBoard[0] }));
+            var cache = Fake.Of<IButtonBoardPreferenceCacheService>();
+
+            await Built<LoginDataManager>(boards, cache).LoadButtonBoardDataAsync(false, new CancellationTokenSource());
+
+            Assert.Null(Fake.CallsOf(cache).Single(c => c.Name == "InitData").Args[0]);
+        }
+
         // A batch that changes only the login status still reaches the chat host.
         [Fact]
         public void A_batch_that_changes_only_the_login_status_is_sent()

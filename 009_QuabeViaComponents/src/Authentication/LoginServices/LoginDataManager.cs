@@ -611,10 +611,9 @@ namespace QuabeVia.Components.Authentication.LoginServices
             if (response.IsSuccessStatusCode)
             {
                 LogSuccessMessage(TraderLoginData.ButtonBoard);
-                // First() is safe here only because ValidateData runs without the empty check
-                // while the success branch expects data. An empty successful response makes
-                // First() throw InvalidOperationException.
-                _buttonBoardPreferenceCacheService.InitData(response.Data.First());
+                // ValidateData runs without the empty check, so an empty or null data list
+                // passes null to the cache, as the 404 branch does.
+                _buttonBoardPreferenceCacheService.InitData(response.Data?.FirstOrDefault());
                 if (!loadLocal)
                 {
                     SaveData(response, TraderLoginData.ButtonBoard);
