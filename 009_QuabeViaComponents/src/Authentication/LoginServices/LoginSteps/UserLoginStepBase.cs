@@ -489,7 +489,8 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     }
                 }
             }
-            catch (TaskCanceledException) // cancelled manually
+            catch (TaskCanceledException) when (cancellationTokenSource.IsCancellationRequested ||
+                                                localCancellationTokenSource.IsCancellationRequested) // cancelled manually
             {
                 // Both sources can end up cancelled. The caller's flag is checked first, so a user
                 // cancel is reported as a cancel, not as a timeout, even if the deadline has also
