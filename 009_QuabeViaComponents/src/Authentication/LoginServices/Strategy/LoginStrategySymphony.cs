@@ -470,9 +470,9 @@ namespace QuabeVia.Components.Authentication.LoginServices.Strategy
 
 
                 // Every failed attempt is fully logged out before any retry, so the next attempt
-                // starts with no partly started services. tryCancel is true, so a logout while
-                // still LoggingIn can cancel rather than tear down.
-                await loginManager.DoLogout(message, isShutdown: false, holdLogoutOnRetry: false, logoutRest: false, tryCancel: true);
+                // starts with no partly started services. tryCancel is false, so a logout while
+                // still LoggingIn tears down rather than cancelling.
+                await loginManager.DoLogout(message, isShutdown: false, holdLogoutOnRetry: false, logoutRest: false, tryCancel: false);
 
                 // Leaving here skips the retry wait. This happens when the step marked the failure
                 // as not retryable or when the caller disallowed retries. The status was already
