@@ -209,7 +209,6 @@ namespace QuabeVia.Components.Authentication.SAMLSso
                 PersistSessionCookies = true
             };
             settings.CefCommandLineArgs.Add("enable-media-stream");
-            settings.CefCommandLineArgs.Add("use-fake-ui-for-media-stream");
             settings.CefCommandLineArgs.Add("enable-usermedia-screen-capturing");
             settings.CefCommandLineArgs.Add("enable-javascript");
             if (!Cef.IsInitialized)
