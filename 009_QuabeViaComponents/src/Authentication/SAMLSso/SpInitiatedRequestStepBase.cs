@@ -119,7 +119,7 @@ namespace QuabeVia.Components.Authentication.SAMLSso
             }
 
             // SetException throws if the source is already completed. The outer catch then calls
-            // SetException again and rethrows out of the handler.
+            // TrySetException, which leaves the completed source as it is.
             bearerTokenTaskCompletionSource.SetException(new Exception(
                 "SP-Initiated: Failed to retrieve the bearer token"));
 
@@ -307,7 +307,7 @@ namespace QuabeVia.Components.Authentication.SAMLSso
             catch (Exception ex)
             {
                 // Any failure while inspecting a request ends the login with that exception.
-                BearerTokenTaskCompletionSource.SetException(ex);
+                BearerTokenTaskCompletionSource.TrySetException(ex);
             }
 
             return null;
