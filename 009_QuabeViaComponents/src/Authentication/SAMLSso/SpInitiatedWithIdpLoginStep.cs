@@ -73,11 +73,9 @@ namespace QuabeVia.Components.Authentication.SAMLSso
                 result.LogMessage.Exception = ex;
             }finally
             {
-                // Shuts Cef down for the whole process. Cef cannot be initialized again
-                // afterwards, so no later browser use is possible in this run.
+                // Cef stays initialized for the process, because it cannot be initialized again
+                // once shut down; later attempts in this run reuse it.
                 _spSsoIdpViewModel.CloseBrowser();
-                CefSharp.Cef.PreShutdown();
-                CefSharp.Cef.Shutdown();
             }
 
             return result;
