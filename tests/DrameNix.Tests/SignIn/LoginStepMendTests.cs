@@ -28,6 +28,19 @@ namespace DrameNix.Tests.SignIn
                 .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
         }
 
+        // A request that ends cancelled while neither the user nor the step's time-out cancelled
+        // it (an HTTP client's own time-out) fails the preferences step instead of passing it.
+        [Fact]
+        public async Task A_cancelled_request_that_nobody_cancelled_fails_the_preferences_step()
+        {
+            var data = Fake.Of<ILoginDataManager>((name, _) => name == "LoadUserPreferenceDataAsync" ? Task.FromException<StatusResponse<UserPref>>(new TaskCanceledException()) : null);
+            var step = Built<LoadUserPrefStep>(data);
+
+            var result = await step.StartAsync<UserInfo>(false, TimeSpan.FromSeconds(30), Fake.Of<ILoginStateContextPublisher>(), new CancellationTokenSource(), new UserInfo());
+
+            Assert.Equal(LoginStepResultCode.Failed, result.ResultCode);
+        }
+
         // A successful answer that holds no button board loads no board, as a 404 does, and the
         // login goes on.
         [Fact]
