@@ -1085,11 +1085,10 @@ namespace QuabeVia.Components.ButtonBoard
                         {
                             foreach (var changedItem in changedItems)
                             {
-                                // The || stops calling the float update once one update has
-                                // reported a change. Items after that one are not updated in this
-                                // pass.
-                                floatUpdated = floatUpdated || FloatService.UpdatePbxFloatState(Storage.CurrentPage,
-                                    ButtonBox.InRange(changedItem.BoardIndex, Storage.CurrentPage), changedItem);
+                                // The float update runs for every item, and floatUpdated records
+                                // whether any of those updates reported a change.
+                                floatUpdated = FloatService.UpdatePbxFloatState(Storage.CurrentPage,
+                                    ButtonBox.InRange(changedItem.BoardIndex, Storage.CurrentPage), changedItem) || floatUpdated;
                             }
                         }
 
