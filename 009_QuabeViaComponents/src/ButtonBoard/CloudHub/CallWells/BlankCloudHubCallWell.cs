@@ -55,11 +55,11 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 
                 var usbPacket = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
 
-                // The label comes from the first appearance of the selected extension; an empty
-                // appearance list makes First throw.
+                // The label comes from the first appearance of the selected extension; with no
+                // extension or no appearance the label is empty.
                 var textContent = (callWellDialToneDialPadItem != null
-                    ? ((IDialPadItem) callWellDialToneDialPadItem.DialPadButtonPad.SelectedExtension.Appearances
-                        .First()).ButtonLabel
+                    ? ((IDialPadItem) callWellDialToneDialPadItem.DialPadButtonPad.SelectedExtension?.Appearances
+                        .FirstOrDefault())?.ButtonLabel
                     : null) ?? "";
                 // A label longer than 15 characters is cut to 12 and given "...", which fits the
                 // 15-byte field. For example, 20 characters become 12 plus "..." for 15.
@@ -69,7 +69,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
                 usbPacket.Label = str.GetBytes(15, true);
                 usbPacket.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT)
                     .GetBytes(20, true);
-                usbPacket.Info2 = callWellDialToneDialPadItem?.DialPadButtonPad.SelectedExtension.ExtensionNumber
+                usbPacket.Info2 = callWellDialToneDialPadItem?.DialPadButtonPad.SelectedExtension?.ExtensionNumber
                     .GetBytes(12, true) ?? new byte[0];
                 usbPacket.Info3 = DeviceTarget.ToShortString().GetBytes(12, true);
                 usbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
