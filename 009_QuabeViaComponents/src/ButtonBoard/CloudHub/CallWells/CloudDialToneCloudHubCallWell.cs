@@ -413,7 +413,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 
         protected override int GetVolume(ICloudHubService cloudHubService)
         {
-            return Underlying?.LineAppearance.GetVolume() ?? 0;
+            return Underlying?.LineAppearance?.GetVolume() ?? 0;
         }
 
         protected override void SetVolume(ICloudHubService cloudHubService, int volume, bool increasing)
