@@ -182,7 +182,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
             // standard mode.
             cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                if (Underlying.Leg2Call.ClickHandlerMode.IsStandard)
+                if (Underlying.Leg2Call?.ClickHandlerMode.IsStandard == true)
                 {
                     Underlying.Leg2Call.Invoke(CloudDialToneInvokeMode.TransferIdleCall);
                 }
