@@ -241,7 +241,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
                     // catches a participant who left or whose mute state changed.
                     var oldSelectedUser = SelectedUser;
                     this.SetSelectedUser(SelectedUser);
-                    if (!oldSelectedUser.Equals(SelectedUser) || oldSelectedUser.IsUserMuted != SelectedUser.IsUserMuted)
+                    if (!oldSelectedUser.Equals(SelectedUser) || oldSelectedUser.IsUserMuted != SelectedUser?.IsUserMuted)
                     {
                         result |= CloudHubCallWellSyncResult.Changed;
                     }
@@ -253,8 +253,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
                     }
 
                     // If the participant list is empty, SetSelectedUser leaves SelectedUser null
-                    // and this dereference throws.
-                    var label = SelectedUser.DisplayName;
+                    // and the label is empty.
+                    var label = SelectedUser?.DisplayName ?? string.Empty;
 
                     if (Label != label)
                     {
@@ -306,7 +306,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
                         result |= CloudHubCallWellSyncResult.Changed;
                     }
 
-                    var rightIcon = SelectedUser.IsUserMuted ? CloudHubSettings.Icon.Mute_on : CloudHubSettings.Icon.Mute_off;
+                    var rightIcon = (SelectedUser?.IsUserMuted ?? false) ? CloudHubSettings.Icon.Mute_on : CloudHubSettings.Icon.Mute_off;
                     if (RightIcon != rightIcon)
                     {
                         RightIcon = rightIcon;
