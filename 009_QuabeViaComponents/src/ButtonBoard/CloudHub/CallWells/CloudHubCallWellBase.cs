@@ -216,8 +216,9 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
         {
             UpdateVolumeCancellationTokenSource?.Cancel();
             UpdateVolumeCancellationTokenSource?.Dispose();
-            // When CanChangeVolume is false, the old source is already disposed but the field
-            // still holds it. A later Cancel on it then throws ObjectDisposedException.
+            UpdateVolumeCancellationTokenSource = null;
+            // When CanChangeVolume is false, the field is left null, so a later Cancel on it
+            // does nothing.
             if (CanChangeVolume())
             {
                 UpdateVolumeCancellationTokenSource = new CancellationTokenSource();
