@@ -100,7 +100,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 
             // The icon is also compared so a RightIcon set elsewhere is put back to match the mute
             // state.
-            var icon = Underlying.Button.IsMuted ? Icon.MicOn : Icon.MicOff;
+            var icon = Underlying.Button.IsMuted ? Icon.MicOff : Icon.MicOn;
             if (IsMuted != Underlying.Button.IsMuted || RightIcon != icon)
             {
                 IsMuted = Underlying.Button.IsMuted;
