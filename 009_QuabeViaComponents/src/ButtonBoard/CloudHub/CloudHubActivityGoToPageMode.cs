@@ -38,10 +38,10 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 			base.UpdatePages(cloudHubService, pages, pageOne, favoritePageCloudHubCache);
 
 			// A shrinking page list can leave the current screen past the end, so it is clamped to
-			// the last screen. With zero pages the index becomes -1.
+			// the last screen. With zero pages the index stays at 0.
 			if (cloudHubService.Storage.GoToPageCurrentIndex >= cloudHubService.Storage.GoToPageMaxNumberOfPages)
 			{
-				cloudHubService.Storage.GoToPageCurrentIndex = cloudHubService.Storage.GoToPageMaxNumberOfPages - 1;
+				cloudHubService.Storage.GoToPageCurrentIndex = System.Math.Max(0, cloudHubService.Storage.GoToPageMaxNumberOfPages - 1);
 				RefreshPage(cloudHubService, cloudHubService.Storage.PageOne); // update "Page X of N" 
 			}
 		}
