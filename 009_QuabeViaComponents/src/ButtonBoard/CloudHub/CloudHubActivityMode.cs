@@ -266,10 +266,14 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 
         public override FloatButtonChangeMode UpdateActivityItem(ICloudHubService cloudHubService, IActivityDialPadItem item, bool isAdd)
         {
-            // A repeated add of a known item falls to the else branch and is treated as a remove.
-            if (isAdd && !cloudHubService.Storage.AllActivityItems.Contains(item))
+            // A repeated add of a known item is checked again without being added twice.
+            if (isAdd)
             {
-                cloudHubService.Storage.AllActivityItems.Add(item);
+                if (!cloudHubService.Storage.AllActivityItems.Contains(item))
+                {
+                    cloudHubService.Storage.AllActivityItems.Add(item);
+                }
+
                 // An item already floated on the favourite page that is not a defined favourite
                 // and is no longer valid for page one is pulled out.
                 if (cloudHubService.Storage.FavoritePageCloudHubCache?.Items.Contains(item) == true &&
