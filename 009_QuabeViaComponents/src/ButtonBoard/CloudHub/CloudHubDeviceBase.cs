@@ -205,9 +205,9 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             }
 
             // Self-test packets with bytes 2 and 3 equal to 127 and 0 are dropped without logging.
-            // This reads Data[3], so a self-test packet of exactly three bytes would throw here.
+            // Data[3] is read only when present, so a self-test packet of exactly three bytes is logged.
             if (packet.Component == CloudHubSettings.DeviceComponent.SelfTest && packet.Data[2] == 127 &&
-                packet.Data[3] == 0)
+                packet.Data.Length > 3 && packet.Data[3] == 0)
             {
                 return;
             }
