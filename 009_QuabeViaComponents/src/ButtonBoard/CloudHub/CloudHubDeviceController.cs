@@ -116,6 +116,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     }
 
                     _upgradeTcs[device.Device] = new TaskCompletionSource<bool>();
+                    _outstandingWrites[device.Device] = new SemaphoreSlim(MaxOutstandingWrites);
                 }
 
                 // The devices seem not to be reliable about identifying themselves, so they are passed explicitly
@@ -285,10 +286,14 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 
                 _logService.Debug("After sending connect command to CloudHub, device is " + targetDevice.Device);
 
-                // Completes only when the reply handler or the install sets the result. That
+                // Completes when the reply handler or the install sets the result, or when
+                // cancellation is requested. That
                 // happens on a connect failure, an erase failure, a write failure or the end of
                 // the install.
-                await _upgradeTcs[targetDeviceAddress].Task;
+                using (cancellationTokenSource.Token.Register(() => _upgradeTcs[targetDeviceAddress].TrySetResult(false)))
+                {
+                    await _upgradeTcs[targetDeviceAddress].Task;
+                }
                 return _upgradeTcs[targetDeviceAddress].Task.Result;
             }
             catch (Exception exception)
@@ -397,7 +402,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     _notificationService.Publish("Failed to write HexFile", NotificationLevel.Warn, true);
                     // The slot is released on failure too, so the writer is not left blocked.
                     _outstandingWrites[targetDevice.Device].Release();
-                    _upgradeTcs[targetDevice.Device].SetResult(false);
+                    _upgradeTcs[targetDevice.Device].TrySetResult(false);
                 }
             }
         }
@@ -442,7 +447,10 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     _logService.Debug("Installing firmware for " + targetDevice.Device);
 
                     // Reset the counter at the start of a new firmware installation
-                    _outstandingWrites[targetDevice.Device] = new SemaphoreSlim(MaxOutstandingWrites);
+                    lock (_outstandingWrites)
+                    {
+                        _outstandingWrites[targetDevice.Device] = new SemaphoreSlim(MaxOutstandingWrites);
+                    }
 
                     using (var reader = new StreamReader(filePath))
                     {
@@ -546,6 +554,11 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                                         return;
                                     }
 
+                                    if (_upgradeTcs[targetDevice.Device].Task.IsCompleted)
+                                    {
+                                        return;
+                                    }
+
                                     switch (targetDevice.Device)
                                     {
                                         case VirtualDevice.IoDevice:
@@ -583,14 +596,14 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     _logService.Debug("Firmware installation completed for " + targetDevice.Device);
 
                     // Completes the task that RebootToBootloader is awaiting for this device.
-                    _upgradeTcs[targetDevice.Device].SetResult(true);
+                    _upgradeTcs[targetDevice.Device].TrySetResult(true);
                 }
                 catch (Exception )
                 {
                     _notificationService.Publish(
                         $"Installing firmware for [{targetDevice.Device}] failed",
                         NotificationLevel.Critical, true);
-                    _upgradeTcs[targetDevice.Device].SetResult(false);
+                    _upgradeTcs[targetDevice.Device].TrySetResult(false);
                 }
             });
         }
