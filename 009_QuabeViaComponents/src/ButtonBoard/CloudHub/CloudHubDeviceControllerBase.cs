@@ -1004,9 +1004,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     {
                         _logService.Error("CloudHub Reset failing reset attempts, backing off reset");
 
-                        // lastResetDiff is in seconds, so this window is 240000 s, about 66 hours,
-                        // not 4 minutes.
-                        if (lastResetDiff < 4 * 60 * 1000)
+                        // lastResetDiff is in seconds, so this window is 240 s, which is 4 minutes.
+                        if (lastResetDiff < 4 * 60)
                         {
                             delay = 60000;
                             _speakerResetCounter++;
