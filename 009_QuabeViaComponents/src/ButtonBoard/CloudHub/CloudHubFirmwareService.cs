@@ -466,8 +466,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
 
                         _dispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            // Shows UpgradeFailed only when cancellation has been requested.
-                            if (localCancellationTokenSource.IsCancellationRequested)
+                            // Shows UpgradeFailed only when cancellation has not been requested.
+                            if (!localCancellationTokenSource.IsCancellationRequested)
                             {
                                 SetStatus(FirmwareStatus.UpgradeFailed).Wait(localCancellationTokenSource.Token);
                             }
