@@ -684,9 +684,10 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 cloudHubService.Storage.DialPadEntry = entry;
 
                 var currentCallWellIsBlank = true;
+                var currentCallWellDeviceTarget = (AudioDeviceTarget)(-1);
                 // GetCurrentCallWell can throw ArgumentOutOfRangeException here. In that case the
                 // call well is treated as blank.
-                try { currentCallWellIsBlank = cloudHubService.Storage.GetCurrentCallWell().IsBlank; } catch (ArgumentOutOfRangeException) { }
+                try { var currentCallWell = cloudHubService.Storage.GetCurrentCallWell(); currentCallWellIsBlank = currentCallWell.IsBlank; currentCallWellDeviceTarget = currentCallWell.DeviceTarget; } catch (ArgumentOutOfRangeException) { }
 
                 if (cloudHubService.Storage.PreSelectedDevice == (AudioDeviceTarget)(-1) && currentCallWellIsBlank)
                 {
@@ -695,7 +696,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     if (previousDialPadDevice != (AudioDeviceTarget)(-1))
                     {
                         // We may need to sync the call well we came from?
-                        if (cloudHubService.Storage.GetCurrentCallWell().DeviceTarget == previousDialPadDevice && previousDialPadDevice != AudioDeviceTarget.Microphone)
+                        if (currentCallWellDeviceTarget == previousDialPadDevice && previousDialPadDevice != AudioDeviceTarget.Microphone)
                         {
                             var prevCallWell = cloudHubService.Storage.GetCallWells().FirstOrDefault(c => c.DeviceTarget == previousDialPadDevice);
                             if (prevCallWell != null)
