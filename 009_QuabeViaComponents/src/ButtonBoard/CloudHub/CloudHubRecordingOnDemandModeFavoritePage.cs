@@ -43,9 +43,9 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 // Key 7 of each half is the call-well key, so keys past it shift down by one to
                 // index the favorites cache; for example key 8 reads item 7 and key 14 reads item
                 // 13.
-                if (index > 7) --index;
+                var itemIndex = index > 7 ? index - 1 : index;
 
-                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[index];
+                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[itemIndex];
                 if (item == BlankDialPadItem.Instance) return;
 
                 var recordingOnDemandAware = item as IRecordingOnDemandAware;
