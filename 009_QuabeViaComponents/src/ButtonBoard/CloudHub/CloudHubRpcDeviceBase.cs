@@ -25,8 +25,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             base(logService, controller, device, taskFactory)
         {
             GatewayService = gatewayService;
-            // The handler unsubscribes itself on the first log-off, so a later log-off on this
-            // same instance will not close the device again.
+            // The handler unsubscribes itself on log-off and is hooked again each time the
+            // device is reopened.
             GatewayService.gatewayLogOff += OnGatewayLogoff;
         }
 
@@ -63,6 +63,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                     return;
                 }
                 IsConnected = true;
+                GatewayService.gatewayLogOff -= OnGatewayLogoff;
+                GatewayService.gatewayLogOff += OnGatewayLogoff;
                 // The read event is hooked before reads start so that no early report is lost.
                 GatewayService.hidReadEvent += OnDataReceived;
                 GatewayService.StartHidDeviceRead(DeviceHandler);
