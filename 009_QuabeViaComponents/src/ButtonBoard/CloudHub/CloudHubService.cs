@@ -1267,7 +1267,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 }
 
                 var currentCallWell = Storage.GetCurrentCallWell();
-                if (currentCallWell.IsMatched(item))
+                if (currentCallWell?.IsMatched(item) == true)
                 {
                     ModeFactory.CurrentMode.RepaintCurrentCallWell(this, currentCallWell, CloudHubCallWellSyncResult.SynchronizedGatewayButton);
                 }
