@@ -88,7 +88,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 {
                     index--;
                 }
-                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[index];
+                var favoriteItems = cloudHubService.Storage.FavoritePageCloudHubCache.Items;
+                var item = index < favoriteItems.Count() ? favoriteItems[index] : null;
                 var volumeControl = item as IVolumeControl;
                 if (volumeControl != null)
                 {
