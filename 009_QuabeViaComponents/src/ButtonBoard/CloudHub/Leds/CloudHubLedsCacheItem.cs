@@ -37,6 +37,9 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Leds
             GroupOne = (ICloudHubLed) CloudHubSettings.CloudHubLeds[ConnectionStateKey.Standby];
             GroupTwo = (ICloudHubLed) CloudHubSettings.CloudHubLeds[ConnectionStateKey.Standby];
             GroupThree = (ICloudHubLed) CloudHubSettings.CloudHubLeds[ConnectionStateKey.Standby];
+            _leftKeyState = null;
+            _midKeyState = null;
+            _rightKeyState = null;
         }
 
         public ICloudHubLed LeftHandSet { get; set; }
