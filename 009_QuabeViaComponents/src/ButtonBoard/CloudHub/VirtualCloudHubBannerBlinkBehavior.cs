@@ -134,9 +134,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 backgroundOn = !backgroundOn;
             }
 
-            // This binding has no path, so the converter gets the whole DataContext, unlike the
-            // "Banner" path used inside the loop.
-            AssociatedObject?.SetBinding(Shape.FillProperty, new Binding() { Converter = _converter, ConverterParameter = "BackgroundColor" });
+            // This binding uses the same "Banner" path as the bindings inside the loop.
+            AssociatedObject?.SetBinding(Shape.FillProperty, new Binding() { Path = new PropertyPath("Banner"), Converter = _converter, ConverterParameter = "BackgroundColor" });
         }
     }
 }
