@@ -178,9 +178,9 @@ namespace QuabeVia.Components.ButtonBoard.Usb
                 {
                     var emptySlot = availiableSlots.FirstOrDefault(x => !x.Value);
 
-                    // A default pair means no free slot is left; the float keeps -1 and is not
+                    // When no free slot is left, the float keeps -1 and is not
                     // shown.
-                    if (!emptySlot.Equals(default(KeyValuePair<int, bool>)))
+                    if (availiableSlots.Any(x => !x.Value))
                     {
                         cachedState.PrintIndex = emptySlot.Key;
                         availiableSlots[emptySlot.Key] = true;
