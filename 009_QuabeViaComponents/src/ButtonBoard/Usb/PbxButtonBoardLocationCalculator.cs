@@ -171,7 +171,7 @@ namespace QuabeVia.Components.ButtonBoard.Usb
 
                 // An idle button still carries the instance id assigned in CalculateAll; this map
                 // is only filled for Cisco, so other buttons keep -1.
-                if (_extensionInstanceIdMap.TryGetValue(index, out int mappedInstanceId))
+                if (_extensionInstanceIdMap != null && _extensionInstanceIdMap.TryGetValue(index, out int mappedInstanceId))
                 {
                     instanceId = mappedInstanceId;
                 }
