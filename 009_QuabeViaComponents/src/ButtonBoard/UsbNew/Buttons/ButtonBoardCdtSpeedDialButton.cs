@@ -67,7 +67,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
                     // of 2.
                     button.blink_rate = 2;    
                 }
-                else
+                else if (buttonBoardService.Storage.IsCdtRegistered)
                 {                    
                     button.bkg_rgb_off = Colors.color_darkblue;
                     button.bkg_rgb_on = Colors.color_darkblue;
