@@ -137,7 +137,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
             // A page change stays in a temporary mode instead of returning to Standard, so the
             // next trader press on the new page is still handled by a mode.
             if (isKeyDown)
-                this.GoToPage(buttonBoardButton, buttonBoardService, ButtonBoardMode.SilenceShout);
+                this.GoToPage(buttonBoardButton, buttonBoardService, ButtonBoardMode.RingDownPrivacy);
         }
         
 
