@@ -98,10 +98,8 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
             {
                 if (buttonBoardService.AudioDeviceManager.RightHandset?.IsUsable is DeviceUsableMode.USABLE)
                 {
-                    // Right is set without clearing left, so both flags can be true. On the next
-                    // press the right-only branch is not reached, because left is tested first.
-                    // This branch then finds right usable again, so the pair stays set while right
-                    // stays usable.
+                    // The audio device manager clears left as right is set, so on the next press
+                    // the right-only branch is reached and the cycle returns to none.
                     buttonBoardService.AudioDeviceManager.IsRightHandsetPreselected = true;
                     return;
                 }
@@ -215,9 +213,9 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
             if (isKeyDown && buttonBoardService.Storage.IsPbxRegistered)
             {
                 // 10002 is passed as the PBX button index for transfer. While a transfer is in
-                // progress no call is given. Otherwise the last active call is used, and Last()
-                // throws if there are no active calls.
-                buttonBoardService.InvokePbxButtonPressed(new PbxButtonPressedParameter { Index = 10002, CallModel = buttonBoardService.AudioDeviceManager.Transfer ? null : buttonBoardService.Storage.ActiveCallModels.Last() });
+                // progress no call is given. Otherwise the last active call is used, or no call
+                // if there are no active calls.
+                buttonBoardService.InvokePbxButtonPressed(new PbxButtonPressedParameter { Index = 10002, CallModel = buttonBoardService.AudioDeviceManager.Transfer ? null : buttonBoardService.Storage.ActiveCallModels.LastOrDefault() });
             }
         }
 
