@@ -194,6 +194,7 @@ namespace QuabeVia.Components.CallHistory
                     StartTime = record.Time.ToDateTime().ToLocalTime(),
                     IsOutgoing = IsOutgoing(callDirection),
                     IsMissed = IsMissed(callDirection),
+                    IsFailed = callDirection == CallHistoryDirection.OutgoingFailed,
                     IsBusy = callDirection == CallHistoryDirection.OutgoingBusy,
                     ButtonLabel = record.Button,
                     ShowFavorite = false,
