@@ -151,6 +151,8 @@ namespace QuabeVia.Components.CallWell
                 {
                     DialPadButtonPad.DialPadMode = DialPadButtonPadMode.ToneMode;
                     DialPadButtonPad.PreferredLineAppearance = string.Empty;
+                    CanShowSpeedDial = false;
+                    OpenTab = DialPadTab.DialPad;
                 }
             }
             else
