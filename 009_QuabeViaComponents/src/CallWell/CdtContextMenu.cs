@@ -14,6 +14,10 @@ namespace QuabeVia.Components.CallWell
         public static readonly DependencyProperty SpeedDialProperty =
             DependencyProperty.RegisterAttached("SpeedDial", typeof(IDialPadItem), typeof(CdtContextMenu),
                 new FrameworkPropertyMetadata(default(IDialPadItem), FrameworkPropertyMetadataOptions.AffectsRender, SpeedDialChanged));
+        private static readonly DependencyProperty MenuItemProperty =
+            DependencyProperty.RegisterAttached("MenuItem", typeof(object), typeof(CdtContextMenu), new PropertyMetadata(null));
+        private static readonly DependencyProperty MenuHiddenProperty =
+            DependencyProperty.RegisterAttached("MenuHidden", typeof(bool), typeof(CdtContextMenu), new PropertyMetadata(false));
 
         
         /// <summary>
@@ -33,6 +37,7 @@ namespace QuabeVia.Components.CallWell
             if (appearanceModel?.BoxOnInfo != null && grid.ContextMenu != null)
             {
                 grid.ContextMenu.Visibility = Visibility.Collapsed;
+                grid.SetValue(MenuHiddenProperty, true);
             }
 
             // Runs on a new value, or when the value is cleared while the grid has no menu yet; a
@@ -91,13 +96,27 @@ namespace QuabeVia.Components.CallWell
         }
 
         /// <summary>
-        /// The menu resource is shared, so its DataContext is overwritten with whatever item was
-        /// bound last.
+        /// The menu resource is shared, so the item is kept per grid and applied to the menu
+        /// when it opens.
         /// </summary>
         private static void SetContextMenu(Grid grid, ContextMenu contextMenu, object e)
         {
             grid.ContextMenu = contextMenu;
             grid.ContextMenu.DataContext = e;
+            grid.ContextMenu.Visibility = Visibility.Visible;
+            grid.SetValue(MenuItemProperty, e);
+            grid.SetValue(MenuHiddenProperty, false);
+            grid.ContextMenuOpening -= OnContextMenuOpening;
+            grid.ContextMenuOpening += OnContextMenuOpening;
+        }
+
+        private static void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            if (sender is Grid grid && grid.ContextMenu != null)
+            {
+                grid.ContextMenu.DataContext = grid.GetValue(MenuItemProperty);
+                grid.ContextMenu.Visibility = (bool)grid.GetValue(MenuHiddenProperty) ? Visibility.Collapsed : Visibility.Visible;
+            }
         }
 
         public static IDialPadItem GetLineAppearance(DependencyObject dp)
