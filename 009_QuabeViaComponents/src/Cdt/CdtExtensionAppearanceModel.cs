@@ -1822,7 +1822,7 @@ namespace QuabeVia.Components.Cdt
                 }
                 else // SPARK - we need to send gw in case the hw console volume changed
                 {
-                    GatewayService.DirectSetChannelVolume(leg2.C9RefNum, GetVolume());
+                    GatewayService.DirectSetChannelVolume(leg2.C9RefNum, leg2.GetVolume());
                 }
                 leg2.CachedVolume = null;
             }
@@ -2342,6 +2342,7 @@ namespace QuabeVia.Components.Cdt
 
             _holdRecallTokenSource?.Cancel();
             _holdRecallTokenSource?.Dispose();
+            _holdRecallTokenSource = null;
             StopTransferHoldTimer(false);
             _holdCancelTokenSource?.Dispose();
 
