@@ -105,6 +105,13 @@ namespace QuabeVia.Components.Cdt
             // case-sensitive.
             var fallbackOutboundExtension = OutboundExtensions.FirstOrDefault(ex => string.Equals(buttonpad?.GetExtension() ?? contact.DefaultOutboundExtension, ex.ExtensionNumber)) ?? GetDefaultOutboundRegisteredExtension();
 
+            if (fallbackOutboundExtension == null)
+            {
+                DisplayError("Speed dial press ignored. Failed to allocate registered outbound extension.");
+                _logService.Info("Speed dial press ignored. Failed to allocate registered outbound extension.");
+                return;
+            }
+
             InvokeNumber(fallbackOutboundExtension,
                 phoneNumber: contact.PreferredNumber,
                 invokeSource,
