@@ -101,7 +101,7 @@ namespace QuabeVia.Components.Cdt
          {
             return getOriginal
                ? (IList<ICdtExtensionAppearanceModel>)GetTarget(conferenceId, createWhenNotFound)
-               : GetTarget(conferenceId, createWhenNotFound).ToList();
+               : GetTarget(conferenceId, createWhenNotFound)?.ToList();
          }
 
          IList<ICdtExtensionAppearanceModel> result = null;
