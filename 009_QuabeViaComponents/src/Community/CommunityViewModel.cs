@@ -189,7 +189,11 @@ namespace QuabeVia.Components.Community
             // Change selected viewmodel
             if (SelectedViewModel == newViewModel)
             {
-                SelectedViewModel.Selected = true;
+                if (SelectedViewModel != null)
+                {
+                    SelectedViewModel.Selected = true;
+                }
+
                 return false;
             }
 
