@@ -157,6 +157,8 @@ namespace QuabeVia.Components.Community.ConnectionInvite
             if (!response.IsSuccessStatusCode || response.Data == null)
             {
                 _notificationService.Publish("Unable to download groups", NotificationLevel.Error);
+                IsBusy = false;
+                IsMenuEnabled = true;
                 return;
             }
             var result = response.Data.ToList();
@@ -324,15 +326,21 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                 {"cmd", "group"},
                 {"action", "user"},
             };
-            // The user's own groups load in parallel with the group list and replace MyGroups
-            // whenever they arrive; GroupViewModels built earlier keep the collection they were
-            // given.
+            // The user's own groups load in parallel with the group list and refill MyGroups in
+            // place whenever they arrive, so GroupViewModels built earlier see the current groups.
             _restCallService.GetAsync<Group>(queryParams, "Error getting userGroups").ContinueWith(task =>
             {
                 var response = task.Result;
                 if (response.IsSuccessStatusCode && response.Data != null)
                 {
-                    MyGroups = new ObservableCollection<Group>(response.Data);
+                    _dispatcherProvider.Dispatcher.Invoke(() =>
+                    {
+                        MyGroups.Clear();
+                        foreach (var g in response.Data)
+                        {
+                            MyGroups.Add(g);
+                        }
+                    });
                 }
             });
             // isLogin forces a rebuild even when the fetched list equals the last snapshot.
