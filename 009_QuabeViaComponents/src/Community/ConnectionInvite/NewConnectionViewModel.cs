@@ -240,8 +240,8 @@ namespace QuabeVia.Components.Community.ConnectionInvite
         }
 
         /// <summary>
-        /// Done is disabled until Close, so a second click cannot send a duplicate invite while
-        /// CreateInvite is running.
+        /// Done is disabled until Close or a failed attempt, so a second click cannot send a
+        /// duplicate invite while CreateInvite is running.
         /// </summary>
         private async Task OnDone()
         {
@@ -249,8 +249,8 @@ namespace QuabeVia.Components.Community.ConnectionInvite
 
             Message = "Creating Button";
 
-            // SelectedPage.Page is read even in ShoutDownOnly mode, where CanDone does not require
-            // a page.
+            // SelectedPage may be null in ShoutDownOnly mode, where CanDone does not require a
+            // page, so the default page value is used then.
             var invitation = new OutgoingInvitation
             {
                 FromGroupName = MySelectedGroup.GroupName,
@@ -258,7 +258,7 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                 FromLabel = YourLabel,
                 FromGroupId = MySelectedGroup.GroupId,
                 IsInternal = ConnectionCreationMode == ConnectionCreationMode.ShoutDownOnly,
-                Page = SelectedPage.Page,
+                Page = SelectedPage != null ? SelectedPage.Page : default,
                 ToFirmId = SelectedGroup.FirmId,
                 ToGroupId = ConnectionCreationMode == ConnectionCreationMode.ShoutDownOnly
                     ? MySelectedGroup.GroupId
@@ -267,10 +267,19 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                 VcType = SelectedButtonType
             };
 
-            await _invitationService.CreateInvite(invitation);
+            try
+            {
+                await _invitationService.CreateInvite(invitation);
+            }
+            catch (Exception ex)
+            {
+                // The dialog stays open with the error shown and Done enabled again.
+                Message = ex.Message;
+                IsDoneBtnEnabled = true;
+                return;
+            }
             
-            // Only reached if CreateInvite completes without throwing; otherwise Done stays
-            // disabled and the message stays at "Creating Button".
+            // Only reached if CreateInvite completes without throwing.
             Close();
         }
 
