@@ -49,7 +49,7 @@ namespace QuabeVia.Components.Community.ConnectionInvite
 
             // A-z also matches the characters [ \ ] ^ _ and the backtick, which sit between Z and
             // a, so a label like "a_b" passes. A space is allowed only after a letter or digit.
-            _isValidLabelRegEx = new Regex("^([A-z0-9]{1,}\\s*)+$");
+            _isValidLabelRegEx = new Regex("^[A-z0-9][A-z0-9\\s]*$");
 
             LoadedCommand = new DelegateCommand(() =>
             {
