@@ -192,28 +192,32 @@ namespace QuabeVia.Components.Community {
             IsBusy = true;
             _suppressFreshView = true;
 
-            // The invitation service is stopped before the reload; the reload awaits
-            // ButtonConnectionManager.LoadAsync.
-            _invitationService.Stop();
-            var connectionsDownloaded = await ButtonConnectionManager.LoadAsync();
-            if (IsContacts)
-                await CommunityContactService.LoadAsync("");
-            // On a failed download the previous Connections and view are kept and only the busy
-            // flag is cleared.
-            if (connectionsDownloaded) {
-                Connections = new ObservableCollection<ConnectionViewModel>(ButtonConnectionManager.AllConnections);
+            try {
+                // The invitation service is stopped before the reload; the reload awaits
+                // ButtonConnectionManager.LoadAsync.
+                _invitationService.Stop();
+                var connectionsDownloaded = await ButtonConnectionManager.LoadAsync();
+                if (IsContacts)
+                    await CommunityContactService.LoadAsync("");
+                // On a failed download the previous Connections and view are kept and only the
+                // busy and suppress flags are cleared.
+                if (connectionsDownloaded) {
+                    Connections = new ObservableCollection<ConnectionViewModel>(ButtonConnectionManager.AllConnections);
 
-                _view = CollectionViewSource.GetDefaultView(Connections);
-                // OnFilter is combined with any filter already on the default view instead of
-                // replacing it.
-                _view.Filter = _view.Filter + OnFilter;
-                // ResetView clears the suppress flag and refreshes, so the new list becomes
-                // visible only after this call.
-                ResetView();
+                    _view = CollectionViewSource.GetDefaultView(Connections);
+                    // OnFilter is combined with any filter already on the default view instead of
+                    // replacing it.
+                    _view.Filter = _view.Filter + OnFilter;
+                    // ResetView clears the suppress flag and refreshes, so the new list becomes
+                    // visible only after this call.
+                    ResetView();
 
-                SelectedConnection = Connections.FirstOrDefault();
+                    SelectedConnection = Connections.FirstOrDefault();
+                }
+            } finally {
+                _suppressFreshView = false;
+                IsBusy = false;
             }
-            IsBusy = false;
         }
 
         public ICommunityContactService CommunityContactService { get; }
@@ -230,8 +234,11 @@ namespace QuabeVia.Components.Community {
         private async Task OnDeleteConnection() {
             // The item is removed from the list only after the server reports success; the first
             // remaining connection is then selected, or null when the list is empty.
-            if (await ButtonConnectionManager.DeleteConnection(_userInfoCacheService.Value, _selectedConnection.C9RefNum)) {
-                Connections.Remove(_selectedConnection);
+            var connection = _selectedConnection;
+            if (connection == null)
+                return;
+            if (await ButtonConnectionManager.DeleteConnection(_userInfoCacheService.Value, connection.C9RefNum)) {
+                Connections.Remove(connection);
                 SelectedConnection = Connections.FirstOrDefault();
             }
         }
@@ -354,7 +361,7 @@ namespace QuabeVia.Components.Community {
         /// them, or when exactly one button does and it belongs to the current user.
         /// </summary>
         private bool CanDeleteConnection(Tuple<ConnectionViewModel, IEnumerable<BtnInfo>> tuple) {
-             if (SelectedConnection is IntercomConnectionViewModel intercom && intercom.IsSip)
+             if (tuple.Item1 is IntercomConnectionViewModel intercom && intercom.IsSip)
                 return false;
             return tuple.Item1.Buttons.Any(x => x.Username.Equals(_userInfoCacheService.Value.UserName)) && tuple.Item1.Buttons.Count == 1 || tuple.Item1.Buttons.Count == 0;
         }
