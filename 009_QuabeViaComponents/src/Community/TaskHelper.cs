@@ -26,7 +26,8 @@ namespace QuabeVia.Components.Community
         /// </summary>
         public static void StartTask<T>(Func<StatusResponse<T>> callFunc, Action<StringOr<T[]>> callback, string methodName)
         {
-            System.Threading.Tasks.Task.Factory.StartNew(callFunc).ContinueWith(task => {
+            var startedTask = System.Threading.Tasks.Task.Factory.StartNew(callFunc);
+            startedTask.ContinueWith(task => {
                 if (task.Result.Status != 1) {
                     _logService.Error("Get " + methodName + " task failed to download " + task.Result.StatusMsg);
                     callback?.Invoke(new StringOr<T[]>(task.Result.StatusMsg));
@@ -34,7 +35,8 @@ namespace QuabeVia.Components.Community
                     _logService.Info("Get " + methodName + " task completed.");
                     callback?.Invoke(new StringOr<T[]>(task.Result.Data.ToArray()));
                 }
-            }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion).ContinueWith(task => {
+            }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);
+            startedTask.ContinueWith(task => {
                 _logService.Error(string.Format("Get {0} task failed to download {1}", methodName, task.Exception));
                 callback?.Invoke(new StringOr<T[]>(task.Exception.ToString()));
             }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
