@@ -157,20 +157,25 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
                 ContactNumbers.Add(new ContactNumber(contact.MobilePhone, PhoneNumberType.Mobile, contact.PreferredPhoneType == PhoneNumberType.Mobile));
             }
 
-            // First throws when no listed number is marked preferred, for example when the
-            // preferred type has no number or the contact has no numbers at all.
-            DefaultContactNumber = ContactNumbers.First(x => x.IsPreferred);
+            // No default is selected when no listed number is marked preferred, for example when
+            // the preferred type has no number or the contact has no numbers at all.
+            DefaultContactNumber = ContactNumbers.FirstOrDefault(x => x.IsPreferred);
         }
 
         public override async Task Save()
         {
             if (!CanSave) return;
             // This is the same ContactInfo instance held by the view model. Its fields are changed
-            // before the update call, so they stay changed even if the update fails.
+            // before the update call and put back if the update fails.
             var contact = _contact;
+            var oldLabel = contact.ButtonLabel;
+            var oldExtension = contact.DefaultOutboundExtension;
+            var oldPhoneType = contact.PreferredPhoneType;
+            var oldGroups = contact.BoxOnGroupBroadCasts;
+            var oldBoxOn = contact.AlwaysBoxOn;
             contact.ButtonLabel = Label;
             contact.DefaultOutboundExtension = SelectedExtension.ExtensionNumber;
-            contact.PreferredPhoneType = DefaultContactNumber.PhoneType.GetValueOrDefault();
+            contact.PreferredPhoneType = DefaultContactNumber == null ? contact.PreferredPhoneType : DefaultContactNumber.PhoneType.GetValueOrDefault();
             contact.BoxOnGroupBroadCasts = Groups.Where(g => g.IsSelected).Select(g => g.GroupDialPadItem.C9RefNum).ToList();
             // The KPI entry is written only when the always-on setting really changes. It is
             // compared before the assignment below overwrites it.
@@ -180,7 +185,22 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
             }
 
             contact.AlwaysBoxOn = BoxOn;
-            var success = await ViewModel.CdtManager.ContactsRepository.UpdateContactAsync(contact);
+            var success = false;
+            try
+            {
+                success = await ViewModel.CdtManager.ContactsRepository.UpdateContactAsync(contact);
+            }
+            finally
+            {
+                if (!success)
+                {
+                    contact.ButtonLabel = oldLabel;
+                    contact.DefaultOutboundExtension = oldExtension;
+                    contact.PreferredPhoneType = oldPhoneType;
+                    contact.BoxOnGroupBroadCasts = oldGroups;
+                    contact.AlwaysBoxOn = oldBoxOn;
+                }
+            }
 
             if (success)
             ViewModel.ApplySettings(contact);
