@@ -153,7 +153,8 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
             contact.ButtonLabel = Label;
             contact.DefaultOutboundExtension = SelectedExtension.Number;
             // A null phone type is saved as the enum's default value.
-            contact.PreferredPhoneType = DefaultContactNumber.PhoneType.GetValueOrDefault();
+            // With no default contact number, the stored preferred type is kept.
+            contact.PreferredPhoneType = DefaultContactNumber?.PhoneType.GetValueOrDefault() ?? contact.PreferredPhoneType;
 
             var result = await ViewModel.ContactsRepository.UpdateContactAsync(contact, false, true);
             if (result)
