@@ -27,9 +27,8 @@ namespace QuabeVia.Components.DialBoard.Button
 
         private void RunCommand(object sender, DependencyPropertyChangedEventArgs e)
         { 
-                // ExecuteCommand must be bound before the first enable change, or this call
-                // throws.
-                ExecuteCommand.Execute(AssociatedObject);
+                // If ExecuteCommand is not yet bound, the enable change is ignored.
+                ExecuteCommand?.Execute(AssociatedObject);
         }
 
         protected override void OnDetaching()
