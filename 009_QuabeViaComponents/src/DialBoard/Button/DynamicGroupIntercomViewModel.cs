@@ -654,10 +654,13 @@ namespace QuabeVia.Components.DialBoard.Button
             _intercomService.IntercomStopIRing(C9RefNum);
             UnsubscribeFromChannel();
             _dynamicIntercomRecentsService.CloseRecentEntry(C9RefNum);
-            foreach (var member in Members)
+            DispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
             {
-                member.StopRemoveConnectingMemberTask();
-            }
+                foreach (var member in Members)
+                {
+                    member.StopRemoveConnectingMemberTask();
+                }
+            }));
             if (IsOutgoing)
             {
                 ButtonBoardService.OnIntercomCallStatusChanged(string.Empty);
