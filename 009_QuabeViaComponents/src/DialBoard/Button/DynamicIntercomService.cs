@@ -470,13 +470,13 @@ namespace QuabeVia.Components.DialBoard.Button
         }
 
         /// <summary>
-        /// _sipDynamicButtons is set to null here, so OnLogin's foreach would throw unless
-        /// LoadSipButtons or InitData assigns it again before the next login.
+        /// _sipDynamicButtons is reset to an empty list here, so OnLogin sets up no speed dials
+        /// unless LoadSipButtons or InitData assigns it again before the next login.
         /// </summary>
         public void OnLogOff()
         {
             Registered = false;
-            _sipDynamicButtons = null;
+            _sipDynamicButtons = new List<SipDynamicIntercomStaticButton>();
             SipSpeedDials.Clear();
             _dialPlan = null;
         }
@@ -911,11 +911,11 @@ namespace QuabeVia.Components.DialBoard.Button
 
             if (response.IsSuccessStatusCode && response.Data != null)
             {
-                // First throws when Data is a non-null but empty collection.
-                var val = response.Data.First();
-                _dialPlan = val.dialPlan;
+                // An empty collection leaves the dial plan null.
+                var val = response.Data.FirstOrDefault();
+                _dialPlan = val?.dialPlan;
 
-                if (string.IsNullOrEmpty(val.dialPlan))
+                if (string.IsNullOrEmpty(_dialPlan))
                 {
                     _logService.Warn("Sip Dynamic Intercom Dial Plan empty.");
                 }
