@@ -250,6 +250,7 @@ namespace QuabeVia.Components.DialBoard.Button
                         // Isolated button has left such that the current view is no longer isolated. Such to reset
                         // To prior to the last time we displayed the isolated action.
                         _focusModeVolume = defaultVolume;
+                        RaisePropertyChanged(nameof(FocusModeVolume));
                         // The default is stored before the change is reported, so GetVolume
                         // returns the reset value.
                         VolumeChanged(prevVolume, GetVolume());
