@@ -407,7 +407,7 @@ namespace QuabeVia.Components.DialBoard.Button
                             CloudHubService.UpdateButton(this);
                             TryUpdateActivitiesList(oldState, newState);
                             CloudHubService.UpdateButton(this);
-                        });
+                        }, TaskScheduler.FromCurrentSynchronizationContext());
                     }
                     else
                     {
