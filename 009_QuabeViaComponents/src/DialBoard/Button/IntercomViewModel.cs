@@ -855,17 +855,11 @@ namespace QuabeVia.Components.DialBoard.Button
             GatewayService.RunOnGatewayQueue((eventGateWay) =>
             {
                         // Runs on the gateway queue, so presses are handled in order. The first
-                        // press while idle only arms a one-second delay and connects nothing. A
-                        // second press inside that window chains the connection onto the delay.
+                        // press while idle connects at once and arms a one-second delay. A
+                        // second press inside that window chains its request onto the delay.
                         // Any press when no delay is pending connects at once.
-                        if (State.IsIdle && _delay == null)
-                        {
-                            // The delay task is only stored here. No connection request is made on
-                            // this press, so a single press from idle does nothing unless another
-                            // press follows.
-                            _delay = TaskFactory.Delay(new TimeSpan(0, 0, 0, 0, 1000));
-                        }
-                        else if (_delay != null)
+                        var armDelay = State.IsIdle && _delay == null;
+                        if (_delay != null)
                         {
                             _delay.ContinueWith((_) => ButtonStore.OnConnectionStrategyInvoke<DrameNix.Common.DialPadState.CallConnections.IntercomConnection, QuabeVia.Components.DialBoard.ConnectionStrategy.IntercomConnectionResult>(
                             new QuabeVia.Components.DialBoard.ConnectionStrategy.IntercomConnectionRequest(invokeSource, this, invokeMode, audioDeviceTarget)
@@ -929,6 +923,10 @@ namespace QuabeVia.Components.DialBoard.Button
                                     }
                                 }
                             });
+                        }
+                        if (armDelay)
+                        {
+                            _delay = TaskFactory.Delay(new TimeSpan(0, 0, 0, 0, 1000));
                         }
             });
         }
