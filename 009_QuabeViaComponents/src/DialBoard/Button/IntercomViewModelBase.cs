@@ -354,7 +354,7 @@ namespace QuabeVia.Components.DialBoard.Button
             // Sessions without Uname are skipped. The local user is matched on Unamef, ignoring
             // case, and left out. int.Parse throws if a remaining session's Gid is not numeric.
             return socketObject.Sessions
-                .Where(x => x.Uname != null && !x.Unamef.Equals(userInfo.UserName, StringComparison.InvariantCultureIgnoreCase))
+                .Where(x => x.Uname != null && !string.Equals(x.Unamef, userInfo.UserName, StringComparison.InvariantCultureIgnoreCase))
                 .Select(e => new FarEndUserInformation {Name = e.Uname, GroupId = int.Parse(e.Gid), FirmName = e.Fname})
                 .ToList();
         }
