@@ -365,7 +365,7 @@ namespace QuabeVia.Components.DialBoard.Button
         {
             // The incoming-call toast opens on entering others-talk from any state except
             // both-talking, and closes on leaving others-talk.
-            if (newState.IsUBusy && !oldState.IsAllBusy)
+            if (newState.IsUBusy && !oldState.IsUBusy && !oldState.IsAllBusy)
             {
                 // When switching to AllBusy in multi channelized recording the OldState will be AllBusy as well.
                 // In that case the Notification is displayed anyway.
