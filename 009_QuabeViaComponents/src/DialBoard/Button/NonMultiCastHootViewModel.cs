@@ -728,8 +728,8 @@ namespace QuabeVia.Components.DialBoard.Button
               // it.
               _waitHandle.Set();
               // Chaining on the pending task keeps the two display updates in order. This
-              // continuation carries no scheduler argument, so it is not tied to the dispatcher
-              // the way the delayed update is.
+              // continuation runs on the captured dispatcher context, the same way the delayed
+              // update does.
               task.ContinueWith(
                 _ =>
                 {
@@ -737,7 +737,8 @@ namespace QuabeVia.Components.DialBoard.Button
                   this.CloudHubService.UpdateButton(this, isCalling: false);
                   this.TryUpdateActivitiesList(oldState, newState);
                   this.CloudHubService.UpdateButton(this, isCalling: false);
-                });
+                },
+                TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
             {
