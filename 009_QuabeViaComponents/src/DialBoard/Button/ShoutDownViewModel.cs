@@ -1240,7 +1240,7 @@ namespace QuabeVia.Components.DialBoard.Button
 		public override void OnWaveFileExpired(object sender, MineTra.Contracts.WaveFileExpiredArgs args)
 		{
 			// this verifies that the file is a master recording
-			if (!args.FileName.StartsWith("sPK"))
+			if (!args.FileName.StartsWith(SPEAKER_BUTTON, StringComparison.OrdinalIgnoreCase))
 			{
 				return;
 			}
