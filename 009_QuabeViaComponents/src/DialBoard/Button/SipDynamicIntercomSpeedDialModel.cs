@@ -242,14 +242,24 @@ namespace QuabeVia.Components.DialBoard.Button
                         {
                             IsRequesting = true;
                             _cancellationTokenSource = new CancellationTokenSource();
-                            await _dynamicIntercomService.RequestSipIntercom(User, invokeSource, this, audioDeviceTarget, _cancellationTokenSource);
-
-                            if (!_cancellationTokenSource.IsCancellationRequested)
+                            try
                             {
-                                _cancellationTokenSource.Cancel();
-                                _cancellationTokenSource.Dispose();
+                                await _dynamicIntercomService.RequestSipIntercom(User, invokeSource, this, audioDeviceTarget, _cancellationTokenSource);
                             }
-                            _cancellationTokenSource = null;
+                            catch
+                            {
+                                IsRequesting = false;
+                                throw;
+                            }
+                            finally
+                            {
+                                if (!_cancellationTokenSource.IsCancellationRequested)
+                                {
+                                    _cancellationTokenSource.Cancel();
+                                    _cancellationTokenSource.Dispose();
+                                }
+                                _cancellationTokenSource = null;
+                            }
                         }
                         else
                         {
