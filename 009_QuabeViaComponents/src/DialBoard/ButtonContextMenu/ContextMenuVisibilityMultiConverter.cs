@@ -28,9 +28,9 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
                 return Binding.DoNothing;
             }
 
-            // The direct cast throws if slot 1 is unset or not a bool. It also fails if fewer than
-            // two values are bound, so at least four bindings are assumed here.
-            if(!(bool) values[1])
+            // If slot 1 is unset or not a bool, the current Visibility is left untouched. Reading it
+            // fails if fewer than two values are bound, so at least four bindings are assumed here.
+            if(!(values[1] is bool flag) || !flag)
             {
                 return Binding.DoNothing;
             }
