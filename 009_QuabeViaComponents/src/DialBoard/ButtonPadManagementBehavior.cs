@@ -101,7 +101,7 @@ namespace QuabeVia.Components.DialBoard
             // Skips any recalculation when the mode value is unchanged.
             if (oldValue != newValue)
             {
-                Calculate(true);
+                Setup();
             }
         }
 
@@ -228,9 +228,9 @@ namespace QuabeVia.Components.DialBoard
             {
                 ScrollUpButton.Visibility = Visibility.Visible;
                 ScrollDownButton.Visibility = Visibility.Visible;
-                // Rows are only redistributed when the height has actually changed, so size events
-                // that leave the height the same keep the user's scroll position.
-                if (_previousHeight != InnerGrid.ActualHeight
+                // Rows are redistributed after a reset or when the height has actually changed, so
+                // size events that leave the height the same keep the user's scroll position.
+                if ((resetRowDefinitions || _previousHeight != InnerGrid.ActualHeight)
                     && IsCompactMode)
                 {
                     _previousHeight = InnerGrid.ActualHeight;
@@ -326,7 +326,7 @@ namespace QuabeVia.Components.DialBoard
             var maxCount = IsEnterprise ? 5 : 2;
             var heightToCount = IsEnterprise ? 80 : 120;
 
-            var shownButtonCount = System.Math.Min(System.Math.Floor(InnerGrid.ActualHeight / heightToCount), maxCount);
+            var shownButtonCount = System.Math.Max(System.Math.Min(System.Math.Floor(InnerGrid.ActualHeight / heightToCount), maxCount), 1);
             var shouldHideButtonCount = maxCount - shownButtonCount;
             // A height value of 0 is what marks a row as hidden. Every hidable row's default
             // height is non-zero, so this count covers only rows hidden here.
