@@ -402,7 +402,7 @@ namespace C9CallTypes.CloudDialTone
 
         /// <summary>
         /// Appearances are unsubscribed first, then the extension reports itself unregistered once,
-        /// which lowers the registered count by one.
+        /// which lowers a positive registered count by one.
         /// </summary>
         public void UnSubscribe()
         {
@@ -571,11 +571,14 @@ namespace C9CallTypes.CloudDialTone
                 // Only a drop to exactly 0 tells the manager the extension is unregistered. For
                 // example, with two appearances registered, one failing leaves the count at 1. The
                 // registry stays true, but the warning below is still published.
-                _registeredCount--;
-
-                if (_registeredCount == 0)
+                if (_registeredCount > 0)
                 {
-                    _cdtManager.UpdateRegistry(false);
+                    _registeredCount--;
+
+                    if (_registeredCount == 0)
+                    {
+                        _cdtManager.UpdateRegistry(false);
+                    }
                 }
 
                 // The warning is shown for any unregister while provisioned, including the one

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+using C9CallTypes.CloudDialTone;
+using C9CallTypes.CloudDialTone.AdvancedSettings;
+using C9CallTypes.CloudDialTone.Connection;
+using C9CallTypes.CloudDialTone.Contracts;
+using C9CallTypes.CloudDialTone.Contracts.Connection;
+using C9CallTypes.CloudDialTone.Contracts.Services;
+using C9CallTypes.CloudDialTone.Services;
+using C9Logging.Contracts;
+using DrameNix.Common.Community;
+using DrameNix.Common.Components.Audio;
+using DrameNix.Common.Components.Core;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.Notifications;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
+using DrameNix.Contracts.Contacts;
+using DrariRia.Dto;
+using DrameNix.Tests.Components;
+using MineTra.Contracts;
+using Xunit;
+
+namespace DrameNix.Tests.CloudDialTone
+{
+    public class CdtMendTests
+    {
+        /// <summary>The class built by its constructor with the services given, a stand-in for each other one.</summary>
+        private static T Build<T>(params object[] given)
+        {
+            var ctor = typeof(T).GetConstructors().Single();
+            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
+                ?? typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+        }
+
+        [Fact]
+        public void AnExtensionUnsubscribedBeforeItRegisteredTellsTheManagerWhenItRegisters()
+        {
+            var manager = Fake.Of<ICdtManager>();
+            var extension = Build<CdtExtensionModel>(manager, new CdtUserExtension { ExtensionNumber = "4001", RecordingOption = RecordingOption.RecordingOff });
+
+            extension.UnSubscribe();
+            extension.UpdateRegistrationStatus(true);
+
+            Assert.Equal(new object[] { true }, Fake.CallsOf(manager).Where(c => c.Name == "UpdateRegistry").Select(c => c.Args[0]));
+        }
+    }
+}
