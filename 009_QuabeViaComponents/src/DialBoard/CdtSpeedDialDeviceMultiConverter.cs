@@ -18,7 +18,8 @@ namespace QuabeVia.Components.DialBoard
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if (values == null || !values.Any())
+            if (values == null || !values.Any() || values.Length < 6
+                || new[] { values[0], values[1], values[2], values[5] }.Contains(DependencyProperty.UnsetValue))
             {
                 return Binding.DoNothing;
             }
