@@ -109,6 +109,10 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
                             _connectionStore.AppendCdtConnection(cdtLeg1FinalConnection.Device, leg2NewConnection.Underlying, cdtLeg1FinalConnection,
                                 CloudDialToneInvokeMode.Normal);
                         }
+                        else
+                        {
+                            _connectionStore.CreateFrom(leg2NewConnection, leg2NewConnection.Device, leg2NewConnection.InvokeMode);
+                        }
                     }
                 }
             }
