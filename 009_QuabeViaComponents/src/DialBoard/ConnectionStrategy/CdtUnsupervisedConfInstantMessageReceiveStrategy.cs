@@ -65,9 +65,9 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
             {
                 _connectionStore.RemoveConnection(conn2);
                 
-                // Leg two's entry is indexed directly, so a missing key throws
-                // KeyNotFoundException, unlike leg one. A null message counts as failure.
-                if (request.OriginalRequest.SfuSocketIds[request.OriginalRequest.LegTwoModel.C9RefNum].Message?.Result != "success")
+                // Leg two is checked only when a socket entry exists for it, as for leg one.
+                // A null message counts as failure.
+                if (request.OriginalRequest.SfuSocketIds.TryGetValue(request.OriginalRequest.LegTwoModel.C9RefNum, out var sfu2) && sfu2.Message?.Result != "success")
                 {
                     resultData.RequestValid = false;
                     if (conn1 != null && conn2.Parent == conn1)
