@@ -89,7 +89,7 @@ namespace QuabeVia.Components.DialBoard
         {
             if (_userPreferenceCacheService.General.IcmTonesVolume == 0)
             {
-                return DefaultVolume;
+                return DefaultVolume * 100f;
             }
             return (float)Math.Pow(10, _userPreferenceCacheService.General.IcmTonesVolume / 20f) *
                    100f;
