@@ -52,7 +52,10 @@ namespace QuabeVia.Components.DialBoard
         {
             // AudioDeviceManager and AudioDevice must both be set before the first press, since
             // neither is checked for null.
-            AudioDeviceManager.IsDeviceUsable(AudioDevice.DeviceDestination);
+            if (!AudioDeviceManager.IsDeviceUsable(AudioDevice.DeviceDestination))
+            {
+                ShowDeviceNotUsableNotificationCommand?.Execute(null);
+            }
         }
 
         protected override void OnDetaching()
