@@ -18,6 +18,10 @@ namespace QuabeVia.Components.DialBoard
             if(values == null || values.Length == 0)
                 return System.Windows.Data.Binding.DoNothing;
 
+            var unset = System.Windows.DependencyProperty.UnsetValue;
+            if (values[0] == unset || values[1] == unset || values[2] == unset || values[4] == unset)
+                return System.Windows.Data.Binding.DoNothing;
+
             var paramDest = (AudioDeviceTarget)parameter;
             var cdtSpeedDialDest = (AudioDeviceTarget)(values[0]);
             var currentCdtDest = (AudioDeviceTarget)(values[1]);
