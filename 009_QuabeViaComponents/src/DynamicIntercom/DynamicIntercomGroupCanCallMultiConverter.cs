@@ -13,9 +13,9 @@ namespace QuabeVia.Components.DynamicIntercom
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // This is a hard cast, so a value that is not an IList of users throws instead of
-            // returning false.
-            var users = (IList<IDynamicIntercomUser>)values[0];
+            // A value that is not an IList of users (such as an unset value) yields null and
+            // returns false.
+            var users = values[0] as IList<IDynamicIntercomUser>;
 
             if (users == null)
             {
