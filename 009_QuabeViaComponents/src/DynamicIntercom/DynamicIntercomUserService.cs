@@ -652,8 +652,8 @@ namespace QuabeVia.Components.DynamicIntercom
 
         private bool MatchSearch(string searchPhrase, string text)
         {
-            // The search phrase is not lowercased, so a phrase containing capitals never matches.
-            return text.ToLowerInvariant().Contains(searchPhrase);
+            // Both the search phrase and the text are lowercased, so matching ignores case.
+            return text.ToLowerInvariant().Contains(searchPhrase.ToLowerInvariant());
         }
 
         public IEnumerable<ISearchResult> Search(string searchText)
