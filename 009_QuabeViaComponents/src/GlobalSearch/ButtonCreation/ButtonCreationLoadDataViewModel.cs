@@ -61,7 +61,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                         {
                             // A cancelled query, for instance after the user closed the dialog,
                             // resets the wizard instead of moving on.
-                            if (r.IsCompleted && r.Result && !localTokenSource.IsCancellationRequested)
+                            if (r.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && r.Result && !localTokenSource.IsCancellationRequested)
                             {
                                 // The parameter is copied first because closing can unload the
                                 // view, and unloading nulls the field.
@@ -75,7 +75,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                                 _chainableService.Reset();
                             }
                         }));
-                    }, localTokenSource.Token);
+                    }, CancellationToken.None);
             }
             else
             {
