@@ -91,7 +91,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                             Parameter.TargetUser.UserDto.FirmName,
                             Parameter.TargetUser.UserDto.FirmId,
                             g.PeopleIds,
-                            g.GroupId == currentUserFirmId);
+                            Parameter.TargetUser.UserDto.FirmId == currentUserFirmId);
                     })
                 .ToList();
 
