@@ -309,9 +309,9 @@ namespace QuabeVia.Components.GlobalSearch
             _allConnectionTask = _buttonConnectionManager.LoadSlimAsync(localCencellationTokenSource)
                 .ContinueWith(t =>
                 {
-                    // IsCompleted is also true for faulted tasks, so t.Result rethrows here if
-                    // loading failed.
-                    if (t.IsCompleted)
+                    // Only a load that ran to completion has a result to read, so a failed load
+                    // leaves the cached list unset.
+                    if (t.Status == TaskStatus.RanToCompletion)
                     {
                         _dispatcherProvider.Dispatcher.BeginInvoke(() =>
                         {
@@ -331,8 +331,11 @@ namespace QuabeVia.Components.GlobalSearch
                     {
                         _dispatcherProvider.Dispatcher.BeginInvoke(() =>
                         {
-                            List<Group> response = t.Result.Data.ToList();
-                            _allSelfGroups = response;
+                            if (t.Status == TaskStatus.RanToCompletion)
+                            {
+                                List<Group> response = t.Result.Data.ToList();
+                                _allSelfGroups = response;
+                            }
                             _allSelfGroupTask = null;
                         });
                     }
