@@ -112,7 +112,7 @@ namespace QuabeVia.Components
                 {
                     if (!currentAdapters.Contains(pair.Key))
                     {
-                        _logs.Add($"AdapterChange Adapter=\"{pair.Key}\" Status=Up Ip=\"{String.Join(", ", pair.Value)}\" Time={log_time}");
+                        _logs.Add($"AdapterChange Adapter=\"{pair.Key}\" Status=Down Ip=\"{String.Join(", ", pair.Value)}\" Time={log_time}");
                         // Removing the adapter means it counts as new again if it comes back, so
                         // it is logged on return.
                         _ipAddresses.Remove(pair.Key);
