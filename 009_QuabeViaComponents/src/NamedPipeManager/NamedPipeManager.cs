@@ -67,11 +67,15 @@ namespace QuabeVia.Components.NamedPipeManager
                await _pipeServer.WaitForConnectionAsync();
                byte[] buffer = new byte[1024];
                int read = 0;
-               while (read == 0)
+               while (read == 0 && _pipeServer.IsConnected)
                {
                   read = await _pipeServer.ReadAsync(buffer, 0, buffer.Length);
                }
                _pipeServer.Disconnect();
+               if (read == 0)
+               {
+                  continue;
+               }
 
 
                string line = Encoding.UTF8.GetString(buffer, 0, read).Replace("%20", " ");
