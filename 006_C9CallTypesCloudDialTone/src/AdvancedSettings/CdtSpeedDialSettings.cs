@@ -196,9 +196,9 @@ namespace C9CallTypes.CloudDialTone.AdvancedSettings
                 ContactNumbers.Add(new ContactNumber(contact.MobilePhone, PhoneNumberType.Mobile, contact.PreferredPhoneType == PhoneNumberType.Mobile));
             }
 
-            // First throws when no listed number is flagged preferred, for example when the
+            // No number is selected when none listed is flagged preferred, for example when the
             // preferred type's number is empty.
-            DefaultContactNumber = ContactNumbers.First(x => x.IsPreferred);
+            DefaultContactNumber = ContactNumbers.FirstOrDefault(x => x.IsPreferred);
         }
 
         public override async Task Save()
@@ -215,7 +215,7 @@ namespace C9CallTypes.CloudDialTone.AdvancedSettings
 
             contactToSave.ButtonLabel = Label;
             contactToSave.DefaultOutboundExtension = SelectedExtension?.ExtensionNumber;
-            contactToSave.PreferredPhoneType = DefaultContactNumber.PhoneType.Value;
+            contactToSave.PreferredPhoneType = DefaultContactNumber?.PhoneType ?? contactToSave.PreferredPhoneType;
             contactToSave.BoxOnGroupBroadcasts =
               Groups
                 .Where(g => g.IsSelected)

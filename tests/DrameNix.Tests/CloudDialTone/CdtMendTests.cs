@@ -45,5 +45,20 @@ namespace DrameNix.Tests.CloudDialTone
 
             Assert.Equal(new object[] { true }, Fake.CallsOf(manager).Where(c => c.Name == "UpdateRegistry").Select(c => c.Args[0]));
         }
+
+        [Fact]
+        public void SpeedDialSettingsOpenForAContactWhosePreferredTypeHasNoNumber()
+        {
+            var contact = new ContactInfo { MobilePhone = "5551234", PreferredPhoneType = PhoneNumberType.Business, BoxOnGroupBroadcasts = new List<string>() };
+            var manager = Fake.Of<ICdtManager>((n, a) => n == "get_Extensions" ? new List<ICdtExtensionViewModel>() : null);
+            var speedDial = Fake.Of<ICdtSpeedDialViewModel>((n, a) => n switch { "get_Contact" => contact, "get_ButtonLabel" => "Desk B", "get_CdtManager" => manager, _ => null });
+
+            var settings = Build<CdtSpeedDialSettings>(speedDial, Fake.Of<IUserInfoCacheService>((n, a) => n == "get_Value" ? new UserInfo() : null),
+                Fake.Of<C9CloudHub.Contracts.Services.ICloudHubService>((n, a) => n == "GetDevices" ? new C9CloudHub.Contracts.Device.ICloudHubDeviceController[0] : null),
+                Fake.Of<C9CallTypes.Group.Contracts.IGroupStore>((n, a) => n == "get_Groups" ? new List<C9CallTypes.Group.Contracts.IGroupDialPadItem>() : null));
+
+            Assert.Null(settings.DefaultContactNumber);
+            Assert.Equal("5551234", Assert.Single(settings.ContactNumbers).PhoneNumber);
+        }
     }
 }
