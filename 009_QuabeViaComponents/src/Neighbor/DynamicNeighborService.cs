@@ -63,9 +63,8 @@ public class DynamicNeighborService: BindableBase, IDynamicNeighborService
 
     private static bool MatchSearch(string searchPhrase, string text)
     {
-        // Only the text is lower-cased; the search phrase is compared as given, so a phrase with
-        // capitals never matches.
-        return text.ToLowerInvariant().Contains(searchPhrase);
+        // Both the text and the search phrase are lower-cased, so matching ignores case.
+        return text.ToLowerInvariant().Contains(searchPhrase.ToLowerInvariant());
     }
 
     public bool Loading
