@@ -115,7 +115,7 @@ namespace QuabeVia.Components.Pagination
                     _floatItems.Remove(item);
 
                     // if item existed in float, need to replace it with other available float
-                    if (TryRemoveItemFromFloatPosition(_favoritePage.Items, item))
+                    if (_favoritePage != null && TryRemoveItemFromFloatPosition(_favoritePage.Items, item))
                         TryAutoAssignAnotherFloatItem(_favoritePage.Items, _isInPageModeViewPort);
                     if (TryRemoveItemFromFloatPosition(_paginationService.Items, item))
                         TryAutoAssignAnotherFloatItem(_paginationService.Items, _isInCompactModeViewPort);
@@ -264,7 +264,8 @@ namespace QuabeVia.Components.Pagination
         {
             foreach (var floatItem in _floatItems)
             {
-                TryRemoveItemFromFloatPosition(_favoritePage.Items, floatItem as IActivityDialPadItem);
+                if (_favoritePage != null)
+                    TryRemoveItemFromFloatPosition(_favoritePage.Items, floatItem as IActivityDialPadItem);
                 TryRemoveItemFromFloatPosition(_paginationService.Items, floatItem as IActivityDialPadItem);
             }
 
