@@ -643,7 +643,7 @@ namespace QuabeVia.Components.Pagination
         case DragDropMode.Item:
           if ((object) item is IPaginationItem paginationItem)
           {
-            IPage page = this._paginationService.Pages.First<IPage>((Func<IPage, bool>) (x => x.Items.Contains(paginationItem)));
+            IPage page = this.Pages.First<IPage>((Func<IPage, bool>) (x => x.Items.Contains(paginationItem)));
             (this.Handler as IDragDropHandler<IPage>)?.DragOver(page, dropInfo);
             break;
           }
@@ -781,7 +781,7 @@ namespace QuabeVia.Components.Pagination
             {
               for (int index = 0; index < page.Items.Count; ++index)
               {
-                if (page.Items[index].Item is IPbxExtensionAppearanceViewModel appearanceViewModel3 && appearanceViewModel3.ExtensionViewModel == extension)
+                if (page.Items[index].Item is IPbxExtensionAppearanceViewModel appearanceViewModel3 && appearanceViewModel3.ExtensionViewModel == extension && list.Count > num1)
                 {
                   IPaginationItem paginationItem = list[num1];
                   page.Items[index] = paginationItem;
@@ -1006,7 +1006,9 @@ namespace QuabeVia.Components.Pagination
           this.AddUndoStep();
           foreach (IPaginationItem selectedForDeleteButton in selectedForDeleteButtons)
           {
-            IPage page = this.Pages.First<IPage>((Func<IPage, bool>) (p => p.Items.Contains(selectedForDeleteButton)));
+            IPage page = this.Pages.FirstOrDefault<IPage>((Func<IPage, bool>) (p => p.Items.Contains(selectedForDeleteButton)));
+            if (page == null)
+              continue;
             if (page.Items.IndexOf(selectedForDeleteButton) != -1)
             {
               page.DeleteItem(selectedForDeleteButton);
