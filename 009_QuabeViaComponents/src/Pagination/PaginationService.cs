@@ -787,9 +787,8 @@ namespace QuabeVia.Components.Pagination
 
         public async Task RemoveButton(string c9RefNum)
         {
-            // First throws when no button matches, so the null check after it is never reached for
-            // a missing ref.
-            var button = _buttonStore.Buttons.First(x => x.C9RefNum == c9RefNum);
+            // A missing ref gives null, and the null check after it returns early.
+            var button = _buttonStore.Buttons.FirstOrDefault(x => x.C9RefNum == c9RefNum);
             if (button == null)
                 return;
 
