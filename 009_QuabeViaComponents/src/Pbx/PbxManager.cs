@@ -1286,7 +1286,7 @@ namespace QuabeVia.Components.Pbx
                 return;
             }
 
-            _callManager.UpdateAudioSettings(pbxSettings.Aec, pbxSettings.NoiseSuppression, pbxSettings.Agc);
+            _callManager?.UpdateAudioSettings(pbxSettings.Aec, pbxSettings.NoiseSuppression, pbxSettings.Agc);
         }
 
         #endregion
