@@ -162,11 +162,12 @@ namespace QuabeVia.Components.Pbx
 
         public void RefreshState()
         {
-            // With no call the float entry is always cleared, but the remembered state is not
-            // reset, so the next call compares against the last call's value.
+            // With no call the float entry is always cleared and the remembered state is
+            // reset, so the next call compares against a cleared value.
             if (CallModel == null)
             {
                 _paginationFloatManager.SetItem(this, false);
+                _previousCanAddIntoActivity = false;
             }
             else
             {
