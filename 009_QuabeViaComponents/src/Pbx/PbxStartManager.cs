@@ -518,7 +518,7 @@ namespace QuabeVia.Components.Pbx
             // only when it is null or empty.
             var encryptedPassword = !string.IsNullOrEmpty(_userInfoCacheService.Value.SipEncryptedPassword)
                 ? _userInfoCacheService.Value.SipEncryptedPassword
-                : _userPreferenceCacheService.Pbx.EncryptedPassword;
+                : _userPreferenceCacheService.Pbx?.EncryptedPassword;
 
             // Any blank domain or extension entry fails validation; empty Domains and Extensions
             // lists pass.
