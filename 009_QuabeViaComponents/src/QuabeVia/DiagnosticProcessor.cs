@@ -373,6 +373,7 @@ namespace QuabeVia
             if (e.TestNumber == 1)
             {
                 var uploadTask = _logUploadService.GetUploadTask(e.Type);
+                uploadTask.Start();
                 uploadTask.ContinueWith(x =>
                 {
                     if (x.Result)
@@ -451,6 +452,8 @@ namespace QuabeVia
             if (_loadTimers.ContainsKey(vcname))
             {
                 _loadTimers[vcname].Enabled = false;
+                _loadTimers[vcname].Dispose();
+                _loadTimers[vcname] = new Timer();
             }
             else
             {
