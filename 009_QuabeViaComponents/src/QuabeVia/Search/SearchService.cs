@@ -288,7 +288,7 @@ namespace QuabeVia.Search
                             d.Notified = true;
 
                         // Ignore if item it already in recents list
-                        if (((IEnumerable<IPaginationItem>) _recents).OfType<IPaginationItem>().All(r => r.Item != item.Item))
+                        if (_recents.OfType<IPaginationItem>().All(r => r.Item != item.Item))
                             UpdateRecents(item);
 
                         SearchOpen = false;
@@ -337,7 +337,7 @@ namespace QuabeVia.Search
             }
 
             // Ignore if item it already in recents list
-            if (((IEnumerable<IPaginationItem>) _recents).OfType<IPaginationItem>().All(r => r.Item != item.Item))
+            if (_recents.OfType<IPaginationItem>().All(r => r.Item != item.Item))
                 UpdateRecents(item);
 
             SearchOpen = false;
@@ -355,7 +355,7 @@ namespace QuabeVia.Search
                 _intercomUserService.OnGroupDynamicIntercomCall(new List<IDynamicIntercomUser> { adhocUser }, InvokeSource.Search, "");
 
                 // Intercom recents are matched by user name.
-                if (((IEnumerable<IDynamicIntercomUser>) _recents).OfType<IDynamicIntercomUser>().All(r => r.UserName != adhocUser.UserName)) // Ignore if item is already in recents list
+                if (_recents.OfType<IDynamicIntercomUser>().All(r => r.UserName != adhocUser.UserName)) // Ignore if item is already in recents list
                     UpdateRecents(user);
             }
         }
@@ -367,7 +367,7 @@ namespace QuabeVia.Search
             {
                 _speedDialExtensionManagerFactory.InvokeSpeedDial(c);
                 // Contact recents are matched by Id.
-                if (((IEnumerable<ContactInfo>) _recents).OfType<ContactInfo>().All(r => c.Id != r.Id)) // Ignore if item is already in recents list
+                if (_recents.OfType<ContactInfo>().All(r => c.Id != r.Id)) // Ignore if item is already in recents list
                     UpdateRecents(c);
             }
         }
