@@ -268,6 +268,7 @@ namespace QuabeVia.Components.RemoteControl.Controllers
                     }
                 }
 
+                LocalCancellationTokenSource?.Cancel();
                 Socket?.Dispose();
                 Socket = null;
             }
