@@ -447,6 +447,16 @@ namespace C9CallTypes.CloudDialTone.Services
                                                 ex => string.Equals(preferredExtension, ex.ExtensionNumber))
                     ?? GetDefaultOutboundRegisteredExtension();
 
+                if (speedDialLineExtension == null)
+                {
+                    this.DisplayError("Speed dial press ignored. Failed to allocate registered outbound " +
+                                      "extension.",
+                                      false,
+                                      "",
+                                      "");
+                    this._logService.Info("Speed dial press ignored. Failed to allocate registered outbound extension.");
+                    return;
+                }
 
                 this.InvokeNumber(speedDialLineExtension, contact.PreferredNumber, invokeSource, buttonpad?.Privacy, buttonpad?.RecordingOnDemand, deviceTarget, null, buttonpad?.PreferredLineAppearance, contact.AlwaysBoxOn);
             }

@@ -60,5 +60,18 @@ namespace DrameNix.Tests.CloudDialTone
             Assert.Null(settings.DefaultContactNumber);
             Assert.Equal("5551234", Assert.Single(settings.ContactNumbers).PhoneNumber);
         }
+
+        [Fact]
+        public void AContactsSpeedDialWithNoRegisteredOutboundExtensionIsIgnoredWithAnError()
+        {
+            var notifications = Fake.Of<INotificationService>();
+            var manager = CdtManagerTests.Manager(out _, out _, out _, notifications, Fake.Of<ILogService>());
+            manager.Extensions.Add(Fake.Of<ICdtExtensionViewModel>((n, a) => n == "get_IsOutboundChannel" ? true : n == "get_ExtensionNumber" ? "4001" : null));
+            typeof(CdtManager).GetProperty(nameof(CdtManager.OutboundExtensions)).SetValue(manager, manager.Extensions.Where(e => e.IsOutboundChannel));
+
+            manager.InvokeSpeedDial(new ContactInfo { MobilePhone = "5551234", PreferredPhoneType = PhoneNumberType.Mobile }, InvokeSource.Ui);
+
+            Assert.Equal("Speed dial press ignored. Failed to allocate registered outbound extension.", Assert.Single(Fake.CallsOf(notifications)).Args[0]);
+        }
     }
 }
