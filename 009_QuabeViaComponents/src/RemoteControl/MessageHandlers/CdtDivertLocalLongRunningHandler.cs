@@ -30,11 +30,18 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
             var tcs = new TaskCompletionSource<bool>();
 
             // The async lambda runs on the dispatcher; the returned task completes only when the
-            // reload finishes. An exception from the reload leaves the task incomplete.
+            // reload finishes. An exception from the reload faults the task.
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(async () =>
             {
-                await _cdtManager.LoadExtensionDivertStatus();
-                tcs.SetResult(true);
+                try
+                {
+                    await _cdtManager.LoadExtensionDivertStatus();
+                    tcs.TrySetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                }
             }));
 
             return tcs.Task;
