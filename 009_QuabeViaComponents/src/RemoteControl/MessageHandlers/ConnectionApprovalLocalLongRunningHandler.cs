@@ -45,8 +45,15 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
 
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(async() =>
             {
-                var status = await UpdatePendingButtons();
-                tcs.SetResult(status);
+                try
+                {
+                    var status = await UpdatePendingButtons();
+                    tcs.SetResult(status);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
             }));
 
             return tcs.Task;
