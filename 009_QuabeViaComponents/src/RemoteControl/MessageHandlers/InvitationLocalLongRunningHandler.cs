@@ -30,14 +30,20 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
         {
             var tcs = new TaskCompletionSource<bool>();
             // The returned task completes only when the dispatcher runs the async lambda and the
-            // invitation call finishes; if that call throws, SetResult is never reached and the
-            // task never completes.
+            // invitation call finishes; if that call throws, the task faults with that exception.
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(async () =>
             {
-                // A null first argument with the caller's token; the service's result becomes the
-                // task result.
-                var success = await _invitationService.InvitationInvoke(null, ct);
-                tcs.SetResult(success);
+                try
+                {
+                    // A null first argument with the caller's token; the service's result becomes the
+                    // task result.
+                    var success = await _invitationService.InvitationInvoke(null, ct);
+                    tcs.SetResult(success);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                }
             }));
             return tcs.Task;
         }
