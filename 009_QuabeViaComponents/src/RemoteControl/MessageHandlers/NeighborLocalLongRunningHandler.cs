@@ -29,10 +29,17 @@ namespace QuabeVia.Components.RemoteControl.MessageHandlers
             var tcs = new TaskCompletionSource<bool>();
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(async () =>
             {
-                _dynamicNeighborService.OnReceiveRealTimeUpdate();
-                // Result is always true once the refresh returns; if it throws, the task never
-                // completes.
-                tcs.SetResult(true);
+                try
+                {
+                    _dynamicNeighborService.OnReceiveRealTimeUpdate();
+                    // Result is always true once the refresh returns; if it throws, the task is
+                    // faulted with that exception.
+                    tcs.SetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                }
             }));
             return tcs.Task;
         }
