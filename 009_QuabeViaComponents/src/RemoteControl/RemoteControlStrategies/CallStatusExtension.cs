@@ -16,6 +16,11 @@ namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
                 return null != currentStatus;
             }
 
+            if (null == currentStatus)
+            {
+                return true;
+            }
+
             // Status comparisons assume the same button and connection; a mismatch throws instead
             // of returning.
             if ((previousStatus.ButtonId != currentStatus.ButtonId) ||
@@ -68,6 +73,11 @@ namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
             if (null == previousStatus)
             {
                 return null != currentStatus;
+            }
+
+            if (null == currentStatus)
+            {
+                return true;
             }
 
             // Two unreachable statuses in a row are treated as unchanged, whatever else differs.
