@@ -72,7 +72,7 @@ namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
                     FarEndName = appearance.FarendName ?? string.Empty,
                     FarEndNumber = appearance.FarendNumber ?? string.Empty,
                     DialedNumber = appearance.FarendNumber ?? string.Empty,
-                    NearEndNumber = appearance.ExtensionViewModel.ExtensionNumber,
+                    NearEndNumber = appearance.ExtensionViewModel.ExtensionNumber ?? string.Empty,
                 },
                 TsNow = _refreshLoginService.LocalTimeEpochMs,
                 CallProperties =
@@ -173,7 +173,8 @@ namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
             var hasPropertyChanges = previousState.Equals(currentState) ? false : true;
             if (CallStatusExtension.CdtHasChanges(previousStatus, callStatus, hasPropertyChanges))
             {
-                _callStatuses[appearance.C9RefNum] = callStatus;
+                if (!currentState.IsIdle && !currentState.IsOffline)
+                    _callStatuses[appearance.C9RefNum] = callStatus;
                 if (acceptStatus)
                     remoteControllerManager.Send(callStatus);
             }
