@@ -70,9 +70,14 @@ namespace QuabeVia.Components.RemoteControl.RemoteControlStrategies
             }
             else
             {
-                // Requires the start time stored when the call began; otherwise this lookup
-                // throws.
-                callStatus.CallDurationMillis = (long)(DateTime.Now - _duration[button.C9RefNum]).TotalMilliseconds;
+                // Uses the start time stored when the call began; if none was stored, the call is
+                // tracked from now.
+                if (!_duration.TryGetValue(button.C9RefNum, out var startTime))
+                {
+                    _ucid[button.C9RefNum] = Guid.NewGuid().ToString();
+                    _duration[button.C9RefNum] = startTime = DateTime.Now;
+                }
+                callStatus.CallDurationMillis = (long)(DateTime.Now - startTime).TotalMilliseconds;
             }
             
             // Generic property
