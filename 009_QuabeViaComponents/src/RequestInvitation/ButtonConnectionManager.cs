@@ -135,8 +135,8 @@ namespace QuabeVia.Components.RequestInvitation
                                     .Union(hootConnectionResponse.Data)
                                     .ToList();
 
-            // Null slots in ButtonArr are skipped here. Later lookups in this class do not skip
-            // them.
+            // Null slots in ButtonArr are skipped here. Later lookups in this class skip them
+            // too.
             var existingButtons = _userInfoCacheService.Value.ButtonArr.Where(x => x != null).ToArray();
 
             // This replaces the collection instead of clearing it, so bindings to the old instance
@@ -201,7 +201,7 @@ namespace QuabeVia.Components.RequestInvitation
             }
 
             var buttonArr = _userInfoCacheService.Value.ButtonArr;
-            var buttons = buttonArr.Where(x => string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)).ToArray();
+            var buttons = buttonArr.Where(x => x != null && string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)).ToArray();
             if (buttons.Any())
             {
                 return;
@@ -231,7 +231,7 @@ namespace QuabeVia.Components.RequestInvitation
         {
             // Check if it is already on the page
             var buttonArr = _userInfoCacheService.Value.ButtonArr;
-            var buttons = buttonArr.Where(x => string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)).ToArray();
+            var buttons = buttonArr.Where(x => x != null && string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)).ToArray();
             if (buttons.Any())
             {
                 return;
@@ -246,8 +246,8 @@ namespace QuabeVia.Components.RequestInvitation
                 $"Error when requesting approval for vcinst {connectionViewModel.Connection.VcInstId}");
 
             // The new state is read before the status code is checked, because a failed reply can
-            // still carry Denied. A null Data throws at this point.
-            var newState = response.Data.Select(d => d.Status?.ToConnectionStateEnum()).FirstOrDefault();
+            // still carry Denied. A null Data gives no state.
+            var newState = response.Data?.Select(d => d.Status?.ToConnectionStateEnum()).FirstOrDefault();
 
             if (response.IsSuccessStatusCode)
             {
@@ -264,6 +264,7 @@ namespace QuabeVia.Components.RequestInvitation
                 }
                 else if(newState == ConnectionState.Approved)
                 {
+                    connectionViewModel.State = ConnectionState.Approved;
                     AddConnectionToPage(selectedPage, connectionViewModel);
                 }
             }
@@ -293,7 +294,7 @@ namespace QuabeVia.Components.RequestInvitation
         /// </summary>
         public async Task<bool> Unsubscribe(string c9Ref)
         {
-            var button = _userInfoCacheService.Value.ButtonArr.FirstOrDefault(x => string.Equals(x.C9RefNum, c9Ref, StringComparison.InvariantCultureIgnoreCase));
+            var button = _userInfoCacheService.Value.ButtonArr.FirstOrDefault(x => x != null && string.Equals(x.C9RefNum, c9Ref, StringComparison.InvariantCultureIgnoreCase));
             if (button == null)
             {
                 var msg = $"No button with given C9RefNum: {c9Ref} found.";
@@ -345,7 +346,7 @@ namespace QuabeVia.Components.RequestInvitation
             _logService.Info("Delete connection task completed.");
 
             // need to refresh the buttons
-            var button = userInfo.ButtonArr.FirstOrDefault(x => string.Equals(x.C9RefNum, c9RefNum));
+            var button = userInfo.ButtonArr.FirstOrDefault(x => x != null && string.Equals(x.C9RefNum, c9RefNum));
             if (button != null)
             {
                 userInfo.ButtonArr.Remove(button);
@@ -616,9 +617,9 @@ namespace QuabeVia.Components.RequestInvitation
                         connections = new List<FirmConnectionsWithGroups>();
                     }
 
-                    // This keeps null slots, unlike LoadAsync. A null entry would throw inside
+                    // Null slots are skipped, as in LoadAsync. A null entry would throw inside
                     // DtoToModels's button lookup.
-                    var existingButtons = _userInfoCacheService.Value.ButtonArr.ToArray();
+                    var existingButtons = _userInfoCacheService.Value.ButtonArr.Where(x => x != null).ToArray();
                     // The lazy sequence is returned as it is, so the mapping and its notice run on
                     // whichever thread enumerates it later.
                     return DtoToModels(connections, existingButtons);
