@@ -168,7 +168,8 @@ namespace QuabeVia.Components.RequestInvitation
             var invitationsToUpdate = GetInvitationsToUpdate(invitationsChanged);
             // The linked source is disposed as soon as the fetches finish, so the fetch calls must
             // not keep using it afterwards.
-            var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(ct, ct);
+            _tokenSource ??= new CancellationTokenSource();
+            var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(ct, _tokenSource.Token);
             Task<StatusResponse<FirmConnectionsWithGroups>> strategyStandard = null;
             Task<StatusResponse<IntercomConnectionDto>> strategyIntercom = null;
             Task<StatusResponse<FirmConnectionsWithGroups>> strategyHoot = null;
@@ -766,7 +767,7 @@ namespace QuabeVia.Components.RequestInvitation
             };
 
             return await _restCallService.GetAsync<Group>(queryStringDict, $"Error getting groupId={groupId}", null,
-                true, true, retries, delayResolver);
+                retry, true, retries, delayResolver);
         }
 
         public async Task<StatusResponse> GetVcIdAsync(string c9RefNum)
