@@ -392,13 +392,13 @@ namespace QuabeVia.Components.Services
                                                     .FirstOrDefault();
 
             // FirstOrDefault on an empty sequence yields DateTime.MinValue, so MinValue here means
-            // every chosen time this week is already past; each is then moved a week on. Non-empty
+            // every chosen time this week is already past; each is then moved one or two weeks on. Non-empty
             // list is guaranteed above, so Min() cannot throw.
             if (nearestLogOffTime == DateTime.MinValue)
             {
                 nearestLogOffTime = (
                     from date
-                        in upcomingLogOffTimesUtc.Select(date => date.AddDays(7))
+                        in upcomingLogOffTimesUtc.SelectMany(date => new[] { date.AddDays(7), date.AddDays(14) })
                     where (date > dayAsUtc)
                     select date
                     ).Min();
