@@ -247,16 +247,15 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                     _deviceChangedObservable.OnNext(null);
                 });
 
-            // Only device events with a non-null info, non-zero vendor and product ids, not from
-            // the hub and while logged in start a refresh. The null events pushed by the
-            // enabled/disabled and audio-changed subscriptions are always dropped here, so they
-            // never trigger a refresh through this pipeline.
+            // Only device events with non-zero vendor and product ids, not from the hub and while
+            // logged in start a refresh. The null events pushed by the enabled/disabled and
+            // audio-changed subscriptions also start a refresh while logged in.
             _throttleDisable = _deviceChangedObservable
                 .Where(d => 
-                                d != null && 
+                                (d == null || (
                                 d.ProductId != 0 && 
                                 d.VendorId != 0 && 
-                                !_c9DeviceManager.IsCloudHubDevice(d) &&
+                                !_c9DeviceManager.IsCloudHubDevice(d))) &&
                                 _isLoggedIn)
                 .Throttle(TimeSpan.FromMilliseconds(3000))
                 .Subscribe(deviceInfo =>
