@@ -101,7 +101,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
             // later trigger retries the setup.
             if (AudioDeviceManager != null && C9DeviceManager != null)
             {
-                if (AssociatedObject.DataContext is IAudioItem audioItem)
+                if (AssociatedObject?.DataContext is IAudioItem audioItem)
                 {
                     var deviceType = IsInput ? "Input" : "Output";
 
