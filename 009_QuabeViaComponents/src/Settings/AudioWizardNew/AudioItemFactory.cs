@@ -117,8 +117,8 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
 
         /// <summary>
         /// Returns false when settings are missing or there is no user info. Otherwise it returns
-        /// the inverse of forceUserPrefSave, so a forced save always returns false even when it
-        /// succeeds.
+        /// the result of the user-preference save when forced, or true when the save is not
+        /// forced.
         /// </summary>
         public async Task<bool> SaveAsync(IAudioItem microphone, IAudioItem leftHandset, IAudioItem rightHandset, bool forceUserPrefSave = true)
         {
@@ -258,9 +258,10 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
                 return false;
             }
 
+            var saved = true;
             if (forceUserPrefSave)
             {
-                var saved = await _userPreferenceCacheService.SaveAsync();
+                saved = await _userPreferenceCacheService.SaveAsync();
                 if (!saved)
                 {
                     Logger.Error("_audioDeviceManager.SaveAsync - could not save user preferences.");
@@ -270,7 +271,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
             // Subscribers are notified whether or not the user-preference save succeeded.
             NotifyDeviceChanged(forceUserPrefSave);
 
-            return !forceUserPrefSave;
+            return saved;
         }
 
         public void RegisterAudioDeviceManager(IAudioDeviceManager audioDeviceManager)
