@@ -12,7 +12,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard
         /// </summary>
         public static string ToGroupLabel(this BroadcastGroups groups, string groupRef)
         {
-            return (groups?.Groups).FirstOrDefault(group => group.GroupRef == groupRef)?.Label ?? groupRef;
+            return groups?.Groups?.FirstOrDefault(group => group.GroupRef == groupRef)?.Label ?? groupRef;
         }
 
         /// <summary>
