@@ -410,9 +410,9 @@ namespace QuabeVia.Components.Settings.ButtonBoard
       _eventAggregator.GetEvent<ButtonCreated>().Subscribe(OnButtonCreated);
       _eventAggregator.GetEvent<ButtonDeleted>().Subscribe(OnButtonDeleted);
       _eventAggregator.GetEvent<ButtonLabelChanged>().Subscribe(OnButtonLabelChanged);
-      // The flyout-close event is delivered on a background thread, yet OnSave touches the view
+      // The flyout-close event is delivered on the UI thread because OnSave touches the view
       // model and shows dialogs.
-      _eventAggregator.GetEvent<CloseButtonBoardFlyout>().Subscribe(OnCloseFlyout, ThreadOption.BackgroundThread);
+      _eventAggregator.GetEvent<CloseButtonBoardFlyout>().Subscribe(OnCloseFlyout, ThreadOption.UIThread);
 
       _buttonBoardPreferenceCacheService.ButtonBoardPreferenceSaved += OnButtonBoardPreferenceSaved;
       _buttonBoardService.DeviceInitialized += OnDeviceInitialized;
@@ -744,7 +744,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard
 
       var refreshDevice = false;
 
-      if (deviceName.Equals("C9ButtonBoard"))
+      if (deviceName.Equals("C9ButtonBoard") && _userInfoCacheService.Value != null)
       {
         // The DORBEDEX board has 24 keys per page. For example, 25 pages give 600 keys. The 858 is
         // the board width passed to the view.
@@ -752,7 +752,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard
         refreshDevice = true;
       }
 
-      // This is checked after MaxButtonBoardPages has already been read from Value.
+      // Value is checked before MaxButtonBoardPages is read from it.
       if (_userInfoCacheService.Value != null && refreshDevice)
       {
         Refresh();
