@@ -116,7 +116,8 @@ namespace QuabeVia.Components.ToastNotifications
 			_eventAggregator.GetEvent<BB24ListenerOnlyToastEvent>()
 				.Subscribe(e =>
 				{
-					_bb24ListenerOnlyNotification.OnNext(e);
+					if (!_bb24ListenerOnlyNotification.IsDisposed)
+						_bb24ListenerOnlyNotification.OnNext(e);
 				}, ThreadOption.UIThread);
 
 			System.Reflection.Assembly asm = System.Reflection.Assembly.GetEntryAssembly();
@@ -188,6 +189,8 @@ namespace QuabeVia.Components.ToastNotifications
 			// value of that member.
 			ToastAction toastAction = Enum.TryParse(action, out ToastAction parsed) ? parsed : default;
 
+			_dispatcherProvider.Dispatcher.BeginInvoke((Action)(() =>
+			{
 			switch (toastAction)
 			{
 				case ToastAction.AcceptCall: AcceptCall(toastArgs["callId"]);
@@ -208,6 +211,7 @@ namespace QuabeVia.Components.ToastNotifications
 					_logService.Warn($"Unknown toast action {action}");
 					break;
 			}
+			}));
 		}
 
 		/// <summary>
@@ -460,9 +464,9 @@ namespace QuabeVia.Components.ToastNotifications
 		private void RemoveToast(string originalTag)
 		{
 			var tag = SanitizeTag(originalTag);
-			// Only the first match is hidden; an earlier toast with the same tag that was already
+			// Only the latest match is hidden; an earlier toast with the same tag that was already
 			// replaced in the Windows history stays in _toasts.
-			var toast = _toasts.FirstOrDefault(t => t.Tag.Equals(tag));
+			var toast = _toasts.LastOrDefault(t => t.Tag.Equals(tag));
 
 			if (toast != null)
 			{
