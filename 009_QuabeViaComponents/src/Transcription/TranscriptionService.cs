@@ -458,11 +458,17 @@ public class TranscriptionService : BindableBase, ITranscriptionService
             }
             else
             {
-                // Retries are only spent while this is the only pending item; with others waiting,
-                // a not-ready head is dropped as expired so it does not block them.
-                if (this._pendingItems.Count == 1 && targetItem.RetryCount < TranscriptionItem.MaxRetryCount)
+                // A not-ready head spends a retry and, with others waiting, moves to the end of the
+                // list so it does not block them; it is dropped as expired once retries run out.
+                if (targetItem.RetryCount < TranscriptionItem.MaxRetryCount)
                 {
                     ++targetItem.RetryCount;
+                    if (this._pendingItems.Count > 1)
+                    {
+                        this._pendingItems.Remove(targetItem);
+                        this._pendingItems.Add(targetItem);
+                    }
+
                     this.WaitAndRetryRequest(targetItem.WaitInterval);
                 }
                 else
