@@ -59,14 +59,15 @@ namespace QuabeVia.Components.VoiceRecording
 
                 _logService.Info("Start cloud upload " + recordingFile.LogPath, Loggers.Diagnostics);
                 // This only stops when the bytes are null and the file is also missing; the
-                // checksum and upload below use FileBytes.
+                // checksum and upload below use FileBytes, or the file content when those are null.
                 if (recordingFile.FileBytes == null && !File.Exists(recordingFile.Path))
                 {
                     _logService.Error("The file does not exist. " + recordingFile.LogPath);
                     return resp;
                 }
                 
-                var fileMd5 = _checksumService.ComputeChecksum(recordingFile.FileBytes);
+                var fileBytes = recordingFile.FileBytes ?? File.ReadAllBytes(recordingFile.Path);
+                var fileMd5 = _checksumService.ComputeChecksum(fileBytes);
                 var arHeader = new Dictionary<string, string>
                 {
                     { "checksum", fileMd5 },
@@ -79,7 +80,7 @@ namespace QuabeVia.Components.VoiceRecording
                     arHeader.Add("notes", JsonConvert.SerializeObject(notes));
                 
                 // Uploads under an .m4a name when the path is .mp4.
-                var response = await _restCallService.UploadFileAsync<string>(uri, arHeader, recordingFile.Path.Replace(".mp4", ".m4a"), recordingFile.FileBytes, "Failed to upload recording file");
+                var response = await _restCallService.UploadFileAsync<string>(uri, arHeader, recordingFile.Path.Replace(".mp4", ".m4a"), fileBytes, "Failed to upload recording file");
                 var responseChecksum = response.StatusMsg;
                 // Success depends on the response text equalling the checksum, so a 2xx response
                 // with another body still counts as a failure.
@@ -128,7 +129,8 @@ namespace QuabeVia.Components.VoiceRecording
                     return resp;
                 }
 
-                var fileMd5 = _checksumService.ComputeChecksum(recordingFile.FileBytes);
+                var fileBytes = recordingFile.FileBytes ?? File.ReadAllBytes(recordingFile.Path);
+                var fileMd5 = _checksumService.ComputeChecksum(fileBytes);
                 // V1 sends the checksum and the call details in the query string instead of in
                 // headers.
                 var uriWithMd5 = uri + "?checksum=" + fileMd5;
@@ -142,14 +144,14 @@ namespace QuabeVia.Components.VoiceRecording
                     var onHoldMediaIdStr = reconnectStrings.TryGetValue("ucID", out var onHoldMediaId) ? "&ucID=" + onHoldMediaId : string.Empty;
                     var originalCallTimestampStr = reconnectStrings.TryGetValue("ts", out var originalCallTimestamp) ? "&ts=" + originalCallTimestamp : string.Empty;
                     var originCallTimestampStr = reconnectStrings.TryGetValue("tsnow", out var originCallTimestamp) ? "&tsnow=" + originCallTimestamp : string.Empty;
-                    uriWithMd5 = $"{uriWithMd5}{onHoldMediaIdStr}{originalCallTimestampStr}{originCallTimestampStr}&ar={arStr}";
+                    uriWithMd5 = $"{uriWithMd5}{onHoldMediaIdStr}{originalCallTimestampStr}{originCallTimestampStr}&ar={Uri.EscapeDataString(arStr)}";
                 }
 
                 var response = await _restCallService.UploadFileAsync<string>(
                     uriWithMd5, 
                     new Dictionary<string, string>(), 
                     recordingFile.Path.Replace(".mp4", ".m4a"),
-                    recordingFile.FileBytes, 
+                    fileBytes, 
                     "Failed to upload recording file");
 
                 var responseChecksum = response.StatusMsg;
