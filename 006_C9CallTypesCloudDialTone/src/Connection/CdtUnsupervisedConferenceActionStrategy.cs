@@ -255,6 +255,11 @@ namespace C9CallTypes.CloudDialTone.Connection
                             FromC9Device = actionRequest.InvokeSource == InvokeSource.Ui
                         };
                     }
+                    else
+                    {
+                        _connectionStore.CreateFrom(existingConnection, existingConnection.Device,
+                            existingConnection.InvokeMode);
+                    }
                 }
 
             }

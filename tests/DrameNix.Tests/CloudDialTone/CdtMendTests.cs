@@ -73,5 +73,23 @@ namespace DrameNix.Tests.CloudDialTone
 
             Assert.Equal("Speed dial press ignored. Failed to allocate registered outbound extension.", Assert.Single(Fake.CallsOf(notifications)).Args[0]);
         }
+
+        [Fact]
+        public void AConsultOnALineWhileAnotherIsOnTransferHoldLeavesTheLineConnected()
+        {
+            var connections = new ConnectionStore();
+            ICdtExtensionAppearanceModel Line(string id) => Fake.Of<ICdtExtensionAppearanceModel>((n, a) => n switch { "get_C9RefNum" => id, "get_CallType" => CallType.CloudDialTone, _ => null });
+            connections.CreateCloudDialToneConnection(AudioDeviceTarget.LeftHandset, Line("CDT_5_1"), CloudDialToneInvokeMode.TransferHold);
+            var line = Line("CDT_5_2");
+            connections.CreateCloudDialToneConnection(AudioDeviceTarget.LeftHandset, line, CloudDialToneInvokeMode.Connect);
+            var strategy = new CdtUnsupervisedConferenceActionStrategy(connections,
+                Fake.Of<IAudioDeviceManager>((n, a) => n == "GetTargetDevice" ? AudioDeviceTarget.LeftHandset : null),
+                Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null));
+
+            var result = strategy.Execute(new CdtUnsupervisedConferenceActionRequest(line, CloudDialToneInvokeMode.CloudConsult, null, InvokeSource.Ui));
+
+            Assert.Null(result.ToConnect);
+            Assert.Equal(CloudDialToneInvokeMode.Connect, connections.Match<CloudDialToneConnection>("CDT_5_2")?.InvokeMode);
+        }
     }
 }
