@@ -193,9 +193,9 @@ namespace QuabeVia.Components.VoiceRecording
 
         private bool InQueue(string path)
         {
-            // Starts true, so if either query throws, the file is reported as queued and the
-            // caller deletes it.
-            var exists = true;
+            // Starts false, so if either query throws, the file is not reported as queued and the
+            // caller does not delete it.
+            var exists = false;
             var justFileName = SystemIo.PathGetFileNameWithoutExtension(path);
 
             try
