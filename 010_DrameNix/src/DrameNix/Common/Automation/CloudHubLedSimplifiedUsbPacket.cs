@@ -48,7 +48,7 @@ namespace DrameNix.Common.Automation
 
         public bool IsBlinking()
         {
-            return Color == BlinkColor;
+            return Color != BlinkColor;
         }
 
         public Color GetColor()
