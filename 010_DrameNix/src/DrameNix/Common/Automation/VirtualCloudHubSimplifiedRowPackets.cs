@@ -176,12 +176,12 @@ namespace DrameNix.Common.Automation
         public uint BlinkBackgroundColor { get; set; }
 
         /// <summary>
-        /// Returns true exactly when the background colour equals the blink background colour;
+        /// Returns true exactly when the background colour differs from the blink background colour;
         /// BlinkRateHz is not considered.
         /// </summary>
         public bool IsBlinking()
         {
-            return BackgroundColor == BlinkBackgroundColor;
+            return BackgroundColor != BlinkBackgroundColor;
         }
 
         public Color GetBackgroundColor()
