@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 using System.Windows.Interactivity;
 
 namespace DrameNix.Common.Behavior
@@ -42,10 +43,14 @@ namespace DrameNix.Common.Behavior
         {
             if (AssociatedObject.IsOpen)
             {
-                Rect windowBounds = new Rect(new Point(window.Left, window.Top), new Size(window.ActualWidth, window.ActualHeight));
-                // The popup rectangle uses its offsets from PlacementTarget and its set Width and
-                // Height. Both must be real numbers, not NaN, for the checks to work.
-                Rect popupBounds = new Rect(AssociatedObject.PlacementTarget.PointToScreen(new Point(AssociatedObject.HorizontalOffset, AssociatedObject.VerticalOffset)), new Size(AssociatedObject.Width, AssociatedObject.Height));
+                var source = PresentationSource.FromVisual(window);
+                Matrix toDevice = source?.CompositionTarget?.TransformToDevice ?? Matrix.Identity;
+                Rect windowBounds = Rect.Transform(new Rect(new Point(window.Left, window.Top), new Size(window.ActualWidth, window.ActualHeight)), toDevice);
+                // The popup rectangle uses its offsets from PlacementTarget (or its parent when no
+                // target is set) and its set Width and Height. Both must be real numbers, not NaN,
+                // for the checks to work.
+                UIElement target = AssociatedObject.PlacementTarget ?? AssociatedObject.Parent as UIElement;
+                Rect popupBounds = new Rect(target.PointToScreen(new Point(AssociatedObject.HorizontalOffset, AssociatedObject.VerticalOffset)), new Size(AssociatedObject.Width * toDevice.M11, AssociatedObject.Height * toDevice.M22));
 
                 if (!windowBounds.Contains(popupBounds))
                 {
@@ -55,7 +60,7 @@ namespace DrameNix.Common.Behavior
 
                 // Converted to a System.Drawing rectangle because the Windows Forms Screen API
                 // works in whole pixels. Coordinates are rounded by Convert.ToInt32.
-                var popupDrawingRectangle = new System.Drawing.Rectangle(new System.Drawing.Point(Convert.ToInt32(popupBounds.TopLeft.X), Convert.ToInt32(popupBounds.TopLeft.Y)), new System.Drawing.Size(Convert.ToInt32(AssociatedObject.Width), Convert.ToInt32(AssociatedObject.Height)));
+                var popupDrawingRectangle = new System.Drawing.Rectangle(new System.Drawing.Point(Convert.ToInt32(popupBounds.TopLeft.X), Convert.ToInt32(popupBounds.TopLeft.Y)), new System.Drawing.Size(Convert.ToInt32(popupBounds.Width), Convert.ToInt32(popupBounds.Height)));
                 var screenArea = System.Windows.Forms.Screen.GetWorkingArea(popupDrawingRectangle);
                 if (!screenArea.Contains(popupDrawingRectangle))
                 {
