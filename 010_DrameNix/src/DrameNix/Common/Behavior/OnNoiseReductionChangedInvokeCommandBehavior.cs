@@ -15,8 +15,8 @@ namespace DrameNix.Common.Behavior
         public static readonly DependencyProperty NoiseReductionChangedCommandProperty = DependencyProperty.Register(nameof(NoiseReductionChangedCommand), typeof(ICommand), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(ICommand)));
         public static readonly DependencyProperty NoiseReductionProperty = DependencyProperty.Register(nameof(NoiseReduction), typeof(object), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(object), PropertyChangedCallback));
         /// <summary>
-        /// Device shares the same change callback as NoiseReduction, so oldValue and newValue may
-        /// come from either property.
+        /// Device shares the same change callback as NoiseReduction; only NoiseReduction changes
+        /// are passed on to UpdateValue.
         /// </summary>
         public static readonly DependencyProperty DeviceDependencyProperty = DependencyProperty.Register(nameof(Device), typeof(object), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(object), PropertyChangedCallback));
 
@@ -40,6 +40,11 @@ namespace DrameNix.Common.Behavior
 
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (e.Property == DeviceDependencyProperty)
+            {
+                return;
+            }
+
             ((OnNoiseReductionChangedToInvokeCommandBehavior)d).UpdateValue(e.OldValue, e.NewValue);
         }
 
