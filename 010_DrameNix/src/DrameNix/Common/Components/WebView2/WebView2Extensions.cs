@@ -88,7 +88,7 @@ namespace DrameNix.Common.Components.WebView2
 
         private static void ExecuteAfterInitialization(this WebView2 webView2, Action<WebView2> onInitializationCompleted)
         {
-            if (webView2.IsInitialized)
+            if (webView2.CoreWebView2 != null)
             {
                 onInitializationCompleted(webView2);
                 return;
@@ -107,7 +107,7 @@ namespace DrameNix.Common.Components.WebView2
 
         private static Task ExecuteAfterInitialization(this WebView2 webView2, Func<WebView2, Task> onInitializationCompleted)
         {
-            if (webView2.IsInitialized)
+            if (webView2.CoreWebView2 != null)
             {
                 return onInitializationCompleted(webView2);
             }
@@ -147,12 +147,12 @@ namespace DrameNix.Common.Components.WebView2
             }
         }
 
-        private static void LogTraceResponse(object a, CoreWebView2WebResourceResponseReceivedEventArgs args, ILogService logService)
+        private static async void LogTraceResponse(object a, CoreWebView2WebResourceResponseReceivedEventArgs args, ILogService logService)
         {
             string responseText = null;
             try
             {
-                using var responseReader = new StreamReader(args.Response.GetContentAsync().Result!);
+                using var responseReader = new StreamReader((await args.Response.GetContentAsync())!);
                 responseText = responseReader.ReadToEnd();
             }
             catch
