@@ -444,7 +444,7 @@ namespace DrameNix.Common.Controls.AutoComplete
                 _view.Filter = null;
             }
             else if ((SelectedItem == null || ((IAutoCompletable)SelectedItem).Name != Text) &&
-                     ((IMultiAutoCompletable)SelectedItem)?.MultiSearch?.Contains(text) != true)
+                     (SelectedItem as IMultiAutoCompletable)?.MultiSearch?.Contains(text) != true)
             {
                 // Matching is a case-insensitive substring on Name; MultiSearch entries must match
                 // the whole lowered string exactly, e.g. "ab" matches Name "Cabin" but only
@@ -456,7 +456,7 @@ namespace DrameNix.Common.Controls.AutoComplete
                     {
                         if (!m.Name.ToLowerInvariant().Contains(val))
                         {
-                            return ((IMultiAutoCompletable)m).MultiSearch?.Select(p => p.ToLowerInvariant())
+                            return (m as IMultiAutoCompletable)?.MultiSearch?.Select(p => p.ToLowerInvariant())
                                 .Contains(val) == true;
                         }
 
