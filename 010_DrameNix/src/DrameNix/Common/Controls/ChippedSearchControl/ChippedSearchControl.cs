@@ -264,13 +264,12 @@ public class ChippedSearchControl : Control, INotifyPropertyChanged
 
     #region SearchEnabled handle
     /// <summary>
-    /// Registered as bool but exposed as string, so this getter's cast fails at run time whenever
-    /// it is read.
+    /// Registered as bool but exposed as string, so the value is converted in both directions.
     /// </summary>
     public string SearchEnabled
     {
-        get => (string)GetValue(dp: SearchEnabledProperty);
-        set => SetValue(dp: SearchEnabledProperty, value: value);
+        get => GetValue(dp: SearchEnabledProperty)?.ToString();
+        set => SetValue(dp: SearchEnabledProperty, value: Convert.ToBoolean(value));
     }
     #endregion
 
@@ -576,6 +575,7 @@ public class ChippedSearchControl : Control, INotifyPropertyChanged
         // either end.
         var initialCurrentPosition = source.IndexOf(item: SelectedItem);
         var currentPosition = isForwardMove ? initialCurrentPosition + 1 : initialCurrentPosition - 1;
+        var steps = 0;
 
         for (;;)
         {
@@ -589,7 +589,7 @@ public class ChippedSearchControl : Control, INotifyPropertyChanged
             }
 
             // Stops after a full lap with no selectable item, leaving the selection unchanged.
-            if (initialCurrentPosition == currentPosition)
+            if (initialCurrentPosition == currentPosition || steps++ >= source.Count)
             {
                 break;
             }
