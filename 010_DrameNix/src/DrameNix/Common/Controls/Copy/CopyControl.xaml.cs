@@ -1,6 +1,8 @@
 using JetBrains.Annotations;
+using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -65,9 +67,18 @@ public class CopyControl : Button, INotifyPropertyChanged
         TextIsCopied = true;
         // Disabling hit testing blocks repeat clicks until the copied state resets.
         IsHitTestVisible = false;
-        // Clipboard.SetText throws on a null TextToCopy, leaving the button disabled with
-        // TextIsCopied still true.
-        Clipboard.SetText(text: TextToCopy);
+        // Clipboard.SetText throws on a null TextToCopy or a clipboard held elsewhere; the
+        // copied state and hit testing are then restored at once.
+        try
+        {
+            Clipboard.SetText(text: TextToCopy);
+        }
+        catch (Exception ex) when (ex is ArgumentNullException || ex is ExternalException)
+        {
+            TextIsCopied = false;
+            IsHitTestVisible = true;
+            return;
+        }
         // Continues on the UI thread, so the properties can be reset without dispatching.
         await Task.Delay(millisecondsDelay: 3 * 1000);
         TextIsCopied = false;
