@@ -171,7 +171,7 @@ namespace DrameNix.Common.Controls.MultiSelectComboBox
                 // list.
                 InnerItems = itemSource;
                 // An empty source makes All return true, so AllSelected is true.
-                AllSelected = InnerItems.All(i => i.Selected);
+                AllSelected = InnerItems.All(i => i.Selected) ? true : InnerItems.All(i => !i.Selected) ? (bool?)false : null;
             }
             else
             {
@@ -261,11 +261,11 @@ namespace DrameNix.Common.Controls.MultiSelectComboBox
             if (!(SelectedItems is IList selectedItems)) return;
             if (InnerItems == null) return;
 
-            // Entries are matched to wrappers by ToString text, and only the first wrapper with
-            // that text is ticked; the unticking pass below uses the list's own Contains instead.
+            // Entries are matched to wrappers by Equals, and only the first matching wrapper is
+            // ticked; the unticking pass below uses the list's own Contains.
             foreach (var item in selectedItems)
             {
-                var innerItem = InnerItems.FirstOrDefault(f => f.Context.ToString() == item.ToString());
+                var innerItem = InnerItems.FirstOrDefault(f => Equals(f.Context, item));
 
                 if (innerItem != null && !innerItem.Selected)
                 {
