@@ -322,14 +322,14 @@ namespace DrameNix.Common.Controls.TextDiff
         return;
       }
 
-      var curPoint = _richTextBox.Document.ContentStart;
+      var curPoint = _richTextBox?.Document.ContentStart;
 
       var markers = new List<Modification>();
 
       while (curPoint != null)
       {
-        // Offsets are taken from this text position with a shared offset, so the marks line up
-        // only while the whole text sits in one run, as CleanUp leaves it.
+        // Offsets count FullText characters from the first text position and are mapped across
+        // runs and line breaks, so the diffs are walked once.
         if (curPoint.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
         {
           foreach (var diff in diffs)
@@ -345,8 +345,8 @@ namespace DrameNix.Common.Controls.TextDiff
               if (diff.Operation.IsDelete
                   && DiffMode == DiffMode.InsertAndDelete)
               {
-                var tpStart = curPoint.GetPositionAtOffset(offset);
-                var tpEnd = tpStart.GetPositionAtOffset(diff.Text.Length);
+                var tpStart = GetPointerAtCharOffset(curPoint, offset);
+                var tpEnd = GetPointerAtCharOffset(curPoint, offset + diff.Text.Length);
 
                 var range = new TextRange(tpStart, tpEnd);
 
@@ -357,8 +357,8 @@ namespace DrameNix.Common.Controls.TextDiff
               }
               else if (diff.Operation.IsInsert)
               {
-                var tpStart = curPoint.GetPositionAtOffset(offset);
-                var tpEnd = tpStart.GetPositionAtOffset(diff.Text.Length);
+                var tpStart = GetPointerAtCharOffset(curPoint, offset);
+                var tpEnd = GetPointerAtCharOffset(curPoint, offset + diff.Text.Length);
 
                 var range = new TextRange(tpStart, tpEnd);
 
@@ -368,6 +368,8 @@ namespace DrameNix.Common.Controls.TextDiff
               }
             }
           }
+
+          break;
         }
 
         curPoint = curPoint.GetNextContextPosition(LogicalDirection.Forward);
@@ -389,6 +391,37 @@ namespace DrameNix.Common.Controls.TextDiff
           marker.Range.ApplyPropertyValue(Inline.TextDecorationsProperty, originalTextModifiers);
         }
       }
+    }
+
+    private TextPointer GetPointerAtCharOffset(TextPointer start, int charOffset)
+    {
+      var text = FullText ?? string.Empty;
+      var index = 0;
+      var pointer = start;
+      var last = start;
+      while (pointer != null)
+      {
+        if (pointer.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
+        {
+          while (index < charOffset && index < text.Length && (text[index] == '\r' || text[index] == '\n'))
+          {
+            index++;
+          }
+
+          var runLength = pointer.GetTextRunLength(LogicalDirection.Forward);
+          if (charOffset <= index + runLength)
+          {
+            return pointer.GetPositionAtOffset(charOffset - index);
+          }
+
+          index += runLength;
+          last = pointer.GetPositionAtOffset(runLength);
+        }
+
+        pointer = pointer.GetNextContextPosition(LogicalDirection.Forward);
+      }
+
+      return last;
     }
 
     private void UpdateOriginalText(string newOriginalText)
