@@ -916,9 +916,9 @@ namespace C9ButtonBoard.Wpf.Services
                     {
                         foreach (var pbxButtonBoxPrintItem in pbxButtonBoxPrintItems)
                         {
-                            // The || stops float updates once one has succeeded, so later items in
-                            // this call are not refreshed here.
-                            floatUpdated = floatUpdated || FloatService.UpdatePbxFloatState(Storage.CurrentPage, ButtonBox.InRange(pbxButtonBoxPrintItem.BoardIndex, Storage.CurrentPage), pbxButtonBoxPrintItem);
+                            // The float update runs for every item, and floatUpdated records
+                            // whether any of those updates reported a change.
+                            floatUpdated = FloatService.UpdatePbxFloatState(Storage.CurrentPage, ButtonBox.InRange(pbxButtonBoxPrintItem.BoardIndex, Storage.CurrentPage), pbxButtonBoxPrintItem) || floatUpdated;
                         }
                     }
                     //Float Update does not need to publish on Cloud Hub
