@@ -197,9 +197,8 @@ namespace C9ButtonBoard.Services
                 if (currentItem.PrintIndex == -1)
                 {
                     var item = floatFreeSpots.FirstOrDefault(x => !x.Value);
-                    // FirstOrDefault returns (0,false) when no slot is free. The item then stays
-                    // at -1 and is not shown.
-                    if (!item.Equals(default(KeyValuePair<int, bool>)))
+                    // When no slot is free, the item stays at -1 and is not shown.
+                    if (floatFreeSpots.Any(x => !x.Value))
                     {
                         currentItem.PrintIndex = item.Key;
                         // Marks the slot as taken so the next item does not get the same one.
