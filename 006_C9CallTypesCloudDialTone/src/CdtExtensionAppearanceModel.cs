@@ -1911,7 +1911,7 @@ namespace C9CallTypes.CloudDialTone
         private void ResetVolumeWhenConfEnds(ICdtExtensionAppearanceModel leg2)
         {
             // The cached value is clamped to 0..30. When it equals the current level the setter
-            // would do nothing, so the gateway is set directly; that call uses this head's volume.
+            // would do nothing, so the gateway is set directly to the leg's own volume.
             if(leg2.CachedVolume != null)
             {
                 int newVolume = Math.Max(0, Math.Min(30, (int) leg2.CachedVolume));
@@ -1922,7 +1922,7 @@ namespace C9CallTypes.CloudDialTone
                 else
                 {
                     // Fail safe - Ensure gateway volume is set
-                    GatewayService.DirectSetChannelVolume(leg2.C9RefNum, GetVolume());
+                    GatewayService.DirectSetChannelVolume(leg2.C9RefNum, leg2.GetVolume());
                 }
 
                 leg2.CachedVolume = null;

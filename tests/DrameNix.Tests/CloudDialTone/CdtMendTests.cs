@@ -19,6 +19,7 @@ using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Contracts.Contacts;
 using DrariRia.Dto;
 using DrameNix.Tests.Components;
+using C9StateMachine;
 using MineTra.Contracts;
 using Xunit;
 
@@ -90,6 +91,21 @@ namespace DrameNix.Tests.CloudDialTone
 
             Assert.Null(result.ToConnect);
             Assert.Equal(CloudDialToneInvokeMode.Connect, connections.Match<CloudDialToneConnection>("CDT_5_2")?.InvokeMode);
+        }
+
+        [Fact]
+        public void ALineOnHoldIsUnsubscribedAndGoesOffline()
+        {
+            var extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n == "get_IHoldRecallEnabled" ? true : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new DrameNix.Common.Components.UserPreferences.General() : null);
+            var manager = Fake.Of<ICdtManager>((n, a) => n == "get_PrivacyService" ? Fake.Of<DrameNix.Common.IPrivacyService>() : null);
+            var line = Build<CdtExtensionAppearanceModel>(manager, extension, preferences, new CdtAppearance { C9RefNum = "CDT_6_1" }, 1);
+            line.State = CdtState.Idle;
+            line.State = CdtState.IHold;
+
+            line.UnSubscribe();
+
+            Assert.True(line.State.IsOffline);
         }
     }
 }
