@@ -39,11 +39,10 @@ namespace QuabeVia.Components.RemoteControl.MessageBroadcasters
         private void CleanupExistingRetries(CallStatus message)
         {
             // Keyed by appearance when dial-tone info is present, otherwise by connection
-            // reference; a retry whose message lacks the matching part would throw a
-            // NullReferenceException in this lookup.
+            // reference; a retry whose message lacks the matching part is skipped in this lookup.
             var findRetry = message.DialToneInfo != null
-                ? RetryList.FirstOrDefault(r => r.Message.CallStatus.DialToneInfo.Appearance == message.DialToneInfo.Appearance)
-                : RetryList.FirstOrDefault(r => r.Message.CallStatus.ConnectionId.C9RefNumber == message.ConnectionId.C9RefNumber);
+                ? RetryList.FirstOrDefault(r => r.Message.CallStatus.DialToneInfo != null && r.Message.CallStatus.DialToneInfo.Appearance == message.DialToneInfo.Appearance)
+                : RetryList.FirstOrDefault(r => r.Message.CallStatus.ConnectionId != null && r.Message.CallStatus.ConnectionId.C9RefNumber == message.ConnectionId.C9RefNumber);
             // Only the first match is removed, which is enough while each key holds at most one
             // retry.
             if (findRetry == null) 
