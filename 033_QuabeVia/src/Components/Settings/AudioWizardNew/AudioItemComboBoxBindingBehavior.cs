@@ -118,7 +118,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
         {
             if (AudioDeviceManager != null && C9DeviceManager != null)
             {
-                var audioItem = AssociatedObject.DataContext as IAudioItem;
+                var audioItem = AssociatedObject?.DataContext as IAudioItem;
 
                 if (audioItem != null)
                 {
