@@ -449,7 +449,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         _eventAggregator.GetEvent<ButtonCreated>().Subscribe(OnButtonCreated);
         _eventAggregator.GetEvent<ButtonDeleted>().Subscribe(OnButtonDeleted);
         _eventAggregator.GetEvent<ButtonLabelChanged>().Subscribe(OnButtonLabelChanged);
-        _eventAggregator.GetEvent<CloseButtonBoardFlyout>().Subscribe(OnCloseFlyout, ThreadOption.BackgroundThread);
+        _eventAggregator.GetEvent<CloseButtonBoardFlyout>().Subscribe(OnCloseFlyout, ThreadOption.UIThread);
         _buttonBoardPreferenceCacheService.ButtonBoardPreferenceSaved += OnButtonBoardPreferenceSaved;
         _buttonBoardService.DeviceInitialized += OnDeviceInitialized;
         _buttonBoardService.RefreshButtonBoardSetting += ButtonBoardManagerOnRefreshButtonBoardSetting;
@@ -810,7 +810,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
 
         var initDevice = false;
 
-        if (deviceName.Equals("C9ButtonBoard"))
+        if (deviceName.Equals("C9ButtonBoard") && _userInfoCacheService.Value != null)
         {
             // A C9ButtonBoard is 858 wide and holds 24 buttons per page. For example, 25 pages
             // gives 600 buttons.
