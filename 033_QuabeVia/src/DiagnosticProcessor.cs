@@ -433,7 +433,9 @@ namespace QuabeVia
 			}
 			if (e.TestNumber == 1)
 			{
-				_logUploadService.GetUploadTask(e.Type).ContinueWith(
+				var uploadTask = _logUploadService.GetUploadTask(e.Type);
+				uploadTask.Start();
+				uploadTask.ContinueWith(
 					x =>
 					{
 						// Reading x.Result inside the continuation rethrows if the upload task
