@@ -50,13 +50,13 @@ namespace C9CallTypes.Hoot.ActivityRecord
                 .Where(uar => uar.File != null && uar.File.StartsWith(filename))
                 .ToList();
 
-            // Only records of Hoot type build activity records. If there are none, nothing is
-            // uploaded and Process returns false.
+            // Only records of Hoot type build activity records. If there are none, or none carries
+            // this file's name, nothing is uploaded and Process returns false.
             var allCallRecords = fileRecords
                 .Where(ua => ua.CrType == CallRecordType.Hoot.ToString())
                 .ToList();
 
-            if (allCallRecords.Any())
+            if (allCallRecords.Any() && filedRecords.Any())
             {
                 processedCallRecord = ProcessHoot(queueItem, filedRecords.First(), allCallRecords, queueItem.FileBytes);
             }
