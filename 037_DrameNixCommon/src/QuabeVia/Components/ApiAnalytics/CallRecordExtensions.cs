@@ -134,9 +134,9 @@ namespace QuabeVia.Components.ApiAnalytics
             if (string.IsNullOrEmpty(fileName))
                 return CallRecordType.Undefined;
 
-            // Throws if the name without its extension is shorter than three characters. The match
+            // A name without its extension shorter than three characters gives Undefined. The match
             // ignores case, e.g. "svc_123.mp4" gives "SVC" and Ringdown.
-            var crType = Path.GetFileNameWithoutExtension(fileName).Substring(0, 3).ToUpper();
+            var crType = Path.GetFileNameWithoutExtension(fileName).PadRight(3).Substring(0, 3).ToUpper();
 
             switch (crType)
             {
