@@ -88,7 +88,7 @@ namespace QuabeVia.Components.SocketObjectMonitor
 
 		private static bool IsJsonStart(string line)
 		{
-			return line.EndsWith("[");
+			return line.StartsWith("[") && line.IndexOf(']') > 1 && line.EndsWith("[");
 		}
 
 		private static string GetTimestamp(string line)
