@@ -111,8 +111,8 @@ namespace QuabeVia.Components.VoiceRecording
                     {
                         recordingFile = recording;
                         recordingFileName = SystemIo.PathGetFileName(recording.Path);
-                        // A queue entry whose file no longer exists is skipped without any delay
-                        // or timestamp update.
+                        // A queue entry whose file no longer exists has its cloud upload status
+                        // updated, so it is not handed out again.
                         if (recording.FileExists())
                         {
                             var uploadResult = Upload(recording);
@@ -177,6 +177,11 @@ namespace QuabeVia.Components.VoiceRecording
                             // This also runs with a zero delay for the other failures. It can
                             // throw on cancellation, which is handled by the catches below.
                             _taskFactory.Delay(TimeSpan.FromMilliseconds(delayMs), CancellationTokenSource.Token).WaitAndHandleException();
+                        }
+                        else
+                        {
+                            _blockingFileCollection.UpdateCloudUploadStatus(recording);
+                            _logService.Error("File missing " + recording.LogPath + ", failureReason=fileMissing");
                         }
                     }
                     else  //the queue is empty
