@@ -33,8 +33,8 @@ namespace C9CallTypes.Intercom.Compliance
             requestValue.Append(",vcName=" + Request.C9ReferenceNumber);
             // Active and online user lists are read from the current socket sessions when the
             // string is built.
-            requestValue.Append(",crActive=" + SocketObject.Sessions.GetActiveUsersString());
-            requestValue.Append(",users=" + SocketObject.Sessions.GetOnlineUsersString());
+            requestValue.Append(",crActive=" + SocketObject?.Sessions.GetActiveUsersString());
+            requestValue.Append(",users=" + SocketObject?.Sessions.GetOnlineUsersString());
             requestValue.Append($",iface={ParentCallRecord.Device.ToiFace()}");
 
             // The file and the opus extension are only written when a recording file name exists.
