@@ -337,7 +337,7 @@ namespace C9CallTypes.Intercom
         public static List<FarEndUserInformation> EndUsersFromSo(SocketObject socketObject, UserInfo userInfo)
         {
             return socketObject.Sessions
-               .Where((x) => x.Uname != null && !x.Unamef.Equals(userInfo.UserName, StringComparison.InvariantCultureIgnoreCase))
+               .Where((x) => x.Uname != null && !string.Equals(x.Unamef, userInfo.UserName, StringComparison.InvariantCultureIgnoreCase))
                .Select(e => new FarEndUserInformation
                {
                    Name = e.Uname,
