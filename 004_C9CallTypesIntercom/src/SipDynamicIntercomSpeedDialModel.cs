@@ -243,18 +243,29 @@ namespace C9CallTypes.Intercom
                             // Set IsRequesting before creating the source; together they stop a
                             // second press from starting a parallel request.
                             _cancellationTokenSource = new CancellationTokenSource();
-                            await _dynamicIntercomService.RequestSipIntercom(User, invokeSource, this,
-                                audioDeviceTarget, _cancellationTokenSource);
-                            // Cancelling after the await tells anything still holding the token
-                            // that this request is over; the null below lets the next invoke start
-                            // fresh.
-                            if (_cancellationTokenSource.IsCancellationRequested == false)
+                            try
                             {
-                                _cancellationTokenSource.Cancel();
-                                _cancellationTokenSource.Dispose();
+                                await _dynamicIntercomService.RequestSipIntercom(User, invokeSource, this,
+                                    audioDeviceTarget, _cancellationTokenSource);
                             }
+                            catch
+                            {
+                                IsRequesting = false;
+                                throw;
+                            }
+                            finally
+                            {
+                                // Cancelling after the await tells anything still holding the token
+                                // that this request is over; the null below lets the next invoke start
+                                // fresh, even when the request threw.
+                                if (_cancellationTokenSource.IsCancellationRequested == false)
+                                {
+                                    _cancellationTokenSource.Cancel();
+                                    _cancellationTokenSource.Dispose();
+                                }
 
-                            _cancellationTokenSource = null;
+                                _cancellationTokenSource = null;
+                            }
                         }
                         else
                         {
