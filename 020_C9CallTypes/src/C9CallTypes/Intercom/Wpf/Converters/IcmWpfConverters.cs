@@ -111,9 +111,9 @@ namespace C9CallTypes.Intercom.Wpf.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // A hard cast: a non-list value such as UnsetValue throws here rather than returning
-            // false; only null is handled.
-            var users = (IList<IDynamicIntercomUser>)values[0];
+            // A value that is not an IList of users (such as UnsetValue) yields null and returns
+            // false.
+            var users = values[0] as IList<IDynamicIntercomUser>;
             if (users == null)
             {
                 return false;
