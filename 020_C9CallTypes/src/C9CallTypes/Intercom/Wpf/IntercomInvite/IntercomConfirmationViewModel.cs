@@ -57,7 +57,7 @@ public class IntercomConfirmationViewModel : BindableBase, IIntercomConfirmation
         // Accepts one or more runs of letters or digits, each followed by optional whitespace, so
         // a label cannot start with a space or be empty; "Desk 2" matches and " Desk" or "Desk-2"
         // do not.
-        _isValidLabelRegEx = new Regex("^([A-Za-z0-9]{1,}\\s*)+$");
+        _isValidLabelRegEx = new Regex("^[A-Za-z0-9][A-Za-z0-9\\s]*$");
         _paginationService = paginationService;
         _userInfoCacheService = userInfoCacheService;
         _invitationService = invitationService;
