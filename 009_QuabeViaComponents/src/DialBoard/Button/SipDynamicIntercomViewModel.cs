@@ -402,13 +402,13 @@ namespace QuabeVia.Components.DialBoard.Button
             }
 
             // With no valid transition, and our channel or mic still active, the state is forced
-            // to offline (far end present) or idle and the call is disconnected, so the button
+            // to idle (far end present) or offline and the call is disconnected, so the button
             // does not stay stuck. With our side inactive the update is only logged.
             if (stateChange.Actions.Contains(TransitionAction.Invalid))
             {
                 if (meActive || myMicOn)
                 {
-                    State = hasFarend ? IntercomState.Offline : IntercomState.Idle;
+                    State = hasFarend ? IntercomState.Idle : IntercomState.Offline;
 
                     ButtonStore.OnConnectionStrategyInvoke<IntercomConnection, SipDynamicIntercomConnectionResult>(
                         new SipDynamicIntercomConnectionRequest(this, IntercomInvokeMode.Disconnect)
