@@ -51,6 +51,11 @@ namespace QuabeVia.Components.CallWell
                     return currentCallWellItem;
                 }
 
+                if (currentCallWellItem is IntercomRequestCallWellItem ircwi && ReferenceEquals(ircwi.Request, intercomConnection.Underlying))
+                {
+                    return currentCallWellItem;
+                }
+
                 // SIP intercom call info means an incoming request, which gets a request slot
                 // instead of a normal intercom slot.
                 if (intercomConnection.Underlying is SipIntercomCallInfo)
