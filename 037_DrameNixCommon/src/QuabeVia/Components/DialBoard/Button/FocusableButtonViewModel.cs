@@ -373,8 +373,8 @@ namespace QuabeVia.Components.DialBoard.Button
                             currentActiveCallRefList == false)
                         {
                             this._focusModeVolume = focusVolume;
-                            // Unlike the other branches, no PropertyChanged is raised here, so
-                            // bindings to FocusModeVolume are not refreshed.
+                            this.RaisePropertyChanged(nameof(this.FocusModeVolume));
+
                             this.VolumeChanged(currentVolume, this.GetVolume());
 
                             return FocusModeVolumeOutcome.VolumeChangedFocusModeVolumeSet;
