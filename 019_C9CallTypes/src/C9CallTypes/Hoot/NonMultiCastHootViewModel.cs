@@ -658,7 +658,7 @@ namespace C9CallTypes.Hoot
                             CloudHubService.UpdateButton(this, false);
                             TryUpdateActivitiesList(oldState, newState);
                             CloudHubService.UpdateButton(this, false);
-                        });
+                        }, TaskScheduler.FromCurrentSynchronizationContext());
                     }
                     else
                     {
