@@ -852,7 +852,7 @@ namespace QuabeVia.Components.DialBoard.Button
                             CloudHubService.UpdateButton(this);
                             TryUpdateActivitiesList(oldState, newState);
                             CloudHubService.UpdateButton(this);
-                        }); 
+                        }, TaskScheduler.FromCurrentSynchronizationContext());
                     }
                     else
                     {
