@@ -648,7 +648,7 @@ namespace QuabeVia.Components.DialBoard.Button
 							TryUpdateActivitiesList(oldState, newState);
 							DeviceInUse = !newState.IsOffline && !newState.IsActive;
 							RaisePropertyChanged(nameof(State));
-						});
+						}, TaskScheduler.FromCurrentSynchronizationContext());
 					}
 					else
 					{
