@@ -123,6 +123,9 @@ namespace QuabeVia.Components.DialBoard
                 return;
 
             _numberOfVisibleRows = 0;
+            // The rows below are reset to all visible, so Calculate must redistribute them even at
+            // an unchanged height.
+            _previousHeight = 0;
             // Removing each handler before adding it keeps one subscription per event, since Setup
             // can run many times on the same objects.
             InnerGrid.SizeChanged -= OnSizeChanged;
@@ -297,7 +300,8 @@ namespace QuabeVia.Components.DialBoard
             // Math.Min keeps rowsToHide at or above zero when there is room for more rows than are
             // visible.
             double rowsForDisplay = Math.Min( Math.Floor(InnerGrid.ActualHeight / 45), rowsAvailable);
-            double rowsToHide = rowsAvailable - rowsForDisplay;
+            // At least one hidable row stays visible, so the scroll and show steps always find one.
+            double rowsToHide = Math.Min(rowsAvailable - rowsForDisplay, Math.Max(_hidableRows.Count - 1, 0));
 
             // A hidable row counts as hidden when its star height is 0, which is the only way this
             // class hides a row.
