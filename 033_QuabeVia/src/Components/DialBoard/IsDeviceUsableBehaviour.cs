@@ -8,7 +8,7 @@ namespace QuabeVia.Components.DialBoard
 {
     /// <summary>
     /// When the border is left-clicked, asks the audio device manager whether the bound device is
-    /// usable.
+    /// usable, and runs ShowDeviceNotUsableNotificationCommand when it is not.
     /// </summary>
     public class IsDeviceUsableBehaviour : Behavior<Border>
     {
@@ -53,7 +53,10 @@ namespace QuabeVia.Components.DialBoard
         /// </summary>
         private void AssociatedObjectOnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            AudioDeviceManager.IsDeviceUsable(AudioDevice.DeviceDestination);
+            if (!AudioDeviceManager.IsDeviceUsable(AudioDevice.DeviceDestination))
+            {
+                ShowDeviceNotUsableNotificationCommand?.Execute(null);
+            }
         }
 
         protected override void OnDetaching()
