@@ -60,8 +60,8 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                 // A local copy is captured because OnUnload nulls and disposes the field before
                 // the query may finish.
                 var localTokenSource = _cancellationTokenSource;
-                // The continuation carries the token, so cancelling before completion stops it
-                // from running at all.
+                // The continuation carries no token, so it also runs after a cancel and resets the
+                // chain.
                 job.StartQueryAsync(_cancellationTokenSource).ContinueWith((Task<bool> r) =>
                 {
                     // The query finishes off the UI thread. Navigation is marshalled back to the
@@ -70,7 +70,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                     {
                         // The chain advances only on a true result when there was no cancellation.
                         // Any other outcome resets the whole chain.
-                        if (r.IsCompleted && r.Result && !localTokenSource.IsCancellationRequested)
+                        if (r.Status == TaskStatus.RanToCompletion && r.Result && !localTokenSource.IsCancellationRequested)
                         {
                             var param = _parameter;
                             CloseCommand.Execute(null);
@@ -84,7 +84,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                         }
                     }));
                 },
-                localTokenSource.Token);
+                CancellationToken.None);
             }
             else
             {
