@@ -160,7 +160,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
             // is never true.
             var currentUserFirmId = Parameter.Self.Groups.FirstOrDefault()?.FirmId ?? string.Empty;
             // Every loaded group takes the firm name and id from the target user's organisation.
-            // IsInternal compares the group id with the current user's firm id.
+            // IsInternal compares the target user's firm id with the current user's firm id.
             var groups = groupGetResponse.Resources.Select(g => new ButtonCreationFirmGroup(g.GroupId,
                 g.GroupName,
                 g.Addresses != null ? g.Addresses.FirstOrDefault().Locality : string.Empty,
@@ -168,7 +168,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
                 Parameter.TargetUser.User.Org.C9FirmName,
                 Parameter.TargetUser.User.Org.C9FirmId,
                 g.PeopleIds,
-                g.GroupId == currentUserFirmId))
+                Parameter.TargetUser.User.Org.C9FirmId == currentUserFirmId))
             .ToList();
 
             // Replacing the groups here feeds the choose-target-group step that follows.
