@@ -434,9 +434,9 @@ namespace QuabeVia.Components.GlobalSearch
             _allConnectionTask = _buttonConnectionManager.LoadSlimAsync(localCancellationTokenSource)
                 .ContinueWith(t =>
                 {
-                    // IsCompleted is also true for faulted tasks. In that case t.Result would
-                    // throw inside the dispatcher callback.
-                    if (t.IsCompleted)
+                    // Only a load that ran to completion has a result to read, so a failed load
+                    // leaves the cached list unset.
+                    if (t.Status == TaskStatus.RanToCompletion)
                     {
                         // Results are stored on the dispatcher thread, the same thread where
                         // searches read _allConnections and _allSelfGroups.
@@ -460,10 +460,13 @@ namespace QuabeVia.Components.GlobalSearch
                 {
                     _dispatcherProvider.Dispatcher.BeginInvoke(() =>
                         {
-                            var result = t.Result
-                                .Data
-                                .ToList();
-                            _allSelfGroups = result;
+                            if (t.Status == TaskStatus.RanToCompletion)
+                            {
+                                var result = t.Result
+                                    .Data
+                                    .ToList();
+                                _allSelfGroups = result;
+                            }
                             _allSelfGroupTask = null;
                         });
                 }
