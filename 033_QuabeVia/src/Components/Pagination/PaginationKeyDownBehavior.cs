@@ -106,10 +106,12 @@ namespace QuabeVia.Components.Pagination
 			if (e.Key == Key.Down)
 			{
 				PaginationService.PageNavigation(true);
+				e.Handled = true;
 			}
 			else if (e.Key == Key.Up)
 			{
 				PaginationService.PageNavigation(false);
+				e.Handled = true;
 			}
 			else if (e.Key == Key.Return)
 			{
