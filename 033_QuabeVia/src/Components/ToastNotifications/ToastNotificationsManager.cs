@@ -134,7 +134,8 @@ namespace QuabeVia.Components.ToastNotifications {
             eventAggregator.GetEvent<BB24ListenerOnlyToastEvent>()
                 .Subscribe(
                     e => {
-                        _bb24ListenerOnlyNotification.OnNext(e);
+                        if (!_bb24ListenerOnlyNotification.IsDisposed)
+                            _bb24ListenerOnlyNotification.OnNext(e);
                     },
                     ThreadOption.BackgroundThread);
 
@@ -214,7 +215,7 @@ namespace QuabeVia.Components.ToastNotifications {
 
         /// <summary>
         /// Disposing the subject stops throttled notifications after logoff. A BB24 event published
-        /// after this point would throw when OnNext is called.
+        /// after this point is dropped.
         /// </summary>
         public void OnLogoff() {
             _logService.Debug("ToastNotificationService: OnLogoff started.");
@@ -285,31 +286,33 @@ namespace QuabeVia.Components.ToastNotifications {
                 parsedAction = ToastAction.None;
             }
 
-            switch (parsedAction) {
-                case ToastAction.AcceptCall:
-                    // "callId" is added by CreateIncomingCallToast. It is present only on call
-                    // toasts, so the call actions must only appear on toasts built that way.
-                    AcceptCall(args["callId"]);
-                    break;
-                case ToastAction.IgnoreCall:
-                    IgnoreCall(args["callId"]);
-                    break;
-                case ToastAction.AcceptDialTone:
-                    _speedDialExtensionManager.AcceptCallAsync(args["callId"]);
-                    break;
-                case ToastAction.SilenceDialTone:
-                    _speedDialExtensionManager.SilenceCall(args["callId"]);
-                    break;
-                case ToastAction.LogOffAccept:
-                    _logOffScheduler.OnNotificationBalloonClosing(LogOffBalloonCloseAction.Ok);
-                    break;
-                case ToastAction.LogOffExtend:
-                    _logOffScheduler.OnNotificationBalloonClosing(LogOffBalloonCloseAction.Extend);
-                    break;
-                default:
-                    _logService.Warn($@"Unknown toast action {action}");
-                    break;
-            }
+            _dispatcherProvider.Dispatcher.BeginInvoke(() => {
+                switch (parsedAction) {
+                    case ToastAction.AcceptCall:
+                        // "callId" is added by CreateIncomingCallToast. It is present only on call
+                        // toasts, so the call actions must only appear on toasts built that way.
+                        AcceptCall(args["callId"]);
+                        break;
+                    case ToastAction.IgnoreCall:
+                        IgnoreCall(args["callId"]);
+                        break;
+                    case ToastAction.AcceptDialTone:
+                        _speedDialExtensionManager.AcceptCallAsync(args["callId"]);
+                        break;
+                    case ToastAction.SilenceDialTone:
+                        _speedDialExtensionManager.SilenceCall(args["callId"]);
+                        break;
+                    case ToastAction.LogOffAccept:
+                        _logOffScheduler.OnNotificationBalloonClosing(LogOffBalloonCloseAction.Ok);
+                        break;
+                    case ToastAction.LogOffExtend:
+                        _logOffScheduler.OnNotificationBalloonClosing(LogOffBalloonCloseAction.Extend);
+                        break;
+                    default:
+                        _logService.Warn($@"Unknown toast action {action}");
+                        break;
+                }
+            });
         }
 
         /// <summary>
@@ -576,14 +579,14 @@ namespace QuabeVia.Components.ToastNotifications {
         }
 
         /// <summary>
-        /// Only the first toast with a matching tag is hidden and removed. If a tag was shown
+        /// Only the latest toast with a matching tag is hidden and removed. If a tag was shown
         /// twice, the older entry stays in the list.
         /// </summary>
         private void RemoveToast(string originalTag) {
             var tag = SanitizeTag(originalTag);
             // _toasts is a plain List accessed from background and publisher threads without
             // locking.
-            var toasts = _toasts.FirstOrDefault(t => t.Tag.Equals(tag));
+            var toasts = _toasts.LastOrDefault(t => t.Tag.Equals(tag));
             if (toasts != null) {
                 ToastNotifier?.Hide(toasts);
                 _toasts.Remove(toasts);
