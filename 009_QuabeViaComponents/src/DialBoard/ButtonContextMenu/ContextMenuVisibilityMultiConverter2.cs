@@ -9,7 +9,7 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
 
     /// <summary>
     /// Simpler variant: it sets Visible when slot 0 is true and otherwise leaves the target
-    /// unchanged. The cast throws if slot 0 is unset or not a bool.
+    /// unchanged, also when slot 0 is unset or not a bool.
     /// </summary>
     public class ContextMenuVisibilityMultiConverter2 : CachedMarkupExtension, IMultiValueConverter
     {
@@ -21,7 +21,7 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
                 return Binding.DoNothing;
             }
 
-            if(!(bool) values[0])
+            if(!(values[0] is bool flag) || !flag)
             {
                 return Binding.DoNothing;
             }
