@@ -364,7 +364,6 @@ namespace QuabeVia.Components.Authentication.SAMLSso
         private static void AddBrowserArgumentsForSso(StringBuilder builder, IApplicationSettingsCacheService applicationSettingsCacheService)
         {
             builder.Append(" --enable-media-stream")
-                .Append(" --use-fake-ui-for-media-stream")
                 .Append(" --enable-usermedia-screen-capturing")
                 .Append(" --enable-javascript")
                 .Append(" --disable-gpu")
