@@ -378,15 +378,21 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                     { "cmd", "group" },
                     { "action", "user" }
                 };
-                // MyGroups is replaced from a continuation that may run on a worker thread, and
-                // Initialize starts without waiting for it, so groups built during this reload can
-                // receive the older collection.
+                // MyGroups is refilled in place on the dispatcher, so groups built during this
+                // reload, which Initialize starts without waiting for it, see the current groups.
                 _restCallService.GetAsync<Group>(requestData, "Error getting userGroups").ContinueWith(_ =>
                 {
                     var response = _.Result;
                     if (response.IsSuccessStatusCode && response.Data != null)
                     {
-                        this.MyGroups = new ObservableCollection<Group>(response.Data);
+                        _dispatcherProvider.Dispatcher.Invoke(() =>
+                        {
+                            MyGroups.Clear();
+                            foreach (var group in response.Data)
+                            {
+                                MyGroups.Add(group);
+                            }
+                        });
                     }
                 });
                 // Passing true forces a rebuild even when the downloaded groups match the cached
