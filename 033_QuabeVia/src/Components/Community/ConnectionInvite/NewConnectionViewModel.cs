@@ -311,14 +311,25 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                 FromLabel = YourLabel,
                 FromGroupId = MySelectedGroup.GroupId,
                 IsInternal = ConnectionCreationMode == ConnectionCreationMode.ShoutDownOnly,
-                Page = SelectedPage.Page,
+                Page = SelectedPage?.Page,
                 ToFirmId = SelectedGroup.FirmId,
                 ToGroupId = ConnectionCreationMode == ConnectionCreationMode.ShoutDownOnly ? MySelectedGroup.GroupId : SelectedGroup.GroupId,
                 ToLabel = ConnectionCreationMode == ConnectionCreationMode.ShoutDownOnly ? YourLabel : TheirLabel,
                 VcType = SelectedButtonType
             };
 
-            await _invitationService.CreateInvite(invitation);
+            try
+            {
+                await _invitationService.CreateInvite(invitation);
+            }
+            catch (System.Exception ex)
+            {
+                // The dialog stays open with the error shown and Done enabled again.
+                Message = ex.Message;
+                IsDoneBtnEnabled = true;
+                return;
+            }
+
             Close();
         }
 
