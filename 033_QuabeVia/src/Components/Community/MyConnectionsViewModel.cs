@@ -197,26 +197,32 @@ namespace QuabeVia.Components.Community
 			//suppress filter/group while we reload. 
 			_suppressFreshView = true;
 			_invitationService.Stop();
-			// When loading fails, the previous Connections and view stay in place, but IsBusy is
-			// still cleared.
-			if (await ButtonConnectionManager.LoadAsync(false, null))
+			// When loading fails or throws, the previous Connections and view stay in place, but
+			// IsBusy and _suppressFreshView are still cleared.
+			try
 			{
-				Connections = new ObservableCollection<ConnectionViewModel>(
-					ButtonConnectionManager.AllConnections.Cast<ConnectionViewModel>());
-				// The default view is shared with any control bound to this collection, so the
-				// filter also applies there.
-				_view = CollectionViewSource.GetDefaultView(Connections);
-				_view.Filter += OnFilter;
-				// ResetView clears _suppressFreshView and refreshes, which is what makes the newly
-				// loaded items visible.
-				ResetView();
+				if (await ButtonConnectionManager.LoadAsync(false, null))
+				{
+					Connections = new ObservableCollection<ConnectionViewModel>(
+						ButtonConnectionManager.AllConnections.Cast<ConnectionViewModel>());
+					// The default view is shared with any control bound to this collection, so the
+					// filter also applies there.
+					_view = CollectionViewSource.GetDefaultView(Connections);
+					_view.Filter += OnFilter;
+					// ResetView clears _suppressFreshView and refreshes, which is what makes the
+					// newly loaded items visible.
+					ResetView();
 
 
-				//set first item to be selected
-				SelectedConnection = Connections.FirstOrDefault();
+					//set first item to be selected
+					SelectedConnection = Connections.FirstOrDefault();
+				}
 			}
-
-			IsBusy = false;
+			finally
+			{
+				_suppressFreshView = false;
+				IsBusy = false;
+			}
 		}
 
 		private void OnButtonLabelChanged(ButtonLabelChangeInfo buttonLabelChangeInfo)
