@@ -27,7 +27,8 @@ namespace QuabeVia.Components.Community
 		/// </summary>
 		public static void StartTask<T>(Func<StatusResponse<T>> callFunc, Action<StringOr<T[]>> callback, string methodName)
 		{
-			Task.Factory.StartNew(callFunc).ContinueWith(task =>
+			var startedTask = Task.Factory.StartNew(callFunc);
+			startedTask.ContinueWith(task =>
 			{
 				if (task.Result.Status != 1)
 				{
@@ -38,7 +39,8 @@ namespace QuabeVia.Components.Community
 
 				_logService.Info("Get "+methodName+" task completed.");
 				callback?.Invoke(new StringOr<T[]>(task.Result.Data.ToArray()));
-			}, TaskContinuationOptions.OnlyOnRanToCompletion).ContinueWith(
+			}, TaskContinuationOptions.OnlyOnRanToCompletion);
+			startedTask.ContinueWith(
 				task =>
 				{
 					_logService.Error($"Get {methodName} task failed to download {task.Exception}");
