@@ -82,13 +82,19 @@ namespace QuabeVia.Components.NamedPipeManager
                     //Read the dial number from the pipe client
                     var buffer = new byte[1024];
                     var bytesRead = 0;
-                    while (bytesRead == 0)
+                    while (bytesRead == 0 && _pipeServer.IsConnected)
                     {
-                        // The read repeats until at least one byte arrives.
+                        // The read repeats until at least one byte arrives or the client leaves.
                         bytesRead = await _pipeServer.ReadAsync(buffer, 0, buffer.Length);
                     }
 
                     _pipeServer.Disconnect();
+                    // A client that left without sending anything dials nothing.
+                    if (bytesRead == 0)
+                    {
+                        continue;
+                    }
+
                     // The text is treated as UTF-8 and "%20" is turned back into spaces.
                     var dialNumber = Encoding.UTF8.GetString(buffer, 0, bytesRead).Replace("%20", " ");
                     _logService.Info("Dial number received: " + dialNumber);
