@@ -210,7 +210,7 @@ namespace QuabeVia.Components.RequestInvitation
         private async void AddConnectionToPage(IConnectionPage selectedPage, IConnectionViewModel connectionViewModel)
         {
             if (connectionViewModel.State != ConnectionState.Approved ||
-                this._userInfoCacheService.Value.ButtonArr.Any(x => string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)))
+                this._userInfoCacheService.Value.ButtonArr.Any(x => x != null && string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)))
             {
                 return;
             }
@@ -251,7 +251,7 @@ namespace QuabeVia.Components.RequestInvitation
         /// </summary>
         public async Task RequestApproval(IConnectionPage selectedPage, IConnectionViewModel connectionViewModel)
         {
-            if (this._userInfoCacheService.Value.ButtonArr.Any(x => string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)))
+            if (this._userInfoCacheService.Value.ButtonArr.Any(x => x != null && string.Equals(x.C9RefNum, connectionViewModel.C9RefNum)))
             {
                 return;
             }
@@ -284,7 +284,8 @@ namespace QuabeVia.Components.RequestInvitation
                 else if (statusFromResponse == ConnectionState.Approved)
                 {
                     // Not awaited, because AddConnectionToPage is async void. The state is set
-                    // below before the button exists.
+                    // first, as AddConnectionToPage places only an Approved connection.
+                    connectionViewModel.State = ConnectionState.Approved;
                     this.AddConnectionToPage(selectedPage, connectionViewModel);
                 }
             }
@@ -315,7 +316,7 @@ namespace QuabeVia.Components.RequestInvitation
         /// </summary>
         public async Task<bool> Unsubscribe(string c9Ref)
         {
-            var button = this._userInfoCacheService.Value.ButtonArr.FirstOrDefault(x => string.Equals(x.C9RefNum, c9Ref, StringComparison.InvariantCultureIgnoreCase));
+            var button = this._userInfoCacheService.Value.ButtonArr.FirstOrDefault(x => x != null && string.Equals(x.C9RefNum, c9Ref, StringComparison.InvariantCultureIgnoreCase));
 
             if (button is null)
             {
@@ -369,7 +370,7 @@ namespace QuabeVia.Components.RequestInvitation
 
             this._logService.Info("Delete connection task completed.");
 
-            var button = userInfo.ButtonArr.FirstOrDefault(x => string.Equals(x.C9RefNum, c9RefNum));
+            var button = userInfo.ButtonArr.FirstOrDefault(x => x != null && string.Equals(x.C9RefNum, c9RefNum));
             if (button != null)
             {
                 userInfo.ButtonArr.Remove(button);
@@ -632,9 +633,9 @@ namespace QuabeVia.Components.RequestInvitation
                                    allDto = new List<FirmConnectionsWithGroups>();
                                }
 
-                               // Unlike LoadAsync, null slots are not filtered here, so a null
-                               // entry in ButtonArr would throw during the lookup in DtoToModels.
-                               var existingButtons = this._userInfoCacheService.Value.ButtonArr.ToArray();
+                               // Null slots are filtered, as in LoadAsync, since a null entry in
+                               // ButtonArr would throw during the lookup in DtoToModels.
+                               var existingButtons = this._userInfoCacheService.Value.ButtonArr.Where(x => x != null).ToArray();
                                // Returns the lazy sequence, so mapping and notifications happen
                                // when the caller enumerates it, not inside this continuation.
                                return this.DtoToModels(allDto, existingButtons);
