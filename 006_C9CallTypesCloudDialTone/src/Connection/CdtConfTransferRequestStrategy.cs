@@ -99,8 +99,12 @@ namespace C9CallTypes.CloudDialTone.Connection
                         else if (leg1Connection.InvokeMode == CloudDialToneInvokeMode.InboundCall)
                         {
                             // For an inbound leg one, leg two joins as a MergeConferenceJoinee on
-                            // leg one's device. Any other mode gets no leg two entry here.
+                            // leg one's device. With any other mode leg two is re-created as it was.
                             _connectionStore.AppendCdtConnection(((ICloudDialToneConnection)convertedCall).Device, leg2Connection.Underlying, convertedCall, CloudDialToneInvokeMode.MergeConferenceJoinee);
+                        }
+                        else
+                        {
+                            _connectionStore.CreateFrom(leg2Connection, leg2Connection.Device, leg2Connection.InvokeMode);
                         }
                     }
                 }
