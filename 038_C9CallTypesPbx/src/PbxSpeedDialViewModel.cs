@@ -164,10 +164,12 @@ namespace C9CallTypes.Pbx
 
         public void RefreshState()
         {
-            // With no call, the button is always taken out of the float.
+            // With no call, the button is always taken out of the float and the remembered
+            // state is reset, so the next call's activity adds it again.
             if (CallModel == null)
             {
                 _paginationFloatManager.SetItem(this, false);
+                _previousCanAddIntoActivity = false;
             }
             else
             {

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using C9CallTypes.Pbx;
+using C9CallTypes.Pbx.AdvancedSettings;
+using C9CallTypes.Pbx.Contracts;
+using C9CallTypes.Pbx.Contracts.Services.CallManager;
+using C9CallTypes.Pbx.Contracts.Services.PbxServices.Models;
+using C9CallTypes.Pbx.Services.PbxServices;
+using C9CloudHub.Contracts.Services;
+using C9Logging.Contracts;
+using DalbeDex.Common.Components.Services.DirectoryServices;
+using DrameNix.Common.Components.Core;
+using DrameNix.Common.Community;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.Notifications;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.UIClickMode;
+using DrameNix.Contracts.Contacts;
+using DrameNix.Contracts.Pagination;
+using DrameNix.Tests.Components;
+using MineTra.Contracts;
+using Prism.Services.Dialogs;
+using Xunit;
+
+namespace DrameNix.Tests.Pbx
+{
+    /// <summary>A speed dial of the PBX (038) on fakes: no extensions, the float manager and repository record.</summary>
+    public class PbxSpeedDialMendTests
+    {
+        private static PbxSpeedDialViewModel SpeedDial(ContactInfo contact, IPaginationFloatManager floats, IContactsRepository contacts = null) =>
+            new PbxSpeedDialViewModel(Fake.Of<ILogService>(),
+                Fake.Of<IPbxManager>((name, args) => name switch
+                {
+                    "get_OutboundExtensions" => new List<IPbxExtensionViewModel>(),
+                    "get_Extensions" => new List<IPbxExtensionViewModel>(),
+                    "GetDefaultExtension" => Fake.Of<C9CallTypes.Pbx.Contracts.Services.ExtensionServices.IExtension>((n, a) => n == "get_Number" ? "100" : null),
+                    _ => null
+                }),
+                Fake.Of<IButtonStore>(), contact, contacts ?? Fake.Of<IContactsRepository>(), Fake.Of<IDialogService>(),
+                Fake.Of<INotificationService>(), floats, Fake.Of<ICloudHubService>(), Fake.Of<IUIClickModeService>(),
+                Fake.Of<IUserInfoCacheService>());
+
+        private static ICallModel Call(CallUiStates state) =>
+            Fake.Of<ICallModel>((name, args) => name == "get_CallState" ? state : null);
+
+        [Fact]
+        public void ASpeedDialFloatsAgainWhenANewCallGoesOnHoldAfterAHeldCallEnded()
+        {
+            var floats = Fake.Of<IPaginationFloatManager>();
+            var speedDial = SpeedDial(new ContactInfo { Id = 7 }, floats);
+
+            speedDial.CallModel = Call(CallUiStates.Hold);
+            speedDial.RefreshState();
+            speedDial.CallModel = null;
+            speedDial.RefreshState();
+            speedDial.CallModel = Call(CallUiStates.Hold);
+            speedDial.RefreshState();
+
+            Assert.Equal(new object[] { true, false, true },
+                Fake.CallsOf(floats).Where(c => c.Name == "SetItem").Select(c => c.Args[1]));
+        }
+
+    }
+}
