@@ -174,8 +174,8 @@ namespace C9CallTypes.CloudDialTone.ActivityRecord
 
             var unfilteredUsers = uars.SelectMany(uar =>
             {
-                var deserializedFarEnds = JsonConvert.DeserializeObject<List<CdtFarEndUserInformation>>(uar.FarEndUsers);
-                // Far-end JSON that deserializes to null contributes no users.
+                var deserializedFarEnds = uar.FarEndUsers == null ? null : JsonConvert.DeserializeObject<List<CdtFarEndUserInformation>>(uar.FarEndUsers);
+                // Far-end JSON that is missing or deserializes to null contributes no users.
                 if (deserializedFarEnds == null)
                     return Enumerable.Empty<CdtFarEndUserInformation>();
 
