@@ -70,7 +70,7 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
                     FarEndName = appearance.FarendName ?? string.Empty,
                     FarEndNumber = appearance.FarendNumber ?? string.Empty,
                     DialedNumber = appearance.FarendNumber ?? string.Empty,
-                    NearEndNumber = appearance.ExtensionViewModel.ExtensionNumber
+                    NearEndNumber = appearance.ExtensionViewModel.ExtensionNumber ?? string.Empty
                 },
                 TsNow = _refreshLoginService.LocalTimeEpochMs,
                 CallProperties =
@@ -166,7 +166,7 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
             }
 
             // Tracking is cleared once the call ends. The final status is still compared and sent
-            // below, but that copy is stored back into _callStatuses.
+            // below, but not stored again.
             if (currentState.IsIdle || currentState.IsOffline)
             {
                 _ucid.Remove(appearance.C9RefNum);
@@ -179,7 +179,7 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
             if (QuabeVia.Components.RemoteControl.RemoteControlStrategies.CallStatusExtension.CdtHasChanges(
                 previousStatus, status, !previousState.Equals(currentState)))
             {
-                _callStatuses[appearance.C9RefNum] = status;
+                if (!currentState.IsIdle && !currentState.IsOffline) _callStatuses[appearance.C9RefNum] = status;
 
                 if (send) remoteControllerManager.Send(status);
             }
