@@ -44,8 +44,8 @@ public class ButtonBoardCdtSpeedDialButton : ButtonBoardCdtButtonBase
         // If the CDT is not registered show a black button with grey outline
         if (!buttonBoardService.Storage.IsCdtRegistered)
         {
-            // These colours last only when no later branch matches; every later branch sets
-            // background and border again.
+            // These colours last while the button is free and not requesting, or when no later
+            // branch matches; every other later branch sets background and border again.
             packet.bkg_rgb_off = Colors.color_black;
             packet.bkg_rgb_on = Colors.color_black;
             packet.border_rgb_off = Colors.color_grayscale10;
@@ -75,7 +75,7 @@ public class ButtonBoardCdtSpeedDialButton : ButtonBoardCdtButtonBase
                 // its default rate when none is set.
                 packet.blink_rate = 2;
             }
-            else
+            else if (buttonBoardService.Storage.IsCdtRegistered)
             {
                 packet.bkg_rgb_off = Colors.color_darkblue;
                 packet.bkg_rgb_on = Colors.color_darkblue;
