@@ -245,6 +245,8 @@ namespace QuabeVia.Components.CallWell
                     {
                         DialPadButtonPad.DialPadMode = DialPadButtonPadMode.DialTone;
                         DialPadButtonPad.PreferredLineAppearance = string.Empty;
+                        CanShowSpeedDial = false;
+                        OpenTab = DialPadTab.DialPad;
                     }
                 }
                 else
