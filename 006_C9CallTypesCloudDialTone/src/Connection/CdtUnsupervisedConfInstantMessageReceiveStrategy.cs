@@ -72,10 +72,9 @@ namespace C9CallTypes.CloudDialTone.Connection
             if (legTwo != null)
             {
                 _connectionStore.RemoveConnection(legTwo);
-                // Unlike leg one, a missing entry for leg two throws KeyNotFoundException instead
-                // of being skipped.
-                var sfuInfoTwo = request.OriginalRequest.SfuSocketIds[request.OriginalRequest.LegTwoModel.C9RefNum];
-                if (sfuInfoTwo.Message?.Result != "success")
+                // Like leg one, leg two is only checked when its reference number has an entry.
+                if (request.OriginalRequest.SfuSocketIds.TryGetValue(request.OriginalRequest.LegTwoModel.C9RefNum, out var sfuInfoTwo) &&
+                    sfuInfoTwo.Message?.Result != "success")
                 {
                     result.RequestValid = false;
                     if (legOne != null && ReferenceEquals(legTwo.Parent, legOne))
