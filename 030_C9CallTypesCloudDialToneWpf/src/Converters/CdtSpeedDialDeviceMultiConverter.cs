@@ -16,11 +16,12 @@ namespace C9CallTypes.CloudDialTone.Wpf.Converters
   {
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-      if (values == null || !values.Any())
+      if (values == null || !values.Any() || values.Length < 6
+          || new[] { values[0], values[1], values[2], values[5] }.Contains(System.Windows.DependencyProperty.UnsetValue))
       {
         return Binding.DoNothing;
       }
-      // The casts assume six bound values; missing or unset ones throw.
+      // The casts assume six bound values, none of the cast ones unset.
       var cdtState = (ICdtExtensionAppearanceModel)values[2];
 
       var outboundDevice = (bool)values[5];
