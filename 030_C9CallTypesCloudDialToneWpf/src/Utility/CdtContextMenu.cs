@@ -23,6 +23,12 @@ namespace C9CallTypes.CloudDialTone.Wpf.Utility
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender,
                     SpeedDialChanged));
 
+        private static readonly DependencyProperty MenuItemProperty =
+            DependencyProperty.RegisterAttached("MenuItem", typeof(object), typeof(CdtContextMenu), new PropertyMetadata(null));
+
+        private static readonly DependencyProperty MenuHiddenProperty =
+            DependencyProperty.RegisterAttached("MenuHidden", typeof(bool), typeof(CdtContextMenu), new PropertyMetadata(false));
+
         /// <summary>
         /// Picks the grid's menu from the new line appearance: the speed-dial menu when it carries
         /// a speed dial, otherwise the line-appearance menu.
@@ -37,6 +43,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Utility
             if (oldCdtExtensionAppearanceModel?.BoxOnInfo != null && grid.ContextMenu != null)
             {
                 grid.ContextMenu.Visibility = Visibility.Collapsed;
+                grid.SetValue(MenuHiddenProperty, true);
             }
 
             // Clearing the value returns early unless the grid had a value but no menu; in that
@@ -92,13 +99,27 @@ namespace C9CallTypes.CloudDialTone.Wpf.Utility
         }
 
         /// <summary>
-        /// The menu instance comes from resources and may be shared across grids, so its
-        /// DataContext reflects the last grid assigned.
+        /// The menu instance comes from resources and may be shared across grids, so the item and
+        /// visibility are kept per grid and applied to the menu when it opens.
         /// </summary>
         private static void SetContextMenu(Grid grid, ContextMenu contextMenu, object e)
         {
             grid.ContextMenu = contextMenu;
             grid.ContextMenu.DataContext = e;
+            grid.ContextMenu.Visibility = Visibility.Visible;
+            grid.SetValue(MenuItemProperty, e);
+            grid.SetValue(MenuHiddenProperty, false);
+            grid.ContextMenuOpening -= OnContextMenuOpening;
+            grid.ContextMenuOpening += OnContextMenuOpening;
+        }
+
+        private static void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            if (sender is Grid grid && grid.ContextMenu != null)
+            {
+                grid.ContextMenu.DataContext = grid.GetValue(MenuItemProperty);
+                grid.ContextMenu.Visibility = (bool)grid.GetValue(MenuHiddenProperty) ? Visibility.Collapsed : Visibility.Visible;
+            }
         }
 
         public static IDialPadItem GetLineAppearance(DependencyObject dp)
