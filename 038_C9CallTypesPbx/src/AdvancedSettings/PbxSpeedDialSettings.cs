@@ -163,7 +163,8 @@ namespace C9CallTypes.Pbx.AdvancedSettings
             var contactToSave = JsonConvert.DeserializeObject<ContactInfo>(serializeObject);
             contactToSave.ButtonLabel = Label;
             contactToSave.DefaultOutboundExtension = SelectedExtension.Number;
-            contactToSave.PreferredPhoneType = DefaultContactNumber.PhoneType.Value;
+            // With no default contact number, the stored preferred type is kept.
+            contactToSave.PreferredPhoneType = DefaultContactNumber?.PhoneType ?? contactToSave.PreferredPhoneType;
 
             // Defaults to true so a contact the user does not own does not count as a failure.
             var isSaveContactOk = true;

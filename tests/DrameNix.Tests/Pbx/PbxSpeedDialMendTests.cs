@@ -62,5 +62,20 @@ namespace DrameNix.Tests.Pbx
                 Fake.CallsOf(floats).Where(c => c.Name == "SetItem").Select(c => c.Args[1]));
         }
 
+        [Fact]
+        public async Task ASpeedDialWhoseContactHasNoPreferredNumberIsSavedWithItsStoredType()
+        {
+            var contacts = Fake.Of<IContactsRepository>((name, args) => name.StartsWith("EditContact") ? Task.FromResult(true) : null);
+            var contact = new ContactInfo { Id = 7, FirstName = "Ann", LastName = "Lee", PreferredPhoneType = PhoneNumberType.Mobile };
+            var settings = new PbxSpeedDialSettings(SpeedDial(contact, Fake.Of<IPaginationFloatManager>(), contacts),
+                Fake.Of<ICloudHubService>((name, args) => name == "GetDevices" ? new List<C9CloudHub.Contracts.Device.ICloudHubDeviceController>() : null),
+                Fake.Of<IUserInfoCacheService>((name, args) => name == "get_Value" ? new UserInfo() : null));
+
+            Assert.True(settings.CanSave);
+            await settings.Save();
+
+            var saved = (IContactInfo)Fake.CallsOf(contacts).Single(c => c.Name == "EditContactSpeedDial").Args[0];
+            Assert.Equal(PhoneNumberType.Mobile, saved.PreferredPhoneType);
+        }
     }
 }
