@@ -395,7 +395,7 @@ namespace QuabeVia.Components.Broadcast
                     HasSubscription = Clients.Any(s => s.Subscribed);
                     // Wakes the polling loop so it picks up the new set of channels at once
                     // instead of waiting up to a second.
-                    _waitHandle.Set();
+                    _waitHandle?.Set();
                 }
 
                 client.FailedSubscription = false;
