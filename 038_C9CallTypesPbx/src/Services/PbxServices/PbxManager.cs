@@ -1342,12 +1342,11 @@ namespace C9CallTypes.Pbx.Services.PbxServices
         {
             if (pbxSettings == null)
             {
-                // Settings can arrive before login, but _callManager is null then, so only a null
-                // payload is guarded.
                 return;
             }
 
-            _callManager.UpdateAudioSettings(pbxSettings.Aec, pbxSettings.NoiseSuppression, pbxSettings.Agc);
+            // Settings can arrive before login, while _callManager is null; they are skipped then.
+            _callManager?.UpdateAudioSettings(pbxSettings.Aec, pbxSettings.NoiseSuppression, pbxSettings.Agc);
         }
 
         private void OnContactConnect(long contactId, string preferredNumber, string farEndContactName, PhoneNumberType phoneNumberType, PbxConnectType connectType)
