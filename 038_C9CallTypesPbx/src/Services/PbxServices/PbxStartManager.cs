@@ -506,7 +506,7 @@ namespace C9CallTypes.Pbx.Services.PbxServices
         private bool ValidateSipSettings()
         {
             string encryptedPassword = !string.IsNullOrEmpty(_userInfoCacheService.Value.SipEncryptedPassword)
-                ? _userInfoCacheService.Value.SipEncryptedPassword : _userPreferenceCacheService.Pbx.EncryptedPassword;
+                ? _userInfoCacheService.Value.SipEncryptedPassword : _userPreferenceCacheService.Pbx?.EncryptedPassword;
 
             if (string.IsNullOrWhiteSpace(_userPreferenceCacheService.Pbx?.Provider) ||
                 _userPreferenceCacheService.Pbx.Domains.Any(string.IsNullOrWhiteSpace) ||
