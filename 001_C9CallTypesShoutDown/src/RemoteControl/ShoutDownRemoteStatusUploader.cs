@@ -65,10 +65,15 @@ public class ShoutDownRemoteStatusUploader : IStandardRemoteStatusUploader<Shout
         }
         else
         {
-            // This assumes a start entry exists. A busy-to-busy update with no recorded start
-            // would throw KeyNotFoundException. Example: a start at 10:00:00.000 read at
+            // A busy-to-busy update with no recorded start (the link could not send when the
+            // session began) starts the session here. Example: a start at 10:00:00.000 read at
             // 10:00:02.500 gives 2500.
-            sendCallStatus.CallDurationMillis = (long) (DateTime.Now - _duration[button.C9RefNum]).TotalMilliseconds;
+            if (!_duration.TryGetValue(button.C9RefNum, out var startTime))
+            {
+                _ucid[button.C9RefNum] = Guid.NewGuid().ToString();
+                _duration[button.C9RefNum] = startTime = DateTime.Now;
+            }
+            sendCallStatus.CallDurationMillis = (long) (DateTime.Now - startTime).TotalMilliseconds;
         }
             
         sendCallStatus.TsNow = _refreshLoginService.LocalTimeEpochMs;
