@@ -95,10 +95,15 @@ namespace C9CallTypes.CloudDialTone.RemoteControl
             }
             else
             {
-                // This assumes a start time was stored when the call left idle or offline. If no
-                // entry exists, the dictionary throws KeyNotFoundException. Example: a start 2.5 s
-                // ago gives 2500.
-                status.CallDurationMillis = (long)(DateTime.Now - _duration[appearance.C9RefNum]).TotalMilliseconds;
+                // Uses the start time stored when the call left idle or offline; if none was
+                // stored (the link could not send then), the call is tracked from now. Example: a
+                // start 2.5 s ago gives 2500.
+                if (!_duration.TryGetValue(appearance.C9RefNum, out var startTime))
+                {
+                    _ucid[appearance.C9RefNum] = Guid.NewGuid().ToString();
+                    _duration[appearance.C9RefNum] = startTime = DateTime.Now;
+                }
+                status.CallDurationMillis = (long)(DateTime.Now - startTime).TotalMilliseconds;
             }
 
             status.UcIdTs = _ucid[appearance.C9RefNum];
