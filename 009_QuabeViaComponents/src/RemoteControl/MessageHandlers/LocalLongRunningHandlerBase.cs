@@ -39,8 +39,8 @@ namespace DrameNix.Common.Components.RemoteControl.MessageHandlers
                 {
                     try
                     {
-                        // A failed Execute is logged and the loop goes straight to the next pass
-                        // without the Interval delay.
+                        // A failed Execute is logged and the loop waits Interval before the next
+                        // pass as well.
                         await Execute(localTokenSource.Token);
                         // Cancelling during the delay throws TaskCanceledException, which is
                         // swallowed; the loop then exits on its IsCancellationRequested check.
@@ -52,6 +52,7 @@ namespace DrameNix.Common.Components.RemoteControl.MessageHandlers
                     catch (Exception e)
                     {
                         _logService.Warn(e, $"The following error was raised while reading on the remote websocket: {e.Message}");
+                        await _taskFactory.Delay(Interval, localTokenSource.Token);
                     }
                 }
             });
