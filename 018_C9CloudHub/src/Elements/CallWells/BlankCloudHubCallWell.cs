@@ -69,8 +69,9 @@ namespace C9CloudHub.Elements.CallWells
                 // get the full packet.
                 var packet = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
 
-                // the label marked entry extension button label.
-                var label = dialPadEnty?.DialPadButtonPad.SelectedExtension.Appearances.First().ButtonLabel ?? string.Empty;
+                // the label marked entry extension button label; with no extension or no appearance
+                // the label is empty.
+                var label = dialPadEnty?.DialPadButtonPad.SelectedExtension?.Appearances.FirstOrDefault()?.ButtonLabel ?? string.Empty;
                 // Labels longer than 15 characters are cut to 12 plus "...", so the result fits in
                 // 15, e.g. a 20-character label becomes 12 characters then "...".
                 var displayLabel = label.Length > 15
@@ -83,7 +84,7 @@ namespace C9CloudHub.Elements.CallWells
                 packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(20, true);
 
                 // get entry or selected extension number.
-                packet.Info2 = dialPadEnty?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes(12, true) ?? Array.Empty<byte>();
+                packet.Info2 = dialPadEnty?.DialPadButtonPad.SelectedExtension?.ExtensionNumber.GetBytes(12, true) ?? Array.Empty<byte>();
                 packet.Info3 = DeviceTarget.ToShortString().GetBytes(12, true);
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGrayComplimentary];
                 //Used for dial pad call wells to show the backspace icon
