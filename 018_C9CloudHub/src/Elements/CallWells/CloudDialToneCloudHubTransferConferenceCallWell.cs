@@ -161,7 +161,7 @@ namespace C9CloudHub.Elements.CallWells
             // ignore the release button.
             cloudHubService.DispatcherProvider.Dispatcher.BeginInvoke(() =>
             {
-                if (Underlying.Leg2Call.ClickHandlerMode.IsStandard)
+                if (Underlying.Leg2Call?.ClickHandlerMode.IsStandard == true)
                 {
                     Underlying.Leg2Call.Invoke(CloudDialToneInvokeMode.Release, null, HardwareType.CloudHub);
                 }
