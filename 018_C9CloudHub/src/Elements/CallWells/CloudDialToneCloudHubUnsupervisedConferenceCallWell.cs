@@ -258,8 +258,8 @@ namespace C9CloudHub.Elements.CallWells
                     SetSelectedUser(SelectedUser);
                     // prevSelectedUser cannot be null here because this branch is taken only when
                     // SelectedUser is non-null. If the participant list is empty, SetSelectedUser
-                    // makes SelectedUser null, and the member accesses below would then fail.
-                    if (!prevSelectedUser.Equals(SelectedUser) || (prevSelectedUser.IsUserMuted != SelectedUser.IsUserMuted))
+                    // makes SelectedUser null, and the label below is then empty.
+                    if (!prevSelectedUser.Equals(SelectedUser) || (prevSelectedUser.IsUserMuted != SelectedUser?.IsUserMuted))
                     {
                         syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
@@ -270,7 +270,7 @@ namespace C9CloudHub.Elements.CallWells
                         syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
-                    string friendlyName = SelectedUser.DisplayName;
+                    string friendlyName = SelectedUser?.DisplayName ?? string.Empty;
                     if (Label != friendlyName)
                     {
                         Label = friendlyName;
@@ -323,7 +323,7 @@ namespace C9CloudHub.Elements.CallWells
                         syncResult |= (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators);
                     }
 
-                    Icon rightIcon = SelectedUser.IsUserMuted ? Icon.Muted : Icon.UnMuted;
+                    Icon rightIcon = (SelectedUser?.IsUserMuted ?? false) ? Icon.Muted : Icon.UnMuted;
                     if (RightIcon != rightIcon)
                     {
                         RightIcon = rightIcon;
