@@ -182,6 +182,7 @@ namespace C9CloudHub.Elements.CallWells
             // volume changes.
             UpdateVolumeCancellationTokenSource?.Cancel();
             UpdateVolumeCancellationTokenSource?.Dispose();
+            UpdateVolumeCancellationTokenSource = null;
 
             if (!CanChangeVolume())
                 return;
