@@ -54,8 +54,8 @@ namespace C9CloudHub.Modes
             // 3 becomes 1 when only 2 remain.
             if (cloudHubService.Storage.GoToPageCurrentIndex >= cloudHubService.Storage.GoToPageMaxNumberOfPages)
             {
-                // If there are no go-to pages the maximum is 0, so the index becomes -1.
-                cloudHubService.Storage.GoToPageCurrentIndex = cloudHubService.Storage.GoToPageMaxNumberOfPages - 1;
+                // If there are no go-to pages the maximum is 0, so the index stays at 0.
+                cloudHubService.Storage.GoToPageCurrentIndex = System.Math.Max(0, cloudHubService.Storage.GoToPageMaxNumberOfPages - 1);
                 RefreshPage(cloudHubService, cloudHubService.Storage.PageOne);
             }
         }
