@@ -230,9 +230,9 @@ namespace C9CloudHub.Device
                 return;
             }
 
-            // Reads Data[3] after only a 3-byte minimum was checked, so a 3-byte Ready packet can
-            // throw here.
-            if (packet.Component == CloudHubSettings.DeviceComponent.Ready && packet.Data[2] == 127 && packet.Data[3] == 0)
+            // Data[3] is read only when present, since only a 3-byte minimum was checked, so a
+            // 3-byte Ready packet is logged.
+            if (packet.Component == CloudHubSettings.DeviceComponent.Ready && packet.Data[2] == 127 && packet.Data.Length > 3 && packet.Data[3] == 0)
             {
                 return;
             }
