@@ -1115,10 +1115,10 @@ namespace C9CloudHub.Device
                     else if (_speakerResetCounter >= 64)
                     {
                         _logService.Error("CloudHub Reset failing reset attempts, backing off reset");
-                        // The span is in seconds, so this compares against 240000 seconds. Only a
-                        // gap at least that long resets the counter to zero from the back-off
-                        // band.
-                        if (secondsSpan < 240000)
+                        // The span is in seconds, so this compares against 240 seconds (4 minutes).
+                        // Only a gap at least that long resets the counter to zero from the
+                        // back-off band.
+                        if (secondsSpan < 4 * 60)
                         {
                             miliSecondsDelay = 60000;
                             _speakerResetCounter++;
