@@ -748,7 +748,7 @@ namespace C9CloudHub.Modes
                 {
                     // The microphone is left out here. Only a handset call panel is re-synced to
                     // reset its navigator state when its dial pad closes.
-                    if (previousDialPadDevice != AudioDeviceTarget.None && cloudHubService.Storage.GetCurrentCallWell().DeviceTarget == previousDialPadDevice
+                    if (previousDialPadDevice != AudioDeviceTarget.None && cloudHubService.Storage.GetCurrentCallWell()?.DeviceTarget == previousDialPadDevice
                             && previousDialPadDevice != AudioDeviceTarget.Microphone)
                     {
                         //Then we need to update that callwell to attempt to reset its navigator state, if applicable
