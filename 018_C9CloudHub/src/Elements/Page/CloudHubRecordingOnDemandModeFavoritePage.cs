@@ -48,13 +48,10 @@ namespace C9CloudHub.Elements.Page
             {
                 // We have special left/right call well buttons that cause the index to exceed the range of the button pad.
                 // If that's the case, then we need to decrement the button pad index.
-                if (index > 7)
-                {
-                    index--;
-                }
+                var itemIndex = index > 7 ? index - 1 : index;
 
                 // Grab the item out of the list.
-                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[index];
+                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[itemIndex];
 
                 // Do nothing if it's a blank button.
                 if (item == BlankDialPadItem.Instance)
