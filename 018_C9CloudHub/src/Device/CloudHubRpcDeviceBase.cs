@@ -23,8 +23,8 @@ namespace C9CloudHub.Device
 			: base(logService, controller, device, taskFactory)
 		{
 			GatewayService = gatewayService;
-			// Closes the device when the gateway logs off and then unsubscribes, so this happens
-			// once.
+			// Closes the device when the gateway logs off and then unsubscribes; each open hooks it
+			// again.
 			GatewayService.gatewayLogOff += OnGatewayLogoff;
 		}
 
@@ -59,6 +59,8 @@ namespace C9CloudHub.Device
 			}
 
 			IsConnected = true;
+			GatewayService.gatewayLogOff -= OnGatewayLogoff;
+			GatewayService.gatewayLogOff += OnGatewayLogoff;
 
 			// The read event is subscribed before reading starts so the first data is not missed.
 			GatewayService.hidReadEvent += OnDataReceived;
