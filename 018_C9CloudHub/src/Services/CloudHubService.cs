@@ -1362,9 +1362,9 @@ namespace C9CloudHub.Services
                 if (IsDeviceReady())
                 {
                     var currentCallWell = Storage.GetCurrentCallWell();
-                    // IsDeviceReady only checks for connected devices; GetCurrentCallWell is used
-                    // without a null check here.
-                    if (currentCallWell.IsMatched(item))
+                    // IsDeviceReady only checks for connected devices; GetCurrentCallWell may be
+                    // null here.
+                    if (currentCallWell?.IsMatched(item) == true)
                     {
                         ModeFactory.CurrentMode.RepaintCurrentCallWell(this, currentCallWell, (CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators));
                     }
