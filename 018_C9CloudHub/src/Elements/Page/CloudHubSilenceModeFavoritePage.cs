@@ -88,8 +88,9 @@ namespace C9CloudHub.Elements.Page
                     index--;
                 }
 
-                // Grab the item out of the list.
-                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[index];
+                // Grab the item out of the list; past its end there is none.
+                var favoriteItems = cloudHubService.Storage.FavoritePageCloudHubCache.Items;
+                var item = index < favoriteItems.Count ? favoriteItems[index] : null;
 
                 if (item is IVolumeControl volumeControl)
                 {
