@@ -55,6 +55,9 @@ namespace C9CloudHub.Elements
             GroupOne = CloudHubLeds[ConnectionStateKey.Idle];
             GroupTwo = CloudHubLeds[ConnectionStateKey.Idle];
             GroupThree = CloudHubLeds[ConnectionStateKey.Idle];
+            _leftKeyState = null;
+            _midKeyState = null;
+            _rightKeyState = null;
         }
 
         /// <summary>

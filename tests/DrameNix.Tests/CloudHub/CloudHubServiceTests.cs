@@ -11,6 +11,7 @@ using C9CloudHub.Services;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.Concurrency;
+using DrameNix.Common.FunctionKeys;
 using DrameNix.Tests.Components;
 using Xunit;
 
@@ -60,6 +61,30 @@ namespace DrameNix.Tests.CloudHub
             var packet = banner.ToCloudHubPacket();
             // The success icon (53) framed in the success colour, white on black.
             Assert.Equal((53, 5036388u, 16777215u, 0u), ((int)packet.Icon, packet.BorderColor, packet.TextColor, packet.BackgroundColor));
+        }
+
+        [Fact]
+        public void TurningTheLedsOffAtLogOffDarkensALitFunctionKey()
+        {
+            var log = Fake.Of<ILogService>();
+            var leftKey = Fake.Of<IFunctionKeyHandler>((name, args) => name == "get_State" ? FunctionState.On : null);
+            var keys = Fake.Of<IFunctionKeyService>((name, args) => name == "get_LeftFunctionKey" ? leftKey : null);
+            var real = new Dictionary<Type, object>
+            {
+                [typeof(IFunctionKeyService)] = keys,
+                [typeof(ICloudHubStorage)] = new CloudHubStorage(),
+                [typeof(ICloudHubModeFactory)] = new CloudHubModeFactory(log),
+            };
+            var leds = ((CloudHubService)Activator.CreateInstance(typeof(CloudHubService), typeof(CloudHubService).GetConstructors().Single().GetParameters()
+                .Select(p => real.TryGetValue(p.ParameterType, out var o) ? o : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null }))
+                .ToArray())).Storage.Leds;
+            var off = 0x1F000000u | CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
+            Assert.True(leds.Sync(null));
+            Assert.NotEqual(off, leds.ToCloudHubPacket().GroupOne.Color);
+
+            leds.TurnOff();
+
+            Assert.Equal(off, leds.ToCloudHubPacket().GroupOne.Color);
         }
     }
 }
