@@ -133,9 +133,10 @@ namespace C9CloudHub.Wpf.VirtualCloudHub.Behavior
                 backgroundOn = backgroundOn == false;
             }
 
-            // This final binding has no Path, unlike the loop's "Banner" bindings.
+            // This final binding uses the same "Banner" path as the loop's bindings.
             AssociatedObject?.SetBinding(System.Windows.Shapes.Ellipse.FillProperty, new Binding
             {
+                Path = new PropertyPath("Banner"),
                 Converter = _converter,
                 ConverterParameter = "BackgroundColor"
             });
