@@ -87,12 +87,13 @@ namespace C9CloudHub.Elements.Page
             else
             {
                 // Same shift as GetItemAtIndex, but this reads the cache on storage, not this
-                // page's Items, and indexes without a bounds check.
+                // page's Items; past its end there is no item.
                 if (index > 7)
                 {
                     index--;
                 }
-                IDialPadItem item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[index];
+                var favoriteItems = cloudHubService.Storage.FavoritePageCloudHubCache.Items;
+                IDialPadItem item = index < favoriteItems.Count ? favoriteItems[index] : null;
                 if (item != null && item != BlankDialPadItem.Instance)
                 {
                     // Presses run at once rather than through the dispatcher, and pass true as the
