@@ -50,8 +50,9 @@ namespace C9CloudHub.Elements.Page
                 // If that's the case, then we need to decrement the button pad index.
                 var itemIndex = index > 7 ? index - 1 : index;
 
-                // Grab the item out of the list.
-                var item = cloudHubService.Storage.FavoritePageCloudHubCache.Items[itemIndex];
+                // Grab the item out of the list; past its end there is none.
+                var favoriteItems = cloudHubService.Storage.FavoritePageCloudHubCache.Items;
+                var item = itemIndex < favoriteItems.Count ? favoriteItems[itemIndex] : null;
 
                 // Do nothing if it's a blank button.
                 if (item == BlankDialPadItem.Instance)
