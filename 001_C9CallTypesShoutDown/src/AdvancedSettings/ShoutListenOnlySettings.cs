@@ -102,7 +102,7 @@ namespace C9CallTypes.ShoutDown.AdvancedSettings
             };
 
             // Include changed Appearance properties
-            if (Label != ViewModel.ButtonLabel)
+            if (!string.IsNullOrWhiteSpace(Label) && Label != ViewModel.ButtonLabel)
             {
                 button.ButtonLabel = Label;
             }
