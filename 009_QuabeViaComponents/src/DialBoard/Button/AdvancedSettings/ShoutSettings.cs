@@ -197,7 +197,7 @@ namespace C9CallTypes.ShoutDown.AdvancedSettings
                 Id = ViewModel.Button.Id
             };
 
-            if( Label != ViewModel.ButtonLabel )
+            if( !string.IsNullOrWhiteSpace(Label) && Label != ViewModel.ButtonLabel )
             {
                 persistSettings.ButtonLabel = Label;
             }
