@@ -84,7 +84,7 @@ namespace C9CallTypes.Intercom.AdvancedSettings
             {
                 {"id", ViewModel.C9RefNum},
                 {"isLatching", IsLatching.ToString()},
-                {"label", Label},
+                {"label", string.IsNullOrWhiteSpace(Label) ? ViewModel.ButtonLabel : Label},
                 {"cmd", "sipDialPlanAppearance"},
                 {"action", "sip"}
             };
