@@ -304,7 +304,8 @@ namespace C9CallTypes.Intercom
         {
             if (!(settings is SipDynamicIntercomSettings sipDynamicIntercomSettings))
                 return;
-            ButtonLabel = sipDynamicIntercomSettings.Label;
+            if (!string.IsNullOrWhiteSpace(sipDynamicIntercomSettings.Label))
+                ButtonLabel = sipDynamicIntercomSettings.Label;
             IsLatching = sipDynamicIntercomSettings.IsLatching;
             _cloudHubService.UpdateButton(this);
         }
