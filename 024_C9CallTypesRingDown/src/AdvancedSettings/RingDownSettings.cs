@@ -151,7 +151,7 @@ namespace C9CallTypes.RingDown.AdvancedSettings
                 return;
 
             var dto = new userButtonArr() { Id = ViewModel.Button.Id };
-            if (Label != ViewModel.ButtonLabel) { dto.ButtonLabel = Label; }
+            if (!string.IsNullOrWhiteSpace(Label) && Label != ViewModel.ButtonLabel) { dto.ButtonLabel = Label; }
             // Volume differences of 0.5 or less are treated as no change; e.g. 20.4 against 20 is
             // not sent.
             if (Math.Abs(RingToneVolume - ViewModel.RingToneVolume) > 0.5) { dto.RingToneVolume = RingToneVolume; }
