@@ -794,7 +794,7 @@ namespace C9CallTypes.RingDown
                 return;
 
             _applyingSettings = true;
-            if (s.Label != ButtonLabel)
+            if (!string.IsNullOrWhiteSpace(s.Label) && s.Label != ButtonLabel)
             {
                 ButtonLabel = s.Label;
                 Button.ButtonLabel = ButtonLabel;
