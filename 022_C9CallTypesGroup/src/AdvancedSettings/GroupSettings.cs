@@ -135,11 +135,11 @@ namespace C9CallTypes.Group.AdvancedSettings
         }
 
         /// <summary>
-        /// Saving needs a non-empty label of allowed characters and a change of label or latching.
+        /// Saving needs a non-blank label of allowed characters and a change of label or latching.
         /// </summary>
         private void UpdateCanSave()
         {
-            CanSave = !string.IsNullOrEmpty(_label)
+            CanSave = !string.IsNullOrWhiteSpace(_label)
                       && (!_label.Equals(Group.ButtonLabel) || _isLatching != Group.IsLatching)
                       && _label.IsAlphaNumericWhiteSpaceSpecialChars();
         }
