@@ -317,7 +317,7 @@ namespace C9CallTypes.CloudDialTone.AdvancedSettings
                 UserId = ViewModel.ExtensionViewModel.UserId,
                 ExtensionId = ViewModel.ExtensionViewModel.ExtensionId,
 
-                ButtonLabel = Label,
+                ButtonLabel = string.IsNullOrWhiteSpace(Label) ? ViewModel.ButtonLabel : Label,
                 DisplayName = ViewModel.ExtensionViewModel.FirmLineDisplayName,
                 ExtensionNumber = ViewModel.ExtensionViewModel.ExtensionNumber,
                 IsPrimary = ViewModel.ExtensionViewModel.IsPrimary,
@@ -343,8 +343,8 @@ namespace C9CallTypes.CloudDialTone.AdvancedSettings
                 return;
             }
 
-            // A blank or whitespace-only label never counts as a change, but it still goes into
-            // the DTO if another field changed.
+            // A blank or whitespace-only label never counts as a change, and the DTO keeps the
+            // current label if another field changed.
             var hasChanges = (!string.IsNullOrWhiteSpace(_label) &&
                               !_label.Equals(_originalLabel)) ||
                              SelectedRingTone != _originalSelectedRingTone ||
