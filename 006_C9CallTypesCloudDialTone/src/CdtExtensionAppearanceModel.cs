@@ -2517,7 +2517,7 @@ namespace C9CallTypes.CloudDialTone
 
         public void ApplySettings(CdtLineAppearanceSettings settings)
         {
-            if (settings.Label != ButtonLabel)
+            if (!string.IsNullOrWhiteSpace(settings.Label) && settings.Label != ButtonLabel)
             {
                 ExtensionViewModel.UpdateDisplayName(settings.Label);
             }
