@@ -244,7 +244,7 @@ public class PbxLineAppearanceSettings : Settings
         }
 
         var local = ViewModel.ExtensionViewModel.Extension.ExtensionInfo;
-        local.ButtonLabel = Label;
+        local.ButtonLabel = string.IsNullOrWhiteSpace(Label) ? local.ButtonLabel : Label;
         local.Ringtone = SelectedRingTone;
         local.RingCadence = SelectedRingCadence;
         local.RingVolume = RingToneVolume;
