@@ -665,7 +665,7 @@ namespace C9CallTypes.ShoutDown{
             
             _applyingSettings = true;
             
-            if (listenOnlySettings.Label != ButtonLabel){
+            if (!string.IsNullOrWhiteSpace(listenOnlySettings.Label) && listenOnlySettings.Label != ButtonLabel){
                 ButtonLabel = listenOnlySettings.Label;
                 Button.ButtonLabel = ButtonLabel;
                 ButtonLabelChanged();
@@ -687,7 +687,7 @@ namespace C9CallTypes.ShoutDown{
 
             _applyingSettings = true;
             
-            if (shoutDownSettings.Label != ButtonLabel){
+            if (!string.IsNullOrWhiteSpace(shoutDownSettings.Label) && shoutDownSettings.Label != ButtonLabel){
                 ButtonLabel = shoutDownSettings.Label;
                 Button.ButtonLabel = ButtonLabel;
                 ButtonLabelChanged();
