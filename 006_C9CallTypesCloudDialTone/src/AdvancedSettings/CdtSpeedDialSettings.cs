@@ -213,7 +213,7 @@ namespace C9CallTypes.CloudDialTone.AdvancedSettings
             var contactJson = JsonConvert.SerializeObject(_contact);
             var contactToSave = JsonConvert.DeserializeObject<ContactInfo>(contactJson);
 
-            contactToSave.ButtonLabel = Label;
+            contactToSave.ButtonLabel = string.IsNullOrWhiteSpace(Label) ? contactToSave.ButtonLabel : Label;
             contactToSave.DefaultOutboundExtension = SelectedExtension?.ExtensionNumber;
             contactToSave.PreferredPhoneType = DefaultContactNumber?.PhoneType ?? contactToSave.PreferredPhoneType;
             contactToSave.BoxOnGroupBroadcasts =
