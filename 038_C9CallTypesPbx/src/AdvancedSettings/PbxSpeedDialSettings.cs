@@ -161,7 +161,7 @@ namespace C9CallTypes.Pbx.AdvancedSettings
             // repository accepts the edit.
             var serializeObject = JsonConvert.SerializeObject(_contact);
             var contactToSave = JsonConvert.DeserializeObject<ContactInfo>(serializeObject);
-            contactToSave.ButtonLabel = Label;
+            contactToSave.ButtonLabel = string.IsNullOrWhiteSpace(Label) ? contactToSave.ButtonLabel : Label;
             contactToSave.DefaultOutboundExtension = SelectedExtension.Number;
             // With no default contact number, the stored preferred type is kept.
             contactToSave.PreferredPhoneType = DefaultContactNumber?.PhoneType ?? contactToSave.PreferredPhoneType;
