@@ -244,11 +244,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             string activeRecord;
             bool hasActive;
             lock (_arLock)
-            {
-                hasActive = _activeArRecords.TryGetValue(c9RefNum, out activeRecord);
-                if (hasActive)
-                    _activeArRecords.Remove(button.C9RefNum);
-            }
+                hasActive = _activeArRecords.Remove(c9RefNum, out activeRecord);
             if (hasActive)
             {
                 string[] stopCallRecord = SplitArRecord(activeRecord);
@@ -320,11 +316,7 @@ namespace C9CallTypes.Intercom.ActivityRecord
             string activeRecord;
             bool hasActive;
             lock (_arLock)
-            {
-                hasActive = _activeArRecords.TryGetValue(c9RefNum, out activeRecord);
-                if (hasActive)
-                    _activeArRecords.Remove(button.C9RefNum);
-            }
+                hasActive = _activeArRecords.Remove(c9RefNum, out activeRecord);
             if (!hasActive)
             {
                 _logService.Error("Intercom AR: Switching a device with no active Ars. Stop AR is not logged. " +
@@ -426,11 +418,8 @@ namespace C9CallTypes.Intercom.ActivityRecord
                 // The participant list is empty and the recorder reason is AutomaticallyStopped.
                 string activeRecord;
                 lock (_arLock)
-                {
-                    if (!_activeArRecords.TryGetValue(c9RefNum, out activeRecord))
+                    if (!_activeArRecords.Remove(c9RefNum, out activeRecord))
                         continue;
-                    _activeArRecords.Remove(c9RefNum);
-                }
                 string[] callRecord = SplitArRecord(activeRecord);
                 string arString = callRecord[0];
                 string buttonName = callRecord[1];
