@@ -1,4 +1,3 @@
-using System.Linq;
 using C9ButtonBoard.Contracts.Elements.Buttons;
 using C9ButtonBoard.Contracts.Modes;
 using C9ButtonBoard.Contracts.Services;
