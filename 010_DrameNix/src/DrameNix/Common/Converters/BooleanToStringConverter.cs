@@ -40,8 +40,7 @@ public class BooleanToStringConverter : CachedMarkupExtension, IValueConverter
             return false;
         }
 
-        // Matching is case-sensitive against "On", so it only reverses Convert when TrueString is
-        // "On".
-        return value.ToString().Equals("On");
+        // Matching is case-sensitive against TrueString, so it reverses Convert.
+        return value.ToString().Equals(TrueString);
     }
 }
