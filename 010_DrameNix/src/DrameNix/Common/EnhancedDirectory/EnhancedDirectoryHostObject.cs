@@ -154,7 +154,7 @@ public class EnhancedDirectoryHostObject : IEnhancedDirectoryHostObject, IHostOb
         try
         {
             // Starting the absolute URI by shell execution opens it in the user's default browser.
-            Process.Start(new ProcessStartInfo(target.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(target.AbsoluteUri) { UseShellExecute = true });
         }
         catch (Exception e)
         {
