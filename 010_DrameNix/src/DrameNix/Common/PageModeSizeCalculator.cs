@@ -174,9 +174,9 @@ namespace DrameNix.Common
             if (_applicationSizeService.IsHandsetInUse != handsetInUse)
             {
                 _applicationSizeService.IsHandsetInUse = handsetInUse;
-                // Always falls back to the single-page minimum here, whichever way the handset
-                // state changed.
-                ApplicationMinWidth = _singlePageApplicationMinWidth;
+                // With the handset in use the minimum allows two pages, otherwise one.
+                ApplicationMinWidth = handsetInUse
+                    ? _duoPageApplicationMinWidth : _singlePageApplicationMinWidth;
                 return true;
             }
             return false;
