@@ -161,7 +161,7 @@ public class DialogService : IDialogService
     }
 
     /// <summary>
-    /// Both paths pass 64 as the maximum length, so inputMaxLength has no effect on the dialog
+    /// Both paths pass inputMaxLength as the maximum length of the input in the dialog
     /// shown.
     /// </summary>
     public string ShowInputDialog(string title,
@@ -181,7 +181,7 @@ public class DialogService : IDialogService
                 var dialog = new C9MessageDialog(_container) {Owner = Application.Current.MainWindow};
                 result = dialog.ShowDialogWithInput(title,
                                                     message,
-                                                    64,
+                                                    inputMaxLength,
                                                     errorMessageWhenInvalid,
                                                     invalidValues,
                                                     prePopulatedInput,
@@ -194,7 +194,7 @@ public class DialogService : IDialogService
         var newDialog = new C9MessageDialog(_container) {Owner = Application.Current.MainWindow};
         return newDialog.ShowDialogWithInput(title,
                                              message,
-                                             64,
+                                             inputMaxLength,
                                              errorMessageWhenInvalid,
                                              invalidValues,
                                              prePopulatedInput,
