@@ -236,7 +236,7 @@ namespace DrameNix.Common.Wpf.Components.AutoUpdate
             // Progress is reported as a percentage expressed as bytes out of 100.
             var downloadProgress = new DownloadProgress { TotalBytesToReceive = 100 };
             int progressPercentage = 0;
-            await _squirrelUpdateManager.UpdateApp(percentage =>
+            var releaseEntry = await _squirrelUpdateManager.UpdateApp(percentage =>
             {
                 // Reports only increases, so the progress shown never goes backwards.
                 if (percentage > progressPercentage)
@@ -250,7 +250,7 @@ namespace DrameNix.Common.Wpf.Components.AutoUpdate
             downloadProgress.BytesReceived = downloadProgress.TotalBytesToReceive;
             progress?.Report(downloadProgress);
 
-            UpdateRegistry(version);
+            UpdateRegistry(string.IsNullOrWhiteSpace(version) ? releaseEntry?.Version?.ToString() : version);
         }
 
         /// <summary>
@@ -292,8 +292,7 @@ namespace DrameNix.Common.Wpf.Components.AutoUpdate
                 {
                     path = appPathMajorMinorBuildRevision;
                 }
-
-                if (Directory.Exists(appPathMajorMinorBuild))
+                else if (Directory.Exists(appPathMajorMinorBuild))
                 {
                     path = appPathMajorMinorBuild;
                 }
