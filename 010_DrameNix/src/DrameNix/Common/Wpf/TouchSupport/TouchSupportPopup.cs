@@ -85,6 +85,12 @@ namespace DrameNix.Common.Wpf.TouchSupport
                 case (int)NativeMethods.WindowsMessage.WM_POINTERCAPTURECHANGED:
                     {
                         handled = TouchSupportPointersOwner.ReleasePointer(TouchSupportHelper.GetPointerId(wParam), popup);
+                        if (PopupStates.TryGetValue(popup, out var state) && state.TrackedPointerId != -1)
+                        {
+                            ReleasePointerOwnership(popup, state);
+                            StopScrollPolling(state);
+                            state.VelocityPixelsPerMs = 0;
+                        }
                     }
                     break;
                 default:
@@ -198,6 +204,10 @@ namespace DrameNix.Common.Wpf.TouchSupport
                 if (Math.Abs(state.VelocityPixelsPerMs * 1000) > DragMinVelocityPixelsPerSecond && scrollViewer != null && scrollViewer.ScrollableHeight > 0)
                 {
                     StartInertia(scrollViewer, state);
+                }
+                else
+                {
+                    state.VelocityPixelsPerMs = 0;
                 }
                 ReleasePointerOwnership(popup, state);
                 return true; // Swallow the drag input.
