@@ -69,6 +69,12 @@ namespace DrameNix.Common.Wpf.TouchSupport
                 case (int)NativeMethods.WindowsMessage.WM_POINTERCAPTURECHANGED:
                     {
                         handled = TouchSupportPointersOwner.ReleasePointer(TouchSupportHelper.GetPointerId(wParam), scrollViewer);
+                        if (ScrollStates.TryGetValue(scrollViewer, out var state) && state.TrackedPointerId != -1)
+                        {
+                            ReleasePointerOwnership(scrollViewer, state);
+                            StopScrollPolling(state);
+                            state.VelocityPixelsPerMs = 0;
+                        }
                     }
                     break;
                 default:
@@ -206,6 +212,10 @@ namespace DrameNix.Common.Wpf.TouchSupport
                 if (Math.Abs(state.VelocityPixelsPerMs * 1000) > DragMinVelocityPixelsPerSecond && scrollViewer.ScrollableHeight > 0)
                 {
                     StartInertia(scrollViewer, state);
+                }
+                else
+                {
+                    state.VelocityPixelsPerMs = 0;
                 }
                 ReleasePointerOwnership(scrollViewer, state);
                 return true; // Swallow the drag input.
