@@ -85,9 +85,11 @@ namespace DrameNix.Common.Wpf.TouchSupport
                     // feedback.
                     return new IntPtr(1);
                 case (int)WindowsMessage.WM_ACTIVATE:
+                    ReleaseTrackedPointer();
+                    break;
                 case (int)WindowsMessage.WM_POINTERCAPTURECHANGED:
                     {
-                        handled = TouchSupportPointersOwner.ReleasePointer(TouchSupportHelper.GetPointerId(wParam), ShellOwner);
+                        handled = HandlePointerUp(wParam);
                     }
                     break;
                 default:
@@ -197,6 +199,18 @@ namespace DrameNix.Common.Wpf.TouchSupport
             _trackedPointerId = -1;
 
             return true; // Claim the input, we handle the mouse.
+        }
+
+        private static void ReleaseTrackedPointer()
+        {
+            if (_trackedPointerId == -1)
+            {
+                return;
+            }
+
+            TouchSupportHelper.SendInputs(TouchSupportHelper.CreateMouseLeftUpInputArgument());
+            TouchSupportPointersOwner.ReleasePointer(_trackedPointerId, ShellOwner);
+            _trackedPointerId = -1;
         }
 
         public static bool IsCursorVisible()
