@@ -1236,10 +1236,17 @@ namespace QuabeVia.Components.Pagination
             foreach (var selectedForDeleteButton in selectedForDeleteButtons)
             {
                 var page = Pages.FirstOrDefault(p => p.Items.Contains(selectedForDeleteButton));
+                if (page == null)
+                {
+                    // Appearances that are not placed on any page have nothing to remove from
+                    // the layout.
+                    continue;
+                }
+
                 var itemIndex = page.Items.IndexOf(selectedForDeleteButton);
                 if (itemIndex == -1)
                 {
-                    // If an item is not on any page, the method stops here, after the undo step
+                    // If an item is not found on its page, the method stops here, after the undo step
                     // was recorded and earlier items were deleted; Reset, UpdatePages and Refresh
                     // are skipped.
                     return;
