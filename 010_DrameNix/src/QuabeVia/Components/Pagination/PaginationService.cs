@@ -1842,7 +1842,7 @@ namespace QuabeVia.Components.Pagination
 
                         AllItems.Add(newButton);
                         // The live button takes the pending slot, so its position is kept.
-                        page.Replace(pendingButton, newButton);
+                        page?.Replace(pendingButton, newButton);
                         AllItems.Remove(pendingButton);
                         var index = Items.IndexOf(pendingButton);
                         //This is for the Flex Mode. Other button types are inserted when user drags them
