@@ -10,6 +10,7 @@ using DrameNix.Common.Wpf.Components.TabbedContent;
 using QuabeVia.Components.Authentication.LoginServices;
 using QuabeVia.Components.OnlineState;
 using CommonServiceLocator;
+using Prism.Commands;
 using Prism.Events;
 using System;
 using System.Collections.Generic;
@@ -49,6 +50,9 @@ namespace QuabeVia.Components.Settings.FunctionKeys
             _logService = ServiceLocator.Current.GetInstance<ILogService>();
             _functionKeyService = ServiceLocator.Current.GetInstance<IFunctionKeyService>();
             _applicationSettingsCacheService = ServiceLocator.Current.GetInstance<IApplicationSettingsCacheService>();
+            LeftKeySelectionCommand = new DelegateCommand<SelectionChangedEventArgs>(OnLeftKeySelectionChanged);
+            MiddleKeySelectionCommand = new DelegateCommand<SelectionChangedEventArgs>(OnMiddleKeySelectionChanged);
+            RightKeySelectionCommand = new DelegateCommand<SelectionChangedEventArgs>(OnRightKeySelectionChanged);
         }
 
         private ListCollectionView _mappedFunctionKeysL;
