@@ -499,12 +499,12 @@ namespace DalbeDex.Common.Components.Services.DialPlanServices
 
                 // Legacy settings without a dial plan: a non-numeric extension length falls back
                 // to 5.
-                if (!int.TryParse(_userPreferenceCacheService.Pbx.ExtensionLength, out length))
+                if (!int.TryParse(_userPreferenceCacheService.Pbx?.ExtensionLength, out length))
                 {
                     length = 5;
                 }
                 
-                if (length > 0 && !string.IsNullOrWhiteSpace(_userPreferenceCacheService.Pbx.OutsideCallPrefix))
+                if (length > 0 && !string.IsNullOrWhiteSpace(_userPreferenceCacheService.Pbx?.OutsideCallPrefix))
                 {
                     // Pretends there is a new dial plan in PBX _userPreferenceCacheService.Pbx.DialPlanInfo
 
