@@ -182,14 +182,13 @@ namespace C9ButtonBoard.Services.Pbx
         }
 
         /// <summary>
-        /// A live conference always shows "CONF". Otherwise FarEndContactName wins over the
-        /// supplied name whenever it is not null, including over a contact name.
+        /// A live conference always shows "CONF". Otherwise the supplied name is kept.
         /// </summary>
         private string CheckConference(string original, IPbxCallItem callItem)
         {
             return !callItem.IsEnded && callItem.IsConference
                        ? "CONF"
-                       : callItem.FarEndContactName ?? original;
+                       : original;
         }
 
         /// <summary>
