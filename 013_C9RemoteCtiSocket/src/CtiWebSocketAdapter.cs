@@ -121,7 +121,7 @@ namespace C9RemoteCtiSocket
             }
             catch (WebSocketException e)
             {
-                SetState(_socket.State);
+                SetState(_socket?.State ?? WebSocketState.Closed);
                 _logger.Error(e, "Remote Web Socket Exception. message=" + e.Message);
                 if (e.InnerException != null && e.InnerException is WebException we)
                 {
@@ -136,7 +136,7 @@ namespace C9RemoteCtiSocket
             }
             catch (Exception e)
             {
-                SetState(_socket.State);
+                SetState(_socket?.State ?? WebSocketState.Closed);
                 _logger.Error(e, "Remote Web Socket Exception. message=" + e.Message);
             }
 
@@ -163,9 +163,9 @@ namespace C9RemoteCtiSocket
             }
             else if (_localCancellationTokenSource != null)
             {
-                SetState(_socket.State);
+                SetState(_socket?.State ?? WebSocketState.Closed);
                 await Close(WebSocketCloseStatus.NormalClosure);
-                SetState(_socket.State);
+                SetState(_socket?.State ?? WebSocketState.Closed);
             }
             State = ConnectionState.Disconnected;
             _logger.Info("Remote Web Socket. Connection closed.");
