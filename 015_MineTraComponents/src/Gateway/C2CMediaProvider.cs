@@ -734,7 +734,8 @@ namespace MineTra.Components.Gateway
                     {
                         byte[] buf = new byte[name_len];
                         Marshal.Copy(name_buf, buf, 0, name_len);
-                        var name = Encoding.UTF8.GetString(buf);
+                        int nul = Array.IndexOf(buf, (byte)0);
+                        var name = Encoding.UTF8.GetString(buf, 0, nul < 0 ? name_len : nul);
 
                         req.Name = name;
                     }
