@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reactive.Linq;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
@@ -326,6 +327,23 @@ namespace MineTra.Components.Gateway
             public int Command { get; set; }
             public bool EnableDebug { get; set; }
         }
+        private sealed class ExactTypeBinder : SerializationBinder
+        {
+            private readonly Type m_type;
+            public ExactTypeBinder(Type type)
+            {
+                m_type = type;
+            }
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type != null && (type == m_type || (type.IsValueType && (type.Assembly == m_type.Assembly || type.Assembly == typeof(object).Assembly))))
+                {
+                    return type;
+                }
+                throw new SerializationException("Type not allowed: " + typeName);
+            }
+        }
 
         public int GetMaxSize()
         {
@@ -446,7 +464,11 @@ namespace MineTra.Components.Gateway
             {
                 Marshal.Copy(array, 0, intPtr, array.Length);
                 Marshal.WriteByte(intPtr, array.Length, 0);
-                int num = CtxC9MediaWrite(m_instPtr, intPtr, length);
+                int num;
+                lock (lockObj)
+                {
+                    num = CtxC9MediaWrite(m_instPtr, intPtr, length);
+                }
                 return (length == num);
             }
             catch (Exception e)
@@ -471,7 +493,11 @@ namespace MineTra.Components.Gateway
             try
             {
                 Marshal.Copy(buffer, 0, intPtr, buffer.Length);
-                int num = CtxC9MediaWrite(m_instPtr, intPtr, buffer.Length);
+                int num;
+                lock (lockObj)
+                {
+                    num = CtxC9MediaWrite(m_instPtr, intPtr, buffer.Length);
+                }
                 return (buffer.Length == num);
             }
             catch (Exception e)
@@ -517,7 +543,11 @@ namespace MineTra.Components.Gateway
             IntPtr intPtr = Marshal.AllocHGlobal(m_maxsize);
             try
             {
-                int num = CtxC9MediaRead(m_instPtr, intPtr, m_maxsize, timeout);
+                int num;
+                lock (lockObj)
+                {
+                    num = CtxC9MediaRead(m_instPtr, intPtr, m_maxsize, timeout);
+                }
                 if (num <= 0)
                 {
                     return null;
@@ -553,7 +583,11 @@ namespace MineTra.Components.Gateway
             IntPtr intPtr = Marshal.AllocHGlobal(m_maxsize);
             try
             {
-                int num = CtxC9MediaRead(m_instPtr, intPtr, m_maxsize, timeout);
+                int num;
+                lock (lockObj)
+                {
+                    num = CtxC9MediaRead(m_instPtr, intPtr, m_maxsize, timeout);
+                }
                 if (num <= 0)
                 {
                     return null;
@@ -586,6 +620,7 @@ namespace MineTra.Components.Gateway
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 MemoryStream ms = new MemoryStream(buffer);
+                bf.Binder = new ExactTypeBinder(objType);
                 object obj = bf.Deserialize(ms);
                 return obj;
             }
