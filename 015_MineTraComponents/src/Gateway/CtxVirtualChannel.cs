@@ -431,10 +431,17 @@ namespace MineTra.Components.Gateway
             try
             {
                 Marshal.Copy(buffer, 0, ptrByteTrans, buffer.Length);
-                int sent = CtxC9MediaWrite(m_instPtr, ptrByteTrans, buffer.Length);
-                // A partial write is reported as failure. No retry is attempted and the remainder
-                // is not sent.
-                return (buffer.Length == sent);
+                lock (lockObj)
+                {
+                    if (!IsReady())
+                    {
+                        return false;
+                    }
+                    int sent = CtxC9MediaWrite(m_instPtr, ptrByteTrans, buffer.Length);
+                    // A partial write is reported as failure. No retry is attempted and the remainder
+                    // is not sent.
+                    return (buffer.Length == sent);
+                }
             }
             catch (Exception ex)
             {
@@ -463,7 +470,15 @@ namespace MineTra.Components.Gateway
             IntPtr ptrByteRecv = Marshal.AllocHGlobal(m_maxsize);
             try
             {
-                int read = CtxC9MediaRead(m_instPtr, ptrByteRecv, m_maxsize, timeout);
+                int read;
+                lock (lockObj)
+                {
+                    if (!IsReady())
+                    {
+                        return null;
+                    }
+                    read = CtxC9MediaRead(m_instPtr, ptrByteRecv, m_maxsize, timeout);
+                }
                 // A result of zero or below, whether from a timeout or an error, is returned as
                 // null, the same as when the channel is not ready.
                 if (read > 0)
