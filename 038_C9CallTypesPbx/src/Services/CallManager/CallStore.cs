@@ -395,8 +395,14 @@ namespace C9CallTypes.Pbx.Services.CallManager
         /// </summary>
         private void MoveCollapsedCallsUp()
         {
-            // The expanded card is filled first, then slot 1, so one call removed from slot 1 with
-            // slot 2 filled leaves no gap.
+            // Slot 2 moves up to an empty slot 1 before and after the expanded card is filled, so
+            // no empty card is left above a filled one.
+            if (CollapsedActiveCall1 is null && CollapsedActiveCall2 is not null)
+            {
+                CollapsedActiveCall1 = CollapsedActiveCall2;
+                CollapsedActiveCall2 = null;
+            }
+
             if (ExpandedActiveCall is null && CollapsedActiveCall1 is not null)
             {
                 ExpandedActiveCall = CollapsedActiveCall1;
@@ -465,6 +471,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                 ExpandedActiveCall = callModel;
             }
 
+            MoveCollapsedCallsUp();
             return previousSwap;
         }
         #endregion UI state store
@@ -676,8 +683,8 @@ namespace C9CallTypes.Pbx.Services.CallManager
 
         private void TransferHoldCall(ITaskFactory taskFactory, IDispatcherProvider dispatcherProvider, TimeSpan timeSpan, Action executionTask)
         {
-            // The old source is disposed without being cancelled. Its continuation still checks
-            // its own token, captured as state, before acting.
+            // The old source is cancelled before it is disposed, so its timer never acts.
+            _holdCancelTokenSource?.Cancel();
             _holdCancelTokenSource?.Dispose();
             _holdCancelTokenSource = new CancellationTokenSource();
             taskFactory.Delay(timeSpan, _holdCancelTokenSource.Token)
