@@ -73,6 +73,7 @@ namespace MineTra.Components.Gateway
         private int m_maxsize;
 
         private readonly object lockObj = new object();
+        private readonly ReaderWriterLockSlim handleLock = new ReaderWriterLockSlim();
 
         public RdpVirtualChannel()
         {
@@ -209,19 +210,27 @@ namespace MineTra.Components.Gateway
 
         private void Close(bool disposing)
         {
-            // The handle is cleared before the native close so a second Close, such as Dispose
-            // followed by a finalizer run, passes zero instead of the same handle again.
-            var instPtr = m_instPtr;
-
-            m_instPtr = IntPtr.Zero;
-
-            // The native close still runs with a zero handle while the channel is available.
-            if (instPtr != IntPtr.Zero || m_available)
+            handleLock.EnterWriteLock();
+            try
             {
-                if (disposing)
-                    m_available = false;
+                // The handle is cleared before the native close so a second Close, such as Dispose
+                // followed by a finalizer run, passes zero instead of the same handle again.
+                var instPtr = m_instPtr;
 
-                RdpC9MediaClose(instPtr);
+                m_instPtr = IntPtr.Zero;
+
+                // The native close still runs with a zero handle while the channel is available.
+                if (instPtr != IntPtr.Zero || m_available)
+                {
+                    if (disposing)
+                        m_available = false;
+
+                    RdpC9MediaClose(instPtr);
+                }
+            }
+            finally
+            {
+                handleLock.ExitWriteLock();
             }
         }
 
@@ -293,7 +302,8 @@ namespace MineTra.Components.Gateway
             try
             {
                 Marshal.Copy(buffer, 0, srcPtr, buffer.Length);
-                var sentSize = RdpC9MediaWrite(m_instPtr, srcPtr, buffer.Length);
+                handleLock.EnterReadLock();
+                var sentSize = m_instPtr == IntPtr.Zero ? -1 : RdpC9MediaWrite(m_instPtr, srcPtr, buffer.Length);
 
                 // A partial write counts as failure; callers get no sent byte count.
                 return buffer.Length == sentSize;
@@ -305,6 +315,7 @@ namespace MineTra.Components.Gateway
             }
             finally
             {
+                if (handleLock.IsReadLockHeld) handleLock.ExitReadLock();
                 Marshal.FreeHGlobal(srcPtr);
             }
         }
@@ -322,7 +333,8 @@ namespace MineTra.Components.Gateway
 
             try
             {
-                var getSize = RdpC9MediaRead(m_instPtr, dstPtr, m_maxsize, timeout);
+                handleLock.EnterReadLock();
+                var getSize = m_instPtr == IntPtr.Zero ? 0 : RdpC9MediaRead(m_instPtr, dstPtr, m_maxsize, timeout);
 
                 // Zero or a negative result, a timeout or an error, both return null, the same as
                 // a channel that is not ready.
@@ -343,6 +355,7 @@ namespace MineTra.Components.Gateway
             }
             finally
             {
+                if (handleLock.IsReadLockHeld) handleLock.ExitReadLock();
                 Marshal.FreeHGlobal(dstPtr);
             }
         }
