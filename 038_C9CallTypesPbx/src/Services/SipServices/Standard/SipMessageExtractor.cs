@@ -31,19 +31,18 @@ namespace C9CallTypes.Pbx.Services.SipServices.Standard
 
             var reason = AbtoPhoneClass.GetSIPHeaderValueLine("Reason", lineid);
             var rtag = AbtoPhoneClass.GetSIPHeaderValueLine("From", lineid);
-            // Keeps the text after the first '='; a header with two '=' yields only the piece
-            // between them.
+            // Keeps the value of the tag parameter, up to the next ';'.
             if (!string.IsNullOrWhiteSpace(rtag) && rtag.Contains("="))
             {
                 // For "<sip:100@host>;tag=abc" this gives "abc".
-                rtag = rtag.Split('=')[1];
+                rtag = GetTagFromHeader(rtag);
             }
 
 
             var ltag = AbtoPhoneClass.GetSIPHeaderValueLine("To", lineid);
             if (!string.IsNullOrWhiteSpace(ltag) && ltag.Contains("="))
             {
-                ltag = ltag.Split('=')[1];
+                ltag = GetTagFromHeader(ltag);
             }
 
             var toExt = GetToExtension(lineid);
@@ -86,10 +85,8 @@ namespace C9CallTypes.Pbx.Services.SipServices.Standard
         public virtual SipCallInfo GetCallEstablishedInfoByConn(int connid)
         {
             var callId = AbtoPhoneClass.GetSIPHeaderValueConn("Call-ID", connid);
-            // The connection id is passed to the line-based helpers, so To and From are read by
-            // line with this number.
-            var toExt = GetToExtension(connid);
-            var fromNumber = GetFromExtension(connid);
+            var toExt = GetNumberFromUriHeader(AbtoPhoneClass.GetSIPHeaderValueConn("To", connid));
+            var fromNumber = GetNumberFromUriHeader(AbtoPhoneClass.GetSIPHeaderValueConn("From", connid));
 
             if (string.IsNullOrWhiteSpace(callId)) return null;
 
@@ -144,6 +141,23 @@ namespace C9CallTypes.Pbx.Services.SipServices.Standard
 
 
         #region Protected Methods
+
+        /// <summary>
+        /// The value of the header's tag parameter, up to the next ';'. A header without ";tag="
+        /// gives the text after its first '='.
+        /// </summary>
+        protected static string GetTagFromHeader(string header)
+        {
+            var index = header.IndexOf(";tag=", System.StringComparison.OrdinalIgnoreCase);
+            if (index == -1)
+            {
+                return header.Split('=')[1];
+            }
+
+            var tag = header.Substring(index + 5);
+            var end = tag.IndexOf(';');
+            return end == -1 ? tag.Trim() : tag.Substring(0, end).Trim();
+        }
 
         /// <summary>
         /// Splits on both '\r' and '\n', so CRLF lines leave empty entries that match nothing. The
