@@ -59,7 +59,8 @@ namespace C9CallTypes.Pbx.Services.ExtensionServices
                     {
                         // A numeric first entry selects from the active ringtone keys by index,
                         // for example "2" takes the third key; any other value is used as it is.
-                        ext.Ringtone = int.TryParse(ringtone[0], out int index) ? ringtoneArray[index] : ringtone[0];
+                        // An index outside the active keys keeps the current ringtone.
+                        ext.Ringtone = !int.TryParse(ringtone[0], out int index) ? ringtone[0] : index >= 0 && index < ringtoneArray.Length ? ringtoneArray[index] : ext.Ringtone;
                         // The cadence is taken only from a third, non-empty entry, such as the "2"
                         // in "5|1|2"; the middle entry is not read.
                         if (ringtone.Length > 2 && !string.IsNullOrEmpty(ringtone[2]))
@@ -123,9 +124,9 @@ namespace C9CallTypes.Pbx.Services.ExtensionServices
 
         private void SetExtensionInfoDefaults(ExtensionInfo extension)
         {
-            // Only null is replaced here; an empty ringtone or cadence is kept as it is.
-            extension.Ringtone = extension.Ringtone ?? DefaultSettings.Ringtone;
-            extension.RingCadence = extension.RingCadence ?? DefaultSettings.RingCadence;
+            // A null or empty ringtone or cadence is replaced, as Setup treats empty as missing.
+            extension.Ringtone = string.IsNullOrEmpty(extension.Ringtone) ? DefaultSettings.Ringtone : extension.Ringtone;
+            extension.RingCadence = string.IsNullOrEmpty(extension.RingCadence) ? DefaultSettings.RingCadence : extension.RingCadence;
             extension.RingVolume = extension.RingVolume;
             extension.ButtonBoardFloatEnabled = extension.ButtonBoardFloatEnabled;
             extension.ToastMessageEnabled = extension.ToastMessageEnabled;
