@@ -88,7 +88,7 @@ namespace MineTra.Components.Gateway
             {
                 // Any new state clears the dismissal, so a message hidden earlier shows again once
                 // the state moves on.
-                _errorMessageIgnored = false;
+                ErrorMessageIgnored = false;
                 SetProperty(ref _serviceState, value);
             }
         }
@@ -335,9 +335,16 @@ namespace MineTra.Components.Gateway
                 // so Close never throws.
                 foreach (var process in processes)
                 {
-                    if (!process.HasExited)
+                    try
                     {
-                        process.Kill();
+                        if (!process.HasExited)
+                        {
+                            process.Kill();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        _logService.Error(ex, $"Error when attempting to close C9NodeAdapter: {ex.Message}");
                     }
                 }
 
