@@ -106,8 +106,8 @@ namespace MineTra.Components.Gateway.gRpc
         private readonly IUserPreferenceCacheService _userPreferenceCacheService;
         private readonly IUserInfoCacheService _userInfoCacheService;
         /// <summary>
-        /// A single consumer runs recovery actions one at a time. Async lambdas become async void,
-        /// so an action counts as done at its first await.
+        /// A single consumer runs recovery actions one at a time. Each action blocks until its
+        /// recovery round has finished.
         /// </summary>
         private readonly ActionBlock<Action> _recoveryActionQueue = new ActionBlock<Action>(f => f());
         const int MaxRecoveryRetry = 10;
@@ -551,9 +551,12 @@ namespace MineTra.Components.Gateway.gRpc
                             packetCreateProxy.ProxyUser, packetCreateProxy.ProxyPassword);
                     }
 
-                    // Here Misc is read without the null check used for secureTurn above.
-                    packetCreateProxy.IceDebug = _userPreferenceCacheService.Misc.IceDebug;
-                    _grpcProxy.SetIceDebug(_userPreferenceCacheService.Misc.IceDebug);
+                    // Misc is read with the same null check used for secureTurn above.
+                    if (_userPreferenceCacheService.Misc != null)
+                    {
+                        packetCreateProxy.IceDebug = _userPreferenceCacheService.Misc.IceDebug;
+                        _grpcProxy.SetIceDebug(_userPreferenceCacheService.Misc.IceDebug);
+                    }
 
                     var task = Task.Run(() =>
                     {
@@ -1100,6 +1103,7 @@ namespace MineTra.Components.Gateway.gRpc
                 throw new UnauthorizedAccessException("Recording file path is outside the recording folder.");
             }
 
+            Directory.CreateDirectory(Path.GetDirectoryName(fullFilePath));
             return fullFilePath;
         }
 
@@ -1206,10 +1210,7 @@ namespace MineTra.Components.Gateway.gRpc
                 if (_recoveryState != RecoveryState.RecoveryFailed)
                 {
                     await _taskFactory.Delay(TimeSpan.FromSeconds(5));
-                    _recoveryActionQueue.Post(async () =>
-                    {
-                        await DoRecoveryOrLogoff();
-                    });
+                    _recoveryActionQueue.Post(() => DoRecoveryOrLogoff().Wait());
                     return;
                 }
             }
@@ -1223,10 +1224,7 @@ namespace MineTra.Components.Gateway.gRpc
                 if (_recoveryState != RecoveryState.RecoveryFailed)
                 {
                     await _taskFactory.Delay(TimeSpan.FromSeconds(5));
-                    _recoveryActionQueue.Post(async () =>
-                    {
-                        await DoRecoveryOrLogoff();
-                    });
+                    _recoveryActionQueue.Post(() => DoRecoveryOrLogoff().Wait());
                     return;
                 }
             }
@@ -1715,10 +1713,7 @@ namespace MineTra.Components.Gateway.gRpc
                                 // Recovery runs through the single-consumer ActionBlock, so posts
                                 // from the state watcher, the response reader and retry delays run
                                 // one after another and never in parallel.
-                                _recoveryActionQueue.Post(async () =>
-                                {
-                                    await DoRecoveryOrLogoff();
-                                });
+                                _recoveryActionQueue.Post(() => DoRecoveryOrLogoff().Wait());
                             }
                             else
                             {
@@ -1736,10 +1731,7 @@ namespace MineTra.Components.Gateway.gRpc
                                 {
                                     _recoveryState = RecoveryState.Recoverying;
                                 }
-                                _recoveryActionQueue.Post(async () =>
-                                {
-                                    await DoRecoveryOrLogoff();
-                                });
+                                _recoveryActionQueue.Post(() => DoRecoveryOrLogoff().Wait());
                             }
                             else
                             {
@@ -1862,10 +1854,7 @@ namespace MineTra.Components.Gateway.gRpc
                         {
                             if (_enableGRpcRecovery)
                             {
-                                _recoveryActionQueue.Post(async () =>
-                                {
-                                    await DoRecoveryOrLogoff();
-                                });
+                                _recoveryActionQueue.Post(() => DoRecoveryOrLogoff().Wait());
                                 break;
                             }
                             else
