@@ -608,7 +608,7 @@ namespace MineTra.Components.NativeAppBridge {
             int timeSec,
             float volume,
             // size_t*
-            out int size
+            out IntPtr size
         );
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
@@ -1394,8 +1394,8 @@ namespace MineTra.Components.NativeAppBridge {
         void NativeOnEvent(IntPtr self, string arg1, string arg2) {
             DotNetEventArg e = new DotNetEventArg(arg1, arg2);
             // This runs on whatever thread the native engine raises the event from, and if no
-            // handler is attached OnEvent is null and this call throws.
-            OnEvent(e);
+            // handler is attached the event is dropped.
+            OnEvent?.Invoke(e);
         }
 
         /// <summary>
@@ -1646,7 +1646,8 @@ namespace MineTra.Components.NativeAppBridge {
         public sbyte[] PlayAudioHistory(Contracts.PlayAudioHistoryFunc function, int timeSec, float volume) {
             // The native call returns a buffer of size bytes that is copied and then freed here
             // with FreeHGlobal; a null pointer with a nonzero size would make Marshal.Copy throw.
-            var ptr = NativeApiPlayAudioHistory(_native, (int)function, timeSec, volume, out int size);
+            var ptr = NativeApiPlayAudioHistory(_native, (int)function, timeSec, volume, out IntPtr nativeSize);
+            int size = nativeSize.ToInt32();
             var data = new byte[size];
             Marshal.Copy(ptr, data, 0, size);
             Marshal.FreeHGlobal(ptr);
