@@ -218,7 +218,7 @@ namespace NativeAppBridge
 		public static UInt64 kEnableSecureTurnInCitrixMask = 268435456;
 		public static UInt64 kEnableAudioLevelExtForSfu = 536870912;
 		public static UInt64 kEnableFastDeviceFailureReportMask = 1073741824;
-		public static UInt64 kDisableNeighborOnHandset = 18446744071562067968;
+		public static UInt64 kDisableNeighborOnHandset = 2147483648;
 		/// <summary>
 		/// This mask sits above 32 bits (2^32), so it needs the full UInt64 flag word.
 		/// </summary>
