@@ -1463,6 +1463,14 @@ namespace C9CloudHub.Device
                     _logService.Kpi("User Started Firmware Update");
                     _dispatcherProvider.Dispatcher.BeginInvoke(async () =>
                     {
+                        // Remove the event handlers before performing the upgrade, otherwise the plug event from the upgrade process
+                        // becomes stuck processing
+                        var io = GetIODevice();
+                        if (io != null)
+                        {
+                            io.HandsetPlugChanged -= OnHandsetPlugChanged;
+                        }
+
                         if (await Upgrade(localTokenSource))
                         {
                             _logService.Kpi("User Completed Firmware Update");
