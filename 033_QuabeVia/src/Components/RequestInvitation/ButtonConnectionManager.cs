@@ -148,9 +148,12 @@ namespace QuabeVia.Components.RequestInvitation
             // reference keeps the stale list. The setter is on BindableBase but raises no change
             // notification here.
             this.AllConnections = new ObservableCollection<IConnectionViewModel>(this.DtoToModels(allDto, existingButtons));
-            // Only the first TV audio DTO is read. An empty list passes null to
-            // TvAudioDtoToModels, which then throws when it enumerates.
-            this.AllConnections.AddRange(this.TvAudioDtoToModels(tvAudioConnectionResponse.Data.FirstOrDefault(), existingButtons));
+            // Only the first TV audio DTO is read. An empty list adds no TV audio connections.
+            var tvAudioConnections = tvAudioConnectionResponse.Data.FirstOrDefault();
+            if (tvAudioConnections != null)
+            {
+                this.AllConnections.AddRange(this.TvAudioDtoToModels(tvAudioConnections, existingButtons));
+            }
 
             // At login, pages are not assigned here. On a later reload, each connection is mapped
             // to its page straight away.
