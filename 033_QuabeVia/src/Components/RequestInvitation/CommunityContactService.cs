@@ -546,7 +546,10 @@ public class CommunityContactService : BindableBase, ICommunityContactService
         try
         {
             var existingContact = contactWrapper.Contact;
-            await AddContact(existingContact);
+            if (!await AddContact(existingContact))
+            {
+                return null;
+            }
 
             // If creation succeeded, the contact is no longer treated as a mail-client contact.
             if (existingContact.IsFavorite)
