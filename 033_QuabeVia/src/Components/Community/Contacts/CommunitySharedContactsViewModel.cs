@@ -108,17 +108,20 @@ namespace QuabeVia.Components.Community.Contacts
                     .GetOutBoundExtensions()
                     .FirstOrDefault());
 
-                // Busy state is cleared only when loading succeeds; if LoadAsync throws, the
-                // exception is logged and IsBusy stays true.
+                // Busy state is cleared whether loading succeeds or not; if LoadAsync throws, the
+                // exception is logged.
                 await CommunityContactService.LoadAsync();
 
                 
-                BusyText = string.Empty;
-                IsBusy = false;
             }
             catch (Exception ex)
             {
                 _logService.Warn(ex);
+            }
+            finally
+            {
+                BusyText = string.Empty;
+                IsBusy = false;
             }
         }
         #endregion
