@@ -205,6 +205,7 @@ namespace QuabeVia.Components.Community.Contacts
 
 		private async void SaveAsync()
 		{
+			var saved = false;
 			try
 			{
 				// the preferred phone is invalid, save all the numbers
@@ -254,6 +255,7 @@ namespace QuabeVia.Components.Community.Contacts
 					MapSharedWith(contactToSave, existingContact as ContactInfo);
 					await _communityContactService.EditContact(contactToSave, false);
 				}
+				saved = true;
 			}
 			catch (Exception ex)
 			{
@@ -261,8 +263,11 @@ namespace QuabeVia.Components.Community.Contacts
 			}
 			finally
 			{
-				_isSaved = true;
-				CloseCommand.Execute(null);
+				if (saved)
+				{
+					_isSaved = true;
+					CloseCommand.Execute(null);
+				}
 			}
 		}
 
@@ -550,7 +555,14 @@ namespace QuabeVia.Components.Community.Contacts
 				IsNewContact = true;
 				PageTitle = "Create Contact";
 				ConfirmButtonText = "CREATE";
+				var historyFirstName = FirstName;
+				var historyLastName = LastName;
 				ClearAll();
+				if (IsHistoryContact)
+				{
+					FirstName = historyFirstName;
+					LastName = historyLastName;
+				}
 				// The share targets are loaded only for new contacts. In edit mode the underlying
 				// list stays empty, so searches outside the current result list find nothing.
 				_shareContactTargetsUnderlying.AddRange(_communityContactService.ShareContactTargetsAvailable);
