@@ -124,7 +124,7 @@ namespace C9ButtonBoard.Contracts
             // name is a string 4 "sub-strings" separated by commas and mapped to lines 1-4
             string[] parts = name.Split(',');
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 4 && i < parts.Length; i++)
             {
                 if (i == 0) // part of 'name' to be mapped to line 1 of buuton
                 {
