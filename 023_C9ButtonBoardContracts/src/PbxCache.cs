@@ -20,8 +20,9 @@ namespace C9ButtonBoard.Elements.Buttons.Cache
         public PbxCache(PbxButtonBoxPrintItem currentState, ILogService logService)
             : base(logService)
         {
-            // The board index is copied here, but Device is left unset until UpdateState.
+            // The board index and device are copied here.
             BoardButtonIndex = currentState.BoardIndex;
+            Device = currentState.DeviceTarget;
             CurrentState = currentState;
         }
 
