@@ -83,7 +83,7 @@ namespace C9ButtonBoard.Contracts.USB
 
             var lines = name.Split(',');
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 4 && i < lines.Length; i++)
             {
                 if (i == 0)
                 {
