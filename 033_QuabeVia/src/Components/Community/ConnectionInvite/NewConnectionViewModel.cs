@@ -126,8 +126,8 @@ namespace QuabeVia.Components.Community.ConnectionInvite
                     MyGroups.Remove(recipientgroup);
                 }
 
-                // The target was just removed, so this always yields null whenever it was present.
-                MySelectedGroup = MyGroups.FirstOrDefault(x => x.FirmId == selectedGroup.FirmId && x.GroupId == selectedGroup.GroupId);
+                // The target was just removed, so default to the first remaining own group.
+                MySelectedGroup = MyGroups.FirstOrDefault();
             }
             else
             {
