@@ -25,9 +25,11 @@ namespace C9CallTypes.Pbx.Wpf.Converters
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
           
-            // Only index 0 is checked for unset; unset values at 3, 5 or 6 would fail the
-            // CallModel casts.
-            if (values == null || !values.Any() || values[0] == DependencyProperty.UnsetValue)
+            // Indices 0, 3, 5 and 6 are checked for unset; the CallModel casts need real values.
+            if (values == null || !values.Any() || values[0] == DependencyProperty.UnsetValue
+                || values[3] == DependencyProperty.UnsetValue
+                || values[5] == DependencyProperty.UnsetValue
+                || values[6] == DependencyProperty.UnsetValue)
                 return Binding.DoNothing;
             var primary = (AudioDeviceTarget)values[0];
             var device = (AudioDeviceTarget)parameter;
