@@ -724,7 +724,7 @@ namespace C9Automation.BackEnd
             CdtUserExtensionsWithDialPlan userExtensionsWithDialPlan = new CdtUserExtensionsWithDialPlan() { DialPlanId = 0 };
             // Every subscription that matches the extension id goes into one delete request. When
             // none match, the list sent is empty.
-            userExtensionsWithDialPlan.UserExtensions.Add(cdtUserExtensionList);
+            userExtensionsWithDialPlan.UserExtensions.AddRange(cdtUserExtensionList);
             portalClient.DeleteCdtUserExtensions((int)extension.User.Id, userExtensionsWithDialPlan);
         }
 
