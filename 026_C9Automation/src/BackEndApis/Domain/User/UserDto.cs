@@ -394,6 +394,7 @@ public class UserDto
 			           ItContact = ItContact,
 			           NonTradePos = NonTradePos,
 			           UserNotes = UserNotes?.Duplicate(),
+			           CreatedOn = CreatedOn?.Duplicate(),
 			           RoleId = RoleId,
 			           TfEnable = TfEnable,
 			           AllowedIp = AllowedIp?.Duplicate(),
@@ -409,6 +410,7 @@ public class UserDto
 			           VoiceRecordingOption = VoiceRecordingOption,
 			           ChannelizedRecording = ChannelizedRecording,
 			           GlobalMute = GlobalMute,
+			           C2C = C2C,
 			           EnableUserAudioBroadcast = EnableUserAudioBroadcast,
 			           MaxButtons = MaxButtons,
 			           Privacy = Privacy,
@@ -454,6 +456,8 @@ public class UserDto
 			           VisibleExternal = VisibleExternal,
 			           LeftHandsetAudioAdjustment = LeftHandsetAudioAdjustment,
 			           RightHandsetAudioAdjustment = RightHandsetAudioAdjustment,
+			           C9MobileEnabled = C9MobileEnabled,
+			           DialTonePlaybackToneEnabled = DialTonePlaybackToneEnabled,
 			           ShoutDownNotificationEnabled = ShoutDownNotificationEnabled
 		           };
 
