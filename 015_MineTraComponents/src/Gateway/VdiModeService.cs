@@ -121,8 +121,7 @@ namespace MineTra.Components.Gateway
             while (true)
             {
                 // The loop keeps waiting while the stored protocol is still Direct. When it is not
-                // Direct, the loop keeps waiting only while the channel is ready but gives no
-                // version yet.
+                // Direct, the loop keeps waiting until the channel is ready and gives a version.
                 if (_currentActiveProtocolState != (int) VirtualChannelProtocol.Direct)
                 {
                     if (VdiMode != VdiMode.VdiWio)
@@ -134,10 +133,10 @@ namespace MineTra.Components.Gateway
                     // again on every pass.
                     VdiVirtualChannel.Instance.Reset();
 
-                    // Exits when the channel is not ready, or when the client answers a version
+                    // Exits when the channel is ready and the client answers a version
                     // request. GetVersion itself can block up to ReadTimeout + WriteTimeout = 7000
                     // ms.
-                    if (!VdiVirtualChannel.Instance.IsReady() ||
+                    if (VdiVirtualChannel.Instance.IsReady() &&
                         VdiVirtualChannel.Instance.GetVersion() != null)
                     {
                         break;
@@ -235,11 +234,11 @@ namespace MineTra.Components.Gateway
             {
                 var minVal = minPort.Value;
                 var maxVal = maxPort.Value;
-                // When min is greater than max, Random.Next(max, min) picks from max up to min,
-                // excluding min. For example, min=50060 and max=50050 gives 50050 to 50059.
-                if (minVal > maxVal)
+                // When min is less than max, Random.Next(min, max) picks from min up to max,
+                // excluding max. For example, min=50050 and max=50060 gives 50050 to 50059.
+                if (minVal < maxVal)
                 {
-                    port = _random.Next(maxVal, minVal);
+                    port = _random.Next(minVal, maxVal);
                 }
                 else if (minVal == maxVal)
                 {
@@ -248,7 +247,7 @@ namespace MineTra.Components.Gateway
                 }
                 else
                 {
-                    _logService.Warn($"Invalid RPC port range min={maxVal} max={minVal}, would use default port 50051");
+                    _logService.Warn($"Invalid RPC port range min={minVal} max={maxVal}, would use default port 50051");
                 }
             }
 

@@ -64,17 +64,17 @@ namespace DrameNix.Tests.Media
         [Theory]
         [InlineData(null, null, 50051)]
         [InlineData(50060, 50060, 50060)]
-        [InlineData(50050, 50060, 50051)]
+        [InlineData(50060, 50050, 50051)]
         public void TheRpcPortIsTheSettingsPortElseTheDefault(int? min, int? max, int port)
         {
             Assert.Equal(port, Vdi(0, min, max).GetRpcPort());
         }
 
         [Fact]
-        public void TheRpcPortIsDrawnBelowTheMinimumWhenTheBoundsAreReversed()
+        public void TheRpcPortIsDrawnFromTheMinimumUpToBelowTheMaximum()
         {
-            var port = Vdi(0, 50060, 50050).GetRpcPort();
-            Assert.InRange(port, 50050, 50059);
+            var port = Vdi(0, 50100, 50110).GetRpcPort();
+            Assert.InRange(port, 50100, 50109);
         }
 
         // The engine's socket object message, as the gateway and the socket object log reader parse it.
