@@ -165,10 +165,10 @@ namespace C9Automation.BackEndApis.PortalApi
         }
 
         /// <summary>
-        /// The default of 128 random bytes becomes a 171 character verifier, since 128 bytes give
-        /// 172 Base64 characters and one '=' is trimmed.
+        /// The default of 96 random bytes becomes a 128 character verifier, since 96 bytes give
+        /// 128 Base64 characters with no padding.
         /// </summary>
-        private static (string challenge, string verifier) Generate(int size = 128)
+        private static (string challenge, string verifier) Generate(int size = 96)
         {
             using var rngCryptoServiceProvider = RandomNumberGenerator.Create();
             var bytes = new byte[size];
