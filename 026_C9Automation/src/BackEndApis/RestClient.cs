@@ -355,9 +355,8 @@ namespace C9Automation.BackEndApis
 
         public void SendJsonEnumerable(HttpMethod method, string endPoint, IEnumerable<string> payload)
         {
-            // The method argument is ignored here, and the request always goes out as POST through
-            // the overload that takes an endpoint and a payload.
-            SendJsonEnumerable<object>(endPoint, payload);
+            // The request goes out with the given method, and the parsed response is discarded.
+            SendJsonEnumerable<object>(method, endPoint, payload);
         }
 
         public T SendJsonEnumerable<T>(string endPoint, IEnumerable<string> payload)
