@@ -99,6 +99,7 @@ namespace MineTra.Components.Gateway
         //rpc qos report
         private AlarmStatus _alarmObj;
         private LoopbackTest _loopbackTest;
+        private IEventGateway _loopbackTestGateway;
         private bool _eventGatewayInitialized;
         private bool _eventGatewayLoginComplete;
         private static long _audioEngineStarted = 0L;
@@ -584,13 +585,12 @@ namespace MineTra.Components.Gateway
                 _eventGateway.Initialize(5, _logFilePath, _userPreferenceCacheService.General.BroadcastOpt);
             }
 
-            // Handlers are attached and the gateway is registered in _gatewayMap only on the first
-            // Open. A later gateway from StartAudioEngineAsync is not added here once the flag is
-            // set.
+            // Every opened gateway is registered in _gatewayMap. Handlers are attached here only on
+            // the first Open; a later gateway from StartAudioEngineAsync gets them in Login.
+            _gatewayMap.TryAdd(_eventGateway, _eventGateway.GetHashCode());
             if (!_eventGatewayInitialized)
             {
                 _eventGatewayInitialized = true;
-                _gatewayMap.TryAdd(_eventGateway, _eventGateway.GetHashCode());
                 _eventGateway.OnEvent += OnEvent;
 
                 _eventGateway.OnHidDeviceData += OnHidDeviceData;
@@ -1577,10 +1577,14 @@ namespace MineTra.Components.Gateway
         public void StartLoopbackTest(string stunUrl, int lengthMs, bool connectOnly)
         {
             if (_userInfoCacheService?.Value == null) return;
-            // A new LoopbackTest is created when none exists or when there is no gateway. An
-            // existing test otherwise keeps the gateway it was built with.
-            if (_loopbackTest == null || (_eventGateway == null))
+            // A new LoopbackTest is created when none exists, when there is no gateway, when the
+            // existing test was marked closed by a logoff, or when the current gateway differs from
+            // the one the existing test was built with.
+            if (_loopbackTest == null || (_eventGateway == null) || _loopbackTest.GatewayHasBeenClosed || _loopbackTestGateway != _eventGateway)
             {
+                if (_loopbackTest != null)
+                    _loopbackTest.OnComplete -= OnComplete;
+                _loopbackTestGateway = _eventGateway;
                 _loopbackTest = new LoopbackTest(_logService, _eventGateway);
                 _loopbackTest.OnComplete += OnComplete;
             }
@@ -1621,9 +1625,9 @@ namespace MineTra.Components.Gateway
         public bool DisconnectAllBroadcastChannels(IEnumerable<IMediaMulticastClient> clients)
         {
             bool res = true;
-            // The engine returns 0 for success here, yet res only stays true when every call
-            // returns non-zero. ForEach runs every client, even after one fails.
-            clients.ForEach(client => { res &= _eventGateway.DisconnectFromListenOnlyMulticastCh(client.VcName) != 0; });
+            // The engine returns 0 for success here, so res only stays true when every call
+            // returns 0. ForEach runs every client, even after one fails.
+            clients.ForEach(client => { res &= _eventGateway.DisconnectFromListenOnlyMulticastCh(client.VcName) == 0; });
 
             return res;
         }
@@ -1884,6 +1888,7 @@ namespace MineTra.Components.Gateway
             _eventGatewayForVdiRecording = _eventGatewayFactory.EventGatewayForVdiRec;
             var result = await Open(cancellationTokenSource);
             if (!result) return GrpcLoginCode.RpcOpenStreamError;
+            var engineStartFailed = false;
             await taskFactory(() =>
             {
                 try
@@ -1898,9 +1903,9 @@ namespace MineTra.Components.Gateway
 
                     if (_eventGateway.StartAudioEngine(false, true) < 0)
                     {
-                        // Start failure: the flag is cleared and the lambda returns. Note that the
-                        // method still reports GrpcLoginCode.OK below, because only Open failures
-                        // are mapped to an error code.
+                        // Start failure: the flag is cleared and the lambda returns. The method
+                        // then reports GrpcLoginCode.OtherError below.
+                        engineStartFailed = true;
                         Interlocked.CompareExchange(ref _audioEngineStarted, 0, 1);
                         return;
                     }
@@ -2056,7 +2061,7 @@ namespace MineTra.Components.Gateway
                 }
             });
 
-            return GrpcLoginCode.OK;
+            return engineStartFailed ? GrpcLoginCode.OtherError : GrpcLoginCode.OK;
         }
 
         public bool IsAnyAudioConnected(string c9ref) => _eventGateway.IsAnyAudioConnected(c9ref);

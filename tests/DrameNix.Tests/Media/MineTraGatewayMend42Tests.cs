@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using DrameNix.Common.Components.Gateway;
+using MineTra.Components.Gateway;
+using MineTra.Contracts;
+using Xunit;
+using Fake = DrameNix.Tests.Pbx.CallManagerTests.Fake;
+
+namespace DrameNix.Tests.Media
+{
+    // The gateway service's engine start and connection test, on an engine gateway that answers
+    // as the engine does.
+    public class MineTraGatewayMend42Tests
+    {
+        private readonly UserInfo _user = new UserInfo
+        {
+            LoginInfo = new LoginInfo(),
+            StunServers = new List<StunServer> { new StunServer { Hostname = "stun.example", Username = "u", Password = "p" } },
+        };
+        private readonly Fake _engine;
+        private readonly GatewayService _service;
+
+        public MineTraGatewayMend42Tests()
+        {
+            var gateway = Fake.Of<IEventGateway>(out _engine);
+            var factory = Fake.Of<IEventGatewayFactory>(out var factoryFake);
+            factoryFake.On["get_EventGateway"] = _ => gateway;
+            factoryFake.On["get_EventGatewayForVdiRec"] = _ => null;
+            var ctor = typeof(GatewayService).GetConstructors()[0];
+            _service = (GatewayService)ctor.Invoke(ctor.GetParameters().Select(p =>
+            {
+                if (p.ParameterType == typeof(IEventGatewayFactory)) return factory;
+                var fake = DispatchProxy.Create(p.ParameterType, typeof(Fake));
+                if (p.ParameterType.Name == "IUserInfoCacheService") ((Fake)fake).On["get_Value"] = _ => _user;
+                return fake;
+            }).ToArray());
+        }
+
+        private Task<GrpcLoginCode> Start(bool cancelled = false)
+        {
+            var tokenSource = new CancellationTokenSource();
+            if (cancelled) tokenSource.Cancel();
+            return _service.StartAudioEngineAsync(_user, null, a => Task.Run(a), tokenSource);
+        }
+
+        [Fact]
+        public async Task AnEngineThatFailsToStartFailsTheSignIn()
+        {
+            _engine.On["StartAudioEngine"] = _ => -1;
+
+            Assert.Equal(GrpcLoginCode.OtherError, await Start());
+        }
+
+        [Fact]
+        public async Task TheConnectionTestRunsAgainAfterLogoffAndANewSignIn()
+        {
+            await Start(cancelled: true);
+            _service.StartLoopbackTest(null, 10000, true);
+            _service.Logoff();
+            await Start(cancelled: true);
+            _service.StartLoopbackTest(null, 10000, true);
+
+            Assert.Equal(2, _engine.Calls.Count(c => c.Name == "StartLoopbackTest"));
+        }
+    }
+}
