@@ -122,27 +122,34 @@ namespace C9Automation.Services.ActivityRecordMonitor
             {
                 while (!token.IsCancellationRequested)
                 {
-                    foreach (var record in Records)
+                    foreach (var record in Records.ToList())
                     {
-                        // Truncating and setting LastKnownFileSize to 0 means the next pass sees
-                        // an empty file as unchanged, and parsing resumes once the client writes
-                        // again.
-                        if (record.ResetArs)
+                        try
                         {
-                            File.WriteAllText(ArFilePath(record.Username), "");
-                            record.ResetArs = false;
-                            record.ActivityRecords = new List<IActivityRecord>();
-                            record.LastKnownFileSize = 0;
-                            continue;
+                            // Truncating and setting LastKnownFileSize to 0 means the next pass sees
+                            // an empty file as unchanged, and parsing resumes once the client writes
+                            // again.
+                            if (record.ResetArs)
+                            {
+                                File.WriteAllText(ArFilePath(record.Username), "");
+                                record.ResetArs = false;
+                                record.ActivityRecords = new List<IActivityRecord>();
+                                record.LastKnownFileSize = 0;
+                                continue;
+                            }
+
+                            var fileInfo = new FileInfo(ArFileLocation + "\\" + record.FileName);
+                            // Change detection is by length only; a rewrite to the same size is not
+                            // reparsed.
+                            if (record.LastKnownFileSize == fileInfo.Length) continue;
+
+                            record.ActivityRecords = ParseActivityRecord(record.Username);
+                            record.LastKnownFileSize = fileInfo.Length;
                         }
-
-                        var fileInfo = new FileInfo(ArFileLocation + "\\" + record.FileName);
-                        // Change detection is by length only; a rewrite to the same size is not
-                        // reparsed.
-                        if (record.LastKnownFileSize == fileInfo.Length) continue;
-
-                        record.LastKnownFileSize = fileInfo.Length;
-                        record.ActivityRecords = ParseActivityRecord(record.Username);
+                        catch (Exception e)
+                        {
+                            Console.WriteLine("Failed to read AR file " + record.Username + ArFileSuffix + ": " + e.Message);
+                        }
                     }
 
                     Thread.Sleep(100);
@@ -223,7 +230,7 @@ namespace C9Automation.Services.ActivityRecordMonitor
                     if (crToken != null)
                     {
                         var splitted = crToken.Split('=');
-                        record.Note.Cr = GetValue(splitted[1] + '=' + splitted[2]);
+                        record.Note.Cr = CleanValue(splitted[1] + '=' + splitted[2]);
                     }
 
                     if (crEventToken != null)
