@@ -88,7 +88,7 @@ namespace C9Automation.TestFixtures
         }
 
         /// <summary>
-        /// Sets only VcId, from the instance id rather than the circuit id; the ends and reference
+        /// Sets only VcId, from the circuit id; the ends and reference
         /// number stay null.
         /// </summary>
         public TraderGroupConnection(ConnectionSearchViewWithType connection)
@@ -97,7 +97,7 @@ namespace C9Automation.TestFixtures
             {
                 throw new Exception($"Connection {connection.VcId} is not a group connection: {connection.VcType}");
             }
-            this.VcId = connection.VcInstId;
+            this.VcId = connection.VcId;
         }
 
         /// <summary>
