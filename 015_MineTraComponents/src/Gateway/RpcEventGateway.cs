@@ -183,8 +183,8 @@ namespace MineTra.Components.Gateway
             // dragged, only the final position is sent, 200 ms after it stops. The results are
             // delivered on a timer thread, not the caller's.
             _setExtraMicGainObservable.Throttle(TimeSpan.FromMilliseconds(200)).Subscribe(DoSetExtraMicGain);
-            _setMicVolumeObservable.Throttle(TimeSpan.FromMilliseconds(200)).Subscribe(DoSetMicVolume);
-            _setChannelOutputVolumeObservable.Throttle(TimeSpan.FromMilliseconds(200)).Subscribe(DoSetChannelOutputVolume);
+            _setMicVolumeObservable.GroupBy(p => p.Device).SelectMany(g => g.Throttle(TimeSpan.FromMilliseconds(200))).Subscribe(DoSetMicVolume);
+            _setChannelOutputVolumeObservable.GroupBy(p => p.Vcname).SelectMany(g => g.Throttle(TimeSpan.FromMilliseconds(200))).Subscribe(DoSetChannelOutputVolume);
             _setPrimarySpeakerVolumeObservable.Throttle(TimeSpan.FromMilliseconds(200)).Subscribe(DoSetSpeakerVolume);
             _setPrimarySpeakerHardwareVolumeObservable.Throttle(TimeSpan.FromMilliseconds(200)).Subscribe(DoSetSpeakerVolume);
             _setLeftSpeakerVolumeObservable.Throttle(TimeSpan.FromMilliseconds(200)).Subscribe(DoSetSpeakerVolume);
@@ -284,9 +284,16 @@ namespace MineTra.Components.Gateway
         private void DoSetExtraMicGain(SetExtraMicGainParams setExtraMicGainParams)
         {
 
-            // Converts the boost from decibels to a linear amplitude factor, 10^(dB/20). For
-            // example, 6 dB gives about 2.0 and 20 dB gives 10.0.
-            _mediaClient?.SetExtraMicGain(setExtraMicGainParams.Enable, (float)Math.Pow(10, setExtraMicGainParams.Boost / 20f), setExtraMicGainParams.Device);
+            try
+            {
+                // Converts the boost from decibels to a linear amplitude factor, 10^(dB/20). For
+                // example, 6 dB gives about 2.0 and 20 dB gives 10.0.
+                _mediaClient?.SetExtraMicGain(setExtraMicGainParams.Enable, (float)Math.Pow(10, setExtraMicGainParams.Boost / 20f), setExtraMicGainParams.Device);
+            }
+            catch (Exception e)
+            {
+                _logService.Error(e, "Exception in set extra mic gain.");
+            }
         }
 
         public int ReconnectChannel(string vcname, string rmtPeerId)

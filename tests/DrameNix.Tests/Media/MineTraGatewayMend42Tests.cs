@@ -3,7 +3,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using C9Logging.Contracts;
+using DrameNix.Common.Components.ApplicationConfiguration;
 using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Concurrency;
 using MineTra.Components.Gateway;
 using MineTra.Contracts;
 using Xunit;
@@ -12,7 +15,7 @@ using Fake = DrameNix.Tests.Pbx.CallManagerTests.Fake;
 namespace DrameNix.Tests.Media
 {
     // The gateway service's engine start and connection test, on an engine gateway that answers
-    // as the engine does.
+    // as the engine does, and the volumes the RPC gateway sends to the engine.
     public class MineTraGatewayMend42Tests
     {
         private readonly UserInfo _user = new UserInfo
@@ -64,6 +67,30 @@ namespace DrameNix.Tests.Media
             _service.StartLoopbackTest(null, 10000, true);
 
             Assert.Equal(2, _engine.Calls.Count(c => c.Name == "StartLoopbackTest"));
+        }
+
+        // Volumes set together for two channels, or for the microphones of two devices, are all
+        // sent to the engine.
+        [Fact]
+        public async Task VolumesSetTogetherForTwoChannelsOrTwoMicrophonesAreAllSent()
+        {
+            var rpc = Fake.Of<IC9RpcClient>(out var rpcFake);
+            rpcFake.On["StartRpcClient"] = _ => Task.FromResult(false);
+            var settings = Fake.Of<IApplicationSettingsCacheService>(out var settingsFake);
+            settingsFake.On["get_TempRpcip"] = _ => "127.0.0.1";
+            var gateway = new RpcEventGateway(Fake.Of<ILogService>(), rpc, Fake.Of<ITaskFactory>(), Fake.Of<IVdiModeService>(), settings);
+            await gateway.Initialize("token", new CancellationTokenSource(), false);
+
+            gateway.SetChannelOutputVolume("rDN-1", 10);
+            gateway.SetChannelOutputVolume("rDN-2", 20);
+            gateway.SetMicVolume(5, 0);
+            gateway.SetMicVolume(6, 1);
+            await Task.Delay(1000);
+
+            var sent = rpcFake.Calls.Where(c => c.Name == "CallMediaApi").Select(c => ((string)c.Args[0], (string)c.Args[1])).ToList();
+            Assert.Contains(sent, c => c.Item1 == "SetChannelOutputVolume" && c.Item2.Contains("rDN-1"));
+            Assert.Contains(sent, c => c.Item1 == "SetChannelOutputVolume" && c.Item2.Contains("rDN-2"));
+            Assert.Equal(2, sent.Count(c => c.Item1 == "SetMicVolume"));
         }
     }
 }
