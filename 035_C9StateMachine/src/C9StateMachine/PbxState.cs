@@ -252,7 +252,7 @@ namespace C9StateMachine
 
     bool IConnectionState.IsConnectionStateRung { get { return false; } }
 
-    bool IConnectionState.IsConnectionStateIHold { get { { switch (this.Tag) { case 3: return true; case 5: return true; case 6: return true; case 7: return true; case 9: return true; default: return false; } } } }
+    bool IConnectionState.IsConnectionStateIHold { get { { switch (this.Tag) { case 3: return true; case 5: return true; case 7: return true; case 8: return true; case 9: return true; default: return false; } } } }
 
     bool IConnectionState.IsConnectionStateUHold { get { return false; } }
 
