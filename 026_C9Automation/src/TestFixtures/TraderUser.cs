@@ -125,6 +125,7 @@ namespace C9Automation.TestFixtures
                 if (TestFixtureService.TryGetGroup(groupId, out group))
                 {
                     group.Users.Add(this);
+                    Groups.Add(group);
                 }
             }
 
