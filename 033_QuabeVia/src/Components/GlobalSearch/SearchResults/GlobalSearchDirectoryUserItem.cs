@@ -28,10 +28,10 @@ namespace QuabeVia.Components.GlobalSearch.SearchResults
         readonly ILogService _logService;
 
         /// <summary>
-        /// Static, so every instance shares it and the last constructed item's preselected groups
-        /// are the ones used when any item's action runs.
+        /// Per instance, so each item's action uses the preselected groups it was constructed
+        /// with.
         /// </summary>
-        static List<DirectoryButtonCreationGroup> _preselectedTargetGroups;
+        readonly List<DirectoryButtonCreationGroup> _preselectedTargetGroups;
 
         public GlobalSearchDirectoryUserItem(List<Group> selfGroups,
                                              DirectoryUser underlying,

@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using C9Logging.Contracts;
+using DrameNix.Common.Components.ApplicationConfiguration;
+using DrameNix.Common.Components.ConnectionAmountControl;
+using DrameNix.Common.Components.GlobalSearch;
+using DrameNix.Common.Components.Notifications;
+using DrameNix.Common.Components.RestCall;
+using DrameNix.Common.Controls.Dialog;
+using DrameNix.Common.EnhancedDirectory;
+using DrameNix.Common.Models;
+using DrameNix.Common.Models.Directory;
+using DrameNix.Common.Models.Groups;
+using DrameNix.Tests.Components;
+using MineTra.Contracts;
+using Newtonsoft.Json;
+using Prism.Commands;
+using QuabeVia.Components.GlobalSearch;
+using QuabeVia.Components.GlobalSearch.ButtonCreation;
+using QuabeVia.Components.GlobalSearch.SearchResults;
+using Xunit;
+using LoginInfo = DrameNix.Common.Components.Gateway.LoginInfo;
+
+namespace DrameNix.Tests.GlobalSearch
+{
+    public class QvComponentsMend42Tests
+    {
+        private static DirectoryUser User(string id, string first) => new DirectoryUser
+        {
+            C9Id = id, FirstName = first, LastName = "Park", GroupIds = new List<string> { "g" + id },
+            Org = new DirectoryItemOrg { C9FirmId = "8", C9FirmName = "Other" },
+        };
+
+        private static GlobalSearchDirectoryUserItem UserItem(DirectoryUser user, IChainableService chain, string preselectedGroup) =>
+            new GlobalSearchDirectoryUserItem(
+                new List<Group> { new Group { GroupId = 3, GroupName = "Desk", FirmId = 7, FirmName = "Own" } },
+                user,
+                chain,
+                Fake.Of<IRestCallService>(),
+                Fake.Of<INotificationService>(),
+                Fake.Of<IClosable>((name, args) => new DelegateCommand<object>(s => { })),
+                Fake.Of<IDirectoryService>(),
+                new LoginInfo { FirmId = 7, UserId = 1, FirstName = "Ann", LastName = "Lee", FirmName = "Own" },
+                Fake.Of<IConnectionCountController>((name, args) => name == "GetPossibleConnectionTypesForCreation" ? new[] { CallType.ShoutDown } : null),
+                Fake.Of<ILogService>(),
+                new List<DirectoryButtonCreationGroup> { new DirectoryButtonCreationGroup { GroupId = preselectedGroup, GroupName = "Rates" } });
+
+        [Fact]
+        public void Adding_an_earlier_directory_user_result_targets_that_users_own_groups()
+        {
+            IChainableService chain = null;
+            chain = Fake.Of<IChainableService>((name, args) => name == "AddStep" ? chain : null);
+            var first = UserItem(User("1", "Bo"), chain, "g1");
+            UserItem(User("2", "Cy"), chain, "g2");
+
+            first.ExecuteActionCommand.Execute(null);
+
+            var launched = (ButtonCreationParameter)Fake.CallsOf(chain).Find(c => c.Name == "Launch").Args[0];
+            Assert.Equal(new[] { "g1" }, launched.TargetUser.Groups.Select(g => g.GroupId));
+        }
+    }
+}
