@@ -161,9 +161,8 @@ namespace C9CallTypes.CloudDialTone.Wpf.Model
     private static IEnumerable<string> ValidateLabel(string value)
     {
       const int maxLength = 32;
-      // A null label throws here when the iterator is enumerated, before the empty check is
-      // reached.
-      if (value.Length > maxLength)
+      // A null label skips the length check and is reported by the empty check.
+      if (value?.Length > maxLength)
       {
         yield return $"Labels cannot exceed {maxLength} characters";
       }
@@ -175,7 +174,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Model
 
       // A 40-character label yields only the length error; an empty label yields only the empty
       // error.
-      if (!_validationRegex.IsMatch(value))
+      if (!_validationRegex.IsMatch(value ?? string.Empty))
       {
         yield return $@"Only alphanumeric, space, and '+-,/.' allowed";
       }
