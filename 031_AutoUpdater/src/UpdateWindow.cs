@@ -307,14 +307,18 @@ public partial class UpdateWindow
     }
 
     /// <summary>
-    /// Deletes the top-level files and then the subfolders of the relaunch executable's folder. The
-    /// first error stops the clearing, but the install still runs.
+    /// Deletes the top-level files and then the subfolders of the relaunch executable's folder, when
+    /// that executable is there and signed. The first error stops the clearing, but the install
+    /// still runs.
     /// </summary>
     private void ClearInstallDirectory()
     {
         if (_relaunchPath == null) return;
 
-        string? installDir = Path.GetDirectoryName(GetExecutablePathAndArgs(_relaunchPath).ExecutablePath);
+        string executablePath = GetExecutablePathAndArgs(_relaunchPath).ExecutablePath;
+        if (!File.Exists(executablePath) || !SignatureValidation.VerifySignature(executablePath)) return;
+
+        string? installDir = Path.GetDirectoryName(executablePath);
         if (installDir == null || !Directory.Exists(installDir)) return;
 
         Logger.AddMessage($"Clearing install directory: {installDir}");
