@@ -50,10 +50,11 @@ namespace C9ButtonBoard.Wpf.Settings
             SuppressDirtyEvent = false;
         }
 
-        public BoardButton(IButtonBoardPresenter buttonBoardPresenter, IDispatcherProvider dispatcherProvider, int number, int pageNumber, bool latchOn, bool isPinned,
+        public BoardButton(IButtonBoardPresenter buttonBoardPresenter, IButtonBoardViewModel buttonBoardViewModel, IDispatcherProvider dispatcherProvider, int number, int pageNumber, bool latchOn, bool isPinned,
             ICallButton selectedCallButton = null)
         {
             SuppressDirtyEvent = true;
+            _buttonBoardViewModel = buttonBoardViewModel;
             _dispatcherProvider = dispatcherProvider;
             ButtonBoardPresenter = buttonBoardPresenter;
             Number = number;

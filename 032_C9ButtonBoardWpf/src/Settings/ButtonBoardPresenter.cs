@@ -702,6 +702,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
                     bool pinned = callButton is not null && config.Pinned;
                     button = new BoardButton(
                         this,
+                        ViewModel,
                         _dispatcherProvider,
                         i,
                         pageNumber,
