@@ -97,12 +97,13 @@ namespace C9ButtonBoard.Wpf.Settings
             get => _pages;
             set
             {
-                // Setting a new list clears TargetPage before recomputing the bounds. Every Name
+                // Setting a new list reselects the page matching CurrentPage from it, or none,
+                // before recomputing the bounds. Every Name
                 // must parse as an int, because int.Parse throws otherwise, and an empty list
                 // throws from Min.
                 if (SetProperty(ref _pages, value))
                 {
-                    TargetPage = null;
+                    SetProperty(ref _targetPage, value?.FirstOrDefault(p => p.Name == $"{CurrentPage}"), nameof(TargetPage));
                     if (Pages != null)
                     {
                         MinPage = _pages.Min(p => int.Parse(p.Name));
