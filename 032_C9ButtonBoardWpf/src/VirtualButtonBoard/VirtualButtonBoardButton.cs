@@ -61,7 +61,7 @@ namespace C9ButtonBoard.Wpf.VirtualButtonBoard
             Line3Text = TakeMaxChars(item.line3_text);
             Line4Text = TakeMaxChars(item.line4_text);
             ForegroundOn = SyncColor(item.text_rgb_on);
-            ForegroundOff = SyncColor(item.text_rgb_on);
+            ForegroundOff = SyncColor(item.text_rgb_off);
             BackgroundOn = SyncColor(item.bkg_rgb_on);
             BackgroundOff = SyncColor(item.bkg_rgb_off);
             // An unknown or unmapped on-border colour falls back to DarkGray rather than
