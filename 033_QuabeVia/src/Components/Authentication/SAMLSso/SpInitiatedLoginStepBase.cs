@@ -39,10 +39,10 @@ namespace QuabeVia.Components.Authentication.SAMLSso
         private readonly IConnectionProvider _connectionProvider;
 
         /// <summary>
-        /// Static and set once, so it is shared by every instance and completes only one time per
-        /// process; a second SetResult throws.
+        /// Static, so it is shared by every instance; once completed it is replaced at the start of
+        /// the next login.
         /// </summary>
-        protected static readonly TaskCompletionSource<string>
+        protected static TaskCompletionSource<string>
             BearerTokenTaskCompletionSource = new TaskCompletionSource<string>();
 
         public abstract Task<LoginStepResult<T>> DoLogin<T>(TimeSpan timeoutSpan, CancellationTokenSource cancellationTokenSource, LoginStepResult<T> result) where T : class;
@@ -165,7 +165,7 @@ namespace QuabeVia.Components.Authentication.SAMLSso
 
                 // Completing the source hands the token to whatever awaits it; every earlier
                 // return leaves it pending.
-                BearerTokenTaskCompletionSource.SetResult(bearerToken);
+                BearerTokenTaskCompletionSource.TrySetResult(bearerToken);
 
             }
             finally
@@ -443,6 +443,11 @@ namespace QuabeVia.Components.Authentication.SAMLSso
                 stepResult.LogMessage.TraderLogLevel = DrameNix.Common.TraderLogLevel.Error;
                 stepResult.LogMessage.Message = "FirmId is missing from ini file";
                 return stepResult;
+            }
+
+            if (BearerTokenTaskCompletionSource.Task.IsCompleted)
+            {
+                BearerTokenTaskCompletionSource = new TaskCompletionSource<string>();
             }
 
             return await DoLogin(timeoutSpan, cancellationTokenSource, stepResult);
