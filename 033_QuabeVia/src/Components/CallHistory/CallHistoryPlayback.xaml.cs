@@ -174,6 +174,8 @@ namespace QuabeVia.Components.CallHistory
                 _totalSeconds = histogram[0];
             }
 
+            UpdateSecondsRemaining();
+
             var brushUnPlayed =
                 (SolidColorBrush) Application.Current.Resources[MetroPalette.ToggledBackgroundBrush];
             var brushPlayed =
