@@ -54,7 +54,7 @@ namespace QuabeVia.Components.CallWell
 			_userPreferenceCacheService = userPreferenceCacheService;
 			_soundPlayer = soundPlayer;
 
-			_isPhoneNumberRegEx = new Regex("^(?:[0 - 9])$");
+			_isPhoneNumberRegEx = new Regex("^(?:[0-9])$");
 		}
 
 		public void SendToneOnEntry(DrameNix.Common.CallWell.ICallWellDialPadButtonPad buttonPad, string previousString)
