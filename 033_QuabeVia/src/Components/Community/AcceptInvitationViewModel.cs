@@ -58,9 +58,8 @@ namespace QuabeVia.Components.Community
 
             Invitations = new ObservableCollection<IConnectionViewModel>();
 
-            // The sort applies to the default view of this collection instance only.
-            // InvitationsChanged replaces the collection, and the new view gets no sort from this
-            // line.
+            // The sort applies to the default view of this collection instance only;
+            // InvitationsChanged adds it again to each collection that replaces this one.
             CollectionViewSource.GetDefaultView(Invitations)
                 .SortDescriptions.Add(new SortDescription(nameof(IConnectionViewModel.CreatedOn),
                     ListSortDirection.Descending));
@@ -81,6 +80,9 @@ namespace QuabeVia.Components.Community
             // A whole new collection replaces the old one instead of being updated in place, so
             // bindings follow it through the property change notification.
             Invitations = new ObservableCollection<IConnectionViewModel>(DtoToModels(invitationConnections));
+            CollectionViewSource.GetDefaultView(Invitations)
+                .SortDescriptions.Add(new SortDescription(nameof(IConnectionViewModel.CreatedOn),
+                    ListSortDirection.Descending));
         }
 
         private void InvitationServiceOnInvitationButtonsChanged(object sender, ButtonsChangedArgs buttonsChangedArgs)
