@@ -19,8 +19,8 @@ namespace QuabeVia.Components.Community
 
 		public bool Equals(ContactInfo x, ContactInfo y)
 		{
-			// A null Name on either contact throws in GetHashCode before this is reached during
-			// hashing.
+			// A null Name on either contact hashes to zero in GetHashCode, so nameless contacts
+			// share a bucket.
 			if (Equals(x.Name, y.Name))
 			{
 				if (x.MobilePhone.DefaultIfNull().IsSameNumber(y.MobilePhone.DefaultIfNull()) ||
@@ -34,7 +34,7 @@ namespace QuabeVia.Components.Community
 
 		public int GetHashCode(ContactInfo obj)
 		{
-			return obj.Name.GetHashCode();
+			return obj.Name == null ? 0 : obj.Name.GetHashCode();
 		}
 
 		#endregion
