@@ -60,5 +60,21 @@ namespace DrameNix.Tests.GlobalSearch
             var launched = (ButtonCreationParameter)Fake.CallsOf(chain).Find(c => c.Name == "Launch").Args[0];
             Assert.Equal(new[] { "g1" }, launched.TargetUser.Groups.Select(g => g.GroupId));
         }
+
+        [Fact]
+        public async Task A_target_group_with_an_empty_address_list_loads_without_a_location()
+        {
+            var response = JsonConvert.DeserializeObject<DirectoryGetResponse<DirectoryButtonCreationGroupGetDto>>(
+                "{\"resources\":[{\"dalmemex/id\":\"g2\",\"name/default\":\"Rates\",\"scim/addresses\":[]}]}");
+            var step = new ButtonCreationLoadTargetUserGroupDetailChainable(
+                Fake.Of<IRestCallService>((name, args) => name == "GetFromDirectory" ? Task.FromResult(response) : null),
+                Fake.Of<INotificationService>());
+            var self = new ButtonCreationUser("1", "Own", "Ann Lee", "AL", string.Empty, new List<ButtonCreationFirmGroup>());
+            var target = new ButtonCreationUser("2", "Other", "Cy Park", "CP", string.Empty, User("2", "Cy"));
+            Assert.True(step.SetParameter(new ButtonCreationParameter(self, null, target, null, false)));
+
+            Assert.True(await step.StartQueryAsync(new CancellationTokenSource()));
+            Assert.Equal(string.Empty, target.Groups.Single().Location);
+        }
     }
 }

@@ -163,7 +163,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
             // IsInternal compares the target user's firm id with the current user's firm id.
             var groups = groupGetResponse.Resources.Select(g => new ButtonCreationFirmGroup(g.GroupId,
                 g.GroupName,
-                g.Addresses != null ? g.Addresses.FirstOrDefault().Locality : string.Empty,
+                g.Addresses?.FirstOrDefault()?.Locality ?? string.Empty,
                 SearchResults.GlobalSearchDirectoryGroupItem.GetInitials(g.GroupName),
                 Parameter.TargetUser.User.Org.C9FirmName,
                 Parameter.TargetUser.User.Org.C9FirmId,
