@@ -76,5 +76,23 @@ namespace DrameNix.Tests.GlobalSearch
             Assert.True(await step.StartQueryAsync(new CancellationTokenSource()));
             Assert.Equal(string.Empty, target.Groups.Single().Location);
         }
+
+        [Fact]
+        public void Arrowing_down_after_removing_the_last_recent_search_selects_nothing()
+        {
+            var settings = Fake.Of<IApplicationSettingsCacheService>((name, args) => name == "get_RecentSearches" ? new List<string> { "rates" } : null);
+            var constructor = typeof(GlobalSearchViewModel).GetConstructors().Single();
+            var viewModel = (GlobalSearchViewModel)constructor.Invoke(constructor.GetParameters()
+                .Select(p => p.ParameterType == typeof(IApplicationSettingsCacheService) ? settings : null)
+                .ToArray());
+            viewModel.FilterText = string.Empty;
+            viewModel.SearchCommand.Execute(null);
+            Assert.IsType<GlobalSearchRecentItem>(viewModel.SelectedItem);
+
+            viewModel.RemoveRecentSearchCommand.Execute("rates");
+            viewModel.ChangeSelectionCommand.Execute(true);
+
+            Assert.Null(viewModel.SelectedItem);
+        }
     }
 }

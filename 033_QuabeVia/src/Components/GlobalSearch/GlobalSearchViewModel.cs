@@ -273,20 +273,19 @@ namespace QuabeVia.Components.GlobalSearch
 
         /// <summary>
         /// Keyboard navigation with wrap-around. The argument is a boxed bool, true to move down.
-        /// With nothing selected, the first selectable row is chosen whatever the direction.
+        /// With nothing selected, or a row no longer listed, the first selectable row is chosen
+        /// whatever the direction.
         /// </summary>
         private void SelectItemUsingKeyboard(object isMovingDown)
         {
-            if (SelectedItem == null)
+            if (SelectedItem == null || !SearchResults.Contains(SelectedItem))
             {
                 SelectedItem = SearchResults.FirstOrDefault(s => s.Selectable);
             }
             else
             {
                 var isDown = (bool)isMovingDown;
-                // If SelectedItem is no longer in the list, IndexOf returns -1. Moving up then
-                // starts from -2 and is never wrapped, so the indexer would throw; moving down
-                // starts at row 0.
+                // SelectedItem is known to be in the list here, so IndexOf returns a valid row.
                 var selectedItemIndex = SearchResults.IndexOf(SelectedItem);
                 var movingIndex = isDown
                     ? selectedItemIndex + 1
