@@ -195,9 +195,8 @@ namespace QuabeVia.Components.Community.Contacts
                 return false;
             }
 
-            // The Selected mode counts as shareable on its own whenever the contact is not already
-            // firm-wide shared.
-            var canShareWithFirm = SharedWith == ContactShareTarget.Selected && !_contact.Contact.FirmShared;
+            // Share sends only the picked users and groups (the share request holds no firm-wide
+            // flag), so no mode counts as shareable on its own.
             // SharedWith is tested as bit flags; a chosen flag counts only if at least one target
             // of that type is selected.
             var hasSelectedGroups = (SharedWith & ContactShareTarget.Group) == ContactShareTarget.Group;
@@ -206,7 +205,7 @@ namespace QuabeVia.Components.Community.Contacts
                                       ShareContactTargetsSelected.OfType<SharedContactGroup>().Any())
                                      || (hasSelectedUsers &&
                                           ShareContactTargetsSelected.OfType<SharedContactUser>().Any());
-            return canShareWithFirm || hasSelectedTargets;
+            return hasSelectedTargets;
         }
 
         private async void Share()
