@@ -31,9 +31,9 @@ namespace QuabeVia.Components.Community.EnhancedDirectory
             get => _isOpen;
             set
             {
-                // Compares the stored value with Selected, not with the new value, so the setter
-                // is ignored whenever IsOpen already equals Selected.
-                if (_isOpen == Selected)
+                // Compares the stored value with the new value, so the setter
+                // is ignored whenever IsOpen already equals the new value.
+                if (_isOpen == value)
                 {
                     return;
                 }
