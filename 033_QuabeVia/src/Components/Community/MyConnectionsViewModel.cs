@@ -101,12 +101,21 @@ namespace QuabeVia.Components.Community
 			// Group connections are the default kind before the first load.
 			_isGroupConnections = true;
 
-			// Initialize is not awaited; the command returns before loading finishes, and nothing
-			// loads unless the view is selected.
+			// Initialize is awaited inside the handler, but the command returns before loading
+			// finishes, and nothing loads unless the view is selected.
 			LoadedCommand = new DelegateCommand(async () =>
 			{
 				if (Selected)
-					Initialize();
+				{
+					try
+					{
+						await Initialize();
+					}
+					catch (Exception)
+					{
+						IsBusy = false;
+					}
+				}
 			});
 		}
 
@@ -318,8 +327,8 @@ namespace QuabeVia.Components.Community
 					return true;
 				}
 				// A missing IntercomUsers does not stop this check, so it still runs for every
-				// intercom item.
-				if (!string.IsNullOrEmpty(intercomConnection.IntercomGroups) &&
+				// intercom connection view model.
+				if (intercomConnection != null && !string.IsNullOrEmpty(intercomConnection.IntercomGroups) &&
 				    CultureInfo.InvariantCulture.CompareInfo.IndexOf(intercomConnection.IntercomGroups, filterRule,
 					    CompareOptions.IgnoreCase) >= 0)
 				{
@@ -371,9 +380,9 @@ namespace QuabeVia.Components.Community
 		//resharper bug
 		private void OnGroupingChanged()
 		{
-			// _view is null until the first successful load; the suppress flag stays set until
-			// then, keeping this handler from touching it.
-			if (_suppressFreshView) return;
+			// _view is null until the first successful load; this handler returns until then, and
+			// also while the suppress flag is set.
+			if (_suppressFreshView || _view is null) return;
 			_view.GroupDescriptions.Clear();
 			// With both options on, items are grouped by their group first and then by firm within
 			// each group.
@@ -387,7 +396,7 @@ namespace QuabeVia.Components.Community
 
 		private void OnSearch()
 		{
-			if (_suppressFreshView) return;
+			if (_suppressFreshView || _view is null) return;
 			_view.Refresh();
 		}
 
@@ -405,7 +414,7 @@ namespace QuabeVia.Components.Community
 			if (response.IsSuccessStatusCode)
 			{
 				var buttons = response.Data.ToList();
-				if (SelectedConnection is IntercomConnectionViewModel intercomConnection)
+				if (connection is IntercomConnectionViewModel intercomConnection)
 				{
 					intercomConnection.IntercomUsers =
 						string.Join(",", buttons.Select(x => x.FirstName + " " + x.LastName));
