@@ -45,6 +45,11 @@ namespace QuabeVia.Components.DialBoard
                     window.Width = docked.ActualWidth;
 
                     var loc = docked.PointToScreen(new Point(0, 0));
+                    var source = PresentationSource.FromVisual(docked);
+                    if (source?.CompositionTarget is not null)
+                    {
+                        loc = source.CompositionTarget.TransformFromDevice.Transform(loc);
+                    }
 
                     window.Top = loc.Y;
                     window.Left = loc.X;
