@@ -44,7 +44,7 @@ namespace QuabeVia.Components.DialBoard
         {
             // Needs PaginationService and a found ScrollViewer, which exists only after the
             // control has been visible once.
-            if (item is not null && item.Item != default && !PaginationService.FloatManager.IsInCompactViewport(item.Item))
+            if (_viewer is not null && item is not null && item.Item != default && !PaginationService.FloatManager.IsInCompactViewport(item.Item))
             {
                 // Cell sizes come from the concrete PaginationService. Other implementations skip
                 // scrolling.
