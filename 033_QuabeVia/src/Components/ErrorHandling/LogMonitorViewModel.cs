@@ -218,7 +218,24 @@ namespace QuabeVia.Components.ErrorHandling
 							 {
 								 // Assigned from a pool thread, so the change notification is
 								 // raised off the UI thread.
-								 Log = File.ReadAllLines(filePath).ToList();
+								 try
+								 {
+									 using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+									 using (var reader = new StreamReader(stream))
+									 {
+										 var lines = new List<string>();
+										 string line;
+										 while ((line = reader.ReadLine()) != null)
+										 {
+											 lines.Add(line);
+										 }
+										 Log = lines;
+									 }
+								 }
+								 catch (IOException)
+								 {
+									 // The file is read again on the next poll.
+								 }
 							 }
 							 await Task.Delay(3000);
 						 }
