@@ -20,8 +20,12 @@ namespace QuabeVia.Components.FeatureAnnouncement
         private void FrameworkElement_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             ContentText.Inlines.Clear();
-            // Assumes the new context is a page with TextInlines; pages without an image have null
-            // TextInlines.
+            // Leaves the text empty unless the new context is a page with TextInlines; pages
+            // without an image have null TextInlines.
+            if ((e.NewValue as FeatureAnnouncementPage)?.TextInlines == null)
+            {
+                return;
+            }
             foreach (var item in (e.NewValue as FeatureAnnouncementPage).TextInlines)
             {
                 ContentText.Inlines.Add(
