@@ -44,8 +44,9 @@ namespace QuabeVia.Components.SocketObjectMonitor
 				}
 				else if (IsJsonEnd(line))
 				{
-					// An end line seen before any start line leaves sb null, so this throws
-					// NullReferenceException.
+					// An end line seen before any start line leaves sb null, so it is skipped.
+					if (sb == null)
+						continue;
 					sb.AppendLine("]");
 					var so = GatewayService.Parse(sb.ToString());
 					if (so != null)
