@@ -84,9 +84,10 @@ namespace QuabeVia.Components.FeatureAnnouncement
             LearnMoreCommand = new DelegateCommand<string>( (string path) => 
             {
                 // Opens a link only for well-formed HTTPS URIs on an allowed host. A relative URI
-                // has no scheme and throws when Scheme is read.
+                // has no scheme and is ignored.
                 if (Uri.IsWellFormedUriString(path, UriKind.RelativeOrAbsolute) &&
                 Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out var uri) && 
+                uri.IsAbsoluteUri &&
                 uri.Scheme == Uri.UriSchemeHttps &&
                 _featureAnnouncementService.AllowAuthority(uri.Authority))
                 {
