@@ -322,10 +322,10 @@ namespace DrameNix.Common.Components.ActivityRecord
         /// <returns></returns>
         public bool SetCallRecordsUploadSourceToCallRecord(string recordingFile)
         {
-            // Records already uploading with the file are excluded; the method returns false when
+            // Records already uploading on their own are excluded; the method returns false when
             // nothing was left to switch.
             List<ICallRecord> callRecords = _dbCallRecordService.TryGetCallRecordsForRecording(recordingFile)
-                .Where(cr => cr.UploadSource != UploadSource.File).ToList();
+                .Where(cr => cr.UploadSource != UploadSource.CallRecord).ToList();
 
             if (!callRecords.Any())
             {
