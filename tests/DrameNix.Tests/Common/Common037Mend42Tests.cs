@@ -41,5 +41,20 @@ namespace DrameNix.Tests.Common
             Assert.True(manager.SetCallRecordsUploadSourceToCallRecord("rec1.wav"));
             Assert.Equal(UploadSource.CallRecord, records.TryGetCallRecord("uc1", "ts1").UploadSource);
         }
+
+        // A call with two stored rows that carry the file gives each of its rows once.
+        [Fact]
+        public void The_rows_of_a_call_with_two_file_rows_are_given_once()
+        {
+            var log = Fake.Of<ILogService>();
+            var store = new DbActivityRecordService(log, Database(log), Fake.Of<ICallRecordReconciliationService>());
+            foreach (var (cr, tsNow) in new[] { ("start", "100"), ("stop", "200") })
+            {
+                store.AddToUar(CallRecordType.Ringdown, "u", "cr", "src", $"cr={cr},file=rec1.m4a,ucid=uc1,usid=u1,ropt=r,ts=ts1,ver=1,tsnow={tsNow}",
+                    null, "c1", "Desk", 0);
+            }
+
+            Assert.Equal(new[] { 100L, 200L }, store.GetUarsWithFileName().Select(r => r.TsNow));
+        }
     }
 }

@@ -244,7 +244,7 @@ namespace DrameNix.Common.Components.ActivityRecord
         /// </summary>
         public IEnumerable<UniversalActivityRecord> GetUarsWithFileName()
         {
-            const string sqlStmt = "SELECT * FROM Universal_Activity_Records WHERE NOT (File IS NULL OR File == '')";
+            const string sqlStmt = "SELECT * FROM Universal_Activity_Records WHERE NOT (File IS NULL OR File == '') GROUP BY UcId, Ts";
             var result = new List<UniversalActivityRecord>();
 
             try
