@@ -61,7 +61,8 @@ namespace QuabeVia.Components.TraderMonitor
                                                           UserLogins = null;
                                                           SelectedUserLogin = null;
 
-                                                          ParseFile(_fileName);
+                                                          ParseFile(_fileName).ContinueWith(t => Message = t.Exception?.GetBaseException().Message,
+                                                                                            TaskContinuationOptions.OnlyOnFaulted);
                                                       }
                                                   });
 
@@ -72,7 +73,8 @@ namespace QuabeVia.Components.TraderMonitor
                                                      // is matched again by its Name, which is its
                                                      // formatted timestamp.
                                                      var currentUserLogin = SelectedUserLogin;
-                                                     await ParseFile(_fileName);
+                                                     try { await ParseFile(_fileName); }
+                                                     catch (Exception e) { Message = e.GetBaseException().Message; }
 
                                                      var existingUserLogin = UserLogins?.FirstOrDefault(r => r.Name == currentUserLogin?.Name);
                                                      if (existingUserLogin != null)
@@ -276,14 +278,16 @@ namespace QuabeVia.Components.TraderMonitor
                                                                 }
                                                             }
 
-                                                            // "hh" is the 12-hour clock with no AM/PM marker, so
-                                                            // 01:00 and 13:00 give the same text. Login entries
-                                                            // are also named by this string.
-                                                            item.DateTime = dateTime.ToString("dd-MM-yyyy hh:mm:ss.ffff");
+                                                            // "HH" is the 24-hour clock, so 01:00 and 13:00 give
+                                                            // different text. Login entries are also named by
+                                                            // this string.
+                                                            item.DateTime = dateTime.ToString("dd-MM-yyyy HH:mm:ss.ffff");
                                                             // JObject.Parse throws on a line that is not valid
-                                                            // JSON. That is not counted in invalidParse: it ends
-                                                            // the whole parse task.
-                                                            var data = JObject.Parse(logEvent);
+                                                            // JSON. Such a line is counted in invalidParse and
+                                                            // skipped.
+                                                            JObject data;
+                                                            try { data = JObject.Parse(logEvent); }
+                                                            catch (JsonReaderException) { invalidParse++; continue; }
                                                             item.C9Ref = (string)data["C9Ref"];
                                                             item.Id = (string)data["Id"];
                                                             item.Reason = (string)data["Reason"];
