@@ -272,20 +272,17 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                     {
                         if (c.IsBusinessPhoneNumberAvailable && c.Underlying.BusinessTelephoneNumber.Contains(searchText))
                         {
-                            c.ContactInfo.PreferredPhoneType = PhoneNumberType.Work;
-                            yield return c.ContactInfo;
+                            yield return CreateContactInfo(c, PhoneNumberType.Work);
                         }
                     
                         if (c.IsMobilePhoneNumberAvailable && c.Underlying.MobileTelephoneNumber.Contains(searchText))
                         {
-                            c.ContactInfo.PreferredPhoneType = PhoneNumberType.Mobile;
-                            yield return c.ContactInfo;
+                            yield return CreateContactInfo(c, PhoneNumberType.Mobile);
                         }
 
                         if (c.IsHomePhoneNumberAvailable && c.Underlying.HomeTelephoneNumber.Contains(searchText))
                         {
-                            c.ContactInfo.PreferredPhoneType = PhoneNumberType.Home;
-                            yield return c.ContactInfo;
+                            yield return CreateContactInfo(c, PhoneNumberType.Home);
                         }
                     }
                 }
@@ -306,25 +303,37 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                         {
                             if (c.IsBusinessPhoneNumberAvailable)
                             {
-                                c.ContactInfo.PreferredPhoneType = PhoneNumberType.Work;
-                                yield return c.ContactInfo;
+                                yield return CreateContactInfo(c, PhoneNumberType.Work);
                             }
 
                             if (c.IsMobilePhoneNumberAvailable)
                             {
-                                c.ContactInfo.PreferredPhoneType = PhoneNumberType.Mobile;
-                                yield return c.ContactInfo;
+                                yield return CreateContactInfo(c, PhoneNumberType.Mobile);
                             }
 
                             if (c.IsHomePhoneNumberAvailable)
                             {
-                                c.ContactInfo.PreferredPhoneType = PhoneNumberType.Home;
-                                yield return c.ContactInfo;
+                                yield return CreateContactInfo(c, PhoneNumberType.Home);
                             }
                         }
                     }
                 }
             }
+        }
+
+        private static ContactInfo CreateContactInfo(SearchableContactItem item, PhoneNumberType phoneType)
+        {
+            var source = item.ContactInfo;
+            return new ContactInfo
+            {
+                FirstName = source.FirstName,
+                LastName = source.LastName,
+                PreferredPhoneType = phoneType,
+                HomePhone = source.HomePhone,
+                MobilePhone = source.MobilePhone,
+                BusinessPhone = source.BusinessPhone,
+                ButtonLabel = source.ButtonLabel,
+            };
         }
 
         public IEnumerable<ContactInfo> SearchOutlookContactsByName(string searchString, 
