@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Runtime.InteropServices;
 using DrameNix.Common.Components.Audio;
 using NAudio.CoreAudioApi;
 
@@ -18,7 +19,14 @@ namespace DrameNix.Common.Components.Core
         {
             WindowAudioDeviceAdapter device = null;
 
-            var mmDevice = GetSystemDefaultAudioDevice(dataFlow);
+            MMDevice mmDevice = null;
+            try
+            {
+                mmDevice = GetSystemDefaultAudioDevice(dataFlow);
+            }
+            catch (COMException)
+            {
+            }
             if (mmDevice != null)
             {
                 // Keeps only the last dot-separated segment of the endpoint ID, upper-cased, so
