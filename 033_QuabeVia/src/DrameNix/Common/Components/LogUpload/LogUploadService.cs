@@ -393,7 +393,7 @@ namespace DrameNix.Common.Components.LogUpload
                             response = await httpClient.PostAsync(uri, requestContent, cts.Token);
                         }
                         await response.Content.ReadAsStringAsync();
-                        success = true;
+                        success = response.IsSuccessStatusCode;
                     }
                 }
                 catch (Exception e)
