@@ -34,7 +34,7 @@ namespace DrameNix.Common.Components.OS
             _ioPermissionService = ioPermissionService;
             _ioService = ioService;
             // Installed state and root path are read once, here. ServiceRecordingRootPath stays
-            // null if the service was not installed at construction.
+            // null if the service was not installed at construction, until a folder setup finds it running.
             _isServiceInstalled = IsServiceInstalled();
             ServiceRecordingRootPath = GetServiceRecordingRootPath();
             _localRecordingPath =
@@ -63,6 +63,11 @@ namespace DrameNix.Common.Components.OS
                     // Reached when the service is missing or not in the Running state.
                     _logService.Error($"Service with name {ServiceName} has not been installed.");
                     return new RecordingFolderSetupResult(false, false, null);
+                }
+
+                if (ServiceRecordingRootPath == null)
+                {
+                    ServiceRecordingRootPath = GetServiceRecordingRootPathValue();
                 }
 
                 // Check if the user has privileges to write to the directory.
@@ -125,7 +130,7 @@ namespace DrameNix.Common.Components.OS
                        .FirstOrDefault(p => p.ServiceName == ServiceName)?.Status == ServiceControllerStatus.Running;
         }
 
-        public string ServiceRecordingRootPath { get; }
+        public string ServiceRecordingRootPath { get; private set; }
 
         private string GetServiceRecordingRootPath()
         {
