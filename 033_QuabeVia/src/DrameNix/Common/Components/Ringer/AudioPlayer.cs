@@ -84,6 +84,10 @@ namespace DrameNix.Common.Components.Ringer
                     _waveFileReader.Dispose();
                     _waveFileReader = null;
                 }
+                _previousLoopStream?.Dispose();
+                _previousLoopStream = null;
+                _previousWaveFileReader?.Dispose();
+                _previousWaveFileReader = null;
             }
             catch (AccessViolationException ave) { _logService.Error(ave, $"Unable to dispose audio player due to access violation."); }
             catch (NAudio.MmException nAudioEx) { _logService.Error(nAudioEx, $"Unable to dispose audio player due to Naudio exception."); }
@@ -93,8 +97,9 @@ namespace DrameNix.Common.Components.Ringer
 
         /// <summary>
         /// Calling it again with the same file and device does nothing. Otherwise the current
-        /// reader and loop stream are kept as the previous ones and only disposed by the next Play,
-        /// so a new sound can be loaded while the old one is still playing.
+        /// reader and loop stream are kept as the previous ones and only disposed by the next Play
+        /// or PlayLooping (a current one never played is disposed at once if previous ones are
+        /// already kept), so a new sound can be loaded while the old one is still playing.
         /// </summary>
         public void SoundLocation(string filename, int devIndex)
         {
@@ -102,11 +107,20 @@ namespace DrameNix.Common.Components.Ringer
             {
                 return;
             }
+            var waveFileReader = new WaveFileReader(filename);
             _fileName = filename;
             _devIndex = devIndex;
-            _previousWaveFileReader = _waveFileReader;
-            _waveFileReader = new WaveFileReader(filename);
-            _previousLoopStream = _loopStream;
+            if (_previousWaveFileReader != null)
+            {
+                _loopStream?.Dispose();
+                _waveFileReader?.Dispose();
+            }
+            else
+            {
+                _previousWaveFileReader = _waveFileReader;
+                _previousLoopStream = _loopStream;
+            }
+            _waveFileReader = waveFileReader;
             _loopStream = new LoopStream(_waveFileReader);
             // _devIndex is already assigned above, so an out-of-range index is kept, and Play then
             // fails on the GUID lookup.
@@ -207,7 +221,12 @@ namespace DrameNix.Common.Components.Ringer
         [HandleProcessCorruptedStateExceptions]
         public void PlayLooping()
         {
-            // Unlike Play, this does not dispose the previous reader or loop stream.
+            // Like Play, this stops the running output before disposing the previous streams.
+            if (_output != null) Stop();
+            _previousWaveFileReader?.Dispose();
+            _previousWaveFileReader = null;
+            _previousLoopStream?.Dispose();
+            _previousLoopStream = null;
             _loopStream.EnableLooping = true;
             _loopStream.Position = 0;
             if (_playbackStopped || !_playbackStopped)
