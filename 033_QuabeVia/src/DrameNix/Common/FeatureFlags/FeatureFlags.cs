@@ -26,7 +26,7 @@ namespace DrameNix.Common.FeatureFlags
                 return false;
             }
 
-            return featureFlags.Select(featureFlag => enabledFeatures.Contains(featureFlag)).FirstOrDefault();
+            return featureFlags.Any(featureFlag => enabledFeatures.Contains(featureFlag));
         }
 
         private static bool GetEnvironmentDefinedFeatureFlags(out List<EnabledFeatures> enabledFeatures)
