@@ -16,10 +16,11 @@ namespace QuabeVia
     {
         private readonly IContainerProvider _container;
         private readonly IRegionManager _regionManager;
+        private bool _viewsRegistered;
 
         /// <summary>
         /// OnInitialized is called from the constructor, so the views are registered as soon as the
-        /// module is built and again if Prism calls it.
+        /// module is built; a later call from Prism registers nothing more.
         /// </summary>
         public QuabeViaPrismModule(IRegionManager regionManager, IContainerProvider container)
         {
@@ -34,6 +35,9 @@ namespace QuabeVia
 
         public void OnInitialized(IContainerProvider container)
         {
+            if (_viewsRegistered)
+                return;
+            _viewsRegistered = true;
             // Views in each region are registered in this order; each factory resolves a new
             // instance from the container.
             _regionManager.RegisterViewWithRegion(RegionName.MainRegion, () => _container.Resolve<BlankView>());
