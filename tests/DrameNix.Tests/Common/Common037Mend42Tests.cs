@@ -56,5 +56,18 @@ namespace DrameNix.Tests.Common
 
             Assert.Equal(new[] { 100L, 200L }, store.GetUarsWithFileName().Select(r => r.TsNow));
         }
+
+        // A recording that is still held open cannot be deleted: the failure is logged and the
+        // caller goes on.
+        [Fact]
+        public void Deleting_a_file_held_open_logs_the_failure()
+        {
+            var log = Fake.Of<ILogService>();
+            var io = Fake.Of<ISystemIOService>((name, _) => name == "FileExists" ? true : name == "FileDelete" ? throw new IOException("in use") : null);
+
+            new LocalIoStrategy(log, io).TryDelete("rec1.wav");
+
+            Assert.Contains(Fake.CallsOf(log), call => call.Name == "Error");
+        }
     }
 }

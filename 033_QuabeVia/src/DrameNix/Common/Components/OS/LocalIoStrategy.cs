@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using C9Logging.Contracts;
 
@@ -39,7 +40,21 @@ namespace DrameNix.Common.Components.OS
                 return;
             }
 
-            if (Delete(fullFileName))
+            bool deleted;
+            try
+            {
+                deleted = Delete(fullFileName);
+            }
+            catch (IOException)
+            {
+                deleted = false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                deleted = false;
+            }
+
+            if (deleted)
             {
                 _logService.Info(
                     "Deleted filename=" + Path.GetFileName(fullFileName) + " fullname=" + fullFileName + " " +
