@@ -486,13 +486,12 @@ namespace PreconditionComparison
         }
 
         /// <summary>
-        /// Continues a comparison whose earlier result is n: a positive n is returned at once, and
-        /// otherwise ringActions, then stateMachine, rowId and clickAction are compared. A negative
-        /// n is not returned and comparison goes on.
+        /// Continues a comparison whose earlier result is n: a nonzero n is returned at once, and
+        /// otherwise ringActions, then stateMachine, rowId and clickAction are compared.
         /// </summary>
         internal static int CompareStateChange(CdtStateChange @this, CdtStateChange obj, System.Int32 n, Unit unitVar)
         {
-            if (n > 0) {
+            if (n != 0) {
                 return n;
             }
 
@@ -544,7 +543,7 @@ namespace PreconditionComparison
         /// </summary>
         internal static int CompareStateChangeWith(System.Collections.IComparer comp, CdtStateChange @this, CdtStateChange objTemp, System.Int32 n, Unit unitVar)
         {
-            if (n > 0) {
+            if (n != 0) {
                 return n;
             }
 
