@@ -1267,7 +1267,7 @@ namespace DalbeDex.Common.Components.CallManager
 				if (_userPreferenceCacheService?.Pbx?.AutoHold == true && callToHold != _callStore.TransferLeg2
 					&& callToHold.CallState == CallUiStates.C2C)
 				{
-                    callToHold = HoldCall(callToHold, true, InvokeSource.System);
+                    callToHold = HoldCall(callToHold, true, InvokeSource.System) ?? callToHold;
 					_logService.Info("PBX, action=AutoHold, ucID=" + callToHold.UcId);
 				    CallUpdate?.Invoke(callToHold);
 				}
@@ -2655,7 +2655,7 @@ namespace DalbeDex.Common.Components.CallManager
 				// hidden.
 				if (callToHold.CallState == CallUiStates.C2C && _userPreferenceCacheService?.Pbx?.AutoHold == true)
 				{
-                    callToHold = HoldCall(callToHold, false, InvokeSource.System);
+                    callToHold = HoldCall(callToHold, false, InvokeSource.System) ?? callToHold;
 					_logService.Info("PBX, action=AutoHold, ucID=" + callToHold.UcId);
                     callToHold.IsActiveOnUi = false;
                     CallUpdate?.Invoke(callToHold);
@@ -2696,7 +2696,7 @@ namespace DalbeDex.Common.Components.CallManager
 			{
 				if (callToHold.CallState == CallUiStates.C2C && _userPreferenceCacheService?.Pbx?.AutoHold == true)
 				{
-                    callToHold = HoldCall(callToHold, false, InvokeSource.System);
+                    callToHold = HoldCall(callToHold, false, InvokeSource.System) ?? callToHold;
 					_logService.Info("PBX, action=AutoHold, ucID=" + callToHold.UcId);
                     callToHold.IsActiveOnUi = false;
 				}
