@@ -409,6 +409,7 @@ namespace DalbeDex.Common.Components.CallManager
                     // ShowPrivacy returns true whenever RemoteLocked is set, so its binding must
                     // refresh here.
                     RaisePropertyChanged(nameof(ShowPrivacy));
+                    RaisePropertyChanged(nameof(ContactName));
                 }
             }
         }
