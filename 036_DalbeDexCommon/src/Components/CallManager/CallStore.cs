@@ -329,7 +329,13 @@ namespace DalbeDex.Common.Components.CallManager
 
         private void MoveCollapsedCallsUp()
         {
-            // Two passes are enough to close any gap in the three slots.
+            // Three passes are enough to close any gap in the three slots.
+            if (CollapsedActiveCall1 == null && CollapsedActiveCall2 != null)
+            {
+                CollapsedActiveCall1 = CollapsedActiveCall2;
+                CollapsedActiveCall2 = null;
+            }
+
             if (ExpandedActiveCall == null && CollapsedActiveCall1 != null)
             {
                 ExpandedActiveCall = CollapsedActiveCall1;
@@ -385,6 +391,8 @@ namespace DalbeDex.Common.Components.CallManager
                 CollapsedActiveCall2 = callToBump == null ? ExpandedActiveCall : null;
                 ExpandedActiveCall = callModel;
             }
+
+            MoveCollapsedCallsUp();
 
             return callToBump;
         }
@@ -609,6 +617,7 @@ namespace DalbeDex.Common.Components.CallManager
         {
             // Each start replaces the previous token source, so only the latest timer can still be
             // cancelled by StopTransferHoldTimer.
+            _holdCancelTokenSource?.Cancel();
             _holdCancelTokenSource?.Dispose();
             _holdCancelTokenSource = new CancellationTokenSource();
 
