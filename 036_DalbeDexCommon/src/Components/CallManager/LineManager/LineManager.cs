@@ -64,6 +64,7 @@ namespace DalbeDex.Common.Components.CallManager.LineManager
       {
         // select one that you're primary on or the first one.
         ext = registeredOutboundExtensions.FirstOrDefault(e => e.IsPrimary) ??
+              registeredOutboundExtensions.FirstOrDefault() ??
               _extensionsService.UserExtensions.FirstOrDefault();
       }
       return ext;
