@@ -167,7 +167,8 @@ namespace DalbeDex.Common.Components.CallManager.PbxRecording
 
         public void SendStartActivityRecord(CallModel callModel)
         {
-            Log(nameof(SendStartActivityRecord), callModel);
+            if (callModel != null)
+                Log(nameof(SendStartActivityRecord), callModel);
 
             if (callModel == null || callModel.CallStartAction == CallStartAction.None)
                 return;
@@ -210,7 +211,8 @@ namespace DalbeDex.Common.Components.CallManager.PbxRecording
 
         public void SendStopActivityRecord(CallModel callModel)
         {
-            Log(nameof(SendStopActivityRecord), callModel);
+            if (callModel != null)
+                Log(nameof(SendStopActivityRecord), callModel);
 
             // Calls that never started, or that are already disconnected, produce no stop record.
             if (callModel == null ||
