@@ -43,8 +43,9 @@ namespace DalbeDex.Common.Components.CallManager.QosStats
 
         public void StartGatheringStats(CallModel callModel)
         {
-            // Starting again replaces the previous token without cancelling it, so an earlier loop
-            // keeps running until its own token is cancelled.
+            // Starting again cancels the previous token before replacing it, so an earlier loop
+            // ends at its next check.
+            _cancelTokenSource?.Cancel();
             _cancelTokenSource?.Dispose();
             _cancelTokenSource = new CancellationTokenSource();
             var cancelToken = _cancelTokenSource.Token;
