@@ -263,7 +263,10 @@ namespace DalbeDex.Common.Components.Services.DialPadService
 
                 case ToggleDialPadLogic.TopDialPad:
                     TargetCall = _callStore.ExpandedActiveCall?.CallState == CallUiStates.Active ? _callStore.ExpandedActiveCall : null;
-                    SetDialToneMode();
+                    if (TargetCall != null)
+                        SetDialToneMode();
+                    else
+                        SetNewCallMode();
                     break;
             }
         }
