@@ -69,5 +69,41 @@ namespace DrameNix.Tests.Common
 
             Assert.Contains(Fake.CallsOf(log), call => call.Name == "Error");
         }
+
+        // The user logs off and logs in again while the last session still sends its remaining
+        // records: when that ends, the new session goes on running.
+        [Fact]
+        public void A_log_in_while_the_last_session_drains_keeps_the_new_session_running()
+        {
+            var draining = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var stopped = new ManualResetEventSlim();
+            var log = Fake.Of<ILogService>((_, args) =>
+            {
+                if (args.FirstOrDefault() is string message && message.StartsWith("DORBEDEX")) stopped.Set();
+                return null;
+            });
+            var store = Fake.Of<IDbActivityRecordService>((name, _) =>
+            {
+                if (name == "GetLatestActivityRecords") return new List<ActivityRecordEntity>();
+                if (name == "DeleteShoutDownStarts") { draining.Set(); release.Wait(TimeSpan.FromSeconds(10)); }
+                return null;
+            });
+            var userInfo = Fake.Of<IUserInfoCacheService>((n, _) => n == "get_Value" ? new UserInfo { UserName = "u" } : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, _) => n == "get_General" ? new General() : null);
+            var service = new ActivityRecordService(log, store, preferences, Fake.Of<IRestCallService>(), new TplTaskFactory(), userInfo,
+                Fake.Of<IChecksumService>(), Fake.Of<IRefreshLoginService>(), Fake.Of<IAssemblyService>());
+
+            service.OnLogin();
+            service.OnLogOff();
+            Assert.True(draining.Wait(TimeSpan.FromSeconds(10)));
+            service.OnLogin();
+            release.Set();
+            Assert.True(stopped.Wait(TimeSpan.FromSeconds(10)));
+            SpinWait.SpinUntil(() => !service.IsJobRunning, TimeSpan.FromMilliseconds(500));
+
+            Assert.True(service.IsJobRunning);
+            service.OnLogOff();
+        }
     }
 }

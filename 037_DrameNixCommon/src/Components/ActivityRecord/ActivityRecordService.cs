@@ -81,16 +81,27 @@ namespace DrameNix.Common.Components.ActivityRecord
             }
 
             _cancellationTokenSource = new CancellationTokenSource();
-            // Retry counts live only in memory and are reset on each fresh start. A record that
-            // failed in an earlier session starts again at zero attempts.
-            _activeActivityRecordRetries = new Dictionary<int, ActivityRecordRetry>();
+            var sessionTokenSource = _cancellationTokenSource;
+            var previousTask = _activityRecordProcessorTask;
 
             LogDbActivityRecordCount();
 
             // The loop is long-lived and blocks this worker thread with Wait. LongRunning keeps it
             // from occupying a pool thread for the whole session.
             _activityRecordProcessorTask = _taskFactory.StartNew(
-                _ => ActivityRecordQueueProcessLoop().Wait(),
+                _ =>
+                {
+                    // A previous loop may still be draining after log-off; wait so loops never overlap.
+                    previousTask?.Wait();
+                    if (_cancellationTokenSource != sessionTokenSource)
+                    {
+                        return;
+                    }
+                    // Retry counts live only in memory and are reset on each fresh start. A record that
+                    // failed in an earlier session starts again at zero attempts.
+                    _activeActivityRecordRetries = new Dictionary<int, ActivityRecordRetry>();
+                    ActivityRecordQueueProcessLoop().Wait();
+                },
                 TaskCreationOptions.LongRunning);
         }
 
@@ -153,7 +164,8 @@ namespace DrameNix.Common.Components.ActivityRecord
 
         private async Task ActivityRecordQueueProcessLoop()
         {
-            while (!_cancellationTokenSource.IsCancellationRequested)
+            var sessionTokenSource = _cancellationTokenSource;
+            while (!sessionTokenSource.IsCancellationRequested)
             {
                 try
                 {
@@ -164,13 +176,13 @@ namespace DrameNix.Common.Components.ActivityRecord
                     {
                         // The wait uses the session token, so log-off interrupts it immediately
                         // instead of waiting out the 5 s.
-                        await _taskFactory.Delay(TimeSpan.FromMilliseconds(DelayBetweenBatchesMilliseconds), _cancellationTokenSource.Token);
+                        await _taskFactory.Delay(TimeSpan.FromMilliseconds(DelayBetweenBatchesMilliseconds), sessionTokenSource.Token);
                     }
                 }
                 catch (OperationCanceledException e)
                 {
                     // Ignore if already cancelled, as this is the desired cancellation
-                    if (!_cancellationTokenSource.IsCancellationRequested)
+                    if (!sessionTokenSource.IsCancellationRequested)
                     {
                         _logService.Error(e, "ActivityRecordService received cancellation request from unknown source(most likely rest timeout) - ignoring: " + e.Message);
                     }
@@ -222,8 +234,11 @@ namespace DrameNix.Common.Components.ActivityRecord
                 _logService.Info("DORBEDEX Reporting service stopped. ActivityRecordService is now stopped.");
                 // Nulling the token source makes IsJobRunning false, which lets the next OnLogin
                 // start a new loop.
-                _cancellationTokenSource.Dispose();
-                _cancellationTokenSource = null;
+                if (_cancellationTokenSource == sessionTokenSource)
+                {
+                    _cancellationTokenSource = null;
+                }
+                sessionTokenSource.Dispose();
                 logOffCancellationTokenSource.Dispose();
             }
         }
