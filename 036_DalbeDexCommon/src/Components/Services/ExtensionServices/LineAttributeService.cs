@@ -70,8 +70,8 @@ namespace DalbeDex.Common.Components.Services.ExtensionServices
                         int ringtoneIndex;
                         // A numeric first entry is read as an index into the active ringtone keys,
                         // so "0" picks the first key. Any other value is taken as the ringtone
-                        // name itself.
-                        extension.Ringtone = int.TryParse(lineAttributePairings[0], out ringtoneIndex) ? keyArray[ringtoneIndex] : lineAttributePairings[0];
+                        // name itself. An index outside the active keys keeps the current ringtone.
+                        extension.Ringtone = !int.TryParse(lineAttributePairings[0], out ringtoneIndex) ? lineAttributePairings[0] : ringtoneIndex >= 0 && ringtoneIndex < keyArray.Length ? keyArray[ringtoneIndex] : extension.Ringtone;
 
                         // The cadence is read from index 2; index 1 is skipped.
                         if (lineAttributePairings.Length > 2 && !string.IsNullOrEmpty(lineAttributePairings[2]))
@@ -128,10 +128,10 @@ namespace DalbeDex.Common.Components.Services.ExtensionServices
         */
         private void SetExtensionInfoDefaults(ExtensionInfo extension)
         {
-            // Only null values are replaced. An empty string is kept as it is, even though the
-            // caller treats empty as missing.
-            extension.Ringtone = extension.Ringtone ?? DefaultSettings.Ringtone;
-            extension.RingCadence = extension.RingCadence ?? DefaultSettings.RingCadence;
+            // A null or empty ringtone or cadence is replaced, matching the caller, which treats
+            // empty as missing.
+            extension.Ringtone = string.IsNullOrEmpty(extension.Ringtone) ? DefaultSettings.Ringtone : extension.Ringtone;
+            extension.RingCadence = string.IsNullOrEmpty(extension.RingCadence) ? DefaultSettings.RingCadence : extension.RingCadence;
             extension.RingVolume = extension.RingVolume;
             extension.ButtonBoardFloatEnabled = extension.ButtonBoardFloatEnabled;
             extension.ToastMessageEnabled = extension.ToastMessageEnabled;
