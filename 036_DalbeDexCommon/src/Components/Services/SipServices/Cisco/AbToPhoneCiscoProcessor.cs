@@ -488,9 +488,10 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
                 {
                     // The divert target is the text after the prefix and its "-" separator; for
                     // "x-cisco-serviceuri-cfwdall-2001" this yields "2001". With no target,
-                    // ToExtension is the bare prefix and Length + 1 runs past the end, so
-                    // Substring throws.
-                    string prefix = message.ToExtension.Substring(CiscoDivertToPrefix.Length + 1);
+                    // ToExtension is the bare prefix and an empty target is reported.
+                    string prefix = message.ToExtension.Length > CiscoDivertToPrefix.Length + 1
+                        ? message.ToExtension.Substring(CiscoDivertToPrefix.Length + 1)
+                        : string.Empty;
                     RaiseFailedDivert(status, prefix);
                 }
                 return;
