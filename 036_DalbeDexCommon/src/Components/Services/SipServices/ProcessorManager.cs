@@ -49,7 +49,7 @@ namespace DalbeDex.Common.Components.Services.SipServices
         public void Setup()
         {
             // Any provider other than Cisco is handled by the BroadSoft path.
-            var pbxType = _sipConfigSettings.PbxProvider == PbxProvider.Cisco
+            var pbxType = _sipConfigSettings.PbxProvider == PbxProviders.Cisco
                 ? PbxType.Cisco
                 : PbxType.BroadSoft;
             // The phone object is created once and reused by later Setup calls after TearDown.
