@@ -198,7 +198,7 @@ namespace DalbeDex.Common.Components.Services.SipServices
                 }))
                 {
                     // A Released-mode connection on the same device in the batch raises
-                    // ReleaseActiveCall here, independently of the auto-hold decision below.
+                    // ReleaseActiveCall here, and the auto-hold decision below is then skipped.
                     if (result.ToRelease.Any(c =>
                     {
                         return c is PbxConnection { InvokeMode: PbxInvokeMode.Released } pbxConnection &&
@@ -218,7 +218,7 @@ namespace DalbeDex.Common.Components.Services.SipServices
                     // Auto-hold applies only when this is not a global release and the user's
                     // AutoHold preference is on. A missing preference service or Pbx section
                     // counts as off, so the call is released.
-                    if (!(!globalRelease && (_userPreferenceCacheService?.Pbx?.AutoHold ?? false)))
+                    else if (!(!globalRelease && (_userPreferenceCacheService?.Pbx?.AutoHold ?? false)))
                     {
                         _dispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
                         {
