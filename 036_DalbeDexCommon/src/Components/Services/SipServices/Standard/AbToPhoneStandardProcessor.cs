@@ -508,6 +508,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         internal virtual void Phone_OnRemoteAlerting(int ConnectionId, int LineId, int responseCode, string reasonMsg)
         {
             var establishedInfo = SipExtractor.GetCallMessageByLineAndConnection(LineId, ConnectionId);
+            if (establishedInfo == null) return;
             OnOutgoingTrying(establishedInfo);
         }
 
