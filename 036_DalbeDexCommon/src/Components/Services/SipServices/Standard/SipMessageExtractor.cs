@@ -37,17 +37,15 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
             // Skipped when the header is empty or has no '=', leaving the raw value as the tag.
             if (!string.IsNullOrWhiteSpace(rtag) && rtag.Contains("="))
             {
-                // Split on '=' keeps only the text after the first '='; a header with a tag and
-                // further parameters keeps them after the tag value, and one with an '=' before
-                // the tag yields that earlier value instead.
-                rtag = rtag.Split(new[] { '=' })[1];
+                // Takes the value of the tag parameter, up to the next ';'.
+                rtag = GetTagFromHeader(rtag);
             }
 
             var ltag = AbtoPhoneClass.GetSIPHeaderValueLine("To", lineid);
 
             if (!string.IsNullOrWhiteSpace(ltag) && ltag.Contains("="))
             {
-                ltag = ltag.Split(new[] { '=' })[1];
+                ltag = GetTagFromHeader(ltag);
             }
 
             var toexten = GetToExtension(lineid);
@@ -100,16 +98,15 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         }
 
         /// <summary>
-        /// Only the Call-ID is read by connection; the To and From numbers below are read by line
-        /// using the connection id as the line number.
+        /// The Call-ID and the To and From numbers are all read by connection.
         /// </summary>
         public virtual SipCallInfo GetCallEstablishedInfoByConn(int connid)
         {
             var callid = AbtoPhoneClass.GetSIPHeaderValueConn("Call-ID", connid);
 
-            var toext = GetToExtension(connid);
+            var toext = GetNumberFromUriHeader(AbtoPhoneClass.GetSIPHeaderValueConn("To", connid));
 
-            var fromext = GetFromExtension(connid);
+            var fromext = GetNumberFromUriHeader(AbtoPhoneClass.GetSIPHeaderValueConn("From", connid));
 
             if (string.IsNullOrWhiteSpace(callid))
             {
@@ -171,6 +168,18 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
             var sipHeaderInfo = AbtoPhoneClass.GetSIPHeaderValueLine("From", line);
             var number = GetNumberFromUriHeader(sipHeaderInfo);
             return number;
+        }
+
+        protected static string GetTagFromHeader(string header)
+        {
+            var indx = header.IndexOf(";tag=", StringComparison.OrdinalIgnoreCase);
+            if (indx == -1)
+            {
+                return header.Split(new[] { '=' })[1];
+            }
+            var tag = header.Substring(indx + 5);
+            var end = tag.IndexOf(';');
+            return end == -1 ? tag.Trim() : tag.Substring(0, end).Trim();
         }
 
         protected string GetHeaderFromSipMessage(string sipMessage, string headerName)
