@@ -231,10 +231,9 @@ namespace DrameNix.Common.Automation {
             if (splitStatus.IsSequence(ColorEnum.Green, ActivityEnum.Ringing, LampingEnum.Flash, PeerOn))
                 return CallWellState.GRing;
 
-            // Unlike ToButtonState, DarkGreen with Talking and Flash gives UBusy here. The later
-            // UOnlineUBusy check with the same tokens is never reached. The two-token DarkGreen
-            // forms are not accepted in this method.
-            if (splitStatus.IsSequence(ColorEnum.DarkGreen, ActivityEnum.Talking, LampingEnum.Flash))
+            // Green with Talking and Flash means the local user is busy, as in ToButtonState.
+            // The two-token DarkGreen forms are not accepted in this method.
+            if (splitStatus.IsSequence(ColorEnum.Green, ActivityEnum.Talking, LampingEnum.Flash))
                 return CallWellState.UBusy;
 
             if (splitStatus.IsSequence(ColorEnum.Brown))
