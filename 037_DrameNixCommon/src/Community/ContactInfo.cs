@@ -264,7 +264,15 @@ namespace DrameNix.Common.Community
         public string FullName
         {
             get => _fullName;
-            private set => this.SetProperty(ref _fullName, value);
+            private set
+            {
+                if (this.SetProperty(ref _fullName, value))
+                {
+                    // Name and ResultHeader fall back to FullName when ButtonLabel is empty.
+                    RaisePropertyChanged(nameof(Name));
+                    RaisePropertyChanged(nameof(ResultHeader));
+                }
+            }
         }
 
         public string Key => $"{Id}";
