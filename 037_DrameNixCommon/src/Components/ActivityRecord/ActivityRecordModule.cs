@@ -16,10 +16,6 @@ namespace DrameNix.Common.Components.ActivityRecord
             builder.RegisterType<DbCallRecordService>().As<IDbCallRecordService>().SingleInstance().AutoActivate();
             builder.RegisterType<SanitiseCallRecordService>().As<ISanitiseCallRecordService>().SingleInstance().AutoActivate();
             builder.RegisterType<ActivityRecordUploadService>().As<IActivityRecordUploadService>().SingleInstance().AutoActivate();
-            // If the same service is registered more than once, the later registration decides
-            // what ICallRecordManager and IActivityRecordUploadService resolve to.
-            builder.RegisterType<CallRecordManager>().As<ICallRecordManager>().SingleInstance().AutoActivate();
-            builder.RegisterType<ActivityRecordUploadService>().As<IActivityRecordUploadService>().SingleInstance().AutoActivate();
 			builder.RegisterType<DrameNix.Common.Compliance.ComplianceExpectedRecordingService>().As<DrameNix.Common.Compliance.IComplianceExpectedRecordingService>().SingleInstance().AutoActivate();
 		}
     }
