@@ -28,6 +28,7 @@ namespace DrameNix.Tests.Common
             Assert.True(database.Start("test-" + Guid.NewGuid().ToString("N")));
             return database;
         }
+
         // A recording that cannot be converted: its call records, waiting to go up with the file,
         // are switched to go up on their own.
         [Fact]
@@ -104,6 +105,24 @@ namespace DrameNix.Tests.Common
 
             Assert.True(service.IsJobRunning);
             service.OnLogOff();
+        }
+
+        // A user whose saved buttons already reach the maximum cannot add one more.
+        [Fact]
+        public void No_button_can_be_added_once_the_saved_buttons_reach_the_maximum()
+        {
+            var userInfo = Fake.Of<IUserInfoCacheService>((n, _) => n == "get_Value"
+                ? new UserInfo { LoginInfo = new LoginInfo(), ButtonArr = new List<ButtonArr> { new ButtonArr(), new ButtonArr() } } : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, _) => n == "get_General" ? new General { MaxButtons = 2, MaxShoutDownButtons = 10 } : null);
+            var pagination = Fake.Of<DrameNix.Contracts.Pagination.IPaginationService>((n, _) =>
+                n == "CanAddButton" ? true : n == "GetPendingButtons" ? new List<DrameNix.Common.DialPadState.IDialPadItem>() : null);
+            var controller = new DrameNix.Common.Components.ConnectionAmountControl.ConnectionCountController(userInfo, preferences, pagination,
+                Fake.Of<DrameNix.Common.ProductType.ITraderProductTypeService>((n, _) => n == "get_CurrentProductType" ? Fake.Of<DrameNix.Common.ProductType.ITraderProductType>() : null));
+
+            controller.RefreshStatus();
+
+            Assert.Equal(DrameNix.Common.Components.ConnectionAmountControl.ResultStatus.MaxButtonLimitExceeded,
+                controller.GetStatus(MineTra.Contracts.CallType.Intercom, true));
         }
     }
 }

@@ -354,9 +354,9 @@ namespace DrameNix.Common.Components.ConnectionAmountControl
                 compositeResultStatus.ExternalConnectionStatus = ResultStatus.NoAvailableSpace;
                 compositeResultStatus.InternalConnectionStatus = ResultStatus.NoAvailableSpace;
             }
-            // Uses strictly greater, so reaching exactly MaxButtons does not trip this check.
-            // Example: max 50 with 50 saved plus pending still passes.
-            if (currentServerButtons.Count + pendingButtons.Count > _userPreferenceCacheService.General.MaxButtons)
+            // Uses greater-or-equal, so reaching exactly MaxButtons trips this check.
+            // Example: max 50 with 50 saved plus pending no longer passes.
+            if (currentServerButtons.Count + pendingButtons.Count >= _userPreferenceCacheService.General.MaxButtons)
             {
                 compositeResultStatus.ExternalConnectionStatus = ResultStatus.MaxButtonLimitExceeded;
                 compositeResultStatus.InternalConnectionStatus = ResultStatus.MaxButtonLimitExceeded;
