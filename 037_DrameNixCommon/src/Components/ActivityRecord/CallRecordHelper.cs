@@ -146,7 +146,7 @@ namespace DrameNix.Common.Components.ActivityRecord
         {
             // searchKey is placed into the pattern unescaped. A value runs until a comma,
             // whitespace or '}', e.g. "note={id=42}" with key "id" gives "42".
-            var regex = @"(" + searchKey + @")(?:\=)([^,\s\}]+)";
+            var regex = @"(?<!\w)(" + searchKey + @")(?:\=)([^,\s\}]+)";
             var matches = Regex.Matches(notes, regex);
 
             foreach (Match match in matches)
