@@ -78,8 +78,12 @@ namespace C9CloudHub.Elements.CallWells
             // are shown.
             if (_isSingle || !IsReady)
             {
+                if (_hasPrevious || _hasNext)
+                    syncResult |= CloudHubCallWellSyncResult.RefreshUi;
                 _hasPrevious = false;
                 _hasNext = false;
+                LeftIcon = Icon.BLANK;
+                RightIcon = Icon.BLANK;
             }
 
             var dialPadItem = Underlying.SelectedItem?.Underlying as IDialPadItem;

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using C9CallTypes.Composite.Contracts;
+using C9CloudHub.Contracts;
+using C9CloudHub.Contracts.Elements;
+using C9CloudHub.Contracts.Modes;
+using C9CloudHub.Contracts.Packets;
+using C9CloudHub.Contracts.Services;
+using C9CloudHub.Elements.CallWells;
+using C9CloudHub.Modes;
+using C9CloudHub.Services;
+using C9Logging.Contracts;
+using DrameNix.Common.Concurrency;
+using DrameNix.Common.DialPadState;
+using DrameNix.Common.DialPadState.CallConnections;
+using DrameNix.Tests.Components;
+using Xunit;
+using static C9CloudHub.Contracts.CloudHubSettings;
+
+namespace DrameNix.Tests.CloudHub
+{
+    public class AutomationCloudHubMend42Tests
+    {
+        // A call on the well: what the dial pad shows and what the connection carries.
+        public interface ICallOnWell : IDialPadItem, IConnectionUnderlying { }
+
+        [Fact]
+        public void ACompositeWellThatDropsToOneCallTakesItsPagingArrowOff()
+        {
+            var call = Fake.Of<ICallOnWell>((n, a) => n == "get_ButtonLabel" ? "Desk" : null);
+            var shown = Fake.Of<IConnection>((n, a) => n == "get_Underlying" ? call : null);
+            var calls = new ObservableCollection<IConnection> { shown, Fake.Of<IConnection>() };
+            var item = Fake.Of<ICompositeCallWellItem>((n, a) => n switch
+            {
+                "get_IsReady" => true,
+                "get_CallWellDisplayItems" => calls,
+                "get_SelectedItem" => shown,
+                "get_DisplayNumber" => 1,
+                "get_HasNext" => calls.Count > 1,
+                _ => null
+            });
+            var service = Fake.Of<ICloudHubService>();
+            var well = new CompositeCloudHubCallWell(Fake.Of<ILogService>(), service, item, Fake.Of<ITaskFactory>());
+
+            well.Sync(service);
+            Assert.Equal((byte)Icon.ARROW_DOWN, ((RowUsbPacket)well.ToCloudHubPacket(service, 1)).RightIcon);
+
+            calls.RemoveAt(1);
+            Assert.True(well.Sync(service).HasFlag(CloudHubCallWellSyncResult.RefreshUi));
+            Assert.Equal((byte)Icon.BLANK, ((RowUsbPacket)well.ToCloudHubPacket(service, 1)).RightIcon);
+        }
+    }
+}
