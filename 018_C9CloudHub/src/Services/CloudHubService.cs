@@ -1308,10 +1308,10 @@ namespace C9CloudHub.Services
                 return UsbHubConnectionSpeed.Unknown;
             }
 
-            return CloudHubDeviceController.GetHubConnectionSpeed(
+            return CloudHubDeviceController?.GetHubConnectionSpeed(
                 CloudHubHubVendorId,
                 CloudHubHubProductId,
-                _logService);
+                _logService) ?? UsbHubConnectionSpeed.Unknown;
         }
 
         private void TryApplySavedCloudHubHighSpeedMode()

@@ -51,5 +51,22 @@ namespace DrameNix.Tests.CloudHub
             Assert.True(well.Sync(service).HasFlag(CloudHubCallWellSyncResult.RefreshUi));
             Assert.Equal((byte)Icon.BLANK, ((RowUsbPacket)well.ToCloudHubPacket(service, 1)).RightIcon);
         }
+
+        [Fact]
+        public void TheHighSpeedModeReadsAsUnknownBeforeTheHubControllerIsCreated()
+        {
+            var log = Fake.Of<ILogService>();
+            var real = new Dictionary<Type, object>
+            {
+                [typeof(ILogService)] = log,
+                [typeof(ICloudHubStorage)] = new CloudHubStorage(),
+                [typeof(ICloudHubModeFactory)] = new CloudHubModeFactory(log),
+            };
+            var service = (CloudHubService)Activator.CreateInstance(typeof(CloudHubService), typeof(CloudHubService).GetConstructors().Single().GetParameters()
+                .Select(p => real.TryGetValue(p.ParameterType, out var o) ? o : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null }))
+                .ToArray());
+
+            Assert.Null(service.CurrentCloudHubHighSpeedMode);
+        }
     }
 }
