@@ -134,14 +134,14 @@ namespace DrameNix.Common.Components.ActivityRecord
         public string GenerateUniqueTimeStampString()
         {
             long now;
-            // The lock is static, so uniqueness holds across all instances. When two calls read
-            // the same tick, the second gets tick + 1.
+            // The lock is static, so uniqueness holds across all instances. When a call reads a
+            // tick not later than the last one returned, it gets the last one + 1.
             lock (LockObject)
             {
                 now = HighResolutionDateTime.UtcNow.Ticks;
-                if (now == _last)
+                if (now <= _last)
                 {
-                    now++;
+                    now = _last + 1;
                 }
                 _last = now;
             }
