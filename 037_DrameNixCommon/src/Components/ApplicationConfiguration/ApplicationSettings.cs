@@ -749,7 +749,7 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
                     }
                 case "c2cautostart":
                     {
-                        PbxSettings.AutoStartC2C = true;
+                        PbxSettings.AutoStartC2C = Convert.ToBoolean(kvp.Value);
                         break;
                     }
                 case "c2cscreenopen":
