@@ -294,6 +294,7 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
                 {"hsInGuid", AudioSettings.HandsetInputDeviceGuid},
                 {"hsOut", AudioSettings.HandsetOutputDevice},
                 {"hsOutGuid", AudioSettings.HandsetOutputDeviceGuid},
+                {"hsDefault", AudioSettings.DefaultToHandset.ToString()},
 
                 {"hsInR", AudioSettings.HandsetRightInputDevice},
                 {"hsInGuidR", AudioSettings.HandsetRightInputDeviceGuid},
@@ -308,6 +309,7 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
                 {"spkrInGuid", AudioSettings.SpeakerInputDeviceGuid},
                 {"spkrOut", AudioSettings.SpeakerOutputDevice},
                 {"spkrOutGuid", AudioSettings.SpeakerOutputDeviceGuid},
+                {"spkrDefault", AudioSettings.DefaultToSpeaker.ToString()},
                 {"spkrAEC", AudioSettings.SpeakerAcousticEchoCancellation.ToString()},
                 {"spkrNs", AudioSettings.SpeakerNoiseSuppression.ToString()},
                 {"spkrMasterVolume", AudioSettings.MasterVolume.ToString()},
