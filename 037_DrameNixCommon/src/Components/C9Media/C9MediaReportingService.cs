@@ -98,8 +98,10 @@ namespace DrameNix.Common.Components.C9Media
                     catch (Exception ex)
                     {
                         // Other errors are logged and the loop goes on to the next 12-second
-                        // cycle.
+                        // cycle, unless its token has been cancelled.
                         Logger.Error(ex);
+                        if (localCancellationTokenSource.IsCancellationRequested)
+                            break;
                     }
                 }
             });
