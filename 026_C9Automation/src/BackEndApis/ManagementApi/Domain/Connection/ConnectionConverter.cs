@@ -75,8 +75,8 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
                         result.ConnectionType = serializer.Deserialize<string>(reader);
                         break;
                     case "createdOn":
-                        // A non-nullable DateTime is requested, so a JSON null here throws.
-                        result.CreatedOn = serializer.Deserialize<DateTime>(reader);
+                        // A nullable DateTime is requested, so a JSON null here yields null.
+                        result.CreatedOn = serializer.Deserialize<DateTime?>(reader);
                         break;
                     case "connectionNumber":
                         // Only virtual-circuit kinds take a connection number; for other kinds the
@@ -137,9 +137,7 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
                         (result as CloudDialToneConnection).DisplayName = serializer.Deserialize<string>(reader);
                         break;
                     case "lineId":
-                        (result as CloudDialToneConnection).LineId = serializer.Deserialize<long>(reader);
-                        // A JSON null makes this throw, because the value is read as a non-null
-                        // long.
+                        (result as CloudDialToneConnection).LineId = serializer.Deserialize<long?>(reader);
                         break;
                     case "extension":
                         (result as CloudDialToneConnection).Extension = serializer.Deserialize<string>(reader);

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using C9Automation.BackEndApis.ManagementApi.Domain.Connection;
+using C9Automation.Configuration;
+using C9Automation.ConfigurationManagement;
+using C9Automation.TestFixtures;
+using DrariRia.Dto;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace C9AutomationTests
+{
+    /// <summary>
+    /// The automation library's environment, connection, layout and fixture profile jobs on plain input.
+    /// </summary>
+    public class AutomationCloudHubMend42Tests
+    {
+        [Fact]
+        public void A_dial_tone_connection_without_a_creation_date_or_line_is_read()
+        {
+            var connection = (CloudDialToneConnection)JsonConvert.DeserializeObject<List<Connection>>(
+                "[{\"connectionType\":\"dialtone\",\"createdOn\":null,\"lineId\":null,\"displayName\":\"Desk\"}]").Single();
+
+            Assert.Equal("Desk", connection.DisplayName);
+            Assert.Null(connection.CreatedOn);
+            Assert.Null(connection.LineId);
+        }
+    }
+}
