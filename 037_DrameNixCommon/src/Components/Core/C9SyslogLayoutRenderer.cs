@@ -31,7 +31,7 @@ namespace DrameNix.Common.Components.Core
             // "action" field.
             if ((logEvent.Level == LogLevel.Error) || (logEvent.Level == LogLevel.Fatal))
             {
-                builder.Append("error=\"" + logEvent.Message + "\" ");
+                builder.Append("error=\"" + logEvent.FormattedMessage + "\" ");
 
                 if (logEvent.Exception != null)
                 {
@@ -40,7 +40,7 @@ namespace DrameNix.Common.Components.Core
             }
             else
             {
-                builder.Append("action=\"" + logEvent.Message + "\" ");
+                builder.Append("action=\"" + logEvent.FormattedMessage + "\" ");
             }
 
             // Each event property is appended as " key=value" with no quoting.
