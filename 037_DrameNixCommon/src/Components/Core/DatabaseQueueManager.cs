@@ -134,8 +134,7 @@ namespace DrameNix.Common.Components.Core
         private const string UpdateActivityRecordTimeStamp = "UPDATE Activity_Records SET TimeStamp = current_timestamp where TimeStamp is NULL";
 
         /// <summary>
-        /// The TimeStamp line has no DEFAULT keyword, so SQLite reads CURRENT_TIMESTAMP as part of
-        /// the type name and inserts leave it NULL.
+        /// TimeStamp defaults to the insert time, so inserts may leave it out.
         /// </summary>
         private const string CreateActivityRecordsV2Sql =
             @"CREATE TABLE IF NOT EXISTS Activity_Records_V2(
@@ -146,7 +145,7 @@ namespace DrameNix.Common.Components.Core
                                                             User varchar(20) NOT NULL,
                                                             ArType varchar(20) NOT NULL,
                                                             Notes varchar(1000) NOT NULL,
-                                                            TimeStamp DATETIME CURRENT_TIMESTAMP,
+                                                            TimeStamp DATETIME DEFAULT CURRENT_TIMESTAMP,
                                                             MatchedWithCR BOOLEAN DEFAULT(FALSE),
                                                             RecordingStorage VARCHAR(20)
                                                             )";
