@@ -131,9 +131,10 @@ namespace DrameNix.Common.Components.FileDownload
                 int bytesRead;
                 var lastPercent = 0d;
                 // Synchronous reads on purpose, since this method blocks its caller; the token is
-                // not checked inside this loop.
+                // checked once per chunk inside this loop.
                 while ((bytesRead = contentStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
+                    cancellationToken.ThrowIfCancellationRequested();
                     fileStream.Write(buffer, 0, bytesRead);
                     downloadProgress.BytesReceived += bytesRead;
 
