@@ -26,7 +26,7 @@ public class C9ZeusLayoutRenderer : LayoutRenderer
     protected override void Append(StringBuilder builder, LogEventInfo logEvent)
     {
         // Log the message
-        builder.Append(logEvent.Message);
+        builder.Append(logEvent.FormattedMessage);
 
         // Write the other values
         foreach (KeyValuePair<object, object> keyValue in logEvent.Properties)
@@ -35,8 +35,7 @@ public class C9ZeusLayoutRenderer : LayoutRenderer
             if (keyValue.Key is string && !ExcludeProperties.Any(ppty => ppty.Equals((string) keyValue.Key)))
             {
                 // Only string keys are written. Excluded names are matched exactly and are
-                // case-sensitive. The raw Message is written before the properties, so format
-                // placeholders in it are not filled in.
+                // case-sensitive. The formatted message is written before the properties.
                 builder.Append(string.Format(" {0}={1}", keyValue.Key, keyValue.Value));
             }
         }
