@@ -77,6 +77,7 @@ public class LogFileUploader : ILogFileUploader
     public bool IsBeingDisposed => _cancellationTokenSource.IsCancellationRequested;
     public bool IsDisposed { get; private set; }
     private readonly System.Threading.CancellationTokenSource _cancellationTokenSource = new();
+    private readonly TaskCompletionSource<bool> _uploaderLoopCompletion = new(TaskCreationOptions.RunContinuationsAsynchronously);
     public long LogBatchTimeMillis { get; set; } = 10000;
 
     public LogFileUploader(
@@ -100,12 +101,25 @@ public class LogFileUploader : ILogFileUploader
 
         _manifest = new Manifest(ManifestFilePath, ioService);
 
+        // The previous uploader's loop ends only when cancelled; stop it so the wait below ends.
+        previousUploader?.Dispose();
         UploaderTask = _taskFactory.StartNew(
             async () =>
             {
-                // if previous uploader task still running then wait for it to complete
-                if (previousUploader != null)
-                    await previousUploader.UploaderTask;
+                // if previous uploader task or its loop is still running then wait for it to complete
+                try
+                {
+                    if (previousUploader != null)
+                    {
+                        await previousUploader.UploaderTask;
+                        await previousUploader._uploaderLoopCompletion.Task;
+                    }
+                }
+                catch
+                {
+                    _uploaderLoopCompletion.TrySetResult(true);
+                    throw;
+                }
 
                 UploaderMethod();
             }, _cancellationTokenSource.Token);
@@ -220,6 +234,7 @@ public class LogFileUploader : ILogFileUploader
         // IsDisposed becomes true.
         _cancellationTokenSource.Dispose();
         IsDisposed = true;
+        _uploaderLoopCompletion.TrySetResult(true);
     }
 
     
