@@ -224,6 +224,7 @@ namespace DrameNix.Common.Components.Logging
             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(() =>
             {
                 _logEntries.Clear();
+                TraceCount = 0;
                 DebugCount = 0;
                 InfoCount = 0;
                 WarnCount = 0;
@@ -353,6 +354,11 @@ namespace DrameNix.Common.Components.Logging
             {
                 #region Standard
 
+                case LogLevel.Trace:
+                    {
+                        TraceCount += 1;
+                        break;
+                    }
                 case LogLevel.Debug:
                     {
                         DebugCount += 1;
@@ -388,6 +394,11 @@ namespace DrameNix.Common.Components.Logging
             {
                 #region Standard
 
+                case LogLevel.Trace:
+                    {
+                        TraceCount -= 1;
+                        break;
+                    }
                 case LogLevel.Debug:
                     {
                         DebugCount -= 1;
