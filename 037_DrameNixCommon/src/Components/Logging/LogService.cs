@@ -583,12 +583,12 @@ public sealed class LogService : ILogService
         // The timestamp is overwritten with local time on every call, so any time set on an event
         // passed to Log is discarded.
         logEvent.TimeStamp = DateTime.Now;
-        // Properties.Add throws on a duplicate key. An event that already carries a property with
-        // the same key as a stored global property will fail here, and so will a reused event
-        // passed through Log a second time.
+        // A stored global property is only added when the event does not already carry a property
+        // with the same key, so the event's own value is kept.
         foreach (var logProperties in _logEventProperties)
         {
-            logEvent.Properties.Add(logProperties.Key, logProperties.Value);
+            if (!logEvent.Properties.ContainsKey(logProperties.Key))
+                logEvent.Properties.Add(logProperties.Key, logProperties.Value);
         }
         // An aggregate exception is flattened and each inner exception is written as its own
         // event, so every nested failure appears in full. The original exception is put back
