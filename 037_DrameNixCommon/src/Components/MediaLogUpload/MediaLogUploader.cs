@@ -69,8 +69,7 @@ namespace DrameNix.Common.Components.MediaLogUpload
 
         /// <summary>
         /// Keeps only zips whose name, before the first "-", equals the user name; for example
-        /// "C:\a\bob-clientlog-A.zip" matches "bob". A file name with no "-" makes Substring throw,
-        /// which aborts that pass.
+        /// "C:\a\bob-clientlog-A.zip" matches "bob". A file name with no "-" is skipped.
         /// </summary>
         private List<string> FilterUploadableZips(List<string> uploadableZips, string username)
         {
@@ -81,7 +80,7 @@ namespace DrameNix.Common.Components.MediaLogUpload
                 var filename = filepath.Substring(indexOfSlash + 1);
 
                 indexOfSlash = filename.IndexOf('-');
-                if (filename.Substring(0, indexOfSlash) == username)
+                if (indexOfSlash >= 0 && filename.Substring(0, indexOfSlash) == username)
                 {
                     output.Add(filepath);
                 }
@@ -138,6 +137,14 @@ namespace DrameNix.Common.Components.MediaLogUpload
                             .Message("MediaLogUploader: An error occured while processing client log uploads.")
                             .Exception(e)
                             .Error();
+
+                        try
+                        {
+                            await Task.Delay(TimeSpan.FromMinutes(35), localCts.Token);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                        }
                     }
                 }
             });
@@ -266,7 +273,7 @@ namespace DrameNix.Common.Components.MediaLogUpload
                 {
                     if (ClientLogHelper.IsClientLog7DaysOrOlder(archivedClientLog))
                     {
-                        _systemIOService.FileDelete(archivedClientLog);
+                        _systemIOService.FileDelete(Path.Combine(ClientLogHelper.LogPath, archivedClientLog));
                     }
                 }
                 catch (Exception e)
