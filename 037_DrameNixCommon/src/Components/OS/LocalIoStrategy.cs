@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using DrameNix.Contracts;
 using C9Logging.Contracts;
@@ -35,7 +36,21 @@ namespace DrameNix.Common.Components.OS
 
             string logIdText = logId.HasValue ? $"logID={logId}" : "";
 
-            if (Delete(fullFileName))
+            bool deleted;
+            try
+            {
+                deleted = Delete(fullFileName);
+            }
+            catch (IOException)
+            {
+                deleted = false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                deleted = false;
+            }
+
+            if (deleted)
             {
                 _logService.Info("Deleted filename=" + Path.GetFileName(fullFileName) + " fullname=" + fullFileName + " " + logIdText, Loggers.CallRecording);
                 return;
