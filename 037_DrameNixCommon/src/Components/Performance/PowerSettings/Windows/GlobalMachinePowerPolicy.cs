@@ -5,9 +5,9 @@ namespace DrameNix.Common.Components.Performance.PowerSettings.Windows
     /// </summary>
     public struct GlobalMachinePowerPolicy
     {
-        public ulong Revision;
+        public uint Revision;
         public SystemPowerState LidOpenWakeAc;
         public SystemPowerState LidOpenWakeDc;
-        public ulong BroadcastCapacityResolution;
+        public uint BroadcastCapacityResolution;
     }
 }
