@@ -483,7 +483,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                 // ended it.
                 if ((_userPreferenceCacheService?.Pbx?.AutoHold ?? false) && existingCall != _callStore.TransferLeg2 && existingCall.CallState == CallUiStates.Active)
                 {
-                    existingCall = HoldCall(existingCall, true, InvokeSource.AutoHold);
+                    existingCall = HoldCall(existingCall, true, InvokeSource.AutoHold) ?? existingCall;
                     _logService.Info($"PBX, action=AutoHold, ucID={existingCall.UcId}");
                     CallUpdate?.Invoke(existingCall);
                 }

@@ -55,7 +55,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                 // it, the previous call is released.
                 if (call.CallState == CallUiStates.Connected && (_userPreferenceCacheService?.Pbx?.AutoHold ?? false))
                 {
-                    call = HoldCall(call, false, DrameNix.Common.DialPadState.InvokeSource.MiddleWare);
+                    call = HoldCall(call, false, DrameNix.Common.DialPadState.InvokeSource.MiddleWare) ?? call;
                     _logService.Info($"PBX, action=AutoHold, ucID={call.UcId}");
                     call.IsActiveOnUi = false;
                     CallUpdate?.Invoke(call);
@@ -108,7 +108,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
 
                 if (call.CallState == CallUiStates.Connected && (_userPreferenceCacheService?.Pbx?.AutoHold ?? false))
                 {
-                    call = HoldCall(call, false, DrameNix.Common.DialPadState.InvokeSource.MiddleWare);
+                    call = HoldCall(call, false, DrameNix.Common.DialPadState.InvokeSource.MiddleWare) ?? call;
                     _logService.Info($"PBX, action=AutoHold, ucID={call.UcId}");
                     call.IsActiveOnUi = false;
                 }
