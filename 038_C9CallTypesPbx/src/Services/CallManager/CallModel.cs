@@ -355,6 +355,7 @@ namespace C9CallTypes.Pbx.Services.CallManager
                 if (SetProperty(ref _remoteLocked, value))
                 {
                     RaisePropertyChanged(nameof(ShowPrivacy));
+                    RaisePropertyChanged(nameof(ContactName));
                 }
             }
         }
