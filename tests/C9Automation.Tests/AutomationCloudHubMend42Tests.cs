@@ -17,6 +17,14 @@ namespace C9AutomationTests
     public class AutomationCloudHubMend42Tests
     {
         [Fact]
+        public void The_portal_is_derived_from_a_rest_host_with_a_hyphen()
+        {
+            var service = new AutomationEnvironmentService("-r https://rest-qa2.tradevoice.example", UserSetType.Cdt);
+
+            Assert.Equal(new Uri("https://portal-qa2.tradevoice.example"), service.BuildPortalUrl());
+        }
+
+        [Fact]
         public void A_dial_tone_connection_without_a_creation_date_or_line_is_read()
         {
             var connection = (CloudDialToneConnection)JsonConvert.DeserializeObject<List<Connection>>(

@@ -72,7 +72,7 @@ namespace C9Automation.ConfigurationManagement
                 if (!string.IsNullOrEmpty(strRestUri) && Uri.TryCreate(strRestUri, UriKind.Absolute, out _portalUrl))
                 {
                     var myUri = _portalUrl.ToString();
-                    var rgx = new Regex(@"https://([\w\d/.]+).tradevoice.example");
+                    var rgx = new Regex(@"https://([\w\d/.-]+).tradevoice.example");
                     var matches = rgx.Match(myUri);
                     if (!string.IsNullOrEmpty(matches.Groups[1].Value))
                     {
