@@ -171,7 +171,8 @@ namespace C9CallTypes.Pbx.ActivityRecord
 
         public void SendStartActivityRecord(ICallModel callModel)
         {
-            Log(nameof(SendStartActivityRecord), callModel);
+            if (callModel != null)
+                Log(nameof(SendStartActivityRecord), callModel);
 
             if (callModel == null || callModel.CallStartAction == CallStartAction.None)
             {
@@ -220,7 +221,8 @@ namespace C9CallTypes.Pbx.ActivityRecord
 
         public void SendStopActivityRecord(ICallModel callModel)
         {
-            Log(nameof(SendStopActivityRecord), callModel);
+            if (callModel != null)
+                Log(nameof(SendStopActivityRecord), callModel);
 
             // Calls that never started, or are back in Ready, have no open leg to close.
             if (callModel == null || callModel.CallStartAction == CallStartAction.None || callModel.CallState == CallUiStates.Ready)
