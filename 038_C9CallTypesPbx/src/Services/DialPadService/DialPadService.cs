@@ -255,12 +255,15 @@ namespace C9CallTypes.Pbx.Services.DialPadService
                     TrySetDialToneModeSearchBar();
                     break;
                 case ToggleDialPadLogic.AutoSelect:
-                    // AutoSelect sets dial-tone mode with no null check; TargetCall may be null
-                    // when no expanded call is online.
+                    // AutoSelect gives dial-tone mode for an online expanded call, else new-call
+                    // mode.
                     TargetCall = _callStore.ExpandedActiveCall?.CallState == CallUiStates.Online
                         ? _callStore.ExpandedActiveCall
                         : null;
-                    SetDialToneMode();
+                    if (TargetCall != null)
+                        SetDialToneMode();
+                    else
+                        SetNewCallMode();
                     break;
             }
         }
