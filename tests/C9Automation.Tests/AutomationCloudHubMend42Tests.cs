@@ -34,5 +34,15 @@ namespace C9AutomationTests
             Assert.Null(connection.CreatedOn);
             Assert.Null(connection.LineId);
         }
+
+        [Fact]
+        public void An_intercom_profile_keeps_its_far_end_label_and_a_shared_profile_keeps_its_users()
+        {
+            var shared = new TraderIntercomProfile().WithFarEndButtonLabel("Far").AlsoWithUsers((TraderUsers)1);
+
+            Assert.Equal("Far", shared.OnPage(2).FarEndButtonLabel);
+            Assert.Equal(new[] { (TraderGroups)2 }, shared.WithGroups((TraderGroups)2).GroupRefs);
+            Assert.Equal(new[] { (TraderUsers)1 }, shared.UserRefs);
+        }
     }
 }

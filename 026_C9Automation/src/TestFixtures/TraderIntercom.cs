@@ -109,12 +109,13 @@ namespace C9Automation.TestFixtures
         public string FarEndButtonLabel { get; private set; }
 
         /// <summary>
-        /// User and FarEndButtonLabel are left to the base duplicate; only the reference lists are
-        /// copied here.
+        /// User, FarEndButtonLabel and the reference lists are copied here.
         /// </summary>
         public override TestFixtureProfile<TraderIntercom, TraderIntercomProfile> Duplicate()
         {
             var duplicate = (TraderIntercomProfile) base.Duplicate();
+            duplicate.User = this.User;
+            duplicate.FarEndButtonLabel = this.FarEndButtonLabel;
             duplicate.UserRefs.AddRange(this.UserRefs);
             duplicate.GroupRefs.AddRange(this.GroupRefs);
 
@@ -122,14 +123,13 @@ namespace C9Automation.TestFixtures
         }
 
         /// <summary>
-        /// Clears users and groups on this profile directly, outside SetParameter, then adds the
+        /// Clears users and groups through SetParameter, then adds the
         /// given users, so users and groups are not meant to be combined by this call.
         /// </summary>
         public TraderIntercomProfile WithUsers(params TraderUsers[] userRefs)
         {
-            this.UserRefs.Clear();
-            this.GroupRefs.Clear();
-            return AlsoWithUsers(userRefs);
+            return SetParameter(profile => { profile.UserRefs.Clear(); profile.GroupRefs.Clear(); })
+                .AlsoWithUsers(userRefs);
         }
 
         public TraderIntercomProfile AlsoWithUsers(params TraderUsers[] userRefs)
@@ -142,9 +142,8 @@ namespace C9Automation.TestFixtures
         /// </summary>
         public TraderIntercomProfile WithGroups(params TraderGroups[] groupRefs)
         {
-            this.UserRefs.Clear();
-            this.GroupRefs.Clear();
-            return AlsoWithGroups(groupRefs);
+            return SetParameter(profile => { profile.UserRefs.Clear(); profile.GroupRefs.Clear(); })
+                .AlsoWithGroups(groupRefs);
         }
 
         public TraderIntercomProfile AlsoWithGroups(params TraderGroups[] groupRefs)
