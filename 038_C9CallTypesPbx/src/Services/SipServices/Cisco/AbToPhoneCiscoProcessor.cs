@@ -532,8 +532,11 @@ Content-Disposition: session;handling=optional
                 _divertExtensions.Remove(pbxCallMessage.FromNumber);
                 if (status == 404)
                 {
-                    // For example, "x-cisco-serviceuri-cfwdall-2001" yields "2001".
-                    var errMessage = pbxCallMessage.ToExtension.Substring(CiscoDivertToPrefix.Length + 1);
+                    // For example, "x-cisco-serviceuri-cfwdall-2001" yields "2001"; the bare
+                    // prefix, a divert without a target, yields an empty message.
+                    var errMessage = pbxCallMessage.ToExtension.Length > CiscoDivertToPrefix.Length + 1
+                        ? pbxCallMessage.ToExtension.Substring(CiscoDivertToPrefix.Length + 1)
+                        : string.Empty;
                     RaiseFailedDivert(status, errMessage);
                 }
                 return;
