@@ -202,8 +202,7 @@ namespace C9CallTypes.Pbx.Services.SipServices
                 }
 
                 // When the batch carries a ForceRelease on this device, ReleaseActiveCall is
-                // raised for it here. The auto-hold or release step below still runs for the same
-                // connection afterwards.
+                // raised for it here, and the auto-hold or release step below is skipped.
                 if (result.ToRelease.Any(c => c is PbxConnection { InvokeMode: PbxInvokeMode.ForceRelease } connection && connection.Device == callToRelease.Device))
                 {
                     // Handlers are raised through the dispatcher with BeginInvoke, so they run
@@ -218,7 +217,7 @@ namespace C9CallTypes.Pbx.Services.SipServices
                 // A global release, or auto-hold being off or unknown (a null cache or Pbx section
                 // counts as off), releases the call. Otherwise the call on that device is
                 // auto-held.
-                if (globalRelease || !(_userPreferenceCacheService?.Pbx?.AutoHold ?? false))
+                else if (globalRelease || !(_userPreferenceCacheService?.Pbx?.AutoHold ?? false))
                 {
                     _dispatcherProvider.Dispatcher.BeginInvoke(
                         new Action(() =>
