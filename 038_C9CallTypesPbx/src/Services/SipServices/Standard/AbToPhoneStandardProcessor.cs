@@ -462,8 +462,9 @@ namespace C9CallTypes.Pbx.Services.SipServices.Standard
 
         internal virtual void Phone_OnRemoteAlerting(int ConnectionId, int LineId, int responseCode, string reasonMsg)
         {
-            // A null result is not checked here, so OnOutgoingTrying receives it as it is.
+            // No call found for the line gives no outgoing-trying event.
             SipCallInfo establishedInfo = SipExtractor.GetCallMessageByLineAndConnection(LineId, ConnectionId);
+            if (establishedInfo == null) { return; }
             OnOutgoingTrying(establishedInfo);
         }
 
