@@ -36,6 +36,22 @@ namespace C9AutomationTests
         }
 
         [Fact]
+        public void An_item_added_after_a_full_page_fills_the_next_page_empty_slot()
+        {
+            var full = new Page();
+            full.Items.Add(Enumerable.Range(0, 16).Select(i => new Item { Type = ItemType.Button, ItemId = "b" + i }));
+            var padded = new Page();
+            padded.Items.Add(Enumerable.Range(0, 16).Select(i => new Item { Type = ItemType.Blank }));
+            var userPages = new UserPages();
+            userPages.Pages.Add(new[] { full, padded });
+
+            new TraderLayout(userPages).AddItems(new Item { Type = ItemType.Button, ItemId = "new" });
+
+            Assert.Equal(16, padded.Items.Count);
+            Assert.Equal("new", padded.Items[0].ItemId);
+        }
+
+        [Fact]
         public void An_intercom_profile_keeps_its_far_end_label_and_a_shared_profile_keeps_its_users()
         {
             var shared = new TraderIntercomProfile().WithFarEndButtonLabel("Far").AlsoWithUsers((TraderUsers)1);

@@ -209,14 +209,19 @@ namespace C9Automation.TestFixtures
 
                 if (pageItem == null)
                 {
-                    if (UserPages.Pages[pageNumber].Items.Count >= PageSize)
+                    while (pageItem == null && UserPages.Pages[pageNumber].Items.Count >= PageSize)
                     {
                         pageNumber++;
                         if (pageNumber >= UserPages.Pages.Count)
                             InsertPagesAtPageNumber(pageNumber + 1, BlankPage());
+                        pageItem = UserPages.Pages[pageNumber].Items
+                            .FirstOrDefault(candidate => candidate.Type == ItemType.Blank);
                     }
-                    pageItem = new Item();
-                    UserPages.Pages[pageNumber].Items.Add(pageItem);
+                    if (pageItem == null)
+                    {
+                        pageItem = new Item();
+                        UserPages.Pages[pageNumber].Items.Add(pageItem);
+                    }
                 }
                 pageItem.Type = item.Type;
                 pageItem.ItemId = item.ItemId;
