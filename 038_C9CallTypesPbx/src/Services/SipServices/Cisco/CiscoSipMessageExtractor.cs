@@ -66,9 +66,9 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (remoteTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    // Keeps the text between the first and the second '=', so ";tag=abc" gives
-                    // "abc". A header with no '=' is kept whole.
-                    remoteTag = remoteTag.Split(new[] { '=' })[1];
+                    // Keeps the value of the tag parameter, so ";tag=abc" gives "abc". A header
+                    // with no '=' is kept whole.
+                    remoteTag = GetTagFromHeader(remoteTag);
                 }
             }
 
@@ -109,14 +109,13 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
                 return null;
             }
 
-            // To supplies the remote tag and From the local tag, using the same first-'=' split as
-            // the other tag readers.
+            // To supplies the remote tag and From the local tag, read as the other tag readers do.
             var toTag = this.AbtoPhoneClass.GetSIPHeaderValueLine("To", lineid);
             if (!string.IsNullOrWhiteSpace(toTag))
             {
                 if (toTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    toTag = toTag.Split(new[] { '=' })[1];
+                    toTag = GetTagFromHeader(toTag);
                 }
             }
 
@@ -125,7 +124,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (fromTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    fromTag = fromTag.Split(new[] { '=' })[1];
+                    fromTag = GetTagFromHeader(fromTag);
                 }
             }
 
@@ -262,7 +261,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (userToTag.Contains("="))
                 {
-                    userToTag = userToTag.Split(new[] {'='})[1];
+                    userToTag = GetTagFromHeader(userToTag);
                 }
             }
             // LocalTag is always empty in this result, and a null Call-ID is not rejected.
@@ -300,7 +299,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (userToTag.Contains("="))
                 {
-                    userToTag = userToTag.Split(new[] {'='})[1];
+                    userToTag = GetTagFromHeader(userToTag);
                 }
             }
             // LocalTag is always empty, and CallId can be null when the connection has no Call-ID.
@@ -823,7 +822,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (localTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    localTag = localTag.Split(new[] { '=' })[1];
+                    localTag = GetTagFromHeader(localTag);
                 }
             }
 
@@ -832,7 +831,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (remoteTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    remoteTag = remoteTag.Split(new[] { '=' })[1];
+                    remoteTag = GetTagFromHeader(remoteTag);
                 }
             }
 
@@ -861,7 +860,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (localTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    localTag = localTag.Split(new[] { '=' })[1];
+                    localTag = GetTagFromHeader(localTag);
                 }
             }
 
@@ -870,7 +869,7 @@ namespace C9CallTypes.Pbx.Services.SipServices.Cisco
             {
                 if (remoteTag.Contains("=")) //get the remotetag excluding the tag key - from=>123-43-sdv-asdf 
                 {
-                    remoteTag = remoteTag.Split(new[] { '=' })[1];
+                    remoteTag = GetTagFromHeader(remoteTag);
                 }
             }
 
