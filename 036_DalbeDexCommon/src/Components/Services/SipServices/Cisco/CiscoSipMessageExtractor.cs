@@ -45,9 +45,8 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             //10.0 has a problem where the header might contain the name
             if (!string.IsNullOrWhiteSpace(localTag) && localTag.Contains("="))
             {
-                // Keeps only the text after the first '='. For example "x;tag=ab12" gives "ab12".
-                // A value with a second '=' is cut at that '=', so "tag=a=b" gives "a".
-                localTag = localTag.Split('=')[1];
+                // Keeps the value of the tag parameter. For example "x;tag=ab12" gives "ab12".
+                localTag = GetTagFromHeader(localTag);
             }
 
             string number = GetNumberFromInviteHeader(AbtoPhoneClass?.GetSIPHeaderValueLine("INVITE", lineid));
@@ -102,14 +101,14 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             //10.0 has a problem where the header might contain the name
             if (!string.IsNullOrWhiteSpace(remoteTag) && remoteTag.Contains("="))
             {
-                remoteTag = remoteTag.Split('=')[1];
+                remoteTag = GetTagFromHeader(remoteTag);
             }
 
             string localTag = AbtoPhoneClass.GetSIPHeaderValueLine("From", lineid);
             //10.0 has a problem where the header might contain the name
             if (!string.IsNullOrWhiteSpace(localTag) && localTag.Contains("="))
             {
-                localTag = localTag.Split('=')[1];
+                localTag = GetTagFromHeader(localTag);
             }
 
             string callInfoHeader = AbtoPhoneClass?.GetSIPHeaderValueLine("Call-Info", lineid);
@@ -251,7 +250,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             //10.0 has a problem where the header might contain the name
             if (!string.IsNullOrWhiteSpace(remoteTag) && remoteTag.Contains("="))
             {
-                remoteTag = remoteTag.Split('=')[1];
+                remoteTag = GetTagFromHeader(remoteTag);
             }
 
             return new SipCallUpdateInfo()
@@ -293,7 +292,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             //10.0 has a problem where the header might contain the name
             if (!string.IsNullOrWhiteSpace(remoteTag) && remoteTag.Contains("="))
             {
-                remoteTag = remoteTag.Split('=')[1];
+                remoteTag = GetTagFromHeader(remoteTag);
             }
 
             return new SipCallUpdateInfo()
@@ -875,13 +874,13 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             string localTag = AbtoPhoneClass.GetSIPHeaderValue("From");
             if (!string.IsNullOrWhiteSpace(localTag) && localTag.Contains("="))
             {
-                localTag = localTag.Split('=')[1];
+                localTag = GetTagFromHeader(localTag);
             }
 
             string remoteTag = AbtoPhoneClass.GetSIPHeaderValue("To");
             if (!string.IsNullOrWhiteSpace(remoteTag) && remoteTag.Contains("="))
             {
-                remoteTag = remoteTag.Split('=')[1];
+                remoteTag = GetTagFromHeader(remoteTag);
             }
 
             var callInfo = ParseCallInfo(AbtoPhoneClass.GetSIPHeaderValueLine("Call-Info", lineid));
@@ -908,13 +907,13 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             string localTag = AbtoPhoneClass.GetSIPHeaderValue("From");
             if (!string.IsNullOrWhiteSpace(localTag) && localTag.Contains("="))
             {
-                localTag = localTag.Split('=')[1];
+                localTag = GetTagFromHeader(localTag);
             }
 
             string remoteTag = AbtoPhoneClass.GetSIPHeaderValue("To");
             if (!string.IsNullOrWhiteSpace(remoteTag) && remoteTag.Contains("="))
             {
-                remoteTag = remoteTag.Split('=')[1];
+                remoteTag = GetTagFromHeader(remoteTag);
             }
 
             var callInfo = ParseCallInfo(AbtoPhoneClass.GetSIPHeaderValueConn("Call-Info", connid));
