@@ -369,11 +369,11 @@ namespace DalbeDex.Common.Components.Services.DialPlanServices
             {
                 // An unparsable extension length defaults to 5.
                 int extensionLength = 0;
-                if (!int.TryParse(_userPreferenceCacheService.Pbx.ExtensionLength, out extensionLength))
+                if (!int.TryParse(_userPreferenceCacheService.Pbx?.ExtensionLength, out extensionLength))
                 {
                     extensionLength = 5;
                 }
-                var outsideCallPrefix = _userPreferenceCacheService.Pbx.OutsideCallPrefix;
+                var outsideCallPrefix = _userPreferenceCacheService.Pbx?.OutsideCallPrefix;
                 if (extensionLength > 0 && !string.IsNullOrWhiteSpace(outsideCallPrefix))
                 {
                     // Migrated rule: numbers longer than an extension get the outside prefix, e.g.
