@@ -206,9 +206,8 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                         yield break;
                     }
 
-                    // One Outlook contact can be yielded once per matching number. The same
-                    // ContactInfo instance is reused with PreferredPhoneType changed before each
-                    // yield, so a consumer must read it before moving on.
+                    // One Outlook contact is yielded once per matching number, each time as a new
+                    // ContactInfo with that number's type.
                     if (searchText.IsNumeric())
                     {
                         foreach (var searchableContactItem in _searchContactItem)
@@ -216,20 +215,17 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                             if (searchableContactItem.IsBusinessPhoneNumberAvailable &&
                                 searchableContactItem.Underlying.BusinessTelephoneNumber.Contains(searchText))
                             {
-                                searchableContactItem.ContactInfo.PreferredPhoneType = PhoneNumberType.Business;
-                                yield return searchableContactItem.ContactInfo;
+                                yield return CreateContactInfo(searchableContactItem, PhoneNumberType.Business);
                             }
                             if (searchableContactItem.IsMobilePhoneNumberAvailable &&
                                 searchableContactItem.Underlying.MobileTelephoneNumber.Contains(searchText))
                             {
-                                searchableContactItem.ContactInfo.PreferredPhoneType = PhoneNumberType.Mobile;
-                                yield return searchableContactItem.ContactInfo;
+                                yield return CreateContactInfo(searchableContactItem, PhoneNumberType.Mobile);
                             }
                             if (searchableContactItem.IsHomePhoneNumberAvailable &&
                                 searchableContactItem.Underlying.HomeTelephoneNumber.Contains(searchText))
                             {
-                                searchableContactItem.ContactInfo.PreferredPhoneType = PhoneNumberType.Home;
-                                yield return searchableContactItem.ContactInfo;
+                                yield return CreateContactInfo(searchableContactItem, PhoneNumberType.Home);
                             }
                         }
                     }
@@ -242,18 +238,15 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                             {
                                 if (searchableContactItem.IsBusinessPhoneNumberAvailable)
                                 {
-                                    searchableContactItem.ContactInfo.PreferredPhoneType = PhoneNumberType.Business;
-                                    yield return searchableContactItem.ContactInfo;
+                                    yield return CreateContactInfo(searchableContactItem, PhoneNumberType.Business);
                                 }
                                 if (searchableContactItem.IsMobilePhoneNumberAvailable)
                                 {
-                                    searchableContactItem.ContactInfo.PreferredPhoneType = PhoneNumberType.Mobile;
-                                    yield return searchableContactItem.ContactInfo;
+                                    yield return CreateContactInfo(searchableContactItem, PhoneNumberType.Mobile);
                                 }
                                 if (searchableContactItem.IsHomePhoneNumberAvailable)
                                 {
-                                    searchableContactItem.ContactInfo.PreferredPhoneType = PhoneNumberType.Home;
-                                    yield return searchableContactItem.ContactInfo;
+                                    yield return CreateContactInfo(searchableContactItem, PhoneNumberType.Home);
                                 }
                             }
                         }
@@ -262,6 +255,21 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
             }
         }
         
+        private static ContactInfo CreateContactInfo(SearchableContactItem item, PhoneNumberType phoneType)
+        {
+            var source = item.ContactInfo;
+            return new ContactInfo
+            {
+                FirstName = source.FirstName,
+                LastName = source.LastName,
+                PreferredPhoneType = phoneType,
+                HomePhone = source.HomePhone,
+                MobilePhone = source.MobilePhone,
+                BusinessPhone = source.BusinessPhone,
+                ButtonLabel = source.ButtonLabel
+            };
+        }
+
         public IEnumerable<ContactInfo> SearchOutlookContactsByName(string searchString, IEnumerable<ISearchResult> exclude = null)
         {
             // The exclude list is read once into a list, so a lazily built sequence is not
@@ -298,8 +306,6 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                 // Matching is by substring, not by equality.
                 if (!existedNames.Any(p => sr.Name.Contains(p)))
                 {
-                    // These ids are written onto the shared cached ContactInfo objects, so they
-                    // persist between searches.
                     sr.Id = outlookContactIdStartIndex++;
                     sr.IsOutlook = true;
                     yield return sr;
