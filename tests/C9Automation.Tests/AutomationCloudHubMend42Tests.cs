@@ -60,5 +60,14 @@ namespace C9AutomationTests
             Assert.Equal(new[] { (TraderGroups)2 }, shared.WithGroups((TraderGroups)2).GroupRefs);
             Assert.Equal(new[] { (TraderUsers)1 }, shared.UserRefs);
         }
+
+        [Fact]
+        public void An_off_net_user_profile_asks_for_an_off_net_user()
+        {
+            var user = new TraderUserProfile().InFirm(new TraderFirm(7)).AsOffnetUser().WithOffnetDialPlan("Plan A").ToUserDto();
+
+            Assert.True(user.OffNet);
+            Assert.Equal("Plan A", user.OffnetDialPlan);
+        }
     }
 }

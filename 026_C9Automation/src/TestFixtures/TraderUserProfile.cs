@@ -345,6 +345,8 @@ namespace C9Automation.TestFixtures
                 DynamicIntercomReceiveCall = _defaultUserDto.DynamicIntercomReceiveCall,
                 P2PIntercomCallNotification = _defaultUserDto.P2PIntercomCallNotification,
                 P2GIntercomCallNotification = _defaultUserDto.P2GIntercomCallNotification,
+                OffNet = Offnet ?? _defaultUserDto.OffNet,
+                OffnetDialPlan = OffnetDialPlan ?? _defaultUserDto.OffnetDialPlan,
                 ExpectedCloudHub = _defaultUserDto.ExpectedCloudHub,
                 C9MobileEnabled = _defaultUserDto.C9MobileEnabled,
                 DialTonePlaybackToneEnabled = _defaultUserDto.DialTonePlaybackToneEnabled,
