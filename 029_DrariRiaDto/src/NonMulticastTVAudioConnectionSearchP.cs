@@ -522,7 +522,7 @@ namespace DrariRia.Dto {
       // Users are appended, not replaced, so merging twice duplicates entries. Map entries with
       // the same region key take the source's value.
       userInfo_.Add(other.userInfo_);
-      maxSfuUsersPerRegion_.Add(other.maxSfuUsersPerRegion_);
+      maxSfuUsersPerRegion_.MergeFrom(other.maxSfuUsersPerRegion_);
       if (other.SfuModeType.Length != 0) {
         SfuModeType = other.SfuModeType;
       }
