@@ -229,7 +229,7 @@ namespace DrariRia.Dto {
       if (other.Cloud9Correlation.Length != 0) {
         Cloud9Correlation = other.Cloud9Correlation;
       }
-      clientSpecifiedCorrelationIds_.Add(other.clientSpecifiedCorrelationIds_);
+      clientSpecifiedCorrelationIds_.MergeFrom(other.clientSpecifiedCorrelationIds_);
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
 
