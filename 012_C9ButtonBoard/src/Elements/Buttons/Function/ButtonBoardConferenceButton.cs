@@ -37,14 +37,18 @@ namespace C9ButtonBoard.Elements.Buttons.Function
         }
 
         /// <summary>
-        /// Checks only the conference type, not the product, and does nothing otherwise, so a key
-        /// drawn as empty under another product can still start a conference.
+        /// Checks the product and the conference type, as Refresh does, and handles the press as an
+        /// empty key otherwise.
         /// </summary>
         public override void OnButtonPressed(IButtonBoardService buttonBoardService, IButtonBoardMode mode, bool isKeyDown)
         {
-            if (buttonBoardService.UserPreferenceCacheService.Pbx.ConferenceType == 1)
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.ClickToCall && buttonBoardService.UserPreferenceCacheService.Pbx.ConferenceType == 1)
             {
                 mode.OnConferencePressed(buttonBoardService, isKeyDown);
+            }
+            else
+            {
+                mode.OnEmptyButtonPressed(buttonBoardService, isKeyDown);
             }
         }
     }
