@@ -617,9 +617,8 @@ namespace C9ButtonBoard.Modes
                 else if (buttonBoardService.AudioDeviceManager.PreSelectedDevice != AudioDeviceTarget.None)
                 {
                     // With a handset or microphone preselected, the call goes straight to that
-                    // device, and isKeyDown is not checked. This means key up can execute the
-                    // command again.
-                    cdtsdVm.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
+                    // device. Only key down executes the command, and key up is consumed.
+                    if (isKeyDown) cdtsdVm.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
                     return;
                 }
                 else
@@ -655,7 +654,7 @@ namespace C9ButtonBoard.Modes
                 }
                 else if (buttonBoardService.AudioDeviceManager.PreSelectedDevice != AudioDeviceTarget.None)
                 {
-                    cdtAppearanceModel.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
+                    if (isKeyDown) cdtAppearanceModel.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
                     return;
                 }
             }
