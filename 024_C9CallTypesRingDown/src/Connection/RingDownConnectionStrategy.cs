@@ -90,9 +90,11 @@ namespace C9CallTypes.RingDown.Connection
             }
             else
             {
-                // The current connection is always removed first; each branch that keeps the line
+                // The current connection is removed first, unless it is already active on the target
+                // device and Active is asked again; each branch that keeps the line
                 // adds a fresh connection back with the new mode.
-                _connectionStore.RemoveConnection(currentConnection);
+                if (!(request.InvokeMode == RingDownInvokeMode.Active && currentConnection.IsActive && targetDevice == currentConnection.Device))
+                    _connectionStore.RemoveConnection(currentConnection);
 
                 // Held on an already active line releases it, so Held behaves as a toggle.
                 if (request.InvokeMode == RingDownInvokeMode.Held && currentConnection.IsActive)
