@@ -483,7 +483,7 @@ namespace QuabeVia
 					return new ProcessStartInfo()
 					{
 						FileName = "cmd.exe",
-						Arguments = "/c ping 127.0.0.1 -n 20 && " + updater + " --processStart DrameNix.exe",
+						Arguments = "/c ping 127.0.0.1 -n 20 && \"" + updater + "\" --processStart DrameNix.exe",
 						WindowStyle = ProcessWindowStyle.Hidden
 					};
 				}
