@@ -541,9 +541,9 @@ namespace QuabeVia.Components.ToastNotifications {
             // scheduler, because expiry or hiding by the application is not a user decision.
             toast.Dismissed += OnLogOffToastDismissed;
 
-            // The flag is set before showing, so if the notifier is unavailable, later schedule
-            // events still try Update rather than building a new toast.
-            _logoffToastVisible = true;
+            // The flag is set only when a notifier is available, so if it is unavailable, later
+            // schedule events build a new toast rather than trying Update.
+            _logoffToastVisible = ToastNotifier != null;
             ShowToast(toast);
         }
 
@@ -584,12 +584,14 @@ namespace QuabeVia.Components.ToastNotifications {
         /// </summary>
         private void RemoveToast(string originalTag) {
             var tag = SanitizeTag(originalTag);
-            // _toasts is a plain List accessed from background and publisher threads without
-            // locking.
-            var toasts = _toasts.LastOrDefault(t => t.Tag.Equals(tag));
-            if (toasts != null) {
-                ToastNotifier?.Hide(toasts);
-                _toasts.Remove(toasts);
+            // _toasts is a plain List accessed from background and publisher threads, so every
+            // access holds its lock.
+            lock (_toasts) {
+                var toasts = _toasts.LastOrDefault(t => t.Tag.Equals(tag));
+                if (toasts != null) {
+                    ToastNotifier?.Hide(toasts);
+                    _toasts.Remove(toasts);
+                }
             }
         }
 
@@ -609,7 +611,9 @@ namespace QuabeVia.Components.ToastNotifications {
             }
 
             ToastNotifier?.Show(toast);
-            _toasts.Add(toast);
+            lock (_toasts) {
+                _toasts.Add(toast);
+            }
         }
 
         /// <summary>
@@ -619,8 +623,10 @@ namespace QuabeVia.Components.ToastNotifications {
         private void OnCloseAllIncomingBalloons() {
             if (ToastNotifier == null) return;
             string[] exempt = [SanitizeTag("logoff-schedule")];
-            ConcurrentCollectionExtensions.ForEach(_toasts.Where(t => !exempt.Contains(t.Tag)), t => ToastNotifier?.Hide(t));
-            _toasts.RemoveAll(t => !exempt.Contains(t.Tag));
+            lock (_toasts) {
+                ConcurrentCollectionExtensions.ForEach(_toasts.Where(t => !exempt.Contains(t.Tag)), t => ToastNotifier?.Hide(t));
+                _toasts.RemoveAll(t => !exempt.Contains(t.Tag));
+            }
         }
 
         private void OnLogOffToastDismissed(ToastNotification sender, ToastDismissedEventArgs args)
