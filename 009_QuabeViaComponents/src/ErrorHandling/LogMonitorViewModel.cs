@@ -180,7 +180,19 @@ namespace QuabeVia.Components.ErrorHandling
 					// A missing file leaves the previous Log content unchanged rather than
 					// clearing it.
 					if (File.Exists(filePath)) {
-						Log = File.ReadAllLines(filePath).ToList();
+						try {
+							using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+							using (var reader = new StreamReader(stream)) {
+								var lines = new List<string>();
+								string line;
+								while ((line = reader.ReadLine()) != null) {
+									lines.Add(line);
+								}
+								Log = lines;
+							}
+						} catch (IOException) {
+							// The file is read again on the next poll.
+						}
 					}
 					await Task.Delay(3000);
 				}
