@@ -116,7 +116,24 @@ namespace QuabeVia.Components.ErrorHandling
                         // The whole file is reread and the list replaced on every pass, so the
                         // bound view sees a fresh collection every three seconds rather than
                         // appended lines.
-                        Log = File.ReadAllLines(filePath).ToList();
+                        try
+                        {
+                            using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                            using (var reader = new StreamReader(stream))
+                            {
+                                var lines = new List<string>();
+                                string line;
+                                while ((line = reader.ReadLine()) != null)
+                                {
+                                    lines.Add(line);
+                                }
+                                Log = lines;
+                            }
+                        }
+                        catch (IOException)
+                        {
+                            // The file is read again on the next poll.
+                        }
                     }
 
                     await Task.Delay(3000);
