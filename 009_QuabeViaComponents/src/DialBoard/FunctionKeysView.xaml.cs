@@ -47,6 +47,11 @@ namespace QuabeVia.Components.DialBoard
                     parentWindow.Width = dockedView.ActualWidth;
 
                     var position = dockedView.PointToScreen(new Point(0, 0));
+                    var source = PresentationSource.FromVisual(dockedView);
+                    if (source?.CompositionTarget != null)
+                    {
+                        position = source.CompositionTarget.TransformFromDevice.Transform(position);
+                    }
                     parentWindow.Top = position.Y;
                     parentWindow.Left = position.X;
                 }
