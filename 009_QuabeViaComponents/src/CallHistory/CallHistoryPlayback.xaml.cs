@@ -185,6 +185,8 @@ namespace QuabeVia.Components.CallHistory
                 _totalSeconds = histogram[0];
             }
 
+            UpdateSecondsRemaining();
+
             var playedBackground = (SolidColorBrush)Application.Current.Resources[MetroPalette.ForegroundBrush];
             var waveBackground = (SolidColorBrush)Application.Current.Resources[MetroPalette.ToggledBackgroundBrush];
 
