@@ -44,8 +44,11 @@ namespace QuabeVia.Components.SocketObjectMonitor
                 }
                 else if(IsJsonEnd(line))
                 {
-                    // Throws if a "]" line appears before any header, since the builder is still
-                    // null.
+                    // A "]" line before any header is skipped, since the builder is still null.
+                    if(stringBuilder == null)
+                    {
+                        continue;
+                    }
                     stringBuilder.AppendLine("]");
 
                     // The block is wrapped back into a JSON array, because the header and closing
