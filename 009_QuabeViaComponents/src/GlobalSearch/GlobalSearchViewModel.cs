@@ -180,7 +180,7 @@ namespace QuabeVia.Components.GlobalSearch
 
         private void SelectItemUsingKeyboard(object isMovingDown)
         {
-            if (SelectedItem == null)
+            if (SelectedItem == null || !SearchResults.Contains(SelectedItem))
             {
                 SelectedItem = SearchResults.FirstOrDefault(s => s.Selectable);
                 return;
