@@ -35,8 +35,8 @@ namespace DrameNix.Common.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only the exact text "On" maps back to true; null or empty gives false.
-            return string.IsNullOrEmpty(value?.ToString()) ? false : value.ToString().Equals("On");
+            // Only the exact TrueString maps back to true; null or empty gives false.
+            return string.IsNullOrEmpty(value?.ToString()) ? false : value.ToString().Equals(TrueString);
         }
     }
 }
