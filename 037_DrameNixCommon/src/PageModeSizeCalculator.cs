@@ -157,9 +157,8 @@ namespace DrameNix.Common
             if (_applicationSizeService.IsHandsetInUse != handsetInUse)
             {
                 _applicationSizeService.IsHandsetInUse = handsetInUse;
-                // Any handset change resets the minimum to the single-page width. The duo-page
-                // width only comes back through SetupInitialSize.
-                ApplicationMinWidth = _singlePageApplicationMinWidth;
+                // The handset in use needs room for two pages. Otherwise one page is the minimum.
+                ApplicationMinWidth = handsetInUse ? _duoPageApplicationMinWidth : _singlePageApplicationMinWidth;
                 return true;
             }
             return false;
