@@ -1,6 +1,7 @@
 using DrameNix.Common.Components.Audio;
 using NAudio.CoreAudioApi;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace DrameNix.Common.Components.Core
 {
@@ -23,7 +24,14 @@ namespace DrameNix.Common.Components.Core
         public WindowAudioDeviceAdapter GetSystemDefaultAudioDeviceAdapter(DataFlow dataFlow)
         {
             WindowAudioDeviceAdapter adapter = null;
-            var device = GetSystemDefaultAudioDevice(dataFlow);
+            MMDevice device = null;
+            try
+            {
+                device = GetSystemDefaultAudioDevice(dataFlow);
+            }
+            catch (COMException)
+            {
+            }
             if (device != null)
             {
                 adapter = new WindowAudioDeviceAdapter(device.FriendlyName, device.ID.Split('.').Last().ToUpper(), true);
