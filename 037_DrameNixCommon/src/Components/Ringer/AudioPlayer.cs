@@ -28,8 +28,8 @@ namespace DrameNix.Common.Components.Ringer
         private LoopStream _loopStream;
 
         /// <summary>
-        /// The previous reader and stream are kept until the next Play, so switching files never
-        /// disposes a stream that is still being played.
+        /// The previous reader and stream are kept until the next Play or PlayLooping, so switching
+        /// files never disposes a stream that is still being played.
         /// </summary>
         private LoopStream _previousLoopStream;
 
@@ -116,6 +116,11 @@ namespace DrameNix.Common.Components.Ringer
                     _waveFileReader.Dispose();
                     _waveFileReader = null;
                 }
+
+                _previousLoopStream?.Dispose();
+                _previousLoopStream = null;
+                _previousWaveFileReader?.Dispose();
+                _previousWaveFileReader = null;
             }
             catch (AccessViolationException avEx)
             {
@@ -144,12 +149,24 @@ namespace DrameNix.Common.Components.Ringer
                 return;
             }
 
+            // The new reader is opened first, so a file that cannot be read leaves the current
+            // sound as it was.
+            var waveFileReader = new WaveFileReader(filename);
             _fileName = filename;
 
-            _previousWaveFileReader = _waveFileReader;
-            _waveFileReader = new WaveFileReader(filename);
+            // A current sound never played since the previous ones were kept is disposed at once.
+            if (_previousWaveFileReader != null)
+            {
+                _loopStream?.Dispose();
+                _waveFileReader?.Dispose();
+            }
+            else
+            {
+                _previousWaveFileReader = _waveFileReader;
+                _previousLoopStream = _loopStream;
+            }
 
-            _previousLoopStream = _loopStream;
+            _waveFileReader = waveFileReader;
             _loopStream = new LoopStream(_waveFileReader);
 
             // An index past the device list is ignored and the previous device is kept. Negative
@@ -297,6 +314,17 @@ namespace DrameNix.Common.Components.Ringer
         [HandleProcessCorruptedStateExceptions]
         public void PlayLooping()
         {
+            if (_output != null)
+            {
+                Stop();
+            }
+
+            _previousWaveFileReader?.Dispose();
+            _previousWaveFileReader = null;
+
+            _previousLoopStream?.Dispose();
+            _previousLoopStream = null;
+
             _loopStream.EnableLooping = true;
             _loopStream.Position = 0;
 
