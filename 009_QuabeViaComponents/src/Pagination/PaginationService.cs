@@ -1702,7 +1702,7 @@ namespace QuabeVia.Components.Pagination
                     // pending one is dropped.
                     var paginationItem = new PaginationItem(_buttonStore.Buttons.FirstOrDefault(btn => btn.C9RefNum.Equals(pendingButton.Id)), _paginationLayoutEditService);
                     AllItems.Add(paginationItem);
-                    page.Replace(pendingButton, paginationItem);
+                    page?.Replace(pendingButton, paginationItem);
                     AllItems.Remove(pendingButton);
 
                     // Add it to the Flex mode
