@@ -266,7 +266,15 @@ namespace DalbeDex.Common.Models
         public string FullName
         {
             get => _fullName;
-            set => SetProperty(ref _fullName, value);
+            set
+            {
+                if (SetProperty(ref _fullName, value))
+                {
+                    // Name and ResultHeader fall back to FullName when ButtonLabel is empty.
+                    RaisePropertyChanged(nameof(Name));
+                    RaisePropertyChanged(nameof(ResultHeader));
+                }
+            }
         }
 
         /// <summary>
