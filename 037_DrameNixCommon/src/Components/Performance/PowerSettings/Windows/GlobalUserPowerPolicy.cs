@@ -1,11 +1,11 @@
 namespace DrameNix.Common.Components.Performance.PowerSettings.Windows
 {
     /// <summary>
-    /// GlobalFlags holds GlobalFlags enum bits as a raw ulong.
+    /// GlobalFlags holds GlobalFlags enum bits as a raw uint.
     /// </summary>
     public struct GlobalUserPowerPolicy
     {
-        public ulong Revision;
+        public uint Revision;
         public PowerActionPolicy PowerButtonAc;
         public PowerActionPolicy PowerButtonDc;
         public PowerActionPolicy SleepButtonAc;
@@ -13,6 +13,6 @@ namespace DrameNix.Common.Components.Performance.PowerSettings.Windows
         public PowerActionPolicy LidCloseAc;
         public PowerActionPolicy LidCloseDc;
         public SystemPowerLevel DischargePolicy;
-        public ulong GlobalFlags;
+        public uint GlobalFlags;
     }
 }
