@@ -81,6 +81,14 @@ namespace DrameNix.Common.Components.MediaLogUpload
                     catch (Exception ex)
                     {
                         LogService.Error(ex, $"An error occured while archiving client log. message=\"{ex.Message}\"");
+
+                        try
+                        {
+                            await Task.Delay(TimeSpan.FromMinutes(30), localCts.Token);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                        }
                     }
                 }
             });
