@@ -37,9 +37,8 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
     public class CallWellDynamicGroupIntercomDialPadItem : BindableBase, ICallWellDynamicGroupIntercomDialPadItem
     {
         /// <summary>
-        /// Limit shared by the new-call list and the ongoing-call member list. StartGroupCall
-        /// refuses a list whose count reaches this value, so at most 48 users can be called from
-        /// the list.
+        /// Limit shared by the new-call list and the ongoing-call member list: with the local user,
+        /// 49 listed users make the 50-party call, and StartGroupCall refuses only a longer list.
         /// </summary>
         private const int MaxParticipants = 49;
 
@@ -372,8 +371,8 @@ namespace C9CallTypes.Intercom.Wpf.CallWellDialPad
 
         private void StartGroupCall(bool fromCallButton)
         {
-            // Does nothing for an empty list or one of MaxParticipants or more.
-            if (!UsersToCall.Any() || UsersToCall.Count >= MaxParticipants) return;
+            // Does nothing for an empty list or one of more than MaxParticipants.
+            if (!UsersToCall.Any() || UsersToCall.Count > MaxParticipants) return;
 
             var openPosition = TraderDialPadService.OpenPosition;
             // Captures the current list reference before Close.

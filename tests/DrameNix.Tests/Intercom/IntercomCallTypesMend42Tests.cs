@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using C9CallTypes.Intercom.Contracts.Services.UserService;
+using C9CallTypes.Intercom.Wpf.CallWellDialPad;
+using DrameNix.Tests.Components;
+using Xunit;
+
+namespace DrameNix.Tests.Intercom
+{
+    public class IntercomCallTypesMend42Tests
+    {
+        // With the local user, 49 picked users make the 50-party call: the dial pad accepts the
+        // 49th and starts the call with all of them.
+        [Fact]
+        public void FortyNinePickedUsersStartTheDynamicGroupCall()
+        {
+            IList<IDynamicIntercomUser> called = null;
+            var userService = Fake.Of<IDynamicIntercomUserService>((n, a) =>
+            {
+                if (n == "OnGroupDynamicIntercomCall") called = (IList<IDynamicIntercomUser>)a[0];
+                return null;
+            });
+            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
+            var ctor = typeof(CallWellDynamicGroupIntercomDialPadItem).GetConstructors().Single();
+            // Some services name WPF types, which do not load here; the call takes none of them.
+            object Part(Type type)
+            {
+                try { return of.MakeGenericMethod(type).Invoke(null, new object[] { null }); }
+                catch (TargetInvocationException) { return null; }
+            }
+            var dialPad = (CallWellDynamicGroupIntercomDialPadItem)ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType == typeof(IDynamicIntercomUserService) ? userService
+                : Part(p.ParameterType)).ToArray());
+            var users = Enumerable.Range(1, 49).Select(i => Fake.Of<IDynamicIntercomUser>((n, a) => n switch
+            {
+                "get_UserName" => $"user{i}", "get_IsSelectable" => true, _ => null
+            })).ToList();
+
+            dialPad.AddUsersForCallCommand.Execute(users.Take(48).ToList());
+            Assert.True(dialPad.SelectItemCommand.CanExecute(users[48]));
+            dialPad.AddUsersForCallCommand.Execute(users.Skip(48).ToList());
+            dialPad.StartCallCommand.Execute("True");
+
+            Assert.Equal(users, called);
+        }
+    }
+}
