@@ -68,8 +68,12 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
             // paging becomes possible again.
             if (_isSingle || !IsReady)
             {
+                if (_hasPrevious || _hasNext)
+                    result = result | CloudHubCallWellSyncResult.DisplayItem;
                 this._hasPrevious = false;
                 this._hasNext = false;
+                LeftIcon = CloudHubSettings.Icon.Clear;
+                RightIcon = CloudHubSettings.Icon.Clear;
             }
             var selectedValue = Underlying.SelectedItem?.Underlying as IDialPadItem;
             if (selectedValue != null)
