@@ -466,6 +466,11 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                             _logService.Kpi("User Started Firmware Update");
                             _dispatcherProvider.Dispatcher.BeginInvoke(new Action(async () =>
                             {
+                                // The handset handler is detached during the upgrade, as from settings.
+                                var ioDevice = GetIODevice();
+                                if (ioDevice != null)
+                                    ioDevice.HandsetPlugChanged -= OnHandsetPlugChanged;
+
                                 var upgraded = await Upgrade(localTokenSource);
                                 if (upgraded)
                                 {
