@@ -430,6 +430,7 @@ namespace C9CallTypes.Group
                 }
                 else
                 {
+                    _userPreferenceCacheService.Gbtn = groups;
                     if (IsLatching)
                     {
                         _logService.Kpi("Group Broadcast Button behavior set to Latching through context menu.");

@@ -1,12 +1,22 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using C9CallTypes.Group;
+using C9CallTypes.Group.Services;
 using C9CallTypes.RingDown.Connection;
 using C9CallTypes.RingDown.Contracts;
 using DrameNix.Common.Components.Audio;
 using DrameNix.Common.Components.UserPreferences;
 using DrameNix.Common.DialPadState;
+using DrameNix.Common.Components.RestCall;
 using DrameNix.Common.DialPadState.CallConnections;
+using DrameNix.Common.Models;
 using DrameNix.Tests.Components;
 using MineTra.Contracts;
+using BroadcastGroup = DrariRia.Dto.BroadcastGroup;
+using BroadcastGroups = DrariRia.Dto.BroadcastGroups;
 using Xunit;
 
 namespace DrameNix.Tests.Calls
@@ -36,6 +46,36 @@ namespace DrameNix.Tests.Calls
 
             Assert.Same(answered.ToConnect, hungUp.ToRelease.Single());
             Assert.Empty(store.GetAllConnections());
+        }
+
+        // A group switched to momentary through its context menu, once saved, stays momentary when
+        // the groups are set up again from the preferences.
+        [Fact]
+        public void AGroupSwitchedToMomentaryStaysMomentaryWhenTheGroupsAreSetUpAgain()
+        {
+            var gbtn = new BroadcastGroups();
+            gbtn.Groups.Add(new BroadcastGroup { GroupRef = "G1", Label = "Desk", IsLatching = true });
+            var prefs = Fake.Of<IUserPreferenceCacheService>((n, a) =>
+            {
+                if (n == "set_Gbtn") gbtn = (BroadcastGroups)a[0];
+                return n switch { "get_Gbtn" => gbtn, "get_General" => new General(), "get_Pbx" => new DrameNix.Common.Components.UserPreferences.Pbx(), _ => null };
+            });
+            var buttonStore = Fake.Of<IButtonStore>((n, a) => n == "get_Buttons" ? new List<IButtonDialPadItem>() : null);
+            var protobuf = Fake.Of<IProtobufService>((n, a) => n == "PutAsync" ? Task.FromResult(new StatusResponse<BroadcastGroup> { Status = 200 }) : null);
+            var known = new Dictionary<Type, object>
+            {
+                [typeof(IUserPreferenceCacheService)] = prefs, [typeof(IButtonStore)] = buttonStore, [typeof(IProtobufService)] = protobuf
+            };
+            var ctor = typeof(GroupStore).GetConstructors().Single();
+            var store = (GroupStore)ctor.Invoke(ctor.GetParameters()
+                .Select(p => known.TryGetValue(p.ParameterType, out var v) ? v : DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            store.SetupBroadcastGroups();
+            var group = (GroupModel)store.Groups[0];
+
+            group.ToggleIsLatchingCommand.Execute(null);
+            store.SetupBroadcastGroups();
+
+            Assert.False(group.IsLatching);
         }
     }
 }
