@@ -507,7 +507,7 @@ namespace C9CloudHub.Elements.CallWells
 
         protected override int GetVolume(ICloudHubService cloudHubService)
         {
-            return Underlying?.LineAppearance.GetVolume() ?? 0;
+            return Underlying?.LineAppearance?.GetVolume() ?? 0;
         }
 
         protected override void SetVolume(ICloudHubService cloudHubService, int volume, bool increasing)
