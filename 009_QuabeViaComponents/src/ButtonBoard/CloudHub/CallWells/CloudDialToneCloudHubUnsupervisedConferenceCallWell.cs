@@ -469,9 +469,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
 
         protected override int GetVolume(ICloudHubService cloudHubService)
         {
-            // When Underlying is null the volume reads as 0. When LineAppearance alone is null,
-            // this call throws.
-            return Underlying?.LineAppearance.GetVolume() ?? 0;
+            // When Underlying or its LineAppearance is null the volume reads as 0.
+            return Underlying?.LineAppearance?.GetVolume() ?? 0;
         }
 
         protected override void SetVolume(ICloudHubService cloudHubService, int volume, bool increasing)
