@@ -13,10 +13,6 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
         [JsonProperty("connectionType")]
         public string ConnectionType { get; set; }
 
-        /// <summary>
-        /// The converter reads this as a non-null DateTime, so a JSON null fails even though the
-        /// property is nullable.
-        /// </summary>
         [JsonProperty("createdOn")]
         public DateTime? CreatedOn { get; set; }
 
