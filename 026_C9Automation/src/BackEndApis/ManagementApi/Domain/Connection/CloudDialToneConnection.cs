@@ -14,10 +14,6 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
         [JsonProperty("displayName")]
         public string DisplayName { get; set; }
 
-        /// <summary>
-        /// The converter reads this as a non-null long, so a JSON null here makes deserialization
-        /// fail.
-        /// </summary>
         [JsonProperty("lineId")]
         public long? LineId { get; set; }
 
@@ -43,7 +39,7 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
         public string CallForwardNotRegisteredTarget { get; set; }
 
         /// <summary>
-        /// Also read as a non-null int by the converter.
+        /// Read as a non-null int by the converter.
         /// </summary>
         [JsonProperty("lineAppearance")]
         public int? LineAppearance { get; set; }
