@@ -43,8 +43,7 @@ namespace C9ButtonBoard.Elements.Buttons.Cache
         public int PrintIndex { get; set; }
 
         /// <summary>
-        /// Set by derived classes; PbxCache only assigns it in UpdateState, so it keeps its default
-        /// until then.
+        /// Set by derived classes.
         /// </summary>
         public AudioDeviceTarget Device { get; protected set; }
     }
