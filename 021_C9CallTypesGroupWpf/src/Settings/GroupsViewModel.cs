@@ -457,10 +457,10 @@ namespace C9CallTypes.Group.Wpf.Settings
         {
             if (this.IsDirty)
             {
-                if (!this._dialogService.ShowDialog(
+                if (this._dialogService.ShowDialog(
                                    "Unsaved Changes",
                                    "You have unsaved changes! Are you sure you want to leave this page?",
-                                   DialogType.YesNo) ?? false)
+                                   DialogType.YesNo) != true)
                 {
                     return false;
                 }

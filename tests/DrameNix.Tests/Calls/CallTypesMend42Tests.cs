@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using C9CallTypes.Group;
 using C9CallTypes.Group.Services;
+using C9CallTypes.Group.Wpf.Settings;
 using C9CallTypes.RingDown.Connection;
 using C9CallTypes.RingDown.Contracts;
 using DrameNix.Common.Components.Audio;
@@ -76,6 +77,18 @@ namespace DrameNix.Tests.Calls
             store.SetupBroadcastGroups();
 
             Assert.False(group.IsLatching);
+        }
+
+        // Closing the unsaved-changes dialog of the groups page without an answer keeps the page
+        // and its edits.
+        [Fact]
+        public void ClosingTheUnsavedChangesDialogWithoutAnAnswerKeepsTheGroupsPage()
+        {
+            var ctor = typeof(GroupsViewModel).GetConstructors().Single();
+            var page = (GroupsViewModel)ctor.Invoke(ctor.GetParameters().Select(p => DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            page.IsDirty = true;
+
+            Assert.False(page.OnUnloaded());
         }
     }
 }
