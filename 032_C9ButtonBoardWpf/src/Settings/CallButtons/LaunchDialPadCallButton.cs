@@ -27,9 +27,8 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
             if (button != null)
             {
                 AttachedToButtons.Remove(button);
-                // After a removal it is selectable only when no keys remain; a null button changes
-                // nothing.
-                IsSelectable = AttachedToButtons.Count == 0;
+                // It stays selectable, since it can sit on several keys at once.
+                IsSelectable = true;
             }
         }
 
