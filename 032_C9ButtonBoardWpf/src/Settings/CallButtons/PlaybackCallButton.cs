@@ -28,8 +28,8 @@ namespace C9ButtonBoard.Wpf.Settings.CallButtons
             if (button != null)
             {
                 AttachedToButtons.Remove(button);
-                // It becomes selectable again only when no attached keys remain.
-                IsSelectable = AttachedToButtons.Count == 0;
+                // It stays selectable, since it can sit on several keys at once.
+                IsSelectable = true;
             }
         }
 
