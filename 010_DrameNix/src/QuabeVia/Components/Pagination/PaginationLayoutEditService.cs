@@ -507,10 +507,10 @@ namespace QuabeVia.Components.Pagination
             // rearrangement saves without a prompt.
             if (deletedItems.Any() || deletedCdtItems.Count > 0)
             {
-                if (!_dialogService.ShowDialog("Delete Confirmation",
+                if (_dialogService.ShowDialog("Delete Confirmation",
                                       $"There are ({deletedItems.Count + deletedCdtItems.Count}) connections which will be permanently removed from your page layout."
                                       + Environment.NewLine 
-                                      + "Once these are removed, the connections will need to be added from the Manage Connections page. Do you want to continue?", DialogType.YesNo) ?? false)
+                                      + "Once these are removed, the connections will need to be added from the Manage Connections page. Do you want to continue?", DialogType.YesNo) != true)
                 {
                     return;
                 }
@@ -612,7 +612,7 @@ namespace QuabeVia.Components.Pagination
             if (UndoRedos.Any())
             {
                 // A cancel with no recorded changes skips both the prompt and the restore.
-                if (!_dialogService.ShowDialog("Unsaved Changes", "Exit edit mode without saving changes?", DialogType.YesNo) ?? false)
+                if (_dialogService.ShowDialog("Unsaved Changes", "Exit edit mode without saving changes?", DialogType.YesNo) != true)
                 {
                     return;
                 }
