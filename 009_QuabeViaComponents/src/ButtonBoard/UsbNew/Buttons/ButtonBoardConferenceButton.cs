@@ -38,12 +38,15 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
 
         public override void OnButtonPressed(IButtonBoardService buttonBoardService, IButtonBoardMode mode, bool isKeyDown)
         {
-            // The press check looks only at ConferenceType and not the product. With type 1 on
-            // another product, a press still reaches the mode even though the button is drawn
-            // empty.
-            if (buttonBoardService.UserPreferenceCacheService.Pbx.ConferenceType == 1)
+            // The press checks the product and the conference type, as Refresh does, and is
+            // handled as an empty key otherwise.
+            if (buttonBoardService.UserPreferenceCacheService.General.DialToneProduct == DialPlanProduct.CloudDialTone && buttonBoardService.UserPreferenceCacheService.Pbx.ConferenceType == 1)
             {
                 mode.OnConferencePressed(buttonBoardService, isKeyDown);
+            }
+            else
+            {
+                mode.OnEmptyButtonPressed(buttonBoardService, isKeyDown);
             }
         }
     }
