@@ -181,8 +181,7 @@ namespace QuabeVia.Components.ButtonBoard.Usb
         }
 
         /// <summary>
-        /// A live conference always shows "CONF"; otherwise the far end name wins over the
-        /// passed-in label, even one already shortened by the caller.
+        /// A live conference always shows "CONF"; otherwise the passed-in label is kept.
         /// </summary>
         private string CheckConference(string original, IPbxCallItem callItem)
         {
@@ -191,7 +190,7 @@ namespace QuabeVia.Components.ButtonBoard.Usb
                 return "CONF";
             }
 
-            return callItem.FarEndContactName ?? original;
+            return original;
         }
 
         public PbxButtonPressedParameter HandleButtonPress(int index)
