@@ -60,8 +60,8 @@ namespace QuabeVia.Components.CallWell
         private bool _recentsStatusEvaluation;
 
         /// <summary>
-        /// This cap applies to both the pick list and the members of a running call. StartGroupCall
-        /// refuses at 49 picked users or more, so a call can start with at most 48.
+        /// This cap applies to both the pick list and the members of a running call. With the local
+        /// user, 49 picked users make the 50-party call; StartGroupCall refuses only more.
         /// </summary>
         private const int MaxParticipants = 49;
 
@@ -346,9 +346,9 @@ namespace QuabeVia.Components.CallWell
 
         private void StartGroupCall(bool fromCallButton)
         {
-            // With 0 or 49 and more picked users nothing happens. For example, 48 users start a
-            // call and 49 do not.
-            if (!UsersToCall.Any() || UsersToCall.Count >= MaxParticipants)
+            // With 0 or more than 49 picked users nothing happens. For example, 49 users start a
+            // call and 50 do not.
+            if (!UsersToCall.Any() || UsersToCall.Count > MaxParticipants)
             {
                 return;
             }
