@@ -102,8 +102,10 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
             }
             else
             {
-                // Otherwise, the RDIL is already connected.
-                _connectionStore.RemoveConnection(existing);
+                // Otherwise, the RDIL is already connected. It stays in the store when it is
+                // already active on the target device and PrioritiseNewCall is asked again.
+                if (!(request.InvokeMode == RingDownInvokeMode.PrioritiseNewCall && existing.IsActive && targetDevice == existing.Device))
+                    _connectionStore.RemoveConnection(existing);
 
                 // Pressing auto-hold again on an active call releases it; the store entry was
                 // already removed above.
