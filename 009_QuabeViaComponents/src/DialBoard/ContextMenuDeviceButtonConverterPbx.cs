@@ -20,7 +20,10 @@ namespace QuabeVia.Components.DialBoard
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if(values == null || !values.Any() || values[0] == System.Windows.DependencyProperty.UnsetValue)
+            if(values == null || !values.Any() || values[0] == System.Windows.DependencyProperty.UnsetValue
+                || values[3] == System.Windows.DependencyProperty.UnsetValue
+                || values[5] == System.Windows.DependencyProperty.UnsetValue
+                || values[6] == System.Windows.DependencyProperty.UnsetValue)
                 return System.Windows.Data.Binding.DoNothing;
             
             var buttonEffect = (AudioDeviceTarget)values[0];
