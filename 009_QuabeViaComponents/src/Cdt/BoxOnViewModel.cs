@@ -126,14 +126,14 @@ namespace QuabeVia.Components.Cdt
         protected void RaiseErrorsChanged(string propertyName) => ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
 
         /// <summary>
-        /// A null value throws at the Length check; an empty string yields only the "empty" error,
+        /// A null value skips the length check; null or empty yields only the "empty" error,
         /// because the regex accepts an empty string.
         /// </summary>
         private static IEnumerable<string> ValidateLabel(string value)
         {
-            if (value.Length > 32) yield return $"Labels cannot exceed {32} characters";
+            if (value?.Length > 32) yield return $"Labels cannot exceed {32} characters";
             if (string.IsNullOrEmpty(value)) yield return "Name can't be empty.";
-            if (!_validationRegex.IsMatch(value))
+            if (!_validationRegex.IsMatch(value ?? string.Empty))
                 yield return "Only alphanumeric, space, and '+-,/.' allowed";
         }
 
