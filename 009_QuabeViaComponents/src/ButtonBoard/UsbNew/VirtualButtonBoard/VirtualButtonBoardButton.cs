@@ -127,8 +127,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.VirtualButtonBoard
             Line4Text = TakeMaxChars(item.line4_text);
 
             ForegroundOn = SyncColor(item.text_rgb_on);
-            // ForegroundOff is taken from text_rgb_on, the same value as ForegroundOn.
-            ForegroundOff = SyncColor(item.text_rgb_on);
+            ForegroundOff = SyncColor(item.text_rgb_off);
             BackgroundOn = SyncColor(item.bkg_rgb_on);
             BackgroundOff = SyncColor(item.bkg_rgb_off);
             BorderBrushOn = SyncColor(item.border_rgb_on, Brushes.DarkGray);
