@@ -550,7 +550,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 
                 if (buttonBoardService.AudioDeviceManager.PreSelectedDevice != AudioDeviceTarget.None)
                 {
-                    speedDial.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
+                    if (isKeyDown) speedDial.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
                     return;
                 }
 
@@ -584,7 +584,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Modes
 
                 if (buttonBoardService.AudioDeviceManager.PreSelectedDevice != AudioDeviceTarget.None)
                 {
-                    extensionModel.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
+                    if (isKeyDown) extensionModel.InvokeCommand.Execute(buttonBoardService.AudioDeviceManager.PreSelectedDevice);
                     return;
                 }
             }
