@@ -4,8 +4,8 @@ using C9Logging.Contracts;
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {
     /// <summary>
-    /// Adding keeps it selectable, but after a removal it is selectable only when no placements
-    /// remain.
+    /// It stays selectable when added to or removed from a key, since it can sit on several keys
+    /// at once.
     /// </summary>
     public class ReleaseAllCallButton : CallButtonBase
     {
@@ -29,7 +29,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
             if (button != null)
             {
                 AttachedToButtons.Remove(button);
-                IsSelectable = AttachedToButtons.Count == 0;
+                IsSelectable = true;
             }
         }
 
