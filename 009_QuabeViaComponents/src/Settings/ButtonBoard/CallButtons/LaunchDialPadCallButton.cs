@@ -4,8 +4,8 @@ using C9Logging.Contracts;
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {
     /// <summary>
-    /// Adding keeps the button selectable, while removing keeps it selectable only if no placements
-    /// remain.
+    /// It stays selectable when added to or removed from a key, since it can sit on several keys
+    /// at once.
     /// </summary>
     internal class LaunchDialPadCallButton : CallButtonBase
     {
@@ -29,7 +29,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
             if (button != null)
             {
                 AttachedToButtons.Remove(button);
-                IsSelectable = AttachedToButtons.Count == 0;
+                IsSelectable = true;
             }
         }
 
