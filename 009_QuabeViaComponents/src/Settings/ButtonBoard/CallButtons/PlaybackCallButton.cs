@@ -5,8 +5,8 @@ using C9Logging.Contracts;
 namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
 {
     /// <summary>
-    /// Replay key that latches rather than acting momentarily. Adding keeps it selectable; removing
-    /// keeps it selectable only when nothing remains attached.
+    /// Replay key that latches rather than acting momentarily. It stays selectable when added to or
+    /// removed from a key, since it can sit on several keys at once.
     /// </summary>
     public class PlaybackCallButton : CallButtonBase
     {
@@ -30,7 +30,7 @@ namespace QuabeVia.Components.Settings.ButtonBoard.CallButtons
             if (button != null)
             {
                 AttachedToButtons.Remove(button);
-                IsSelectable = AttachedToButtons.Count == 0;
+                IsSelectable = true;
             }
         }
 
