@@ -20,7 +20,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Common
 {
-    public class Common037Mend42Tests
+    public class CommonServicesMendTests
     {
         private static DatabaseQueueManager Database(ILogService log)
         {

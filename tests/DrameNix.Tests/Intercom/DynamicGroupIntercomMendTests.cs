@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Intercom
 {
-    public class IntercomCallTypesMend42Tests
+    public class DynamicGroupIntercomMendTests
     {
         // With the local user, 49 picked users make the 50-party call: the dial pad accepts the
         // 49th and starts the call with all of them.

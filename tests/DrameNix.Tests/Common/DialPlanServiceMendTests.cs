@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Common
 {
-    public class DialPlanServiceMend42Tests
+    public class DialPlanServiceMendTests
     {
         [Fact]
         public void SetupBeforeThePbxSettingsAreLoadedLeavesNumbersAsDialled()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Pbx
 {
-    public class SipMessageExtractorMend42Tests
+    public class SipMessageExtractorMendTests
     {
         /// <summary>The SIP engine's headers, by line and by connection.</summary>
         public class Headers : DispatchProxy

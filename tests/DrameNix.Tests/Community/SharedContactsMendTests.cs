@@ -10,7 +10,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The shared contacts screen built by its constructor over fakes of the services it takes.</summary>
-    public class QvCommunitySharedContactsMend42Tests
+    public class SharedContactsMendTests
     {
         // Services whose members name WPF types cannot be faked here; the constructor only keeps them.
         private static object FakeOrNone(Type type)

@@ -21,7 +21,7 @@ using static C9CloudHub.Contracts.CloudHubSettings;
 
 namespace DrameNix.Tests.CloudHub
 {
-    public class AutomationCloudHubMend42Tests
+    public class CloudHubCallWellMendTests
     {
         // A call on the well: what the dial pad shows and what the connection carries.
         public interface ICallOnWell : IDialPadItem, IConnectionUnderlying { }

@@ -12,7 +12,7 @@ using Fake = DrameNix.Tests.Pbx.CallManagerTests.Fake;
 
 namespace DrameNix.Tests.Pbx
 {
-    public class LineAttributeServiceMend42Tests
+    public class LineAttributeServiceMendTests
     {
         [Fact]
         public void LinesWithoutARingtoneTakeTheDefaultsEvenWithAStoredIndexPastTheRingtones()

@@ -16,7 +16,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The add or edit contact form built by its constructor over fakes of the services it takes.</summary>
-    public class QvCommunityContactFormMend42Tests
+    public class ContactFormMendTests
     {
         private static AddOrEditContactViewModel Form(Func<string, object[], object> contactService)
         {

@@ -17,7 +17,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The connection manager's load over fakes of the REST, protobuf and cache services.</summary>
-    public class QvCommunityConnectionLoadMend42Tests
+    public class ConnectionLoadMendTests
     {
         // A firm without TV audio connections gets an empty TV audio list; the other connections still load.
         [Fact]

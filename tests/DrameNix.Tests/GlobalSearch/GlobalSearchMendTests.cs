@@ -25,7 +25,7 @@ using LoginInfo = DrameNix.Common.Components.Gateway.LoginInfo;
 
 namespace DrameNix.Tests.GlobalSearch
 {
-    public class QvComponentsMend42Tests
+    public class GlobalSearchMendTests
     {
         private static DirectoryUser User(string id, string first) => new DirectoryUser
         {

@@ -12,7 +12,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The invitation dialog built by its constructor over fakes of the services it takes.</summary>
-    public class QvCommunityNewConnectionMend42Tests
+    public class NewConnectionMendTests
     {
         // Inviting one of the user's two groups while no more shout-downs may be added gives a
         // ring-down from the user's other group, which Done then reads.

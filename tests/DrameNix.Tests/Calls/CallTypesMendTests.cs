@@ -22,7 +22,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Calls
 {
-    public class CallTypesMend42Tests
+    public class CallTypesMendTests
     {
         // A ring-down answered from the toast and answered again on the same device stays the
         // line's connection, so hanging up releases it.
