@@ -257,17 +257,9 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
         
         private static ContactInfo CreateContactInfo(SearchableContactItem item, PhoneNumberType phoneType)
         {
-            var source = item.ContactInfo;
-            return new ContactInfo
-            {
-                FirstName = source.FirstName,
-                LastName = source.LastName,
-                PreferredPhoneType = phoneType,
-                HomePhone = source.HomePhone,
-                MobilePhone = source.MobilePhone,
-                BusinessPhone = source.BusinessPhone,
-                ButtonLabel = source.ButtonLabel
-            };
+            var contactInfo = (ContactInfo)item.ContactInfo.Clone();
+            contactInfo.PreferredPhoneType = phoneType;
+            return contactInfo;
         }
 
         public IEnumerable<ContactInfo> SearchOutlookContactsByName(string searchString, IEnumerable<ISearchResult> exclude = null)
