@@ -437,9 +437,9 @@ namespace DrariRia.Dto {
         }
         LastUpdated.MergeFrom(other.LastUpdated);
       }
-      // Matching keys take other's value: the indexer overwrites existing entries and keeps the rest.
-      foreach (var entry in other.configuration_) { configuration_[entry.Key] = entry.Value; }
-      foreach (var entry in other.buttonCustomLabelGoto_) { buttonCustomLabelGoto_[entry.Key] = entry.Value; }
+      // Matching keys take other's value: MergeFrom overwrites existing entries and keeps the rest.
+      configuration_.MergeFrom(other.configuration_);
+      buttonCustomLabelGoto_.MergeFrom(other.buttonCustomLabelGoto_);
       if (other.MessageVersion != 0) {
         MessageVersion = other.MessageVersion;
       }

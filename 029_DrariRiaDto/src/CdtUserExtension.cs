@@ -920,7 +920,7 @@ namespace DrariRia.Dto {
         }
       }
       // Map entries from other are added by key; a key present in both takes other's value.
-      foreach (var entry in other.sharedGroups_) sharedGroups_[entry.Key] = entry.Value;
+      sharedGroups_.MergeFrom(other.sharedGroups_);
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
 
