@@ -100,7 +100,7 @@ namespace DrameNix.Common.Components.ActivityRecord
                     // Retry counts live only in memory and are reset on each fresh start. A record that
                     // failed in an earlier session starts again at zero attempts.
                     _activeActivityRecordRetries = new Dictionary<int, ActivityRecordRetry>();
-                    ActivityRecordQueueProcessLoop().Wait();
+                    ActivityRecordQueueProcessLoop(sessionTokenSource).Wait();
                 },
                 TaskCreationOptions.LongRunning);
         }
@@ -162,9 +162,8 @@ namespace DrameNix.Common.Components.ActivityRecord
             _logService.Log(activityRecordCount >= 1000 ? LogLevel.Warning : LogLevel.Info, countMessage);
         }
 
-        private async Task ActivityRecordQueueProcessLoop()
+        private async Task ActivityRecordQueueProcessLoop(CancellationTokenSource sessionTokenSource)
         {
-            var sessionTokenSource = _cancellationTokenSource;
             while (!sessionTokenSource.IsCancellationRequested)
             {
                 try
