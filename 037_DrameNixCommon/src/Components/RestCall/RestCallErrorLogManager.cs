@@ -26,11 +26,10 @@ namespace DrameNix.Common.Components.RestCall
                 return true;
             }
 
-            // ContainsKey followed by Add is not atomic through IDictionary; two threads racing on
-            // a new key can both pass the check.
-            if (!_failedResponses.ContainsKey(restError))
+            // TryAdd on the concurrent dictionary is atomic; only one of several threads racing on
+            // a new key succeeds.
+            if (((ConcurrentDictionary<RestError, string>)_failedResponses).TryAdd(restError, string.Empty))
             {
-                _failedResponses.Add(restError, string.Empty);
                 return true;
             }
 
