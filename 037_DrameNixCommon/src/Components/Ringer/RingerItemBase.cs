@@ -83,7 +83,7 @@ namespace DrameNix.Common.Components.Ringer
                 audioControl.StopPlayFileLocally(MediaId);
                 // MediaId is kept here, unlike in TryStop, so a later stop by media id still finds
                 // the silenced item.
-                PlayState = RingCadence == RingCadence.Single ? PlayState.SilencedSingle : PlayState.SilencedContinuous;
+                PlayState = PlayState.Silenced;
             }
 
             return true;
