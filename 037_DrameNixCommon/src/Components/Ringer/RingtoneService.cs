@@ -156,9 +156,9 @@ namespace DrameNix.Common.Components.Ringer
             {
                 try
                 {
-                    // With no pairing for this extension, the user's on-hook tone is used as a
-                    // bare file name from the static table.
-                    return _ringtones[_userPreferenceCacheService.General.OnHookRingTone];
+                    // With no pairing for this extension, the user's on-hook tone is resolved to a
+                    // full path from the static table.
+                    return _ringtones[_userPreferenceCacheService.General.OnHookRingTone].GetEntryPath();
                 }
                 catch
                 {
