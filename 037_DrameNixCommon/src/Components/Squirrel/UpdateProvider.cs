@@ -99,6 +99,7 @@ namespace DrameNix.Common.Components.Squirrel
         /// </summary>
         public void ForceUpdate()
         {
+            UpdateAvailable -= OnForceUpdate;
             UpdateAvailable += OnForceUpdate;
             InitializeCore();
             CheckCore();
@@ -193,8 +194,8 @@ namespace DrameNix.Common.Components.Squirrel
 
                 _logService.Info("Checking for QuabeVia version update.");
 
-                // Any failure in this task, including a faulted check, is not observed or
-                // reported. Only the timeout can signal it.
+                // Any failure in this task, including a faulted check, is logged and reported
+                // through UpdateFailed by the continuation below.
                 if (updateInfo.ReleasesToApply.Any())
                 {
                     _logService.Info(
@@ -211,6 +212,26 @@ namespace DrameNix.Common.Components.Squirrel
                 }
 
                 return;
+            }).ContinueWith(task =>
+            {
+                if (!task.IsFaulted)
+                {
+                    return;
+                }
+
+                var message = task.Exception == null ? string.Empty : string.Join(",", task.Exception.InnerExceptions.Select(x => x.Message));
+
+                _logService.Error("Error occured while checking for QuabeVia version update " + message);
+
+                // A watchdog that has already fired has given the caller its result; otherwise it
+                // is stopped, so the caller gets one result, not a timeout as well.
+                if (_updateTimer != null && !_updateTimer.Enabled && !_updateReturned)
+                {
+                    return;
+                }
+
+                _updateTimer?.Stop();
+                UpdateFailed?.Invoke(string.Empty);
             });
         } 
         #endregion
