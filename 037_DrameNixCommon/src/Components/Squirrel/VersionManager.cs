@@ -65,7 +65,7 @@ namespace DrameNix.Common.Components.Squirrel
                     // With no registered link command or no SSO token, the app restarts with
                     // default arguments. Otherwise it relaunches through the link handler and
                     // passes the token as "-s:".
-                    if(squirrelPath == null || _userInfoCacheService.Value.LoginInfo.SsoToken == null)
+                    if(squirrelPath == null || _userInfoCacheService.Value.LoginInfo?.SsoToken == null)
                     {
                         UpdateManager.RestartApp(null, null);
                     } else
@@ -191,10 +191,10 @@ namespace DrameNix.Common.Components.Squirrel
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             // Blocks until the download finishes. Progress is pushed through the callback as it
             // goes, and a failure surfaces as an AggregateException.
-            updateManager.UpdateApp(i => Progress = i).Wait();
+            ReleaseEntry release = updateManager.UpdateApp(i => Progress = i).Result;
             // The registry is repointed before the restart prompt, so a restart through the link
             // handler launches the new build.
-            UpdateRegistry(version);
+            UpdateRegistry(string.IsNullOrEmpty(version) && release != null ? release.Version.ToString() : version);
 
             _eventAggregator.GetEvent<ShowDialog>().Publish(_dialogInfo);
         }
