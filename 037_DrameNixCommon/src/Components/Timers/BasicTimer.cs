@@ -28,18 +28,19 @@ public class BasicTimer(TimeSpan timeout, Action timedOut, ITaskFactory taskFact
         var localCancellationTokenSource = new CancellationTokenSource();
         _currentCts = localCancellationTokenSource;
 
-        // Links the outer token to this run; the registration is disposed only in the continuation
-        // when the outer token was cancelled.
+        // Links the outer token to this run; the registration is disposed when this run's token
+        // is cancelled, which ends every run, a stopped one included.
         var cancelRegistration = _cancellationTokenSource?.Token.Register(() =>
 
             _taskFactory.StartNew(() =>
             {
-                if (localCancellationTokenSource?.IsCancellationRequested ?? false)
+                if (localCancellationTokenSource?.IsCancellationRequested == false)
                 {
                     localCancellationTokenSource?.Cancel();
                     localCancellationTokenSource?.Dispose();
                 }
             }));
+        localCancellationTokenSource.Token.Register(() => cancelRegistration?.Dispose());
 
         // The continuation runs whether the delay completes or is cancelled, so every branch
         // re-checks both tokens before acting.
@@ -48,7 +49,7 @@ public class BasicTimer(TimeSpan timeout, Action timedOut, ITaskFactory taskFact
             localCancellationTokenSource.Token,
             _ =>
             {
-                if (_cancellationTokenSource?.IsCancellationRequested ?? false)
+                if (cancelRegistration != null)
                 {
                     cancelRegistration?.Dispose();
                 }
