@@ -131,7 +131,7 @@ namespace DrameNix.Common.Components.UserPreferences
         public bool EnablePrivateIpFilter { get; set; }
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(false)]
         public bool IgnoreSoftwareNetworkAdapter { get; set; }
-        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(true)]
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(false)]
         public bool SSLIgnoreBadHostName { get; set; }
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(true)]
         public bool SSLLoadSystemCertificate { get; set; }
