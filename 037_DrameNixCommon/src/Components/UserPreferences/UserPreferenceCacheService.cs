@@ -331,6 +331,9 @@ public class UserPreferenceCacheService : IUserPreferenceCacheService
         data.AudioSpkr.RightHandsetEq = data.AudioSpkr.RightHandsetEq == 0 ? 1 : data.AudioSpkr.RightHandsetEq;
         InitializeAudioSpeaker(data.AudioSpkr);
 
+        if (data.Audio == null)
+            data.Audio = new Audio();
+
         if (data.Pbx == null)
             data.Pbx = new Pbx();
 
