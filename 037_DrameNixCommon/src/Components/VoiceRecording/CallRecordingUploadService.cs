@@ -84,10 +84,9 @@ namespace DrameNix.Common.Components.VoiceRecording
                 // themselves are sent unchanged.
                 var resp = await _restCallService.UploadFileAsync<string>(url, nameValueCollection, recording.Path.Replace(".mp4", ".m4a"), recording.FileBytes, "Failed to upload recording file");
 
-                // The server's status message is compared against the local checksum, so a null
-                // status message throws here and the catch blocks below return FailTransient.
+                // The server's status message is compared against the local checksum.
                 var checksum = resp.StatusMsg;
-                if (checksum.Equals(fileMd5))
+                if (string.Equals(checksum, fileMd5))
                 {
                     new Logging.LogEventBuilder(_logService)
                         .Message("Cloud upload success")
@@ -164,7 +163,7 @@ namespace DrameNix.Common.Components.VoiceRecording
                 var resp = await _restCallService.UploadFileAsync<string>(url, nameValueCollection, recording.Path.Replace(".mp4", ".m4a"), recording.FileBytes, "Failed to upload recording file");
 
                 var checksum = resp.StatusMsg;
-                if (checksum.Equals(fileMd5))
+                if (string.Equals(checksum, fileMd5))
                 {
                     new Logging.LogEventBuilder(_logService)
                         .Message("Cloud upload success")
