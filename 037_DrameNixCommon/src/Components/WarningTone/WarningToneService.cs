@@ -172,6 +172,7 @@ namespace DrameNix.Common.Components.WarningTone
             WarningToneResults.Default.Execute(_previous, _gatewayService, _serverTime);
             _logService.Info("Warning tone service has been stopped due to logged off");
             _previous = WarningToneResults.Default;
+            _sessions.Clear();
         }
 
         private void OnLoginCompleted(UserInfo a)
