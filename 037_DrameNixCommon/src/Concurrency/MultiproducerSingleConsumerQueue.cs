@@ -72,7 +72,7 @@ namespace DrameNix.Common.Concurrency
                     {
                         action();
                     }
-                    catch (OperationCanceledException ex)
+                    catch (OperationCanceledException ex) when (_cancellationToken.IsCancellationRequested)
                     {
                         _logService.Info(ex, "Queue consumption cancelled.");
                         _pcQueue.Clear();
