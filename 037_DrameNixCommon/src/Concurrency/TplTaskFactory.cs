@@ -42,7 +42,7 @@ namespace DrameNix.Common.Concurrency
 
         public Task StartNew(Action<object> action, TaskCreationOptions creationOptions)
         {
-            return Task.Factory.StartNew(action, creationOptions);
+            return Task.Factory.StartNew(action, null, creationOptions);
         }
 
         public Task StartNew(Action<object> action, object state, TaskCreationOptions creationOptions)
