@@ -396,12 +396,12 @@ namespace DrameNix.Common.Controls.AutoComplete
             var collection1 = oldItemsSource as INotifyCollectionChanged;
             if (collection1 != null)
             {
-                collection1.CollectionChanged -= CollectionChange;
+                CollectionChangedEventManager.RemoveHandler(collection1, CollectionChange);
             }
             var collection2 = newItemsSource as INotifyCollectionChanged;
             if (collection2 != null)
             {
-                collection2.CollectionChanged += CollectionChange;
+                CollectionChangedEventManager.AddHandler(collection2, CollectionChange);
             }
             RefreshCollection();
         }
