@@ -35,8 +35,8 @@ namespace DrameNix.Common.Controls.Dialog
         private int _countDownSeconds;
         private bool _countDown;
         /// <summary>
-        /// Set by the yes-style handlers so a countdown expiry and a button click cannot both set
-        /// DialogResult and close the window.
+        /// Set by the yes-style handlers and when the window closes, so a countdown expiry and a
+        /// button click or another close cannot both set DialogResult and close the window.
         /// </summary>
         private bool _closed;
         /// <summary>
@@ -80,6 +80,11 @@ namespace DrameNix.Common.Controls.Dialog
             InitializeComponent();
             DataContext = this;
             PreviewKeyDown += C9MessageDialogPreviewKeyDown;
+            Closed += (sender, args) =>
+            {
+                StopCountDown();
+                _closed = true;
+            };
         }
 
         /// <summary>
@@ -96,6 +101,11 @@ namespace DrameNix.Common.Controls.Dialog
                 }
                 else
                 {
+                    if (DialogType == DialogType.InputSubmit)
+                    {
+                        Input = null;
+                    }
+
                     Close();
                 }
             }
