@@ -902,7 +902,7 @@ namespace DrameNix.Common.DialPadState.CloudHub
         public static RegistrationCommandCodesLcd? GetRegistrationCommandCodesForLcd(this CloudHubSettings.RegistrationCommandCodes cmdc)
         {
             // from (parent) type ... to (child) type
-            if (Enum.IsDefined(typeof(CloudHubSettings.RegistrationCommandCodesLcd), cmdc) == true)
+            if (Enum.IsDefined(typeof(CloudHubSettings.RegistrationCommandCodesLcd), (int)cmdc) == true)
             {
                 return (CloudHubSettings.RegistrationCommandCodesLcd)cmdc;
             }
