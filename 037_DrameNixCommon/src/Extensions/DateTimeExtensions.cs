@@ -16,10 +16,10 @@ namespace DrameNix.Common.Extensions
 
         public static string ToIso(this DateTime dateTime, bool addZone = false)
         {
-            // The K specifier already writes the offset for Local or Utc values, so addZone can
-            // yield two zone markers.
+            // The K specifier already writes the offset for Local or Utc values, so addZone only
+            // appends Z to Unspecified values.
             string result = dateTime.ToString("yyyy-MM-ddTHH:mm:ss.fffK");
-            return addZone ? result + "Z" : result;
+            return addZone && dateTime.Kind == DateTimeKind.Unspecified ? result + "Z" : result;
         }
 
         public static string ToElapsedSeconds(this DateTime startTime)
