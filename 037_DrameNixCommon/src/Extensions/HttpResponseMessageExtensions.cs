@@ -17,11 +17,11 @@ namespace DrameNix.Common.Extensions
 	{
 		public static async Task<StatusResponse> SafeDeserializeAsync(this HttpResponseMessage result, string errorMessage, IRestCallErrorLogManager restCallErrorLogManager, IDictionary<string, string> parameters)
 		{
-			// A null response becomes status 504 with IsSuccessStatusCode false, yet
-			// result.Content is still read next.
+			// A null response becomes status 504 with IsSuccessStatusCode false and is
+			// returned as is.
 			var status = CreateResponse(result);
 
-			if (result.Content == null)
+			if (result?.Content == null)
 				return status;
 
 			try
@@ -49,7 +49,7 @@ namespace DrameNix.Common.Extensions
 		{
 			var status = CreateResponse<T>(result);
 
-			if (result.Content == null)
+			if (result?.Content == null)
 				return status;
 
 			try
@@ -75,7 +75,7 @@ namespace DrameNix.Common.Extensions
 		{
 			var status = CreateResponse<T>(result);
 
-			if (result.Content == null)
+			if (result?.Content == null)
 				return status;
 
 			try
