@@ -50,12 +50,12 @@ namespace DrameNix.Common.FunctionKeys
         {
             // If several handlers share a MappedFunction, the first in list order wins. State
             // changes are silently dropped for keys that are not offered.
-            var function = AllFunctionKeys.FirstOrDefault(fk => fk.MappedFunction == key);
+            var function = AllFunctionKeys?.FirstOrDefault(fk => fk.MappedFunction == key);
 
             if (function != null)
             {
-                // A null check guards the lookup result, but AllFunctionKeys itself is null after
-                // log off.
+                // A null check guards the lookup result, which is also null when AllFunctionKeys
+                // is null after log off.
                 function.State = state;
             }
         }
