@@ -12,7 +12,7 @@ namespace DrameNix.Common.FunctionKeys
 	/// </summary>
 	public class SilenceFunctionButton : FunctionKeyHandlerBase
 	{
-		public override MappedFunctionKey MappedFunction => MappedFunctionKey.Silence;
+		public override MappedFunctionKey MappedFunction => MappedFunctionKey.SilenceMode;
 
 		/// <summary>
 		/// Only the press edge toggles; a release is ignored, so one press and release flips the
