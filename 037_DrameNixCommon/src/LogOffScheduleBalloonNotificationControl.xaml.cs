@@ -122,7 +122,7 @@ namespace DrameNix.Common
             TaskbarIcon? tb = TaskbarIcon.GetParentTaskbarIcon(this);
             // Hovering the balloon restarts the icon's auto-close countdown, so it stays up while
             // the user reads it.
-            tb.ResetBalloonCloseTimer();
+            tb?.ResetBalloonCloseTimer();
         }
 
         private void OnFadeOutCompleted(object sender, EventArgs e)
