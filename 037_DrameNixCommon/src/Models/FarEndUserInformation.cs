@@ -50,22 +50,22 @@ namespace DrameNix.Common.Models
     public class CdtFarEndUserInformation : PbxFarEndUserInformation
     {
         /// <summary>
-        /// Matches Equals, which compares both fields ignoring case, yet the hash is case
-        /// sensitive.
+        /// Matches Equals, which compares both fields ignoring case, so the hash ignores case
+        /// too.
         /// </summary>
         public override int GetHashCode()
         {
             if (!string.IsNullOrEmpty(ConnectedNumber) && !string.IsNullOrEmpty(ContactName))
             {
-                return ConnectedNumber.GetHashCode() ^ ContactName.GetHashCode();
+                return System.StringComparer.InvariantCultureIgnoreCase.GetHashCode(ConnectedNumber) ^ System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(ContactName);
             }
             else if (!string.IsNullOrEmpty(ConnectedNumber))
             {
-                return ConnectedNumber.GetHashCode();
+                return System.StringComparer.InvariantCultureIgnoreCase.GetHashCode(ConnectedNumber);
             }
             else if (!string.IsNullOrEmpty(ContactName))
             {
-                return ContactName.GetHashCode();
+                return System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(ContactName);
             }
 
             return 0;
