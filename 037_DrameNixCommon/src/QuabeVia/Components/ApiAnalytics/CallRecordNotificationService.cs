@@ -158,21 +158,26 @@ namespace QuabeVia.Components.ApiAnalytics
         private async Task ProcessCallRecordNotificationsAsync(CancellationTokenSource cts)
         {
             // This guard is a plain bool with no lock, so it only stops reentry from the same
-            // flow. If the loop throws, the flag stays true and later calls return at once.
+            // flow. If the loop throws, the flag is still cleared before the exception leaves.
             if (_isProcessing)
                 return;
 
             bool hasMore;
-            do
+            try
             {
-                _isProcessing = true;
-                cts?.Token.ThrowIfCancellationRequested();
-                // Loops while a row was handled, whether it succeeded or failed. It stops when no
-                // row is left under five tries or when an error occurs.
-                hasMore = await ProcessCallRecordNotifications(cts);
-            } while (hasMore);
-
-            _isProcessing = false;
+                do
+                {
+                    _isProcessing = true;
+                    cts?.Token.ThrowIfCancellationRequested();
+                    // Loops while a row was handled, whether it succeeded or failed. It stops when no
+                    // row is left under five tries or when an error occurs.
+                    hasMore = await ProcessCallRecordNotifications(cts);
+                } while (hasMore);
+            }
+            finally
+            {
+                _isProcessing = false;
+            }
         }
 
         private async Task<bool> ProcessCallRecordNotifications(CancellationTokenSource cts)
