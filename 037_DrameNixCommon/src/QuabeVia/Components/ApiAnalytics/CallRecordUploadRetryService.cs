@@ -97,7 +97,12 @@ namespace QuabeVia.Components.ApiAnalytics
 
             // The token only stops the task from starting. A running loop exits when it sees the
             // cancellation inside RepeatUntilCancelled.
-            Task.Run(() => RepeatUntilCancelled(RetryFailedUploads), _cancellationTokenSource.Token);
+            var token = _cancellationTokenSource.Token;
+            Task.Run(() => RepeatUntilCancelled(() =>
+            {
+                token.ThrowIfCancellationRequested();
+                return RetryFailedUploads();
+            }), token);
         }
 
         public bool RecordingServerAvailable
@@ -180,7 +185,7 @@ namespace QuabeVia.Components.ApiAnalytics
             {
                 // Get failed call record uploads
                 var anyMaxTries = _databaseQueueManager.Query<int>(
-                        $"SELECT EXISTS(SELECT Id FROM Call_Record_Upload_Retries WHERE NOT uploadtries = @RetryUploadCount)",
+                        $"SELECT EXISTS(SELECT Id FROM Call_Record_Upload_Retries WHERE uploadtries >= @RetryUploadCount)",
                         new { RetryUploadCount = _retryUploadCount })
                     .First() > 0;
 
@@ -190,7 +195,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
                 // Every pending row is at the limit. The server is marked unavailable so that the
                 // next true assignment to RecordingServerAvailable resets the counters.
-                if (retryMediaIds.Count > 0 && !anyMaxTries)
+                if (retryMediaIds.Count == 0 && anyMaxTries)
                 {
                     _recordingServerAvailable = false;
                     return true;
