@@ -23,6 +23,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
         private bool _clientCertificatesLoaded;
         private bool _clientCertificatesSorted;
+        private readonly object _clientCertificatesLock = new object();
 
         public CertificateHandlingHttpClient()
             : base(CreateHttpClientHandler(out var handler))
@@ -95,7 +96,10 @@ namespace QuabeVia.Components.ApiAnalytics
             HttpRequestMessage request,
             CancellationToken cancellationToken)
         {
-            LoadClientCertificates();
+            lock (_clientCertificatesLock)
+            {
+                LoadClientCertificates();
+            }
 
             try
             {
