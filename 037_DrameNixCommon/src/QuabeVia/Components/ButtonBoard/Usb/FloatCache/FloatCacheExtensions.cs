@@ -256,11 +256,15 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
         /// </summary>
         private static bool CanRemove(this ShoutDownState currentState, ShoutDownState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+                return false;
             return ((previousState.IsUBusy || previousState.IsIBusy || previousState.IsAllBusy) && (currentState.IsActive || currentState.IsOffline)) ||
                                 (isOriginalButtonOnPage && (previousState.IsUBusy && currentState.IsAllBusy));
         }
         private static bool CanRemove(this HootState currentState, HootState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+                return false;
             return ((previousState.IsUBusy || previousState.IsIBusy || previousState.IsAllBusy) && (currentState.IsActive || currentState.IsOffline)) ||
                                 (isOriginalButtonOnPage && (previousState.IsUBusy && currentState.IsAllBusy));
         }
@@ -271,6 +275,8 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
         /// </summary>
         private static bool CanRemove(this RingDownState currentState, RingDownState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+                return false;
             bool iHoldCondition = previousState.IsIHold && currentState.IsUBusy;
             return (!previousState.IsIdle && !previousState.IsOffline && (currentState.IsOffline || currentState.IsIdle)) ||
                                 (previousState.IsURing && currentState.IsUBusy) || (iHoldCondition) ||
@@ -283,6 +289,8 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
         /// </summary>
         private static bool CanRemove(this IntercomState currentState, IntercomState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+                return false;
             return (!previousState.IsOffline && !previousState.IsIdle && (currentState.IsOffline || currentState.IsIdle)) ||
                                 ((previousState.IsUBusy || previousState.IsUBusy || previousState.IsAllBusy) && (currentState.IsIRing || currentState.IsURing)) ||
                                 (isOriginalButtonOnPage && ((previousState.IsURing || previousState.IsUBusy) && currentState.IsAllBusy));
@@ -294,6 +302,8 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
         /// </summary>
         private static bool CanRemove(this CdtState currentState, CdtState previousState, bool isOriginalButtonOnPage, bool cdtBoxOn = false)
         {
+            if (currentState == null || previousState == null)
+                return false;
             if (!cdtBoxOn)
             {
                 bool offIdle = (!previousState.IsOffline && !previousState.IsIdle && (currentState.IsOffline || currentState.IsIdle));
