@@ -230,7 +230,11 @@ namespace QuabeVia.Components.DialBoard.Button
             // update, so the Volume setter's focus-mode gating decides the final level.
             if (this.ShowFocusVolume(this.ConnectionState))
             {
+                var volumeBeforeFocus = this._volume;
                 this.FocusModeVolume = volume;
+                // The FocusModeVolume setter writes _volume directly; restore it so the Volume
+                // setter below sees the change and applies its gating and IsButtonMuted update.
+                this._volume = volumeBeforeFocus;
             }
 
             this.Volume = volume;
