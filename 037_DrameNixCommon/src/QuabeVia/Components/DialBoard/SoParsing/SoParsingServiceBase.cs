@@ -86,12 +86,11 @@ namespace QuabeVia.Components.DialBoard.SoParsing {
         public static readonly Func<SocketObject, string, bool> HasFarEnd = (so, uName) => FarEnds(so, uName).Any();
 
         /// <summary>
-        /// Unlike the Peers checks, this calls Equals on Ch and Mic directly, so a far end with a
-        /// null Ch or Mic throws here.
+        /// Like the Peers checks, a far end with a null Ch or Mic counts as not matching.
         /// </summary>
-        public static readonly Func<SocketObject, string, bool> FarEndActive = (so, uName) => FarEnds(so, uName).Any(s => s.Ch.Equals(ChannelActive));
+        public static readonly Func<SocketObject, string, bool> FarEndActive = (so, uName) => FarEnds(so, uName).Any(s => string.Equals(s.Ch, ChannelActive));
 
-        public static readonly Func<SocketObject, string, bool> FarEndMicOn = (so, uName) => FarEnds(so, uName).Any(s => s.Mic.Equals(MicOn));
+        public static readonly Func<SocketObject, string, bool> FarEndMicOn = (so, uName) => FarEnds(so, uName).Any(s => string.Equals(s.Mic, MicOn));
 
         /// <summary>
         /// Faster traversal than unionwith etc. Worse case is O(n). 
