@@ -394,9 +394,16 @@ namespace QuabeVia.Components.Transcription
                     _pendingItems.Remove(targetItem);
                     ManageActions();
                 }
-                else if (_pendingItems.Count == 1 && targetItem.RetryCount < TranscriptionItem.MaxRetryCount)
+                else if (targetItem.RetryCount < TranscriptionItem.MaxRetryCount)
                 {
                     targetItem.RetryCount++;
+                    // With others waiting, the not-ready head moves to the end of the list so it
+                    // does not block them.
+                    if (_pendingItems.Count > 1)
+                    {
+                        _pendingItems.Remove(targetItem);
+                        _pendingItems.Add(targetItem);
+                    }
                     WaitAndRetryRequest(targetItem.WaitInterval);
                 }
                 else
