@@ -77,8 +77,9 @@ namespace C9CallTypes.Pbx.ActivityRecord
             processedCallRecord = null;
             string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(queueItem.Path);
             // Matching is by prefix, so any record whose file name starts with the recording's
-            // base name belongs to it, including rotated file names.
-            var uarsForFile = fileRecords.Where(uar => uar.File != null && uar.File.StartsWith(fileNameWithoutExtension)).ToList();
+            // base name, not followed by a further digit, belongs to it, including rotated file names.
+            var uarsForFile = fileRecords.Where(uar => uar.File != null && uar.File.StartsWith(fileNameWithoutExtension)
+                && (uar.File.Length == fileNameWithoutExtension.Length || !char.IsDigit(uar.File[fileNameWithoutExtension.Length]))).ToList();
             if (!uarsForFile.Any())
             {
 
