@@ -273,10 +273,10 @@ public class PbxLineAppearanceSettings : Settings
             return;
         }
 
-        // The label counts as changed only when it is non-blank and differs from the view model's
-        // ButtonLabel; every other field is compared with its value at Setup.
+        // The label counts as changed only when it is non-blank and differs from the label loaded
+        // in Setup; every other field is compared with its value at Setup.
         var canSave =
-            (!string.IsNullOrWhiteSpace(_label) && !_label.Equals(ViewModel.ButtonLabel)) ||
+            (!string.IsNullOrWhiteSpace(_label) && !_label.Equals(_originalLabel)) ||
             (SelectedRingTone != _originalSelectedRingTone ||
              SelectedRingCadence != _originalSelectedRingCadence ||
              RingToneVolume != _originalRingToneVolume ||
