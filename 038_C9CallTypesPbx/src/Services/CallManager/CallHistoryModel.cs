@@ -87,9 +87,17 @@ namespace C9CallTypes.Pbx.Services.CallManager
         {
             get => _callHistoryState;
             // IsInitiated, IsAnswered, IsMissed and IsAnsweredElsewhere are derived from this
-            // state without their own change notification, so bound views refresh them only when
-            // re-read.
-            set => SetProperty(ref _callHistoryState, value);
+            // state, so bindings are told to re-read them whenever the state changes.
+            set
+            {
+                if (SetProperty(ref _callHistoryState, value))
+                {
+                    RaisePropertyChanged(nameof(IsInitiated));
+                    RaisePropertyChanged(nameof(IsAnswered));
+                    RaisePropertyChanged(nameof(IsMissed));
+                    RaisePropertyChanged(nameof(IsAnsweredElsewhere));
+                }
+            }
         }
 
         /// <summary>
