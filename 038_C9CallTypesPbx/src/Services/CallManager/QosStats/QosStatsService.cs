@@ -12,8 +12,8 @@ using DrameNix.Common.Qos;
 namespace C9CallTypes.Pbx.Services.CallManager.QosStats
 {
     /// <summary>
-    /// Reports call quality for one call at a time. A new start replaces the cancellation source,
-    /// so only the latest loop can be stopped.
+    /// Reports call quality for one call at a time. A new start cancels and replaces the
+    /// cancellation source, so only the latest loop runs.
     /// </summary>
     public class QosStatsService : IQosStatsService
     {
@@ -46,10 +46,12 @@ namespace C9CallTypes.Pbx.Services.CallManager.QosStats
         /// <param name="callModel"> the PBX call object of type {T:ICallModel}.</param>
         public void StartGatheringStats(ICallModel callModel)
         {
-            // The previous source is disposed before it is replaced. A loop started earlier still
-            // reads the field, so it now watches the new source.
+            // The previous source is cancelled and disposed before it is replaced. Each loop keeps
+            // its own source, so a loop started earlier ends at its next check.
+            _cancelTokenSource?.Cancel();
             _cancelTokenSource?.Dispose();
             _cancelTokenSource = new System.Threading.CancellationTokenSource();
+            var cancelTokenSource = _cancelTokenSource;
 
             _taskService.Run(async () =>
             {
@@ -59,7 +61,7 @@ namespace C9CallTypes.Pbx.Services.CallManager.QosStats
                     // The cancel check comes after the wait, so a stop takes effect within one
                     // interval.
                     await _taskFactory.Delay(TimeSpan.FromMilliseconds(10000));
-                    if (_cancelTokenSource.IsCancellationRequested)
+                    if (cancelTokenSource.IsCancellationRequested)
                     {
                         break;
                     }
