@@ -353,6 +353,7 @@ namespace C9CallTypes.Pbx.Services.ExtensionServices
         /// </param>
         public void UnRegister(bool tearDown)
         {
+            _sipService.ExtensionRegistered -= OnExtensionRegistered;
             _sipService.ExtensionRegistrationFailed -= OnExtensionRegistrationFailed;
             // Takes the first extension in the list, not the one flagged IsPrimary as Register
             // does.
