@@ -27,13 +27,14 @@ namespace C9CallTypes.Pbx.Services.PbxServices
 			// Cancelling the previous source first keeps an earlier click's two-second delay from
 			// clearing the flag set by a newer click.
 			_cts?.Cancel();
-			_cts = new CancellationTokenSource();
+			var cts = new CancellationTokenSource();
+			_cts = cts;
 			IsExecutingClickAction = true;
 			_taskFactory.DelayAndContinue(TimeSpan.FromSeconds(2), _cts.Token, _ =>
 			{
 				// Stop or a newer click cancels this source, so only an uncancelled delay may
 				// clear the flag.
-				if (!_cts.IsCancellationRequested)
+				if (!cts.IsCancellationRequested)
 				{
 					IsExecutingClickAction = false;
 				}
