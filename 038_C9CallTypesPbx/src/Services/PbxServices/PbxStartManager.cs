@@ -326,7 +326,8 @@ namespace C9CallTypes.Pbx.Services.PbxServices
                     {
                         RegistrationTooltip = $"User Cancelled";
                         PbxStepResultLevel = PbxStepResultLevel.Unknown;
-                        RegisterState = PbxRegisterState.UnRegisteredLoadedConfig;
+                        if (RegisterState != PbxRegisterState.UnRegistered)
+                            RegisterState = PbxRegisterState.UnRegisteredLoadedConfig;
                         return;
                     }
                     else if (ret.Result == PbxStepRegistrationResultCode.FailedInternalRetry)
