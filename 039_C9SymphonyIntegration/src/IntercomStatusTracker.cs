@@ -90,7 +90,18 @@ public class IntercomStatusTracker
 			}
 			// Runs outside the lock; the service is expected to write new statuses into these same
 			// user objects.
-			_dynamicIntercomUserService.AssignUserStatuses(dictionary.Keys.ToList()).Wait(cancellationTokenSource.Token);
+			try
+			{
+				_dynamicIntercomUserService.AssignUserStatuses(dictionary.Keys.ToList()).Wait(cancellationTokenSource.Token);
+			}
+			catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
+			{
+				break;
+			}
+			catch (Exception ex)
+			{
+				_logService.Info("Intercom status query failed: " + ex.Message, Loggers.Intercom);
+			}
 			if (cancellationTokenSource.IsCancellationRequested)
 			{
 				break;
