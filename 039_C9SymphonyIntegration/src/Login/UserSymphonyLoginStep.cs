@@ -143,10 +143,10 @@ namespace C9SymphonyIntegration.Login
                     return checkConnectionResult;
                 }
 
-                // Only the first returned item is read, and a cast that does not match gives null;
-                // nothing here checks for that before AuthToken is read.
+                // Only the first returned item is read, and a cast that does not match gives null,
+                // which is reported the same as a blank auth token.
                 AuthenticationResult authenticationResult = statusReponse.Data.FirstOrDefault() as AuthenticationResult;
-                if (String.IsNullOrEmpty(authenticationResult.AuthToken))
+                if (authenticationResult == null || String.IsNullOrEmpty(authenticationResult.AuthToken))
                 {
                     checkConnectionResult.FailedReason = "Server returned blank auth token";
                     checkConnectionResult.ResultCode = LoginStepResultCode.OtherError;
@@ -187,11 +187,11 @@ namespace C9SymphonyIntegration.Login
         }
 
         /// <summary>
-        /// Logs the host token in place of a user name for this login kind.
+        /// Logs whether a host token is present, in place of a user name, for this login kind.
         /// </summary>
         protected override string GetCredentialMessage(string username, string symphonyToken)
         {
-            return $"symphonyToken={symphonyToken}";
+            return $"symphonyToken={(string.IsNullOrEmpty(symphonyToken) ? "<empty>" : "<present>")}";
         }
 
         protected override Dictionary<string, string> PrepareParameter(Dictionary<string, string> parameter, bool useOAuth2)
@@ -207,15 +207,15 @@ namespace C9SymphonyIntegration.Login
         }
 
         /// <summary>
-        /// Every result is marked for retry except an OtherError whose reason contains "Invalid
-        /// Partner Token"; that one goes to the login screen.
+        /// Every result is marked for retry except an OtherError or OtherLogonFailure whose reason
+        /// contains "Invalid Partner Token" in any case; that one goes to the login screen.
         /// </summary>
         protected override void SetRetry<T>(LoginStepResult<T> result)
         {
             result.Retry = true;
-            // Contains is case-sensitive, so the reason "Invalid Partner token or token has
-            // expired" set above does not match this text.
-            if (result.ResultCode == LoginStepResultCode.OtherError && !string.IsNullOrEmpty(result.FailedReason) && result.FailedReason.Contains("Invalid Partner Token"))
+            // The match ignores case, so the reason "Invalid Partner token or token has
+            // expired" set above matches this text.
+            if ((result.ResultCode == LoginStepResultCode.OtherError || result.ResultCode == LoginStepResultCode.OtherLogonFailure) && !string.IsNullOrEmpty(result.FailedReason) && result.FailedReason.IndexOf("Invalid Partner Token", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 // invalid partner token needs to go to the login screen
                 result.Retry = false;
