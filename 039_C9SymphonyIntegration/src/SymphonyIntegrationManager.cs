@@ -207,10 +207,11 @@ namespace C9SymphonyIntegration
             {
                 Cache.Clear();
             });
-            // Stops the input-level loop. The field is not set to null here, so a later
-            // unsubscribe cancels and disposes the same source again.
+            // Stops the input-level loop. The field is set to null so a later subscribe or
+            // unsubscribe does not touch the disposed source.
             _icmInputLevelCancellationSrc?.Cancel();
             _icmInputLevelCancellationSrc?.Dispose();
+            _icmInputLevelCancellationSrc = null;
         }
 
         // ISymphonyNamedPipeClient implementation

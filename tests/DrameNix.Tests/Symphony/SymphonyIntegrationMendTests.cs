@@ -51,5 +51,21 @@ namespace DrameNix.Tests.Symphony
             Assert.True(changed.Wait(5000));
             tracker.Stop();
         }
+
+        // After a log-off has stopped the input-level loop, the next login can subscribe to the
+        // level and unsubscribe again.
+        [Fact]
+        public void The_input_level_can_be_subscribed_and_unsubscribed_after_a_log_off()
+        {
+            var delays = Fake.Of<ITaskFactory>((name, args) => name == "Delay" && args.Length == 2 ? Task.Delay(Timeout.Infinite, (CancellationToken)args[1]) : null);
+            var manager = new SymphonyIntegrationManager(Fake.Of<ILogService>(), Fake.Of<ICloudHubService>(), Fake.Of<IIntercomService>(), Fake.Of<IDynamicIntercomUserService>(),
+                Fake.Of<IAudioDeviceManager>(), Fake.Of<IDndService>(), Fake.Of<INamedPipeServer>(), Fake.Of<ISymphonyNamedPipeReceiver>(), Fake.Of<IUserPreferenceCacheService>(),
+                Fake.Of<ITraderProductTypeService>(), new ConcurrentActionQueueFactory(), Fake.Of<IAudioControl>(), new SymphonyCache(), delays);
+            manager.NotifyMessage(new Request { SubscribeIntercomInputLevel = new SubscribeIntercomInputLevel() });
+            manager.OnLogOff();
+
+            manager.NotifyMessage(new Request { SubscribeIntercomInputLevel = new SubscribeIntercomInputLevel() });
+            manager.NotifyMessage(new Request { UnsubscribeIntercomInputLevel = new UnsubscribeIntercomInputLevel() });
+        }
     }
 }
