@@ -65,15 +65,15 @@ namespace DrameNix.Common.Models
         {
             if (!string.IsNullOrEmpty(ConnectedNumber) && !string.IsNullOrEmpty(ContactName))
             {
-                return ConnectedNumber.GetHashCode() ^ ContactName.GetHashCode();
+                return System.StringComparer.InvariantCultureIgnoreCase.GetHashCode(ConnectedNumber) ^ System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(ContactName);
             }
             else if (!string.IsNullOrEmpty(ConnectedNumber))
             {
-                return ConnectedNumber.GetHashCode();
+                return System.StringComparer.InvariantCultureIgnoreCase.GetHashCode(ConnectedNumber);
             }
             else if (!string.IsNullOrEmpty(ContactName))
             {
-                return ContactName.GetHashCode();
+                return System.StringComparer.CurrentCultureIgnoreCase.GetHashCode(ContactName);
             }
             else
             {
