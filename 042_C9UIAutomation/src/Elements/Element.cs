@@ -255,7 +255,7 @@ namespace C9UIAutomation.Elements
         {
             var point = ClickablePoint;
             point.X += offsetX;
-            Click();
+            new Actions(inputMode).Click(point).Perform();
         }
 
         #endregion
@@ -817,7 +817,7 @@ namespace C9UIAutomation.Elements
             {
                 throw new Exception(
                     string.Format("There was a problem finding items with : {0}, {1}, {2} - {3}",
-                        startAfter.Current.Name,
+                        startAfter == null ? null : startAfter.Current.Name,
                         property.ProgrammaticName, value, exception.Message), exception);
             }
         }
