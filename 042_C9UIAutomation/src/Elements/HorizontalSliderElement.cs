@@ -62,9 +62,9 @@ namespace C9UIAutomation.Elements
             bool up = lastValue < targetValue;
             lastValue += up ? -1 : 1;
             var step = 1;
-            // Clicks 1 px inside the left edge when raising or the right edge when lowering, at
+            // Clicks 1 px inside the right edge when raising or the left edge when lowering, at
             // the vertical click point.
-            var trackPoint = new Point(up ? BoundingRect.X + step : (BoundingRect.X + BoundingRect.Width) - step, ClickablePoint.Y);
+            var trackPoint = new Point(up ? (BoundingRect.X + BoundingRect.Width) - step : BoundingRect.X + step, ClickablePoint.Y);
             return new Actions(InputMode)
                 .Repeat(
                     new Actions(InputMode)
