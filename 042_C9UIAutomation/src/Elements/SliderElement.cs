@@ -40,8 +40,8 @@ namespace C9UIAutomation.Elements
         public int MinimumValue => (int)RangeMinimum;
 
         /// <summary>
-        /// Input strategies move toward the target clamped to the slider range; the default
-        /// strategy sets the range value directly.
+        /// Every strategy works toward the target clamped to the slider range; the default one
+        /// sets that range value directly.
         /// </summary>
         public void SetValue(int value, SliderControlType controlType = SliderControlType.UiAutomation)
         {
@@ -74,7 +74,7 @@ namespace C9UIAutomation.Elements
                     MouseWheelAction(bouncedValue).Perform();
                     break;
                 default:
-                    RangeSetValue(value);
+                    RangeSetValue(bouncedValue);
                     break;
             }
         }
