@@ -162,10 +162,9 @@ namespace C9UIAutomation.PageObjects
 
         /// <summary>
         /// Presses one key at a time and checks that the text box equals everything dialed so far
-        /// before moving on. With "1A" the box must read "1" and then "12"; the letter is echoed as
-        /// itself because the accumulated string holds the upper-cased character. Each key is
-        /// retried every 500 ms for up to 5000 ms, and a key can be pressed again inside that
-        /// window.
+        /// before moving on. With "1A" the box must read "1" and then "12"; the letter is expected
+        /// as its keypad digit because the accumulated string holds that digit. Each key is
+        /// pressed once and the box is polled every 500 ms for up to 5000 ms.
         /// </summary>
         public IDialTonePopupPage Dial(string text)
         {
@@ -174,17 +173,25 @@ namespace C9UIAutomation.PageObjects
             var stringTodial = text.ToUpper();
             foreach (var character in stringTodial)
             {
-                dialed += character;
+                dialed += ToDialPadCharacter(character);
                 const int timeOut = 5000;
                 const int pollInterval = 500;
+                Dial(character);
                 if (!Utils.IsTrueBeforeTimeOut(() =>
                 {
-                    Dial(character);
                     return GetDialPadText() == dialed;
                 }, timeOut, pollInterval))
                     throw new Exception("Something went wrong with dialing the number. Dialed: " + GetDialPadText() + ", Expected: " + dialed + "  ");
             }
             return (IDialTonePopupPage)this;
+        }
+
+        private static char ToDialPadCharacter(char character)
+        {
+            const string letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+            const string digits = "22233344455566677778889999";
+            var index = letters.IndexOf(character);
+            return index < 0 ? character : digits[index];
         }
 
         public string GetDialPadExtension()
@@ -429,13 +436,11 @@ namespace C9UIAutomation.PageObjects
         }
 
         /// <summary>
-        /// The start button is invoked before its enabled state is read, so checking this can also
-        /// start a call.
+        /// Reads the enabled state of the start button without pressing it.
         /// </summary>
         public bool IsStartCallButtonEnabled()
         {
             VerifyCallWellPopup(CallWellPopupType.Intercom, IntercomPopupCallType.NewCall);
-            GetStartCallButton().Invoke(); // because of a bug in the card, we should Invoke (Windows.UI.Core.CoreProcessEventsOption.ForegroundOnly is not allowed) instead of click.
             return GetStartCallButton().Enabled;
         }
 
