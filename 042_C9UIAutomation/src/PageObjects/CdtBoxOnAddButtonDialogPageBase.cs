@@ -38,12 +38,11 @@ namespace C9UIAutomation.PageObjects
         }
 
         /// <summary>
-        /// Uses the same automation identifier as the submit button, so both getters resolve to the
-        /// same element.
+        /// Uses the close button's own automation identifier, distinct from the submit button.
         /// </summary>
         internal ITextBoxElement GetCloseButton()
         {
-            return this.WaitCreateElement<ITextBoxElement>(Locate.ByAutomationId("CdtBoxOnAddButtonSubmitButton"));
+            return this.WaitCreateElement<ITextBoxElement>(Locate.ByAutomationId("CdtBoxOnAddButtonCloseButton"));
         }
     }
 }
