@@ -64,8 +64,8 @@ namespace C9UIAutomation.PageObjects
                 return;
             }
 
-            // Check(true) is also used to collapse; the state is then polled until it reads false.
-            expanderToggle.Check(true);
+            // Check(false) is used to collapse; the state is then polled until it reads false.
+            expanderToggle.Check(false);
             if (!Utils.IsFalseBeforeTimeOut(() => expanderToggle.Checked, 10000, 100))
             {
                 throw new Exception("The contact failed to collapse");
