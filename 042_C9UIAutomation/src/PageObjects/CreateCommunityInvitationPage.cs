@@ -150,8 +150,8 @@ namespace C9UIAutomation.PageObjects
 
         private void WaitWhileBusy()
         {
-            // Waits up to 60 s, and the wait ends once either busy or loading turns false.
-            if (!Utils.IsFalseBeforeTimeOut(() => IsBusy() && IsLoadingGroups(), 60000))
+            // Waits up to 60 s, and the wait ends once both busy and loading are false.
+            if (!Utils.IsFalseBeforeTimeOut(() => IsBusy() || IsLoadingGroups(), 60000))
                 throw new Exception("The page has not loaded...");
         }
     }
