@@ -102,7 +102,7 @@ namespace C9UIAutomation.PageObjects
                 if (!string.IsNullOrEmpty(NumberOfUsersText))
                 {
                     int numbers;
-                    var tryGetIntFromString = int.TryParse(NumberOfUsersText.ToCharArray()[1].ToString(), out numbers);
+                    var tryGetIntFromString = int.TryParse(new string(NumberOfUsersText.Where(char.IsDigit).ToArray()), out numbers);
                     return numbers;
                 }
                 return 0;
