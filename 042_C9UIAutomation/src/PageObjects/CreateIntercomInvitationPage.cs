@@ -77,11 +77,13 @@ namespace C9UIAutomation.PageObjects
             WaitForPageLoad();
 
             var treeList = GetTreeViewElement();
-            // The tree's ItemStatus must be "True", meaning results exist, or this throws instead
-            // of returning false.
+            // The tree's ItemStatus must be "True", meaning results exist, or this returns false.
             var isUserInvite = bool.Parse(GetTreeViewElement().ItemStatus);
             if (!isUserInvite)
-                throw new Exception("User invite not found");
+            {
+                intercomUserInvitePage = null;
+                return false;
+            }
             else
                 treeList.ScrollToTop();
 
