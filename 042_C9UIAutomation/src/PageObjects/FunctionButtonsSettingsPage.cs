@@ -23,9 +23,9 @@ namespace C9UIAutomation.PageObjects
                 comboBoxList.Expand();
             }
 
-            // The query is lazy: names are read when the caller enumerates, which is after the box
-            // has been collapsed again.
-            var functions = comboBoxList.GetItems().Select(function => function.Name);
+            // The names are read here, while the box is still expanded, before it is collapsed
+            // again.
+            var functions = comboBoxList.GetItems().Select(function => function.Name).ToList();
 
             if (isCollapsed && comboBoxList.IsExpanded)
             {
