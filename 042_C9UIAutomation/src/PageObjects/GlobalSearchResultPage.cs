@@ -67,14 +67,14 @@ namespace C9UIAutomation.PageObjects
         }
 
         /// <summary>
-        /// The add-button branch clicks the element returned by GetCallButton. Action-button rows
+        /// The add-button branch clicks the row's add button. Action-button rows
         /// click only when the button's name is "add", ignoring case. Anything else is a no-op.
         /// </summary>
         public void Add()
         {
             // match the 'Add' button
             if (this is IGlobalSearchResultHasAddButton)
-                GetCallButton().Click();
+                GetAddButton().Click();
 
             // match the 'Add' (call) button 
             else if (this is IGlobalSearchResultHasActionButton)
