@@ -72,7 +72,10 @@ namespace C9UIAutomation.PageObjects.HistoryPages
                 isScrolledToBottom = _historyPage.IsScrolledToBottom;
                 ReloadCallHistoryEntries();
                 row = CallHistoryEntries.FirstOrDefault(s => s.AutomationId == automationId);
-                _historyPage.ScrollPageDown();
+                if (row == null)
+                {
+                    _historyPage.ScrollPageDown();
+                }
             } while (row == null && !isScrolledToBottom);
 
             return row;
