@@ -162,11 +162,7 @@ namespace C9UIAutomation.PageObjects
             if (!(this is IMessageDialogHasCancelButton))
                 throw new Exception($"Incorrect message dialog type: {Type}");
 
-            //I need to know whether the Ok or the Cancel button is on the right
-            if (Type == DialogType.Warning)
-                GetOkButton().Click();
-            else
-                GetCancelButton().Click();
+            GetCancelButton().Click();
         }
 
         public void Ok()
