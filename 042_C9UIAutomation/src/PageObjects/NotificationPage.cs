@@ -132,14 +132,17 @@ namespace C9UIAutomation.PageObjects
             message = string.Empty;
             try
             {
-                // For countdown notifications the title must be present too, or the notification
-                // is treated as not ready.
+                // For countdown notifications the main text is in the title element, so the title
+                // must be present, or the notification is treated as not ready.
                 if (this is IMultiOptionClickableCountDownNotificationPage)
                 {
                     if (!TryGetTitleText(out ITextElement titleText) || titleText == null)
                     {
                         return false;
                     }
+
+                    message = titleText.Text;
+                    return true;
                 }
 
                 // A successful lookup can still return null, so both the result and the element
