@@ -86,7 +86,7 @@ namespace C9UIAutomation.PageObjects
 		}
 		internal bool TryGetCommunityPageElement(out IElement element)
 		{
-			return TryCreateElement(Locate.ByAutomationId("CommunityPage", ReferenceType.Absolute, null), out element);
+			return TryWaitCreateElement(Locate.ByAutomationId("CommunityPage", ReferenceType.Absolute, null), out element);
 		}
 		internal IToggleButtonElement GetSettingsToggleButton()
 		{
