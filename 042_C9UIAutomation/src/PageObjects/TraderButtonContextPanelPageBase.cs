@@ -178,11 +178,11 @@ namespace C9UIAutomation.PageObjects
         }
 
         /// <summary>
-        /// Looks up the same container as GetButtonUsersElement, not a separate count element.
+        /// Looks up the same container as GetButtonMyGroupUsersList, not a separate count element.
         /// </summary>
         internal ITextElement GetButtonMyGroupUsersCount()
         {
-            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("TraderButtonContextMenuPageUsersList"));
+            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("TraderButtonContextMenuPageLocalUsersList"));
         }
 
         internal IElementList<IElement> GetButtonMyGroupUsersList()
