@@ -430,11 +430,10 @@ namespace C9UIAutomation.PageObjects
                     // The target getter runs again on each pass, so the page panel is looked up
                     // after every scroll and not held from the first attempt.
                     IElement t = dragTarget();
-                    // A null target skips the scroll step and uses up one of the 100 attempts; if
-                    // every attempt finds nothing, the method returns without dropping and without
-                    // throwing.
+                    // A null target is handled like any other failure, so the pad is scrolled
+                    // before the next attempt.
                     if (t == null)
-                        continue;
+                        throw new Exception("Drag target not found.");
                     button.DragAndDrop(t);
                 }
                 catch
@@ -444,8 +443,10 @@ namespace C9UIAutomation.PageObjects
                     button.DragAndHold(editModePad);
                     continue;
                 }
-                break;
+                return;
             }
+
+            throw new Exception($"Could not drag button {dragButton} to its target.");
         }
 
         private void DragButtonsToFirstEmptyButton(Func<IElement> getPagePanelElement, string dragButton, bool defaultDragLeft = true)
