@@ -52,10 +52,10 @@ namespace C9UIAutomation.PageObjects
         #region Methods
 
         /// <summary>
-        /// Async void: the caller cannot await it, Notifications is replaced only after the await
-        /// completes, and an exception thrown here is not returned to the caller.
+        /// Blocks until the notifications are read: Notifications is replaced before it returns,
+        /// and an exception thrown here reaches the caller.
         /// </summary>
-        internal async void RetrieveNotifications()
+        internal void RetrieveNotifications()
         {
             _accessRequestTask.Wait();
 
@@ -66,7 +66,7 @@ namespace C9UIAutomation.PageObjects
 
             var relevantNotifications = new List<ITraderToastNotification>();
 
-            var notifications = await _listener.GetNotificationsAsync(NotificationKinds.Toast);
+            var notifications = _listener.GetNotificationsAsync(NotificationKinds.Toast).AsTask().GetAwaiter().GetResult();
 
             relevantNotifications.AddRange(notifications.Where(notification => ContainsAppName(notification))
                                                         .Select(notification => BuildNotification(notification)));
