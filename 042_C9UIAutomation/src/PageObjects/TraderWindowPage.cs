@@ -170,15 +170,17 @@ namespace C9UIAutomation.PageObjects
         }
 		
 		/// <summary>
-		/// Loops until no notification remains. Close failures are swallowed so the loop retries,
-		/// and it never ends if a notification cannot be closed.
+		/// Loops until no notification remains. A close failure is ignored only when no notification
+		/// is left afterwards; otherwise it is rethrown.
 		/// </summary>
 		public void CloseAllNotifications()
         {
             while(HasNotification) {
                 try {
                     new NotificationPage(WindowElement).Close();
-                } catch(Exception) {}
+                } catch(Exception) {
+                    if (HasNotification) throw;
+                }
             }
         }
 		
