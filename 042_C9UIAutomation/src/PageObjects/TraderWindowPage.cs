@@ -376,7 +376,7 @@ namespace C9UIAutomation.PageObjects
                     RestoreWindow();
                     break;
                 case WindowMode.Maximum:
-                    MoveAndResizeWindow(MaximumWindowSize.Width, MaximumWindowSize.Height);
+                    MoveAndResizeWindow(MaximumWindowSizeInPixel.Width, MaximumWindowSizeInPixel.Height);
                     break;
                 case WindowMode.Windowed:
                     MoveAndResizeWindow(1700, MinimumWindowSize.Height);

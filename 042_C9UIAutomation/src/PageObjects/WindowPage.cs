@@ -74,7 +74,7 @@ namespace C9UIAutomation.PageObjects
         {
             MinimumWindowSize = new Size(0, 0);
             // The window may grow to the whole desktop and starts with that as its default size.
-            MaximumWindowSize = ScaledDesktopSize;
+            MaximumWindowSize = DeScaledDesktopSize;
             DefaultWindowSize = MaximumWindowSize;
         }
 
@@ -216,8 +216,8 @@ namespace C9UIAutomation.PageObjects
             // Keeps the top-left between 0 and the maximum minus the current pixel size, so the
             // whole window stays inside the maximum area.
             var newTopLeft = new Point(
-                    Math.Max(0, Math.Min(point.X, MaximumWindowSize.Width - size.Width)),
-                    Math.Max(0, Math.Min(point.Y, MaximumWindowSize.Height - size.Height)));
+                    Math.Max(0, Math.Min(point.X, MaximumWindowSizeInPixel.Width - size.Width)),
+                    Math.Max(0, Math.Min(point.Y, MaximumWindowSizeInPixel.Height - size.Height)));
             Window.SetWindowPosition(WindowHandle, newTopLeft);
         }
 
@@ -263,8 +263,8 @@ namespace C9UIAutomation.PageObjects
         public void MoveWindow(int x, int y)
         {
             ValidateWindowSize();
-            // WindowSize is the DPI-unscaled size while MoveWindow takes its values as given.
-            MoveAndResizeWindow(x, y, WindowSize.Width, WindowSize.Height);
+            // WindowSizeInPixel is the pixel size, matching MoveWindow which takes its values as given.
+            MoveAndResizeWindow(x, y, WindowSizeInPixel.Width, WindowSizeInPixel.Height);
         }
 
         public void MoveAndResizeWindow(int width, int height)
