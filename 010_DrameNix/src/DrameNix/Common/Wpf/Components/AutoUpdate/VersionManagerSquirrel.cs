@@ -322,7 +322,7 @@ namespace DrameNix.Common.Wpf.Components.AutoUpdate
             string launchPath = GetSquirrelLaunchPath();
             // Without a registered path or an SSO token, the app restarts normally with no sign-in
             // argument.
-            if (launchPath == null || UserInfoCacheService.Value?.LoginInfo.SsoToken == null)
+            if (launchPath == null || UserInfoCacheService.Value?.LoginInfo?.SsoToken == null)
             {
                 UpdateManager.RestartApp();
             }
