@@ -171,7 +171,7 @@ namespace DrameNix.Common.Components.AutoUpdate
             var arguments =
                 $"--pid-to-wait {currentPid} " +
                 "--msi-path \"" + _installerFullPath + "\" " +
-                "--relaunch-path \"" + executablePath + " -r " + _restServer + " -s:" + UserInfoCacheService.Value?.LoginInfo.SsoToken + "\" ";
+                "--relaunch-path \"" + executablePath + " -r " + _restServer + " -s:" + UserInfoCacheService.Value?.LoginInfo?.SsoToken + "\" ";
 
             var processStartInfo = new ProcessStartInfo
             {
@@ -182,7 +182,7 @@ namespace DrameNix.Common.Components.AutoUpdate
 
             try
             {
-                var loggedArguments = arguments.Replace(" -s:" + UserInfoCacheService.Value?.LoginInfo.SsoToken + "\"", " -s:***\"");
+                var loggedArguments = arguments.Replace(" -s:" + UserInfoCacheService.Value?.LoginInfo?.SsoToken + "\"", " -s:***\"");
                 LogService.Info("Starting auto updater: " + updaterExecutablePath + " with args: " + loggedArguments);
                 using var autoUpdaterProcess = Process.Start(processStartInfo);
 
