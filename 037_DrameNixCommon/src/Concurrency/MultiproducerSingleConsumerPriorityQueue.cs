@@ -38,12 +38,11 @@ namespace DrameNix.Common.Concurrency
                     {
                         action.Execute();
                     }
-                    catch (OperationCanceledException ex)
+                    catch (OperationCanceledException ex) when (_cancellationToken.IsCancellationRequested)
                     {
                         _logService.Info(ex, "Queue consumption cancelled.");
-                        // Clearing here drops every pending item once an action reports
-                        // cancellation. Tasks from TaskEnqueue whose items are dropped are never
-                        // started.
+                        // Clearing here drops every pending item once the queue is cancelled.
+                        // Tasks from TaskEnqueue whose items are dropped are never started.
                         _pcQueue.Clear();
                     }
                     catch (Exception ex)
