@@ -416,12 +416,12 @@ namespace DrameNix.Common.Controls.AutoComplete
             // triggering refreshes.
             if (oldItemsSource is System.Collections.Specialized.INotifyCollectionChanged oldNotify)
             {
-                oldNotify.CollectionChanged -= CollectionChange;
+                System.Collections.Specialized.CollectionChangedEventManager.RemoveHandler(oldNotify, CollectionChange);
             }
 
             if (newItemsSource is System.Collections.Specialized.INotifyCollectionChanged newNotify)
             {
-                newNotify.CollectionChanged += CollectionChange;
+                System.Collections.Specialized.CollectionChangedEventManager.AddHandler(newNotify, CollectionChange);
             }
 
             RefreshCollection();
