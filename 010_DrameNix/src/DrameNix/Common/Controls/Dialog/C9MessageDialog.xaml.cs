@@ -48,6 +48,7 @@ namespace DrameNix.Common.Controls.Dialog
         protected override void OnClosed(EventArgs e)
         {
             ViewBase.PreviewMouseMove -= TouchSupportShell.OnMouseMoveRestoreCursor;
+            _closed = true;
         }
 
         #endregion
