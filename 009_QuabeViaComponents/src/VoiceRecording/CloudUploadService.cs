@@ -84,7 +84,7 @@ namespace QuabeVia.Components.VoiceRecording
                 var responseChecksum = response.StatusMsg;
                 // Success depends on the response text equalling the checksum, so a 2xx response
                 // with another body still counts as a failure.
-                resp.IsSuccess = responseChecksum.Equals(fileMd5);
+                resp.IsSuccess = string.Equals(responseChecksum, fileMd5);
                 resp.StatusCode = response.Status;
                 if (resp.IsSuccess)
                 {
@@ -155,7 +155,7 @@ namespace QuabeVia.Components.VoiceRecording
                     "Failed to upload recording file");
 
                 var responseChecksum = response.StatusMsg;
-                resp.IsSuccess = responseChecksum.Equals(fileMd5);
+                resp.IsSuccess = string.Equals(responseChecksum, fileMd5);
                 resp.StatusCode = response.Status;
                 if (resp.IsSuccess)
                 {
