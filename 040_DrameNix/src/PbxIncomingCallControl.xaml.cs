@@ -247,9 +247,8 @@ namespace DrameNix
                 return;
             }
 
-            // Unlike the button handlers, this lookup is not null-checked and needs a parent
-            // TaskbarIcon.
-            TaskbarIcon.GetParentTaskbarIcon(this).ResetBalloonCloseTimer();
+            // As in the button handlers, with no parent TaskbarIcon there is no timer to reset.
+            TaskbarIcon.GetParentTaskbarIcon(this)?.ResetBalloonCloseTimer();
         }
 
         /// <summary>Handles the <see cref="E:Completed" /> event of the fadeOutStoryboard control.</summary>
