@@ -197,14 +197,14 @@ namespace QuabeVia.Components.ApiAnalytics
             }
             try
             {
-                var remainingRetries = _databaseQueueManager
-                                           .Query<int>("SELECT EXISTS(SELECT Id FROM Call_Record_Upload_Retries WHERE NOT uploadtries = @RetryUploadCount)", new { RetryUploadCount = _retryUploadCount }).First() > 0;
+                var anyMaxTries = _databaseQueueManager
+                                      .Query<int>("SELECT EXISTS(SELECT Id FROM Call_Record_Upload_Retries WHERE uploadtries >= @RetryUploadCount)", new { RetryUploadCount = _retryUploadCount }).First() > 0;
 
                 // Ids are read once per pass. A row deleted since then shows up below as a null
                 // fetch and is skipped.
                 var ids = _databaseQueueManager.Query<int>("SELECT Id FROM Call_Record_Upload_Retries WHERE UploadTries < @RetryUploadCount", new { RetryUploadCount = _retryUploadCount }).ToList();
 
-                if (ids.Count > 0 && !remainingRetries)
+                if (ids.Count == 0 && anyMaxTries)
                 {
                     _recordingServerAvailable = false;
                     return true;
