@@ -270,8 +270,7 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
         }
 
         /// <summary>
-        /// Unlike CanAdd, the typed overloads below do not check for null, so both states must be
-        /// set.
+        /// Like CanAdd, the typed overloads below give false when either state is missing.
         /// </summary>
         public static bool CanRemove(this IConnectionState currentState, IConnectionState previousState, bool isOriginalButtonOnPage, bool cdtBoxOn = false)
         { 
@@ -285,6 +284,11 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
 
         private static bool CanRemove(this ShoutDownState currentState, ShoutDownState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+            {
+                return false;
+            }
+
             // Removed when a busy line returns to active or offline, or when the line moves from
             // busy to all busy while its own button is on the page.
             var result = ((previousState.IsUBusy || previousState.IsIBusy || previousState.IsAllBusy) && (currentState.IsActive || currentState.IsOffline)) ||
@@ -295,6 +299,11 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
 
         private static bool CanRemove(this HootState currentState, HootState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+            {
+                return false;
+            }
+
             var result = ((previousState.IsUBusy || previousState.IsIBusy || previousState.IsAllBusy) && (currentState.IsActive || currentState.IsOffline)) ||
                    (isOriginalButtonOnPage && (previousState.IsUBusy && currentState.IsAllBusy));
 
@@ -303,6 +312,11 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
 
         private static bool CanRemove(this RingDownState currentState, RingDownState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+            {
+                return false;
+            }
+
             // A line that was on hold and becomes busy also counts as a local cancel and is
             // removed.
             var localCanceled = previousState.IsIHold && currentState.IsUBusy;
@@ -316,6 +330,11 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
 
         private static bool CanRemove(this IntercomState currentState, IntercomState previousState, bool isOriginalButtonOnPage)
         {
+            if (currentState == null || previousState == null)
+            {
+                return false;
+            }
+
             var result = ((!previousState.IsOffline && !previousState.IsIdle) && (currentState.IsOffline || currentState.IsIdle)) ||
                    ((previousState.IsUBusy || previousState.IsUBusy || previousState.IsAllBusy) && (currentState.IsIRing || currentState.IsURing)) ||
                    (isOriginalButtonOnPage && ((previousState.IsURing || previousState.IsUBusy) && currentState.IsAllBusy));
@@ -325,6 +344,11 @@ namespace QuabeVia.Components.ButtonBoard.Usb.FloatCache
 
         private static bool CanRemove(this CdtState currentState, CdtState previousState, bool isOriginalButtonOnPage, bool cdtBoxOn = false)
         {
+            if (currentState == null || previousState == null)
+            {
+                return false;
+            }
+
             if (!cdtBoxOn)
             {
                 var idleConsultation = (!previousState.IsOffline && !previousState.IsIdle) && (currentState.IsOffline || currentState.IsIdle);
