@@ -53,10 +53,11 @@ namespace QuabeVia.Components.ApiAnalytics
             processedCallRecord = null;
             var recordingFileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(queueItem.Path);
             // Every record naming this file is kept, since a PBX recording can span several calls
-            // or hold segments.
+            // or hold segments; a further digit after the name belongs to another file's counter.
             var fileRecord =
                 fileRecords
-                    .Where(uar => uar.File != null && uar.File.StartsWith(recordingFileNameWithoutExtension))
+                    .Where(uar => uar.File != null && uar.File.StartsWith(recordingFileNameWithoutExtension)
+                        && (uar.File.Length == recordingFileNameWithoutExtension.Length || !char.IsDigit(uar.File[recordingFileNameWithoutExtension.Length])))
                     .ToList();
 
             // handle the orphan recordings where there are no records.
