@@ -329,7 +329,8 @@ namespace QuabeVia.Components.Pbx
                     {
                         RegistrationTooltip = "User Cancelled";
                         PbxStepResultLevel = PbxStepResultLevel.DefaultNeutral;
-                        RegisterState = PbxRegisterState.LoadingConfigurationCompleted;
+                        if (RegisterState != PbxRegisterState.Unregistered)
+                            RegisterState = PbxRegisterState.LoadingConfigurationCompleted;
                         return;
                     }
                     if (result.Result == PbxStepRegistrationResultCode.RegistrationDelayed)
