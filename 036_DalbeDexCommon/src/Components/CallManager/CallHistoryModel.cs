@@ -111,7 +111,13 @@ namespace DalbeDex.Common.Components.CallManager
             }
             set
             {
-                SetProperty(ref _callHistoryState, value);
+                if (SetProperty(ref _callHistoryState, value))
+                {
+                    RaisePropertyChanged(nameof(IsInitiated));
+                    RaisePropertyChanged(nameof(IsAnswered));
+                    RaisePropertyChanged(nameof(IsMissed));
+                    RaisePropertyChanged(nameof(IsAnsweredElsewhere));
+                }
             }
         }
 
