@@ -25,7 +25,8 @@ namespace DalbeDex.Common.Components.Services.PbxServices
             // Cancels the previous timer first so an earlier click cannot clear the flag set by
             // this one.
             _cts?.Cancel();
-            _cts = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            _cts = cts;
 
             IsExecutingClickAction = true;
 
@@ -34,10 +35,9 @@ namespace DalbeDex.Common.Components.Services.PbxServices
                 _cts.Token,
                 _ =>
                 {
-                    // Checks the field, not a captured token, so a callback from an older timer
-                    // stays inert once a newer click has replaced and cancelled nothing of its
-                    // own.
-                    if (!_cts.IsCancellationRequested)
+                    // Checks this click's own source, so a callback from an older timer that
+                    // still runs after its cancellation does not clear a newer click's flag.
+                    if (!cts.IsCancellationRequested)
                     {
                         IsExecutingClickAction = false;
                     }
