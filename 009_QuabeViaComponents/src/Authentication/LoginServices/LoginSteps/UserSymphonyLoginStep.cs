@@ -194,9 +194,9 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                 }
 
                 // If Data is empty, or its first item is not an AuthenticationResult, this cast
-                // gives null and the next line throws.
+                // gives null, which is reported the same as a blank auth token.
                 var authenticationResult = response.Data.FirstOrDefault() as AuthenticationResult;
-                if (string.IsNullOrEmpty(authenticationResult.AuthToken))
+                if (authenticationResult == null || string.IsNullOrEmpty(authenticationResult.AuthToken))
                 {
                     result.FailedReason = "Server returned blank auth token";
                     result.ResultCode = LoginStepResultCode.Failed;
@@ -240,9 +240,9 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
 
         protected override string GetCredentialMessage(string username, string symphonyToken)
         {
-            // The logged credential line holds only the partner token, and the username parameter
-            // is ignored.
-            return $"symphonyToken={symphonyToken}";
+            // The logged credential line tells only whether a partner token is present, and the
+            // username parameter is ignored.
+            return $"symphonyToken={(string.IsNullOrEmpty(symphonyToken) ? "<empty>" : "<present>")}";
         }
 
         protected override Dictionary<string, string> PrepareParameter(Dictionary<string, string> parameter, bool useOAuth2)
