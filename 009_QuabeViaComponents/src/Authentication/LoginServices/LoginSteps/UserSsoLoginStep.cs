@@ -181,11 +181,11 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
 		}
 
 		/// <summary>
-		/// The credential message carries the SSO token itself; the username argument is ignored.
+		/// The credential message tells only whether there is an SSO token; the username is ignored.
 		/// </summary>
 		protected override string GetCredentialMessage(string username, string ssoToken)
 		{
-			return $"ssoToken={ssoToken}";
+			return $"ssoToken={(string.IsNullOrEmpty(ssoToken) ? "<empty>" : "<present>")}";
 		}
 
 		protected override Dictionary<string, string> PrepareParameter(Dictionary<string, string> parameter,
