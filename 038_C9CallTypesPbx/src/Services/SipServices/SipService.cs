@@ -605,7 +605,7 @@ namespace C9CallTypes.Pbx.Services.SipServices
                     {
                         callModel1.DeviceTarget = result.Device;
                         _processorManager.CiscoProcessor.ResumeConferenceN(callModel1.CallExtension.Line,
-                            callModel2.UniqueCallIdentifier, sipInstance1?.LocalTag, sipInstance1?.RemoteTag, callModel1.UniqueCallIdentifier, sipInstance2?.LocalTag, sipInstance2?.RemoteTag);
+                            callModel1.UniqueCallIdentifier, sipInstance1?.LocalTag, sipInstance1?.RemoteTag, callModel2.UniqueCallIdentifier, sipInstance2?.LocalTag, sipInstance2?.RemoteTag);
                     }
                 });
 
