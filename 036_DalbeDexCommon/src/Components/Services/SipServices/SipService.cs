@@ -609,11 +609,8 @@ namespace DalbeDex.Common.Components.Services.SipServices
                     ExecuteResult = result =>
                     {
                         callModel1.DeviceTarget = result.Device;
-                        // Note the order of the call identifiers: callModel2's identifier is
-                        // passed together with instance1's tags, and callModel1's identifier
-                        // together with instance2's tags.
-                        _processorManager.CiscoProcessor.ResumeConferenceN(callModel1.CallExtension.Line, callModel2.UniqueCallIdentifier, instance1?.LocalTag,
-                                                                          instance1?.RemoteTag, callModel1.UniqueCallIdentifier, instance2?.LocalTag, instance2?.RemoteTag);
+                        _processorManager.CiscoProcessor.ResumeConferenceN(callModel1.CallExtension.Line, callModel1.UniqueCallIdentifier, instance1?.LocalTag,
+                                                                          instance1?.RemoteTag, callModel2.UniqueCallIdentifier, instance2?.LocalTag, instance2?.RemoteTag);
                     }
                 });
         }
