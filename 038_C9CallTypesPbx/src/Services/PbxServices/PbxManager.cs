@@ -701,8 +701,8 @@ namespace C9CallTypes.Pbx.Services.PbxServices
                     {
                         newAppearance.CallModel = callModel;
                         newAppearance.RefreshState();
-                        CloudHubService.AddButton(newAppearance);
                     }
+                    CloudHubService.AddButton(newAppearance);
                 }
             }
         }
