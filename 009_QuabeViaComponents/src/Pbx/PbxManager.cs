@@ -646,15 +646,14 @@ namespace QuabeVia.Components.Pbx
             else
             {
                 // Example: 2 appearances and id 5 generates three; only the one whose InstanceId
-                // is 5 gets the call and is added to CloudHub, the others stay empty and are not
-                // added to CloudHub here.
+                // is 5 gets the call, and all three are added to CloudHub.
                 for (var i = 0; i < appearanceId - count; i++)
                 {
                     var newAppearance = matchedExtension.GenerateAppearance();
+                    CloudHubService.AddButton(newAppearance);
                     if (newAppearance.InstanceId != appearanceId) continue;
                     newAppearance.CallModel = callModel;
                     newAppearance.RefreshState();
-                    CloudHubService.AddButton(newAppearance);
                 }
             }
         }
