@@ -355,7 +355,7 @@ namespace DrameNix.Common.Components.ConnectionAmountControl
                 compositeResultStatus.InternalConnectionStatus = ResultStatus.NoAvailableSpace;
             }
             // Uses greater-or-equal, so reaching exactly MaxButtons trips this check.
-            // Example: max 50 with 50 saved plus pending no longer passes.
+            // Example: max 50 with 50 saved plus pending does not pass.
             if (currentServerButtons.Count + pendingButtons.Count >= _userPreferenceCacheService.General.MaxButtons)
             {
                 compositeResultStatus.ExternalConnectionStatus = ResultStatus.MaxButtonLimitExceeded;
