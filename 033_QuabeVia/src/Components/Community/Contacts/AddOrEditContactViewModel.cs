@@ -205,7 +205,6 @@ namespace QuabeVia.Components.Community.Contacts
 
 		private async void SaveAsync()
 		{
-			var saved = false;
 			try
 			{
 				// the preferred phone is invalid, save all the numbers
@@ -238,7 +237,7 @@ namespace QuabeVia.Components.Community.Contacts
 					var existingContact = _contactsRepository.GetContact(ContactId.Value);
 					// When the stored contact is shared with anyone, the user must confirm,
 					// because the edit reaches every recipient. A cancelled or closed dialog
-					// (false or null) returns before the finally block sets _isSaved. The form
+					// (false or null) returns before _isSaved is set. The form
 					// then stays open and the unsaved-changes prompt still applies.
 					if ((existingContact.SharedToGroupIds.Any() || existingContact.SharedToUserIds.Any() || existingContact.FirmShared)
 						&& _dialogService.ShowDialog($"Confirm editing contact information for \"{existingContact.FullName}\"", "Changing this contact’s information will update it for everyone it’s currently shared with. Are you sure you want to continue?", DialogType.OkCancel) != true)
@@ -255,19 +254,12 @@ namespace QuabeVia.Components.Community.Contacts
 					MapSharedWith(contactToSave, existingContact as ContactInfo);
 					await _communityContactService.EditContact(contactToSave, false);
 				}
-				saved = true;
+				_isSaved = true;
+				CloseCommand.Execute(null);
 			}
 			catch (Exception ex)
 			{
 				_logService.Warn(ex);
-			}
-			finally
-			{
-				if (saved)
-				{
-					_isSaved = true;
-					CloseCommand.Execute(null);
-				}
 			}
 		}
 
