@@ -112,11 +112,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
             Task.Run(() =>
             {
-                RepeatUntilCancelled(() =>
-                {
-                    token.ThrowIfCancellationRequested();
-                    return RetryFailedUploads();
-                });
+                RepeatUntilCancelled(RetryFailedUploads, token);
             }, token);
         }
 
@@ -140,7 +136,7 @@ namespace QuabeVia.Components.ApiAnalytics
         /// _uploadRetryInterval interval and exponentially continuing for (# of tries)*(2^(attemptCount-1)). 
         /// The cycle repeats ad infinitum until the action returns true at which point the attempts and delay are reset.
         /// </summary>
-        private void RepeatUntilCancelled(Func<bool> action)
+        private void RepeatUntilCancelled(Func<bool> action, CancellationToken token)
         {
             var attempt = 1;
             while (true)
@@ -149,7 +145,7 @@ namespace QuabeVia.Components.ApiAnalytics
                 {
                     // Cancellation is checked only at the top of each pass. A cancel made during
                     // Thread.Sleep is seen only after the sleep ends.
-                    _cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                     double delay;
                     if (action.Invoke())
                     {
