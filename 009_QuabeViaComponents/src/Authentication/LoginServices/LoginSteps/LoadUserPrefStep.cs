@@ -407,7 +407,8 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     result.Retry = true;
                 }
             }
-            catch (TaskCanceledException exception)
+            catch (TaskCanceledException) when (cancellationTokenSource.IsCancellationRequested ||
+                                                localCancellationTokenSource.IsCancellationRequested)
             {
                 // Both tokens can end in TaskCanceledException. The caller's token is checked
                 // first, so a user cancel is reported as Cancelled even when the timeout has also
@@ -421,15 +422,6 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
                     result.RetryWithCache = !loadLocalCache;
                     var timeoutMessage = "user=" + userInfo?.UserName + " description=Load user preference timed out.";
                     return result.TimedOut(timeoutMessage, "Load User Preference", _vdiModeService.VdiMode);
-                }
-                else
-                {
-                    result.RetryWithCache = !loadLocalCache;
-                    result.ResultCode = LoginStepResultCode.Failed;
-                    result.FailedReason = $"User Cache exception occurred";
-                    result.LogMessage.Message = exception.Recurse().Message;
-                    result.LogMessage.Exception = exception;
-                    result.LogMessage.TraderLogLevel = TraderLogLevel.Error;
                 }
             }
             catch (LoginInvalidDataException exception)
