@@ -453,12 +453,9 @@ namespace QuabeVia
             {
                 _loadTimers[vcname].Enabled = false;
                 _loadTimers[vcname].Dispose();
-                _loadTimers[vcname] = new Timer();
             }
-            else
-            {
-                _loadTimers[vcname] = new Timer();
-            }
+
+            _loadTimers[vcname] = new Timer();
 
             var pushToTalk = true;
             _loadTimers[vcname].Interval = Convert.ToDouble(rate);
