@@ -15,10 +15,9 @@ namespace DrameNix.Common.Behavior
         public static readonly DependencyProperty NoiseReductionChangedCommandProperty = DependencyProperty.Register(nameof(NoiseReductionChangedCommand), typeof(ICommand), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(ICommand)));
         public static readonly DependencyProperty NoiseReductionProperty = DependencyProperty.Register(nameof(NoiseReduction), typeof(object), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(object), PropertyChangedCallback));
         /// <summary>
-        /// Device shares the same change callback as NoiseReduction; only NoiseReduction changes
-        /// are passed on to UpdateValue.
+        /// Device has no change callback; it is only read when NoiseReduction changes.
         /// </summary>
-        public static readonly DependencyProperty DeviceDependencyProperty = DependencyProperty.Register(nameof(Device), typeof(object), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(object), PropertyChangedCallback));
+        public static readonly DependencyProperty DeviceDependencyProperty = DependencyProperty.Register(nameof(Device), typeof(object), typeof(OnNoiseReductionChangedToInvokeCommandBehavior), new PropertyMetadata(default(object)));
 
         public ICommand NoiseReductionChangedCommand
         {
@@ -40,11 +39,6 @@ namespace DrameNix.Common.Behavior
 
         private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e.Property == DeviceDependencyProperty)
-            {
-                return;
-            }
-
             ((OnNoiseReductionChangedToInvokeCommandBehavior)d).UpdateValue(e.OldValue, e.NewValue);
         }
 
