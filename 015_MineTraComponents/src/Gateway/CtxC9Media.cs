@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reactive.Linq;
 using System.Runtime.InteropServices;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
@@ -327,23 +326,6 @@ namespace MineTra.Components.Gateway
             public int Command { get; set; }
             public bool EnableDebug { get; set; }
         }
-        private sealed class ExactTypeBinder : SerializationBinder
-        {
-            private readonly Type m_type;
-            public ExactTypeBinder(Type type)
-            {
-                m_type = type;
-            }
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type type = Type.GetType(typeName + ", " + assemblyName);
-                if (type != null && (type == m_type || (type.IsValueType && (type.Assembly == m_type.Assembly || type.Assembly == typeof(object).Assembly))))
-                {
-                    return type;
-                }
-                throw new SerializationException("Type not allowed: " + typeName);
-            }
-        }
 
         public int GetMaxSize()
         {
@@ -620,7 +602,7 @@ namespace MineTra.Components.Gateway
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 MemoryStream ms = new MemoryStream(buffer);
-                bf.Binder = new ExactTypeBinder(objType);
+                bf.Binder = new VdiVirtualChannel.ExpectedTypeBinder(objType);
                 object obj = bf.Deserialize(ms);
                 return obj;
             }

@@ -53,7 +53,7 @@ namespace MineTra.Components.Gateway
         /// <summary>
         /// Restricts binary deserialization to the expected type and plain value types
         /// </summary>
-        private sealed class ExpectedTypeBinder : SerializationBinder
+        internal sealed class ExpectedTypeBinder : SerializationBinder
         {
             private readonly Type _expectedType;
 
