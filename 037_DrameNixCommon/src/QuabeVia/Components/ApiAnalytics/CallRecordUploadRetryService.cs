@@ -98,11 +98,7 @@ namespace QuabeVia.Components.ApiAnalytics
             // The token only stops the task from starting. A running loop exits when it sees the
             // cancellation inside RepeatUntilCancelled.
             var token = _cancellationTokenSource.Token;
-            Task.Run(() => RepeatUntilCancelled(() =>
-            {
-                token.ThrowIfCancellationRequested();
-                return RetryFailedUploads();
-            }), token);
+            Task.Run(() => RepeatUntilCancelled(RetryFailedUploads, token), token);
         }
 
         public bool RecordingServerAvailable
@@ -123,14 +119,14 @@ namespace QuabeVia.Components.ApiAnalytics
         /// result doubles the wait, up to five steps, and then the sequence starts over. With 3000
         /// ms the waits are 3, 6, 12, 24 and 48 seconds, then 3 again.
         /// </summary>
-        private void RepeatUntilCancelled(Func<bool> action)
+        private void RepeatUntilCancelled(Func<bool> action, CancellationToken token)
         {
             var currentRetryCount = 1;
             while (true)
             {
                 try
                 {
-                    _cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                     double retryInterval;
                     var success = action.Invoke();
 
