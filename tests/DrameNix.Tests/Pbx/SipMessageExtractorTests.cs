@@ -9,21 +9,22 @@ namespace DrameNix.Tests.Pbx
 {
     public class SipMessageExtractorTests
     {
-        /// <summary>The SIP engine as the extractors see it: header values per line and the raw message of a line.</summary>
+        /// <summary>The SIP engine as the extractors see it: header values per line and per connection, and the raw message of a line.</summary>
         public class Engine : DispatchProxy
         {
-            public Dictionary<string, string> Headers = new Dictionary<string, string>();
+            public Dictionary<string, string> Headers = new Dictionary<string, string>(), ConnHeaders = new Dictionary<string, string>();
             public string Message = string.Empty;
 
             protected override object Invoke(MethodInfo method, object[] args) => method.Name switch
             {
                 "GetSIPHeaderValueLine" => Headers.TryGetValue((string)args[0], out var value) ? value : string.Empty,
+                "GetSIPHeaderValueConn" => ConnHeaders.TryGetValue((string)args[0], out var value) ? value : string.Empty,
                 "GetSIPMessageLine" => Message,
                 _ => null
             };
         }
 
-        private static (ICAbtoPhoneClass, Engine) NewEngine()
+        internal static (ICAbtoPhoneClass, Engine) NewEngine()
         {
             var phone = DispatchProxy.Create<ICAbtoPhoneClass, Engine>();
             return (phone, (Engine)(object)phone);
