@@ -27,19 +27,11 @@ namespace DrameNix.Tests.CloudDialTone
 {
     public class CdtMendTests
     {
-        /// <summary>The class built by its constructor with the services given, a stand-in for each other one.</summary>
-        private static T Build<T>(params object[] given)
-        {
-            var ctor = typeof(T).GetConstructors().Single();
-            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
-                ?? typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
-        }
-
         [Fact]
         public void AnExtensionUnsubscribedBeforeItRegisteredTellsTheManagerWhenItRegisters()
         {
             var manager = Fake.Of<ICdtManager>();
-            var extension = Build<CdtExtensionModel>(manager, new CdtUserExtension { ExtensionNumber = "4001", RecordingOption = RecordingOption.RecordingOff });
+            var extension = Fake.Build<CdtExtensionModel>(manager, new CdtUserExtension { ExtensionNumber = "4001", RecordingOption = RecordingOption.RecordingOff });
 
             extension.UnSubscribe();
             extension.UpdateRegistrationStatus(true);
@@ -54,7 +46,7 @@ namespace DrameNix.Tests.CloudDialTone
             var manager = Fake.Of<ICdtManager>((n, a) => n == "get_Extensions" ? new List<ICdtExtensionViewModel>() : null);
             var speedDial = Fake.Of<ICdtSpeedDialViewModel>((n, a) => n switch { "get_Contact" => contact, "get_ButtonLabel" => "Desk B", "get_CdtManager" => manager, _ => null });
 
-            var settings = Build<CdtSpeedDialSettings>(speedDial, Fake.Of<IUserInfoCacheService>((n, a) => n == "get_Value" ? new UserInfo() : null),
+            var settings = Fake.Build<CdtSpeedDialSettings>(speedDial, Fake.Of<IUserInfoCacheService>((n, a) => n == "get_Value" ? new UserInfo() : null),
                 Fake.Of<C9CloudHub.Contracts.Services.ICloudHubService>((n, a) => n == "GetDevices" ? new C9CloudHub.Contracts.Device.ICloudHubDeviceController[0] : null),
                 Fake.Of<C9CallTypes.Group.Contracts.IGroupStore>((n, a) => n == "get_Groups" ? new List<C9CallTypes.Group.Contracts.IGroupDialPadItem>() : null));
 
@@ -99,7 +91,7 @@ namespace DrameNix.Tests.CloudDialTone
             var extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n == "get_IHoldRecallEnabled" ? true : null);
             var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new DrameNix.Common.Components.UserPreferences.General() : null);
             var manager = Fake.Of<ICdtManager>((n, a) => n == "get_PrivacyService" ? Fake.Of<DrameNix.Common.IPrivacyService>() : null);
-            var line = Build<CdtExtensionAppearanceModel>(manager, extension, preferences, new CdtAppearance { C9RefNum = "CDT_6_1" }, 1);
+            var line = Fake.Build<CdtExtensionAppearanceModel>(manager, extension, preferences, new CdtAppearance { C9RefNum = "CDT_6_1" }, 1);
             line.State = CdtState.Idle;
             line.State = CdtState.IHold;
 

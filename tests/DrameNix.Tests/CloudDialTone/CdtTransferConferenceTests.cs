@@ -195,9 +195,9 @@ namespace DrameNix.Tests.CloudDialTone
 
             var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : n == "get_Pbx" ? new DrameNix.Common.Components.UserPreferences.Pbx() : null);
             var extension = Fake.Of<ICdtExtensionViewModel>((n, a) => n is "get_IsProvisioned" or "get_IsRegistered" ? true : n == "get_ExtensionNumber" ? "4002" : null);
-            var (lineOne, lineTwo) = (Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_1" }, 1),
-                Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_2" }, 2));
-            var parser = Build<CdtSoParsingService>(store, gateway, preferences);
+            var (lineOne, lineTwo) = (Fake.Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_1" }, 1),
+                Fake.Build<CdtExtensionAppearanceModel>(manager, store, gateway, preferences, extension, new DrariRia.Dto.CdtAppearance { C9RefNum = "CDT_41_2" }, 2));
+            var parser = Fake.Build<CdtSoParsingService>(store, gateway, preferences);
             foreach (var line in new[] { lineOne, lineTwo })
             {
                 (line.Me, line.ActivePeersFromSoSession) = (new Session { Pid = "me" }, new Session[0]);
@@ -229,14 +229,6 @@ namespace DrameNix.Tests.CloudDialTone
             var well = Assert.IsType<CloudDialToneCallWellItem>(new CloudDialToneCallWellStrategy(null, manager, null, null, null).Generate(null, connections.GetAllConnections(), AudioDeviceTarget.LeftHandset));
             Assert.Same(legOne, well.LineAppearance);
             Assert.Empty(well.LegList);
-        }
-
-        /// <summary>The class built by its constructor with the services given, a stand-in for each other one.</summary>
-        private static T Build<T>(params object[] given)
-        {
-            var ctor = typeof(T).GetConstructors().Single();
-            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
-                ?? typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace DrameNix.Tests.Components
@@ -19,6 +20,14 @@ namespace DrameNix.Tests.Components
         }
 
         public static List<(string Name, object[] Args)> CallsOf(object proxy) => ((Fake)proxy).Calls;
+
+        /// <summary>The class built by its constructor with the services given, a stand-in for each other one.</summary>
+        public static T Build<T>(params object[] given)
+        {
+            var ctor = typeof(T).GetConstructors().Single();
+            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
+                ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+        }
 
         protected override object Invoke(MethodInfo method, object[] args)
         {

@@ -20,15 +20,6 @@ namespace DrameNix.Tests.Intercom
 {
     public class IntercomMendTests
     {
-        // Builds T through its one constructor from the given fakes, and a fake for every other argument.
-        private static T Build<T>(params object[] given)
-        {
-            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
-            var ctor = typeof(T).GetConstructors().Single();
-            return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
-                ?? of.MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
-        }
-
         [Fact]
         public void A_single_press_on_an_idle_intercom_asks_for_its_connection_at_once()
         {
@@ -39,7 +30,7 @@ namespace DrameNix.Tests.Intercom
                 return null;
             });
             var tasks = Fake.Of<ITaskFactory>((name, args) => name == "Delay" ? new TaskCompletionSource<bool>().Task : null);
-            var intercom = Build<IntercomViewModel>(store, gateway, tasks);
+            var intercom = Fake.Build<IntercomViewModel>(store, gateway, tasks);
             intercom.InitializeUserInterface(new UserInfo(), new ButtonArr { C9RefNum = "icm1" });
             typeof(IntercomViewModelBase).GetProperty(nameof(IntercomViewModelBase.State)).SetValue(intercom, IntercomState.Idle);
             typeof(IntercomViewModel).GetProperty(nameof(IntercomViewModel.ClickHandlerMode)).SetValue(intercom, ClickHandlerMode.Standard);
@@ -53,7 +44,7 @@ namespace DrameNix.Tests.Intercom
         public void The_directory_search_finds_a_user_by_a_capitalised_name()
         {
             var me = Fake.Of<IUserInfoCacheService>((name, args) => name == "get_Value" ? new UserInfo { UserName = "me" } : null);
-            var service = Build<DynamicIntercomUserService>(me);
+            var service = Fake.Build<DynamicIntercomUserService>(me);
             typeof(DynamicIntercomUserService).GetField("_allUsers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service,
                 new List<DynamicIntercomUser> { new DynamicIntercomUser { UserName = "bob", FirstName = "Bob", LastName = "Brown" } });
 
@@ -65,7 +56,7 @@ namespace DrameNix.Tests.Intercom
         [Fact]
         public void Logging_on_again_after_a_log_off_whose_sip_buttons_did_not_reload_sets_up_no_speed_dials()
         {
-            var service = Build<DynamicIntercomService>();
+            var service = Fake.Build<DynamicIntercomService>();
             service.OnLogOff();
 
             service.OnLogin();

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using C9ButtonBoard.Contracts.Services.ButtonBoardConfiguration;
@@ -21,20 +20,13 @@ namespace DrameNix.Tests.SignIn
     /// <summary>Login steps, data and state built by their own constructors over fakes of the services they take.</summary>
     public class LoginStepMendTests
     {
-        private static T Built<T>(params object[] given)
-        {
-            var ctor = typeof(T).GetConstructors().Single();
-            return (T)ctor.Invoke(ctor.GetParameters()
-                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
-        }
-
         // A request that ends cancelled while neither the user nor the step's time-out cancelled
         // it (an HTTP client's own time-out) fails the preferences step instead of passing it.
         [Fact]
         public async Task A_cancelled_request_that_nobody_cancelled_fails_the_preferences_step()
         {
             var data = Fake.Of<ILoginDataManager>((name, _) => name == "LoadUserPreferenceDataAsync" ? Task.FromException<StatusResponse<UserPref>>(new TaskCanceledException()) : null);
-            var step = Built<LoadUserPrefStep>(data);
+            var step = Fake.Build<LoadUserPrefStep>(data);
 
             var result = await step.StartAsync<UserInfo>(false, TimeSpan.FromSeconds(30), Fake.Of<ILoginStateContextPublisher>(), new CancellationTokenSource(), new UserInfo());
 
@@ -49,7 +41,7 @@ namespace DrameNix.Tests.SignIn
             var boards = Fake.Of<IButtonBoardPreferenceService>((name, _) => Task.FromResult(new StatusResponse<DrariRia.Dto.ButtonBoard> { Status = 200, Data = new DrariRia.Dto.ButtonBoard[0] }));
             var cache = Fake.Of<IButtonBoardPreferenceCacheService>();
 
-            await Built<LoginDataManager>(boards, cache).LoadButtonBoardDataAsync(false, new CancellationTokenSource());
+            await Fake.Build<LoginDataManager>(boards, cache).LoadButtonBoardDataAsync(false, new CancellationTokenSource());
 
             Assert.Null(Fake.CallsOf(cache).Single(c => c.Name == "InitData").Args[0]);
         }
