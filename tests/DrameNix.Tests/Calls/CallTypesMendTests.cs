@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using C9CallTypes.Group;
 using C9CallTypes.Group.Services;
@@ -63,13 +61,7 @@ namespace DrameNix.Tests.Calls
             });
             var buttonStore = Fake.Of<IButtonStore>((n, a) => n == "get_Buttons" ? new List<IButtonDialPadItem>() : null);
             var protobuf = Fake.Of<IProtobufService>((n, a) => n == "PutAsync" ? Task.FromResult(new StatusResponse<BroadcastGroup> { Status = 200 }) : null);
-            var known = new Dictionary<Type, object>
-            {
-                [typeof(IUserPreferenceCacheService)] = prefs, [typeof(IButtonStore)] = buttonStore, [typeof(IProtobufService)] = protobuf
-            };
-            var ctor = typeof(GroupStore).GetConstructors().Single();
-            var store = (GroupStore)ctor.Invoke(ctor.GetParameters()
-                .Select(p => known.TryGetValue(p.ParameterType, out var v) ? v : DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var store = Fake.Build<GroupStore>(prefs, buttonStore, protobuf);
             store.SetupBroadcastGroups();
             var group = (GroupModel)store.Groups[0];
 
@@ -84,8 +76,7 @@ namespace DrameNix.Tests.Calls
         [Fact]
         public void ClosingTheUnsavedChangesDialogWithoutAnAnswerKeepsTheGroupsPage()
         {
-            var ctor = typeof(GroupsViewModel).GetConstructors().Single();
-            var page = (GroupsViewModel)ctor.Invoke(ctor.GetParameters().Select(p => DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var page = Fake.Build<GroupsViewModel>();
             page.IsDirty = true;
 
             Assert.False(page.OnUnloaded());

@@ -18,11 +18,8 @@ namespace DrameNix.Tests.Calls
         [Fact]
         public void AShoutDownTalkingWhenTheLinkComesUpReportsItsNextState()
         {
-            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
-            var ctor = typeof(ShoutDownViewModel).GetConstructors().Single();
             var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_AudioSpkr" ? new AudioSpkr() : null);
-            var shout = (ShoutDownViewModel)ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType == typeof(IUserPreferenceCacheService)
-                ? preferences : of.MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var shout = Fake.Build<ShoutDownViewModel>(preferences);
             shout.Button = new ButtonArr { Id = 4, C9RefNum = "sd1" };
             shout.ButtonLabel = "Desk";
             var manager = Fake.Of<IRemoteControllerManager>((name, args) => name == "CanSend" ? true : null);

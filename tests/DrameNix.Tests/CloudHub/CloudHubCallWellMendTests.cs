@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using C9CallTypes.Composite.Contracts;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
@@ -56,15 +53,7 @@ namespace DrameNix.Tests.CloudHub
         public void TheHighSpeedModeReadsAsUnknownBeforeTheHubControllerIsCreated()
         {
             var log = Fake.Of<ILogService>();
-            var real = new Dictionary<Type, object>
-            {
-                [typeof(ILogService)] = log,
-                [typeof(ICloudHubStorage)] = new CloudHubStorage(),
-                [typeof(ICloudHubModeFactory)] = new CloudHubModeFactory(log),
-            };
-            var service = (CloudHubService)Activator.CreateInstance(typeof(CloudHubService), typeof(CloudHubService).GetConstructors().Single().GetParameters()
-                .Select(p => real.TryGetValue(p.ParameterType, out var o) ? o : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null }))
-                .ToArray());
+            var service = Fake.Build<CloudHubService>(log, new CloudHubStorage(), new CloudHubModeFactory(log));
 
             Assert.Null(service.CurrentCloudHubHighSpeedMode);
         }

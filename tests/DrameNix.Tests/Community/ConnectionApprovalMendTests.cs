@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.RestCall;
@@ -31,10 +29,7 @@ namespace DrameNix.Tests.Community
                 ? Task.FromResult(new StatusResponse<ApprovalRequestResponse> { Status = 200, Data = new[] { new ApprovalRequestResponse { Status = "APPROVED" } } }) : null);
             var invitations = Fake.Of<IInvitationService>((name, _) => name == "SetupButton" ? Task.FromResult<ButtonArr>(null) : null);
             var users = Fake.Of<IUserInfoCacheService>((name, _) => name == "get_Value" ? new UserInfo { ButtonArr = new List<ButtonArr>() } : null);
-            var given = new object[] { rest, invitations, users };
-            var ctor = typeof(ButtonConnectionManager).GetConstructors().Single();
-            var manager = (ButtonConnectionManager)ctor.Invoke(ctor.GetParameters()
-                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var manager = Fake.Build<ButtonConnectionManager>(rest, invitations, users);
 
             await manager.RequestApproval(Fake.Of<IConnectionPage>(), connection);
 

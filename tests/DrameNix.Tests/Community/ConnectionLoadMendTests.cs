@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.RestCall;
@@ -32,10 +30,7 @@ namespace DrameNix.Tests.Community
             var tasks = Fake.Of<ITaskFactory>((name, args) => name == "WhenAll" ? Task.WhenAll((Task[])args[0]) : null);
             var users = Fake.Of<IUserInfoCacheService>((name, _) => name == "get_Value" ? new UserInfo { ButtonArr = new List<ButtonArr>() } : null);
             var pages = Fake.Of<IPaginationService>((name, _) => name == "get_Pages" ? new IPage[0] : null);
-            var given = new object[] { rest, protobuf, tasks, users, pages };
-            var ctor = typeof(ButtonConnectionManager).GetConstructors().Single();
-            var manager = (ButtonConnectionManager)ctor.Invoke(ctor.GetParameters()
-                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var manager = Fake.Build<ButtonConnectionManager>(rest, protobuf, tasks, users, pages);
 
             Assert.True(await manager.LoadAsync(false, null));
         }

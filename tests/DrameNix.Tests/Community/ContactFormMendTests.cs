@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.Core;
 using DrameNix.Common.Community;
@@ -20,16 +18,11 @@ namespace DrameNix.Tests.Community
     {
         private static AddOrEditContactViewModel Form(Func<string, object[], object> contactService)
         {
-            var given = new object[]
-            {
+            return Fake.Build<AddOrEditContactViewModel>(
                 Fake.Of<ICommunityContactService>((name, args) => name == "get_ShareContactTargetsAvailable" ? new IShareContactTarget[0] : contactService(name, args)),
                 Fake.Of<IPaginationService>((name, _) => name == "GetSelectablePages" ? new IConnectionPage[0] : null),
                 Fake.Of<ISpeedDialExtensionManagerFactory>((name, _) => name == "GetOutBoundExtensions" ? new[] { "200" } : null),
-                Fake.Of<IUserInfoCacheService>((name, _) => name == "get_Value" ? new UserInfo { UserName = "ann" } : null)
-            };
-            var ctor = typeof(AddOrEditContactViewModel).GetConstructors().Single();
-            return (AddOrEditContactViewModel)ctor.Invoke(ctor.GetParameters()
-                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+                Fake.Of<IUserInfoCacheService>((name, _) => name == "get_Value" ? new UserInfo { UserName = "ann" } : null));
         }
 
         // A new contact whose saving fails keeps the form open with what was typed.

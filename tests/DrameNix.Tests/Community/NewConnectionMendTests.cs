@@ -1,6 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Linq;
-using System.Reflection;
 using DrameNix.Common.Components.ConnectionAmountControl;
 using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Models.Groups;
@@ -21,10 +19,7 @@ namespace DrameNix.Tests.Community
         {
             var counts = Fake.Of<IConnectionCountController>((name, _) => name == "GetStatus" ? ResultStatus.ShoutDownLimitExceeded : null);
             var pages = Fake.Of<IPaginationService>((name, _) => name == "GetSelectablePages" ? new IConnectionPage[0] : null);
-            var given = new object[] { counts, pages };
-            var ctor = typeof(NewConnectionViewModel).GetConstructors().Single();
-            var dialog = (NewConnectionViewModel)ctor.Invoke(ctor.GetParameters()
-                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var dialog = Fake.Build<NewConnectionViewModel>(counts, pages);
             var desk = new Group { FirmId = 7, GroupId = 1, GroupName = "Desk" };
             var sales = new Group { FirmId = 7, GroupId = 2, GroupName = "Sales" };
 

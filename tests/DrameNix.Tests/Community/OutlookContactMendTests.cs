@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using DalbeDex.Common.Components.Services.DirectoryServices;
 using DrameNix.Common.Community;
@@ -19,10 +17,7 @@ namespace DrameNix.Tests.Community
         public async Task An_outlook_contact_that_is_not_created_gets_no_speed_dial()
         {
             var repository = Fake.Of<IContactsRepository>((name, _) => name == "AddContact" ? Task.FromResult(-1L) : null);
-            var given = new object[] { repository };
-            var ctor = typeof(CommunityContactService).GetConstructors().Single();
-            var service = (CommunityContactService)ctor.Invoke(ctor.GetParameters()
-                .Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType) ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var service = Fake.Build<CommunityContactService>(repository);
             var contact = new ContactInfo { FirstName = "Ann", LastName = "Lee", BusinessPhone = "2125550100", IsOutlook = true };
 
             await service.AddContactToPage(Fake.Of<IConnectionPage>(), new ContactInfoWrapper(contact, null, true));

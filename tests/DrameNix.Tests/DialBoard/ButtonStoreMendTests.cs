@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using System.Threading;
 using C9ButtonBoard.Contracts.Modes;
 using C9ButtonBoard.Contracts.Services;
@@ -23,12 +21,7 @@ namespace DrameNix.Tests.DialBoard
         {
             var board = Fake.Of<IButtonBoardService>((name, args) => name == "get_Factory"
                 ? Fake.Of<IButtonBoardModeFactory>((n, a) => n == "get_CurrentMode" ? Fake.Of<IButtonBoardMode>() : null) : null);
-            var ctorArgs = typeof(ButtonStore).GetConstructors()[0].GetParameters().Select(p =>
-                p.ParameterType == typeof(IConnectionStore) ? new ConnectionStore()
-                : p.ParameterType == typeof(IConcurrentActionQueueFactory) ? new ConcurrentActionQueueFactory()
-                : p.ParameterType == typeof(IButtonBoardService) ? board
-                : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray();
-            var store = (ButtonStore)Activator.CreateInstance(typeof(ButtonStore), ctorArgs);
+            var store = Fake.Build<ButtonStore>(new ConnectionStore(), new ConcurrentActionQueueFactory(), board);
 
             using var applying = new ManualResetEventSlim();
             using var added = new ManualResetEventSlim();

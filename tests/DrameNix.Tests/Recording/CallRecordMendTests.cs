@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.ActivityRecord;
@@ -49,12 +47,7 @@ namespace DrameNix.Tests.Recording
             var stop = new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "stop", CrEvent = "UserRelease", UcId = "u", Ts = "1", File = "svc-alice-1" };
             var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
             var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? new[] { stop } : null);
-            var ctor = typeof(ShoutRingDownCallRecordService).GetConstructors().Single();
-            var service = (ShoutRingDownCallRecordService)ctor.Invoke(ctor.GetParameters().Select(p =>
-                p.ParameterType == typeof(IUserInfoCacheService) ? user
-                : p.ParameterType == typeof(IDbActivityRecordService) ? records
-                : p.ParameterType == typeof(IEventAggregator) ? new EventAggregator()
-                : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var service = Fake.Build<ShoutRingDownCallRecordService>(user, records, new EventAggregator());
             var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
 
             Assert.True(service.Process(item, new List<UniversalActivityRecord> { stop }, out var record));

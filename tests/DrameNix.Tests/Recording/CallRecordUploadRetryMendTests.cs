@@ -18,11 +18,7 @@ namespace DrameNix.Tests.Recording
             var database = Fake.Of<IDatabaseQueueManager>((name, args) =>
                 name != "Query" ? null : ((string)args[0]).StartsWith("SELECT EXISTS") ? new[] { 1 } : new int[0]);
             var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { RecordingStorage = "Local" } : null);
-            var ctor = typeof(CallRecordUploadRetryService).GetConstructors().Single();
-            var service = (CallRecordUploadRetryService)ctor.Invoke(ctor.GetParameters().Select(p =>
-                p.ParameterType == typeof(IDatabaseQueueManager) ? database
-                : p.ParameterType == typeof(IUserPreferenceCacheService) ? preferences
-                : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var service = Fake.Build<CallRecordUploadRetryService>(database, preferences);
             var calls = Fake.CallsOf(database);
             int Resets() { lock (calls) return calls.Count(c => c.Name == "ExecuteNonQuery" && c.Args[0] is string sql && sql.Contains("UploadTries = 0")); }
 

@@ -28,13 +28,7 @@ namespace DrameNix.Tests.Recording
             var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
             var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics() : null);
             var database = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? records.Where(r => r.UcId == (string)args[0] && r.Ts == (string)args[1]).ToArray() : null);
-            var ctor = typeof(PbxCallRecordService).GetConstructors().Single();
-            var service = (PbxCallRecordService)ctor.Invoke(ctor.GetParameters().Select(p =>
-                p.ParameterType == typeof(IUserInfoCacheService) ? user
-                : p.ParameterType == typeof(IUserPreferenceCacheService) ? preferences
-                : p.ParameterType == typeof(IDbActivityRecordService) ? database
-                : p.ParameterType == typeof(IEventAggregator) ? new EventAggregator()
-                : typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var service = Fake.Build<PbxCallRecordService>(user, preferences, database, new EventAggregator());
             var item = new RecordingFileQueueItem { Path = "vc-alice-5-1.opus", FileBytes = new byte[] { 1 } };
 
             Assert.True(service.Process(item, records.ToList(), out var record));

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading.Tasks;
 using C9CallTypes.ShoutDown;
 using C9CallTypes.ShoutDown.AdvancedSettings;
@@ -25,10 +24,7 @@ namespace DrameNix.Tests.ShoutDown
                 return Task.FromResult(new StatusResponse<userButtonArrList> { Status = 200 });
             });
             var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_AudioSpkr" ? new AudioSpkr() : null);
-            var given = new object[] { server, preferences, new EventAggregator() };
-            var ctor = typeof(ShoutDownViewModel).GetConstructors().Single();
-            var shout = (ShoutDownViewModel)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
-                ?? typeof(Fake).GetMethod(nameof(Fake.Of)).MakeGenericMethod(p.ParameterType).Invoke(null, new object[] { null })).ToArray());
+            var shout = Fake.Build<ShoutDownViewModel>(server, preferences, new EventAggregator());
             shout.InitializeUserInterface(new UserInfo(), new ButtonArr { C9RefNum = "sd1", ButtonLabel = "Desk", ListenOnly = true });
             var settings = new ShoutListenOnlySettings(shout) { Label = " ", Float = true };
 

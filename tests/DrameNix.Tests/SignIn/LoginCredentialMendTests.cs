@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using DrameNix.Common.Components.Core;
@@ -22,9 +20,7 @@ namespace DrameNix.Tests.SignIn
         {
             var rest = Fake.Of<IRestCallService>((name, _) => name == "get_ConnectionProvider" ? Fake.Of<IConnectionProvider>() : null);
             var network = Fake.Of<INetworkConnectivityService>((name, _) => name == "IsNetworkAvailable" ? true : null);
-            var ctor = typeof(UserSsoLoginStep).GetConstructors().Single();
-            var step = (UserSsoLoginStep)ctor.Invoke(ctor.GetParameters().Select(p =>
-                p.ParameterType == typeof(IRestCallService) ? rest : p.ParameterType == typeof(INetworkConnectivityService) ? network : DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+            var step = Fake.Build<UserSsoLoginStep>(rest, network);
             var cancelled = new CancellationTokenSource();
             cancelled.Cancel();
 
