@@ -26,7 +26,14 @@ namespace DrameNix.Tests.Components
         {
             var ctor = typeof(T).GetConstructors().Single();
             return (T)ctor.Invoke(ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
-                ?? DispatchProxy.Create(p.ParameterType, typeof(Fake))).ToArray());
+                ?? StandIn(p.ParameterType)).ToArray());
+        }
+
+        // A service whose members name WPF types cannot be faked here: it gets none.
+        private static object StandIn(Type type)
+        {
+            try { return DispatchProxy.Create(type, typeof(Fake)); }
+            catch (System.IO.FileNotFoundException) { return null; }
         }
 
         protected override object Invoke(MethodInfo method, object[] args)

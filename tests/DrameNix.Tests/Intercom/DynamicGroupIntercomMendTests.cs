@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 using C9CallTypes.Intercom.Wpf.CallWellDialPad;
 using DrameNix.Tests.Components;
@@ -22,16 +20,7 @@ namespace DrameNix.Tests.Intercom
                 if (n == "OnGroupDynamicIntercomCall") called = (IList<IDynamicIntercomUser>)a[0];
                 return null;
             });
-            var of = typeof(Fake).GetMethod(nameof(Fake.Of));
-            var ctor = typeof(CallWellDynamicGroupIntercomDialPadItem).GetConstructors().Single();
-            // Some services name WPF types, which do not load here; the call takes none of them.
-            object Part(Type type)
-            {
-                try { return of.MakeGenericMethod(type).Invoke(null, new object[] { null }); }
-                catch (TargetInvocationException) { return null; }
-            }
-            var dialPad = (CallWellDynamicGroupIntercomDialPadItem)ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType == typeof(IDynamicIntercomUserService) ? userService
-                : Part(p.ParameterType)).ToArray());
+            var dialPad = Fake.Build<CallWellDynamicGroupIntercomDialPadItem>(userService);
             var users = Enumerable.Range(1, 49).Select(i => Fake.Of<IDynamicIntercomUser>((n, a) => n switch
             {
                 "get_UserName" => $"user{i}", "get_IsSelectable" => true, _ => null
