@@ -4,7 +4,7 @@ namespace DrameNix.Common.FeatureFlags {
     /// </summary>
     public enum EnabledFeatures {
         None, //zero is always None
-        c9T10608, //C9T-10608
-        C9T10607 //C9T-10607
+        c9T10608,
+        C9T10607
     }
 }
