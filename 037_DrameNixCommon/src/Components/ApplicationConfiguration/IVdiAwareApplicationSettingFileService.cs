@@ -18,7 +18,7 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
     // In this case, no overriding happens.
 
 
-    //  OverrideMode between Traders and Cloudhubs: TVK-88453
+    //  OverrideMode between Traders and Cloudhubs
     //
     //  Scenarios List
     //  Trader in thick or thin mode connected to cloudhub in L2S mode => 'Do VDI in mode' reports '0' and OverrideMode 'NotRequired'  
