@@ -112,7 +112,7 @@ namespace DrameNix.Common.Compliance
                     // since a multi-set callback has no single "filename" entry.
                     var filename = c9Ref == null 
                                         ? GetRecordingEntry(callBackData, "filename") 
-                                        : GetRecordingEntry(callBackData, (string)c9Ref);
+                                        : GetRecordingEntry(callBackData, c9Ref);
                     
                     nameData.Add("filename", filename);
                     nameData.Add("buttonMuted", GetRecordingEntry(callBackData, "buttonMuted", c9Ref));
