@@ -26,12 +26,12 @@ namespace DrameNix.Common.DialPadState.CloudHub
             {
                 var offset = value.Length - size + 1;
                 var valueBuffer = value.Substring(offset, value.Length - offset);
-                labelPacketBytes = Encoding.ASCII.GetBytes(valueBuffer as string);
+                labelPacketBytes = Encoding.ASCII.GetBytes(valueBuffer);
             }
             else
             {
                 // A null value yields an all-zero field.
-                labelPacketBytes = Encoding.ASCII.GetBytes(value as string ?? string.Empty);
+                labelPacketBytes = Encoding.ASCII.GetBytes(value ?? string.Empty);
             }
 
             return CopyInto(fullPacket, labelPacketBytes);
