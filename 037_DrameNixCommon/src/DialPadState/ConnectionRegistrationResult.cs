@@ -60,8 +60,7 @@ namespace DrameNix.Common.DialPadState
                 builder.AppendLine("ToRelease:");
                 foreach (var connection in ToRelease)
                 {
-                    // The cast throws if a connection does not also implement ILogInfo.
-                    builder.AppendLine(((ILogInfo)connection).GenerateLog(identifier));
+                    builder.AppendLine(connection.GenerateLog(identifier));
                 }
             }
             else
@@ -74,7 +73,7 @@ namespace DrameNix.Common.DialPadState
                 builder.AppendLine("ToHold:");
                 foreach (var connection in ToHold)
                 {
-                    builder.AppendLine(((ILogInfo)connection).GenerateLog(identifier));
+                    builder.AppendLine(connection.GenerateLog(identifier));
                 }
             }
             else
@@ -85,7 +84,7 @@ namespace DrameNix.Common.DialPadState
             if (DialPadResult != null)
             {
                 // Appended without a trailing newline, so it ends the log text.
-                builder.Append(((ILogInfo)DialPadResult).GenerateLog(identifier));
+                builder.Append(DialPadResult.GenerateLog(identifier));
             }
             
             return builder.ToString();
