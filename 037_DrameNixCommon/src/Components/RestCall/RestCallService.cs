@@ -1808,8 +1808,7 @@ namespace DrameNix.Common.Components.RestCall
                     return statusResponse;
                 }
 
-                var msg = result.SafeDeserializeAsync(errorMsgWhenFailDeserialize, RestCallErrorLogManager, parameters).Result;
-                return msg;
+                return result.SafeDeserializeAsync(errorMsgWhenFailDeserialize, RestCallErrorLogManager, parameters).Result;
             }
             catch (Exception e)
             {
@@ -1855,8 +1854,7 @@ namespace DrameNix.Common.Components.RestCall
                     return statusResponse;
                 }
 
-                var msg = result.SafeDeserializeAsync<T>(errorMsgWhenFailDeserialize, RestCallErrorLogManager, parameters).Result;
-                return msg;
+                return result.SafeDeserializeAsync<T>(errorMsgWhenFailDeserialize, RestCallErrorLogManager, parameters).Result;
             }
             catch (Exception e)
             {
