@@ -162,8 +162,7 @@ namespace DrameNix.Common.Components.Core
 
                 try
                 {
-                    var assembly = Assembly.LoadFrom(assemblyPath);
-                    return assembly;
+                    return Assembly.LoadFrom(assemblyPath);
                 }
                 catch (Exception)
                 {
