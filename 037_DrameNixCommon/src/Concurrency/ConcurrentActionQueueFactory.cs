@@ -46,8 +46,7 @@ namespace DrameNix.Common.Concurrency
 
                 // Queues are created lazily and then shared, so callers that land on the same slot
                 // use the same single consumer queue.
-                var result = _concurrentPriorityQueues[_currentCounter] ?? (_concurrentPriorityQueues[_currentCounter] = new MultiproducerSingleConsumerPriorityQueue());
-                return result;
+                return _concurrentPriorityQueues[_currentCounter] ?? (_concurrentPriorityQueues[_currentCounter] = new MultiproducerSingleConsumerPriorityQueue());
             }
         }
 
