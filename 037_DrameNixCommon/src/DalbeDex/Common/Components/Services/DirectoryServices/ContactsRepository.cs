@@ -81,7 +81,7 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
         {
             int randomId = new Random(DateTime.Now.Millisecond).Next(1000, 10000);
             var unknownName = string.Equals(fromName, "unknown", StringComparison.CurrentCultureIgnoreCase);
-            var unknownContact = new ContactInfo
+            return new ContactInfo
             {
                 UnknownPhone = unknownName && string.IsNullOrWhiteSpace(fromNumber.GetPhoneNumber()) ? "Unknown Number" : fromNumber,
                 PreferredPhoneType = PhoneNumberType.Unknown,
@@ -89,7 +89,6 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                 Id = randomId,
                 IsFavorite = false,
             };
-            return unknownContact;
         }
 
         public IContactInfo GetContact(long contactId) => Contacts.FirstOrDefault(ct => ct.Id == contactId);
