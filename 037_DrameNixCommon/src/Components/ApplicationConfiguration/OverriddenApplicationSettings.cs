@@ -270,7 +270,7 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
         /// </summary>
         public IDictionary<string, string> ToDictionary()
         {
-            var d = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                 {"dualHandsetEnabled", AudioSettings.DualHandsetEnabled.ToString()},
                 {"chHsOverrrideIn", AudioSettings.CloudHubRightInputOverridden.ToString()},
@@ -348,7 +348,6 @@ namespace DrameNix.Common.Components.ApplicationConfiguration
                 {"pbxMicVol", AudioSettings.PbxMicVolume},
                 {"defaultfocusvolume", AudioSettings.DefaultFocusVolume.ToString()}
             };
-            return d;
         }
 
         /// <summary>
