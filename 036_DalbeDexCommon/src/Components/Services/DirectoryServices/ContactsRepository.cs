@@ -142,7 +142,7 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
             // A caller name of "unknown" in any case is treated like no name at all.
             bool isUnknownString = string.Equals(fromName, "unknown", StringComparison.CurrentCultureIgnoreCase);
 
-            var unknownContact = new ContactInfo
+            return new ContactInfo
             {
                 UnknownPhone =
                     isUnknownString && string.IsNullOrWhiteSpace(fromNumber.GetPhoneNumber()) ?
@@ -152,7 +152,6 @@ namespace DalbeDex.Common.Components.Services.DirectoryServices
                 Id = unknownRandomId,
                 IsFavorite = false
             };
-            return unknownContact;
         }
 
         public async Task DeleteContactAsync(long contactId)
