@@ -152,22 +152,19 @@ namespace DalbeDex.Common.Components.Services.SipServices.Standard
         private string GetToExtension(int line)
         {
             var sipHeaderInfo = AbtoPhoneClass.GetSIPHeaderValueLine("To", line);
-            var number = GetNumberFromUriHeader(sipHeaderInfo);
-            return number; 
+            return GetNumberFromUriHeader(sipHeaderInfo); 
         }
 
         private string GetFromName(int line)
         {
             var sipHeaderInfo = AbtoPhoneClass.GetSIPHeaderValueLine("From", line);
-            var number = GetRemotePartyName(sipHeaderInfo);
-            return number;
+            return GetRemotePartyName(sipHeaderInfo);
         }
 
         private string GetFromExtension(int line)
         {
             var sipHeaderInfo = AbtoPhoneClass.GetSIPHeaderValueLine("From", line);
-            var number = GetNumberFromUriHeader(sipHeaderInfo);
-            return number;
+            return GetNumberFromUriHeader(sipHeaderInfo);
         }
 
         protected static string GetTagFromHeader(string header)
