@@ -772,8 +772,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
                 return "";
             }
 
-            var toExtension = GetNumberFromUriHeader(toHeaderValue);
-            return toExtension;
+            return GetNumberFromUriHeader(toHeaderValue);
         }
 
         /// <summary>
@@ -1020,8 +1019,7 @@ namespace DalbeDex.Common.Components.Services.SipServices.Cisco
             var xmlStr = requestMessage.Substring(startIndex, endIndex - startIndex);
             var privacyElement = XElement.Parse(xmlStr);
 
-            var privacyStatus = string.Equals(GetElementValue(privacyElement, "status").Value, "true");
-            return privacyStatus;
+            return string.Equals(GetElementValue(privacyElement, "status").Value, "true");
         }
 
         /// <summary>
