@@ -72,15 +72,13 @@ namespace DalbeDex.Common.Components.CallManager.LineManager
     public Services.ExtensionServices.IExtension GetRegisteredExtensionFromNumber(string extension)
     {
       // Matching is ordinal and case-sensitive; an extension with a null Number throws here.
-      var registeredExtension = _extensionsService.UserExtensions.Where(e => e.IsRegistered).FirstOrDefault(re => re.Number.Equals(extension));
-      return registeredExtension;
+      return _extensionsService.UserExtensions.Where(e => e.IsRegistered).FirstOrDefault(re => re.Number.Equals(extension));
     }
 
     public Services.ExtensionServices.IExtension GetExtensionFromNumber(string extension)
     {
       // Same lookup as GetRegisteredExtensionFromNumber but ignores registration state.
-      var registeredExtension = _extensionsService.UserExtensions.FirstOrDefault(re => re.Number.Equals(extension));
-      return registeredExtension;
+      return _extensionsService.UserExtensions.FirstOrDefault(re => re.Number.Equals(extension));
     }
 
     /// <summary>
