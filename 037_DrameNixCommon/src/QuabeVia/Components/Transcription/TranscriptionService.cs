@@ -427,9 +427,8 @@ namespace QuabeVia.Components.Transcription
                 { "filename", item.FileFullName },
                 { "size", fileSize.ToString() }
             };
-            var result = _restCallService.PostData(new Dictionary<string, string>(),
+            return _restCallService.PostData(new Dictionary<string, string>(),
                 $"Failed to request start transcript for {item.FileFullName}", false, _transcriptionUri + item.ComputeParameter(restParameter));
-            return result;
         }
 
         /// <summary>
