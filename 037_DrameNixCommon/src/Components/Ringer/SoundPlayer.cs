@@ -450,7 +450,7 @@ namespace DrameNix.Common.Components.Ringer
 
                     // Only playing ring-down and signal-tone notifications are restarted, so they
                     // pick up the tone for the new busy state.
-                    var hitherandthither = AllRingers
+                    var ringersToRestart = AllRingers
                         .Where(r =>
                         {
                             if (r.GetType() == typeof(RingDownURingTone) || r.GetType() == typeof(SignalTone))
@@ -459,7 +459,7 @@ namespace DrameNix.Common.Components.Ringer
                             return false;
                         });
 
-                    foreach (var playRinger in hitherandthither)
+                    foreach (var playRinger in ringersToRestart)
                     {
                         // Making a room for the c9refOfNewConnection allows the connection to take over the ringer. 
                         // Ringers otherwise remain playing until ringerState = idle
