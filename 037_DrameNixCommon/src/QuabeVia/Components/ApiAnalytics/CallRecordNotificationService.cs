@@ -260,7 +260,7 @@ namespace QuabeVia.Components.ApiAnalytics
                     successFlag = true;
                     new LogEventBuilder(_logService).Message("posted recording notification to rest call service.").Property("FileName", notification.FileName).Info();
                 }
-                else if (response.Status == 429)
+                else if (response.Status == HttpResponseMessageExtension.HttpTooManyRequests)
                 {
                     new LogEventBuilder(_logService).Message("recording upload failed due to too many requests. Pausing upload processing.")
                         .Property("fileName", notification.FileName).Info();
