@@ -61,11 +61,11 @@ namespace DrameNix.Common.DialPadState.CloudHub
 
             // Each text field is padded to the fixed width the packet expects: 18 for the label,
             // 25 for the detail, and 4 and 10 for the info fields.
-            floatPacket.Label = CloudHubByteCopyExtension.GetBytes(Label, 18, true);
-            floatPacket.Detail = CloudHubByteCopyExtension.GetBytes(Float, 25, true);
+            floatPacket.Label = CloudHubByteCopyExtension.GetBytes(Label, Constants.BUTTON_LABEL_MAX_CHARS, true);
+            floatPacket.Detail = CloudHubByteCopyExtension.GetBytes(Float, Constants.BUTTON_DETAILS_MAX_CHARS, true);
 
-            floatPacket.InfoLeft.Info = CloudHubByteCopyExtension.GetBytes(Label, 4, true);
-            floatPacket.InfoRight.Info = CloudHubByteCopyExtension.GetBytes(Label, 10, true);
+            floatPacket.InfoLeft.Info = CloudHubByteCopyExtension.GetBytes(Label, Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+            floatPacket.InfoRight.Info = CloudHubByteCopyExtension.GetBytes(Label, Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
 
             // The icon arrays keep their fixed lengths of one and two bytes, with all icons blank.
             floatPacket.InfoLeft.Icon = new byte[1] { 0 };
