@@ -53,11 +53,11 @@ namespace DrameNix.Common.PartialSave
             {
                 // Only the first letter is raised, so each part must otherwise match the type
                 // name's case exactly.
-                var dot = paths[i].UppercaseFirst();
+                var typeName = paths[i].UppercaseFirst();
 
-                // get the property whose type has the same name as dot
+                // get the property whose type has the same name as typeName
                 var property = currentType.GetProperties(BindingFlags.Instance | BindingFlags.Public)
-                    .FirstOrDefault(p => p.PropertyType.Name == dot);
+                    .FirstOrDefault(p => p.PropertyType.Name == typeName);
                 // If a class has two properties of the same type, the first one found is used.
                 if (property == default(PropertyInfo))
                 {
