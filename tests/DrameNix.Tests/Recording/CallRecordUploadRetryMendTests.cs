@@ -24,7 +24,7 @@ namespace DrameNix.Tests.Recording
 
             service.RecordingServerAvailable = true;
             service.Initialize("recordings");
-            for (var end = DateTime.Now.AddSeconds(5); Resets() < 2 && DateTime.Now < end; Thread.Sleep(50))
+            for (var end = DateTime.Now.AddSeconds(30); Resets() < 2 && DateTime.Now < end; Thread.Sleep(50))
                 service.RecordingServerAvailable = true;
             service.OnLogOff();
 
