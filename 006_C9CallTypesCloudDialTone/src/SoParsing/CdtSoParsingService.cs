@@ -355,7 +355,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 }, RecordedWhen.StateMachineResult), Loggers.SocketObject);
             }
 
-            // MCC-5311: use FarEnd from this farend
+            // use FarEnd from this farend
             var onUnsupervisedConferenceCallFarEnds = (from f in lineAppearance.OnUnsupervisedConferenceCallUsers.OfType<UnsupervisedOnCallFarendUser>()
                                                        select new CdtFarEndUserInformation
                                                         {
@@ -363,7 +363,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                                                             ContactName = f.DisplayName
                                                         }).ToList();
 
-            // MCC-4896: If we are entering unsupervised then add the Farend to the no-owner peers before we assess state
+            // If we are entering unsupervised then add the Farend to the no-owner peers before we assess state
             if (enteringUnsupervised)
             {
                 // The appearance's current far end is added to the no-owner peers only while
@@ -371,7 +371,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                 // not added if it is invalid or already in the list.
                 if (string.IsNullOrEmpty(gatewaySession?.Rinfo))
                 {
-                    // MCC-4896: If the farend is valid then add it to the records
+                    // If the farend is valid then add it to the records
                     if (lineAppearance.FarEndUserInformation?.IsValidFarend() is true && !onUnsupervisedConferenceCallFarEnds.Contains(lineAppearance.FarEndUserInformation))
                     {
                         onUnsupervisedConferenceCallFarEnds.Add(lineAppearance.FarEndUserInformation);
@@ -416,7 +416,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             if (lineAppearance.DeviceToggling && lineAppearance.PreviousAudioDevice != lineAppearance.AudioDeviceType)
             {
                 // in priority to Device Toggling
-                // MCC-3478: during device toggling a state transition will generate an erroneous 'Recorded Call'
+                // during device toggling a state transition will generate an erroneous 'Recorded Call'
                 // push a CR ack Clear Recorded Call as a Recorded Call is generated on the gateway.
                 // aka Clean-Up Activity Record
                 _activityRecordService.UpdateCloudDialToneActivityRecord(lineAppearance, 
@@ -540,7 +540,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             if (lineAppearance.DeviceToggling && lineAppearance.PreviousAudioDevice != lineAppearance.AudioDeviceType)
             {
                 // in priority to Device Toggling
-                // MCC-3585: during device toggling a state transition will generate an erroneous 'Recorded Call'
+                // during device toggling a state transition will generate an erroneous 'Recorded Call'
                 // push a CR ack Clear Recorded Call as a Recorded Call is generated on the gateway.
                 // aka Clean-Up Activity Record
 
@@ -647,7 +647,6 @@ namespace C9CallTypes.CloudDialTone.SoParsing
             }
             else
             {
-                // MCC-3376
                 if (previousState.IsActive && !stateChange.State.IsActive && lineAppearance.StateMachine == CloudDialToneStateMachine.BoxOn)
                 {
                     _activityRecordService.SetLineAppearanceGatewayUcId(lineAppearance);
@@ -758,7 +757,7 @@ namespace C9CallTypes.CloudDialTone.SoParsing
                     cdtExtensionAppearanceModel.GetUnsupervisedPrivacy() || so.Query(PeerActive, UserName) :
                     so.Query(PeerActive, UserName);
 
-            // MCC-4234: needed for unsupervised conference where there is no "owner"
+            // needed for unsupervised conference where there is no "owner"
             return new CdtPrivacyPreconditions(
                 so.Query(SelfActive, UserName),
                 havePeerActive,
