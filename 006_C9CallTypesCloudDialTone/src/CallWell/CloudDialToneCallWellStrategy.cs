@@ -70,26 +70,22 @@ namespace C9CallTypes.CloudDialTone.CallWell
                     {
                         if (connection.InvokeMode == CloudDialToneInvokeMode.Controlee)
                         {
-                            var item = new CdtRequestCallWellItem(_logService, connection, device, _cdtManager, _taskFactory, _containerProvider);
-                            return item;
+                            return new CdtRequestCallWellItem(_logService, connection, device, _cdtManager, _taskFactory, _containerProvider);
                         }
                         else if (!string.IsNullOrEmpty(connection!.ConferenceId))
                         {
                             if (!connection.Children.Any())
                             {
-                                var item = new CloudDialToneUnsupervisedConferenceCallWellItem(_logService, connection, device, _cdtManager, _taskFactory, connection.ConferenceId, _cdtUnsupervisedConferenceManager);
-                                return item;
+                                return new CloudDialToneUnsupervisedConferenceCallWellItem(_logService, connection, device, _cdtManager, _taskFactory, connection.ConferenceId, _cdtUnsupervisedConferenceManager);
                             }
                             else
                             {
-                                var item = new CloudDialToneCallWellItem(_logService, connection, device, _cdtManager, _taskFactory);
-                                return item;
+                                return new CloudDialToneCallWellItem(_logService, connection, device, _cdtManager, _taskFactory);
                             }
                         }
                         else
                         {
-                            var item = new CloudDialToneCallWellItem(_logService, connection, device, _cdtManager, _taskFactory);
-                            return item;
+                            return new CloudDialToneCallWellItem(_logService, connection, device, _cdtManager, _taskFactory);
                         }
                     }
                     else if(connectionHold != null)
