@@ -338,8 +338,7 @@ namespace C9CallTypes.ShoutDown.Compliance
                     .FirstOrDefault(ar => ar.Cr == "ptt" && (ar.CrEvent == "1" || ar.CrEvent == "2"));
                 if (pttResult != null)
                 {
-                    string result = (pttResult.CrEvent == "1" ? "AutoRelease" : "UserRelease");
-                    return result;
+                    return (pttResult.CrEvent == "1" ? "AutoRelease" : "UserRelease");
                 }
 
                 if (!request.CurrentState.IsActive)
