@@ -244,8 +244,7 @@ public class IntercomInviteService : IIntercomInviteService, IDisposable
             { "firmId", $"{firmId}" }
         };
 
-        var response = await _restCallService.GetAsync<IntercomInviteGroup>(postData, $"Error getting Intercom Invite Groups. firmId={firmId}");
-        return response;
+        return await _restCallService.GetAsync<IntercomInviteGroup>(postData, $"Error getting Intercom Invite Groups. firmId={firmId}");
     }
 
 
