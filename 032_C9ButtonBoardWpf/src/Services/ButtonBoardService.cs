@@ -1034,8 +1034,7 @@ namespace C9ButtonBoard.Wpf.Services
         public bool TryFindDevice()
         {
             // Only the on-screen board counts as found here.
-            var isDeviceConnected = VirtualButtonBoardService.IsOpen;
-            return isDeviceConnected;
+            return VirtualButtonBoardService.IsOpen;
         }
 
         void OnSessionEnding(object s, System.Windows.SessionEndingCancelEventArgs e)
