@@ -229,8 +229,7 @@ namespace C9CallTypes.CloudDialTone
                 }
                 else if (o is bool)
                 {
-                    bool value = (bool)o;
-                    isBargeInBoxOn = value;
+                    isBargeInBoxOn = (bool)o;
                 }
 
                 if (isBargeInBoxOn)
@@ -789,8 +788,7 @@ namespace C9CallTypes.CloudDialTone
                     // cleared so they are sent only once.
                     if (State.IsAllBusy && !string.IsNullOrEmpty(PostDial))
                     {
-                        string phoneNumber = PostDial;
-                        CdtManager.SendTone(this, phoneNumber.GetPhoneNumber());
+                        CdtManager.SendTone(this, PostDial.GetPhoneNumber());
                         PostDial = null;
                     }
 
