@@ -445,8 +445,7 @@ namespace C9CallTypes.Intercom.Services
                 if (msg.Status == InstantMessageStatus.Ok)
                 {
                     // peer (on remote system) requesting to connect to you
-                    var buttonStore = ButtonStore.Value;
-                    buttonStore.OnConnectionStrategyInvoke<IIntercomConnection, SipIntercomConnectionResponseResult>
+                    ButtonStore.Value.OnConnectionStrategyInvoke<IIntercomConnection, SipIntercomConnectionResponseResult>
                     (
                         new SipIntercomConnectionResponseRequest(
                             new SipIntercomResponseCallInfo { C9RefNum = msg.Ref },
@@ -473,8 +472,7 @@ namespace C9CallTypes.Intercom.Services
                 else
                 {
                     // peer (on remote system) wants to disconnect
-                    var buttonStore = ButtonStore.Value;
-                    buttonStore.OnConnectionStrategyInvoke<IIntercomConnection, SipIntercomConnectionResponseResult>
+                    ButtonStore.Value.OnConnectionStrategyInvoke<IIntercomConnection, SipIntercomConnectionResponseResult>
                     (
                         new SipIntercomConnectionResponseRequest(
                             new SipIntercomResponseCallInfo { C9RefNum = msg.Ref },
@@ -624,8 +622,7 @@ namespace C9CallTypes.Intercom.Services
                 speedDial.Request = request;
             }
 
-            var buttonStore = ButtonStore.Value;
-            buttonStore.OnConnectionStrategyInvoke<IIntercomConnection, SipIntercomConnectionRequestResult>
+            ButtonStore.Value.OnConnectionStrategyInvoke<IIntercomConnection, SipIntercomConnectionRequestResult>
             (
                 new SipIntercomConnectionRequestRequest(request, IntercomInvokeMode.ConnectAll, null, invokeSource)
                 {
