@@ -610,8 +610,7 @@ namespace C9ButtonBoard.Modes
                 }
                 else if (buttonBoardService.AudioDeviceManager.Transfer)
                 {
-                    IDialPadItem cdt = cdtsdVm.LineAppearanceModel;
-                    buttonBoardService.HandleCdtTransferKeyPressed(cdt, isKeyDown);
+                    buttonBoardService.HandleCdtTransferKeyPressed(cdtsdVm.LineAppearanceModel, isKeyDown);
                     return;
                 }
                 else if (buttonBoardService.AudioDeviceManager.PreSelectedDevice != AudioDeviceTarget.None)
@@ -710,8 +709,7 @@ namespace C9ButtonBoard.Modes
                     }
                     else if (buttonBoardService.AudioDeviceManager.Transfer)
                     {
-                        var cdt = cdtsdVm.LineAppearanceModel;
-                        buttonBoardService.HandleCdtTransferKeyPressed(cdt, isKeyDown);
+                        buttonBoardService.HandleCdtTransferKeyPressed(cdtsdVm.LineAppearanceModel, isKeyDown);
                         return;
                     }
                 }
