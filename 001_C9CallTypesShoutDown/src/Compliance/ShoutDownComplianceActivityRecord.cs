@@ -37,7 +37,7 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
     public override string ToArString()
     {
         // rOpt is "1" when the parent call record is recorded and "0" otherwise.
-        string audioSulphReferenceMarker = ParentCallRecord.IsRecorded ? "1" : "0";
+        string recordingOption = ParentCallRecord.IsRecorded ? "1" : "0";
         string opusVad = OpusVad ? "ext=opus," : "";
         string file = string.IsNullOrEmpty(ParentCallRecord.RecordingFile)
             ? ""
@@ -49,7 +49,7 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
                         ",usID=" + ParentCallRecord.ParentCall.UsID +
                         ",vcID=" + ParentCallRecord.ParentCall.VcId +
                         ",vcInst=" + ParentCallRecord.ParentCall.VcInst +
-                        ",rOpt=" + audioSulphReferenceMarker +
+                        ",rOpt=" + recordingOption +
                         ",ver=" + ParentCallRecord.ParentCall.Ver +
                         $",utcOffset={TimeZoneInfo.Local.GetUtcOffset(DateTime.Now)}";
 
@@ -122,13 +122,13 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
             arSttr.Append($",multiChannelRecording=true");
         }
             
-        var audioSulphReferenceMarker = ParentCallRecord.IsRecorded ? "1" : "0";
+        var recordingOption = ParentCallRecord.IsRecorded ? "1" : "0";
         
         arSttr.Append($",ucID={ParentCallRecord.ParentCall.Ucid}");
         arSttr.Append($",usID={ParentCallRecord.ParentCall.UsID}");
         arSttr.Append($",vcID={ParentCallRecord.ParentCall.VcId}");
         arSttr.Append($",vcInst={ParentCallRecord.ParentCall.VcInst}");
-        arSttr.Append($",rOpt={audioSulphReferenceMarker}");
+        arSttr.Append($",rOpt={recordingOption}");
         arSttr.Append($",ver={ParentCallRecord.ParentCall.Ver}");
         arSttr.Append($",utcOffset={TimeZoneInfo.Local.GetUtcOffset(DateTime.Now)}");
             
