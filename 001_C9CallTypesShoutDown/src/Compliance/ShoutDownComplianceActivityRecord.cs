@@ -60,26 +60,26 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
         
         // crActive and users are always written, even when they are empty. The optional fields are
         // written only when they are non-empty.
-        string arSttr = "cr=" + Cr + "," +
+        string arString = "cr=" + Cr + "," +
                         "crEvent=" + CrEvent + ",";
-        arSttr += $"crActive={_micOnUsers},";
-        arSttr += $"users={_users},";
+        arString += $"crActive={_micOnUsers},";
+        arString += $"users={_users},";
         if (!string.IsNullOrEmpty(_crReason))
         {
-            arSttr += $"crReason={_crReason},";
+            arString += $"crReason={_crReason},";
         }
         if (!string.IsNullOrEmpty(_startAction))
         {
-            arSttr += $"startAction={_startAction},";
+            arString += $"startAction={_startAction},";
         }
         if (!string.IsNullOrEmpty(_stopAction))
         {
             // The stop action is written under the key stopReason in both formats.
-            arSttr += $"stopReason={_stopAction},";
+            arString += $"stopReason={_stopAction},";
         }
         // Each piece carries its own trailing comma, so file and multiChannelRecording disappear
         // cleanly when empty. ext=opus appears only together with a file.
-        arSttr += $"iface={C9AudioRecDeviceTypeExtensions.ToiFace(ParentCallRecord.Device)}," +
+        arString += $"iface={C9AudioRecDeviceTypeExtensions.ToiFace(ParentCallRecord.Device)}," +
                   file + multiChannelRecording + marker +
                   "," + isFailedAudioDevice +
                   "ts=" + ParentCallRecord.TimeStamp +
@@ -87,57 +87,57 @@ public class ShoutDownComplianceActivityRecord : ComplianceActivityRecordBase<Sh
                   ParentCallRecord.RecordingFile.ToFailedDeviceInfo() +
                   $",tsserver={ServerTimeEpochMs}" +
                   $",tsrtt={ServerRoundtripMs}";
-        return arSttr;
+        return arString;
     }
     
     public string NewToArString()
     {
         // Here the separators come before each field, so no field ends with a trailing comma.
-        var arSttr = new StringBuilder($"cr={Cr},crEvent={CrEvent},crActive={_micOnUsers},users={_users}");
+        var arString = new StringBuilder($"cr={Cr},crEvent={CrEvent},crActive={_micOnUsers},users={_users}");
         
         if (!string.IsNullOrEmpty(_crReason))
         {
-            arSttr.Append($",crReason={_crReason}");
+            arString.Append($",crReason={_crReason}");
         }
         if (!string.IsNullOrEmpty(_startAction))
         {
-            arSttr.Append($",startAction={_startAction}");
+            arString.Append($",startAction={_startAction}");
         }
         if (!string.IsNullOrEmpty(_stopAction))
         {
-            arSttr.Append($",stopReason={_stopAction}");
+            arString.Append($",stopReason={_stopAction}");
         }
         
-        arSttr.Append($",iface={ParentCallRecord.Device.ToiFace()}");
+        arString.Append($",iface={ParentCallRecord.Device.ToiFace()}");
         if (!string.IsNullOrEmpty(ParentCallRecord.RecordingFile))
         {
-            arSttr.Append($",file={ParentCallRecord.RecordingFile}");
+            arString.Append($",file={ParentCallRecord.RecordingFile}");
             if (OpusVad)
             {
-                arSttr.Append($",ext=opus");
+                arString.Append($",ext=opus");
             }
         }
         if (ParentCallRecord.RecordingChannelizedMode == RecordingChannelizedMode.Channelized)
         {
-            arSttr.Append($",multiChannelRecording=true");
+            arString.Append($",multiChannelRecording=true");
         }
             
         var recordingOption = ParentCallRecord.IsRecorded ? "1" : "0";
         
-        arSttr.Append($",ucID={ParentCallRecord.ParentCall.Ucid}");
-        arSttr.Append($",usID={ParentCallRecord.ParentCall.UsID}");
-        arSttr.Append($",vcID={ParentCallRecord.ParentCall.VcId}");
-        arSttr.Append($",vcInst={ParentCallRecord.ParentCall.VcInst}");
-        arSttr.Append($",rOpt={recordingOption}");
-        arSttr.Append($",ver={ParentCallRecord.ParentCall.Ver}");
-        arSttr.Append($",utcOffset={TimeZoneInfo.Local.GetUtcOffset(DateTime.Now)}");
+        arString.Append($",ucID={ParentCallRecord.ParentCall.Ucid}");
+        arString.Append($",usID={ParentCallRecord.ParentCall.UsID}");
+        arString.Append($",vcID={ParentCallRecord.ParentCall.VcId}");
+        arString.Append($",vcInst={ParentCallRecord.ParentCall.VcInst}");
+        arString.Append($",rOpt={recordingOption}");
+        arString.Append($",ver={ParentCallRecord.ParentCall.Ver}");
+        arString.Append($",utcOffset={TimeZoneInfo.Local.GetUtcOffset(DateTime.Now)}");
             
-        arSttr.Append($",audioDeviceFailure={(DeviceFailureFlag.MatchesDevice(ParentCallRecord.Device) ? "true" : "false")}");
-        arSttr.Append($",ts={ParentCallRecord.TimeStamp}");
-        arSttr.Append($",tsnow={TimeStampNow}{ParentCallRecord.RecordingFile.ToFailedDeviceInfo()}");
-        arSttr.Append($",tsserver={ServerTimeEpochMs}");
-        arSttr.Append($",tsrtt={ServerRoundtripMs}");
+        arString.Append($",audioDeviceFailure={(DeviceFailureFlag.MatchesDevice(ParentCallRecord.Device) ? "true" : "false")}");
+        arString.Append($",ts={ParentCallRecord.TimeStamp}");
+        arString.Append($",tsnow={TimeStampNow}{ParentCallRecord.RecordingFile.ToFailedDeviceInfo()}");
+        arString.Append($",tsserver={ServerTimeEpochMs}");
+        arString.Append($",tsrtt={ServerRoundtripMs}");
         
-        return arSttr.ToString();
+        return arString.ToString();
     }
 }
