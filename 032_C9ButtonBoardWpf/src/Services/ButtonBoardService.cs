@@ -693,10 +693,10 @@ namespace C9ButtonBoard.Wpf.Services
                 {
                     // The float state is updated before drawing so the mode knows if the float
                     // changed.
-                    bool false1 = FloatService.UpdateTraderFloatState(c9ref, Storage.CurrentPage, StateService.ButtonStates[c9ref], MappingService.IsOnTheCurrentPage(c9ref, Storage.CurrentPage));
+                    bool floatUpdated = FloatService.UpdateTraderFloatState(c9ref, Storage.CurrentPage, StateService.ButtonStates[c9ref], MappingService.IsOnTheCurrentPage(c9ref, Storage.CurrentPage));
                     if ((_usbServiceNew.IsConnected || _virtualButtonBoardService.IsOpen) && !Storage.IsCloudHubConnected)
                     {
-                        Factory.CurrentMode.OnTraderItemUpdated(c9ref, this, false1);
+                        Factory.CurrentMode.OnTraderItemUpdated(c9ref, this, floatUpdated);
                     }
                 }
             });
@@ -710,10 +710,10 @@ namespace C9ButtonBoard.Wpf.Services
                 var updated = StateService.UpdateCdtSpeedDial(c9RefNum, state, previousState, buttonLabel, getVolume, audioDeviceType, isPriority, isHoldRecall, showPrivacyLock, buttonContentString, isRequesting, hasUnderlying, alwaysBoxOn);
                 if (MappingService.IsButtonMapped(c9RefNum) && updated)
                 {
-                    bool false1 = FloatService.UpdateTraderFloatState(c9RefNum, Storage.CurrentPage, StateService.ButtonStates[c9RefNum], MappingService.IsOnTheCurrentPage(c9RefNum, Storage.CurrentPage));
+                    bool floatUpdated = FloatService.UpdateTraderFloatState(c9RefNum, Storage.CurrentPage, StateService.ButtonStates[c9RefNum], MappingService.IsOnTheCurrentPage(c9RefNum, Storage.CurrentPage));
                     if ((_usbServiceNew.IsConnected || _virtualButtonBoardService.IsOpen) && !Storage.IsCloudHubConnected)
                     {
-                        Factory.CurrentMode.OnTraderItemUpdated(c9RefNum, this, false1);
+                        Factory.CurrentMode.OnTraderItemUpdated(c9RefNum, this, floatUpdated);
                     }
                 }
             });
@@ -727,10 +727,10 @@ namespace C9ButtonBoard.Wpf.Services
 
                 if (MappingService.IsButtonMapped(c9RefNum) && val)
                 {
-                    bool false1 = FloatService.UpdateTraderFloatState(c9RefNum, Storage.CurrentPage, StateService.ButtonStates[c9RefNum], MappingService.IsOnTheCurrentPage(c9RefNum, Storage.CurrentPage));
+                    bool floatUpdated = FloatService.UpdateTraderFloatState(c9RefNum, Storage.CurrentPage, StateService.ButtonStates[c9RefNum], MappingService.IsOnTheCurrentPage(c9RefNum, Storage.CurrentPage));
                     if ((_usbServiceNew.IsConnected || _virtualButtonBoardService.IsOpen) && !Storage.IsCloudHubConnected)
                     {
-                        Factory.CurrentMode.OnTraderItemUpdated(c9RefNum, this, false1);
+                        Factory.CurrentMode.OnTraderItemUpdated(c9RefNum, this, floatUpdated);
                     }
                 }
             });
