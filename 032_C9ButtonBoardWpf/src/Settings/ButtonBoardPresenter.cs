@@ -1335,7 +1335,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         // or Ptt{n}Ltch property. Numbers without a property are skipped.
         var property = properties.FirstOrDefault(x =>
             x.Name.Equals($"Ptt{number}"));
-        var ltch = properties.FirstOrDefault(x =>
+        var latchProperty = properties.FirstOrDefault(x =>
             x.Name.Equals($"Ptt{number}Ltch"));
         var button2 = ViewModel.Buttons.FirstOrDefault(x => x.Number == number);
         if (button2 == null)
@@ -1344,9 +1344,9 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             property.SetValue(data, button2.SelectedCallButton?.Key);
         }
-        if (ltch != null)
+        if (latchProperty != null)
         {
-            ltch.SetValue(data, button2.LatchOn);
+            latchProperty.SetValue(data, button2.LatchOn);
         }
     }
 
