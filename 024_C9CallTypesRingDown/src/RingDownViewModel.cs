@@ -401,7 +401,7 @@ namespace C9CallTypes.RingDown
 
             IsMuted = me.Mute != null && me.Mute.Equals(MuteOn);
 
-            var eg = socketObject.Sessions.Where(x => !x.Pid.Contains(C9_CONF)).ToArray();
+            var nonConferenceSessions = socketObject.Sessions.Where(x => !x.Pid.Contains(C9_CONF)).ToArray();
 
             var iAmActive = me.Ch.Equals(Active);
             var onHold = iAmActive && me.Hold == HoldOn;
@@ -424,7 +424,7 @@ namespace C9CallTypes.RingDown
             var regularActiveSessions = regularSessions.Where(s => s.Ch.Equals(Active)).ToList();
             var farActive = regularActiveSessions.Any();
 
-            var hasNearEndLocalPrivacy = eg.Any(x => (x.Gid != null) && x.Gid.Equals(me.Gid) && x.Fname.Equals(me.Fname) && x.Pri.Equals(PrivacyOn));
+            var hasNearEndLocalPrivacy = nonConferenceSessions.Any(x => (x.Gid != null) && x.Gid.Equals(me.Gid) && x.Fname.Equals(me.Fname) && x.Pri.Equals(PrivacyOn));
             var gatewaySession = socketObject.GatewaySession(me);
 
             var gatewayOnlyFarActive = false;
