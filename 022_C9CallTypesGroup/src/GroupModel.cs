@@ -466,11 +466,11 @@ namespace C9CallTypes.Group
                         // Only shout-down lines are connected, as a single call given all their
                         // ids; boxed-on lines in the same result are unmuted instead of
                         // connected.
-                        var cc = c.ToConnect.Match(CallType.ShoutDown).ToList();
+                        var shoutDownConnections = c.ToConnect.Match(CallType.ShoutDown).ToList();
 
-                        _gatewayService.ShoutdownConnect(cc.Select(x => x.Id).ToArray(), true, c.ToConnect.Device);
+                        _gatewayService.ShoutdownConnect(shoutDownConnections.Select(x => x.Id).ToArray(), true, c.ToConnect.Device);
 
-                        foreach (var call in cc.Select(p => p.Underlying).OfType<ShoutDownViewModel>()) call.AudioDeviceType = c.ToConnect.Device;
+                        foreach (var call in shoutDownConnections.Select(p => p.Underlying).OfType<ShoutDownViewModel>()) call.AudioDeviceType = c.ToConnect.Device;
 
                         foreach (var liveListenGroup in c.ToConnect.Match(CallType.BoxOnCloudDialTone).ToList()) _gatewayService.MuteChannel(liveListenGroup.Underlying.C9RefNum, false);
 
