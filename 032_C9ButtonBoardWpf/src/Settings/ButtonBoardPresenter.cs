@@ -123,7 +123,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
 
         // Each type is sorted by label. Every non-empty group after the first is preceded by a
         // separator.
-        List<ButtonArr> NworButtons = buttons.Where(x => string.Equals(x.VcType, "sPK")).OrderBy(x => x.ButtonLabel)
+        List<ButtonArr> shoutDownButtons = buttons.Where(x => string.Equals(x.VcType, "sPK")).OrderBy(x => x.ButtonLabel)
             .ToList();
         List<ButtonArr> VCButtons = buttons.Where(x => string.Equals(x.VcType, "sVC")).OrderBy(x => x.ButtonLabel)
             .ToList();
@@ -132,7 +132,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         List<ButtonArr> iHootSfuButtons = buttons
             .Where(x => string.Equals(x.VcType, "hoot") && x.Sfu == 1).OrderBy(x => x.ButtonLabel).ToList();
 
-        foreach (var button in NworButtons)
+        foreach (var button in shoutDownButtons)
         {
             ShoutRingDownGroupCallButton callButton = new ShoutRingDownGroupCallButton(_logService, button.C9RefNum,
                 button.ButtonLabel,
