@@ -423,10 +423,10 @@ namespace C9CallTypes.Hoot
         private void TryUpdateIsReady(IConnectionState oldState, IConnectionState newState)
         {
             var old = oldState.IsCallWellReady();
-            var newro = newState.IsCallWellReady();
+            var newReady = newState.IsCallWellReady();
             // Notifies only on the transition from not-ready to ready. Staying ready, or leaving
             // ready, produces no notification.
-            if (old == newro || !newro) return;
+            if (old == newReady || !newReady) return;
 
             ButtonStore.NotifyCallWellReady(this);
         }
