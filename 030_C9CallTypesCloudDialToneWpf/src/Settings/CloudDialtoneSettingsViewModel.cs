@@ -55,7 +55,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
 
         public IButtonBoardPresenter ButtonBoardPresenter { get; }
 
-        public CloudDialtoneSettingsViewModel(ILogService logService, ICdtManager cdtxManager,
+        public CloudDialtoneSettingsViewModel(ILogService logService, ICdtManager cdtManager,
             IUserPreferenceCacheService userPreferenceCacheService, IOutlookService outlookService,
             IApplicationSettingsCacheService applicationSettingsCacheService,
             ICloudHubService cloudHubService, IButtonBoardPresenter buttonBoardPresenter,
@@ -64,7 +64,7 @@ namespace C9CallTypes.CloudDialTone.Wpf.Settings
         {
             _logService = logService;
             _userPreferenceCacheService = userPreferenceCacheService;
-            CdtManager = cdtxManager;
+            CdtManager = cdtManager;
             _outlookService = outlookService;
             _applicationSettingsCacheService = applicationSettingsCacheService;
             ButtonBoardService = buttonBoardService;

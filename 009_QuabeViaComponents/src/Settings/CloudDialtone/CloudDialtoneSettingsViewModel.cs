@@ -38,7 +38,7 @@ namespace QuabeVia.Components.Settings.CloudDialtone
         private bool _momentaryBoxOn;
 
         public CloudDialtoneSettingsViewModel(ILogService logService,
-            ICdtManager cdtxManager,
+            ICdtManager cdtManager,
             IUserPreferenceCacheService userPreferenceCacheService,
             IOutlookService outlookService,
             IApplicationSettingsCacheService applicationSettingsCacheService,
@@ -47,7 +47,7 @@ namespace QuabeVia.Components.Settings.CloudDialtone
         {
             _logService = logService;
             _userPreferenceCacheService = userPreferenceCacheService;
-            CdtManager = cdtxManager;
+            CdtManager = cdtManager;
             _outlookService = outlookService;
             _applicationSettingsCacheService = applicationSettingsCacheService;
             CloudHubService = cloudHubService;
