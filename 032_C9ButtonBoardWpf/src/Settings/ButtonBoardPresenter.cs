@@ -362,9 +362,9 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
     /// </summary>
     private Tuple<int, int> GetRange(int pageNumber)
     {
-        var startAfterIndex = pageNumber * 24;
+        var startAfterIndex = pageNumber * C9ButtonBoardConstants.ButtonCount;
 
-        return new Tuple<int, int>(startAfterIndex - 24, startAfterIndex);
+        return new Tuple<int, int>(startAfterIndex - C9ButtonBoardConstants.ButtonCount, startAfterIndex);
     }
 
     public void Initialize()
@@ -492,7 +492,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         // button 2. This matches anything only when the pressed button is on page 1, because only
         // then is searchButtonNumber below 24.
         var buttonsOnOtherPages = ViewModel.Buttons
-            .Where(b => b.Number > 24 && (b.Number - 1) % 24 == searchButtonNumber)
+            .Where(b => b.Number > C9ButtonBoardConstants.ButtonCount && (b.Number - 1) % C9ButtonBoardConstants.ButtonCount == searchButtonNumber)
             .ToList();
         if (buttonIsPinned)
         {
@@ -540,7 +540,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         // Uses the same slot match as the triple-option overload. Only buttons numbered above 24
         // are collected, so page 1 itself is never overwritten.
         var buttonsOnOtherPages = ViewModel.Buttons
-            .Where(b => b.Number > 24 && (b.Number - 1) % 24 == searchButtonNumber)
+            .Where(b => b.Number > C9ButtonBoardConstants.ButtonCount && (b.Number - 1) % C9ButtonBoardConstants.ButtonCount == searchButtonNumber)
             .ToList();
         if (boardButton.Pinned)
         {
@@ -625,8 +625,8 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             DialogType.OkCancel);
         if (result is true)
         {
-            foreach (var button in ViewModel.Buttons.Skip((ViewModel.CurrentPage - 1) * 24)
-                         .Take(24)
+            foreach (var button in ViewModel.Buttons.Skip((ViewModel.CurrentPage - 1) * C9ButtonBoardConstants.ButtonCount)
+                         .Take(C9ButtonBoardConstants.ButtonCount)
                          .Where(btn => btn.SelectedCallButton != null).ToList())
             {
                 button.SelectedCallButton = null;
@@ -725,7 +725,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
 
                 // Each button on page 2 and later is linked to the page-1 button at the same slot.
                 // For example, button 30 links to index 5, which is button 6.
-                button.FirstPageSameLocationBoardButton = dictionary[(i - 1) % 24];
+                button.FirstPageSameLocationBoardButton = dictionary[(i - 1) % C9ButtonBoardConstants.ButtonCount];
             }
 
             // The old buttons stop raising dirty notifications before the new set is registered.
@@ -757,7 +757,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
     /// </summary>
     private int CalculatePageNumber(int buttonNumber)
     {
-        return buttonNumber / 24 + 1;
+        return buttonNumber / C9ButtonBoardConstants.ButtonCount + 1;
     }
 
     private ICallButton? MatchButton(IDictionary<string, ICallButton> map, string key)
@@ -815,7 +815,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         {
             // A C9ButtonBoard is 858 wide and holds 24 buttons per page. For example, 25 pages
             // gives 600 buttons.
-            InitializeCount("C9ButtonBoard", 858, _userInfoCacheService.Value.MaxButtonBoardPages() * 24);
+            InitializeCount("C9ButtonBoard", 858, _userInfoCacheService.Value.MaxButtonBoardPages() * C9ButtonBoardConstants.ButtonCount);
             initDevice = true;
         }
 
@@ -1372,7 +1372,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
         ViewModel.CurrentPage = pageNumber;
         ViewModel.CurrentPageButtons = new ObservableCollection<BoardButton>(ViewModel.Buttons
             .Skip(range.Item1)
-            .Take(24));
+            .Take(C9ButtonBoardConstants.ButtonCount));
 
         // Refresh the go to page buttons to disable invalid page numbers and also This needs to be done on UI thread
         _dispatcherProvider.Dispatcher.BeginInvoke(() =>
@@ -1425,7 +1425,7 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
 
             for (var i = 1; i <= _userInfoCacheService.Value.MaxButtonBoardPages(); i++)
             {
-                buttonsPerPage[i] = ViewModel.Buttons.Skip((i - 1) * 24).Take(24).ToList();
+                buttonsPerPage[i] = ViewModel.Buttons.Skip((i - 1) * C9ButtonBoardConstants.ButtonCount).Take(C9ButtonBoardConstants.ButtonCount).ToList();
             }
 
             foreach (var gotoPageButton in GoToPageButtons)
@@ -1464,8 +1464,8 @@ public class ButtonBoardPresenter : IButtonBoardPresenter
             return;
 
         var buttonsOnCurrentPage = ViewModel.Buttons
-            .Skip((pageNumber - 1) * 24)
-            .Take(24);
+            .Skip((pageNumber - 1) * C9ButtonBoardConstants.ButtonCount)
+            .Take(C9ButtonBoardConstants.ButtonCount);
         // The intercom directory button is selectable only while no button on the current page
         // already holds it.
         intercomDirectoryButton.IsSelectable = buttonsOnCurrentPage.All(b => b.SelectedCallButton?.Key != intercomDirectoryButton.Key);
