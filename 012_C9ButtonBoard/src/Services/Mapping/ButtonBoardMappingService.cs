@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using C9ButtonBoard.Contracts.Common;
 using C9ButtonBoard.Contracts.Elements.Buttons;
 using C9ButtonBoard.Contracts.Elements.Buttons.Cache;
 using C9ButtonBoard.Contracts.Services;
@@ -116,16 +117,16 @@ namespace C9ButtonBoard.Services.Mapping
 
 			// Fixed indexes 10001 and 10000 always get handset toggle and call release, latching,
 			// whether or not they are in the saved configuration.
-			Mappings[10001] = new Mapping<ButtonBoardHandsetToggleButton>(_logService,
+			Mappings[C9ButtonBoardConstants.DualHandsetToggleIndex] = new Mapping<ButtonBoardHandsetToggleButton>(_logService,
 				"Handset Toggle",
-				10001,
+				C9ButtonBoardConstants.DualHandsetToggleIndex,
 				true,
 				false,
 				MappingType.Function);
 
-			Mappings[10000] = new Mapping<ButtonBoardReleaseAllButton>(_logService,
+			Mappings[C9ButtonBoardConstants.CallReleaseIndex] = new Mapping<ButtonBoardReleaseAllButton>(_logService,
 				"Call Release",
-				10000,
+				C9ButtonBoardConstants.CallReleaseIndex,
 				true,
 				false,
 				MappingType.Function);
