@@ -546,11 +546,11 @@ namespace C9CallTypes.Group.Wpf.Settings
             this.UpdateIsDirty();
         }
 
-        private void Subscribe(PropertyChangeListener<Grp> p1)
+        private void Subscribe(PropertyChangeListener<Grp> listener)
         {
             foreach (var i in Enumerable.Range(1, ButtonsPerGroup))
             {
-                p1.Subscribe($"Button{i}", this.OnButtonChange);
+                listener.Subscribe($"Button{i}", this.OnButtonChange);
             }
         }
 

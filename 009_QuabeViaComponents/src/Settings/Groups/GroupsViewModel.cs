@@ -466,11 +466,11 @@ namespace QuabeVia.Components.Settings.Groups
         /// Recomputes the count and the selectable flags whenever any of the group's ten slots
         /// changes.
         /// </summary>
-        private void Subscribe(PropertyChangeListener<Grp> p1)
+        private void Subscribe(PropertyChangeListener<Grp> listener)
         {
             foreach (var i in Enumerable.Range(1, ButtonsPerGroup))
             {
-                p1.Subscribe($"Button{i}", OnButtonChange);
+                listener.Subscribe($"Button{i}", OnButtonChange);
             }
         }
 
