@@ -454,12 +454,12 @@ namespace C9CallTypes.ShoutDown{
                 !s.Unamef.Equals(UserInfo.UserName, StringComparison.InvariantCultureIgnoreCase)
                 && s.Mic.Equals(MIC_ON));
             
-            List<Session> users1 = users.Where(s =>
+            List<Session> otherUsersWithMicOn = users.Where(s =>
                 !s.Unamef.Equals(UserInfo.UserName, StringComparison.InvariantCultureIgnoreCase)
                 && s.Mic.Equals(MIC_ON))
                 .ToList();
             EndUsers = new List<FarEndUserInformation>();
-            foreach (Session user in users1){
+            foreach (Session user in otherUsersWithMicOn){
                 // A group id that does not parse becomes -1.
                 EndUsers.Add(new FarEndUserInformation{Name = user.Uname, GroupId = int.TryParse(user.Gid, out int groupId) ? groupId : -1, FirmName = user.Fname});
             }
