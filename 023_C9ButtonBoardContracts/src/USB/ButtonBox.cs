@@ -58,7 +58,7 @@ namespace C9ButtonBoard.Contracts.USB
                 index = (byte)index
             };
 
-            var strings = name.ButtonBoxText(8).ToList();
+            var strings = name.ButtonBoxText(MaxCharsPerLine).ToList();
             packet.line2_text = strings.Count > 0 ? strings[0] : "";
             packet.line3_text = strings.Count > 1 ? strings[1] : "";
 
@@ -87,9 +87,9 @@ namespace C9ButtonBoard.Contracts.USB
             {
                 if (i == 0)
                 {
-                    if (lines[i].Length > 8)
+                    if (lines[i].Length > MaxCharsPerLine)
                     {
-                        packet.line1_text = lines[i].Substring(0, 8);
+                        packet.line1_text = lines[i].Substring(0, MaxCharsPerLine);
                     }
                     else
                     {
@@ -98,9 +98,9 @@ namespace C9ButtonBoard.Contracts.USB
                 }
                 else if (i == 1)
                 {
-                    if (lines[i].Length > 8)
+                    if (lines[i].Length > MaxCharsPerLine)
                     {
-                        packet.line2_text = lines[i].Substring(0, 8);
+                        packet.line2_text = lines[i].Substring(0, MaxCharsPerLine);
                     }
                     else
                     {
@@ -109,9 +109,9 @@ namespace C9ButtonBoard.Contracts.USB
                 }
                 else if (i == 2)
                 {
-                    if (lines[i].Length > 8)
+                    if (lines[i].Length > MaxCharsPerLine)
                     {
-                        packet.line3_text = lines[i].Substring(0, 8);
+                        packet.line3_text = lines[i].Substring(0, MaxCharsPerLine);
                     }
                     else
                     {
@@ -120,9 +120,9 @@ namespace C9ButtonBoard.Contracts.USB
                 }
                 else if (i == 3)
                 {
-                    if (lines[i].Length > 8)
+                    if (lines[i].Length > MaxCharsPerLine)
                     {
-                        packet.line4_text = lines[i].Substring(0, 8);
+                        packet.line4_text = lines[i].Substring(0, MaxCharsPerLine);
                     }
                     else
                     {
