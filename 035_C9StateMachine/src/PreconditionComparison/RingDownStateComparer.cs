@@ -11,11 +11,11 @@ namespace PreconditionComparison
         internal static int CompareRingDownFlags(RingDownStatePreconditions @this, RingDownStatePreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.hasFarEnd;
-            var variableTemp2 = obj.hasFarEnd;
+            var thisValue = @this.hasFarEnd;
+            var otherValue = obj.hasFarEnd;
             // Each step returns only -1, 0 or 1; a true against false on hasFarEnd settles the
             // order regardless of later flags.
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -24,9 +24,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.peerActive;
-            variableTemp2 = obj.peerActive;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerActive;
+            otherValue = obj.peerActive;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -35,9 +35,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.peerHold;
-            variableTemp2 = obj.peerHold;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerHold;
+            otherValue = obj.peerHold;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -46,9 +46,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.selfActive;
-            variableTemp2 = obj.selfActive;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.selfActive;
+            otherValue = obj.selfActive;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -57,10 +57,10 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.selfHold;
-            variableTemp2 = obj.selfHold;
+            thisValue = @this.selfHold;
+            otherValue = obj.selfHold;
             // 0 here means all five flags match.
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     
         /// <summary>
@@ -70,9 +70,9 @@ namespace PreconditionComparison
         internal static int CompareRingDownFlagsAlt(RingDownStatePreconditions @this, RingDownStatePreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.hasFarEnd;
-            var variableTemp2 = objTemp.hasFarEnd;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.hasFarEnd;
+            var otherValue = objTemp.hasFarEnd;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -81,9 +81,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.peerActive;
-            variableTemp2 = objTemp.peerActive;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerActive;
+            otherValue = objTemp.peerActive;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -92,9 +92,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.peerHold;
-            variableTemp2 = objTemp.peerHold;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerHold;
+            otherValue = objTemp.peerHold;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -103,9 +103,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.selfActive;
-            variableTemp2 = objTemp.selfActive;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.selfActive;
+            otherValue = objTemp.selfActive;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -114,9 +114,9 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.selfHold;
-            variableTemp2 = objTemp.selfHold;
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.selfHold;
+            otherValue = objTemp.selfHold;
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     }
 }
