@@ -12,10 +12,10 @@ namespace PreconditionComparison
         internal static int ComparePrivacyStates(CdtPrivacyPreconditions @this, CdtPrivacyPreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.SelfActiveValue;
-            var variableTemp2 = obj.SelfActiveValue;
+            var thisValue = @this.SelfActiveValue;
+            var otherValue = obj.SelfActiveValue;
             // Each flag maps to 0 or 1, so each step returns only -1, 0 or 1.
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -24,9 +24,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.PeerActiveValue;
-            variableTemp2 = obj.PeerActiveValue;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.PeerActiveValue;
+            otherValue = obj.PeerActiveValue;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -35,9 +35,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.SelfPrivateValue;
-            variableTemp2 = obj.SelfPrivateValue;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.SelfPrivateValue;
+            otherValue = obj.SelfPrivateValue;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -46,9 +46,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.PeerPrivateValue;
-            variableTemp2 = obj.PeerPrivateValue;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.PeerPrivateValue;
+            otherValue = obj.PeerPrivateValue;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -57,10 +57,10 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.PeerExclusiveHoldValue;
-            variableTemp2 = obj.PeerExclusiveHoldValue;
+            thisValue = @this.PeerExclusiveHoldValue;
+            otherValue = obj.PeerExclusiveHoldValue;
             // The last flag's difference is the result; 0 means all five flags match.
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     
         /// <summary>
@@ -70,9 +70,9 @@ namespace PreconditionComparison
         internal static int ComparePrivacyStatesAlt(CdtPrivacyPreconditions @this, CdtPrivacyPreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.SelfActiveValue;
-            var variableTemp2 = objTemp.SelfActiveValue;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.SelfActiveValue;
+            var otherValue = objTemp.SelfActiveValue;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -81,9 +81,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.PeerActiveValue;
-            variableTemp2 = objTemp.PeerActiveValue;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.PeerActiveValue;
+            otherValue = objTemp.PeerActiveValue;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -92,9 +92,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.SelfPrivateValue;
-            variableTemp2 = objTemp.SelfPrivateValue;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.SelfPrivateValue;
+            otherValue = objTemp.SelfPrivateValue;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -103,9 +103,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.PeerPrivateValue;
-            variableTemp2 = objTemp.PeerPrivateValue;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.PeerPrivateValue;
+            otherValue = objTemp.PeerPrivateValue;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -114,9 +114,9 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.PeerExclusiveHoldValue;
-            variableTemp2 = objTemp.PeerExclusiveHoldValue;
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.PeerExclusiveHoldValue;
+            otherValue = objTemp.PeerExclusiveHoldValue;
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     }
 }
