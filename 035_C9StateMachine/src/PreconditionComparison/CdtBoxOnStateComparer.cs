@@ -17,11 +17,11 @@ namespace PreconditionComparison
         internal static int CompareBoxStates(CdtBoxOnStatePreconditions @this, CdtBoxOnStatePreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.hasFarEndFlag;
-            var variableTemp2 = obj.hasFarEndFlag;
+            var thisValue = @this.hasFarEndFlag;
+            var otherValue = obj.hasFarEndFlag;
             // A bool becomes 0 or 1, so the difference is always -1, 0 or 1 and cannot overflow.
             // Example: true against false gives 1 - 0 = 1.
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -30,9 +30,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.peerConnectedFlag;
-            variableTemp2 = obj.peerConnectedFlag;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerConnectedFlag;
+            otherValue = obj.peerConnectedFlag;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -41,9 +41,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.peerMicFlag;
-            variableTemp2 = obj.peerMicFlag;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerMicFlag;
+            otherValue = obj.peerMicFlag;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -52,9 +52,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.selfConnectedFlag;
-            variableTemp2 = obj.selfConnectedFlag;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.selfConnectedFlag;
+            otherValue = obj.selfConnectedFlag;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -63,11 +63,11 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.selfMicFlag;
-            variableTemp2 = obj.selfMicFlag;
+            thisValue = @this.selfMicFlag;
+            otherValue = obj.selfMicFlag;
             // The last flag's difference is returned as is, so 0 here means every compared flag
             // matched.
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     
         /// <summary>
@@ -77,9 +77,9 @@ namespace PreconditionComparison
         internal static int CompareBoxStatesAlt(CdtBoxOnStatePreconditions @this, CdtBoxOnStatePreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.hasFarEndFlag;
-            var variableTemp2 = objTemp.hasFarEndFlag;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.hasFarEndFlag;
+            var otherValue = objTemp.hasFarEndFlag;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -88,9 +88,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.peerConnectedFlag;
-            variableTemp2 = objTemp.peerConnectedFlag;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerConnectedFlag;
+            otherValue = objTemp.peerConnectedFlag;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -99,9 +99,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.peerMicFlag;
-            variableTemp2 = objTemp.peerMicFlag;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.peerMicFlag;
+            otherValue = objTemp.peerMicFlag;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -110,9 +110,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.selfConnectedFlag;
-            variableTemp2 = objTemp.selfConnectedFlag;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.selfConnectedFlag;
+            otherValue = objTemp.selfConnectedFlag;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -121,9 +121,9 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.selfMicFlag;
-            variableTemp2 = objTemp.selfMicFlag;
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.selfMicFlag;
+            otherValue = objTemp.selfMicFlag;
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     
         /// <summary>
