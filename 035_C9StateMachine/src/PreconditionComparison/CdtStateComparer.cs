@@ -16,9 +16,9 @@ namespace PreconditionComparison
         internal static int CompareTailFlags(CdtStatePreconditions @this, CdtStatePreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.tailFlag1;
-            var variableTemp2 = obj.tailFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.tailFlag1;
+            var otherValue = obj.tailFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -27,9 +27,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.tailFlag2;
-            variableTemp2 = obj.tailFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag2;
+            otherValue = obj.tailFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -38,9 +38,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.tailFlag3;
-            variableTemp2 = obj.tailFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag3;
+            otherValue = obj.tailFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -49,9 +49,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.tailFlag4;
-            variableTemp2 = obj.tailFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag4;
+            otherValue = obj.tailFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -60,9 +60,9 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.tailFlag5;
-            variableTemp2 = obj.tailFlag5;
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag5;
+            otherValue = obj.tailFlag5;
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     
         /// <summary>
@@ -72,9 +72,9 @@ namespace PreconditionComparison
         internal static int CompareMidFlags(CdtStatePreconditions @this, CdtStatePreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.midFlag1;
-            var variableTemp2 = obj.midFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.midFlag1;
+            var otherValue = obj.midFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -83,9 +83,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.midFlag2;
-            variableTemp2 = obj.midFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.midFlag2;
+            otherValue = obj.midFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -94,9 +94,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.midFlag3;
-            variableTemp2 = obj.midFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.midFlag3;
+            otherValue = obj.midFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -105,9 +105,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.midFlag4;
-            variableTemp2 = obj.midFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.midFlag4;
+            otherValue = obj.midFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -126,9 +126,9 @@ namespace PreconditionComparison
         internal static int CompareUpperFlags(CdtStatePreconditions @this, CdtStatePreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.upperFlag1;
-            var variableTemp2 = obj.upperFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.upperFlag1;
+            var otherValue = obj.upperFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -137,9 +137,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.upperFlag2;
-            variableTemp2 = obj.upperFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.upperFlag2;
+            otherValue = obj.upperFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -148,9 +148,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.upperFlag3;
-            variableTemp2 = obj.upperFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.upperFlag3;
+            otherValue = obj.upperFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -159,9 +159,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.upperFlag4;
-            variableTemp2 = obj.upperFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.upperFlag4;
+            otherValue = obj.upperFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -181,9 +181,9 @@ namespace PreconditionComparison
         internal static int CompareLowerFlags(CdtStatePreconditions @this, CdtStatePreconditions obj, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.lowerFlag1;
-            var variableTemp2 = obj.lowerFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.lowerFlag1;
+            var otherValue = obj.lowerFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -192,9 +192,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.lowerFlag2;
-            variableTemp2 = obj.lowerFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.lowerFlag2;
+            otherValue = obj.lowerFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -203,9 +203,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.lowerFlag3;
-            variableTemp2 = obj.lowerFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.lowerFlag3;
+            otherValue = obj.lowerFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -214,9 +214,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.lowerFlag4;
-            variableTemp2 = obj.lowerFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.lowerFlag4;
+            otherValue = obj.lowerFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -236,9 +236,9 @@ namespace PreconditionComparison
         internal static int CompareTailFlagsAlt(CdtStatePreconditions @this, CdtStatePreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.tailFlag1;
-            var variableTemp2 = objTemp.tailFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.tailFlag1;
+            var otherValue = objTemp.tailFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -247,9 +247,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.tailFlag2;
-            variableTemp2 = objTemp.tailFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag2;
+            otherValue = objTemp.tailFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -258,9 +258,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.tailFlag3;
-            variableTemp2 = objTemp.tailFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag3;
+            otherValue = objTemp.tailFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -269,9 +269,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.tailFlag4;
-            variableTemp2 = objTemp.tailFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag4;
+            otherValue = objTemp.tailFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -280,17 +280,17 @@ namespace PreconditionComparison
                 return num3;
             }
 
-            variableTemp1 = @this.tailFlag5;
-            variableTemp2 = objTemp.tailFlag5;
-            return ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.tailFlag5;
+            otherValue = objTemp.tailFlag5;
+            return ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
         }
     
         internal static int CompareMidFlagsAlt(CdtStatePreconditions @this, CdtStatePreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.midFlag1;
-            var variableTemp2 = objTemp.midFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.midFlag1;
+            var otherValue = objTemp.midFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -299,9 +299,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.midFlag2;
-            variableTemp2 = objTemp.midFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.midFlag2;
+            otherValue = objTemp.midFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -310,9 +310,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.midFlag3;
-            variableTemp2 = objTemp.midFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.midFlag3;
+            otherValue = objTemp.midFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -321,9 +321,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.midFlag4;
-            variableTemp2 = objTemp.midFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.midFlag4;
+            otherValue = objTemp.midFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -338,9 +338,9 @@ namespace PreconditionComparison
         internal static int CompareUpperFlagsAlt(CdtStatePreconditions @this, CdtStatePreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.upperFlag1;
-            var variableTemp2 = objTemp.upperFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.upperFlag1;
+            var otherValue = objTemp.upperFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -349,9 +349,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.upperFlag2;
-            variableTemp2 = objTemp.upperFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.upperFlag2;
+            otherValue = objTemp.upperFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -360,9 +360,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.upperFlag3;
-            variableTemp2 = objTemp.upperFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.upperFlag3;
+            otherValue = objTemp.upperFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -371,9 +371,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.upperFlag4;
-            variableTemp2 = objTemp.upperFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.upperFlag4;
+            otherValue = objTemp.upperFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
@@ -391,9 +391,9 @@ namespace PreconditionComparison
         internal static int CompareLowerFlagsAlt(CdtStatePreconditions @this, CdtStatePreconditions objTemp, Unit unitVar)
         {
             int num;
-            var variableTemp1 = @this.lowerFlag1;
-            var variableTemp2 = objTemp.lowerFlag1;
-            num = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            var thisValue = @this.lowerFlag1;
+            var otherValue = objTemp.lowerFlag1;
+            num = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num < 0) {
                 return num;
             }
@@ -402,9 +402,9 @@ namespace PreconditionComparison
                 return num;
             }
 
-            variableTemp1 = @this.lowerFlag2;
-            variableTemp2 = objTemp.lowerFlag2;
-            var num1 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.lowerFlag2;
+            otherValue = objTemp.lowerFlag2;
+            var num1 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num1 < 0) {
                 return num1;
             }
@@ -413,9 +413,9 @@ namespace PreconditionComparison
                 return num1;
             }
 
-            variableTemp1 = @this.lowerFlag3;
-            variableTemp2 = objTemp.lowerFlag3;
-            var num2 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.lowerFlag3;
+            otherValue = objTemp.lowerFlag3;
+            var num2 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num2 < 0) {
                 return num2;
             }
@@ -424,9 +424,9 @@ namespace PreconditionComparison
                 return num2;
             }
 
-            variableTemp1 = @this.lowerFlag4;
-            variableTemp2 = objTemp.lowerFlag4;
-            var num3 = ((variableTemp1) ? 1 : 0) - ((variableTemp2) ? 1 : 0);
+            thisValue = @this.lowerFlag4;
+            otherValue = objTemp.lowerFlag4;
+            var num3 = ((thisValue) ? 1 : 0) - ((otherValue) ? 1 : 0);
             if (num3 < 0) {
                 return num3;
             }
