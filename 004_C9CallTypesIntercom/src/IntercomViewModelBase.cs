@@ -239,11 +239,11 @@ namespace C9CallTypes.Intercom
                 RingtoneSilenced = newVolume == 0;
                 if (newVolume == 0)
                 {
-                    IntercomService.IntercomSilenceURing((string)C9RefNum);
+                    IntercomService.IntercomSilenceURing(C9RefNum);
                 }
                 else if (oldVolume == 0)
                 {
-                    IntercomService.IntercomUnSilenceURing((string)C9RefNum);
+                    IntercomService.IntercomUnSilenceURing(C9RefNum);
                 }
             }
         }
@@ -315,7 +315,7 @@ namespace C9CallTypes.Intercom
         {
             if (AllowMute)
             {
-                GatewayService.MuteChannel((string)C9RefNum, !IsMuted);
+                GatewayService.MuteChannel(C9RefNum, !IsMuted);
             }
         }
 
