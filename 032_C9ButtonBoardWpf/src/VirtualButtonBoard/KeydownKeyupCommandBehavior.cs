@@ -34,7 +34,7 @@ namespace C9ButtonBoard.Wpf.VirtualButtonBoard
 
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandParameterProperty); }
+            get { return GetValue(CommandParameterProperty); }
             set { SetValue(CommandParameterProperty, value); }
         }
         public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
