@@ -467,7 +467,7 @@ namespace C9CallTypes.CloudDialTone
             }
             else
             {
-              _buttonBoardService.UpdateCdtSpeedDial(C9RefNum, LineAppearanceModel.State as CdtState, LineAppearanceModel.PreviousState as CdtState,
+              _buttonBoardService.UpdateCdtSpeedDial(C9RefNum, LineAppearanceModel.State, LineAppearanceModel.PreviousState,
                 ButtonLabel, -1, LineAppearanceModel.AudioDeviceType, LineAppearanceModel.ExtensionViewModel.Priority,
                 LineAppearanceModel.IsHoldRecall, LineAppearanceModel.ShowPrivacyLock, LineAppearanceModel.ButtonContentString, IsRequesting, true, Contact.AlwaysBoxOn);
             }
