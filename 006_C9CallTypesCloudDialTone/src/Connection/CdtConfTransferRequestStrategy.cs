@@ -100,7 +100,7 @@ namespace C9CallTypes.CloudDialTone.Connection
                         {
                             // For an inbound leg one, leg two joins as a MergeConferenceJoinee on
                             // leg one's device. With any other mode leg two is re-created as it was.
-                            _connectionStore.AppendCdtConnection(((ICloudDialToneConnection)convertedCall).Device, leg2Connection.Underlying, convertedCall, CloudDialToneInvokeMode.MergeConferenceJoinee);
+                            _connectionStore.AppendCdtConnection(convertedCall.Device, leg2Connection.Underlying, convertedCall, CloudDialToneInvokeMode.MergeConferenceJoinee);
                         }
                         else
                         {
