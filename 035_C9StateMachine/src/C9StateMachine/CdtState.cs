@@ -37,70 +37,70 @@
      /// return these same objects, so reference equality also holds between equal cases.
      /// </summary>
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_Active = (CdtState)new CdtState(0);
+     internal static readonly CdtState _unique_Active = new CdtState(0);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_AllBusy = (CdtState)new CdtState(1);
+     internal static readonly CdtState _unique_AllBusy = new CdtState(1);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_AllHeld = (CdtState)new CdtState(2);
+     internal static readonly CdtState _unique_AllHeld = new CdtState(2);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_AllHold = (CdtState)new CdtState(3);
+     internal static readonly CdtState _unique_AllHold = new CdtState(3);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_GRing = (CdtState)new CdtState(4);
+     internal static readonly CdtState _unique_GRing = new CdtState(4);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_IBusy = (CdtState)new CdtState(5);
+     internal static readonly CdtState _unique_IBusy = new CdtState(5);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_IConferenceHold = (CdtState)new CdtState(6);
+     internal static readonly CdtState _unique_IConferenceHold = new CdtState(6);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_Idle = (CdtState)new CdtState(7);
+     internal static readonly CdtState _unique_Idle = new CdtState(7);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_IHold = (CdtState)new CdtState(8);
+     internal static readonly CdtState _unique_IHold = new CdtState(8);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_Initiated = (CdtState)new CdtState(9);
+     internal static readonly CdtState _unique_Initiated = new CdtState(9);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_Invalid = (CdtState)new CdtState(10);
+     internal static readonly CdtState _unique_Invalid = new CdtState(10);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_IRing = (CdtState)new CdtState(11);
+     internal static readonly CdtState _unique_IRing = new CdtState(11);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_ITransferHold = (CdtState)new CdtState(12);
+     internal static readonly CdtState _unique_ITransferHold = new CdtState(12);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_Offline = (CdtState)new CdtState(13);
+     internal static readonly CdtState _unique_Offline = new CdtState(13);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_PeerInitiated = (CdtState)new CdtState(14);
+     internal static readonly CdtState _unique_PeerInitiated = new CdtState(14);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_PeerPreRing = (CdtState)new CdtState(15);
+     internal static readonly CdtState _unique_PeerPreRing = new CdtState(15);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_PeerRing = (CdtState)new CdtState(16);
+     internal static readonly CdtState _unique_PeerRing = new CdtState(16);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_PreRing = (CdtState)new CdtState(17);
+     internal static readonly CdtState _unique_PreRing = new CdtState(17);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_UBusy = (CdtState)new CdtState(18);
+     internal static readonly CdtState _unique_UBusy = new CdtState(18);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_UConferenceHold = (CdtState)new CdtState(19);
+     internal static readonly CdtState _unique_UConferenceHold = new CdtState(19);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_URing = (CdtState)new CdtState(20);
+     internal static readonly CdtState _unique_URing = new CdtState(20);
  
      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-     internal static readonly CdtState _unique_UTransferHold = (CdtState)new CdtState(21);
+     internal static readonly CdtState _unique_UTransferHold = new CdtState(21);
  
      /// <summary>
      /// The constructor is internal so that only the 22 fixed instances exist. Another tag value
