@@ -87,10 +87,10 @@ namespace C9StateMachine
         /// </summary>
         public int CompareTo(object obj, global::System.Collections.IComparer comp)
         {
-            global::C9StateMachine.IntercomState intercomState = (global::C9StateMachine.IntercomState)((global::System.Object)obj);
+            global::C9StateMachine.IntercomState intercomState = (global::C9StateMachine.IntercomState)obj;
             if (this != null)
             {
-                if ((global::C9StateMachine.IntercomState)((global::System.Object)obj) != null)
+                if ((global::C9StateMachine.IntercomState)obj != null)
                 {
                     int tag = this._tag;
                     int tag2 = intercomState._tag;
@@ -105,7 +105,7 @@ namespace C9StateMachine
                     return 1;
                 }
             }
-            else if ((global::C9StateMachine.IntercomState)((global::System.Object)obj) != null)
+            else if ((global::C9StateMachine.IntercomState)obj != null)
             {
                 return -1;
             }
