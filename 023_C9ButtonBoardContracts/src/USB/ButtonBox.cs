@@ -1,3 +1,4 @@
+using C9ButtonBoard.Contracts.Common;
 using C9Logging.Contracts;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,15 +14,15 @@ namespace C9ButtonBoard.Contracts.USB
         /// <summary>
         /// Page 1 starts at 1, page 2 at 25, page 3 at 49.
         /// </summary>
-        public static int StartIndex(int pageNumber) => ((pageNumber - 1) * 24) + 1;
-        public static bool InRange(int index, int pageNumber) => index >= StartIndex(pageNumber) && index < StartIndex(pageNumber) + 24;
+        public static int StartIndex(int pageNumber) => ((pageNumber - 1) * C9ButtonBoardConstants.ButtonCount) + 1;
+        public static bool InRange(int index, int pageNumber) => index >= StartIndex(pageNumber) && index < StartIndex(pageNumber) + C9ButtonBoardConstants.ButtonCount;
 
         /// <summary>
         /// Inverse of StartIndex: indexes 1 to 24 are page 1, and index 25 is page 2.
         /// </summary>
-        public static int ToPage(int index) => ((index - 1) / 24) + 1;
+        public static int ToPage(int index) => ((index - 1) / C9ButtonBoardConstants.ButtonCount) + 1;
 
-        public static IEnumerable<int> ViewableRange(this int pageNumber) => Enumerable.Range(StartIndex(pageNumber), 24);
+        public static IEnumerable<int> ViewableRange(this int pageNumber) => Enumerable.Range(StartIndex(pageNumber), C9ButtonBoardConstants.ButtonCount);
 
         /// <summary>
         /// Returns the position 1 to 24 within the page, or -1 when the index is on another page.
@@ -38,7 +39,7 @@ namespace C9ButtonBoard.Contracts.USB
         /// Maps an index to the same key slot on another page. Example: index 30 on page 1 gives 6,
         /// and index 6 on page 2 gives 30.
         /// </summary>
-        public static int GetReplacementIndex(int pageNumber, int index) => ((index - 1) % 24) + (pageNumber - 1) * 24 + 1;
+        public static int GetReplacementIndex(int pageNumber, int index) => ((index - 1) % C9ButtonBoardConstants.ButtonCount) + (pageNumber - 1) * C9ButtonBoardConstants.ButtonCount + 1;
 
         /// <summary>
         /// The name fills lines 2 and 3 only, each at most 8 characters. Line 1 is left unset.
