@@ -2,6 +2,7 @@ using DrameNix.Common.Components.Logging;
 using System.Collections.Generic;
 using System.Linq;
 using C9Logging.Contracts;
+using C9ButtonBoard.Contracts.Common;
 
 namespace C9ButtonBoard.Contracts
 {
@@ -24,7 +25,7 @@ namespace C9ButtonBoard.Contracts
         {
             // Pages are 1-based with 24 buttons each and button indexes start at 1: page 1 covers
             // 1-24, page 2 covers 25-48.
-            return ((pageNumber - 1) * 24) + 1;
+            return ((pageNumber - 1) * C9ButtonBoardConstants.ButtonCount) + 1;
         }
 
         /// <summary>
@@ -32,7 +33,7 @@ namespace C9ButtonBoard.Contracts
         /// </summary>
         public static bool InRange(int index, int pageNumber)
         {
-            return index >= StartIndex(pageNumber) && index < StartIndex(pageNumber) + 24;
+            return index >= StartIndex(pageNumber) && index < StartIndex(pageNumber) + C9ButtonBoardConstants.ButtonCount;
         }
 
         /// <summary>
@@ -42,7 +43,7 @@ namespace C9ButtonBoard.Contracts
         {
             // Inverse of StartIndex: index 24 is page 1, index 25 is page 2. Index 0 or below
             // gives page 1 or less because integer division truncates toward zero.
-            return ((index - 1) / 24) + 1;
+            return ((index - 1) / C9ButtonBoardConstants.ButtonCount) + 1;
         }
 
         /// <summary>
@@ -51,7 +52,7 @@ namespace C9ButtonBoard.Contracts
         /// <returns>Iterator of int</returns>
         public static IEnumerable<int> ViewableRange(int pageNumber)
         {
-            return Enumerable.Range(StartIndex(pageNumber), 24);
+            return Enumerable.Range(StartIndex(pageNumber), C9ButtonBoardConstants.ButtonCount);
         }
 
         /// <summary>
@@ -80,7 +81,7 @@ namespace C9ButtonBoard.Contracts
         {
             // Keeps the position within the page and moves it to the given page: index 27 (page 2,
             // position 3) on page 1 gives 3, on page 3 gives 51.
-            return ((index - 1) % 24) + ((pageNumber - 1) * 24) + 1;
+            return ((index - 1) % C9ButtonBoardConstants.ButtonCount) + ((pageNumber - 1) * C9ButtonBoardConstants.ButtonCount) + 1;
         }
 
         /// <summary>
