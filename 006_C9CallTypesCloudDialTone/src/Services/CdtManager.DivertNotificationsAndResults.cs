@@ -26,7 +26,7 @@ namespace C9CallTypes.CloudDialTone.Services;
 
 public partial class CdtManager : BindableBase, ICdtManager, ISpeedDialExtensionManager<ICdtSpeedDialViewModel, ICdtExtensionViewModel>, IRegistrable
 {
-    //New CDT Diverts (PRB-900)
+    //New CDT Diverts
         private async void OnCdtExtDivertStatusNotification(CdtExtensionDivertLists divertNotification)
         {
             var ext = Extensions.FirstOrDefault(x => x.ExtensionId == divertNotification.ExtensionId);
