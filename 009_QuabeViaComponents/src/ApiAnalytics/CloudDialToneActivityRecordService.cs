@@ -66,7 +66,7 @@ namespace QuabeVia.Components.ApiAnalytics
             var leg1 = _connectionStore.GetCloudDialToneLeg1();
             var o1 = _connectionStore.Match(button.C9RefNum);
 
-            // This is a special case for C9-18772 where MCD places the call on hold
+            // This is a special case where MCD places the call on hold
             if (leg1 != null &&
                 leg1.InvokeMode == CloudDialToneInvokeMode.CallOnMcdMcd &&
                 o1 != null &&
