@@ -507,7 +507,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                         var anyPbxConnectionActive = cloudHubService.ButtonStore.GetConnectionStore().GetAllConnections()
                             .Any(x => x is PbxConnection pc && (pc.InvokeMode == PbxInvokeMode.InviteFarEnd || pc.InvokeMode == PbxInvokeMode.AutoAnswerFarEnd));
 
-                        // Must track pending dial if we are cancelling a dt dialpad progress here: #70679
+                        // Must track pending dial if we are cancelling a dt dialpad progress here.
                         // It will be released by the subsequent call to ToggleDialToneDialPad.
                         var callWellDialToneDialPadItem = cloudHubService.ButtonStore.GetTraderDialPadService().GetCallWellDialToneDialPadItem();
                         if (callWellDialToneDialPadItem != null && !cloudHubService.ButtonStore.IsAnyCdtExclusiveHold && anyPbxConnectionActive == false)
