@@ -227,7 +227,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
             print.text_rgb_off = Colors.color_white;
             print.text_rgb_on = Colors.color_white;
 
-            // #9793: make extension badge blue when diplaying extension
+            // make extension badge blue when diplaying extension
             if (!isSpeedDial && IsNotOutBoundExtension(buttonBoardService.ExtensionInfoCacheService, state.Extension) &&
                 buttonBoardService.Storage.IsPbxRegistered &&
                 state.State == CallUiStates.Idle)
@@ -236,7 +236,7 @@ namespace QuabeVia.Components.ButtonBoard.UsbNew.Buttons
                 print.border_rgb_on = Colors.color_blue;
             }
 
-            // #11031: make button purple to indicate mute
+            // make button purple to indicate mute
             if (state.CallModel?.IsMuted ?? false)
             {
                 print.border_rgb_off = Colors.color_purple;
