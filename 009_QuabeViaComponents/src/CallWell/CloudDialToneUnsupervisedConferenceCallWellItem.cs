@@ -47,7 +47,7 @@ namespace QuabeVia.Components.CallWell
             {
                 _logService.Kpi("Conference leg list viewed on UI");
                 LegListOpen = true;
-                CdtManager.ButtonStore.CloseDialPadCommand.Execute(null);  //DORBEDEX-2323 Close dialing pad when opening leg list
+                CdtManager.ButtonStore.CloseDialPadCommand.Execute(null);  //Close dialing pad when opening leg list
             }
             else
             {
