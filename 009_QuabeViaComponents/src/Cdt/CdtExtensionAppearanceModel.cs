@@ -1869,7 +1869,7 @@ namespace QuabeVia.Components.Cdt
 
             await SetButtonUsers();
 
-            // DT-3350 - this should only show active participants
+            // this should only show active participants
             SetActiveParticipants();
         }
 
