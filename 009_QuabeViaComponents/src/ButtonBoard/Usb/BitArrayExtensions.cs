@@ -7,16 +7,14 @@ namespace QuabeVia.Components.ButtonBoard.Usb
         public static BitArray ToBitArray(this int int32)
         {
             // Bit 0 of the result is the least significant bit of the value.
-            var bitArray = new BitArray(new[] { int32 });
-            return bitArray;
+            return new BitArray(new[] { int32 });
         }
         
         public static BitArray ToBitArray(this uint uint32)
         {
             // The cast keeps the same 32 bits, so values above int.MaxValue keep their high bit
             // set.
-            var bitArray = ((int)uint32).ToBitArray();
-            return bitArray;
+            return ((int)uint32).ToBitArray();
         }        
     }
 }
