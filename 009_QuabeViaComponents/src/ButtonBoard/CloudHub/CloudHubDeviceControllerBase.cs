@@ -705,8 +705,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 // before the first byte is read as the event code.
                 byte[] response = tcs.Task.Result.Data
                     .Skip(3).Take(60).Where(b => b != 0).ToArray();
-                var eventCode = (PlugEventCodes)response[0];
-                return eventCode;
+                return (PlugEventCodes)response[0];
             }
             else
             {
