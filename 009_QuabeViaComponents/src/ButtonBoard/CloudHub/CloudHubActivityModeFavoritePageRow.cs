@@ -112,8 +112,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             // which differs from the blank packet used for unknown items further down.
             if (item == null || Equals(item, BlankDialPadItem.Instance))
             {
-                var lcdPacket = BlankCloudHubButtonCache.Instance.ToFloatCloudHubPacket(cloudHubService, index);
-                return lcdPacket;
+                return BlankCloudHubButtonCache.Instance.ToFloatCloudHubPacket(cloudHubService, index);
             }
 
             // An item missing from ButtonLookUp still gets a packet, built from the blank button
