@@ -23,8 +23,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.VirtualCloubHubConverters
             // Both values must be boxed ints; any other type throws InvalidCastException.
             var btnindex = (int)values[0];
             var duoindex = (int)values[1];
-            var value = button + ((duoindex == 0 ? btnindex : 8 + btnindex).ToString());
-            return value;
+            return button + ((duoindex == 0 ? btnindex : 8 + btnindex).ToString());
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
