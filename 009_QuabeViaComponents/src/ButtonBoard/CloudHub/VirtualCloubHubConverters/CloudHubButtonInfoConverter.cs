@@ -34,8 +34,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.VirtualCloubHubConverters
             simplifiedPacket.BlinkRateHz = bPacket.BlinkRateHz;
             simplifiedPacket.BlinkBackgroundColor = bPacket.BlinkBackgroundColor;
 
-            var s = JsonConvert.SerializeObject(simplifiedPacket);
-            return s;
+            return JsonConvert.SerializeObject(simplifiedPacket);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
