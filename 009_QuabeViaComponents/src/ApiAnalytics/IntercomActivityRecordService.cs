@@ -592,8 +592,7 @@ namespace QuabeVia.Components.ApiAnalytics
             _gatewayService.SetUiCallId(c9RefNum, callRecordId, tsString);
 
             // Example of a stored record: "ucID=ab..,usID=..,ts=T@|@Desk 1@|@2@|@iCM".
-            string uncRecordString = $"{info},ts={tsString}{Separator}{buttonLabel}{Separator}{audioDeviceTarget.ToiFace()}{Separator}{callButtonType}";
-            return uncRecordString;
+            return $"{info},ts={tsString}{Separator}{buttonLabel}{Separator}{audioDeviceTarget.ToiFace()}{Separator}{callButtonType}";
         }
 
 
