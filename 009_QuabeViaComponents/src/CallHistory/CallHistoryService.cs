@@ -146,8 +146,7 @@ namespace QuabeVia.Components.CallHistory
         {
             // The pattern is anchored to the end, so only the last "x<digits>" run is removed. A
             // value such as "x12x3" becomes "x12".
-            var foundWith = Regex.Replace(extNum, @"x\d+$", "");
-            return foundWith;
+            return Regex.Replace(extNum, @"x\d+$", "");
         }
 
         /// <summary>
