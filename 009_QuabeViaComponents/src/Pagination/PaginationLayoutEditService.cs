@@ -142,15 +142,15 @@ namespace QuabeVia.Components.Pagination
     private void CompleteEditing(object obj)
     {
       // obj must be a boxed bool. True commits the typed name; false just closes the editor.
-      bool boolean = (bool) obj;
-      if (boolean)
+      bool commitName = (bool) obj;
+      if (commitName)
       {
         this.EditingPage.Name = this.EditingTitle;
       }
       this.IsEditing = false;
       this.EditingPage = (IPage) null;
       this.EditingTitle = string.Empty;
-      if (!boolean)
+      if (!commitName)
         return;
       // Pushing the page list back notifies listeners of the rename.
       this._paginationService.UpdatePages((IList<IPage>) this._paginationService.Pages.ToList<IPage>(), (IPage) null, this._paginationService.FavoritePage);
