@@ -315,17 +315,17 @@ namespace QuabeVia.Components.Pagination
       CdtAppearancePageSelectionMode spaces = CdtAppearancePageSelectionMode.Pages;
       if (this.CurrentExtension == null)
         return spaces;
-      List<IPage> list1 = this._paginationService.Pages.ToList<IPage>();
+      List<IPage> currentPages = this._paginationService.Pages.ToList<IPage>();
       int provisionedCdtAppearances = PaginationExtensions.ToProvisionedCdtAppearances(this._paginationService, this.CurrentExtension.ExtensionNumber);
       // Free spaces for CDT appearances: slots on pages that could still be added, less the blank
       // slots already on pages. For example, with a maximum of 10 pages, 8 existing pages and 24
       // spaces per page, that is 2 × 24 = 48; with 5 blanks, 48 − 5 = 43.
-      int num1 = Math.Abs((this._paginationService.ApplicationSizeService.MaximumPages - list1.Count) * PaginationService.SpacesPerPage - list1.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.IsBlank)));
+      int num1 = Math.Abs((this._paginationService.ApplicationSizeService.MaximumPages - currentPages.Count) * PaginationService.SpacesPerPage - currentPages.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.IsBlank)));
       int num2 = this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>();
       // Page choice stays open (Pages) only while another page can still be added and the free
       // spaces plus the appearances already provisioned exceed the extension's appearance count.
       bool flag = num1 + provisionedCdtAppearances > num2;
-      if (this._paginationService.ApplicationSizeService.MaximumPages > list1.Count & flag)
+      if (this._paginationService.ApplicationSizeService.MaximumPages > currentPages.Count & flag)
         spaces = CdtAppearancePageSelectionMode.Pages;
       else
         spaces = num1 < this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>() - provisionedCdtAppearances ? CdtAppearancePageSelectionMode.Buttons : CdtAppearancePageSelectionMode.NoSpace;
