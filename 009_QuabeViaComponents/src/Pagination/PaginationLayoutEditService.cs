@@ -320,15 +320,15 @@ namespace QuabeVia.Components.Pagination
       // Free spaces for CDT appearances: slots on pages that could still be added, less the blank
       // slots already on pages. For example, with a maximum of 10 pages, 8 existing pages and 24
       // spaces per page, that is 2 × 24 = 48; with 5 blanks, 48 − 5 = 43.
-      int num1 = Math.Abs((this._paginationService.ApplicationSizeService.MaximumPages - currentPages.Count) * PaginationService.SpacesPerPage - currentPages.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.IsBlank)));
+      int freeSpaces = Math.Abs((this._paginationService.ApplicationSizeService.MaximumPages - currentPages.Count) * PaginationService.SpacesPerPage - currentPages.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.IsBlank)));
       int num2 = this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>();
       // Page choice stays open (Pages) only while another page can still be added and the free
       // spaces plus the appearances already provisioned exceed the extension's appearance count.
-      bool flag = num1 + provisionedCdtAppearances > num2;
+      bool flag = freeSpaces + provisionedCdtAppearances > num2;
       if (this._paginationService.ApplicationSizeService.MaximumPages > currentPages.Count & flag)
         spaces = CdtAppearancePageSelectionMode.Pages;
       else
-        spaces = num1 < this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>() - provisionedCdtAppearances ? CdtAppearancePageSelectionMode.Buttons : CdtAppearancePageSelectionMode.NoSpace;
+        spaces = freeSpaces < this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>() - provisionedCdtAppearances ? CdtAppearancePageSelectionMode.Buttons : CdtAppearancePageSelectionMode.NoSpace;
       return spaces;
     }
 
