@@ -321,10 +321,10 @@ namespace QuabeVia.Components.Pagination
       // slots already on pages. For example, with a maximum of 10 pages, 8 existing pages and 24
       // spaces per page, that is 2 × 24 = 48; with 5 blanks, 48 − 5 = 43.
       int freeSpaces = Math.Abs((this._paginationService.ApplicationSizeService.MaximumPages - currentPages.Count) * PaginationService.SpacesPerPage - currentPages.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.IsBlank)));
-      int num2 = this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>();
+      int appearanceCount = this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>();
       // Page choice stays open (Pages) only while another page can still be added and the free
       // spaces plus the appearances already provisioned exceed the extension's appearance count.
-      bool flag = freeSpaces + provisionedCdtAppearances > num2;
+      bool flag = freeSpaces + provisionedCdtAppearances > appearanceCount;
       if (this._paginationService.ApplicationSizeService.MaximumPages > currentPages.Count & flag)
         spaces = CdtAppearancePageSelectionMode.Pages;
       else
