@@ -324,8 +324,8 @@ namespace QuabeVia.Components.Pagination
       int appearanceCount = this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>();
       // Page choice stays open (Pages) only while another page can still be added and the free
       // spaces plus the appearances already provisioned exceed the extension's appearance count.
-      bool flag = freeSpaces + provisionedCdtAppearances > appearanceCount;
-      if (this._paginationService.ApplicationSizeService.MaximumPages > currentPages.Count & flag)
+      bool hasEnoughSpaces = freeSpaces + provisionedCdtAppearances > appearanceCount;
+      if (this._paginationService.ApplicationSizeService.MaximumPages > currentPages.Count & hasEnoughSpaces)
         spaces = CdtAppearancePageSelectionMode.Pages;
       else
         spaces = freeSpaces < this.CurrentExtension.Appearances.Count<ICdtExtensionAppearanceModel>() - provisionedCdtAppearances ? CdtAppearancePageSelectionMode.Buttons : CdtAppearancePageSelectionMode.NoSpace;
