@@ -475,8 +475,8 @@ namespace QuabeVia.Components.Pagination
       // With no undo steps there is nothing to revert, so edit mode is left without asking.
       if (this.UndoRedos.Any<IUndoRedo>())
       {
-        bool? nullable = this._dialogService.ShowDialog("Unsaved Changes", "Exit edit mode without saving changes?", DialogType.OkCancel);
-        if (!nullable.GetValueOrDefault())
+        bool? dialogResult = this._dialogService.ShowDialog("Unsaved Changes", "Exit edit mode without saving changes?", DialogType.OkCancel);
+        if (!dialogResult.GetValueOrDefault())
           return;
         ObservableCollection<IPage> pages = this.ToPages(this._originalJson);
         // Cancel restores pages from the session snapshot and rebuilds the favorite page
