@@ -512,14 +512,14 @@ namespace QuabeVia.Components.Pagination
       // placed.
       if (this.AssignCdtItems(page, (IList<IPage>) pages1) && this.CurrentExtension?.GetNextAppearance((IList<IPage>) pages1) != null)
       {
-        IPage page1 = Page.CreateBlankPage(PaginationService.SpacesPerPage, (IPaginationLayoutEditService) this);
+        IPage blankPage = Page.CreateBlankPage(PaginationService.SpacesPerPage, (IPaginationLayoutEditService) this);
         int index = pages.IndexOf(page) + 1;
         // Overflow from the favorite page goes to the front of the page list rather than after the
         // favorite page.
         if (page.IsFavorite)
           index = 0;
-        pages.Insert(index, page1);
-        this.CreateCdtItems(pages, page1);
+        pages.Insert(index, blankPage);
+        this.CreateCdtItems(pages, blankPage);
       }
       // Instance counts are recalculated before the reorder and the page update, so the adapters
       // reflect the new placements.
