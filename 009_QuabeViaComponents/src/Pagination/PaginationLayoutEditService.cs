@@ -555,8 +555,8 @@ namespace QuabeVia.Components.Pagination
       // _currentItem must be set through SetCurrentItem to an item on a page. First throws when no
       // page holds it.
       IPage currentPage = this.Pages.First<IPage>((Func<IPage, bool>) (p => p.Items.Contains(this._currentItem)));
-      int index1 = currentPage.Items.IndexOf(this._currentItem);
-      if (index1 == -1)
+      int currentIndex = currentPage.Items.IndexOf(this._currentItem);
+      if (currentIndex == -1)
         return;
       if (this._selectedAutoCompletableItem?.PaginationItem.Item is ICdtExtensionAppearanceModel || this.CurrentExtension != null)
       {
@@ -565,17 +565,17 @@ namespace QuabeVia.Components.Pagination
         if (this._selectedAutoCompletableItem?.PaginationItem.Item is ICdtExtensionAppearanceModel pageAppearanceModel)
           this.CurrentExtension = pageAppearanceModel.ExtensionViewModel;
         PaginationItem paginationItem = new PaginationItem(this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
-        currentPage.InsertNewItem(index1, (IPaginationItem) paginationItem);
+        currentPage.InsertNewItem(currentIndex, (IPaginationItem) paginationItem);
         this.CalculateCdtLineAppearances();
         this.RefreshCdtLineAppearances((IList<IPage>) this.Pages);
         // The appearance menu is shown on the new button only while the extension still has
         // appearances left to place.
-        this.SetCdtAppearanceMenu(currentPage.Items[index1], this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages) != null);
+        this.SetCdtAppearanceMenu(currentPage.Items[currentIndex], this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages) != null);
       }
       else if (this._selectedAutoCompletableItem?.PaginationItem.Item is IPbxExtensionAppearanceViewModel itemAppearanceViewModel)
       {
         PaginationItem paginationItem = new PaginationItem(itemAppearanceViewModel.ExtensionViewModel.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
-        currentPage.InsertNewItem(index1, (IPaginationItem) paginationItem);
+        currentPage.InsertNewItem(currentIndex, (IPaginationItem) paginationItem);
         this.CalculateAppearanceInstances();
         this.RefreshLineAppearances((IList<IPage>) this.Pages);
         this._selectedAutoCompletableItem.PaginationItem = (IPaginationItem) paginationItem;
@@ -594,7 +594,7 @@ namespace QuabeVia.Components.Pagination
           }
         }
         PaginationItem paginationItem1 = new PaginationItem(this._selectedAutoCompletableItem.PaginationItem.Item, (IPaginationLayoutEditService) this);
-        currentPage.InsertNewItem(index1, (IPaginationItem) paginationItem1);
+        currentPage.InsertNewItem(currentIndex, (IPaginationItem) paginationItem1);
         // Updated to the new page with Unchanged status, so it no longer counts as deleted on
         // save.
         this.UpdateItemStatus(currentPage, this._selectedAutoCompletableItem, PaginationItemModificationStatus.Assigned);
