@@ -586,11 +586,11 @@ namespace QuabeVia.Components.Pagination
         // appearing twice.
         if (this._selectedAutoCompletableItem?.Status == PaginationItemModificationStatus.Assigned)
         {
-          IPage page2 = this.Pages.FirstOrDefault<IPage>((Func<IPage, bool>) (p => p.Items.Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item == this._selectedAutoCompletableItem.PaginationItem.Item))));
-          if (page2 != null)
+          IPage previousPage = this.Pages.FirstOrDefault<IPage>((Func<IPage, bool>) (p => p.Items.Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item == this._selectedAutoCompletableItem.PaginationItem.Item))));
+          if (previousPage != null)
           {
-            IPaginationItem paginationItem = page2.Items.First<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.Item == this._selectedAutoCompletableItem.PaginationItem.Item));
-            page2.DeleteItem(paginationItem);
+            IPaginationItem paginationItem = previousPage.Items.First<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.Item == this._selectedAutoCompletableItem.PaginationItem.Item));
+            previousPage.DeleteItem(paginationItem);
           }
         }
         PaginationItem paginationItem1 = new PaginationItem(this._selectedAutoCompletableItem.PaginationItem.Item, (IPaginationLayoutEditService) this);
