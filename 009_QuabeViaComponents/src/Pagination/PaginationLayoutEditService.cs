@@ -739,7 +739,7 @@ namespace QuabeVia.Components.Pagination
         return;
       foreach (ICdtExtensionViewModel extension in (IEnumerable<ICdtExtensionViewModel>) this._cdtManager.Extensions)
       {
-        int num1 = 0;
+        int nextItemIndex = 0;
         // Pairs the extension's appearance items, in AllItems order, with its non-float positions,
         // in page order. The appearances then follow layout order whatever their old positions
         // were.
@@ -752,11 +752,11 @@ namespace QuabeVia.Components.Pagination
             {
               // The count guard stops reassignment once every appearance item has been used, even
               // if more positions match.
-              if (!page.Items[index].IsFloat && page.Items[index].Item is ICdtExtensionAppearanceModel appearanceModel3 && appearanceModel3.ExtensionViewModel == extension && list.Count > num1)
+              if (!page.Items[index].IsFloat && page.Items[index].Item is ICdtExtensionAppearanceModel appearanceModel3 && appearanceModel3.ExtensionViewModel == extension && list.Count > nextItemIndex)
               {
-                IPaginationItem paginationItem = list[num1];
+                IPaginationItem paginationItem = list[nextItemIndex];
                 page.Items[index] = paginationItem;
-                ++num1;
+                ++nextItemIndex;
               }
             }
           }
