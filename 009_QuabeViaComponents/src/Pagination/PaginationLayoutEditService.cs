@@ -772,7 +772,7 @@ namespace QuabeVia.Components.Pagination
       {
         if (this._pbxManager.IsCisco)
         {
-          int num1 = 0;
+          int nextItemIndex = 0;
           // On Cisco, the same position-by-position reassignment is used for PBX line appearances.
           List<IPaginationItem> list = this._paginationService.AllItems.Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.Item is IPbxExtensionAppearanceViewModel appearanceViewModel && appearanceViewModel.ExtensionViewModel == extension)).ToList<IPaginationItem>();
           if (list.Any<IPaginationItem>())
@@ -781,11 +781,11 @@ namespace QuabeVia.Components.Pagination
             {
               for (int index = 0; index < page.Items.Count; ++index)
               {
-                if (page.Items[index].Item is IPbxExtensionAppearanceViewModel appearanceViewModel3 && appearanceViewModel3.ExtensionViewModel == extension && list.Count > num1)
+                if (page.Items[index].Item is IPbxExtensionAppearanceViewModel appearanceViewModel3 && appearanceViewModel3.ExtensionViewModel == extension && list.Count > nextItemIndex)
                 {
-                  IPaginationItem paginationItem = list[num1];
+                  IPaginationItem paginationItem = list[nextItemIndex];
                   page.Items[index] = paginationItem;
-                  ++num1;
+                  ++nextItemIndex;
                 }
               }
             }
