@@ -910,9 +910,9 @@ namespace QuabeVia.Components.Pagination
       {
         if (paginationItemAdapter.PaginationItem.Item is IPbxExtensionAppearanceViewModel appearanceViewModel)
         {
-          int num = allItems.Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && p.Item is IPbxExtensionAppearanceViewModel appearanceViewModel1 && object.Equals((object) appearanceViewModel1.ExtensionViewModel, (object) appearanceViewModel.ExtensionViewModel)));
+          int placedCount = allItems.Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && p.Item is IPbxExtensionAppearanceViewModel appearanceViewModel1 && object.Equals((object) appearanceViewModel1.ExtensionViewModel, (object) appearanceViewModel.ExtensionViewModel)));
           paginationItemAdapter.LineAppearancePages = this.Pages.Where<IPage>((Func<IPage, bool>) (p => p.Items.Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item is IPbxExtensionAppearanceViewModel appearanceViewModel2 && appearanceViewModel2.ExtensionViewModel == appearanceViewModel.ExtensionViewModel)))).Select<IPage, int>((Func<IPage, int>) (p => p.Number)).Distinct<int>().ToList<int>();
-          ((IAutoCompletable) paginationItemAdapter).IsSelectable = appearanceViewModel.ExtensionViewModel.Extension.NumberOfAppearance > num;
+          ((IAutoCompletable) paginationItemAdapter).IsSelectable = appearanceViewModel.ExtensionViewModel.Extension.NumberOfAppearance > placedCount;
         }
       }
     }
