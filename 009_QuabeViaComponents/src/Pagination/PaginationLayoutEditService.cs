@@ -928,10 +928,10 @@ namespace QuabeVia.Components.Pagination
         {
           // A CDT extension stays selectable until all of its appearances are placed. It is marked
           // Unassigned when none are left on the layout.
-          int num = allItems.Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && p.Item is ICdtExtensionAppearanceModel appearanceModel1 && object.Equals((object) appearanceModel1.ExtensionViewModel, (object) appearanceModel.ExtensionViewModel)));
+          int placedCount = allItems.Count<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && p.Item is ICdtExtensionAppearanceModel appearanceModel1 && object.Equals((object) appearanceModel1.ExtensionViewModel, (object) appearanceModel.ExtensionViewModel)));
           paginationItemAdapter.LineAppearancePages = this.Pages.Where<IPage>((Func<IPage, bool>) (p => p.Items.Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item is ICdtExtensionAppearanceModel appearanceModel2 && appearanceModel2.ExtensionViewModel == appearanceModel.ExtensionViewModel)))).Select<IPage, int>((Func<IPage, int>) (p => p.Number)).Distinct<int>().ToList<int>();
-          ((IAutoCompletable) paginationItemAdapter).IsSelectable = appearanceModel.ExtensionViewModel.Appearances.Count<ICdtExtensionAppearanceModel>() > num;
-          paginationItemAdapter.Status = num == 0 ? PaginationItemModificationStatus.Unassigned : PaginationItemModificationStatus.Assigned;
+          ((IAutoCompletable) paginationItemAdapter).IsSelectable = appearanceModel.ExtensionViewModel.Appearances.Count<ICdtExtensionAppearanceModel>() > placedCount;
+          paginationItemAdapter.Status = placedCount == 0 ? PaginationItemModificationStatus.Unassigned : PaginationItemModificationStatus.Assigned;
         }
       }
     }
