@@ -971,10 +971,10 @@ namespace QuabeVia.Components.Pagination
         List<ICdtExtensionViewModel> cdtExtensions = selectedForDeleteButtons.Select<IPaginationItem, IDialPadItem>((Func<IPaginationItem, IDialPadItem>) (p => p.Item)).OfType<ICdtExtensionAppearanceModel>().Select<ICdtExtensionAppearanceModel, ICdtExtensionViewModel>((Func<ICdtExtensionAppearanceModel, ICdtExtensionViewModel>) (a => a.ExtensionViewModel)).Distinct<ICdtExtensionViewModel>().ToList<ICdtExtensionViewModel>();
         if (cdtExtensions.Any<ICdtExtensionViewModel>())
         {
-          string str = string.Join(", ", cdtExtensions.Select<ICdtExtensionViewModel, string>((Func<ICdtExtensionViewModel, string>) (e => e.ExtensionNumber)));
+          string extensionNumbers = string.Join(", ", cdtExtensions.Select<ICdtExtensionViewModel, string>((Func<ICdtExtensionViewModel, string>) (e => e.ExtensionNumber)));
           // A CDT extension works only with all of its appearances on the layout. Confirming adds
           // every remaining appearance of the chosen extensions to the deletion list.
-          bool? nullable = this._dialogService.ShowDialogDeleteCdtLa("Remove All Line Appearances", "An extension must have all appearances provisioned to your layout in order to work. Deleting one appearance requires all other appearances to also be deleted. By proceeding with this action, all line appearances for", "extension(s) " + str, "will be removed from your layout. Would you like to continue?");
+          bool? nullable = this._dialogService.ShowDialogDeleteCdtLa("Remove All Line Appearances", "An extension must have all appearances provisioned to your layout in order to work. Deleting one appearance requires all other appearances to also be deleted. By proceeding with this action, all line appearances for", "extension(s) " + extensionNumbers, "will be removed from your layout. Would you like to continue?");
           if (nullable.GetValueOrDefault())
           {
             foreach (ICdtExtensionAppearanceModel app in cdtExtensions.SelectMany<ICdtExtensionViewModel, ICdtExtensionAppearanceModel>((Func<ICdtExtensionViewModel, IEnumerable<ICdtExtensionAppearanceModel>>) (x => x.Appearances)))
