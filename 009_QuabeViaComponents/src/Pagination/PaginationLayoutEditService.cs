@@ -974,8 +974,8 @@ namespace QuabeVia.Components.Pagination
           string extensionNumbers = string.Join(", ", cdtExtensions.Select<ICdtExtensionViewModel, string>((Func<ICdtExtensionViewModel, string>) (e => e.ExtensionNumber)));
           // A CDT extension works only with all of its appearances on the layout. Confirming adds
           // every remaining appearance of the chosen extensions to the deletion list.
-          bool? nullable = this._dialogService.ShowDialogDeleteCdtLa("Remove All Line Appearances", "An extension must have all appearances provisioned to your layout in order to work. Deleting one appearance requires all other appearances to also be deleted. By proceeding with this action, all line appearances for", "extension(s) " + extensionNumbers, "will be removed from your layout. Would you like to continue?");
-          if (nullable.GetValueOrDefault())
+          bool? dialogResult = this._dialogService.ShowDialogDeleteCdtLa("Remove All Line Appearances", "An extension must have all appearances provisioned to your layout in order to work. Deleting one appearance requires all other appearances to also be deleted. By proceeding with this action, all line appearances for", "extension(s) " + extensionNumbers, "will be removed from your layout. Would you like to continue?");
+          if (dialogResult.GetValueOrDefault())
           {
             foreach (ICdtExtensionAppearanceModel app in cdtExtensions.SelectMany<ICdtExtensionViewModel, ICdtExtensionAppearanceModel>((Func<ICdtExtensionViewModel, IEnumerable<ICdtExtensionAppearanceModel>>) (x => x.Appearances)))
             {
