@@ -1191,15 +1191,15 @@ namespace QuabeVia.Components.Pagination
     private IPage GetFavoritePage()
     {
       // Null when the snapshot holds no favorite page.
-      IPage page1 = this.ToFavoritePage(this._originalJson);
-      if (page1 == null)
+      IPage savedFavoritePage = this.ToFavoritePage(this._originalJson);
+      if (savedFavoritePage == null)
         return (IPage) null;
       // Rebuilds the favorite page from blanks and restores only its non-float, non-blank items at
       // their original indexes. Float slots stay as the fresh blank page sets them.
       IPage page2 = FavoritePage.CreateBlankFavoritePage(PaginationService.FavoritePageSpaces, (IPaginationLayoutEditService) this);
-      foreach (IPaginationItem paginationItem in page1.Items.Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && !p.IsBlank)))
+      foreach (IPaginationItem paginationItem in savedFavoritePage.Items.Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && !p.IsBlank)))
       {
-        int index = page1.Items.IndexOf(paginationItem);
+        int index = savedFavoritePage.Items.IndexOf(paginationItem);
         page2.Items.RemoveAt(index);
         page2.Items.Insert(index, paginationItem);
       }
