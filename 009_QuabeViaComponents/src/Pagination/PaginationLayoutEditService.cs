@@ -1196,14 +1196,14 @@ namespace QuabeVia.Components.Pagination
         return (IPage) null;
       // Rebuilds the favorite page from blanks and restores only its non-float, non-blank items at
       // their original indexes. Float slots stay as the fresh blank page sets them.
-      IPage page2 = FavoritePage.CreateBlankFavoritePage(PaginationService.FavoritePageSpaces, (IPaginationLayoutEditService) this);
+      IPage favoritePage = FavoritePage.CreateBlankFavoritePage(PaginationService.FavoritePageSpaces, (IPaginationLayoutEditService) this);
       foreach (IPaginationItem paginationItem in savedFavoritePage.Items.Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => !p.IsFloat && !p.IsBlank)))
       {
         int index = savedFavoritePage.Items.IndexOf(paginationItem);
-        page2.Items.RemoveAt(index);
-        page2.Items.Insert(index, paginationItem);
+        favoritePage.Items.RemoveAt(index);
+        favoritePage.Items.Insert(index, paginationItem);
       }
-      return page2;
+      return favoritePage;
     }
   }
 }
