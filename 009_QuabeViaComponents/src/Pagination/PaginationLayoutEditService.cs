@@ -990,8 +990,7 @@ namespace QuabeVia.Components.Pagination
           else
           {
             // Declining keeps the other selected buttons and drops only the CDT appearances.
-            List<IPaginationItem> list2 = selectedForDeleteButtons.Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => !(p.Item is ICdtExtensionAppearanceModel))).ToList<IPaginationItem>();
-            selectedForDeleteButtons = list2;
+            selectedForDeleteButtons = selectedForDeleteButtons.Where<IPaginationItem>((Func<IPaginationItem, bool>) (p => !(p.Item is ICdtExtensionAppearanceModel))).ToList<IPaginationItem>();
           }
         }
         // Nothing left to delete, so only the selection state is reset and no undo step is
