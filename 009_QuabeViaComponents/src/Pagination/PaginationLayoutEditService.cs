@@ -857,9 +857,8 @@ namespace QuabeVia.Components.Pagination
       // Order for the add-button list: Internal, Sip, Other, Audio, Hoot, PBX appearances, PBX
       // speed dials, CDT appearances, CDT speed dials, None and TvAudio, then by label within each
       // group.
-      foreach (IPaginationItem paginationItem1 in this._paginationService.AllItems.OrderByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.ShoutDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.RingDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Intercom)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.GroupBroadcast)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Hoot)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxExtensionAppearanceViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtExtensionAppearanceModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.None)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.TvAudio)).ThenBy<IPaginationItem, string>((Func<IPaginationItem, string>) (s => s.Item.ButtonLabel)).ToList<IPaginationItem>())
+      foreach (IPaginationItem paginationItem in this._paginationService.AllItems.OrderByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.ShoutDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.RingDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Intercom)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.GroupBroadcast)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Hoot)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxExtensionAppearanceViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtExtensionAppearanceModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.None)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.TvAudio)).ThenBy<IPaginationItem, string>((Func<IPaginationItem, string>) (s => s.Item.ButtonLabel)).ToList<IPaginationItem>())
       {
-        IPaginationItem paginationItem = paginationItem1;
         IDialPadItem dialPadItem1 = paginationItem.Item;
         if (dialPadItem1 is IPbxExtensionAppearanceViewModel lineAppearanceViewModel)
         {
@@ -875,8 +874,7 @@ namespace QuabeVia.Components.Pagination
         }
         else
         {
-          IDialPadItem dialPadItem2 = dialPadItem1;
-          if (dialPadItem2 is ICdtExtensionAppearanceModel cdtExtensionAppearanceModel1)
+          if (dialPadItem1 is ICdtExtensionAppearanceModel cdtExtensionAppearanceModel1)
           {
             // Only the CDT appearance with instance 1 represents its extension in the list. It
             // counts as placed if any appearance of that extension is on a page.
