@@ -859,8 +859,8 @@ namespace QuabeVia.Components.Pagination
       // group.
       foreach (IPaginationItem paginationItem in this._paginationService.AllItems.OrderByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.ShoutDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.RingDown)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Intercom)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.GroupBroadcast)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.Hoot)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxExtensionAppearanceViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is IPbxSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtExtensionAppearanceModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item is ICdtSpeedDialViewModel)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.None)).ThenByDescending<IPaginationItem, bool>((Func<IPaginationItem, bool>) (s => s.Item.CallType == CallType.TvAudio)).ThenBy<IPaginationItem, string>((Func<IPaginationItem, string>) (s => s.Item.ButtonLabel)).ToList<IPaginationItem>())
       {
-        IDialPadItem dialPadItem1 = paginationItem.Item;
-        if (dialPadItem1 is IPbxExtensionAppearanceViewModel lineAppearanceViewModel)
+        IDialPadItem dialPadItem = paginationItem.Item;
+        if (dialPadItem is IPbxExtensionAppearanceViewModel lineAppearanceViewModel)
         {
           var anon = pagePaginationItemPair.FirstOrDefault(p => p.PaginationItem.Item == (object) lineAppearanceViewModel);
           // Only one entry is listed per PBX extension, however many appearances it has.
@@ -874,7 +874,7 @@ namespace QuabeVia.Components.Pagination
         }
         else
         {
-          if (dialPadItem1 is ICdtExtensionAppearanceModel cdtExtensionAppearanceModel1)
+          if (dialPadItem is ICdtExtensionAppearanceModel cdtExtensionAppearanceModel1)
           {
             // Only the CDT appearance with instance 1 represents its extension in the list. It
             // counts as placed if any appearance of that extension is on a page.
