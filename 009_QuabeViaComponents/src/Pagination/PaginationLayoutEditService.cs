@@ -593,12 +593,12 @@ namespace QuabeVia.Components.Pagination
             previousPage.DeleteItem(paginationItem);
           }
         }
-        PaginationItem paginationItem1 = new PaginationItem(this._selectedAutoCompletableItem.PaginationItem.Item, (IPaginationLayoutEditService) this);
-        currentPage.InsertNewItem(currentIndex, (IPaginationItem) paginationItem1);
+        PaginationItem newItem = new PaginationItem(this._selectedAutoCompletableItem.PaginationItem.Item, (IPaginationLayoutEditService) this);
+        currentPage.InsertNewItem(currentIndex, (IPaginationItem) newItem);
         // Updated to the new page with Unchanged status, so it no longer counts as deleted on
         // save.
         this.UpdateItemStatus(currentPage, this._selectedAutoCompletableItem, PaginationItemModificationStatus.Assigned);
-        this._selectedAutoCompletableItem.PaginationItem = (IPaginationItem) paginationItem1;
+        this._selectedAutoCompletableItem.PaginationItem = (IPaginationItem) newItem;
       }
       this.AddUndoStep();
       this._paginationService.UpdatePages((IList<IPage>) this._paginationService.Pages.ToList<IPage>(), (IPage) null, this._paginationService.FavoritePage);
