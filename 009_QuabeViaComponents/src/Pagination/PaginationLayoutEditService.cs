@@ -1099,8 +1099,8 @@ namespace QuabeVia.Components.Pagination
         }
         else
         {
-          IDialPadItem dialPadItem1 = paginationItem.Item;
-          switch (dialPadItem1.CallType)
+          IDialPadItem dialPadItem = paginationItem.Item;
+          switch (dialPadItem.CallType)
           {
             case CallType.ShoutDown:
             case CallType.RingDown:
@@ -1110,7 +1110,7 @@ namespace QuabeVia.Components.Pagination
               await this._buttonConnectionManager.Value.Unsubscribe(paginationItem.Id);
               continue;
             case CallType.Intercom:
-              if (!(dialPadItem1 is ISipDynamicIntercomSpeedDialModel intercomSpeedDial))
+              if (!(dialPadItem is ISipDynamicIntercomSpeedDialModel intercomSpeedDial))
               {
                 await this._buttonConnectionManager.Value.Unsubscribe(paginationItem.Id);
                 continue;
