@@ -502,15 +502,15 @@ namespace QuabeVia.Components.Pagination
 
     private void CreateCdtItems(IList<IPage> pages, IPage page)
     {
-      List<IPage> pages1 = new List<IPage>()
+      List<IPage> pagesWithFavorite = new List<IPage>()
       {
         this._paginationService.FavoritePage
       };
-      pages1.AddRange((IEnumerable<IPage>) pages);
+      pagesWithFavorite.AddRange((IEnumerable<IPage>) pages);
       // Once the target page is filled and the extension still has an unplaced appearance, a blank
       // page is inserted and filling continues there, recursively, until every appearance is
       // placed.
-      if (this.AssignCdtItems(page, (IList<IPage>) pages1) && this.CurrentExtension?.GetNextAppearance((IList<IPage>) pages1) != null)
+      if (this.AssignCdtItems(page, (IList<IPage>) pagesWithFavorite) && this.CurrentExtension?.GetNextAppearance((IList<IPage>) pagesWithFavorite) != null)
       {
         IPage blankPage = Page.CreateBlankPage(PaginationService.SpacesPerPage, (IPaginationLayoutEditService) this);
         int index = pages.IndexOf(page) + 1;
