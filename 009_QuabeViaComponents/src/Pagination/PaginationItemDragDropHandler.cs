@@ -86,7 +86,7 @@ namespace QuabeVia.Components.Pagination
                 // A page holds 16 spaces. Blanks after the drop point are absorbed first. Only
                 // when none remain does the last button get pushed out. Inserting at position 0
                 // keeps the pushed-out buttons in their original order.
-                while (_targetPage.Items.Count > 16)
+                while (_targetPage.Items.Count > PaginationService.SpacesPerPage)
                 {
                     var blankItem = _targetPage.Items.Skip(dropTargetIndex).FirstOrDefault(i => i.IsBlank);
 
