@@ -126,16 +126,16 @@ namespace QuabeVia.Components.Authentication.LoginServices.LoginSteps
             // The notes value carries the client version and VDI mode, for example
             // "trader_version=x&vdi_type=VdiWorkFromHome&vdi_version=y". vdi_version is added only in
             // VdiWorkFromHome mode.
-            string foo =
+            string notes =
                 "trader_version="
                 + _assemblyService.GetLoginVersion().Trim();
-            foo = $"{foo}&vdi_type={_vdiModeService.VdiMode}";
+            notes = $"{notes}&vdi_type={_vdiModeService.VdiMode}";
             // Only applicable to vdi but non disruptive number
             if (_vdiModeService.VdiMode == VdiMode.VdiWorkFromHome)
             {
-                foo = foo + "&vdi_version=" + _vdiModeService.MediaServiceVersion;
+                notes = notes + "&vdi_version=" + _vdiModeService.MediaServiceVersion;
             }
-            parameter["notes"] = foo;
+            parameter["notes"] = notes;
             parameter["auth"] = LoginToken;
 
             return parameter;
