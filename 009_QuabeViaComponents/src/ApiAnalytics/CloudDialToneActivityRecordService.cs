@@ -64,16 +64,16 @@ namespace QuabeVia.Components.ApiAnalytics
             }
 
             var leg1 = _connectionStore.GetCloudDialToneLeg1();
-            var o1 = _connectionStore.Match(button.C9RefNum);
+            var buttonConnection = _connectionStore.Match(button.C9RefNum);
 
             // This is a special case where MCD places the call on hold
             if (leg1 != null &&
                 leg1.InvokeMode == CloudDialToneInvokeMode.CallOnMcdMcd &&
-                o1 != null &&
-                o1.Device == leg1.Device &&
+                buttonConnection != null &&
+                buttonConnection.Device == leg1.Device &&
                 crAction.Cr.IsStart)
             {
-                var cdtModel = o1.Underlying as CdtExtensionAppearanceModel;
+                var cdtModel = buttonConnection.Underlying as CdtExtensionAppearanceModel;
                 if (cdtModel != null && ReferenceEquals(cdtModel, button))
                 {
                     return;
@@ -85,8 +85,8 @@ namespace QuabeVia.Components.ApiAnalytics
             // open, the Start returns false and the Connect is skipped as well.
             if (leg1 != null &&
                 leg1.InvokeMode == CloudDialToneInvokeMode.CallOnMcdMcd &&
-                o1 != null &&
-                o1.Device == leg1.Device &&
+                buttonConnection != null &&
+                buttonConnection.Device == leg1.Device &&
                 crAction.Cr.IsEvent &&
                 crAction.CrEvent.IsConnect)
             {
