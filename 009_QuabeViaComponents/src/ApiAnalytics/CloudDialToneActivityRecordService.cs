@@ -669,8 +669,7 @@ namespace QuabeVia.Components.ApiAnalytics
                 }
                 else
                 {
-                    var msg = $"Cloud Dial Tone AR: Could not allocate existing AR for update. c9refNum={button.C9RefNum} file={button.RecordingFile}";
-                    _logService.Warn(msg);
+                    _logService.Warn($"Cloud Dial Tone AR: Could not allocate existing AR for update. c9refNum={button.C9RefNum} file={button.RecordingFile}");
                     return false;
                 }
             }
