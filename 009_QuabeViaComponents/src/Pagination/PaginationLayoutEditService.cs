@@ -295,7 +295,7 @@ namespace QuabeVia.Components.Pagination
         {
           this._paginationService.FavoritePage
         };
-        pages.AddRange((IEnumerable<IPage>) this._paginationService.Pages);
+        pages.AddRange(this._paginationService.Pages);
         return (IList<IPage>) pages;
       }
     }
@@ -524,7 +524,7 @@ namespace QuabeVia.Components.Pagination
       // Instance counts are recalculated before the reorder and the page update, so the adapters
       // reflect the new placements.
       this.CalculateCdtLineAppearances();
-      this.RefreshCdtLineAppearances((IList<IPage>) this.Pages);
+      this.RefreshCdtLineAppearances(this.Pages);
       this.ClearCdtAppearanceMenu();
       this._paginationService.UpdatePages(pages, (IPage) null, this._paginationService.FavoritePage);
       this.Refresh();
@@ -564,20 +564,20 @@ namespace QuabeVia.Components.Pagination
         // take that extension's next appearance.
         if (this._selectedAutoCompletableItem?.PaginationItem.Item is ICdtExtensionAppearanceModel pageAppearanceModel)
           this.CurrentExtension = pageAppearanceModel.ExtensionViewModel;
-        PaginationItem paginationItem = new PaginationItem(this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
+        PaginationItem paginationItem = new PaginationItem(this.CurrentExtension.GetNextAppearance(this.Pages), (IPaginationLayoutEditService) this);
         currentPage.InsertNewItem(currentIndex, (IPaginationItem) paginationItem);
         this.CalculateCdtLineAppearances();
-        this.RefreshCdtLineAppearances((IList<IPage>) this.Pages);
+        this.RefreshCdtLineAppearances(this.Pages);
         // The appearance menu is shown on the new button only while the extension still has
         // appearances left to place.
-        this.SetCdtAppearanceMenu(currentPage.Items[currentIndex], this.CurrentExtension.GetNextAppearance((IList<IPage>) this.Pages) != null);
+        this.SetCdtAppearanceMenu(currentPage.Items[currentIndex], this.CurrentExtension.GetNextAppearance(this.Pages) != null);
       }
       else if (this._selectedAutoCompletableItem?.PaginationItem.Item is IPbxExtensionAppearanceViewModel itemAppearanceViewModel)
       {
-        PaginationItem paginationItem = new PaginationItem(itemAppearanceViewModel.ExtensionViewModel.GetNextAppearance((IList<IPage>) this.Pages), (IPaginationLayoutEditService) this);
+        PaginationItem paginationItem = new PaginationItem(itemAppearanceViewModel.ExtensionViewModel.GetNextAppearance(this.Pages), (IPaginationLayoutEditService) this);
         currentPage.InsertNewItem(currentIndex, (IPaginationItem) paginationItem);
         this.CalculateAppearanceInstances();
-        this.RefreshLineAppearances((IList<IPage>) this.Pages);
+        this.RefreshLineAppearances(this.Pages);
         this._selectedAutoCompletableItem.PaginationItem = (IPaginationItem) paginationItem;
       }
       else
@@ -831,7 +831,7 @@ namespace QuabeVia.Components.Pagination
         return;
       // Picker layout: the placeholder at 0, the favorite page at 1, then the selectable pages,
       // and a new-page entry last that is enabled only if CanAddPage allows it.
-      this.CdtLineAppearancePages = new ObservableCollection<IConnectionPage>((IEnumerable<IConnectionPage>) this._paginationService.GetCurrentSelectablePages());
+      this.CdtLineAppearancePages = new ObservableCollection<IConnectionPage>(this._paginationService.GetCurrentSelectablePages());
       this.CdtLineAppearancePages.Insert(0, (IConnectionPage) new BlankConnectionPage()
       {
         Name = "-- Select a Page --"
@@ -1019,7 +1019,7 @@ namespace QuabeVia.Components.Pagination
           if (selectedForDeleteButtons.Any<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.Item is IPbxExtensionAppearanceViewModel)))
           {
             this.CalculateAppearanceInstances();
-            this.RefreshLineAppearances((IList<IPage>) this.Pages);
+            this.RefreshLineAppearances(this.Pages);
           }
           else if (selectedForDeleteButtons.Any<IPaginationItem>((Func<IPaginationItem, bool>) (p => p.Item is ICdtExtensionAppearanceModel)))
           {
@@ -1028,7 +1028,7 @@ namespace QuabeVia.Components.Pagination
             // layout, so placement can carry on with it.
             this.CurrentExtension = this.Pages.SelectMany<IPage, IPaginationItem>((Func<IPage, IEnumerable<IPaginationItem>>) (p => p.Items)).Any<IPaginationItem>((Func<IPaginationItem, bool>) (x => x.Item is ICdtExtensionAppearanceModel appearanceModel2 && appearanceModel2.ExtensionViewModel == extensionViewModel && !x.IsFloat)) ? extensionViewModel : (ICdtExtensionViewModel) null;
             this.CalculateCdtLineAppearances();
-            this.RefreshCdtLineAppearances((IList<IPage>) this.Pages);
+            this.RefreshCdtLineAppearances(this.Pages);
           }
           this._itemHandler.Reset();
           this._paginationService.UpdatePages((IList<IPage>) this._paginationService.Pages.ToList<IPage>(), (IPage) null, this._paginationService.FavoritePage);
