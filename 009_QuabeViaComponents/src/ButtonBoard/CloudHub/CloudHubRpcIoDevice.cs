@@ -53,7 +53,7 @@ namespace C9CloudHub.Device
             _controller.CloudHubService.QueueService.Queue.Enqueue(() =>
             {
                 var packet = receivedArgs.ToPacket();
-                var keysPacket = packet.Packet as DataReceivedKeysPacket;
+                var keysPacket = packet.Packet;
                 if (keysPacket == null)
                 {
                     LogPacket(packet);
