@@ -382,8 +382,8 @@ namespace QuabeVia.Components.Pagination
                 }
             }
 
-            var targetehind = _targetPage.IsFavorite ? destinationItemsCopy.Skip(dropTargetIndex).Count(p => p.IsFloat) : destinationItemsCopy.Skip(dropTargetIndex).Count(p => p.IsBlank);
-            return _dragSource.Count > targetehind;
+            var freeSpacesBehindTarget = _targetPage.IsFavorite ? destinationItemsCopy.Skip(dropTargetIndex).Count(p => p.IsFloat) : destinationItemsCopy.Skip(dropTargetIndex).Count(p => p.IsBlank);
+            return _dragSource.Count > freeSpacesBehindTarget;
         }
     }
 }
