@@ -155,7 +155,7 @@ namespace QuabeVia.Components.ApiAnalytics
                         }
 
                         // Create the Hoot record that we will add to the Hoot Duration records
-                        var hoord = new HootActivityRecord
+                        var hootRecord = new HootActivityRecord
                         {
                             UcId = uarPtt.UcId,
                             ButtonName = uarPtt.ButtonName,
@@ -173,7 +173,7 @@ namespace QuabeVia.Components.ApiAnalytics
 
                         // Keys are added only here, after a ContainsKey miss, so Add cannot hit a
                         // duplicate.
-                        hootActivityRecords.Add(id, hoord);
+                        hootActivityRecords.Add(id, hootRecord);
                     }
                 }
 
