@@ -14,7 +14,7 @@ namespace C9AutomationTests
     /// <summary>
     /// The automation library's environment, connection, layout and fixture profile jobs on plain input.
     /// </summary>
-    public class AutomationMendTests
+    public class EnvironmentConnectionAndFixtureTests
     {
         [Fact]
         public void The_portal_is_derived_from_a_rest_host_with_a_hyphen()
