@@ -18,7 +18,7 @@ using Xunit;
 
 namespace DrameNix.Tests.ButtonBoard
 {
-    public class ButtonBoardKeyMendTests
+    public class ButtonBoardConferenceAndSpeedDialKeyTests
     {
         // The conference key is drawn only for click-to-call with conference type 1; under another
         // product it is drawn empty, and a press on it starts no conference.
