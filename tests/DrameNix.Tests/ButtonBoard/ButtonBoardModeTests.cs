@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DrameNix.Tests.ButtonBoard
 {
-    public class ButtonBoardModeMendTests
+    public class ButtonBoardModeTests
     {
         [Fact]
         public void TheTransferKeyWithNoActiveCallArmsTheTransfer()
