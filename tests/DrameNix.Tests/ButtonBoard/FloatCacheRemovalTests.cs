@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DrameNix.Tests.ButtonBoard
 {
-    public class FloatCacheMendTests
+    public class FloatCacheRemovalTests
     {
         // A floated button whose line changed type keeps its place instead of failing the update.
         [Fact]
