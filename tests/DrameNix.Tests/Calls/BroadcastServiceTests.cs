@@ -23,7 +23,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Calls
 {
-    public class BroadcastServiceMendTests
+    public class BroadcastServiceTests
     {
         [Fact]
         public async Task AChannelJoinedWhileTheVolumePollingIsStoppedEndsJoined()
