@@ -20,7 +20,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Calls
 {
-    public class CallTypesMendTests
+    public class RingDownAndGroupsTests
     {
         // A ring-down answered from the toast and answered again on the same device stays the
         // line's connection, so hanging up releases it.
