@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Calls
 {
-    public class ShoutDownRemoteStatusMendTests
+    public class ShoutDownRemoteStatusTests
     {
         [Fact]
         public void AShoutDownTalkingWhenTheLinkComesUpReportsItsNextState()
