@@ -14,7 +14,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Calls
 {
-    public class WarningToneMendTests
+    public class WarningToneServiceTests
     {
         // A call warns, the user logs off and on again, and a new call without warning comes in:
         // no tone starts again for the call of the last session.
