@@ -25,7 +25,7 @@ using Xunit;
 
 namespace DrameNix.Tests.CloudDialTone
 {
-    public class CdtMendTests
+    public class CdtLineAndSpeedDialTests
     {
         [Fact]
         public void AnExtensionUnsubscribedBeforeItRegisteredTellsTheManagerWhenItRegisters()
