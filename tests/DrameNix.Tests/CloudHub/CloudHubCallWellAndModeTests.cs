@@ -18,7 +18,7 @@ using static C9CloudHub.Contracts.CloudHubSettings;
 
 namespace DrameNix.Tests.CloudHub
 {
-    public class CloudHubCallWellMendTests
+    public class CloudHubCallWellAndModeTests
     {
         // A call on the well: what the dial pad shows and what the connection carries.
         public interface ICallOnWell : IDialPadItem, IConnectionUnderlying { }
