@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrameNix.Tests.CloudHub
 {
-    public class CloudHubMendTests
+    public class CloudHubDisplayDeviceTests
     {
         [Fact]
         public void AGatewayHubReopenedAfterALogOffIsClosedAgainAtTheNextLogOff()
