@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DrameNix.Tests.CloudHub
 {
-    public class FunctionKeyMendTests
+    public class FunctionKeyServiceTests
     {
         // A key state that arrives before log on, when no keys are offered, is dropped.
         [Fact]
