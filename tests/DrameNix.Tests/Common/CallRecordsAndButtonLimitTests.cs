@@ -20,7 +20,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Common
 {
-    public class CommonServicesMendTests
+    public class CallRecordsAndButtonLimitTests
     {
         private static DatabaseQueueManager Database(ILogService log)
         {
