@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Common
 {
-    public class DialPlanServiceMendTests
+    public class DialPlanServiceSetupTests
     {
         [Fact]
         public void SetupBeforeThePbxSettingsAreLoadedLeavesNumbersAsDialled()
