@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Common
 {
-    public class RestResponseMendTests
+    public class RestResponseTimeoutTests
     {
         // No response at all (a timeout) gives the gateway-timeout status instead of throwing.
         [Fact]
