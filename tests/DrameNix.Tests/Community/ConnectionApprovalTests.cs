@@ -14,7 +14,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The connection manager built by its constructor over fakes of the services it takes.</summary>
-    public class ConnectionApprovalMendTests
+    public class ConnectionApprovalTests
     {
         // A connection request that the backend approves at once places the connection's button.
         [Fact]
