@@ -15,7 +15,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The connection manager's load over fakes of the REST, protobuf and cache services.</summary>
-    public class ConnectionLoadMendTests
+    public class ConnectionLoadTests
     {
         // A firm without TV audio connections gets an empty TV audio list; the other connections still load.
         [Fact]
