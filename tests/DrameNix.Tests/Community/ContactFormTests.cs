@@ -14,7 +14,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The add or edit contact form built by its constructor over fakes of the services it takes.</summary>
-    public class ContactFormMendTests
+    public class ContactFormTests
     {
         private static AddOrEditContactViewModel Form(Func<string, object[], object> contactService)
         {
