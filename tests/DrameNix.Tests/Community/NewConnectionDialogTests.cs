@@ -10,7 +10,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The invitation dialog built by its constructor over fakes of the services it takes.</summary>
-    public class NewConnectionMendTests
+    public class NewConnectionDialogTests
     {
         // Inviting one of the user's two groups while no more shout-downs may be added gives a
         // ring-down from the user's other group, which Done then reads.
