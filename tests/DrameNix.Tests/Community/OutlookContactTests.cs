@@ -10,7 +10,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The community contact service built by its constructor over fakes of the services it takes.</summary>
-    public class OutlookContactMendTests
+    public class OutlookContactTests
     {
         // A mail-client contact put on a page is saved first; when the repository does not create it, no speed dial is added.
         [Fact]
