@@ -8,7 +8,7 @@ using Xunit;
 namespace DrameNix.Tests.Community
 {
     /// <summary>The shared contacts screen built by its constructor over fakes of the services it takes.</summary>
-    public class SharedContactsMendTests
+    public class SharedContactsTests
     {
         // A contact load that fails ends the loading state, so the screen is not left showing "Loading...".
         [Fact]
