@@ -14,7 +14,7 @@ namespace DrameNix.Tests.DialBoard
     {
     }
 
-    public class ButtonStoreMendTests
+    public class ButtonStoreFocusModeTests
     {
         [Fact]
         public void A_button_added_while_focus_mode_is_being_applied_does_not_stop_the_other_buttons_getting_it()
