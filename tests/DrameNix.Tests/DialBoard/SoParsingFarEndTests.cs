@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DrameNix.Tests.DialBoard
 {
-    public class SoParsingMendTests
+    public class SoParsingFarEndTests
     {
         // A far end whose channel and mic are not set yet counts as neither active nor mic on.
         [Fact]
