@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DrameNix.Tests.FeatureAnnouncement
 {
-    public class FeatureAnnouncementMendTests
+    public class FeatureAnnouncementTests
     {
         [Fact]
         public void Learn_more_on_a_relative_link_opens_nothing_and_does_not_throw()
