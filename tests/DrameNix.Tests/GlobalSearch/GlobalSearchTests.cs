@@ -25,7 +25,7 @@ using LoginInfo = DrameNix.Common.Components.Gateway.LoginInfo;
 
 namespace DrameNix.Tests.GlobalSearch
 {
-    public class GlobalSearchMendTests
+    public class GlobalSearchTests
     {
         private static DirectoryUser User(string id, string first) => new DirectoryUser
         {
