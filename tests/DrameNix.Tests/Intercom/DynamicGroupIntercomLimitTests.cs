@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Intercom
 {
-    public class DynamicGroupIntercomMendTests
+    public class DynamicGroupIntercomLimitTests
     {
         // With the local user, 49 picked users make the 50-party call: the dial pad accepts the
         // 49th and starts the call with all of them.
