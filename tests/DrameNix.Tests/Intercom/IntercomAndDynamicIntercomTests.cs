@@ -18,7 +18,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Intercom
 {
-    public class IntercomMendTests
+    public class IntercomAndDynamicIntercomTests
     {
         [Fact]
         public void A_single_press_on_an_idle_intercom_asks_for_its_connection_at_once()
