@@ -16,7 +16,7 @@ namespace DrameNix.Tests.Media
 {
     // The gateway service's engine start and connection test, on an engine gateway that answers
     // as the engine does, and the volumes the RPC gateway sends to the engine.
-    public class GatewayMendTests
+    public class GatewayEngineTests
     {
         private readonly UserInfo _user = new UserInfo
         {
@@ -26,7 +26,7 @@ namespace DrameNix.Tests.Media
         private readonly Fake _engine;
         private readonly GatewayService _service;
 
-        public GatewayMendTests()
+        public GatewayEngineTests()
         {
             var gateway = Fake.Of<IEventGateway>(out _engine);
             var factory = Fake.Of<IEventGatewayFactory>(out var factoryFake);
