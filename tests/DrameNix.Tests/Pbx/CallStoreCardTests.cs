@@ -9,7 +9,7 @@ using Fake = DrameNix.Tests.Pbx.CallManagerTests.Fake;
 namespace DrameNix.Tests.Pbx
 {
     /// <summary>The call store's three cards, with calls built as the call manager builds them.</summary>
-    public class CallStoreMendTests
+    public class CallStoreCardTests
     {
         private static CallModel Call() =>
             new CallModel(Fake.Of<IUserPreferenceCacheService>(), Fake.Of<DrameNix.Common.Concurrency.ITaskFactory>(), null, Fake.Of<ICallManager>(), Fake.Of<DrameNix.Common.Components.Audio.IAudioDeviceManager>(), 0, Fake.Of<IExtensionInfoCacheService>(), Fake.Of<C9Logging.Contracts.ILogService>());
