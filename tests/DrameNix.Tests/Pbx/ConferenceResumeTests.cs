@@ -10,7 +10,7 @@ using Fake = DrameNix.Tests.Pbx.CallManagerTests.Fake;
 
 namespace DrameNix.Tests.Pbx
 {
-    public class ConferenceResumeMendTests
+    public class ConferenceResumeTests
     {
         private static ICallModel Call(string id, string localTag, string remoteTag)
         {
