@@ -12,7 +12,7 @@ using Fake = DrameNix.Tests.Pbx.CallManagerTests.Fake;
 
 namespace DrameNix.Tests.Pbx
 {
-    public class LineAttributeServiceMendTests
+    public class LineAttributeServiceTests
     {
         [Fact]
         public void LinesWithoutARingtoneTakeTheDefaultsEvenWithAStoredIndexPastTheRingtones()
