@@ -27,7 +27,7 @@ using Xunit;
 namespace DrameNix.Tests.Pbx
 {
     /// <summary>A speed dial of the PBX (038) on fakes: no extensions, the float manager and repository record.</summary>
-    public class PbxSpeedDialMendTests
+    public class PbxSpeedDialTests
     {
         private static PbxSpeedDialViewModel SpeedDial(ContactInfo contact, IPaginationFloatManager floats, IContactsRepository contacts = null) =>
             new PbxSpeedDialViewModel(Fake.Of<ILogService>(),
