@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Pbx
 {
-    public class QosStatsMendTests
+    public class QosStatsTests
     {
         // A call's stats loop that wakes after the next call's stats have started ends without
         // sampling the ended call again.
