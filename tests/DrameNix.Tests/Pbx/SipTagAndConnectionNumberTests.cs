@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Pbx
 {
-    public class SipMessageExtractorMendTests
+    public class SipTagAndConnectionNumberTests
     {
         [Fact]
         public void TagsAreTheTagParameterAndConnectionNumbersAreReadByConnection()
