@@ -17,7 +17,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Recording
 {
-    public class CallRecordMendTests
+    public class CallRecordNotificationAndRingDownTests
     {
         // A notice added after log-off is sent, and so is the next one.
         [Fact]
