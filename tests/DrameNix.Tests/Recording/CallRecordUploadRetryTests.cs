@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Recording
 {
-    public class CallRecordUploadRetryMendTests
+    public class CallRecordUploadRetryTests
     {
         // Once every queued upload has used up its tries, the next successful upload gives them a new round.
         [Fact]
