@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Recording
 {
-    public class PbxCallRecordMendTests
+    public class PbxCallRecordTests
     {
         // A call's first recording gets only its own records, not those of its tenth file.
         [Fact]
