@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Remote
 {
-    public class CtiCallStatusBroadcasterMendTests
+    public class CtiCallStatusBroadcasterTests
     {
         [Fact]
         public void ADialToneStatusIsPreparedWhileAButtonStatusAwaitsItsSendResult()
