@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Remote
 {
-    public class NeighborGroupMendTests
+    public class NeighborGroupReadTests
     {
         [Fact]
         public void ANeighborGroupWithItsEpochMillisecondUpsertTimeIsRead()
