@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Settings
 {
-    public class UserPreferenceCacheMendTests
+    public class UserPreferenceCacheTests
     {
         // A user with no stored preferences: the handset device is simply unset.
         [Fact]
