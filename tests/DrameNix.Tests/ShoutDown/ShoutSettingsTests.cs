@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DrameNix.Tests.ShoutDown
 {
-    public class ShoutSettingsMendTests
+    public class ShoutSettingsTests
     {
         [Fact]
         public async Task Saving_a_float_change_with_a_blank_label_keeps_the_button_label()
