@@ -12,7 +12,7 @@ using Xunit;
 namespace DrameNix.Tests.SignIn
 {
     /// <summary>The SSO login step's log line, built by its own constructor over fakes of the services it takes.</summary>
-    public class LoginCredentialMendTests
+    public class SsoLoginLogTests
     {
         // A cancelled SSO login logs whether there was a token, never the token itself.
         [Fact]
