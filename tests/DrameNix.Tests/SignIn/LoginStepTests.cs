@@ -18,7 +18,7 @@ using Protocol = C9LocalController.Protocol;
 namespace DrameNix.Tests.SignIn
 {
     /// <summary>Login steps, data and state built by their own constructors over fakes of the services they take.</summary>
-    public class LoginStepMendTests
+    public class LoginStepTests
     {
         // A request that ends cancelled while neither the user nor the step's time-out cancelled
         // it (an HTTP client's own time-out) fails the preferences step instead of passing it.
