@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrameNix.Tests.SocketObjectMonitor
 {
-    public class SocketObjectReaderMendTests
+    public class SocketObjectReaderTests
     {
         [Fact]
         public void A_log_that_begins_inside_a_block_skips_its_end_and_reads_the_next_block()
