@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DrameNix.Tests.StateMachine
 {
-    public class PbxStateMendTests
+    public class PbxHoldStateTests
     {
         // A PBX call put on hold shows as held; a large conference taken back from hold does not.
         [Theory]
