@@ -23,7 +23,7 @@ using Xunit;
 namespace DrameNix.Tests.Symphony
 {
     /// <summary>The intercom status poll and the input-level loop that the Symphony integration runs.</summary>
-    public class SymphonyIntegrationMendTests
+    public class SymphonyIntegrationTests
     {
         // A status poll that fails once (a network error) does not end polling: when another user
         // is added, the next poll runs and its new statuses are reported.
