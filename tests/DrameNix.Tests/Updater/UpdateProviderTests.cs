@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DrameNix.Tests.Updater
 {
-    public class UpdateProviderMendTests
+    public class UpdateProviderTests
     {
         [Fact]
         public async Task A_failed_update_check_is_reported_as_an_update_failure_before_the_watchdog_fires()
