@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DrameNix.Tests.VoiceRecording
 {
-    public class RecordingUploadMendTests
+    public class RecordingUploadTests
     {
         // The server rejects the credentials and sends no status message: the upload reports the
         // rejection instead of a transient failure to retry.
