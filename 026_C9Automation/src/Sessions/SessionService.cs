@@ -44,7 +44,7 @@ namespace C9Automation.Sessions
 
         /// <summary>
         /// Assigns a user to a new and unused Trader Instance. This can be used for
-        /// session replacement (IDT-50) scenarios. The first time this is called
+        /// session replacement scenarios. The first time this is called
         /// you MUST provide the username as opposed to Relating them to one of the TraderUsers
         /// defined in the fixtures.
         /// </summary>
