@@ -635,7 +635,7 @@ namespace C9Automation.BackEnd
 
             // The steps run in this order: log out, deactivate, soft delete, purge. UserIsDeleted
             // relies on the deleted-user search, so it is checked after the purge.
-            managementClient.LogoutUsers(new UserLogoutRequest { UserIds = new List<int> { (int)userId } });
+            managementClient.LogoutUsers(new UserLogoutRequest { UserIds = new List<int> { userId } });
             managementClient.DeactivateUser(userId);
             managementClient.DeleteJustUser(userId);
             managementClient.PurgeDeletedUser(userId);
