@@ -35,7 +35,7 @@ namespace C9Automation.TestFixtures
         /// Only the personal contact record supplies ButtonLabel and CreatedBy; the shared-contact
         /// constructors leave them null.
         /// </summary>
-        public TraderContact(Contact contact) : this(TestFixtureService.GetFirm((long)contact.FirmId), contact.Id)
+        public TraderContact(Contact contact) : this(TestFixtureService.GetFirm(contact.FirmId), contact.Id)
         {
             FirstName = contact.FirstName;
             LastName = contact.LastName;
