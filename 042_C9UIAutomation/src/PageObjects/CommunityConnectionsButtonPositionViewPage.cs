@@ -19,9 +19,8 @@ namespace C9UIAutomation.PageObjects
 
         public bool HasButtonLabel
         {
-            // The label box value is cast to string, so a null or whitespace-only label counts as
-            // having no label.
-            get { return !string.IsNullOrWhiteSpace((string)GetButtonLabelTextBox().Value); }
+            // A null or whitespace-only label counts as having no label.
+            get { return !string.IsNullOrWhiteSpace(GetButtonLabelTextBox().Value); }
         }
 
         public bool DoneButtonEnabled
