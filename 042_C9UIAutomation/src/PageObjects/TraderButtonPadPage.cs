@@ -456,7 +456,7 @@ namespace C9UIAutomation.PageObjects
             DragTo(dragButton,
                 () => GetPagePanelPageModePage(getPagePanelElement())
                   .GetTraderButtonList().GetItems()
-                  .Select(e => GetTraderButtonPage(e).IsEmpty ? (IButtonElement)e : null)
+                  .Select(e => GetTraderButtonPage(e).IsEmpty ? e : null)
                   .FirstOrDefault(v => v != null),
               defaultDragLeft);
         }
