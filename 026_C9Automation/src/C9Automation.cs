@@ -35,8 +35,7 @@ namespace C9Automation
         /// </summary>
         public ITraderInstance StartTraderInstance()
         {
-            var traderInstance = _traderInstancePool.GetLoggedOutTraderInstance();
-            return traderInstance;
+            return _traderInstancePool.GetLoggedOutTraderInstance();
         }
 
         public void ReturnTraderInstances(bool canBeReused, params ITraderInstance[] instances)
