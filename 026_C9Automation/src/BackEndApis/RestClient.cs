@@ -233,9 +233,7 @@ namespace C9Automation.BackEndApis
             where T : class
         {
             var responseJsonStr = await responseMessage.Content.ReadAsStringAsync();
-            var responseObject = JsonConvert.DeserializeObject<T>(responseJsonStr, _jsonSettings);
-
-            return responseObject;
+            return JsonConvert.DeserializeObject<T>(responseJsonStr, _jsonSettings);
         }
 
         private T GetPayloadFromJsonResponseMessage<T>(HttpResponseMessage responseMessage)
