@@ -609,9 +609,7 @@ namespace C9UIAutomation.PageObjects
             GetScrollViewer().ScrollToShowElement(searchElement);
 
             var chippedSearchControl = new ChippedSearchControl<IShareTargetSelectedItemPage, IShareTargetItemPage>(WindowElement, searchElement);
-            var list = chippedSearchControl.Search(searchText).GetItemList(GetShareTargetItemPage).Where(page => !page.IsHeader()).ToList();
-
-            return list;
+            return chippedSearchControl.Search(searchText).GetItemList(GetShareTargetItemPage).Where(page => !page.IsHeader()).ToList();
         }
 
         public void ClearAll()
