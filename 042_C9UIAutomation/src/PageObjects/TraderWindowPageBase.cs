@@ -225,8 +225,7 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal bool TryGetCdtBoxOnAddButtonDialogPageElement(out IElement element)
         {
-            bool found = TryWaitCreateElement(Locate.ByAutomationId("CdtBoxOnAddButtonDialogPage", ReferenceType.Absolute), out element);
-            return found;
+            return TryWaitCreateElement(Locate.ByAutomationId("CdtBoxOnAddButtonDialogPage", ReferenceType.Absolute), out element);
         }
 
         /// <summary>
@@ -234,8 +233,7 @@ namespace C9UIAutomation.PageObjects
         /// </summary>
         internal bool TryGetCdtDivertIcon(out IElement enabledElement)
         {
-            bool found = TryWaitCreateElement(Locate.ByAutomationId("TraderWindowPageCdtDivertStatus"), out enabledElement);
-            return found;
+            return TryWaitCreateElement(Locate.ByAutomationId("TraderWindowPageCdtDivertStatus"), out enabledElement);
         }
     }
 }
