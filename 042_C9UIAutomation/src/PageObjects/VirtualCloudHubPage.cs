@@ -503,8 +503,7 @@ namespace C9UIAutomation.PageObjects
         {
             var vch = new VirtualCloudHubPage(WindowElement);
             var display = vch.GetDisplayPage(Display);
-            var button = display.GetButtonPage(Stack, Index);
-            return button;
+            return display.GetButtonPage(Stack, Index);
 
         }
         /// <summary>
