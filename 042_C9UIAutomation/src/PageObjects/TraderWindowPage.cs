@@ -208,8 +208,8 @@ namespace C9UIAutomation.PageObjects
 
         public ITraderButtonPadPage GetTraderButtonPadPage()
         {
-            var tmp = new TraderWindowContentPageBase(WindowElement,GetTraderWindowContentElement());
-            if(tmp.Type.ToTraderWindowContentType() == TraderWindowContentType.MainView)
+            var contentPage = new TraderWindowContentPageBase(WindowElement,GetTraderWindowContentElement());
+            if(contentPage.Type.ToTraderWindowContentType() == TraderWindowContentType.MainView)
                 return new TraderButtonPadPage(WindowElement);
             throw new Exception("Button Pad could not be found");
         }
