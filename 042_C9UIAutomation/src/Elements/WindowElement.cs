@@ -10,8 +10,8 @@ namespace C9UIAutomation.Elements
         /// <summary>
         /// The timeout is passed to the base as milliseconds, with a default of 10000.
         /// </summary>
-        public WindowElement(Locator locator, int timeoutSeconds = 10000)
-            : base(locator, timeoutSeconds)
+        public WindowElement(Locator locator, int timeoutMilliseconds = 10000)
+            : base(locator, timeoutMilliseconds)
         {
         }
 
