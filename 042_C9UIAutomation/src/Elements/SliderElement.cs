@@ -16,7 +16,7 @@ namespace C9UIAutomation.Elements
         /// </summary>
         public int MouseMoveStep { get; set; } = 3;
 
-        protected SliderElement(Locator locator, int timeOutMilliSeconds = 10000)
+        protected SliderElement(Locator locator, int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS)
           : base(locator, timeOutMilliSeconds)
         {
         }
