@@ -11,7 +11,7 @@ namespace C9UIAutomation.Elements
     {
         public TreeViewItemElement(
           Locator locator,
-          int timeOutMilliSeconds = 10000
+          int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS
         )
           : base(locator, Locate.ByClassName("TreeViewItem"), timeOutMilliSeconds)
         {
