@@ -9,7 +9,7 @@ namespace C9UIAutomation.Elements
     {
         public TabControlElement(
           Locator locator,
-          int timeOutMilliSeconds = 10000
+          int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS
         )
           : base(locator, Locate.ByClassName("TabItem"), timeOutMilliSeconds)
         {
