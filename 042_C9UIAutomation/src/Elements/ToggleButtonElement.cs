@@ -8,7 +8,7 @@ namespace C9UIAutomation.Elements
     {
         public ToggleButtonElement(
           Locator locator,
-          int timeOutMilliSeconds = 10000
+          int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS
         )
           : base(locator, timeOutMilliSeconds)
         {
