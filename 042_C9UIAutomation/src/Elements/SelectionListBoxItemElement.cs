@@ -17,7 +17,7 @@ namespace C9UIAutomation.Elements
         /// </summary>
         public SelectionListBoxItemElement(
           Locator locator,
-          int timeOutMilliSeconds = 10000
+          int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS
         )
           : base(locator, timeOutMilliSeconds)
         {
