@@ -9,7 +9,7 @@ namespace C9UIAutomation.Elements
     /// </summary>
     public class TreeViewElement : ElementList<ITreeViewItemElement>, ITreeViewElement
     {
-        public TreeViewElement(Locator locator, int timeOutMilliSeconds = 10000)
+        public TreeViewElement(Locator locator, int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS)
           : base(locator, Locate.ByClassName("TreeViewItem"), timeOutMilliSeconds)
         {
         }
