@@ -8,7 +8,7 @@ namespace C9UIAutomation.Elements
     /// </summary>
     public class VerticalSliderElement : SliderElement, IVerticalSliderElement, IElement, ISliderElement, IAutomationElement
     {
-        public VerticalSliderElement(Locator locator, int timeOutMilliSeconds = 10000)
+        public VerticalSliderElement(Locator locator, int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS)
           : base(locator, timeOutMilliSeconds)
         {
         }
