@@ -5,7 +5,7 @@ namespace C9UIAutomation.Elements
     /// </summary>
     public class TextElement : Element, ITextElement
     {
-        public TextElement(Locator locator, int timeOutMilliSeconds = 10000)
+        public TextElement(Locator locator, int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS)
           : base(locator, timeOutMilliSeconds)
         {
         }
