@@ -8,7 +8,7 @@ namespace C9UIAutomation.Elements
     /// </summary>
     public class HorizontalSliderElement : SliderElement, IHorizontalSliderElement
     {
-        public HorizontalSliderElement(Locator locator, int timeOutMilliSeconds = 10000)
+        public HorizontalSliderElement(Locator locator, int timeOutMilliSeconds = Element.DEFAULT_TIMEOUT_MILLISECONDS)
             : base(locator, timeOutMilliSeconds)
         {
         }
