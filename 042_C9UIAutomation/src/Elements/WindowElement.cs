@@ -10,7 +10,7 @@ namespace C9UIAutomation.Elements
         /// <summary>
         /// The timeout is passed to the base as milliseconds, with a default of 10000.
         /// </summary>
-        public WindowElement(Locator locator, int timeoutMilliseconds = 10000)
+        public WindowElement(Locator locator, int timeoutMilliseconds = Element.DEFAULT_TIMEOUT_MILLISECONDS)
             : base(locator, timeoutMilliseconds)
         {
         }
