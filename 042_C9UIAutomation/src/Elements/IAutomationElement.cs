@@ -82,9 +82,9 @@ namespace C9UIAutomation.Elements
         /// <summary>
         /// Waits up to the timeout in milliseconds, 10000 by default.
         /// </summary>
-        AutomationElement WaitForElement(Locator locator, int timeoutMilliseconds = 10000);
+        AutomationElement WaitForElement(Locator locator, int timeoutMilliseconds = Element.DEFAULT_TIMEOUT_MILLISECONDS);
 
-        bool TryWaitForElement(Locator locator, out AutomationElement element, int timeoutMilliseconds = 10000);
+        bool TryWaitForElement(Locator locator, out AutomationElement element, int timeoutMilliseconds = Element.DEFAULT_TIMEOUT_MILLISECONDS);
 
         AutomationElement FindChildElement(Locator locator);
 
