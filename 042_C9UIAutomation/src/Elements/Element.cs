@@ -27,7 +27,7 @@ namespace C9UIAutomation.Elements
         /// root. The first two throw before touching UI Automation when locator.Element is null.
         /// The timeout is used only on the searching paths.
         /// </summary>
-        public Element(Locator locator, int timeoutMilliseconds = 10000)
+        public Element(Locator locator, int timeoutMilliseconds = DEFAULT_TIMEOUT_MILLISECONDS)
         {
             Locator = locator;
             TimeOutMilliseconds = timeoutMilliseconds;
@@ -369,7 +369,7 @@ namespace C9UIAutomation.Elements
             }
         }
 
-        public AutomationElement WaitForElement(Locator locator, int timeoutMilliseconds = 10000)
+        public AutomationElement WaitForElement(Locator locator, int timeoutMilliseconds = DEFAULT_TIMEOUT_MILLISECONDS)
         {
             AutomationElement foundElement = null;
 
@@ -387,7 +387,7 @@ namespace C9UIAutomation.Elements
             return foundElement;
         }
 
-        public bool TryWaitForElement(Locator locator, out AutomationElement element, int timeoutMilliseconds = 10000)
+        public bool TryWaitForElement(Locator locator, out AutomationElement element, int timeoutMilliseconds = DEFAULT_TIMEOUT_MILLISECONDS)
         {
             try
             {
@@ -1089,7 +1089,7 @@ namespace C9UIAutomation.Elements
 
             // Select is deferred, so every enumeration of the result builds new wrappers through
             // ElementFactory, each with a 10000 ms timeout.
-            elements = selections.Select(element => ElementFactory<T>.CreateElement(Locate.ByElement(new Element(element, InputMode)), 10000));
+            elements = selections.Select(element => ElementFactory<T>.CreateElement(Locate.ByElement(new Element(element, InputMode)), DEFAULT_TIMEOUT_MILLISECONDS));
             return true;
         }
 
