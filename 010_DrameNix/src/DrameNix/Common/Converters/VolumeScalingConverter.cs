@@ -16,16 +16,14 @@ namespace DrameNix.Common.Converters
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			var p = System.Convert.ToDouble(parameter);
-			var ret = Math.Round(System.Convert.ToDouble(value) * (30d / p));
-			return ret;
+			return Math.Round(System.Convert.ToDouble(value) * (30d / p));
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Inverse without rounding, so 7 with parameter 100 gives about 23.33.
 			var p = System.Convert.ToDouble(parameter);
-			var ret = System.Convert.ToDouble(value) * (p / 30d);
-			return ret;
+			return System.Convert.ToDouble(value) * (p / 30d);
 		}
 	}
 }
