@@ -684,9 +684,7 @@ namespace QuabeVia.Components.GlobalSearch
                     break;
             }
 
-            var result = itemSearchResults.Select(item => _globalSearchItemFactory.CreateGlobalSearchButtonItem(item.Item, item.Page, this, cancellationTokenSource)).OfType<IGlobalSearchItem>().ToList();
-            
-            return result;
+            return itemSearchResults.Select(item => _globalSearchItemFactory.CreateGlobalSearchButtonItem(item.Item, item.Page, this, cancellationTokenSource)).OfType<IGlobalSearchItem>().ToList();
         }
 
         private IList<IGlobalSearchItem> SearchExtensionsItems(string filterText, CancellationTokenSource cancellationTokenSource)
@@ -706,9 +704,7 @@ namespace QuabeVia.Components.GlobalSearch
                 .ThenBy(x => x.Appearances.FirstOrDefault()?.ButtonContentString?.ToLowerInvariant() ?? string.Empty)
                 .Take(NMaxExtensionsSearchResultsToDisplay);
 
-            var result = orderedResult.Select(x => _globalSearchItemFactory.CreateGlobalSearchExtensionItem<IAppearance>(x, this, cancellationTokenSource)).OfType<IGlobalSearchItem>().ToList();
-
-            return result;
+            return orderedResult.Select(x => _globalSearchItemFactory.CreateGlobalSearchExtensionItem<IAppearance>(x, this, cancellationTokenSource)).OfType<IGlobalSearchItem>().ToList();
         }
 
         private IList<IGlobalSearchItem> SearchContacts(string filterText, CancellationTokenSource localCancellationTokenSource)
