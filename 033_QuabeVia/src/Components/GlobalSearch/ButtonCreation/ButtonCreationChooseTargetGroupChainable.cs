@@ -64,9 +64,7 @@ namespace QuabeVia.Components.GlobalSearch.ButtonCreation
         {
             var chosenGroup = Parameter.TargetGroup ?? Parameter.TargetUser.Groups.First();
 
-            var param = new ButtonCreationParameter(Parameter.Self, Parameter.SelfGroup, Parameter.TargetUser, chosenGroup, Parameter.IsSameFirm, Parameter.CallType);
-
-            return param;
+            return new ButtonCreationParameter(Parameter.Self, Parameter.SelfGroup, Parameter.TargetUser, chosenGroup, Parameter.IsSameFirm, Parameter.CallType);
         }
     }
 
