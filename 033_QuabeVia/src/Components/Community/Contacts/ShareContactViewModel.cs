@@ -201,11 +201,10 @@ namespace QuabeVia.Components.Community.Contacts
             // of that type is selected.
             var hasSelectedGroups = (SharedWith & ContactShareTarget.Group) == ContactShareTarget.Group;
             var hasSelectedUsers = (SharedWith & ContactShareTarget.Individual) == ContactShareTarget.Individual;
-            var hasSelectedTargets = (hasSelectedGroups &&
+            return (hasSelectedGroups &&
                                       ShareContactTargetsSelected.OfType<SharedContactGroup>().Any())
                                      || (hasSelectedUsers &&
                                           ShareContactTargetsSelected.OfType<SharedContactUser>().Any());
-            return hasSelectedTargets;
         }
 
         private async void Share()
