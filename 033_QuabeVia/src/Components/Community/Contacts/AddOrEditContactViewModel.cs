@@ -652,8 +652,7 @@ namespace QuabeVia.Components.Community.Contacts
 			};
 			// Serialises this view model through its DataMember properties, with nulls written as
 			// empty strings. A field cleared to null and one set to empty therefore compare equal.
-			var json = JsonConvert.SerializeObject(this, format);
-			return json;
+			return JsonConvert.SerializeObject(this, format);
 		}
 
 
