@@ -283,13 +283,12 @@ namespace QuabeVia.Components.DialBoard
         /// </summary>
         public BusylightColor GetColorWithIntensity()
         {
-            var color = new BusylightColor
+            return new BusylightColor
             {
                 RedRgbValue = (int) (Color.RedRgbValue * (Intensity / 100.0)),
                 GreenRgbValue = (int)(Color.GreenRgbValue * (Intensity / 100.0)),
                 BlueRgbValue = (int)(Color.BlueRgbValue * (Intensity / 100.0))
             };
-            return color;
         }
     }
 }
