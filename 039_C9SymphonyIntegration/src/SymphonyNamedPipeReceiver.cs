@@ -426,7 +426,7 @@ namespace C9SymphonyIntegration
             {
                 // Only the left handset counts as a handset here; if the intercom default is the
                 // right handset, the left handset is chosen.
-                currentNotificationDevice = useHandset ? (IAudioItem)_audioDeviceManager.Microphone : _audioDeviceManager.LeftHandset;
+                currentNotificationDevice = useHandset ? _audioDeviceManager.Microphone : _audioDeviceManager.LeftHandset;
                 currentTarget = useHandset ? AudioDeviceTarget.Microphone : AudioDeviceTarget.LeftHandset;
             }
             else
