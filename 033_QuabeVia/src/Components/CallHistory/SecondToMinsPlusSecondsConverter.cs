@@ -16,10 +16,10 @@ namespace QuabeVia.Components.CallHistory
             var num = (int)value;
             // For negative input the remainder is negative and Floor rounds down, so -5 gives
             // "-1:-5".
-            var r1 = num % 60;
-            var r2 = Math.Floor((double)num / 60);
-            var r1Str = (r1 < 10 ? "0" : "") + r1;
-            return r2 + ":" + r1Str;
+            var seconds = num % 60;
+            var minutes = Math.Floor((double)num / 60);
+            var secondsText = (seconds < 10 ? "0" : "") + seconds;
+            return minutes + ":" + secondsText;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
