@@ -34,10 +34,10 @@ namespace QuabeVia.Components.ButtonBoard
         /// </summary>
         public void CloudHubOnAnyDeviceConnected(bool anyDeviceConnection)
         {
-            var bbenabled = _buttonBoardService.Value.CloudHubConnected(anyDeviceConnection);
+            var buttonBoardEnabled = _buttonBoardService.Value.CloudHubConnected(anyDeviceConnection);
             // Non-short-circuit &, so for booleans the result equals &&.
-            _buttonBoardViewModel.Value.Enabled = (!anyDeviceConnection) & bbenabled;
-            _buttonBoardViewModel.Value.Visible = (!anyDeviceConnection) & bbenabled;
+            _buttonBoardViewModel.Value.Enabled = (!anyDeviceConnection) & buttonBoardEnabled;
+            _buttonBoardViewModel.Value.Visible = (!anyDeviceConnection) & buttonBoardEnabled;
         }
     }
 }
