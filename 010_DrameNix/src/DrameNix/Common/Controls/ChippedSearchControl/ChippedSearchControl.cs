@@ -514,7 +514,7 @@ public class ChippedSearchControl : Control, INotifyPropertyChanged
             IsPopupOpen = source.Any();
 
             if (SelectSearchItemCommand != null && 
-                 SelectableEvaluationCommand is { } clazyCommand)
+                 SelectableEvaluationCommand is { } evaluationCommand)
             {
                 var completionTask = new TaskCompletionSource<object>();
 
@@ -525,7 +525,7 @@ public class ChippedSearchControl : Control, INotifyPropertyChanged
                     SearchText = currentText
                 };
 
-                clazyCommand.Execute(parameter: chippedSearchEvaluationParameter);
+                evaluationCommand.Execute(parameter: chippedSearchEvaluationParameter);
 
                 // Waits at most 5 seconds; on timeout the popup and selection stay as the filter
                 // set them.
