@@ -81,18 +81,18 @@ public class IntercomStatusTracker
 		CancellationTokenSource cancellationTokenSource = _cancellationTokenSource;
 		while (!cancellationTokenSource.IsCancellationRequested)
 		{
-			IDictionary<IDynamicIntercomUser, DynamicIntercomUserStatus> dictionary;
+			IDictionary<IDynamicIntercomUser, DynamicIntercomUserStatus> previousStatuses;
 			lock (_syncLock)
 			{
 				// Snapshot of each user's status taken before the refresh, so changes are found by
 				// comparing against it afterwards.
-				dictionary = _users.ToDictionary((IDynamicIntercomUser u) => u, (IDynamicIntercomUser u) => u.Status);
+				previousStatuses = _users.ToDictionary((IDynamicIntercomUser u) => u, (IDynamicIntercomUser u) => u.Status);
 			}
 			// Runs outside the lock; the service is expected to write new statuses into these same
 			// user objects.
 			try
 			{
-				_dynamicIntercomUserService.AssignUserStatuses(dictionary.Keys.ToList()).Wait(cancellationTokenSource.Token);
+				_dynamicIntercomUserService.AssignUserStatuses(previousStatuses.Keys.ToList()).Wait(cancellationTokenSource.Token);
 			}
 			catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
 			{
@@ -108,7 +108,7 @@ public class IntercomStatusTracker
 			}
 			// Materialized with ToList so handlers may change the user list without breaking the
 			// enumeration.
-			foreach (KeyValuePair<IDynamicIntercomUser, DynamicIntercomUserStatus> item in dictionary.Where((KeyValuePair<IDynamicIntercomUser, DynamicIntercomUserStatus> u) => u.Value != u.Key.Status).ToList())
+			foreach (KeyValuePair<IDynamicIntercomUser, DynamicIntercomUserStatus> item in previousStatuses.Where((KeyValuePair<IDynamicIntercomUser, DynamicIntercomUserStatus> u) => u.Value != u.Key.Status).ToList())
 			{
 				if (cancellationTokenSource.IsCancellationRequested)
 				{
@@ -125,25 +125,25 @@ public class IntercomStatusTracker
 
 	public void Subscribe(IEnumerable<IDynamicIntercomUser> usersToAdd)
 	{
-		// flag is set when any user was newly added; flag2 records whether the list was non-empty
-		// beforehand, meaning a monitoring loop is already running.
-		bool flag = false;
-		bool flag2;
+		// userAdded is set when any user was newly added; monitoringRunning records whether the list
+		// was non-empty beforehand, meaning a monitoring loop is already running.
+		bool userAdded = false;
+		bool monitoringRunning;
 		lock (_syncLock)
 		{
-			flag2 = _users.Count > 0;
+			monitoringRunning = _users.Count > 0;
 		}
-		foreach (IDynamicIntercomUser user2 in usersToAdd)
+		foreach (IDynamicIntercomUser userToAdd in usersToAdd)
 		{
 			IDynamicIntercomUser cachedUser;
 			lock (_syncLock)
 			{
-				cachedUser = _users.FirstOrDefault((IDynamicIntercomUser u) => u.UserName == user2.UserName);
+				cachedUser = _users.FirstOrDefault((IDynamicIntercomUser u) => u.UserName == userToAdd.UserName);
 				if (cachedUser == null)
 				{
-					_logService.Info("Adding " + user2.UserName + " to intercom status query list", Loggers.Intercom);
-					_users.Add(user2);
-					flag = true;
+					_logService.Info("Adding " + userToAdd.UserName + " to intercom status query list", Loggers.Intercom);
+					_users.Add(userToAdd);
+					userAdded = true;
 				}
 			}
 			if (cachedUser == null)
@@ -160,14 +160,14 @@ public class IntercomStatusTracker
 			}
 			else
 			{
-				_logService.Info("Requesting cached status for " + user2.UserName + " but it has not been updated yet, ignoring", Loggers.Intercom);
+				_logService.Info("Requesting cached status for " + userToAdd.UserName + " but it has not been updated yet, ignoring", Loggers.Intercom);
 			}
 		}
-		if (!flag)
+		if (!userAdded)
 		{
 			return;
 		}
-		if (!flag2)
+		if (!monitoringRunning)
 		{
 			// First user added starts the long-running poll loop.
 			Task.Factory.StartNew(StartMonitoring, TaskCreationOptions.LongRunning);
