@@ -115,10 +115,10 @@ internal class SymphonyWindow : ISymphonyWindow
 		EnableWindow(hwnd, 1);
 		IntPtr dpiForWindow = GetDpiForWindow(parentHwnd);
 		// Scale by DPI relative to 96; for example 144 DPI with zoom 1.0 and left 100 gives x 150.
-		double num = (double)dpiForWindow.ToInt32() / 96.0;
+		double dpiScale = (double)dpiForWindow.ToInt32() / 96.0;
 		// The fixed 32 shifts the top edge down before scaling. 80 is SWP_NOACTIVATE plus
 		// SWP_SHOWWINDOW.
-		SetWindowPos(hwnd, new IntPtr(0), (int)Math.Round((double)left * num * (double)zoomScale), (int)Math.Round((double)(top + 32) * num * (double)zoomScale), (int)Math.Round((double)width * num * (double)zoomScale), (int)Math.Round((double)height * num * (double)zoomScale), 80u);
+		SetWindowPos(hwnd, new IntPtr(0), (int)Math.Round((double)left * dpiScale * (double)zoomScale), (int)Math.Round((double)(top + 32) * dpiScale * (double)zoomScale), (int)Math.Round((double)width * dpiScale * (double)zoomScale), (int)Math.Round((double)height * dpiScale * (double)zoomScale), 80u);
 	}
 
 	public void ActivateWindow(IntPtr hwnd)
