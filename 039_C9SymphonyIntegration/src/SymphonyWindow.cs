@@ -47,11 +47,11 @@ internal class SymphonyWindow : ISymphonyWindow
 	public void SetSymphonyParent(IntPtr symphonyHwnd, IntPtr shellHwnd)
 	{
 		LogService.Instance.Info($"Setting window parent to: {symphonyHwnd}");
-		IntPtr windowLongPtr = GetWindowLongPtr(shellHwnd, -16);
+		IntPtr shellStyle = GetWindowLongPtr(shellHwnd, -16);
 		// GWL_STYLE (-16): sets WS_CHILD and clears the top bit, which is WS_POPUP, so the window
 		// can become a child of symphonyHwnd.
-		long value = (windowLongPtr.ToInt64() | 0x40000000) & 0x7FFFFFFF;
-		SetWindowLongPtr(shellHwnd, -16, new IntPtr(value));
+		long newShellStyle = (shellStyle.ToInt64() | 0x40000000) & 0x7FFFFFFF;
+		SetWindowLongPtr(shellHwnd, -16, new IntPtr(newShellStyle));
 		SetParent(shellHwnd, symphonyHwnd);
 		EnumChildWindows(symphonyHwnd, delegate(IntPtr childHwnd, IntPtr lparam)
 		{
@@ -60,33 +60,33 @@ internal class SymphonyWindow : ISymphonyWindow
 			// the docked window.
 			if (GetClassNameA(childHwnd, stringBuilder, stringBuilder.Capacity) > 0 && stringBuilder.ToString() == "Intermediate D3D Window")
 			{
-				IntPtr windowLongPtr3 = GetWindowLongPtr(childHwnd, -16);
-				if ((windowLongPtr3.ToInt64() & 0x4000000) == 0L)
+				IntPtr childStyle = GetWindowLongPtr(childHwnd, -16);
+				if ((childStyle.ToInt64() & 0x4000000) == 0L)
 				{
 					LogService.Instance.Info("Updating window style of " + stringBuilder);
-					long value3 = windowLongPtr3.ToInt64() | 0x4000000;
-					SetWindowLongPtr(childHwnd, -16, new IntPtr(value3));
+					long newChildStyle = childStyle.ToInt64() | 0x4000000;
+					SetWindowLongPtr(childHwnd, -16, new IntPtr(newChildStyle));
 				}
 			}
 			return true;
 		}, new IntPtr(0));
-		IntPtr windowLongPtr2 = GetWindowLongPtr(symphonyHwnd, -16);
+		IntPtr parentStyle = GetWindowLongPtr(symphonyHwnd, -16);
 		// WS_CLIPCHILDREN (0x2000000) on the parent keeps it from painting over its children.
-		if ((windowLongPtr2.ToInt64() & 0x2000000) == 0L)
+		if ((parentStyle.ToInt64() & 0x2000000) == 0L)
 		{
 			LogService.Instance.Info("Updating window style of parent");
-			long value2 = windowLongPtr2.ToInt64() | 0x2000000;
-			SetWindowLongPtr(symphonyHwnd, -16, new IntPtr(value2));
+			long newParentStyle = parentStyle.ToInt64() | 0x2000000;
+			SetWindowLongPtr(symphonyHwnd, -16, new IntPtr(newParentStyle));
 		}
 	}
 
 	public void DetachSymphonyParent(IntPtr shellHwnd)
 	{
-		IntPtr windowLongPtr = GetWindowLongPtr(shellHwnd, -16);
+		IntPtr shellStyle = GetWindowLongPtr(shellHwnd, -16);
 		// Reverses the docking: restores WS_POPUP and clears WS_CHILD (the mask -1073741825 is
 		// ~0x40000000) before parenting to the desktop.
-		long value = (windowLongPtr.ToInt64() | 0x80000000L) & -1073741825;
-		SetWindowLongPtr(shellHwnd, -16, new IntPtr(value));
+		long newShellStyle = (shellStyle.ToInt64() | 0x80000000L) & -1073741825;
+		SetWindowLongPtr(shellHwnd, -16, new IntPtr(newShellStyle));
 		SetParent(shellHwnd, new IntPtr(0));
 	}
 
