@@ -110,8 +110,7 @@ namespace QuabeVia.Components.Community
                     return string.Empty;
                 }
 
-                var ct = CallType.Value;
-                return CallButtonTypes.ConnectionType(ct);
+                return CallButtonTypes.ConnectionType(CallType.Value);
             }
         }
 
