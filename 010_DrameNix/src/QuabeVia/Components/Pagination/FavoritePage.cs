@@ -37,7 +37,7 @@ namespace QuabeVia.Components.Pagination
 
         public static IPage CreateBlankFavoritePage(int spacesPerPage, IPaginationLayoutEditService paginationLayoutEditService)
         {
-            var p = new FavoritePage(paginationLayoutEditService)
+            return new FavoritePage(paginationLayoutEditService)
             {
                 Items =
                     new System.Collections.ObjectModel.ObservableCollection<IPaginationItem>(
@@ -45,7 +45,6 @@ namespace QuabeVia.Components.Pagination
                             .Select(x => new FloatPaginationItem(paginationLayoutEditService)))
 
             };
-            return p;
         }
 
         /// <summary>
