@@ -1352,11 +1352,10 @@ namespace QuabeVia.Components.Pagination
                 return new List<ICdtExtensionViewModel>();
             }
 
-            var extensions = addedWebSocketItems.Select(x => x.Item as ICdtExtensionAppearanceModel)
+            return addedWebSocketItems.Select(x => x.Item as ICdtExtensionAppearanceModel)
                 .Select(model => model?.ExtensionViewModel)
                 .GroupBy(x => x)
                 .Select(x => x.First()).ToList();
-            return extensions;
         }
 
         private async Task DeleteConnectionsAsync(IEnumerable<IPaginationItem> deletedList)
