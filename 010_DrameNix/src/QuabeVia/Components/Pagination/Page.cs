@@ -187,12 +187,11 @@ namespace QuabeVia.Components.Pagination
         /// </summary>
         public static IPage CreateBlankPage(int spacesPerPage, IPaginationLayoutEditService paginationLayoutEditService)
         {
-            var p = new Page(paginationLayoutEditService)
+            return new Page(paginationLayoutEditService)
             {
                 Name = null,
                 Items = new ObservableCollection<IPaginationItem>(Enumerable.Range(0, spacesPerPage).Select(x => new BlankPaginationItem(paginationLayoutEditService)))
             };
-            return p;
         }
 
         public void StartDrag(IDragInfo dragInfo)
