@@ -30,18 +30,14 @@ namespace QuabeVia.Components.Pagination
             // dial-pad item instead.
             if (IsFloat)
             {
-                var floatItem = new FloatPaginationItem(paginationLayoutEditService) {Item = cachedItem?.Item  ?? BlankDialPadItem.Instance};
-
-                return floatItem;
+                return new FloatPaginationItem(paginationLayoutEditService) {Item = cachedItem?.Item  ?? BlankDialPadItem.Instance};
             }
 
             // A non-float slot whose id no longer resolves is rebuilt as blank, not dropped, so
             // the page keeps its slot count.
             if (IsBlank || cachedItem == null)
             {
-                IPaginationItem blankPaginationItem = new BlankPaginationItem(paginationLayoutEditService);
-
-                return blankPaginationItem;
+                return new BlankPaginationItem(paginationLayoutEditService);
             }
 
             return cachedItem;
