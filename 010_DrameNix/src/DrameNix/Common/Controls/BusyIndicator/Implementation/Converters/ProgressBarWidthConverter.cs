@@ -14,9 +14,7 @@ namespace DrameNix.Common.Controls.BusyIndicator.Implementation.Converters
             var maxWidth = (double) values[0];
             var currentPercentage = (double) values[1];
 
-            var result = Math.Max(maxWidth, currentPercentage);
-
-            return result;
+            return Math.Max(maxWidth, currentPercentage);
         }
 
         /// <summary>
