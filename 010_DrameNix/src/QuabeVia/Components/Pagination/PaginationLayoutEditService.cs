@@ -289,7 +289,7 @@ namespace QuabeVia.Components.Pagination
             // Each page has 16 slots. Example: MaximumPages 10, 7 pages, 5 blank slots gives 3 *
             // 16 - 5 = 43. Math.Abs keeps the page term non-negative if the page count exceeds the
             // maximum.
-            var noBlankCdtButtons = Math.Abs(service.ApplicationSizeService.MaximumPages - pages.Count) * 16
+            var noBlankCdtButtons = Math.Abs(service.ApplicationSizeService.MaximumPages - pages.Count) * PaginationService.SpacesPerPage
                                     - pages.SelectMany(p => p.Items).Count(p => p.IsBlank);
 
             // Appearances already provisioned on the layout count toward the room available, so
@@ -479,7 +479,7 @@ namespace QuabeVia.Components.Pagination
         {
             AddUndoStep();
 
-            var newPage = Page.CreateBlankPage(16, this);
+            var newPage = Page.CreateBlankPage(PaginationService.SpacesPerPage, this);
 
             var tempPageList = _paginationService.Pages.ToList();
 
@@ -632,7 +632,7 @@ namespace QuabeVia.Components.Pagination
             IPage page;
             if (connectionPage is BlankConnectionPage)
             {
-                page = Page.CreateBlankPage(16, this);
+                page = Page.CreateBlankPage(PaginationService.SpacesPerPage, this);
                 pages.Add(page);
             }
             else
@@ -1489,7 +1489,7 @@ namespace QuabeVia.Components.Pagination
             
             // The favorite template has 14 slots. Each user button replaces the slot at its
             // original index, so the float layout of the template stays the same.
-            var currentFavoritePageModel = FavoritePage.CreateBlankFavoritePage(14, this);
+            var currentFavoritePageModel = FavoritePage.CreateBlankFavoritePage(PaginationService.FavoritePageSpaces, this);
 
             var userButtons = originalFavoritePage.Items.Where(p => !p.IsFloat && !p.IsBlank);
 
