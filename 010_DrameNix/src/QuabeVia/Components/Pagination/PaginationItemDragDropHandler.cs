@@ -75,7 +75,7 @@ namespace QuabeVia.Components.Pagination
                 // first so the dragged items stay in place; only when none remain is the tail
                 // pushed off. For example, 16 full slots plus 3 inserted gives 19, so the last 3
                 // items overflow.
-                while (_targetPage.Items.Count > 16)
+                while (_targetPage.Items.Count > PaginationService.SpacesPerPage)
                 {
                     // The search starts after the inserted run, so neither the dragged items nor
                     // anything before them is taken as a blank.
@@ -106,7 +106,7 @@ namespace QuabeVia.Components.Pagination
                     newPage.Items.AddRange(overflowItems.ToList());
 
                     // Pad the new page to the full 16 slots.
-                    for (var index = newPage.Items.Count; index < 16; index++)
+                    for (var index = newPage.Items.Count; index < PaginationService.SpacesPerPage; index++)
                     {
                         newPage.Items.Add(new BlankPaginationItem(paginationLayoutEditService));
                     }
