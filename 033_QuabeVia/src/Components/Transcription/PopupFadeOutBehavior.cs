@@ -77,9 +77,9 @@ namespace QuabeVia.Components.Transcription
 
 		private static void OnNotifyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
 		{
-			var uc = obj as PopupFadeOutBehavior;
+			var behavior = obj as PopupFadeOutBehavior;
 
-			uc?.Notified();
+			behavior?.Notified();
 		}
 
 		void StartFadeOut()
