@@ -40,7 +40,7 @@ namespace QuabeVia.Components
             // Hook to network interface change events
             NetworkChange.NetworkAddressChanged += OnNetworkAddressChanged;
 
-            // Fix for Defect ID-CC-77913: Adapter change was not logged on restart after crash,
+            // Adapter change was not logged on restart after crash,
             // so publish whatever logs were published previously before shutdown,
             // after “trader-startup”
             if (_logs != null)
