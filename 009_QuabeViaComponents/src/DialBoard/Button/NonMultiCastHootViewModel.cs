@@ -691,7 +691,7 @@ namespace QuabeVia.Components.DialBoard.Button
       if (oldState == null || newState == null)
         return;
 
-      // delay UBusy -> Idle state to wait for audio to finish transmitting - DORBEDEX-25194
+      // delay UBusy -> Idle state to wait for audio to finish transmitting
       DispatcherProvider.Dispatcher.BeginInvoke(
         (Action)(() =>
         {
