@@ -236,7 +236,7 @@ public class Group : DialPadItem, IGroupDialPadItem
 
         foreach (var existingMember in btnMembers)
         {
-            // if the button does not exist, an empty set will remain and DORBEDEX-1521 will get resolved.
+            // if the button does not exist, an empty set will remain.
             var button = buttons.FirstOrDefault(b => b.C9RefNum == existingMember);
             if (button != null)
             {
