@@ -44,9 +44,8 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 
         protected override string GetRequestLogDetails()
         {
-            string source = $"Extension Number: {Source.GetExtensionNumber()}. Instance Id: {Source.AppearanceInstanceLabel}. " +
-                            $"Button Label: {Source.ButtonLabel}. FarendName: {Source.FarendName}. FarendNumber: {Source.FarendNumber}.";
-            return source;
+            return $"Extension Number: {Source.GetExtensionNumber()}. Instance Id: {Source.AppearanceInstanceLabel}. " +
+                   $"Button Label: {Source.ButtonLabel}. FarendName: {Source.FarendName}. FarendNumber: {Source.FarendNumber}.";
         }
 
         protected override string LogInvokeMode()
