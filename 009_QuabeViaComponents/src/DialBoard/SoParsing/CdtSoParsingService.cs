@@ -619,7 +619,7 @@ namespace QuabeVia.Components.DialBoard.SoParsing
                 peerHold = true;
             }
             
-            var spr = new CdtStatePreconditions(la.State,
+            return new CdtStatePreconditions(la.State,
                     peerHold,
                     so.Query(HasConfSessionChannel),
                     gateWayPeerActive,
@@ -638,7 +638,6 @@ namespace QuabeVia.Components.DialBoard.SoParsing
                     so.Query(PeerTransferHold, la, UserName),
                     so.Query(SelfHold, UserName),
                     selfMicOn);
-            return spr;
         }
 
         private CdtPrivacyPreconditions GetPrivacyPreconditions(SocketObject so, bool isPeerExclusiveHold, CdtExtensionAppearanceModel cdtExtensionAppearanceModel)
