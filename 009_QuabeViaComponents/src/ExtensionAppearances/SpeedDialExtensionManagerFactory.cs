@@ -213,8 +213,7 @@ namespace QuabeVia.Components.ExtensionAppearances
             {
                 // Deferred Select: the numbers are read from the collection when the caller
                 // enumerates, not when this method returns.
-                var items = _cdtManager.OutboundExtensions.Select(x => x.ExtensionNumber);
-                return items;
+                return _cdtManager.OutboundExtensions.Select(x => x.ExtensionNumber);
             }
 
             return null;
