@@ -262,8 +262,7 @@ public class DynamicNeighborService: BindableBase, IDynamicNeighborService
             { "cmd", "user" },
             { "action", "neighbors" },
         };
-        var result = await _restCallService.GetAsync<DynamicNeighbor>(query, "Error while retrieving neighbors from backend");
-        return result;
+        return await _restCallService.GetAsync<DynamicNeighbor>(query, "Error while retrieving neighbors from backend");
     }
     public void RefreshNeighborsIntoMedia(IEnumerable<DynamicNeighbor> neighbors, bool force = false)
     {
