@@ -23,8 +23,7 @@ namespace QuabeVia.Components.RemoteControl.MessageBroadcasters
                 return null;
             // No retry is registered, so ProcessSendResult finds nothing and does nothing for
             // heartbeats.
-            var outMessage = new OutgoingMessage { HeartBeatPing = message };
-            return outMessage;
+            return new OutgoingMessage { HeartBeatPing = message };
         }
     }
 }
