@@ -472,8 +472,7 @@ namespace QuabeVia.Components.RequestInvitation
                 { "action", "connection" }
             };
 
-            var connections = await _restCallService.GetAsync<FirmConnectionsWithGroups>(requestData, cancellationTokenSource: cancellationTokenSource);
-            return connections;
+            return await _restCallService.GetAsync<FirmConnectionsWithGroups>(requestData, cancellationTokenSource: cancellationTokenSource);
         }
 
         private async Task<StatusResponse<FirmConnectionsWithGroups>> GetHootConnections(CancellationTokenSource cancellationTokenSource)
@@ -484,8 +483,7 @@ namespace QuabeVia.Components.RequestInvitation
                 { "action", "connection" }
             };
 
-            var connections = await _restCallService.GetAsync<FirmConnectionsWithGroups>(requestData, cancellationTokenSource: cancellationTokenSource);
-            return connections;
+            return await _restCallService.GetAsync<FirmConnectionsWithGroups>(requestData, cancellationTokenSource: cancellationTokenSource);
         }
 
         private async Task<StatusResponse<NonMulticastTVAudioConnections>> GetTvAudioConnections(CancellationTokenSource cancellationTokenSource)
@@ -497,8 +495,7 @@ namespace QuabeVia.Components.RequestInvitation
             };
             // TV audio is fetched through the protobuf service. The other three types use REST
             // JSON.
-            var connections = await _protobufService.GetAsync<NonMulticastTVAudioConnections>(requestData, cancellationTokenSource: cancellationTokenSource);
-            return connections;
+            return await _protobufService.GetAsync<NonMulticastTVAudioConnections>(requestData, cancellationTokenSource: cancellationTokenSource);
         }
 
         private async Task<StatusResponse<IntercomConnectionDto>> GetIntercomConnections(CancellationTokenSource cancellationTokenSource)
@@ -509,8 +506,7 @@ namespace QuabeVia.Components.RequestInvitation
                 { "action", "connection" }
             };
 
-            var connections = await _restCallService.GetAsync<IntercomConnectionDto>(requestData, cancellationTokenSource: cancellationTokenSource);
-            return connections;
+            return await _restCallService.GetAsync<IntercomConnectionDto>(requestData, cancellationTokenSource: cancellationTokenSource);
         }
 
         /// <summary>
