@@ -265,11 +265,10 @@ namespace QuabeVia.Components.Settings.AudioDeviceProfile
             IList<IWindowAudioDeviceAdapter> adapters)
         {
             // use the first matched one
-            var matchedDevice = adapters.FirstOrDefault(a => string.Equals(guid, a.Guid,
-                                    StringComparison.InvariantCultureIgnoreCase)) ??
-                                adapters.FirstOrDefault(a => string.Equals(name, a.Name,
-                                    StringComparison.InvariantCultureIgnoreCase));
-            return matchedDevice;
+            return adapters.FirstOrDefault(a => string.Equals(guid, a.Guid,
+                       StringComparison.InvariantCultureIgnoreCase)) ??
+                   adapters.FirstOrDefault(a => string.Equals(name, a.Name,
+                       StringComparison.InvariantCultureIgnoreCase));
         }
 
         /// <summary>
