@@ -284,11 +284,10 @@ namespace QuabeVia.Components.ToastNotifications
 			{
 				toastContentBuilder.AddAppLogoOverride(icon);
 			}
-			var toast = new ToastNotification(toastContentBuilder.GetXml())
+			return new ToastNotification(toastContentBuilder.GetXml())
 			{
 				Tag = SanitizeTag(tag)
 			};
-			return toast;
 		}
 
 		private void OnIncomingCall(IncomingCallInfo incomingCallInfo)
