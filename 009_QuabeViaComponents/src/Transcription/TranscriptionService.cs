@@ -494,13 +494,11 @@ public class TranscriptionService : BindableBase, ITranscriptionService
                 { "size", fileSize.ToString() }
             };
 
-        StatusResponse response =
-            this._restCallService.PostData(
+        return this._restCallService.PostData(
                 new Dictionary<string, string>(),
                 $"Failed to request start transcript for {item.FileFullName}",
                 false,
                 this._transcriptionUri + item.ComputeParameter(parameterForRecord));
-        return response;
     }
 
     /// <summary>
