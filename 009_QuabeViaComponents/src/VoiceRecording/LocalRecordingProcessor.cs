@@ -302,8 +302,7 @@ namespace QuabeVia.Components.VoiceRecording
                 var fileName = _ioService.PathGetFileNameWithoutExtension(recordingFile.Path);
                 // Activity records are matched on the file name without extension.
                 var uars = _dbActivityRecordService.GetUarsByFile(fileName).ToList();
-                var success = _callRecordServiceStrategy.GetStrategy(crType, uars).Process(recordingFile, uars, out CallRecordBase response);
-                return success;
+                return _callRecordServiceStrategy.GetStrategy(crType, uars).Process(recordingFile, uars, out CallRecordBase response);
             }
             catch (Exception e)
             {
