@@ -51,7 +51,7 @@ namespace QuabeVia.Components
         private readonly AutoResetEvent _autoResetEvent = new AutoResetEvent(false);
         private readonly object _syncRoot = new object();
         private readonly ILogService _logService;
-        private readonly IAudioControl _adudioControl;
+        private readonly IAudioControl _audioControl;
         private readonly IUserPreferenceCacheService _userPreferenceCacheService;
         private readonly IButtonBoardService _buttonBoardService;
         private readonly ITaskFactory _taskFactory;
@@ -68,7 +68,7 @@ namespace QuabeVia.Components
 
         public PlaybackService(ILogService logService,
             ITaskFactory taskFactory,
-            IAudioControl adudioControl,
+            IAudioControl audioControl,
             IUserPreferenceCacheService userPreferenceCacheService,
             IButtonBoardService buttonBoardService,
             IFunctionKeyService functionKeyService,
@@ -76,7 +76,7 @@ namespace QuabeVia.Components
         {
             _logService = logService;
             _taskFactory = taskFactory;
-            _adudioControl = adudioControl;
+            _audioControl = audioControl;
             _userPreferenceCacheService = userPreferenceCacheService;
             _buttonBoardService = buttonBoardService;
             _functionKeyService = functionKeyService;
@@ -234,17 +234,17 @@ namespace QuabeVia.Components
             if (parameter.Mode == PlayAudioHistoryFunc.PLAYBACK_PLAY)
             {
                 _logService.Kpi("Playback Started");
-                HistoryDrawing = _adudioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_PLAY, MAXIMUM_TIME_SPAN);
+                HistoryDrawing = _audioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_PLAY, MAXIMUM_TIME_SPAN);
             }
             else if (parameter.Mode == PlayAudioHistoryFunc.PLAYBACK_BACKWARDS)
             {
-                HistoryDrawing = _adudioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_BACKWARDS, MAXIMUM_TIME_SPAN);
+                HistoryDrawing = _audioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_BACKWARDS, MAXIMUM_TIME_SPAN);
             }
             else if (parameter.Mode == PlayAudioHistoryFunc.PLAYBACK_SKIP)
             {
                 // Turns the skip position from progress points into seconds. Example: position 50
                 // with _pct 0.6 gives 30.
-                HistoryDrawing = _adudioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_SKIP, (int)(parameter.Position * _pct));
+                HistoryDrawing = _audioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_SKIP, (int)(parameter.Position * _pct));
             }
             else
             {
@@ -315,7 +315,7 @@ namespace QuabeVia.Components
 
                 if (sendStop)
                 {
-                    HistoryDrawing = _adudioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_STOP, 0);
+                    HistoryDrawing = _audioControl.PlayAudioHistory(PlayAudioHistoryFunc.PLAYBACK_STOP, 0);
                     Progress = 0;
                     Seconds = 0;
                 }
