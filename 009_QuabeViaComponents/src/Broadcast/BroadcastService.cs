@@ -55,7 +55,7 @@ namespace QuabeVia.Components.Broadcast
         private bool _isTurningOnOffVolume;
         private bool _isVolumeTurnedOff;
         private int _volume;
-        private Task _volummePollingTask;
+        private Task _volumePollingTask;
         private AutoResetEvent _waitHandle;
         /// <summary>
         /// Guards the Subscribed and Reconnecting flags and the client list, because the polling
@@ -297,7 +297,7 @@ namespace QuabeVia.Components.Broadcast
             // the old loop clears in its finally block.
             _waitHandle = new AutoResetEvent(false);
             _cancellationTokenSource = new CancellationTokenSource();
-            _volummePollingTask = _taskFactory.StartNew((cts) => MonitorVolume((CancellationTokenSource)cts), _cancellationTokenSource, TaskCreationOptions.LongRunning);
+            _volumePollingTask = _taskFactory.StartNew((cts) => MonitorVolume((CancellationTokenSource)cts), _cancellationTokenSource, TaskCreationOptions.LongRunning);
         }
 
         public void StopCheckingChannelOutputLevel()
@@ -306,9 +306,9 @@ namespace QuabeVia.Components.Broadcast
             // cancel, then blocks until the task ends.
             _cancellationTokenSource?.Cancel();
             _waitHandle?.Set();
-            _volummePollingTask?.Wait();
-            _volummePollingTask?.Dispose();
-            _volummePollingTask = null;
+            _volumePollingTask?.Wait();
+            _volumePollingTask?.Dispose();
+            _volumePollingTask = null;
         }
 
         /// <summary>
