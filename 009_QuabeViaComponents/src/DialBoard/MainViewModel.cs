@@ -1088,7 +1088,7 @@ namespace QuabeVia.Components.DialBoard
             ChangeSelectedViewModel(ButtonPadViewModel);
             // RunContinuationsAsynchronously keeps awaiting code from running inline on the queue
             // thread that calls SetResult.
-            var sly = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var completionSource = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             // When the action queue never started, there is nothing to tear down, and the source
             // is completed at once.
@@ -1141,17 +1141,17 @@ namespace QuabeVia.Components.DialBoard
                     });
 
                     _isLoginCompleted = false;
-                    sly.SetResult(null);
+                    completionSource.SetResult(null);
                 });
 
                 // DND log-off runs at once, before the queued teardown has finished.
                 DndService.OnLogoff();
-                return sly;
+                return completionSource;
             }
 
             DndService.OnLogoff();
-            sly.SetResult(null);
-            return sly;
+            completionSource.SetResult(null);
+            return completionSource;
         }
 
         private void OnRefreshMissedCalls(object sender, EventArgs args)
