@@ -569,8 +569,8 @@ namespace QuabeVia.Components.GlobalSearch
             string uriDataString = Uri.EscapeDataString(@$"(search ""{filterText}"")");
 
             // Search Community Buttons
-            var municationButtonsQuery = $@"c9/groups-search?filter={uriDataString}";
-            var buttonsSearchResponse = await _restCallService.GetFromD3Async<CommunitySearchModels.CommunityGroupDto>(municationButtonsQuery, localCencellationTokenSource.Token);
+            var communityButtonsQuery = $@"c9/groups-search?filter={uriDataString}";
+            var buttonsSearchResponse = await _restCallService.GetFromD3Async<CommunitySearchModels.CommunityGroupDto>(communityButtonsQuery, localCencellationTokenSource.Token);
             if (buttonsSearchResponse.IsSuccessStatusCode && buttonsSearchResponse.Results.Any())
             {
                 foreach (CommunitySearchModels.CommunityGroupDto group in buttonsSearchResponse.Results)
