@@ -298,7 +298,7 @@ namespace QuabeVia.Components.GlobalSearch
             _cancellationTokenSource?.Cancel();
             _cancellationTokenSource?.Dispose();
             _cancellationTokenSource = new CancellationTokenSource();
-            CancellationTokenSource localCencellationTokenSource = _cancellationTokenSource;
+            CancellationTokenSource localCancellationTokenSource = _cancellationTokenSource;
 
             _userInfo = _userInfoCacheService.Value.LoginInfo;
 
@@ -306,7 +306,7 @@ namespace QuabeVia.Components.GlobalSearch
             // Searches either wait for these tasks or use the cached lists once the tasks finish.
             // Both continuations write fields on the dispatcher thread, so reads from search code
             // on that thread see either the old value or the whole new value.
-            _allConnectionTask = _buttonConnectionManager.LoadSlimAsync(localCencellationTokenSource)
+            _allConnectionTask = _buttonConnectionManager.LoadSlimAsync(localCancellationTokenSource)
                 .ContinueWith(t =>
                 {
                     // Only a load that ran to completion has a result to read, so a failed load
@@ -321,7 +321,7 @@ namespace QuabeVia.Components.GlobalSearch
                             _allConnectionTask = null;
                         });
                     }
-                }, localCencellationTokenSource.Token);
+                }, localCancellationTokenSource.Token);
 
             Dictionary<string, string> queryString = new Dictionary<string, string>() { { "cmd", "group" }, { "action", "user" } };
             _allSelfGroupTask = _restCallService.GetAsync<Group>(queryString)
@@ -339,7 +339,7 @@ namespace QuabeVia.Components.GlobalSearch
                             _allSelfGroupTask = null;
                         });
                     }
-                }, localCencellationTokenSource.Token);
+                }, localCancellationTokenSource.Token);
 
             DisplayRecentSearches();
         }
@@ -524,10 +524,10 @@ namespace QuabeVia.Components.GlobalSearch
             }
         }
 
-        private async Task<IList<IGlobalSearchItem>> SearchCommunity(string filterText, CancellationTokenSource localCencellationTokenSource)
+        private async Task<IList<IGlobalSearchItem>> SearchCommunity(string filterText, CancellationTokenSource localCancellationTokenSource)
         {
             List<IGlobalSearchItem> items = new List<IGlobalSearchItem>();
-            if (localCencellationTokenSource.IsCancellationRequested)
+            if (localCancellationTokenSource.IsCancellationRequested)
             {
                 return Enumerable.Empty<IGlobalSearchItem>().ToList();
             }
@@ -539,7 +539,7 @@ namespace QuabeVia.Components.GlobalSearch
                 await _allSelfGroupTask;
             }
 
-            List<GlobalSearchCommunityUserItem> usersResults = (await SearchCommunityUsers(filterText, localCencellationTokenSource)).OfType<GlobalSearchCommunityUserItem>().Take(DefaultMaxNumberOfItemsPerSection).ToList();
+            List<GlobalSearchCommunityUserItem> usersResults = (await SearchCommunityUsers(filterText, localCancellationTokenSource)).OfType<GlobalSearchCommunityUserItem>().Take(DefaultMaxNumberOfItemsPerSection).ToList();
             if (usersResults.Any())
             {
                 items.AddRange(usersResults);
@@ -550,7 +550,7 @@ namespace QuabeVia.Components.GlobalSearch
             int numberOfGroupResultsRequired = DefaultMaxNumberOfItemsPerSection - usersResults.Count;
             if (numberOfGroupResultsRequired > 0)
             {
-                List<GlobalSearchCommunityGroupItem> groupResults = (await SearchCommunityGroups(filterText, localCencellationTokenSource)).OfType<GlobalSearchCommunityGroupItem>().Take(numberOfGroupResultsRequired).ToList();
+                List<GlobalSearchCommunityGroupItem> groupResults = (await SearchCommunityGroups(filterText, localCancellationTokenSource)).OfType<GlobalSearchCommunityGroupItem>().Take(numberOfGroupResultsRequired).ToList();
                 if (groupResults.Any())
                 {
                     items.AddRange(groupResults);
@@ -560,7 +560,7 @@ namespace QuabeVia.Components.GlobalSearch
             return items;
         }
 
-        private async Task<IList<IGlobalSearchItem>> SearchCommunityGroups(string filterText, CancellationTokenSource localCencellationTokenSource)
+        private async Task<IList<IGlobalSearchItem>> SearchCommunityGroups(string filterText, CancellationTokenSource localCancellationTokenSource)
         {
             List<IGlobalSearchItem> items = new List<IGlobalSearchItem>();
 
@@ -570,7 +570,7 @@ namespace QuabeVia.Components.GlobalSearch
 
             // Search Community Buttons
             var communityButtonsQuery = $@"c9/groups-search?filter={uriDataString}";
-            var buttonsSearchResponse = await _restCallService.GetFromD3Async<CommunitySearchModels.CommunityGroupDto>(communityButtonsQuery, localCencellationTokenSource.Token);
+            var buttonsSearchResponse = await _restCallService.GetFromD3Async<CommunitySearchModels.CommunityGroupDto>(communityButtonsQuery, localCancellationTokenSource.Token);
             if (buttonsSearchResponse.IsSuccessStatusCode && buttonsSearchResponse.Results.Any())
             {
                 foreach (CommunitySearchModels.CommunityGroupDto group in buttonsSearchResponse.Results)
@@ -592,14 +592,14 @@ namespace QuabeVia.Components.GlobalSearch
             return items;
         }
 
-        private async Task<IList<IGlobalSearchItem>> SearchCommunityUsers(string filterText, CancellationTokenSource localCencellationTokenSource)
+        private async Task<IList<IGlobalSearchItem>> SearchCommunityUsers(string filterText, CancellationTokenSource localCancellationTokenSource)
         {
             List<IGlobalSearchItem> items = new List<IGlobalSearchItem>();
             string uriDataString = Uri.EscapeDataString(@$"(search ""{filterText}"")");
 
             // Search Community People
             var query = $@"c9/people-search?filter={uriDataString}";
-            var communityPeopleSearchResponse = await _restCallService.GetFromD3Async<CommunitySearchModels.CommunityUserDto>(query, localCencellationTokenSource.Token);
+            var communityPeopleSearchResponse = await _restCallService.GetFromD3Async<CommunitySearchModels.CommunityUserDto>(query, localCancellationTokenSource.Token);
             if (communityPeopleSearchResponse.IsSuccessStatusCode && communityPeopleSearchResponse.Results.Any())
             {
                 foreach (CommunitySearchModels.CommunityUserDto userDto in communityPeopleSearchResponse.Results)
