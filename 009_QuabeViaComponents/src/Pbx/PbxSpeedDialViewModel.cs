@@ -190,9 +190,9 @@ namespace QuabeVia.Components.Pbx
         {
             // The settings object receives this view model and the cloud hub service; no result
             // callback is given to the dialog.
-            var speedingDial = new PbxSpeedDialSettings(this, PbxManager.CloudHubService);
+            var speedDialSettings = new PbxSpeedDialSettings(this, PbxManager.CloudHubService);
             _dialogService.ShowDialog("AdvancedSettings",
-                new DialogParameters { { "settings", speedingDial } }, null);
+                new DialogParameters { { "settings", speedDialSettings } }, null);
         }
 
         /// <summary>
