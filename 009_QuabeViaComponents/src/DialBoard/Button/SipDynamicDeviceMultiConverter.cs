@@ -25,7 +25,7 @@ namespace QuabeVia.Components.DialBoard.Button
                 return Binding.DoNothing;
             }
 
-            var favoritoOrFallbackValue = (AudioDeviceTarget)values[2];
+            var favoriteOrFallbackValue = (AudioDeviceTarget)values[2];
 
             // An unset values[0] means the button has no device of its own, so selection falls
             // through to values[1] and then values[2].
@@ -34,7 +34,7 @@ namespace QuabeVia.Components.DialBoard.Button
                 if (values[1] != DependencyProperty.UnsetValue)
                     return ((AudioDeviceTarget)values[1]).ToShortString();
                 else
-                    return favoritoOrFallbackValue.ToShortString();
+                    return favoriteOrFallbackValue.ToShortString();
             }
             else
             {
