@@ -905,10 +905,10 @@ namespace QuabeVia.Components.DialBoard.Button
 			}
 			else if (newState.IsAllBusy)
 			{
-				var micOnSessios = sessions.Where(x => !x.Id.Equals(UserInfo.SessionId) && x.Mic.Equals(MIC_ON)).ToList();
-				if (micOnSessios.Any())
+				var micOnSessions = sessions.Where(x => !x.Id.Equals(UserInfo.SessionId) && x.Mic.Equals(MIC_ON)).ToList();
+				if (micOnSessions.Any())
 				{
-					ButtonContentString = micOnSessios.Count() <= 2 ? $"{string.Join(", ", micOnSessios.Take(2).Select(GetName))}" : $"{micOnSessios.Count()} Subscribers";
+					ButtonContentString = micOnSessions.Count() <= 2 ? $"{string.Join(", ", micOnSessions.Take(2).Select(GetName))}" : $"{micOnSessions.Count()} Subscribers";
 				}
 			}
 		}
