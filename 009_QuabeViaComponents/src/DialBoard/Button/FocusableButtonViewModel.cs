@@ -180,12 +180,12 @@ namespace QuabeVia.Components.DialBoard.Button
             // These are taken before the list is replaced, because the branches compare the old
             // call state with the new one.
             var prevCallIdsEmpty = CurrentActiveCallRefs.Any() == false;
-            var prevCallIdIceolated = CurrentActiveCallRefs.Contains(C9RefNum);
+            var prevCallIdIsolated = CurrentActiveCallRefs.Contains(C9RefNum);
             // The new list is queried with Any and Contains below, so a null list would throw.
             CurrentActiveCallRefs = currentActiveConnectionIds;
             // True when the new list has at least one entry.
             var isCallIdsEmpty = CurrentActiveCallRefs.Any();
-            var isCallIdIceolated = CurrentActiveCallRefs.Contains(C9RefNum);
+            var isCallIdIsolated = CurrentActiveCallRefs.Contains(C9RefNum);
             // Every reset below uses this configured value.
             var defaultVolume = ApplicationSettingsCacheService.AudioSettings.DefaultFocusVolume;
             // Only a false-to-true transition counts as entering focus mode. A repeated true goes
@@ -233,19 +233,19 @@ namespace QuabeVia.Components.DialBoard.Button
                 {
                     // Calls have appeared where there were none and this button is not among them,
                     // so the focus volume resets to the default.
-                    if (prevCallIdsEmpty == true && isCallIdIceolated == false)
+                    if (prevCallIdsEmpty == true && isCallIdIsolated == false)
                     {
                         _focusModeVolume = defaultVolume;
                         RaisePropertyChanged(nameof(FocusModeVolume));
                         VolumeChanged(prevVolume, GetVolume());
                         return FocusModeVolumeOutcome.VolumeChangedToDefaultFocusVolume;
                     }
-                    else if (prevCallIdIceolated == false && isCallIdIceolated)
+                    else if (prevCallIdIsolated == false && isCallIdIsolated)
                     {
                         VolumeChanged(prevVolume, GetVolume());
                         return FocusModeVolumeOutcome.VolumeChangedToUiVolume;
                     }
-                    else if (prevCallIdIceolated && isCallIdIceolated == false)
+                    else if (prevCallIdIsolated && isCallIdIsolated == false)
                     {
                         // Isolated button has left such that the current view is no longer isolated. Such to reset
                         // To prior to the last time we displayed the isolated action.
