@@ -35,7 +35,7 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
             var devices = inputDevices.ToList();
             var results = new Dictionary<AudioDeviceTarget, IWindowAudioDeviceAdapter>();
             var c9Inputs = GetC9Devices(devices, KnownDevices.C9GooseNeckMicrophoneKeywords);
-            var c9Hansets = GetC9Devices(devices, KnownDevices.C9HandsetKeywords);
+            var c9Handsets = GetC9Devices(devices, KnownDevices.C9HandsetKeywords);
 
             if (c9Inputs.Count > 0)
             {
@@ -44,23 +44,23 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
             }
 
             // A single handset always goes to the left, whatever was chosen before.
-            if (c9Hansets.Count == 1)
+            if (c9Handsets.Count == 1)
             {
-                results.Add(AudioDeviceTarget.LeftHandset, c9Hansets.First());
+                results.Add(AudioDeviceTarget.LeftHandset, c9Handsets.First());
             }
-            else if (c9Hansets.Count > 1)
+            else if (c9Handsets.Count > 1)
             {
                 // Earlier selections are matched by Guid; a handset whose earlier input is null
                 // never matches, so the fallback ordering applies.
-                var leftDevice = c9Hansets.FirstOrDefault(x => string.Equals(audioDeviceManager.LeftHandset.Input?.Guid, x.Guid));
-                var rightDevice = c9Hansets.FirstOrDefault(x => string.Equals(audioDeviceManager.RightHandset.Input?.Guid, x.Guid));
+                var leftDevice = c9Handsets.FirstOrDefault(x => string.Equals(audioDeviceManager.LeftHandset.Input?.Guid, x.Guid));
+                var rightDevice = c9Handsets.FirstOrDefault(x => string.Equals(audioDeviceManager.RightHandset.Input?.Guid, x.Guid));
                 // Without an earlier left choice, left takes whichever of the first two sorted
                 // handsets was not earlier chosen as right, else the first. Example: sorted [A,
                 // B], right previously B, so left is A.
-                var left = leftDevice ?? (rightDevice != null ? c9Hansets.IndexOf(rightDevice) == 0 ? c9Hansets[1] : c9Hansets[0] : c9Hansets[0]);
+                var left = leftDevice ?? (rightDevice != null ? c9Handsets.IndexOf(rightDevice) == 0 ? c9Handsets[1] : c9Handsets[0] : c9Handsets[0]);
                 // Right is always the other of the first two sorted handsets, so a third or later
                 // handset is never assigned.
-                var right = c9Hansets.IndexOf(left) == 0 ? c9Hansets[1] : c9Hansets[0];
+                var right = c9Handsets.IndexOf(left) == 0 ? c9Handsets[1] : c9Handsets[0];
                 results.Add(AudioDeviceTarget.LeftHandset, left);
                 results.Add(AudioDeviceTarget.RightHandset, right);
             }
@@ -98,23 +98,23 @@ namespace QuabeVia.Components.Settings.AudioWizardNew
         {
             var devices = outputDevices.ToList();
             var results = new Dictionary<AudioDeviceTarget, IWindowAudioDeviceAdapter>();
-            var c9Hansets = GetC9Devices(devices, KnownDevices.C9HandsetKeywords);
+            var c9Handsets = GetC9Devices(devices, KnownDevices.C9HandsetKeywords);
 
 
-            if (c9Hansets.Count == 1)
+            if (c9Handsets.Count == 1)
             {
-                results.Add(AudioDeviceTarget.LeftHandset, c9Hansets.First());
+                results.Add(AudioDeviceTarget.LeftHandset, c9Handsets.First());
             }
-            else if (c9Hansets.Count > 1)
+            else if (c9Handsets.Count > 1)
             {
                 // Matched against the earlier output Guids, independently of the input mapping, so
                 // left input and left output can come from different handsets.
-                var leftDevice = c9Hansets.FirstOrDefault(x => string.Equals(audioDeviceManager.LeftHandset.Output?.Guid, x.Guid));
-                var rightDevice = c9Hansets.FirstOrDefault(x => string.Equals(audioDeviceManager.RightHandset.Output?.Guid, x.Guid));
+                var leftDevice = c9Handsets.FirstOrDefault(x => string.Equals(audioDeviceManager.LeftHandset.Output?.Guid, x.Guid));
+                var rightDevice = c9Handsets.FirstOrDefault(x => string.Equals(audioDeviceManager.RightHandset.Output?.Guid, x.Guid));
                 // Same fallback as the input side: pick the first two sorted handsets, steering
                 // left away from the earlier right choice.
-                var left = leftDevice ?? (rightDevice != null ? c9Hansets.IndexOf(rightDevice) == 0 ? c9Hansets[1] : c9Hansets[0] : c9Hansets[0]);
-                var right = c9Hansets.IndexOf(left) == 0 ? c9Hansets[1] : c9Hansets[0];
+                var left = leftDevice ?? (rightDevice != null ? c9Handsets.IndexOf(rightDevice) == 0 ? c9Handsets[1] : c9Handsets[0] : c9Handsets[0]);
+                var right = c9Handsets.IndexOf(left) == 0 ? c9Handsets[1] : c9Handsets[0];
                 results.Add(AudioDeviceTarget.LeftHandset, left);
                 results.Add(AudioDeviceTarget.RightHandset, right);
             }
