@@ -15,10 +15,10 @@ namespace QuabeVia.Converter
         public Object Convert(Object[] values, Type targetType, Object parameter, CultureInfo culture)
         {
             // Unboxing throws unless values[0] is a CallType and values[1] a bool.
-            var ctd = (CallType)values[0];
+            var callType = (CallType)values[0];
             var callDirectionIsOutbound = (bool)values[1];
             string spDialset;
-            switch (ctd)
+            switch (callType)
             {
                 case CallType.BroadcastLocal:
                     spDialset = "SD";
