@@ -382,14 +382,14 @@ namespace QuabeVia.Components.Broadcast
                     {
                         client.VoiceLevel = 0;
                         client.OutputSpeaker = 0;
-                        ((IDialPadItem)client).AudioDeviceType = defaultDevice;
+                        client.AudioDeviceType = defaultDevice;
                     }
 
                     if (client.Subscribed)
                     {
                         client.Reconnecting = false;
                         client.ConnectionFailedCount = 0;
-                        ((IDialPadItem)client).AudioDeviceType = targetDevice;
+                        client.AudioDeviceType = targetDevice;
                     }
 
                     HasSubscription = Clients.Any(s => s.Subscribed);
@@ -426,7 +426,7 @@ namespace QuabeVia.Components.Broadcast
                 }
                 else
                 {
-                    if (!_gatewayService.ConnectListenOnlyMulticastCh(client, ((IDialPadItem)client).AudioDeviceType))
+                    if (!_gatewayService.ConnectListenOnlyMulticastCh(client, client.AudioDeviceType))
                     {
                         lock (_syncRoot)
                         {
