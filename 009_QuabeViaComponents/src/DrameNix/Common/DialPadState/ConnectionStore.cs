@@ -39,9 +39,7 @@ namespace DrameNix.Common.DialPadState
         public IShoutDownConnection AppendShoutDownConnection(AudioDeviceTarget deviceTarget, IButtonDialPadItem item,
             IParentConnection parent)
         {
-            // The item is cast to IConnectionUnderlying, so an item that does not implement it
-            // throws InvalidCastException here.
-            var newConn = new ShoutDownConnection((IConnectionUnderlying)item, deviceTarget);
+            var newConn = new ShoutDownConnection(item, deviceTarget);
             // Appended connections are added to the parent only, never to the top-level list, so
             // RemoveConnection and FindTopLevelOnly do not see them.
             parent.Add(newConn);
