@@ -416,8 +416,7 @@ namespace QuabeVia.Components.DialBoard.Button
                             ExecuteResult = r => { }
                         });
                     _logService.Error($"Forced transition could be found from Intercom state: {State} with parameters: myCh:{meActive}, myMic:{myMicOn}, others:{hasFarend}, othCh:{farendActive}, othMic:{farMicOn}" + Environment.NewLine + "Auto recovery process starts");
-                    var intercomActivityRecordService = IntercomActivityRecordService;
-                    intercomActivityRecordService.UpdateIntercomActivityRecord(State, oldState, Button,
+                    IntercomActivityRecordService.UpdateIntercomActivityRecord(State, oldState, Button,
                         new[] { TransitionAction.ArStopAuto }, socketObject, GetType(), AudioDeviceType, EndUsers, false, ref AutoAnswerInvoked, ref UcId,
                         FarEndNumber, OffnetUser?.UserName ?? gatewaySession?.Cname);
                     // The forced path returns early, so ringing, history and recents updates below
@@ -534,8 +533,7 @@ namespace QuabeVia.Components.DialBoard.Button
             }
 
             EndUsers = SipEndUsersFromSo().ToList();
-            IIntercomActivityRecordService intercomActivityRecordService1 = IntercomActivityRecordService;
-            intercomActivityRecordService1.UpdateIntercomActivityRecord(State, oldState, Button, stateChange.Actions,
+            IntercomActivityRecordService.UpdateIntercomActivityRecord(State, oldState, Button, stateChange.Actions,
                 socketObject, GetType(), AudioDeviceType, EndUsers, false, ref AutoAnswerInvoked, ref UcId,
                 FarEndNumber, OffnetUser?.UserName ?? gatewaySession?.Cname);
 
