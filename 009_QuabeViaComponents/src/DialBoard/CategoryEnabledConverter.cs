@@ -26,9 +26,7 @@ namespace QuabeVia.Components.DialBoard
             bool moduleEnabled = (bool)values[0];
             bool hideExternalModuleEnabled = (bool)values[1];
 
-            bool enabled = moduleEnabled && !hideExternalModuleEnabled;
-
-            return enabled;
+            return moduleEnabled && !hideExternalModuleEnabled;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
