@@ -559,15 +559,13 @@ namespace QuabeVia.Components.DynamicIntercom
                 // Callers treat InValid and CallWellInValid as callable states. A UserStatus of
                 // "1" marks a user who is already in the call well.
                 var adhocStatus = parsedData.UserStatus == "1" ? DynamicIntercomUserStatus.CallWellInValid : DynamicIntercomUserStatus.InValid;
-                var response = new AdhocRemoteSocketRequest()
+                return new AdhocRemoteSocketRequest()
                 {
                     SocketId = parsedData.SocketId,
                     UserVersion = parsedData.UserVersion,
                     DynamicIntercomEnabled = true,
                     DynamicIntercomStatus = new AdhocIntercomUserStatusMap { Code = (int)adhocStatus },
                 };
-
-                return response;
             }
             catch (JsonException ex)
             {
