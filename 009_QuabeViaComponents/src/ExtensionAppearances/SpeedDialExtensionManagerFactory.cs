@@ -477,14 +477,12 @@ namespace QuabeVia.Components.ExtensionAppearances
 
                 // Only PbxConnection entries whose CallModel is Active or in DialToneConference
                 // are offered.
-                var item = new ObservableCollection<IConnection>(
+                return new ObservableCollection<IConnection>(
                     connections.OfType<PbxConnection>()
                     .Where(c => c.Underlying is CallModel model &&
                                 model != activeCallModel &&
                                 (model.CallState == CallUiStates.Active || model.CallState == CallUiStates.DialToneConference))
                     );
-
-                return item;
             }
 
             if (dialToneProduct == DialPlanProduct.CloudDialTone)
@@ -502,7 +500,7 @@ namespace QuabeVia.Components.ExtensionAppearances
                 // A candidate must be a held or busy appearance that is not the active one on this
                 // device, with both self and peer box-on off, and it must pass
                 // IsValidActiveCallForLeg2.
-                var item = new ObservableCollection<IConnection>(
+                return new ObservableCollection<IConnection>(
                     connections.OfType<CloudDialToneConnection>().Where(
                         c => c.Underlying is CdtExtensionAppearanceModel model
                              && (c.Device != target || !c.IsActive)
@@ -510,8 +508,6 @@ namespace QuabeVia.Components.ExtensionAppearances
                              && model.SelfBoxOnState == CdtBoxState.Standard
                              && model.PeerBoxOnState == CdtBoxState.Standard
                              && (model.State.IsAllBusy || model.State.IsIHold || model.State.IsAllHold)));
-
-                return item;
             }
 
             // Any other product returns null rather than an empty collection.
