@@ -212,8 +212,8 @@ namespace QuabeVia.Search
                         ((IMultiActionSearchToggle) paginationItem.Item).CurrentLRSearchAction = LeftRightSearchActions.None;
                     }
 
-                    if (_selectedItem is ContactInfo spd)
-                        spd.CurrentLRSearchAction = LeftRightSearchActions.None;
+                    if (_selectedItem is ContactInfo contactInfo)
+                        contactInfo.CurrentLRSearchAction = LeftRightSearchActions.None;
                 }
 
                 if (SetProperty(ref _selectedItem, value) && _selectedItem != null)
@@ -239,8 +239,8 @@ namespace QuabeVia.Search
                         }
                     }
 
-                    if (_selectedItem is ContactInfo spd)
-                        spd.CurrentLRSearchAction = LeftRightSearchActions.VoiceCall;
+                    if (_selectedItem is ContactInfo contactInfo)
+                        contactInfo.CurrentLRSearchAction = LeftRightSearchActions.VoiceCall;
                 }
             }
         }
