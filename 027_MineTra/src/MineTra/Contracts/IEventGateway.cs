@@ -439,16 +439,10 @@ namespace MineTra.Contracts
         /// <returns></returns>
         int DirectSetChannelOutputVolume(string vcname, int volume);
 
-        /// <summary>
-        /// Support: PT2-21
-        /// </summary>
         /// <param name="vcname">The vcname.</param>
         /// <param name="mute">true: mute virtual channel;</param>
         void SetChannelMicMute(string vcname, bool mute);
 
-        /// <summary>
-        /// Support: PT2-28
-        /// </summary>
         /// <param name="vcname">The vcname.</param>
         /// <param name="dialDigits">dailDigits</param>
         void SendDigits(string vcname, string dialDigits);
@@ -474,9 +468,6 @@ namespace MineTra.Contracts
         int SetExtraMicGain(bool enable, float value, int device);
 
 
-        /// <summary>
-        /// Support: PT2-8
-        /// </summary>
         /// <param name="vcname">The vcname.</param>
         /// <param name="control">The CLI command</param>
         /// <returns>
@@ -487,7 +478,7 @@ namespace MineTra.Contracts
         int setIceDebug(string vcname, string control);
 
         /// <summary>
-        /// [MEDIA-2624] SetJitterCapacity.
+        /// SetJitterCapacity.
         /// </summary>
         /// <param name="capacity">The capacity. Set this value to the new jitter capacity level immediately 
         /// and to all new channels. Jitter capacity levels are 1-Min, 2-Low, 3-Medium, 4-Default, 5-High.</param>
@@ -502,9 +493,6 @@ namespace MineTra.Contracts
         /// <returns></returns>
         int SetMicVolume(int volume, int device);
 
-        /// <summary>
-        /// Support: PT2-16
-        /// </summary>
         /// <param name="vcname">The vcname.</param>
         /// <param name="rmt_peer_id">The remote peer identifier.</param>
         /// <param name="delay_ms">The delay ms.</param>
@@ -533,9 +521,6 @@ namespace MineTra.Contracts
         /// <returns></returns>
         int SetOutputVolumePan(string vcname, float left, float right);
 
-        /// <summary>
-        /// Support: PT2-16
-        /// </summary>
         /// <param name="flag">The flag.</param>
         /// <returns></returns>
         int SetPreConfigurationFlag(ulong flag);
@@ -552,9 +537,6 @@ namespace MineTra.Contracts
         /// <param name="enable">if set to <c>true</c> [enable].</param>
         /// <returns></returns>
         int SetPrivacy(string vcname, bool enable);
-        /// <summary>
-        /// Refers J730-76
-        /// </summary>
         /// <param name="enable">if set to <c>true</c> [enable].</param>
         /// <param name="interval">in seconds</param>
         /// <returns></returns>
@@ -579,9 +561,6 @@ namespace MineTra.Contracts
         /// <param name="q">The q.</param>
         void SetLoudnessFilter(bool enable, C9FilterType filterType, TransmitFilterType txType, double fc, double gain, double q);
 
-        /// <summary>
-        /// Support: PT2-23
-        /// </summary>
         /// <param name="minPort">The minimum port.</param>
         /// <param name="maxPort">The maximum port.</param>
         /// <returns></returns>
@@ -598,7 +577,6 @@ namespace MineTra.Contracts
         int SetUiCallId(string vcname, string ucid, string ts);
 
         /// <summary>
-        /// Support: OPPLANK-119
         /// Sets the websocket Heart Beat Sec
         /// </summary>
         /// <param name="timeSec">The time in Seconds.</param>
@@ -666,7 +644,6 @@ namespace MineTra.Contracts
         /// <summary>
         /// Add intercept audio to speaker
         /// File must have one-player-support WAV encode type.
-        /// Please read webrtc MEDIA-2485
         /// </summary>
         /// <param name="device">Set -1 for overlay only.</param>
         /// <param name="filename">The filename.</param>
@@ -705,9 +682,6 @@ namespace MineTra.Contracts
         /// <returns></returns>
         int StopPlayFileLocally(int device, int handler);
 
-        /// <summary>
-        /// Support: OPPLANK-133
-        /// </summary>
         /// <param name="device">The device.</param>
         /// <param name="filename">The filename.</param>
         /// <param name="loop">if set to <c>true</c> [loop].</param>
@@ -797,7 +771,6 @@ namespace MineTra.Contracts
 
         /// <summary>
         /// Updates the SFU list and cancel the state if the list is changed.
-        /// Support: PT2-62
         /// </summary>
         /// <param name="sfuArray">The SFU array. empty array being automatic SFU, single item array being manual SFU assignment</param>
         /// <returns>
