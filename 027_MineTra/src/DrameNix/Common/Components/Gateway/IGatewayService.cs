@@ -303,9 +303,6 @@ namespace DrameNix.Common.Components.Gateway
         /// <param name="volume">The volume.</param>
         void SetChannelVolume(string c9RefNum, int volume);
 
-        /// <summary>
-        /// Support: PT2-21
-        /// </summary>
         /// <param name="c9RefNum">The c9 reference number.</param>
         /// <param name="volume">The volume.</param>
         void DirectSetChannelVolume(string c9RefNum, int volume);
@@ -318,7 +315,6 @@ namespace DrameNix.Common.Components.Gateway
         
         /// <summary>
         /// Sets the multi-channel output volume.
-        /// Support: PT2-14
         /// </summary>
         int SetOutputVolumePan(string c9RefNum, float left, float right);
 
@@ -546,7 +542,6 @@ namespace DrameNix.Common.Components.Gateway
 
         /// <summary>
         /// Firmlines the default device: X2LED to Audio device mapping.
-        /// Support: PT2-61
         /// </summary>
         /// <param name="device">The device.</param>
         /// <returns></returns>
@@ -554,7 +549,6 @@ namespace DrameNix.Common.Components.Gateway
 
         /// <summary>
         /// Updates the SFU Socket snd.
-        /// Support: PT2-62
         /// </summary>
         /// <param name="c9Ref">The c9 reference.</param>
         /// <param name="socketId">The socket identifier.</param>
@@ -583,17 +577,14 @@ namespace DrameNix.Common.Components.Gateway
 
         /// <summary>
         /// Requests the SFU socket identifier.
-        /// Support: PT2-62
         /// </summary>
         IObservable<string> SfuSocketIdRequest { get; }
         /// <summary>
         /// Occurs when [so message].
-        /// Support: PT2-62
         /// </summary>
         event Action<string> SoMessage;
         /// <summary>
         /// Occurs when [update socket identifier].
-        /// Support: PT2-62
         /// </summary>
         event Action<string> UpdateSocketId;
         /// <summary>
@@ -631,7 +622,7 @@ namespace DrameNix.Common.Components.Gateway
         event Action<string> ForceLogout;
 
         /// <summary>
-        /// Occurs when [qos report] MEDIA-3028
+        /// Occurs when [qos report]
         /// </summary>
         event Action QosReport;
 
@@ -652,19 +643,16 @@ namespace DrameNix.Common.Components.Gateway
 
         /// <summary>
         /// Occurs when [pong].
-        /// Support: OPPLANK-119
         /// </summary>
         event Action<PingPongObject> Pong;
 
         /// <summary>
         /// Occurs when [ping].
-        /// Support: OPPLANK-119
         /// </summary>
         event Action<PingPongObject> Ping;
 
         /// <summary>
         /// Occurs when [instant message].
-        /// Support: PT2-28 OPPLANK-434
         /// </summary>
         event Action<MineTra.Contracts.Gateway.Models.InstantMessage> InstantMessage;
         /// <summary>
@@ -773,7 +761,6 @@ namespace DrameNix.Common.Components.Gateway
 
         /// <summary>
         /// Reads the SFU socket identifier.
-        /// Support: PT2-62
         /// </summary>
         /// <param name="c9Ref">The c9 reference.</param>
         /// <returns></returns>
