@@ -28,7 +28,7 @@ namespace C9CloudHub.Services
         private readonly IContainerProvider _container;
 
         /// <summary>
-        ///     [C9CLOUDHUB-3927] Added IContainerProvider to constructor.
+        ///     Added IContainerProvider to constructor.
         /// </summary>
         /// <param name="container">The container.</param>
         public CloudHubUpgradeTracker(IContainerProvider container)
@@ -75,7 +75,7 @@ namespace C9CloudHub.Services
 
         /// <summary>
         /// Updates the cloud hub display.
-        /// [C9CLOUDHUB-3927] Added container resolve.
+        /// Added container resolve.
         /// </summary>
         /// <param name="progress">The progress.</param>
         /// <param name="controller">The controller</param>
