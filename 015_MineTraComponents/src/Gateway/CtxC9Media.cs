@@ -284,8 +284,7 @@ namespace MineTra.Components.Gateway
                 return "";
             }
 
-            string clientId = CtxC9MediaGetClientID();
-            return clientId;
+            return CtxC9MediaGetClientID();
         }
 
         public string GetClientVersion()
@@ -603,8 +602,7 @@ namespace MineTra.Components.Gateway
                 BinaryFormatter bf = new BinaryFormatter();
                 MemoryStream ms = new MemoryStream(buffer);
                 bf.Binder = new VdiVirtualChannel.ExpectedTypeBinder(objType);
-                object obj = bf.Deserialize(ms);
-                return obj;
+                return bf.Deserialize(ms);
             }
             catch (Exception e)
             {
