@@ -167,7 +167,7 @@ namespace C9CloudHub.Elements
                 ? setting.StartColor 
                 : setting.EndColor.GetValueOrDefault();
             var intensity = setting.Intensity.GetValueOrDefault();
-            var usbSetting = new LedDataUsbPacket()
+            return new LedDataUsbPacket()
             {
                 Color = 520093696 | Colors[setting.StartColor],
                 BlinkColor = 520093696 | Colors[blinkColor],
@@ -175,7 +175,6 @@ namespace C9CloudHub.Elements
                 DutyCycle = (byte)rate,
                 Intensity = Intensities[intensity]
             };
-            return usbSetting;
         }
 
         /// <summary>
