@@ -84,11 +84,10 @@ namespace C9CloudHub.Elements
     {
         public static C9StateMachine.IConnectionState ToGroupConnectionState(this IGroupDialPadItem group)
         {
-            var state = new CallConnectionState
+            return new CallConnectionState
             {
                 IsConnectionStateIBusy = group.PushToTalk,
             };
-            return state;
         }
         /// <summary>
         /// Maps a PBX call to connection flags; isResume is true only for a busy call started by a
