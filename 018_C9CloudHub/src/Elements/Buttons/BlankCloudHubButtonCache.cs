@@ -79,8 +79,7 @@ namespace C9CloudHub.Elements.Buttons
 
         public override bool Sync(ICloudHubService cloudHubService)
         {
-            var returnValue = false;
-            return returnValue;
+            return false;
         }
 
         public override object ToSymButtonState(ICloudHubService cloudHubService)
