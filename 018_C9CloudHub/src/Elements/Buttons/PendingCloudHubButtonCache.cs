@@ -76,7 +76,7 @@ namespace C9CloudHub.Elements.Buttons
 				_ => (ButtonType?)null
 			};
 			if (buttonType == null) return null;
-			var symButton = new ButtonState()
+			return new ButtonState()
 			{
 				Type = buttonType.Value,
 				C9RefNumber = Underlying.C9RefNum,
@@ -87,7 +87,6 @@ namespace C9CloudHub.Elements.Buttons
 				ConnectionState = C9LocalController.Protocol.ConnectionState.Requesting,
 				Device = string.Empty
 			};
-			return symButton;
 		}
 	}
 
