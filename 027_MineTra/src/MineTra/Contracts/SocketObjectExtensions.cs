@@ -54,20 +54,17 @@ namespace MineTra.Contracts
     /// </summary>
     public static bool IsHoldOn(this Session session)
     {
-      bool isHold = String.Equals(session?.Hold, HoldOn);
-      return isHold;
+      return String.Equals(session?.Hold, HoldOn);
     }
 
     public static bool IsConferenceHold(this Session session)
     {
-      bool isConferenceHold = String.Equals(session?.Hold, ConferenceHold);
-      return isConferenceHold;
+      return String.Equals(session?.Hold, ConferenceHold);
     }
 
     public static bool IsTransferHold(this Session session)
     {
-      bool isTransferHold = String.Equals(session?.Hold, TransferHold);
-      return isTransferHold;
+      return String.Equals(session?.Hold, TransferHold);
     }
 
     // will exclude user
@@ -131,8 +128,7 @@ namespace MineTra.Contracts
 
     public static bool IsConferenceSession(this Session session)
     {
-      bool isConferenceSession = String.Equals(session?.Fname, GatewayConf, StringComparison.InvariantCultureIgnoreCase);
-      return isConferenceSession;
+      return String.Equals(session?.Fname, GatewayConf, StringComparison.InvariantCultureIgnoreCase);
     }
 
     // compare the session uname to the configured user name
@@ -200,20 +196,17 @@ namespace MineTra.Contracts
 
     public static string UnsupervisedConferenceId(this Session session)
     {
-      string id = session?.MeetingId;
-      return id;
+      return session?.MeetingId;
     }
 
     public static string RemoteInfo(this Session session)
     {
-      string rinfo = session?.Rinfo;
-      return rinfo;
+      return session?.Rinfo;
     }
 
     public static IEnumerable<Session> ChannelActiveSessions(this IEnumerable<Session> sessions)
     {
-      var sa = sessions?.Where(IsChannelActive);
-      return sa;
+      return sessions?.Where(IsChannelActive);
     }
 
     /// <summary>
