@@ -118,12 +118,10 @@ namespace MineTra.Contracts
     /// </summary>
     public static bool IsGatewaySession(this Session session)
     {
-      bool isGatewaySession =
+      return
         String.Equals(session?.Fname, Gateway, StringComparison.InvariantCultureIgnoreCase)
         || (session?.Pid?.StartsWith(PbxGatewayPidStart, StringComparison.InvariantCultureIgnoreCase)
         ?? false);
-
-      return isGatewaySession;
     }
 
     public static bool IsConferenceSession(this Session session)
