@@ -197,9 +197,9 @@ namespace C9CloudHub.Services
         {
             // Plain mean of the three units, e.g. LCD1 90, LCD2 60, CPU 30 gives 60; a unit still
             // at 0 pulls the overall down.
-            var borkedFormula = (Lcd1InstallProgress + Lcd2InstallProgress + CpuInstallProgress) / 3;
+            var meanProgress = (Lcd1InstallProgress + Lcd2InstallProgress + CpuInstallProgress) / 3;
             // Math.Round uses banker's rounding, so 62.5 becomes 62 and 63.5 becomes 64.
-            OverallInstallProgress = (int)Math.Round(borkedFormula);
+            OverallInstallProgress = (int)Math.Round(meanProgress);
             ToolTip = $"LCD1 Progress: {_lcd1InstallProgress:N0}% \n"
                       + $"LCD2 Progress: {_lcd2InstallProgress:N0}% \n"
                       + $"CPU Progress: {_cpuInstallProgress:N0}% \n"
