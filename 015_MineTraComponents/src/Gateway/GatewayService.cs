@@ -968,8 +968,8 @@ namespace MineTra.Components.Gateway
                     if (exceptionHandler != null) exceptionHandler(eventArg.ArgString2);
                     break;
                 case "onQosReport":
-                    var quHandler = QosReport;
-                    if (quHandler != null) quHandler();
+                    var qosReportHandler = QosReport;
+                    if (qosReportHandler != null) qosReportHandler();
                     break;
                 case "PeerQosFullReports":
                     if (!_enableQosReport) break;
