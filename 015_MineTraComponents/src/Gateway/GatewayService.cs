@@ -982,8 +982,8 @@ namespace MineTra.Components.Gateway
                     Task.Run(() => ProcessQosServiceReport(eventArg.ArgString2));
                     break;
                 case "onWebRtcError":
-                    var wraHandler = WebRtcError;
-                    if (wraHandler != null) wraHandler();
+                    var webRtcErrorHandler = WebRtcError;
+                    if (webRtcErrorHandler != null) webRtcErrorHandler();
                     break;
                 case "onWebRtcNetworkError":
                     var webRtcError = JsonConvert.DeserializeObject<WebRtcNetworkError>(eventArg.ArgString2, new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() });
