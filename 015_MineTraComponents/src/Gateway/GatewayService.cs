@@ -991,8 +991,8 @@ namespace MineTra.Components.Gateway
                     {
                         LogWebRtcNetworkError(webRtcError);
                     }
-                    var wrteHandler = WebRtcNetworkError;
-                    if (wrteHandler != null) wrteHandler(webRtcError);
+                    var webRtcNetworkErrorHandler = WebRtcNetworkError;
+                    if (webRtcNetworkErrorHandler != null) webRtcNetworkErrorHandler(webRtcError);
                     break;
                 case "onDiagnosticMessage":
                     var diagnostic = JsonConvert.DeserializeObject<DiagnosticObject>(eventArg.ArgString2, new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() });
