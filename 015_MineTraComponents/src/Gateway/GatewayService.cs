@@ -1030,8 +1030,8 @@ namespace MineTra.Components.Gateway
                             });
                     }
 
-                    var dmeHandler = DiagnosticMessage;
-                    if (dmeHandler != null) dmeHandler(diagnostic);
+                    var diagnosticMessageHandler = DiagnosticMessage;
+                    if (diagnosticMessageHandler != null) diagnosticMessageHandler(diagnostic);
                     break;
                 case "OnStartSipRecording":
                     break;
