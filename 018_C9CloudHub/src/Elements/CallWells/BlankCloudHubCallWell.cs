@@ -179,7 +179,7 @@ namespace C9CloudHub.Elements.CallWells
 
         public override ICloudHubPageNavigators GenerateNavigators()
         {
-            var trxCloudHubNavigator = _isDialPad ? (ICloudHubPageNavigator)CloudHubSendNavigator.Instance : CloudHubBlankNavigator.Instance;
+            var trxCloudHubNavigator = _isDialPad ? CloudHubSendNavigator.Instance : CloudHubBlankNavigator.Instance;
             return new CloudHubPageNavigators(CloudHubHistoryNavigator.Instance,
                                               CloudHubBlankNavigator.Instance,
                                               trxCloudHubNavigator);
