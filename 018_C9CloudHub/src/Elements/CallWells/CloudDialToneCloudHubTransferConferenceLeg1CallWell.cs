@@ -231,14 +231,14 @@ namespace C9CloudHub.Elements.CallWells
         {
             // Send is offered only while digits are being entered and no merge is pending.
             var singleObject = _isDialPad && !_mergeConfInvoked
-                ? (ICloudHubPageNavigator)CloudHubSendNavigator.Instance
+                ? CloudHubSendNavigator.Instance
                 : CloudHubBlankNavigator.Instance;
 
             ICloudHubPageNavigator multiObject = CloudHubBlankNavigator.Instance;
 
             return new CloudHubPageNavigators(
                 multiObject,
-                _mergeConfInvoked ? CloudHubBlankNavigator.Instance : (ICloudHubPageNavigator)CloudHubCloudDialToneResumeNavigator.Instance,
+                _mergeConfInvoked ? CloudHubBlankNavigator.Instance : CloudHubCloudDialToneResumeNavigator.Instance,
                 singleObject
             );
         }
