@@ -196,10 +196,10 @@ namespace C9CloudHub.Elements.CallWells
 
         public override ICloudHubPageNavigators GenerateNavigators()
         {
-            var swapNavigator = CloudHubBlankNavigator.Instance as ICloudHubPageNavigator;
+            var swapNavigator = CloudHubBlankNavigator.Instance;
             // Send is offered only while digits are being entered; the middle slot always stays
             // blank on this row.
-            var sendNavigator = _isDialPad ? (ICloudHubPageNavigator)CloudHubSendNavigator.Instance : CloudHubBlankNavigator.Instance;
+            var sendNavigator = _isDialPad ? CloudHubSendNavigator.Instance : CloudHubBlankNavigator.Instance;
 
             return new CloudHubPageNavigators(
                 CloudHubResumeNavigator.Instance,
