@@ -237,10 +237,10 @@ namespace C9CloudHub.Elements.CallWells
             var volumeUpDown =
             Underlying.Leg1Call.CallState == CallUiStates.Dialing
             ? _lastLeg2State == CallUiStates.Idle || _lastLeg2State == CallUiStates.OnHold
-            ? (ICloudHubPageNavigator)CloudHubMergeTransferNavigator.Instance
+            ? CloudHubMergeTransferNavigator.Instance
             : CloudHubBlankNavigator.Instance
             : _lastLeg2State == CallUiStates.Idle
-            ? (ICloudHubPageNavigator)CloudHubMergeConferenceNavigator.Instance
+            ? CloudHubMergeConferenceNavigator.Instance
             : CloudHubBlankNavigator.Instance;
 
             return new CloudHubPageNavigators(
