@@ -299,15 +299,15 @@ namespace C9CloudHub.Elements.CallWells
             // The device navigator is shown only during a conversation; conference and transfer
             // pages use the flags cached in Sync.
             var active = Underlying.DisplayedCall.CallState == CallUiStates.Conversation
-                ? (ICloudHubPageNavigator)CloudHubDeviceNavigator.Instance
+                ? CloudHubDeviceNavigator.Instance
                 : CloudHubBlankNavigator.Instance;
 
             var conf = _canConfHold
-                ? (ICloudHubPageNavigator)CloudHubConferenceNavigator.Instance
+                ? CloudHubConferenceNavigator.Instance
                 : CloudHubBlankNavigator.Instance;
 
             var transfer = _canTransferHold
-                ? (ICloudHubPageNavigator)CloudHubTransferNavigator.Instance
+                ? CloudHubTransferNavigator.Instance
                 : CloudHubBlankNavigator.Instance;
 
             return new CloudHubPageNavigators(active, conf, transfer);
