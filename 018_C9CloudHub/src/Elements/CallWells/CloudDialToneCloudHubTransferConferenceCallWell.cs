@@ -219,18 +219,18 @@ namespace C9CloudHub.Elements.CallWells
                 ? CloudHubBlankNavigator.Instance
                 : Underlying.Leg1Call.State.IsITransferHold
                     ? (Underlying.Leg2Call?.State.CanCompleteTransfer(Underlying.Leg1Call.ExtensionViewModel.ExtensionNumber, Underlying.Leg2Call.ExtensionViewModel.ExtensionNumber) == true
-                        ? (ICloudHubPageNavigator)CloudHubCloudDialToneMergeTransferNavigator.Instance
+                        ? CloudHubCloudDialToneMergeTransferNavigator.Instance
                         : CloudHubBlankNavigator.Instance)
                     : (Underlying.Leg2Call?.State.CanCompleteConference() == true
                         ? Underlying.IsUnsupervised
-                            ? (ICloudHubPageNavigator)CloudHubCloudDialToneMergeUnsupervisedConferenceNavigator.Instance
+                            ? CloudHubCloudDialToneMergeUnsupervisedConferenceNavigator.Instance
                             : CloudHubCloudDialToneMergeConferenceNavigator.Instance
                         : CloudHubBlankNavigator.Instance);
 
             var singleObject = CloudHubBlankNavigator.Instance;
 
             return new CloudHubPageNavigators(
-                _mergeConfInvoked ? CloudHubBlankNavigator.Instance : (ICloudHubPageNavigator)CloudHubCloudDialToneResumeNavigator.Instance,
+                _mergeConfInvoked ? CloudHubBlankNavigator.Instance : CloudHubCloudDialToneResumeNavigator.Instance,
                 holdNavigator,
                 singleObject
             );
