@@ -648,7 +648,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 cloudHubLed = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Muted];
             }
-            else if (((IConnectionState)sharedConnectionState).IsConnectionStateIBusy || ((IConnectionState)sharedConnectionState).IsConnectionStateRing || ((IConnectionState)sharedConnectionState).IsConnectionStateAllBusy)
+            else if (sharedConnectionState.IsConnectionStateIBusy || sharedConnectionState.IsConnectionStateRing || sharedConnectionState.IsConnectionStateAllBusy)
             {
                 cloudHubLed = CloudHubSettings.CloudHubLeds[ConnectionStateKey.Ring];
             }
