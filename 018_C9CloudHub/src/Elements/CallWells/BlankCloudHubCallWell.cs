@@ -64,7 +64,7 @@ namespace C9CloudHub.Elements.CallWells
             if (_isDialPad)
             {
                 // get dial pad entry item.
-                var dialPadEnty = (ICallWellDialToneDialPadItem)cloudHubService.ButtonStore.GetTraderDialPadService().GetCallWellDialToneDialPadItem();
+                var dialPadEnty = cloudHubService.ButtonStore.GetTraderDialPadService().GetCallWellDialToneDialPadItem();
 
                 // get the full packet.
                 var packet = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
@@ -143,7 +143,7 @@ namespace C9CloudHub.Elements.CallWells
             if (cloudHubService.Storage.PreSelectedDevice == DeviceTarget || cloudHubService.Storage.DialPadDevice == DeviceTarget)
             {
                 // get dial pad entry item.
-                var dialPadEntry = (ICallWellDialToneDialPadItem)cloudHubService.ButtonStore.GetTraderDialPadService().GetCallWellDialToneDialPadItem();
+                var dialPadEntry = cloudHubService.ButtonStore.GetTraderDialPadService().GetCallWellDialToneDialPadItem();
 
                 // white extension preselected then this would be the idle text.
                 if (dialPadEntry != null && dialPadEntry.DialPadButtonPad.IsALineAppearanceSelected)
