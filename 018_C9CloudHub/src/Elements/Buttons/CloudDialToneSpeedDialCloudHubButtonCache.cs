@@ -389,7 +389,7 @@ namespace C9CloudHub.Elements.Buttons
             // An instance id of 3 gives "x3". A missing line, or an id of 0 or less, gives an
             // empty string.
             var instanceString = Underlying.LineAppearanceModel?.InstanceId > 0
-                ? $"x{((ICdtSpeedDialViewModel) Underlying).LineAppearanceModel.InstanceId}"
+                ? $"x{Underlying.LineAppearanceModel.InstanceId}"
                 : string.Empty;
 
             if (_extension != extension)
