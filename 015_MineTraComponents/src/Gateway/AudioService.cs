@@ -78,7 +78,7 @@ namespace MineTra.Components.Gateway
                 // Remove(0, 2) strips the "key=" prefix. This works only because INDEV, OUTDEV,
                 // INDEV_GUID and OUTDEV_GUID are single-digit keys, for example "1=USB Mic" gives
                 // "USB Mic". A slot that was never set returns an empty string.
-                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[MyGlobalConst.INDEV_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[MyGlobalConst.INDEV_INDEX].Remove(0, 2);
             }
         }
 
@@ -86,7 +86,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_GUID_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[MyGlobalConst.INDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[MyGlobalConst.INDEV_GUID_INDEX].Remove(0, 2);
             }
         }
 
@@ -94,7 +94,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_INDEX].Remove(0, 2);
             }
         }
 
@@ -102,7 +102,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_GUID_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_GUID_INDEX].Remove(0, 2);
             }
         }
 
@@ -112,7 +112,7 @@ namespace MineTra.Components.Gateway
             {
                 // The right-handset array is filled only when ExtraDeviceEnabled is set, so these
                 // getters return empty until then.
-                return string.IsNullOrEmpty(_gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_INDEX]) ? string.Empty : _gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionRight[MyGlobalConst.INDEV_INDEX]) ? string.Empty : _gatewayAudioOptionRight[MyGlobalConst.INDEV_INDEX].Remove(0, 2);
             }
         }
 
@@ -120,7 +120,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_GUID_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionRight[MyGlobalConst.INDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionRight[MyGlobalConst.INDEV_GUID_INDEX].Remove(0, 2);
             }
         }
 
@@ -128,7 +128,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_INDEX]) ? string.Empty : _gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionRight[MyGlobalConst.OUTDEV_INDEX]) ? string.Empty : _gatewayAudioOptionRight[MyGlobalConst.OUTDEV_INDEX].Remove(0, 2);
             }
         }
 
@@ -136,7 +136,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_GUID_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionRight[MyGlobalConst.OUTDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionRight[MyGlobalConst.OUTDEV_GUID_INDEX].Remove(0, 2);
             }
         }
 
@@ -146,7 +146,7 @@ namespace MineTra.Components.Gateway
             {
                 // The ringdown getters read the left-handset array, while the shoutdown getters
                 // read the speaker array.
-                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_INDEX].Remove(0, 2);
             }
         }
 
@@ -154,7 +154,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_GUID_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_GUID_INDEX].Remove(0, 2);
             }
         }
 
@@ -162,7 +162,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_INDEX].Remove(0, 2);
             }
         }
 
@@ -170,7 +170,7 @@ namespace MineTra.Components.Gateway
         {
             get
             {
-                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_GUID_INDEX].Remove(0, 2);
+                return string.IsNullOrEmpty(_gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_GUID_INDEX]) ? string.Empty : _gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_GUID_INDEX].Remove(0, 2);
             }
         }
 
@@ -257,55 +257,55 @@ namespace MineTra.Components.Gateway
             //==============================================
             //For Shoutdown Device
             //=============================================
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_INDEX] = GatewayOptionKey.INDEV.ToString() + "=" + (audioProfile.SpeakerInputDevice);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_INDEX] = GatewayOptionKey.OUTDEV.ToString() + "=" + (audioProfile.SpeakerOutputDevice);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_INDEX] = GatewayOptionKey.INDEV.ToString() + "=" + (audioProfile.SpeakerInputDevice);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_INDEX] = GatewayOptionKey.OUTDEV.ToString() + "=" + (audioProfile.SpeakerOutputDevice);
             // LOCAL_DEVICE_SEL tells the gateway which target this array configures: SPK here, RX0
             // and RX1 in the handset refreshes.
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.LOCAL_DEVICE_SEL] = GatewayOptionKey.LOCAL_DEVICE_SEL.ToString() + "=" + (Convert.ToString(Convert.ToInt32(AudioDeviceTarget.SPK)));
+            _gatewayAudioOptionShoutDown[MyGlobalConst.LOCAL_DEVICE_SEL] = GatewayOptionKey.LOCAL_DEVICE_SEL.ToString() + "=" + (Convert.ToString(Convert.ToInt32(AudioDeviceTarget.SPK)));
 
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AEC_INDEX] = GatewayOptionKey.AEC.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerAcousticEchoCancellation.ToString();
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.NOISESUP_INDEX] = GatewayOptionKey.NOISESUP.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerNoiseSuppression.ToString();
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AEC_INDEX] = GatewayOptionKey.AEC.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerAcousticEchoCancellation.ToString();
+            _gatewayAudioOptionShoutDown[MyGlobalConst.NOISESUP_INDEX] = GatewayOptionKey.NOISESUP.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerNoiseSuppression.ToString();
 
             // For the speaker, the CloudHub test is made on the handset output device, not on the
             // speaker output. Its result is passed as isKnownHandset to CalculateAecMode.
             bool isSpeakerSet = audioProfile.HandsetOutputDevice.Contains("CloudHub Left") || audioProfile.HandsetOutputDevice.Contains("CloudHub Right");
             int aecMode = CalculateAecMode(_userPreferenceCacheService.Audio.AecMode, false, isSpeakerSet, audioProfile.SpeakerOutputDevice);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.NEXTGENERATION_AEC_INDEX] = GatewayOptionKey.NEXTGENERATION_AEC.ToString() + "=" + Convert.ToString(aecMode);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.NEXTGENERATION_AEC_INDEX] = GatewayOptionKey.NEXTGENERATION_AEC.ToString() + "=" + Convert.ToString(aecMode);
             // The generation is derived from the already calculated mode, so the mode must be
             // computed first.
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AEC_GENERATION] = GatewayOptionKey.AEC_GENERATION.ToString() + "=" + Convert.ToString(CalculateAecGeneration(_userPreferenceCacheService.Audio.AecMode, aecMode));
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.DELAYAGNOSTIC_AEC_INDEX] = GatewayOptionKey.DELAYAGNOSTIC_AEC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.DelayAgnosticAec);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.EXPERIMENTAL_NS_INDEX] = GatewayOptionKey.EXPERIMENTAL_NS.ToString() + "=" + Convert.ToString(audioProfile.MicrophoneNoiseReduction);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AEC_GENERATION] = GatewayOptionKey.AEC_GENERATION.ToString() + "=" + Convert.ToString(CalculateAecGeneration(_userPreferenceCacheService.Audio.AecMode, aecMode));
+            _gatewayAudioOptionShoutDown[MyGlobalConst.DELAYAGNOSTIC_AEC_INDEX] = GatewayOptionKey.DELAYAGNOSTIC_AEC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.DelayAgnosticAec);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.EXPERIMENTAL_NS_INDEX] = GatewayOptionKey.EXPERIMENTAL_NS.ToString() + "=" + Convert.ToString(audioProfile.MicrophoneNoiseReduction);
 
             // AGC and DSCPEN are always sent as 1, and AGC compression gain is always sent as 0,
             // whatever the preferences are.
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AGC_INDEX] = GatewayOptionKey.AGC.ToString() + "=" + "1";
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.INDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.InputDeviceWasapi);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.OUTDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.OutputDeviceWasapi);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AGC_INDEX] = GatewayOptionKey.AGC.ToString() + "=" + "1";
+            _gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.INDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.InputDeviceWasapi);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.OUTDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.OutputDeviceWasapi);
 
             // EXPAEC and AEC_DELAY_CORRECTION share gateway key 23 and are filled from the same
             // AecDelayCorrection value. The array therefore carries "23=" twice with identical
             // content.
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.EXPAEC_INDEX] = GatewayOptionKey.EXPAEC.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AecDelayCorrection.ToString();
+            _gatewayAudioOptionShoutDown[MyGlobalConst.EXPAEC_INDEX] = GatewayOptionKey.EXPAEC.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AecDelayCorrection.ToString();
 
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.DSCPEN_INDEX] = GatewayOptionKey.DSCPEN.ToString() + "=" + "1";
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AGC_TARGETLVL_INDEX] = GatewayOptionKey.AGC_TARGETLVL.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AgcTargetLeveldBfs.ToString();
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AGC_COMPGAIN_INDEX] = GatewayOptionKey.AGC_COMPGAIN.ToString() + "=" + "0";
+            _gatewayAudioOptionShoutDown[MyGlobalConst.DSCPEN_INDEX] = GatewayOptionKey.DSCPEN.ToString() + "=" + "1";
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AGC_TARGETLVL_INDEX] = GatewayOptionKey.AGC_TARGETLVL.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AgcTargetLeveldBfs.ToString();
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AGC_COMPGAIN_INDEX] = GatewayOptionKey.AGC_COMPGAIN.ToString() + "=" + "0";
 
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.PLAYOUT_DEVICE_RESYNC] = GatewayOptionKey.PLAYOUT_DEVICE_RESYNC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.PlayoutDeviceResyncSec);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.PLAYOUT_DEVICE_RESYNC] = GatewayOptionKey.PLAYOUT_DEVICE_RESYNC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.PlayoutDeviceResyncSec);
 
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.INDEV_GUID_INDEX] = GatewayOptionKey.INDEV_GUID.ToString() + "=" + (audioProfile.SpeakerInputDeviceGuid);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.OUTDEV_GUID_INDEX] = GatewayOptionKey.OUTDEV_GUID.ToString() + "=" + (audioProfile.SpeakerOutputDeviceGuid);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.INDEV_GUID_INDEX] = GatewayOptionKey.INDEV_GUID.ToString() + "=" + (audioProfile.SpeakerInputDeviceGuid);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.OUTDEV_GUID_INDEX] = GatewayOptionKey.OUTDEV_GUID.ToString() + "=" + (audioProfile.SpeakerOutputDeviceGuid);
 
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AEC_ATTENUATION_DB] = GatewayOptionKey.AEC_ATTENUATION_DB.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.AecAttenuationDb);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AEC_ATTENUATION_DB] = GatewayOptionKey.AEC_ATTENUATION_DB.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.AecAttenuationDb);
 
             // The boolean is written as "1" or "0", not through ToString, which would give "True"
             // or "False".
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AEC_CONSERVATIVE_NLP] = GatewayOptionKey.AEC_CONSERVATIVE_NLP.ToString() + "=" + (_userPreferenceCacheService.AudioSpkr.AecConservativeNLP ? "1" : "0");
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AEC_DELAY_CORRECTION] = GatewayOptionKey.AEC_DELAY_CORRECTION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.AecDelayCorrection);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AUTO_MIC_GAIN_REDUCTION] = GatewayOptionKey.AUTO_MIC_GAIN_REDUCTION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.EnableAutoMicGainReduction);           
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AUTO_CH_AGC] = GatewayOptionKey.AUTO_CH_AGC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.EnableChAgc);
-            _gatewayAudioOptionShoutDown[(int)MyGlobalConst.AEC_MODERATE_SUPPRESION] = GatewayOptionKey.AEC_MODERATE_SUPPRESION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.General.UseModerateAec);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AEC_CONSERVATIVE_NLP] = GatewayOptionKey.AEC_CONSERVATIVE_NLP.ToString() + "=" + (_userPreferenceCacheService.AudioSpkr.AecConservativeNLP ? "1" : "0");
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AEC_DELAY_CORRECTION] = GatewayOptionKey.AEC_DELAY_CORRECTION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.AecDelayCorrection);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AUTO_MIC_GAIN_REDUCTION] = GatewayOptionKey.AUTO_MIC_GAIN_REDUCTION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.EnableAutoMicGainReduction);           
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AUTO_CH_AGC] = GatewayOptionKey.AUTO_CH_AGC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.EnableChAgc);
+            _gatewayAudioOptionShoutDown[MyGlobalConst.AEC_MODERATE_SUPPRESION] = GatewayOptionKey.AEC_MODERATE_SUPPRESION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.General.UseModerateAec);
 
             // The extra microphone gain is pushed directly to the audio control, not through the
             // option array.
@@ -313,9 +313,9 @@ namespace MineTra.Components.Gateway
             // The slot is written on both branches, so a value left from an earlier profile never
             // remains.
             if (AudioHelper.IsCloudHubInternal(audioProfile))
-                _gatewayAudioOptionShoutDown[(int)MyGlobalConst.CLOUDHUB_INTERNAL_MIC] = GatewayOptionKey.CLOUDHUB_INTERNAL_MIC + "=1";
+                _gatewayAudioOptionShoutDown[MyGlobalConst.CLOUDHUB_INTERNAL_MIC] = GatewayOptionKey.CLOUDHUB_INTERNAL_MIC + "=1";
             else
-                _gatewayAudioOptionShoutDown[(int)MyGlobalConst.CLOUDHUB_INTERNAL_MIC] = GatewayOptionKey.CLOUDHUB_INTERNAL_MIC + "=0";
+                _gatewayAudioOptionShoutDown[MyGlobalConst.CLOUDHUB_INTERNAL_MIC] = GatewayOptionKey.CLOUDHUB_INTERNAL_MIC + "=0";
 
             // Every slot must be filled before this call, because the array is handed over as it
             // stands.
@@ -345,11 +345,11 @@ namespace MineTra.Components.Gateway
             // HandsetOutputDevice must be non-null.
             var audioProfile = _audioProfileStore.SelectedAudioProfile;
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_INDEX] = GatewayOptionKey.INDEV.ToString() + "=" + (audioProfile.HandsetInputDevice);
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_INDEX] = GatewayOptionKey.OUTDEV.ToString() + "=" + (audioProfile.HandsetOutputDevice);
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.LOCAL_DEVICE_SEL] = GatewayOptionKey.LOCAL_DEVICE_SEL.ToString() + "=" + Convert.ToString(Convert.ToInt32(AudioDeviceTarget.RX0));
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.AEC_INDEX] = GatewayOptionKey.AEC.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerAcousticEchoCancellation.ToString();
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.AEC_MOBILE_INDEX] = GatewayOptionKey.AEC_MOBILE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.AecMobile);
+            _gatewayAudioOptionLeft[MyGlobalConst.INDEV_INDEX] = GatewayOptionKey.INDEV.ToString() + "=" + (audioProfile.HandsetInputDevice);
+            _gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_INDEX] = GatewayOptionKey.OUTDEV.ToString() + "=" + (audioProfile.HandsetOutputDevice);
+            _gatewayAudioOptionLeft[MyGlobalConst.LOCAL_DEVICE_SEL] = GatewayOptionKey.LOCAL_DEVICE_SEL.ToString() + "=" + Convert.ToString(Convert.ToInt32(AudioDeviceTarget.RX0));
+            _gatewayAudioOptionLeft[MyGlobalConst.AEC_INDEX] = GatewayOptionKey.AEC.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerAcousticEchoCancellation.ToString();
+            _gatewayAudioOptionLeft[MyGlobalConst.AEC_MOBILE_INDEX] = GatewayOptionKey.AEC_MOBILE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.AecMobile);
 
             bool isSpeakerSet = audioProfile.HandsetOutputDevice.Contains("CloudHub Left") ||
                                 audioProfile.HandsetOutputDevice.Contains("CloudHub Right");
@@ -358,42 +358,42 @@ namespace MineTra.Components.Gateway
             bool isKnownHandset = audioProfile.HandsetOutputDevice.Contains("Dalmemex Handset");
             int aecMode = CalculateAecMode(_userPreferenceCacheService.Audio.AecMode, true, isSpeakerSet || isKnownHandset, audioProfile.HandsetOutputDevice);
             var aecGeneration = CalculateAecGeneration(_userPreferenceCacheService.Audio.AecMode, aecMode);
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.NEXTGENERATION_AEC_INDEX] = GatewayOptionKey.NEXTGENERATION_AEC.ToString() + "=" + Convert.ToString(aecMode);
+            _gatewayAudioOptionLeft[MyGlobalConst.NEXTGENERATION_AEC_INDEX] = GatewayOptionKey.NEXTGENERATION_AEC.ToString() + "=" + Convert.ToString(aecMode);
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.AEC_GENERATION] = GatewayOptionKey.AEC_GENERATION.ToString() + "=" + Convert.ToString(aecGeneration);
+            _gatewayAudioOptionLeft[MyGlobalConst.AEC_GENERATION] = GatewayOptionKey.AEC_GENERATION.ToString() + "=" + Convert.ToString(aecGeneration);
 
             // These three AEC options are written only for LegacyAec. With AudioMixer, whatever an
             // earlier refresh stored in those slots is sent again.
             if (aecGeneration == (int)AecGenerationType.LegacyAec)
             {
-                _gatewayAudioOptionLeft[(int)MyGlobalConst.DELAYAGNOSTIC_AEC_INDEX] = GatewayOptionKey.DELAYAGNOSTIC_AEC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.DelayAgnosticAec);
-                _gatewayAudioOptionLeft[(int)MyGlobalConst.AEC_CONSERVATIVE_NLP] = GatewayOptionKey.AEC_CONSERVATIVE_NLP.ToString() + "=" + (_userPreferenceCacheService.AudioSpkr.AecConservativeNLP ? "1" : "0");
-                _gatewayAudioOptionLeft[(int)MyGlobalConst.AEC_MODERATE_SUPPRESION] = GatewayOptionKey.AEC_MODERATE_SUPPRESION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.General.UseModerateAec);
+                _gatewayAudioOptionLeft[MyGlobalConst.DELAYAGNOSTIC_AEC_INDEX] = GatewayOptionKey.DELAYAGNOSTIC_AEC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.DelayAgnosticAec);
+                _gatewayAudioOptionLeft[MyGlobalConst.AEC_CONSERVATIVE_NLP] = GatewayOptionKey.AEC_CONSERVATIVE_NLP.ToString() + "=" + (_userPreferenceCacheService.AudioSpkr.AecConservativeNLP ? "1" : "0");
+                _gatewayAudioOptionLeft[MyGlobalConst.AEC_MODERATE_SUPPRESION] = GatewayOptionKey.AEC_MODERATE_SUPPRESION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.General.UseModerateAec);
             }
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.NOISESUP_INDEX] = GatewayOptionKey.NOISESUP.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerNoiseSuppression.ToString();
+            _gatewayAudioOptionLeft[MyGlobalConst.NOISESUP_INDEX] = GatewayOptionKey.NOISESUP.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerNoiseSuppression.ToString();
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.AGC_INDEX] = GatewayOptionKey.AGC.ToString() + "=" + "1";
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.EXPAEC_INDEX] = GatewayOptionKey.EXPAEC.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AecDelayCorrection.ToString();
+            _gatewayAudioOptionLeft[MyGlobalConst.AGC_INDEX] = GatewayOptionKey.AGC.ToString() + "=" + "1";
+            _gatewayAudioOptionLeft[MyGlobalConst.EXPAEC_INDEX] = GatewayOptionKey.EXPAEC.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AecDelayCorrection.ToString();
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.DSCPEN_INDEX] = GatewayOptionKey.DSCPEN.ToString() + "=" + "1";
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.AGC_TARGETLVL_INDEX] = GatewayOptionKey.AGC_TARGETLVL.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AgcTargetLeveldBfs.ToString();
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.AGC_COMPGAIN_INDEX] = GatewayOptionKey.AGC_COMPGAIN.ToString() + "=" + "0";
+            _gatewayAudioOptionLeft[MyGlobalConst.DSCPEN_INDEX] = GatewayOptionKey.DSCPEN.ToString() + "=" + "1";
+            _gatewayAudioOptionLeft[MyGlobalConst.AGC_TARGETLVL_INDEX] = GatewayOptionKey.AGC_TARGETLVL.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AgcTargetLeveldBfs.ToString();
+            _gatewayAudioOptionLeft[MyGlobalConst.AGC_COMPGAIN_INDEX] = GatewayOptionKey.AGC_COMPGAIN.ToString() + "=" + "0";
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_GUID_INDEX] = GatewayOptionKey.INDEV_GUID.ToString() + "=" + audioProfile.HandsetInputDeviceGuid;
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_GUID_INDEX] = GatewayOptionKey.OUTDEV_GUID.ToString() + "=" + audioProfile.HandsetOutputDeviceGuid;
+            _gatewayAudioOptionLeft[MyGlobalConst.INDEV_GUID_INDEX] = GatewayOptionKey.INDEV_GUID.ToString() + "=" + audioProfile.HandsetInputDeviceGuid;
+            _gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_GUID_INDEX] = GatewayOptionKey.OUTDEV_GUID.ToString() + "=" + audioProfile.HandsetOutputDeviceGuid;
 
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.INDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.INDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.InputDeviceWasapiLeft);
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.OUTDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.OUTDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.OutputDeviceWasapiLeft);
+            _gatewayAudioOptionLeft[MyGlobalConst.INDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.INDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.InputDeviceWasapiLeft);
+            _gatewayAudioOptionLeft[MyGlobalConst.OUTDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.OUTDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.OutputDeviceWasapiLeft);
             // The left handset uses its own noise-reduction and exclusive-mode preferences, while
             // the echo and gain tuning comes from the AudioSpkr preferences.
-            _gatewayAudioOptionLeft[(int)MyGlobalConst.EXPERIMENTAL_NS_INDEX] = GatewayOptionKey.EXPERIMENTAL_NS.ToString() + "=" + Convert.ToString(audioProfile.HandsetLeftNoiseReduction);
+            _gatewayAudioOptionLeft[MyGlobalConst.EXPERIMENTAL_NS_INDEX] = GatewayOptionKey.EXPERIMENTAL_NS.ToString() + "=" + Convert.ToString(audioProfile.HandsetLeftNoiseReduction);
 
             // The sidetone slot is written only for CloudHub outputs. Otherwise it keeps its
             // previous content, which is null if it was never set.
             if (isSpeakerSet)
             {
-                _gatewayAudioOptionLeft[(int)MyGlobalConst.CLOUDHUB_SIDETONE_VOLUME] = GatewayOptionKey.CLOUDHUB_SIDETONE_VOLUME.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.SidetoneVolumePercent);
+                _gatewayAudioOptionLeft[MyGlobalConst.CLOUDHUB_SIDETONE_VOLUME] = GatewayOptionKey.CLOUDHUB_SIDETONE_VOLUME.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.SidetoneVolumePercent);
             }
 
             // SetAudioDevices is called before AfterDeviceAssignments, as in the speaker refresh.
@@ -413,50 +413,50 @@ namespace MineTra.Components.Gateway
             // previous content.
             if (audioProfile.ExtraDeviceEnabled)
             {
-                _gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_INDEX] = GatewayOptionKey.INDEV.ToString() + "=" + (audioProfile.HandsetRightInputDevice);
-                _gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_INDEX] = GatewayOptionKey.OUTDEV.ToString() + "=" + (audioProfile.HandsetRightOutputDevice);
-                _gatewayAudioOptionRight[(int)MyGlobalConst.LOCAL_DEVICE_SEL] = GatewayOptionKey.LOCAL_DEVICE_SEL.ToString() + "=" + Convert.ToString(Convert.ToInt32(AudioDeviceTarget.RX1));
-                _gatewayAudioOptionRight[(int)MyGlobalConst.AEC_INDEX] = GatewayOptionKey.AEC.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerAcousticEchoCancellation.ToString();
-                _gatewayAudioOptionRight[(int)MyGlobalConst.AEC_MOBILE_INDEX] = GatewayOptionKey.AEC_MOBILE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.AecMobile);
+                _gatewayAudioOptionRight[MyGlobalConst.INDEV_INDEX] = GatewayOptionKey.INDEV.ToString() + "=" + (audioProfile.HandsetRightInputDevice);
+                _gatewayAudioOptionRight[MyGlobalConst.OUTDEV_INDEX] = GatewayOptionKey.OUTDEV.ToString() + "=" + (audioProfile.HandsetRightOutputDevice);
+                _gatewayAudioOptionRight[MyGlobalConst.LOCAL_DEVICE_SEL] = GatewayOptionKey.LOCAL_DEVICE_SEL.ToString() + "=" + Convert.ToString(Convert.ToInt32(AudioDeviceTarget.RX1));
+                _gatewayAudioOptionRight[MyGlobalConst.AEC_INDEX] = GatewayOptionKey.AEC.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerAcousticEchoCancellation.ToString();
+                _gatewayAudioOptionRight[MyGlobalConst.AEC_MOBILE_INDEX] = GatewayOptionKey.AEC_MOBILE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.AecMobile);
 
                 bool isSpeakerSet = audioProfile.HandsetRightOutputDevice.Contains("CloudHub Left") ||
                                     audioProfile.HandsetRightOutputDevice.Contains("CloudHub Right");
                 bool isKnownHandset = audioProfile.HandsetRightOutputDevice.Contains("Dalmemex Handset");
                 int aecMode = CalculateAecMode(_userPreferenceCacheService.Audio.AecMode, true, isSpeakerSet || isKnownHandset, audioProfile.HandsetRightOutputDevice);
                 var aecGeneration = CalculateAecGeneration(_userPreferenceCacheService.Audio.AecMode, aecMode);
-                _gatewayAudioOptionRight[(int)MyGlobalConst.NEXTGENERATION_AEC_INDEX] = GatewayOptionKey.NEXTGENERATION_AEC.ToString() + "=" + Convert.ToString(aecMode);
+                _gatewayAudioOptionRight[MyGlobalConst.NEXTGENERATION_AEC_INDEX] = GatewayOptionKey.NEXTGENERATION_AEC.ToString() + "=" + Convert.ToString(aecMode);
 
-                _gatewayAudioOptionRight[(int)MyGlobalConst.AEC_GENERATION] = GatewayOptionKey.AEC_GENERATION.ToString() + "=" + Convert.ToString(aecGeneration);
+                _gatewayAudioOptionRight[MyGlobalConst.AEC_GENERATION] = GatewayOptionKey.AEC_GENERATION.ToString() + "=" + Convert.ToString(aecGeneration);
 
                 if (aecGeneration == (int)AecGenerationType.LegacyAec)
                 {
-                    _gatewayAudioOptionRight[(int)MyGlobalConst.DELAYAGNOSTIC_AEC_INDEX] = GatewayOptionKey.DELAYAGNOSTIC_AEC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.DelayAgnosticAec);
-                    _gatewayAudioOptionRight[(int)MyGlobalConst.AEC_CONSERVATIVE_NLP] = GatewayOptionKey.AEC_CONSERVATIVE_NLP.ToString() + "=" + (_userPreferenceCacheService.AudioSpkr.AecConservativeNLP ? "1" : "0");
-                    _gatewayAudioOptionRight[(int)MyGlobalConst.AEC_MODERATE_SUPPRESION] = GatewayOptionKey.AEC_MODERATE_SUPPRESION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.General.UseModerateAec);
+                    _gatewayAudioOptionRight[MyGlobalConst.DELAYAGNOSTIC_AEC_INDEX] = GatewayOptionKey.DELAYAGNOSTIC_AEC.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.DelayAgnosticAec);
+                    _gatewayAudioOptionRight[MyGlobalConst.AEC_CONSERVATIVE_NLP] = GatewayOptionKey.AEC_CONSERVATIVE_NLP.ToString() + "=" + (_userPreferenceCacheService.AudioSpkr.AecConservativeNLP ? "1" : "0");
+                    _gatewayAudioOptionRight[MyGlobalConst.AEC_MODERATE_SUPPRESION] = GatewayOptionKey.AEC_MODERATE_SUPPRESION.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.General.UseModerateAec);
                 }
 
-                _gatewayAudioOptionRight[(int)MyGlobalConst.NOISESUP_INDEX] = GatewayOptionKey.NOISESUP.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerNoiseSuppression.ToString();
+                _gatewayAudioOptionRight[MyGlobalConst.NOISESUP_INDEX] = GatewayOptionKey.NOISESUP.ToString() + "=" + _applicationSettingsCacheService.AudioSettings.SpeakerNoiseSuppression.ToString();
 
-                _gatewayAudioOptionRight[(int)MyGlobalConst.AGC_INDEX] = GatewayOptionKey.AGC.ToString() + "=" + "1";
-                _gatewayAudioOptionRight[(int)MyGlobalConst.EXPAEC_INDEX] = GatewayOptionKey.EXPAEC.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AecDelayCorrection.ToString();
+                _gatewayAudioOptionRight[MyGlobalConst.AGC_INDEX] = GatewayOptionKey.AGC.ToString() + "=" + "1";
+                _gatewayAudioOptionRight[MyGlobalConst.EXPAEC_INDEX] = GatewayOptionKey.EXPAEC.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AecDelayCorrection.ToString();
 
-                _gatewayAudioOptionRight[(int)MyGlobalConst.DSCPEN_INDEX] = GatewayOptionKey.DSCPEN.ToString() + "=" + "1";
-                _gatewayAudioOptionRight[(int)MyGlobalConst.AGC_TARGETLVL_INDEX] = GatewayOptionKey.AGC_TARGETLVL.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AgcTargetLeveldBfs.ToString();
-                _gatewayAudioOptionRight[(int)MyGlobalConst.AGC_COMPGAIN_INDEX] = GatewayOptionKey.AGC_COMPGAIN.ToString() + "=" + "0";
+                _gatewayAudioOptionRight[MyGlobalConst.DSCPEN_INDEX] = GatewayOptionKey.DSCPEN.ToString() + "=" + "1";
+                _gatewayAudioOptionRight[MyGlobalConst.AGC_TARGETLVL_INDEX] = GatewayOptionKey.AGC_TARGETLVL.ToString() + "=" + _userPreferenceCacheService.AudioSpkr.AgcTargetLeveldBfs.ToString();
+                _gatewayAudioOptionRight[MyGlobalConst.AGC_COMPGAIN_INDEX] = GatewayOptionKey.AGC_COMPGAIN.ToString() + "=" + "0";
 
-                _gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_GUID_INDEX] = GatewayOptionKey.INDEV_GUID.ToString() + "=" + audioProfile.HandsetRightInputDeviceGuid;
-                _gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_GUID_INDEX] = GatewayOptionKey.OUTDEV_GUID.ToString() + "=" + audioProfile.HandsetRightOutputDeviceGuid;
+                _gatewayAudioOptionRight[MyGlobalConst.INDEV_GUID_INDEX] = GatewayOptionKey.INDEV_GUID.ToString() + "=" + audioProfile.HandsetRightInputDeviceGuid;
+                _gatewayAudioOptionRight[MyGlobalConst.OUTDEV_GUID_INDEX] = GatewayOptionKey.OUTDEV_GUID.ToString() + "=" + audioProfile.HandsetRightOutputDeviceGuid;
 
-                _gatewayAudioOptionRight[(int)MyGlobalConst.INDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.INDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.InputDeviceWasapiRight);
-                _gatewayAudioOptionRight[(int)MyGlobalConst.OUTDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.OUTDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.OutputDeviceWasapiRight);
-                _gatewayAudioOptionRight[(int)MyGlobalConst.EXPERIMENTAL_NS_INDEX] = GatewayOptionKey.EXPERIMENTAL_NS.ToString() + "=" + Convert.ToString(audioProfile.HandsetRightNoiseReduction);
+                _gatewayAudioOptionRight[MyGlobalConst.INDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.INDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.InputDeviceWasapiRight);
+                _gatewayAudioOptionRight[MyGlobalConst.OUTDEV_WASAPI_EXCLUSIVE] = GatewayOptionKey.OUTDEV_WASAPI_EXCLUSIVE.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.AudioSpkr.OutputDeviceWasapiRight);
+                _gatewayAudioOptionRight[MyGlobalConst.EXPERIMENTAL_NS_INDEX] = GatewayOptionKey.EXPERIMENTAL_NS.ToString() + "=" + Convert.ToString(audioProfile.HandsetRightNoiseReduction);
                 
                 if (isSpeakerSet)
                 {
                     // On a CloudHub output, the right handset is unmuted here, before its devices
                     // are set. AfterDeviceAssignments may unmute it again afterwards.
                     _audioControlService.SetSystemMicInputMute(false, WebRtcEngineDevice.HandsetDeviceRight);
-                    _gatewayAudioOptionRight[(int)MyGlobalConst.CLOUDHUB_SIDETONE_VOLUME] = GatewayOptionKey.CLOUDHUB_SIDETONE_VOLUME.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.SidetoneVolumePercent);
+                    _gatewayAudioOptionRight[MyGlobalConst.CLOUDHUB_SIDETONE_VOLUME] = GatewayOptionKey.CLOUDHUB_SIDETONE_VOLUME.ToString() + "=" + Convert.ToString(_userPreferenceCacheService.Audio.SidetoneVolumePercent);
                 }
 
                 _audioControlService.SetAudioDevices(AudioDeviceTarget.RX1, _gatewayAudioOptionRight);
