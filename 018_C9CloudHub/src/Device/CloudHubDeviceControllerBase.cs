@@ -1068,7 +1068,7 @@ namespace C9CloudHub.Device
             if (enable)
             {
                 // The keep-alive timeout is sent as text in a 60-byte field.
-                packet.Data = timeSpanInSeconds.ToString().GetBytes(60, true);
+                packet.Data = timeSpanInSeconds.ToString().GetBytes(Constants.REGIF_MAX_SIZE_DATA_IN_PKT, true);
             }
             SendRegistrationPacketToIoDevice(packet);
             SendRegistrationPacketToDisplayDevices(packet);
