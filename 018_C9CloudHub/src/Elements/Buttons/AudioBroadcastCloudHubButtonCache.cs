@@ -92,10 +92,10 @@ namespace C9CloudHub.Elements.Buttons
 
             // Text fields are fixed-width byte arrays of 18, 25, 4 and 10 bytes, so longer text is
             // presumably cut to fit by GetBytes.
-            button.Label = ButtonLabel.GetBytes(18, true);
-            button.Detail = ButtonContent.GetBytes(25, true);
-            button.InfoLeft.Info = infoLeft.GetBytes(4, true);
-            button.InfoRight.Info = infoRight.GetBytes(10, true);
+            button.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+            button.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
+            button.InfoLeft.Info = infoLeft.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+            button.InfoRight.Info = infoRight.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
 
             // Icon slots are fixed at one on the left and two on the right. The Take calls keep
             // the loops inside those bounds.
