@@ -66,10 +66,10 @@ namespace C9CloudHub.Elements.Buttons
 
             button.InfoLeft.Opacity = 255;
 
-            button.Label = Label.GetBytes(18, true);
-            button.Detail = Float.GetBytes(25, true);
-            button.InfoLeft.Info = string.Empty.GetBytes(4, true);
-            button.InfoRight.Info = string.Empty.GetBytes(10, true);
+            button.Label = Label.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+            button.Detail = Float.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
+            button.InfoLeft.Info = string.Empty.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+            button.InfoRight.Info = string.Empty.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
 
             button.InfoLeft.Icon = new byte[1];
             button.InfoRight.Icon = new byte[2];
