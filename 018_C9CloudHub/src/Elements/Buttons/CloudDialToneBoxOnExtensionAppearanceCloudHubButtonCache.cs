@@ -171,10 +171,10 @@ namespace C9CloudHub.Elements.Buttons
             buttonPacket.BorderColor = borderColor;
             // Each text field is cut to a fixed byte length: label 18, detail 25, left info 4,
             // right info 10.
-            buttonPacket.Label = ButtonLabel.GetBytes(18, true);
-            buttonPacket.Detail = ButtonContent.GetBytes(25, true);
-            buttonPacket.InfoLeft.Info = leftInfo.GetBytes(4, true);
-            buttonPacket.InfoRight.Info = rightInfo.GetBytes(10, false);
+            buttonPacket.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+            buttonPacket.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
+            buttonPacket.InfoLeft.Info = leftInfo.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+            buttonPacket.InfoRight.Info = rightInfo.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, false);
             buttonPacket.InfoLeft.Opacity = 0xFF;
             // Unfilled icon bytes stay zero, e.g. with only PrivacyLock the second right byte is
             // 0.
@@ -284,8 +284,8 @@ namespace C9CloudHub.Elements.Buttons
 
             // Same high-bit flag as the button packet: the header sent is 0x86.
             volumeUsbPacket.Header |= 0x80;
-            volumeUsbPacket.Label = ButtonLabel.GetBytes(36, true);
-            volumeUsbPacket.Info = ButtonContent.GetBytes(25, true);
+            volumeUsbPacket.Label = ButtonLabel.GetBytes(Constants.VOLUME_LABEL_MAX_CHARS, true);
+            volumeUsbPacket.Info = ButtonContent.GetBytes(Constants.VOLUME_INFO_MAX_CHARS, true);
 
             volumeUsbPacket.Type = cloudHubService.Storage.IsAdjustVolumeRightColumnButtons ? (byte)1 : (byte)0;
             // Volume is cast straight to a byte; values above 255 wrap and negatives do not clamp.
