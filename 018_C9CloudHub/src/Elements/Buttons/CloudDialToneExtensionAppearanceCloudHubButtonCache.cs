@@ -279,10 +279,10 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
         buttonUsbPacket.BorderColor = borderColor;
         // Fixed field widths are 18 for the label, 25 for the detail, 4 for the left info and 10
         // for the right info. Longer text is cut to fit by GetBytes.
-        buttonUsbPacket.Label = ButtonLabel.GetBytes(18, true);
-        buttonUsbPacket.Detail = ButtonContent.GetBytes(25);
-        buttonUsbPacket.InfoLeft.Info = textLower.GetBytes(4);
-        buttonUsbPacket.InfoRight.Info = textRight.GetBytes(10, false);
+        buttonUsbPacket.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+        buttonUsbPacket.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS);
+        buttonUsbPacket.InfoLeft.Info = textLower.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS);
+        buttonUsbPacket.InfoRight.Info = textRight.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, false);
         buttonUsbPacket.InfoLeft.Opacity = 255;
         // The icon arrays match the slot counts: one on the left, two on the right. Unused slots
         // stay 0.
