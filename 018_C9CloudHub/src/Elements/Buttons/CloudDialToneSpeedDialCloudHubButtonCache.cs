@@ -240,10 +240,10 @@ namespace C9CloudHub.Elements.Buttons
             // Each field is cut or padded to a fixed byte width: an 18-byte label, a 25-byte
             // detail, 4 bytes of box text and 10 bytes of right text. The right text alone is
             // passed false, unlike the rest.
-            packet.Label = ButtonLabel.GetBytes(18, true);
-            packet.Detail = ButtonContent.GetBytes(25, true);
-            packet.InfoLeft.Info = box.GetBytes(4, true);
-            packet.InfoRight.Info = rightInfoString.GetBytes(10, false);
+            packet.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+            packet.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
+            packet.InfoLeft.Info = box.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+            packet.InfoRight.Info = rightInfoString.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, false);
             packet.InfoLeft.Opacity = 255;
             packet.InfoLeft.Icon = new byte[1];
             packet.InfoRight.Icon = new byte[2];
