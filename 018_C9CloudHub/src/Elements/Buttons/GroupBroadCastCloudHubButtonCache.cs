@@ -63,12 +63,12 @@ namespace C9CloudHub.Elements.Buttons
             packet.BackgroundColor = backgroundColor;
             packet.BorderColor = borderColor;
             packet.InfoLeft.Opacity = 255;
-            packet.Label = ButtonLabel.GetBytes(18, true);
-            packet.Detail = ButtonContent.GetBytes(25, true);
-            packet.InfoLeft.Info = box.GetBytes(4, true);
+            packet.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+            packet.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
+            packet.InfoLeft.Info = box.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
             // The right info is always empty. The right icon array is still set to two zero bytes
             // so the packet has its full fixed layout.
-            packet.InfoRight.Info = string.Empty.GetBytes(10, true);
+            packet.InfoRight.Info = string.Empty.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
             packet.InfoLeft.Icon = new byte[1];
             packet.InfoRight.Icon = new byte[2];
 
