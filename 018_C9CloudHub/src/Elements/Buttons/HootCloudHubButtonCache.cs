@@ -90,11 +90,11 @@ namespace C9CloudHub.Elements.Buttons
 
             // Each text field is cut to a fixed byte width (18, 25, 4 and 10) to fit the panel
             // packet layout.
-            packet.Label = ButtonLabel.GetBytes(18);
-            packet.Detail = ButtonContent.GetBytes(25);
-            packet.InfoLeft.Info = volumeDeviceType.GetBytes(4);
+            packet.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS);
+            packet.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS);
+            packet.InfoLeft.Info = volumeDeviceType.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS);
             // The right-hand info text is always empty because contactIcon is never reassigned.
-            packet.InfoRight.Info = contactIcon.GetBytes(10);
+            packet.InfoRight.Info = contactIcon.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS);
 
             packet.InfoLeft.Icon = new byte[1];
             packet.InfoRight.Icon = new byte[2];
