@@ -213,10 +213,10 @@ namespace C9CloudHub.Elements.Buttons
             packet.InfoLeft.TextColor = packet.TextColor;
             packet.InfoLeft.Opacity = 255;
 
-            packet.Label = ButtonLabel.GetBytes(18, true);
-            packet.Detail = ButtonContent.GetBytes(25, true);
-            packet.InfoLeft.Info = device.GetBytes(4, true);
-            packet.InfoRight.Info = callDurationInfoRight.GetBytes(10, true);
+            packet.Label = ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+            packet.Detail = ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
+            packet.InfoLeft.Info = device.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+            packet.InfoRight.Info = callDurationInfoRight.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
 
             // Fresh arrays each call, so icons from an earlier packet never carry over.
             packet.InfoLeft.Icon = new byte[1];
