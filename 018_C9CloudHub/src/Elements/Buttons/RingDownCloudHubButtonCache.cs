@@ -183,10 +183,10 @@ namespace C9CloudHub.Elements.Buttons
 
             // Texts are cut or padded to the fixed field widths of the packet: 18 for the label,
             // 25 for the detail, 4 for the device and 10 for the right info.
-            packet.Label = this.ButtonLabel.GetBytes(18);
-            packet.Detail = this.ButtonContent.GetBytes(25);
-            packet.InfoLeft.Info = device.GetBytes(4);
-            packet.InfoRight.Info = infoRightInfo.GetBytes(10);
+            packet.Label = this.ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS);
+            packet.Detail = this.ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS);
+            packet.InfoLeft.Info = device.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS);
+            packet.InfoRight.Info = infoRightInfo.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS);
             packet.InfoLeft.Icon = new byte[1];
             packet.InfoRight.Icon = new byte[2];
 
