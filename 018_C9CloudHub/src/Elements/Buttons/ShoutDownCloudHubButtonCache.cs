@@ -121,10 +121,10 @@ namespace C9CloudHub.Elements.Buttons
             packet.BorderColor = borderColor;
             packet.InfoLeft.Opacity = 255;
 
-            packet.Label = this.ButtonLabel.GetBytes(18);
-            packet.Detail = this.ButtonContent.GetBytes(25);
-            packet.InfoLeft.Info = device.GetBytes(4);
-            packet.InfoRight.Info = infoRightInfo.GetBytes(10);
+            packet.Label = this.ButtonLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS);
+            packet.Detail = this.ButtonContent.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS);
+            packet.InfoLeft.Info = device.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS);
+            packet.InfoRight.Info = infoRightInfo.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS);
             packet.InfoLeft.Icon = new byte[1];
             packet.InfoRight.Icon = new byte[2];
 
@@ -211,8 +211,8 @@ namespace C9CloudHub.Elements.Buttons
                 TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
             };
             packet.Header |= 0x80;
-            packet.Label = this.ButtonLabel.GetBytes(36);
-            packet.Info = this.ButtonContent.GetBytes(25);
+            packet.Label = this.ButtonLabel.GetBytes(Constants.VOLUME_LABEL_MAX_CHARS);
+            packet.Info = this.ButtonContent.GetBytes(Constants.VOLUME_INFO_MAX_CHARS);
             const int AdjustMode = 1, AbsoluteMode = 0; // 0 abosolute 1 adjust
             // Type is 1 when right-column volume buttons adjust the level, and 0 when they set an
             // absolute level.
