@@ -140,8 +140,8 @@ namespace C9CloudHub.Elements.Buttons
 			packet.Label = ButtonLabel.GetBytes(ButtonLabelSize, true);
 			packet.Detail = ButtonContent.GetBytes(ButtonContentSize, true);
 			// Texts are cut to fixed byte widths: left info to 4, right info to 10.
-			packet.InfoLeft.Info = infoLeftText.GetBytes(4, true);
-			packet.InfoRight.Info = infoRightLine1.GetBytes(10, true);
+			packet.InfoLeft.Info = infoLeftText.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+			packet.InfoRight.Info = infoRightLine1.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
 			// The icon arrays are sized by settings, but at most 1 left and 2 right icons are
 			// copied; unused slots stay 0.
 			packet.InfoLeft.Icon = new byte[SipIntercomCloudHubSpeedDialUiSettings.InfoLeftIconCount];
