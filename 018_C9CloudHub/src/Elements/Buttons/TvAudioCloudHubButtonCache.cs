@@ -94,8 +94,8 @@ namespace C9CloudHub.Elements.Buttons
 			packet.InfoLeft.Opacity = CloudHubSettings.OpacityOpaque;
 			packet.Label = ButtonLabel.GetBytes(ButtonLabelSize, true);
 			packet.Detail = ButtonContent.GetBytes(ButtonContentSize, true);
-			packet.InfoLeft.Info = infoLeft.GetBytes(4, true);
-			packet.InfoRight.Info = infoRightLine1.GetBytes(10, true);
+			packet.InfoLeft.Info = infoLeft.GetBytes(Constants.BUTTON_LEFT_INFO_MAX_CHARS, true);
+			packet.InfoRight.Info = infoRightLine1.GetBytes(Constants.BUTTON_RIGHT_INFO_MAX_CHARS, true);
 			// Reuses the SIP intercom slot counts for the icon arrays.
 			packet.InfoLeft.Icon = new byte[SipIntercomCloudHubSpeedDialUiSettings.InfoLeftIconCount];
 			packet.InfoRight.Icon = new byte[SipIntercomCloudHubSpeedDialUiSettings.InfoRightIconSlotCount];
