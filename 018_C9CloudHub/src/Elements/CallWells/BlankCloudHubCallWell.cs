@@ -78,14 +78,14 @@ namespace C9CloudHub.Elements.CallWells
                     ? label.Substring(0, 12).TrimEnd() + "..."
                     : label;
                 // Field widths used below: label 15, progress 20, extension and device 12.
-                packet.Label = displayLabel.GetBytes(15, true);
+                packet.Label = displayLabel.GetBytes(Constants.CALLWELL_LABEL_MAX_CHARS, true);
 
                 // get the progress text 
-                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(20, true);
+                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(Constants.CALLWELL_INFO1_MAX_CHARS, true);
 
                 // get entry or selected extension number.
-                packet.Info2 = dialPadEnty?.DialPadButtonPad.SelectedExtension?.ExtensionNumber.GetBytes(12, true) ?? Array.Empty<byte>();
-                packet.Info3 = DeviceTarget.ToShortString().GetBytes(12, true);
+                packet.Info2 = dialPadEnty?.DialPadButtonPad.SelectedExtension?.ExtensionNumber.GetBytes(Constants.CALLWELL_INFO2_MAX_CHARS, true) ?? Array.Empty<byte>();
+                packet.Info3 = DeviceTarget.ToShortString().GetBytes(Constants.CALLWELL_INFO3_MAX_CHARS, true);
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGrayComplimentary];
                 //Used for dial pad call wells to show the backspace icon
                 packet.RightIcon = (int)CloudHubSettings.Icon.BackSpace;
@@ -100,7 +100,7 @@ namespace C9CloudHub.Elements.CallWells
             if (basePacket is SimpleCallWellUsbPacket)
             {
                 var idlePacket = (SimpleCallWellUsbPacket)basePacket;
-                idlePacket.Label = cloudHubService.GetDialPadProgress(DeviceTarget, GetIdleCallWellText(cloudHubService)).GetBytes(50, true);
+                idlePacket.Label = cloudHubService.GetDialPadProgress(DeviceTarget, GetIdleCallWellText(cloudHubService)).GetBytes(Constants.CALLWELL_SIMPLE_LABEL_MAX_CHARS, true);
                 return idlePacket;
             }
 
