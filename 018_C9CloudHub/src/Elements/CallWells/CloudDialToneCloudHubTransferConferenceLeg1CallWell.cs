@@ -102,10 +102,10 @@ namespace C9CloudHub.Elements.CallWells
                 var dialPadPacket = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
                 // Progress is cut to 20 bytes in dial-pad mode, but the same text gets 50 bytes as
                 // the loopback label below.
-                dialPadPacket.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(20, true);
+                dialPadPacket.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(Constants.CALLWELL_INFO1_MAX_CHARS, true);
 
                 // An absent dial-tone pad item gives an empty extension instead of failing.
-                dialPadPacket.Info3 = dialTonePadItem?.DialPadButtonPad.GetExtension().GetBytes(12, true) ?? Array.Empty<byte>();
+                dialPadPacket.Info3 = dialTonePadItem?.DialPadButtonPad.GetExtension().GetBytes(Constants.CALLWELL_INFO3_MAX_CHARS, true) ?? Array.Empty<byte>();
 
                 dialPadPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 dialPadPacket.RightIcon = (int)CloudHubSettings.Icon.Backspace;
@@ -114,7 +114,7 @@ namespace C9CloudHub.Elements.CallWells
             else
             {
                 var loopbackPacket = GenerateBlankCallWellPacket(cloudHubService, rowNumber);
-                loopbackPacket.Label = (cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT)).GetBytes(50, true);
+                loopbackPacket.Label = (cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT)).GetBytes(Constants.CALLWELL_SIMPLE_LABEL_MAX_CHARS, true);
                 loopbackPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.YELLOW];
                 return loopbackPacket;
             }
