@@ -137,16 +137,16 @@ namespace C9CloudHub.Elements.CallWells
 
             if (IsBlank)
             {
-                vup.Label = MASTER_VOLUME.GetBytes(36, true); //Always Master Volume text
-                vup.Info = Info1.GetBytes(25, true); //Device Target                     
+                vup.Label = MASTER_VOLUME.GetBytes(Constants.VOLUME_LABEL_MAX_CHARS, true); //Always Master Volume text
+                vup.Info = Info1.GetBytes(Constants.VOLUME_INFO_MAX_CHARS, true); //Device Target                     
                 vup.TextColor = Colors[Color.WHITE];
                 vup.BackgroundColor = Colors[Color.GRAY];
             }
             else
             {
                 //This case go to Volume mode. 
-                vup.Label = Label.GetBytes(36, true);
-                vup.Info = Info1.GetBytes(25, true); //Device Target                     
+                vup.Label = Label.GetBytes(Constants.VOLUME_LABEL_MAX_CHARS, true);
+                vup.Info = Info1.GetBytes(Constants.VOLUME_INFO_MAX_CHARS, true); //Device Target                     
                 vup.TextColor = Colors[Color.WHITE];
                 vup.BackgroundColor = Colors[Color.GREEN];
             }
@@ -258,10 +258,10 @@ namespace C9CloudHub.Elements.CallWells
                 RightIcon = (byte)RightIcon,
                 BackgroundColor = Colors[BackgroundColor],
                 TextColor = Colors[TextColor],
-                Label = Label.GetBytes(15, true),
-                Info1 = Info1.GetBytes(20, true),
-                Info2 = Info2.GetBytes(12, true),
-                Info3 = Info3.GetBytes(12)
+                Label = Label.GetBytes(Constants.CALLWELL_LABEL_MAX_CHARS, true),
+                Info1 = Info1.GetBytes(Constants.CALLWELL_INFO1_MAX_CHARS, true),
+                Info2 = Info2.GetBytes(Constants.CALLWELL_INFO2_MAX_CHARS, true),
+                Info3 = Info3.GetBytes(Constants.CALLWELL_INFO3_MAX_CHARS)
             };
         }
 
