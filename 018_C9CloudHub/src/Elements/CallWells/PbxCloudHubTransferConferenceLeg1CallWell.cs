@@ -93,9 +93,9 @@ namespace C9CloudHub.Elements.CallWells
                 var packet = GenerateDialPadCallWellPacket(cloudHubService, rowNumber);
                 // Byte widths are fixed per field: 20 for Info1, 12 for Info3, 50 for the label in
                 // the blank layout.
-                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(20, true);
+                packet.Info1 = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(Constants.CALLWELL_INFO1_MAX_CHARS, true);
                 // When no dial-tone dial pad item exists, Info3 is sent as an empty array.
-                packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes(12, true) ?? (new byte[] { });
+                packet.Info3 = dialPadState?.DialPadButtonPad.SelectedExtension.ExtensionNumber.GetBytes(Constants.CALLWELL_INFO3_MAX_CHARS, true) ?? (new byte[] { });
                 packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
                 packet.RightIcon = (byte)CloudHubSettings.Icon.Backspace;
                 return packet;
@@ -103,7 +103,7 @@ namespace C9CloudHub.Elements.CallWells
             else
             {
                 var retObj = GenerateBlankCallWellPacket(cloudHubService, rowNumber);
-                retObj.Label = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(50, true);
+                retObj.Label = cloudHubService.GetDialPadProgress(DeviceTarget, CONF_TRANSFER_CALLWELL_TEXT).GetBytes(Constants.CALLWELL_SIMPLE_LABEL_MAX_CHARS, true);
                 retObj.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.LtGreen];
                 return retObj;
             }
