@@ -52,7 +52,7 @@ namespace C9CloudHub.Elements.Page
             } else {
                 buttonPacket.Label = (string.IsNullOrEmpty(page.Name) 
                     ? $"{page.Number} Page {page.Number}" 
-                    : page.DisplayName).GetBytes(18, true);
+                    : page.DisplayName).GetBytes(C9CloudHub.Contracts.Constants.BUTTON_LABEL_MAX_CHARS, true);
                 buttonPacket.BackgroundColor = Colors[Color.BLUE];
                 buttonPacket.TextColor = Colors[Color.TEAL];
             }
