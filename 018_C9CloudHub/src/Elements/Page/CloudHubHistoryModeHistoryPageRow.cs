@@ -235,13 +235,13 @@ namespace C9CloudHub.Elements.Page
                 p.BorderColor = CloudHubSettings.Colors[Color.DarkGray];
                 // Each field is padded or cut to a fixed byte width (18, 25, 20, 10 and 10), so
                 // the packet layout stays the same whatever the text length.
-                p.Label = entry.CloudHubDisplayLabel.GetBytes(18, true);
-                p.Detail = item.ButtonContentString.GetBytes(25, true);
+                p.Label = entry.CloudHubDisplayLabel.GetBytes(Constants.BUTTON_LABEL_MAX_CHARS, true);
+                p.Detail = item.ButtonContentString.GetBytes(Constants.BUTTON_DETAILS_MAX_CHARS, true);
                 // The time field is always sent as blank bytes of the fixed width.
-                p.Time = String.Empty.GetBytes(20, true);
-                p.Type = type.GetBytes(10, true);
+                p.Time = String.Empty.GetBytes(Constants.HISTORY_TIME_MAX_CHARS, true);
+                p.Type = type.GetBytes(Constants.HISTORY_TYPE_MAX_CHARS, true);
                 var durationString = FormatDuration(entry.originalEntry.Duration);
-                p.Duration = durationString.GetBytes(10, true);
+                p.Duration = durationString.GetBytes(Constants.HISTORY_DURATION_MAX_CHARS, true);
                 return p;
             }
 
