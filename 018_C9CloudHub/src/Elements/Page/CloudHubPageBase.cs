@@ -89,21 +89,21 @@ namespace C9CloudHub.Elements.Page
             p.Header |= 0x80;
             
             // Title must not be null here, because GetBytes is called on it directly.
-            p.Title = Title.GetBytes(20, true);
+            p.Title = Title.GetBytes(Constants.PAGE_TITLE_MAX_CHARS, true);
             // The media screen uses the page-one navigators and any other screen uses page two. A
             // missing storage, navigator set or navigator falls back to 12 blank bytes. A
             // navigator whose Label is null is not covered by the null-conditional chain.
             p.Left = (TargetScreen == VirtualDevice.DisplayTwo
-                    ? cloudHubService.Storage?.PageOneNavigators?.Left?.Label.GetBytes(12, true)
-                    : cloudHubService.Storage?.PageTwoNavigators?.Left?.Label.GetBytes(12, true)) ?? String.Empty.GetBytes(12, true);
+                    ? cloudHubService.Storage?.PageOneNavigators?.Left?.Label.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true)
+                    : cloudHubService.Storage?.PageTwoNavigators?.Left?.Label.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true)) ?? String.Empty.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true);
             
             p.Middle = (TargetScreen == VirtualDevice.DisplayTwo
-                    ? cloudHubService.Storage?.PageOneNavigators?.Middle?.Label.GetBytes(12, true)
-                    : cloudHubService.Storage?.PageTwoNavigators?.Middle?.Label.GetBytes(12, true)) ?? String.Empty.GetBytes(12, true);
+                    ? cloudHubService.Storage?.PageOneNavigators?.Middle?.Label.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true)
+                    : cloudHubService.Storage?.PageTwoNavigators?.Middle?.Label.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true)) ?? String.Empty.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true);
             
             p.Right = (TargetScreen == VirtualDevice.DisplayTwo
-                    ? cloudHubService.Storage?.PageOneNavigators?.Right?.Label.GetBytes(12, true)
-                    : cloudHubService.Storage?.PageTwoNavigators?.Right?.Label.GetBytes(12, true)) ?? String.Empty.GetBytes(12, true);
+                    ? cloudHubService.Storage?.PageOneNavigators?.Right?.Label.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true)
+                    : cloudHubService.Storage?.PageTwoNavigators?.Right?.Label.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true)) ?? String.Empty.GetBytes(Constants.CONTEXT_LABEL_MAX_CHARS, true);
 
             var pageNavigators = TargetScreen == VirtualDevice.DisplayTwo
                 ? cloudHubService.Storage?.PageOneNavigators
@@ -113,33 +113,33 @@ namespace C9CloudHub.Elements.Page
             // is blank and the colour fields keep their defaults.
             if (pageNavigators?.Left is ICloudHubPageNavigatorBadge badgedLeftNavigator)
             {
-                p.LeftBadgeText = badgedLeftNavigator.Badge.GetBytes(4, true);
+                p.LeftBadgeText = badgedLeftNavigator.Badge.GetBytes(Constants.BADGE_MAX_CHARS, true);
                 p.LeftBadgeBackgroundColor = CloudHubSettings.Colors[Color.YELLOW];
                 p.LeftBadgeTextColor = CloudHubSettings.Colors[Color.WHITE];
             }
             else
             {
-                p.LeftBadgeText = String.Empty.GetBytes(4, true);
+                p.LeftBadgeText = String.Empty.GetBytes(Constants.BADGE_MAX_CHARS, true);
             }
             if (pageNavigators?.Middle is ICloudHubPageNavigatorBadge badgedMiddleNavigator)
             {
-                p.MiddleBadgeText = badgedMiddleNavigator.Badge.GetBytes(4, true);
+                p.MiddleBadgeText = badgedMiddleNavigator.Badge.GetBytes(Constants.BADGE_MAX_CHARS, true);
                 p.MiddleBadgeBackgroundColor = CloudHubSettings.Colors[Color.YELLOW];
                 p.MiddleBadgeTextColor = CloudHubSettings.Colors[Color.WHITE];
             }
             else
             {
-                p.MiddleBadgeText = String.Empty.GetBytes(4, true);
+                p.MiddleBadgeText = String.Empty.GetBytes(Constants.BADGE_MAX_CHARS, true);
             }
             if (pageNavigators?.Right is ICloudHubPageNavigatorBadge badgedRightNavigator)
             {
-                p.RightBadgeText = badgedRightNavigator.Badge.GetBytes(4, true);
+                p.RightBadgeText = badgedRightNavigator.Badge.GetBytes(Constants.BADGE_MAX_CHARS, true);
                 p.RightBadgeBackgroundColor = CloudHubSettings.Colors[Color.YELLOW];
                 p.RightBadgeTextColor = CloudHubSettings.Colors[Color.WHITE];
             }
             else
             {
-                p.RightBadgeText = String.Empty.GetBytes(4, true);
+                p.RightBadgeText = String.Empty.GetBytes(Constants.BADGE_MAX_CHARS, true);
             }
 
             return p;
