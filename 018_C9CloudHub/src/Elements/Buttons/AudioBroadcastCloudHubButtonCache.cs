@@ -42,7 +42,7 @@ namespace C9CloudHub.Elements.Buttons
             };
 
             // Sets the top bit of the header byte on top of the base value of 1.
-            button.Header |= 128;
+            button.Header |= UsbPacketBytes.CommitBit;
             button.InfoLeft.TextColor = button.TextColor;
 
             uint backGroundColour;
