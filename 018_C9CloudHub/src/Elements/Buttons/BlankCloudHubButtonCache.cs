@@ -54,7 +54,7 @@ namespace C9CloudHub.Elements.Buttons
             };
 
             // Sets the top bit of the header byte, the same as the broadcast button packet does.
-            button.Header |= 128;
+            button.Header |= UsbPacketBytes.CommitBit;
             button.InfoLeft.TextColor = button.TextColor;
 
             var backGroundColour = CloudHubSettings.Colors[CloudHubSettings.Color.BLACK];
