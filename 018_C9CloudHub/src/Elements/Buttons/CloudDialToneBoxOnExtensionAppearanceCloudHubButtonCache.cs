@@ -43,7 +43,7 @@ namespace C9CloudHub.Elements.Buttons
             };
 
             // The high bit is set after the initializer, so the header sent is 0x81.
-            buttonPacket.Header |= 0x80;
+            buttonPacket.Header |= UsbPacketBytes.CommitBit;
 
             buttonPacket.InfoLeft.TextColor = buttonPacket.TextColor;
 
@@ -283,7 +283,7 @@ namespace C9CloudHub.Elements.Buttons
             };
 
             // Same high-bit flag as the button packet: the header sent is 0x86.
-            volumeUsbPacket.Header |= 0x80;
+            volumeUsbPacket.Header |= UsbPacketBytes.CommitBit;
             volumeUsbPacket.Label = ButtonLabel.GetBytes(Constants.VOLUME_LABEL_MAX_CHARS, true);
             volumeUsbPacket.Info = ButtonContent.GetBytes(Constants.VOLUME_INFO_MAX_CHARS, true);
 
