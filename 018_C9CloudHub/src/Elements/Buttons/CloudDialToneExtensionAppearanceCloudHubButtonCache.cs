@@ -55,7 +55,7 @@ public class CloudDialToneExtensionAppearanceCloudHubButtonCache : CloudHubButto
 
         // The top bit of the header is set after the initializer. Header goes out as 129, which is
         // 1 with bit 7 set.
-        buttonUsbPacket.Header |= 128;
+        buttonUsbPacket.Header |= UsbPacketBytes.CommitBit;
 
         buttonUsbPacket.InfoLeft.TextColor = buttonUsbPacket.TextColor;
 
