@@ -27,7 +27,7 @@ namespace C9CloudHub.Elements.Buttons
             packet.BlinkDutyCycle = 100;
             packet.BlinkRateHz = 1;
             // Sets the top bit of the header on top of the 0x01 base; later code never clears it.
-            packet.Header |= 0x80;
+            packet.Header |= UsbPacketBytes.CommitBit;
 
             packet.InfoLeft.TextColor = packet.TextColor;
             uint bgColInt, borderColInt;
