@@ -34,7 +34,7 @@ namespace C9CloudHub.Elements.Buttons
             // value the shoutdown cache reaches by OR-ing 0x80 in after construction.
             RingDownButtonUsbPacket packet = new RingDownButtonUsbPacket()
             {
-                Header = (byte)(0x01 | 0x80),
+                Header = (byte)(0x01 | UsbPacketBytes.CommitBit),
                 PageNumber = 1,
                 ButtonNumber = (byte)buttonPageIndex,
                 TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
