@@ -45,7 +45,7 @@ namespace C9CloudHub.Elements.Buttons
                 BlinkRateHz = 1,
             };
             // Sets the 0x80 bit, giving a final header of 0x81.
-            packet.Header |= 0x80;
+            packet.Header |= UsbPacketBytes.CommitBit;
             // The info text colour is set here, before the state branch, so only Offline changes
             // it to grey afterwards.
             packet.InfoLeft.TextColor = packet.TextColor;
@@ -210,7 +210,7 @@ namespace C9CloudHub.Elements.Buttons
                 Row = (byte)rowIndex,
                 TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
             };
-            packet.Header |= 0x80;
+            packet.Header |= UsbPacketBytes.CommitBit;
             packet.Label = this.ButtonLabel.GetBytes(Constants.VOLUME_LABEL_MAX_CHARS);
             packet.Info = this.ButtonContent.GetBytes(Constants.VOLUME_INFO_MAX_CHARS);
             const int AdjustMode = 1, AbsoluteMode = 0; // 0 abosolute 1 adjust
