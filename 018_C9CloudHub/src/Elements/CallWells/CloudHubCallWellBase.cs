@@ -127,7 +127,7 @@ namespace C9CloudHub.Elements.CallWells
             {
                 PageNumber = 1,
                 Row = (byte)(rowIndex),
-                Header = 6 | 128,
+                Header = 6 | UsbPacketBytes.CommitBit,
                 LeftIcon = (byte)(Volume > 0 ? Icon.SPEAKER_1 : Icon.SPEAKER_OFF),
                 RightIcon = (byte)Icon.HEADPHONE,
                 Type = 0,
