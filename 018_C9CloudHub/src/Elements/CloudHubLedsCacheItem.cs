@@ -148,7 +148,7 @@ namespace C9CloudHub.Elements
                 GroupThree = Generate(_rightKeyState.GetValueOrDefault())
             };
             // Sets the high bit on top of the header value 8, giving 0x88.
-            packet.Header |= 0x80;
+            packet.Header |= UsbPacketBytes.CommitBit;
             return packet;
         }
 
