@@ -86,7 +86,7 @@ namespace C9CloudHub.Elements.Page
             };
             
             // Sets the top bit on the header, so it goes out as 0x80.
-            p.Header |= 0x80;
+            p.Header |= UsbPacketBytes.CommitBit;
             
             // Title must not be null here, because GetBytes is called on it directly.
             p.Title = Title.GetBytes(Constants.PAGE_TITLE_MAX_CHARS, true);
