@@ -1,4 +1,3 @@
-// Moved out of 009_QuabeViaComponents/src/DialBoard/Interface.cs into the shout-down contracts, where ShoutDownStateService and its callers look for it.
 using C9StateMachine;
 
 namespace C9CallTypes.ShoutDown.Contracts;

@@ -1,4 +1,3 @@
-// Moved out of 037_DrameNixCommon/src/Events/IntercomRecentInvite.cs into the intercom contracts, where its callers look for it.
 using System.Collections.Generic;
 using C9CallTypes.Intercom.Contracts.Services.UserService;
 
