@@ -51,13 +51,13 @@ namespace QuabeVia.Components.DialBoard.ButtonContextMenu
                     return false;
                 }
 
-                var inputDevice = (string) values[3];
-                var outputDevice = (string) values[4];
-                var visalStudioDevice = (string) values[5];
+                var leftHandsetDevice = (string) values[3];
+                var micDevice = (string) values[4];
+                var rightHandsetDevice = (string) values[5];
 
-                // The argument order passes the output device before the input device, which is
+                // The argument order passes the mic's slot before the left handset's, which is
                 // the reverse of the slot order.
-                return state.CanSwitchDevice(target, source, outputDevice, inputDevice, visalStudioDevice);
+                return state.CanSwitchDevice(target, source, micDevice, leftHandsetDevice, rightHandsetDevice);
             }
 
             // Any other state, such as idle, hides the device option.
