@@ -10,111 +10,111 @@ namespace C9StateMachine
    
 
     /// <summary>
-    /// Maps a device mode plus the flags dn, du, dv, dr, eb, ec, ee and ef to one CdtStateChange.
+    /// Maps a device mode plus the flags allActivePeerNormalHold, hasFarEnd, inConf, gwChannel, peerConfHold, peerMicOn, selfHold and selfMicOn to one CdtStateChange.
     /// Checks run in a fixed order, and the first branch that matches returns. Any combination that
     /// no branch accepts falls through to the Invalid result at the end. The ring action array is
-    /// always empty on every path. The first number is 4 exactly when du and dv are both true, and
+    /// always empty on every path. The first number is 4 exactly when hasFarEnd and inConf are both true, and
     /// 0 otherwise.
     /// </summary>
     public static CdtStateChange GetState(CdtStatePreconditions state)
     {
 
-      // Within each mode, dr is read only once dv is false. It chooses between the
+      // Within each mode, gwChannel is read only once inConf is false. It chooses between the
       // AllBusy/AllHeld/UBusy/IHold/AllHold results and the Initiated/PeerInitiated/URing results.
-      switch (state.dm.Tag)
+      switch (state.previousState.Tag)
       {
         // DmEmpty never produces a transition. It always reaches the Invalid fallback.
         case CdtState.Tags.Active: // DmEmpty
           break;
         case CdtState.Tags.AllBusy: // DmNull
-          if (state.du == true)
+          if (state.hasFarEnd == true)
           {
-            if (state.dv == true)
+            if (state.inConf == true)
             {
-              // ee is tested before dn and ef. With ee set and dn set, the result also needs eb
-              // false and ef true. Otherwise nothing below matches, and the call ends at the
-              // Invalid fallback rather than at the ef branch on line 42.
-              if (state.ee == true)
+              // selfHold is tested before allActivePeerNormalHold and selfMicOn. With selfHold set and allActivePeerNormalHold set, the result also needs peerConfHold
+              // false and selfMicOn true. Otherwise nothing below matches, and the call ends at the
+              // Invalid fallback rather than at the selfMicOn branch on line 42.
+              if (state.selfHold == true)
               {
-                if (state.dn == true)
+                if (state.allActivePeerNormalHold == true)
                 {
-                  if (state.eb == false && state.ef == true)
+                  if (state.peerConfHold == false && state.selfMicOn == true)
                   {
                     return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.Stop, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 4, 4, ClickHandlerMode.Standard);
                   }
                 }
-                else if (state.ef == true)
+                else if (state.selfMicOn == true)
                 {
                   return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.Stop, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 4, 3, ClickHandlerMode.Standard);
                 }
               }
-              else if (state.ef == true)
+              else if (state.selfMicOn == true)
               {
                 return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Event, CrEvent.Barge, CrUcid.None), Array.Empty<RingAction>(), 4, 2, ClickHandlerMode.Standard);
               }
-              else if (state.dn == true)
+              else if (state.allActivePeerNormalHold == true)
               {
-                if (state.eb == false)
+                if (state.peerConfHold == false)
                 {
                   return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 4, 7, ClickHandlerMode.Standard);
                 }
               }
-              else if (state.eb == false)
+              else if (state.peerConfHold == false)
               {
                 return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 4, 5, ClickHandlerMode.Standard);
               }
               else
               {
-                // The eb-true case with dn false and ef false. This is one of three results with
+                // The peerConfHold-true case with allActivePeerNormalHold false and selfMicOn false. This is one of three results with
                 // first number 4 whose clicks are disabled. All three are UConferenceHold.
                 return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.Stop, CrEvent.UserRelease, CrUcid.Clear), Array.Empty<RingAction>(), 4, 6, ClickHandlerMode.Disabled);
               }
             }
-            else if (state.dr == true)
+            else if (state.gwChannel == true)
             {
-              if (state.ee == false && state.ef == true)
+              if (state.selfHold == false && state.selfMicOn == true)
               {
                 return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 8, ClickHandlerMode.Disabled);
               }
             }
-            else if (state.ee == false && state.ef == true)
+            else if (state.selfHold == false && state.selfMicOn == true)
             {
               return new CdtStateChange(CdtState.Initiated, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 9, ClickHandlerMode.Disabled);
             }
           }
-          else if (state.ee == false && state.ef == true)
+          else if (state.selfHold == false && state.selfMicOn == true)
           {
-            // du clear. The line drops to Offline only when ee is false and ef is true. Other
+            // hasFarEnd clear. The line drops to Offline only when selfHold is false and selfMicOn is true. Other
             // flags are not read.
             return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.Stop, CrEvent.AutoRelease, CrUcid.Clear), Array.Empty<RingAction>(), 0, 10, ClickHandlerMode.Disabled);
           }
           break;
         case CdtState.Tags.AllHeld: // DmOnline
-          // For DmOnline, dn splits the table. Several different routes give the same
+          // For DmOnline, allActivePeerNormalHold splits the table. Several different routes give the same
           // AllBusy/CanHold result with second number 29, so an edit to one route does not change
           // the others.
-          if (state.dn == true)
+          if (state.allActivePeerNormalHold == true)
           {
-            if (state.du == true)
+            if (state.hasFarEnd == true)
             {
-              if (state.dv == true)
+              if (state.inConf == true)
               {
-                if (state.eb == true)
+                if (state.peerConfHold == true)
                 {
-                  // With eb set, only ee false and ef true is accepted. ec is not consulted on
+                  // With peerConfHold set, only selfHold false and selfMicOn true is accepted. peerMicOn is not consulted on
                   // this path.
-                  if (state.ee == false && state.ef == true)
+                  if (state.selfHold == false && state.selfMicOn == true)
                   {
                     return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.Create), Array.Empty<RingAction>(), 4, 29, ClickHandlerMode.Standard);
                   }
                 }
-                else if (state.ec == true)
+                else if (state.peerMicOn == true)
                 {
-                  // The eb-clear, ec-set path. Here ef alone picks AllBusy (29) or AllHeld (27),
-                  // provided ee is false.
-                  if (state.ee == false)
+                  // The peerConfHold-clear, peerMicOn-set path. Here selfMicOn alone picks AllBusy (29) or AllHeld (27),
+                  // provided selfHold is false.
+                  if (state.selfHold == false)
                   {
-                    if (state.ef == true)
+                    if (state.selfMicOn == true)
                     {
                       return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.Create), Array.Empty<RingAction>(), 4, 29, ClickHandlerMode.Standard);
                     }
@@ -124,44 +124,44 @@ namespace C9StateMachine
                     }
                   }
                 }
-                else if (state.ee == false && state.ef == true)
+                else if (state.selfHold == false && state.selfMicOn == true)
                 {
                   return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.Create), Array.Empty<RingAction>(), 4, 29, ClickHandlerMode.Standard);
                 }
               }
-              else if (state.dr == true)
+              else if (state.gwChannel == true)
               {
                 // Every flag must match exactly for AllHeld. This is the only DmOnline result that
-                // reaches AllHeld with dv clear.
-                if (state.eb == false && state.ec == true && state.ee == false && state.ef == false)
+                // reaches AllHeld with inConf clear.
+                if (state.peerConfHold == false && state.peerMicOn == true && state.selfHold == false && state.selfMicOn == false)
                 {
                   return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 30, ClickHandlerMode.Disabled);
                 }
               }
-              else if (state.eb == false && state.ec == true && state.ee == false && state.ef == false)
+              else if (state.peerConfHold == false && state.peerMicOn == true && state.selfHold == false && state.selfMicOn == false)
               {
                 return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 31, ClickHandlerMode.Disabled);
               }
             }
-            else if (state.eb == false && state.ec == true && state.ee == false && state.ef == false)
+            else if (state.peerConfHold == false && state.peerMicOn == true && state.selfHold == false && state.selfMicOn == false)
             {
               // This case clears the UCID while leaving the reference and event as None. Other
               // offline results in this mode do not do that.
               return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 32, ClickHandlerMode.Disabled);
             }
           }
-          else if (state.du == true && state.dv == true)
+          else if (state.hasFarEnd == true && state.inConf == true)
           {
-            if (state.eb == true)
+            if (state.peerConfHold == true)
             {
-              if (state.ee == false && state.ef == true)
+              if (state.selfHold == false && state.selfMicOn == true)
               {
                 return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.Create), Array.Empty<RingAction>(), 4, 29, ClickHandlerMode.Standard);
               }
             }
-            else if (state.ee == false)
+            else if (state.selfHold == false)
             {
-              if (state.ef == true)
+              if (state.selfMicOn == true)
               {
                 return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.Create), Array.Empty<RingAction>(), 4, 29, ClickHandlerMode.Standard);
               }
@@ -173,19 +173,19 @@ namespace C9StateMachine
           }
           break;
         case CdtState.Tags.AllHold: // DmSomething1
-          if (state.du == true)
+          if (state.hasFarEnd == true)
           {
-            if (state.dv == true)
+            if (state.inConf == true)
             {
-              // For DmSomething1 with du and dv set, eb must be clear and ef set before anything
+              // For DmSomething1 with hasFarEnd and inConf set, peerConfHold must be clear and selfMicOn set before anything
               // else is looked at.
-              if (state.eb == false && state.ef == true)
+              if (state.peerConfHold == false && state.selfMicOn == true)
               {
-                if (state.ec == true)
+                if (state.peerMicOn == true)
                 {
-                  if (state.ee == true)
+                  if (state.selfHold == true)
                   {
-                    if (state.dn == true)
+                    if (state.allActivePeerNormalHold == true)
                     {
                       return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 42, ClickHandlerMode.Standard);
                     }
@@ -199,9 +199,9 @@ namespace C9StateMachine
                     return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 4, 44, ClickHandlerMode.Standard);
                   }
                 }
-                else if (state.ee == true)
+                else if (state.selfHold == true)
                 {
-                  if (state.dn == false)
+                  if (state.allActivePeerNormalHold == false)
                   {
                     return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 43, ClickHandlerMode.Standard);
                   }
@@ -212,9 +212,9 @@ namespace C9StateMachine
                 }
               }
             }
-            else if (state.ee == true && state.ef == true)
+            else if (state.selfHold == true && state.selfMicOn == true)
             {
-              if (state.dr == true)
+              if (state.gwChannel == true)
               {
                 return new CdtStateChange(CdtState.AllHold, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 46, ClickHandlerMode.Disabled);
               }
@@ -224,30 +224,30 @@ namespace C9StateMachine
               }
             }
           }
-          else if (state.ee == true && state.ef == true)
+          else if (state.selfHold == true && state.selfMicOn == true)
           {
             return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 48, ClickHandlerMode.Disabled);
           }
           break;
         case CdtState.Tags.IHold: // DmHold
-          if (state.dn == true)
+          if (state.allActivePeerNormalHold == true)
           {
-            // With dn set, DmHold accepts only this single exact combination. Every other
+            // With allActivePeerNormalHold set, DmHold accepts only this single exact combination. Every other
             // combination is Invalid.
-            if (state.du == true && state.dv == true && state.eb == false && state.ec == true && state.ee == true && state.ef == true)
+            if (state.hasFarEnd == true && state.inConf == true && state.peerConfHold == false && state.peerMicOn == true && state.selfHold == true && state.selfMicOn == true)
             {
               return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 37, ClickHandlerMode.Standard);
             }
           }
-          else if (state.du == true)
+          else if (state.hasFarEnd == true)
           {
-            if (state.dv == true)
+            if (state.inConf == true)
             {
-              if (state.ef == true)
+              if (state.selfMicOn == true)
               {
-                if (state.ec == true)
+                if (state.peerMicOn == true)
                 {
-                  if (state.ee == true)
+                  if (state.selfHold == true)
                   {
                     return new CdtStateChange(CdtState.IHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 34, ClickHandlerMode.Standard);
                   }
@@ -256,19 +256,19 @@ namespace C9StateMachine
                     return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 4, 35, ClickHandlerMode.Standard);
                   }
                 }
-                else if (state.ee == false)
+                else if (state.selfHold == false)
                 {
                   return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Hold, CrUcid.None), Array.Empty<RingAction>(), 4, 35, ClickHandlerMode.Standard);
                 }
-                else if (state.eb == false)
+                else if (state.peerConfHold == false)
                 {
                   return new CdtStateChange(CdtState.AllHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 36, ClickHandlerMode.Standard);
                 }
               }
             }
-            else if (state.ee == true && state.ef == true)
+            else if (state.selfHold == true && state.selfMicOn == true)
             {
-              if (state.dr == true)
+              if (state.gwChannel == true)
               {
                 return new CdtStateChange(CdtState.IHold, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 38, ClickHandlerMode.Disabled);
               }
@@ -278,36 +278,36 @@ namespace C9StateMachine
               }
             }
           }
-          else if (state.ee == true && state.ef == true)
+          else if (state.selfHold == true && state.selfMicOn == true)
           {
             return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.AutoDrop, CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 40, ClickHandlerMode.Disabled);
           }
           break;
         case CdtState.Tags.UBusy: // DmResume
-          // DmResume and DmSomething2 both accept dn set only with du and dv set and eb, ee and ef
+          // DmResume and DmSomething2 both accept allActivePeerNormalHold set only with hasFarEnd and inConf set and peerConfHold, selfHold and selfMicOn
           // all clear. Both map that to AllHeld, with second numbers 14 and 24.
-          if (state.dn == true)
+          if (state.allActivePeerNormalHold == true)
           {
-            if (state.du == true && state.dv == true && state.eb == false && state.ee == false && state.ef == false)
+            if (state.hasFarEnd == true && state.inConf == true && state.peerConfHold == false && state.selfHold == false && state.selfMicOn == false)
             {
               return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 14, ClickHandlerMode.Standard);
             }
           }
-          else if (state.du == true)
+          else if (state.hasFarEnd == true)
           {
-            // With ee set, DmResume never matches under du. It ends at the Invalid fallback.
-            if (state.ee == false)
+            // With selfHold set, DmResume never matches under hasFarEnd. It ends at the Invalid fallback.
+            if (state.selfHold == false)
             {
-              if (state.dv == true)
+              if (state.inConf == true)
               {
-                if (state.eb == true)
+                if (state.peerConfHold == true)
                 {
-                  if (state.ef == false)
+                  if (state.selfMicOn == false)
                   {
                     return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 15, ClickHandlerMode.Disabled);
                   }
                 }
-                else if (state.ef == true)
+                else if (state.selfMicOn == true)
                 {
                   return new CdtStateChange(CdtState.AllBusy, new CdtTransitionAction[] { CdtTransitionAction.CanHold }, new CrAction(Cr.Start, CrEvent.Barge, CrUcid.Create), Array.Empty<RingAction>(), 4, 13, ClickHandlerMode.Standard);
                 }
@@ -316,11 +316,11 @@ namespace C9StateMachine
                   return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 12, ClickHandlerMode.Standard);
                 }
               }
-              else if (state.eb == false && state.ef == false)
+              else if (state.peerConfHold == false && state.selfMicOn == false)
               {
-                if (state.dr == true)
+                if (state.gwChannel == true)
                 {
-                  if (state.ec == true)
+                  if (state.peerMicOn == true)
                   {
                     return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 16, ClickHandlerMode.Disabled);
                   }
@@ -329,7 +329,7 @@ namespace C9StateMachine
                     return new CdtStateChange(CdtState.URing, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 17, ClickHandlerMode.Disabled);
                   }
                 }
-                else if (state.ec == true)
+                else if (state.peerMicOn == true)
                 {
                   return new CdtStateChange(CdtState.PeerInitiated, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 18, ClickHandlerMode.Disabled);
                 }
@@ -342,37 +342,37 @@ namespace C9StateMachine
               }
             }
           }
-          else if (state.eb == false && state.ec == false && state.ee == false && state.ef == false)
+          else if (state.peerConfHold == false && state.peerMicOn == false && state.selfHold == false && state.selfMicOn == false)
           {
             return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.Clear), Array.Empty<RingAction>(), 0, 20, ClickHandlerMode.Disabled);
           }
           break;
         case CdtState.Tags.UConferenceHold: // DmSomething2
-          if (state.dn == true)
+          if (state.allActivePeerNormalHold == true)
           {
-            if (state.du == true && state.dv == true && state.eb == false && state.ee == false && state.ef == false)
+            if (state.hasFarEnd == true && state.inConf == true && state.peerConfHold == false && state.selfHold == false && state.selfMicOn == false)
             {
               return new CdtStateChange(CdtState.AllHeld, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 24, ClickHandlerMode.Standard);
             }
           }
-          else if (state.du == true)
+          else if (state.hasFarEnd == true)
           {
-            if (state.dv == true && state.ee == false)
+            if (state.inConf == true && state.selfHold == false)
             {
-              if (state.eb == true)
+              if (state.peerConfHold == true)
               {
-                if (state.ef == false)
+                if (state.selfMicOn == false)
                 {
                   return new CdtStateChange(CdtState.UConferenceHold, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 22, ClickHandlerMode.Disabled);
                 }
               }
-              else if (state.ef == false)
+              else if (state.selfMicOn == false)
               {
                 return new CdtStateChange(CdtState.UBusy, Array.Empty<CdtTransitionAction>(), new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 4, 23, ClickHandlerMode.Standard);
               }
             }
           }
-          else if (state.eb == true && state.ec == true && state.ee == false && state.ef == false)
+          else if (state.peerConfHold == true && state.peerMicOn == true && state.selfHold == false && state.selfMicOn == false)
           {
             return new CdtStateChange(CdtState.Offline, new CdtTransitionAction[] { CdtTransitionAction.HsStop }, new CrAction(Cr.None, CrEvent.None, CrUcid.None), Array.Empty<RingAction>(), 0, 25, ClickHandlerMode.Disabled);
           }

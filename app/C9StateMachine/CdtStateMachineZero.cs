@@ -8,7 +8,7 @@ namespace C9StateMachine {
   [Serializable]
   public class CdtStateMachineZero {
     /// <summary>
-    /// Maps one set of preconditions to one state change. The tag of dm picks a branch, then the
+    /// Maps one set of preconditions to one state change. The tag of previousState picks a branch, then the
     /// boolean fields are tested in a fixed nested order until a rule number is reached. Any
     /// combination the tree does not accept ends in Transition(0), which yields CdtState.Invalid
     /// with rule 0. Callers should treat that result as "no transition for this input", not as a
@@ -19,1754 +19,1754 @@ namespace C9StateMachine {
       // Only tags 1, 2, 3, 4, 6, 7, 8, 9 and 11 through 21 have branches. Tags 5 and 10, zero,
       // negative tags and anything above 21 drop to the default case and give the Invalid result.
       // Adding a tag needs a new case here, or its events will be rejected silently.
-      switch (state.dm.Tag) {
-        // Under this tag, dn, dr, dt and du are tested first and pick a sub-tree; the later flags
-        // refine it. Within a sub-tree the nesting order decides precedence. For example, with du
-        // set, dw is tested before dx, so dw and dx both true gives the dw outcome.
+      switch (state.previousState.Tag) {
+        // Under this tag, allActivePeerNormalHold, gwChannel, gwMicOn and hasFarEnd are tested first and pick a sub-tree; the later flags
+        // refine it. Within a sub-tree the nesting order decides precedence. For example, with hasFarEnd
+        // set, inConfLeg1 is tested before inConfLeg2, so inConfLeg1 and inConfLeg2 both true gives the inConfLeg1 outcome.
         case 1:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  // With dw set in this sub-tree, every combination is rejected; the other flags
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  // With inConfLeg1 set in this sub-tree, every combination is rejected; the other flags
                   // are never read.
-                  if (state.dw) {
+                  if (state.inConfLeg1) {
                     return Transition(0);
                   }
-                  if (state.dx) {
-                    if (state.dy) {
-                      // Several guards require ef to be true and others to be false. A rule is
+                  if (state.inConfLeg2) {
+                    if (state.isSupervisor) {
+                      // Several guards require selfMicOn to be true and others to be false. A rule is
                       // returned only when the exact expected pattern holds, so one extra flag
                       // turns an otherwise valid input into Invalid.
-                      if (state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                      if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                         return Transition(0);
                       }
                       // Rules 175 and 195 below are among those whose fifth constructor value is
                       // non-zero (2 and 4), unlike the plain rules, which pass 0.
                       return Transition(175);
                     }
-                    if (state.dz || state.ea || !state.ec || state.ed || state.ee || !state.ef) {
+                    if (state.meConfHold || state.meTransferHold || !state.peerMicOn || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(195);
                   }
-                  if (state.dy) {
+                  if (state.isSupervisor) {
                     return Transition(0);
                   }
-                  if (state.dz) {
-                    if (state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                  if (state.meConfHold) {
+                    if (state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(85);
                   }
-                  if (state.ea || state.eb || !state.ec || state.ed) {
+                  if (state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold) {
                     return Transition(0);
                   }
-                  // ee set with ef clear is rejected, while ee and ef both set give rule 83. With
-                  // ee clear, ef chooses between rules 91 and 84, so ef is read on both paths.
-                  if (state.ee) {
-                    return state.ef ? Transition(83) : Transition(0);
+                  // selfHold set with selfMicOn clear is rejected, while selfHold and selfMicOn both set give rule 83. With
+                  // selfHold clear, selfMicOn chooses between rules 91 and 84, so selfMicOn is read on both paths.
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(83) : Transition(0);
                   }
-                  return state.ef ? Transition(91) : Transition(84);
+                  return state.selfMicOn ? Transition(91) : Transition(84);
                 }
-                // When dt is set but du is not, the same guard and rule 95 recur across several
+                // When gwMicOn is set but hasFarEnd is not, the same guard and rule 95 recur across several
                 // sub-trees. Rule 95 is therefore reachable from many flag combinations, and
                 // changing that rule changes all of them at once.
-                if (state.dw || state.dx || state.dy || !state.ef) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(95);
               }
-              if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(95);
             }
-            if (state.dt) {
-              if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(95);
             }
-            // With dn set and only du set among dr, dt and du, the outcome is rule 94 (Initiated)
-            // rather than rule 95 (Offline). This is the one spot where du alone changes the
+            // With allActivePeerNormalHold set and only hasFarEnd set among gwChannel, gwMicOn and hasFarEnd, the outcome is rule 94 (Initiated)
+            // rather than rule 95 (Offline). This is the one spot where hasFarEnd alone changes the
             // target in this sub-tree.
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.ed || state.ee || !state.ef) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(94);
             }
-            if (state.dw || state.dx || state.dy || !state.ef) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(95);
           }
-          // This is the dn-clear branch. It mirrors the dn-set branch above, but once dr, dt and
-          // du are all set it checks more flags (eb, ec, ed) and so reaches more distinct rules.
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  // dw set needs eb and ec true with every other listed flag false except ef; only
+          // This is the allActivePeerNormalHold-clear branch. It mirrors the allActivePeerNormalHold-set branch above, but once gwChannel, gwMicOn and
+          // hasFarEnd are all set it checks more flags (peerConfHold, peerMicOn, peerTransferHold) and so reaches more distinct rules.
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  // inConfLeg1 set needs peerConfHold and peerMicOn true with every other listed flag false except selfMicOn; only
                   // then is rule 185 returned.
-                  if (state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee || !state.ef) {
+                  if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(185);
                 }
-                if (state.dx) {
-                  if (state.dy) {
-                    if (state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                if (state.inConfLeg2) {
+                  if (state.isSupervisor) {
+                    if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(175);
                   }
-                  if (state.dz || state.ea || !state.ec || state.ed || state.ee || !state.ef) {
+                  if (state.meConfHold || state.meTransferHold || !state.peerMicOn || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(195);
                 }
-                if (state.dy) {
+                if (state.isSupervisor) {
                   return Transition(0);
                 }
-                // Here dz is tested before ea. With dz set, ea set is rejected at once, so a
-                // combination with both dz and ea true never reaches rule 88 further down.
-                if (state.dz) {
-                  if (state.ea) {
+                // Here meConfHold is tested before meTransferHold. With meConfHold set, meTransferHold set is rejected at once, so a
+                // combination with both meConfHold and meTransferHold true never reaches rule 88 further down.
+                if (state.meConfHold) {
+                  if (state.meTransferHold) {
                     return Transition(0);
                   }
-                  // With dz set, eb decides between rule 86 (which also requires ec) and rule 85
-                  // (which does not test ec).
-                  if (state.eb) {
-                    if (!state.ec || state.ed || state.ee || !state.ef) {
+                  // With meConfHold set, peerConfHold decides between rule 86 (which also requires peerMicOn) and rule 85
+                  // (which does not test peerMicOn).
+                  if (state.peerConfHold) {
+                    if (!state.peerMicOn || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(86);
                   }
-                  if (state.ed || state.ee || !state.ef) {
+                  if (state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(85);
                 }
-                if (state.ea) {
-                  if (state.eb || state.ed || state.ee || !state.ef) {
+                if (state.meTransferHold) {
+                  if (state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(88);
                 }
-                if (state.eb) {
-                  if (!state.ec || state.ed) {
+                if (state.peerConfHold) {
+                  if (!state.peerMicOn || state.peerTransferHold) {
                     return Transition(0);
                   }
-                  if (state.ee) {
-                    return state.ef ? Transition(81) : Transition(0);
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(81) : Transition(0);
                   }
-                  return state.ef ? Transition(92) : Transition(87);
+                  return state.selfMicOn ? Transition(92) : Transition(87);
                 }
-                // ec with ed set and ee clear chooses rule 89 or rule 90 by ef. Both ef values are
+                // peerMicOn with peerTransferHold set and selfHold clear chooses rule 89 or rule 90 by selfMicOn. Both selfMicOn values are
                 // accepted here, unlike most leaves.
-                if (state.ec) {
-                  if (state.ed) {
-                    if (state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(89) : Transition(90);
+                    return state.selfMicOn ? Transition(89) : Transition(90);
                   }
-                  if (state.ee) {
-                    return state.ef ? Transition(81) : Transition(0);
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(81) : Transition(0);
                   }
-                  return state.ef ? Transition(91) : Transition(79);
+                  return state.selfMicOn ? Transition(91) : Transition(79);
                 }
-                // By this point ea, eb and ec are all false. ed set is rejected; otherwise ee and
-                // ef choose among rules 82, 80 and 93.
-                if (state.ed) {
+                // By this point meTransferHold, peerConfHold and peerMicOn are all false. peerTransferHold set is rejected; otherwise selfHold and
+                // selfMicOn choose among rules 82, 80 and 93.
+                if (state.peerTransferHold) {
                   return Transition(0);
                 }
-                if (state.ee) {
-                  return state.ef ? Transition(82) : Transition(0);
+                if (state.selfHold) {
+                  return state.selfMicOn ? Transition(82) : Transition(0);
                 }
-                return state.ef ? Transition(93) : Transition(80);
+                return state.selfMicOn ? Transition(93) : Transition(80);
               }
-              if (state.dw || state.dx || state.dy || !state.ef) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(95);
             }
-            if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(95);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(95);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.ed || state.ee || !state.ef) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(94);
           }
-          if (state.dw || state.dx || state.dy || !state.ef) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(95);
 
-        // Under this tag, most leaves need ef false. `state.ef ? Transition(0) : ...` rejects the
-        // ef-true case outright.
+        // Under this tag, most leaves need selfMicOn false. `state.selfMicOn ? Transition(0) : ...` rejects the
+        // selfMicOn-true case outright.
         case 2:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw) {
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1) {
                     return Transition(0);
                   }
-                  if (state.dx) {
-                    if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                  if (state.inConfLeg2) {
+                    if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    // ef true is rejected, so rule 199 is taken only when ef is false.
-                    return state.ef ? Transition(0) : Transition(199);
+                    // selfMicOn true is rejected, so rule 199 is taken only when selfMicOn is false.
+                    return state.selfMicOn ? Transition(0) : Transition(199);
                   }
-                  if (state.dy || state.dz || state.ea || state.eb) {
+                  if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                     return Transition(0);
                   }
-                  if (state.ec) {
-                    if (state.ed || state.ee) {
+                  if (state.peerMicOn) {
+                    if (state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    // Here both ef values are accepted: rule 126 when ef is true, rule 125 when it
+                    // Here both selfMicOn values are accepted: rule 126 when selfMicOn is true, rule 125 when it
                     // is false.
-                    return state.ef ? Transition(126) : Transition(125);
+                    return state.selfMicOn ? Transition(126) : Transition(125);
                   }
-                  if (state.ed || state.ee || !state.ef) {
+                  if (state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(126);
                 }
-                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(129);
+                return state.selfMicOn ? Transition(0) : Transition(129);
               }
-              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(129);
+              return state.selfMicOn ? Transition(0) : Transition(129);
             }
-            if (state.dt) {
-              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(129);
+              return state.selfMicOn ? Transition(0) : Transition(129);
             }
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(128);
+              return state.selfMicOn ? Transition(0) : Transition(128);
             }
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(129);
+            return state.selfMicOn ? Transition(0) : Transition(129);
           }
-          // When dn is clear, dr, dt and du must all be set; otherwise the input is rejected
+          // When allActivePeerNormalHold is clear, gwChannel, gwMicOn and hasFarEnd must all be set; otherwise the input is rejected
           // before any other flag is read.
-          if (!state.dr || !state.dt || !state.du) {
+          if (!state.gwChannel || !state.gwMicOn || !state.hasFarEnd) {
             return Transition(0);
           }
-          // dw, dx and dy each lead to the same guard and the same rule 130. They are tested in
+          // inConfLeg1, inConfLeg2 and isSupervisor each lead to the same guard and the same rule 130. They are tested in
           // order, so only the first one set is checked.
-          if (state.dw) {
-            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+          if (state.inConfLeg1) {
+            if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(130);
+            return state.selfMicOn ? Transition(0) : Transition(130);
           }
-          if (state.dx) {
-            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+          if (state.inConfLeg2) {
+            if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(130);
+            return state.selfMicOn ? Transition(0) : Transition(130);
           }
-          if (state.dy) {
-            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+          if (state.isSupervisor) {
+            if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(130);
+            return state.selfMicOn ? Transition(0) : Transition(130);
           }
-          // If none of dw, dx or dy is set, ef true gives rule 126 whatever ec is. ec is read only
-          // when ef is false: rule 127 when ec is set, otherwise rule 130.
-          if (state.dz || state.ea || state.eb || state.ed || state.ee) {
+          // If none of inConfLeg1, inConfLeg2 or isSupervisor is set, selfMicOn true gives rule 126 whatever peerMicOn is. peerMicOn is read only
+          // when selfMicOn is false: rule 127 when peerMicOn is set, otherwise rule 130.
+          if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold) {
             return Transition(0);
           }
-          if (state.ef) {
+          if (state.selfMicOn) {
             return Transition(126);
           }
-          return state.ec ? Transition(127) : Transition(130);
+          return state.peerMicOn ? Transition(127) : Transition(130);
 
-        // Most leaves under this tag require ee and ef both true. The fall-through rules 113 and
+        // Most leaves under this tag require selfHold and selfMicOn both true. The fall-through rules 113 and
         // 114 share one long guard that rejects any other flag.
         case 3:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw) {
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1) {
                     return Transition(0);
                   }
-                  if (state.dx) {
-                    if (state.dy) {
-                      // The dy and not-dy arms use the same guard but return different rules (179
+                  if (state.inConfLeg2) {
+                    if (state.isSupervisor) {
+                      // The isSupervisor and not-isSupervisor arms use the same guard but return different rules (179
                       // and 197). Their fifth values differ (2 and 4).
-                      if (state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                      if (state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                         return Transition(0);
                       }
                       return Transition(179);
                     }
-                    if (state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                    if (state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(197);
                   }
-                  if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed) {
+                  if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold) {
                     return Transition(0);
                   }
-                  if (state.ee) {
-                    return state.ef ? Transition(109) : Transition(0);
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(109) : Transition(0);
                   }
-                  return state.ef ? Transition(111) : Transition(108);
+                  return state.selfMicOn ? Transition(111) : Transition(108);
                 }
-                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(114);
               }
-              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(114);
             }
-            if (state.dt) {
-              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(114);
             }
-            // When du is the only one set among dr, dt and du, this gives rule 113 (Initiated)
+            // When hasFarEnd is the only one set among gwChannel, gwMicOn and hasFarEnd, this gives rule 113 (Initiated)
             // instead of rule 114 (Offline), as in the other tags.
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(113);
             }
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(114);
           }
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
                   return Transition(0);
                 }
-                if (state.dx) {
-                  // Here dy must be set, which is the reverse of its sibling paths. ec must be
+                if (state.inConfLeg2) {
+                  // Here isSupervisor must be set, which is the reverse of its sibling paths. peerMicOn must be
                   // clear, where many other paths require it to be set.
-                  if (!state.dy || state.dz || state.ea || state.eb || state.ec || state.ed || !state.ee || !state.ef) {
+                  if (!state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(178);
                 }
-                if (state.dy || state.dz || state.ea || state.eb) {
+                if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed || !state.ee || !state.ef) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(110);
                 }
-                if (state.ed) {
+                if (state.peerTransferHold) {
                   return Transition(0);
                 }
-                if (state.ee) {
-                  return state.ef ? Transition(106) : Transition(0);
+                if (state.selfHold) {
+                  return state.selfMicOn ? Transition(106) : Transition(0);
                 }
-                return state.ef ? Transition(112) : Transition(107);
+                return state.selfMicOn ? Transition(112) : Transition(107);
               }
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(114);
             }
-            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(114);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(114);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(113);
           }
-          if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ed || !state.ee || !state.ef) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(114);
 
-        // This tag never reads dn, and ds is read only when dr is set. dw through eb, ed and ee
+        // This tag never reads allActivePeerNormalHold, and gwConnected is read only when gwChannel is set. inConfLeg1 through peerConfHold, peerTransferHold and selfHold
         // matter only where the code names them.
         case 4:
-          if (state.dr) {
-            // With dr and ds both set, dt and du choose between rule 61 (which also needs ee
+          if (state.gwChannel) {
+            // With gwChannel and gwConnected both set, gwMicOn and hasFarEnd choose between rule 61 (which also needs selfHold
             // clear) and rule 63.
-            if (state.ds) {
-              if (state.dt) {
-                if (state.du) {
-                  if (!state.ec || state.ee || !state.ef) {
+            if (state.gwConnected) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (!state.peerMicOn || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(61);
                 }
-                if (!state.ec || !state.ef) {
+                if (!state.peerMicOn || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(63);
               }
-              if (state.du || !state.ec || !state.ef) {
+              if (state.hasFarEnd || !state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(63);
             }
-            // With ds clear and dt and du set, ec and ef map to four outcomes: 58, 60, 59, or
+            // With gwConnected clear and gwMicOn and hasFarEnd set, peerMicOn and selfMicOn map to four outcomes: 58, 60, 59, or
             // reject. This is the only all-cases leaf under this tag.
-            if (state.dt) {
-              if (state.du) {
-                if (state.ec) {
-                  return state.ef ? Transition(58) : Transition(60);
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.peerMicOn) {
+                  return state.selfMicOn ? Transition(58) : Transition(60);
                 }
-                return state.ef ? Transition(59) : Transition(0);
+                return state.selfMicOn ? Transition(59) : Transition(0);
               }
-              if (!state.ec || !state.ef) {
+              if (!state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(63);
             }
-            if (state.du || !state.ec || !state.ef) {
+            if (state.hasFarEnd || !state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(63);
           }
-          if (state.dt) {
-            if (state.du || !state.ec || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || !state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(63);
           }
-          if (state.du) {
-            if (!state.ec || !state.ef) {
+          if (state.hasFarEnd) {
+            if (!state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(62);
           }
-          if (!state.ec || !state.ef) {
+          if (!state.peerMicOn || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(63);
 
-        // This tag never reads dn until dr, dt and du are all set with none of dw, dx, dy or dz.
-        // It then uses dn to choose between two parallel sub-trees.
+        // This tag never reads allActivePeerNormalHold until gwChannel, gwMicOn and hasFarEnd are all set with none of inConfLeg1, inConfLeg2, isSupervisor or meConfHold.
+        // It then uses allActivePeerNormalHold to choose between two parallel sub-trees.
         case 6:
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  // dw set needs dy and dz set with dx clear, the reverse of the dw pattern under
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  // inConfLeg1 set needs isSupervisor and meConfHold set with inConfLeg2 clear, the reverse of the inConfLeg1 pattern under
                   // tag 1.
-                  if (state.dx || !state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                  if (state.inConfLeg2 || !state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(171);
                 }
-                if (state.dx) {
-                  if (!state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                if (state.inConfLeg2) {
+                  if (!state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(180);
                 }
-                if (state.dy) {
+                if (state.isSupervisor) {
                   return Transition(0);
                 }
-                if (state.dz) {
-                  if (state.ea) {
+                if (state.meConfHold) {
+                  if (state.meTransferHold) {
                     return Transition(0);
                   }
-                  if (state.eb) {
-                    if (!state.ec || state.ed || state.ee || !state.ef) {
+                  if (state.peerConfHold) {
+                    if (!state.peerMicOn || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(152);
                   }
-                  if (state.ed || state.ee || !state.ef) {
+                  if (state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(151);
                 }
-                // The dn-set and dn-clear sub-trees that follow give the same rules 156 and 157
-                // for ef true. They differ only in the ef-false and ee outcomes.
-                if (state.dn) {
-                  if (state.ea || state.eb) {
+                // The allActivePeerNormalHold-set and allActivePeerNormalHold-clear sub-trees that follow give the same rules 156 and 157
+                // for selfMicOn true. They differ only in the selfMicOn-false and selfHold outcomes.
+                if (state.allActivePeerNormalHold) {
+                  if (state.meTransferHold || state.peerConfHold) {
                     return Transition(0);
                   }
-                  if (state.ec) {
-                    if (state.ed) {
+                  if (state.peerMicOn) {
+                    if (state.peerTransferHold) {
                       return Transition(0);
                     }
-                    if (state.ee) {
-                      return state.ef ? Transition(155) : Transition(0);
+                    if (state.selfHold) {
+                      return state.selfMicOn ? Transition(155) : Transition(0);
                     }
-                    return state.ef ? Transition(156) : Transition(160);
+                    return state.selfMicOn ? Transition(156) : Transition(160);
                   }
-                  if (state.ed || state.ee || !state.ef) {
+                  if (state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(157);
                 }
-                if (state.ea || state.eb) {
+                if (state.meTransferHold || state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
                     return Transition(0);
                   }
-                  if (state.ee) {
-                    return state.ef ? Transition(153) : Transition(0);
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(153) : Transition(0);
                   }
-                  return state.ef ? Transition(156) : Transition(159);
+                  return state.selfMicOn ? Transition(156) : Transition(159);
                 }
-                if (state.ed) {
+                if (state.peerTransferHold) {
                   return Transition(0);
                 }
-                if (state.ee) {
-                  return state.ef ? Transition(154) : Transition(0);
+                if (state.selfHold) {
+                  return state.selfMicOn ? Transition(154) : Transition(0);
                 }
-                return state.ef ? Transition(157) : Transition(158);
+                return state.selfMicOn ? Transition(157) : Transition(158);
               }
-              // The fall-through guards under this tag require dz to be set (!state.dz rejects),
+              // The fall-through guards under this tag require meConfHold to be set (!state.meConfHold rejects),
               // which is the opposite of most other tags.
-              if (state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(162);
             }
-            if (state.du || state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(162);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(162);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(161);
           }
-          if (state.dw || state.dx || state.dy || !state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(162);
 
-        // Under this tag every accepted rule except 14 needs ef false. dn set short-circuits
-        // everything else and needs only du and ec clear.
+        // Under this tag every accepted rule except 14 needs selfMicOn false. allActivePeerNormalHold set short-circuits
+        // everything else and needs only hasFarEnd and peerMicOn clear.
         case 7:
-          if (state.dn) {
-            if (state.du || state.ec) {
+          if (state.allActivePeerNormalHold) {
+            if (state.hasFarEnd || state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(18);
+            return state.selfMicOn ? Transition(0) : Transition(18);
           }
-          if (state.dr) {
-            // ds is read only when dr is set and before dt, so ds overrides dt on this path.
-            if (state.ds) {
-              if (state.du || state.ec) {
+          if (state.gwChannel) {
+            // gwConnected is read only when gwChannel is set and before gwMicOn, so gwConnected overrides gwMicOn on this path.
+            if (state.gwConnected) {
+              if (state.hasFarEnd || state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(18);
+              return state.selfMicOn ? Transition(0) : Transition(18);
             }
-            if (state.dt) {
-              if (state.du) {
-                if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(16);
+                return state.selfMicOn ? Transition(0) : Transition(16);
               }
-              if (state.ec) {
+              if (state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(18);
+              return state.selfMicOn ? Transition(0) : Transition(18);
             }
-            if (state.du) {
-              if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd) {
+              if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(15);
+              return state.selfMicOn ? Transition(0) : Transition(15);
             }
-            if (state.ec) {
+            if (state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(18);
+            return state.selfMicOn ? Transition(0) : Transition(18);
           }
-          if (state.dt) {
-            if (state.du || state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(18);
+            return state.selfMicOn ? Transition(0) : Transition(18);
           }
-          if (state.du) {
-            if (state.dz || state.ea || state.eb) {
+          if (state.hasFarEnd) {
+            if (state.meConfHold || state.meTransferHold || state.peerConfHold) {
               return Transition(0);
             }
-            if (state.ec) {
-              if (state.ed || state.ee) {
+            if (state.peerMicOn) {
+              if (state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(17);
+              return state.selfMicOn ? Transition(0) : Transition(17);
             }
-            if (state.ed || state.ee) {
+            if (state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            // Only with dn, dr and dt clear and du set does ef true give a valid rule (14,
-            // Initiated, which starts a call reference and creates the UCID). ef false gives rule
+            // Only with allActivePeerNormalHold, gwChannel and gwMicOn clear and hasFarEnd set does selfMicOn true give a valid rule (14,
+            // Initiated, which starts a call reference and creates the UCID). selfMicOn false gives rule
             // 13.
-            return state.ef ? Transition(14) : Transition(13);
+            return state.selfMicOn ? Transition(14) : Transition(13);
           }
-          if (state.ec) {
+          if (state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(18);
+          return state.selfMicOn ? Transition(0) : Transition(18);
 
-        // Tag 8 accepts mostly combinations where ee and ef are both true. With dn set, dr, dt and
-        // du must all be set.
+        // Tag 8 accepts mostly combinations where selfHold and selfMicOn are both true. With allActivePeerNormalHold set, gwChannel, gwMicOn and
+        // hasFarEnd must all be set.
         case 8:
-          if (state.dn) {
-            if (!state.dr || !state.dt || !state.du) {
+          if (state.allActivePeerNormalHold) {
+            if (!state.gwChannel || !state.gwMicOn || !state.hasFarEnd) {
               return Transition(0);
             }
-            if (state.dw) {
-              // dw set with dn set gives rule 188, but only when eb and ec are both set.
-              if (state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+            if (state.inConfLeg1) {
+              // inConfLeg1 set with allActivePeerNormalHold set gives rule 188, but only when peerConfHold and peerMicOn are both set.
+              if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(188);
             }
-            if (state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+            if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(119);
           }
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  if (state.dx || state.dy || state.dz || state.ea || !state.eb) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold) {
                     return Transition(0);
                   }
-                  // Both arms need ed clear and ee and ef set. ec only chooses between rules 190
+                  // Both arms need peerTransferHold clear and selfHold and selfMicOn set. peerMicOn only chooses between rules 190
                   // and 189.
-                  if (state.ec) {
-                    if (state.ed || !state.ee || !state.ef) {
+                  if (state.peerMicOn) {
+                    if (state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(190);
                   }
-                  if (state.ed || !state.ee || !state.ef) {
+                  if (state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(189);
                 }
-                if (state.dx) {
-                  if (state.dy) {
-                    if (state.dz || state.ea || state.eb || !state.ec || state.ed || !state.ee || !state.ef) {
+                if (state.inConfLeg2) {
+                  if (state.isSupervisor) {
+                    if (state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(177);
                   }
-                  if (state.dz || state.ea || !state.ec || state.ed || !state.ee || !state.ef) {
+                  if (state.meConfHold || state.meTransferHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(196);
                 }
-                if (state.dy || state.dz || state.ea) {
+                if (state.isSupervisor || state.meConfHold || state.meTransferHold) {
                   return Transition(0);
                 }
-                // With ec set and ee clear, rules 121, 118 and 117 follow. ef true gives 121
-                // whether or not eb is set; ef false uses eb to pick 118 or 117.
-                if (state.ec) {
-                  if (state.ed) {
+                // With peerMicOn set and selfHold clear, rules 121, 118 and 117 follow. selfMicOn true gives 121
+                // whether or not peerConfHold is set; selfMicOn false uses peerConfHold to pick 118 or 117.
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
                     return Transition(0);
                   }
-                  if (state.ee) {
-                    return state.ef ? Transition(116) : Transition(0);
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(116) : Transition(0);
                   }
-                  if (state.eb) {
-                    return state.ef ? Transition(121) : Transition(118);
+                  if (state.peerConfHold) {
+                    return state.selfMicOn ? Transition(121) : Transition(118);
                   }
-                  return state.ef ? Transition(121) : Transition(117);
+                  return state.selfMicOn ? Transition(121) : Transition(117);
                 }
-                if (state.eb || state.ed || !state.ee || !state.ef) {
+                if (state.peerConfHold || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(120);
               }
-              // Unlike tags 1 to 6, the fall-through guard here does not test dz, ea, ec or ed, so
+              // Unlike tags 1 to 6, the fall-through guard here does not test meConfHold, meTransferHold, peerMicOn or peerTransferHold, so
               // those flags are ignored on these paths.
-              if (state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerConfHold || !state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(123);
             }
-            if (state.du || state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerConfHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(123);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerConfHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(123);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.ec || state.ed || !state.ee || !state.ef) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerMicOn || state.peerTransferHold || !state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(122);
           }
-          if (state.dw || state.dx || state.dy || state.eb || !state.ee || !state.ef) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerConfHold || !state.selfHold || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(123);
 
-        // Tag 9 reads only dr, dt, du, ec and ef. All other preconditions have no effect on its
+        // Tag 9 reads only gwChannel, gwMicOn, hasFarEnd, peerMicOn and selfMicOn. All other preconditions have no effect on its
         // result.
         case 9:
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du || state.ec || !state.ef) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd || state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(25);
             }
-            if (state.du) {
-              if (state.ec || !state.ef) {
+            if (state.hasFarEnd) {
+              if (state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(21);
             }
-            if (state.ec || !state.ef) {
+            if (state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(25);
           }
-          if (state.dt) {
-            if (state.du || state.ec || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(25);
           }
-          // This is the only place under tag 9 that accepts ec set or ef false. Here all four
+          // This is the only place under tag 9 that accepts peerMicOn set or selfMicOn false. Here all four
           // combinations map to rules 22, 23, 20 and 24.
-          if (state.du) {
-            if (state.ec) {
-              return state.ef ? Transition(23) : Transition(22);
+          if (state.hasFarEnd) {
+            if (state.peerMicOn) {
+              return state.selfMicOn ? Transition(23) : Transition(22);
             }
-            return state.ef ? Transition(24) : Transition(20);
+            return state.selfMicOn ? Transition(24) : Transition(20);
           }
-          if (state.ec || !state.ef) {
+          if (state.peerMicOn || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(25);
 
-        // Tag 11 reads dn, dw, dx and dy only on the single path that leads to rule 176.
+        // Tag 11 reads allActivePeerNormalHold, inConfLeg1, inConfLeg2 and isSupervisor only on the single path that leads to rule 176.
         case 11:
-          if (state.dr) {
-            if (state.ds) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.ec) {
-                    // Rule 176 needs an exact pattern: dx and dy set, dn and dw clear, ef set. It
+          if (state.gwChannel) {
+            if (state.gwConnected) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.peerMicOn) {
+                    // Rule 176 needs an exact pattern: inConfLeg2 and isSupervisor set, allActivePeerNormalHold and inConfLeg1 clear, selfMicOn set. It
                     // is the only rule whose ring list has two entries, played in array order.
-                    if (state.dn || state.dw || !state.dx || !state.dy || state.dz || state.ea || state.eb || state.ed || state.ee || !state.ef) {
+                    if (state.allActivePeerNormalHold || state.inConfLeg1 || !state.inConfLeg2 || !state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                       return Transition(0);
                     }
                     return Transition(176);
                   }
-                  if (state.ee || !state.ef) {
+                  if (state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(54);
                 }
-                if (state.ec || !state.ef) {
+                if (state.peerMicOn || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(56);
               }
-              if (state.du || state.ec || !state.ef) {
+              if (state.hasFarEnd || state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(56);
             }
-            if (state.dt) {
-              // With ds clear and dt and du set, ec set with ef clear is rejected. The other three
+            if (state.gwMicOn) {
+              // With gwConnected clear and gwMicOn and hasFarEnd set, peerMicOn set with selfMicOn clear is rejected. The other three
               // combinations map to rules 52, 51 and 53.
-              if (state.du) {
-                if (state.ec) {
-                  return state.ef ? Transition(52) : Transition(0);
+              if (state.hasFarEnd) {
+                if (state.peerMicOn) {
+                  return state.selfMicOn ? Transition(52) : Transition(0);
                 }
-                return state.ef ? Transition(51) : Transition(53);
+                return state.selfMicOn ? Transition(51) : Transition(53);
               }
-              if (state.ec || !state.ef) {
+              if (state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(56);
             }
-            if (state.du || state.ec || !state.ef) {
+            if (state.hasFarEnd || state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(56);
           }
-          if (state.dt) {
-            if (state.du || state.ec || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(56);
           }
-          if (state.du) {
-            if (state.ec || !state.ef) {
+          if (state.hasFarEnd) {
+            if (state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(55);
           }
-          if (state.ec || !state.ef) {
+          if (state.peerMicOn || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(56);
 
-        // Tag 12 mirrors tag 6 in shape, with ea taking the role that dz plays there. Its
-        // fall-through guards require ea set.
+        // Tag 12 mirrors tag 6 in shape, with meTransferHold taking the role that meConfHold plays there. Its
+        // fall-through guards require meTransferHold set.
         case 12:
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  if (state.dx || !state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  if (state.inConfLeg2 || !state.isSupervisor || state.meConfHold || !state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(173);
                 }
-                if (state.dx || state.dy || state.dz) {
+                if (state.inConfLeg2 || state.isSupervisor || state.meConfHold) {
                   return Transition(0);
                 }
-                if (state.ea) {
-                  if (state.eb || state.ed || state.ee || !state.ef) {
+                if (state.meTransferHold) {
+                  if (state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(132);
                 }
-                // With dn set, ec clear and ef true gives rule 136; with dn clear, the same case
-                // splits on ee into rules 134 and 136.
-                if (state.dn) {
-                  if (state.eb) {
+                // With allActivePeerNormalHold set, peerMicOn clear and selfMicOn true gives rule 136; with allActivePeerNormalHold clear, the same case
+                // splits on selfHold into rules 134 and 136.
+                if (state.allActivePeerNormalHold) {
+                  if (state.peerConfHold) {
                     return Transition(0);
                   }
-                  if (state.ec) {
-                    if (state.ed) {
+                  if (state.peerMicOn) {
+                    if (state.peerTransferHold) {
                       return Transition(0);
                     }
-                    if (state.ee) {
-                      return state.ef ? Transition(135) : Transition(0);
+                    if (state.selfHold) {
+                      return state.selfMicOn ? Transition(135) : Transition(0);
                     }
-                    return state.ef ? Transition(136) : Transition(139);
+                    return state.selfMicOn ? Transition(136) : Transition(139);
                   }
-                  if (state.ed || state.ee || !state.ef) {
+                  if (state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                     return Transition(0);
                   }
                   return Transition(136);
                 }
-                if (state.eb) {
+                if (state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
                     return Transition(0);
                   }
-                  if (state.ee) {
-                    return state.ef ? Transition(133) : Transition(0);
+                  if (state.selfHold) {
+                    return state.selfMicOn ? Transition(133) : Transition(0);
                   }
-                  return state.ef ? Transition(136) : Transition(138);
+                  return state.selfMicOn ? Transition(136) : Transition(138);
                 }
-                if (state.ed) {
+                if (state.peerTransferHold) {
                   return Transition(0);
                 }
-                if (state.ee) {
-                  return state.ef ? Transition(134) : Transition(0);
+                if (state.selfHold) {
+                  return state.selfMicOn ? Transition(134) : Transition(0);
                 }
-                return state.ef ? Transition(136) : Transition(137);
+                return state.selfMicOn ? Transition(136) : Transition(137);
               }
-              if (state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || !state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(141);
             }
-            if (state.du || state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || !state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(141);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || !state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(141);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || !state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(140);
           }
-          if (state.dw || state.dx || state.dy || state.dz || !state.ea || state.eb || state.ed || state.ee || !state.ef) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || !state.meTransferHold || state.peerConfHold || state.peerTransferHold || state.selfHold || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(141);
 
-        // Tag 13 is the densest tag. Under it, every accepted rule needs ef false except the
-        // dy-based rule-11 leaves, which never read ef.
+        // Tag 13 is the densest tag. Under it, every accepted rule needs selfMicOn false except the
+        // isSupervisor-based rule-11 leaves, which never read selfMicOn.
         case 13:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw) {
-                    if (state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1) {
+                    if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(184);
+                    return state.selfMicOn ? Transition(0) : Transition(184);
                   }
-                  if (state.dx) {
-                    if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                  if (state.inConfLeg2) {
+                    if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(194);
+                    return state.selfMicOn ? Transition(0) : Transition(194);
                   }
-                  if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                  if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(2);
+                  return state.selfMicOn ? Transition(0) : Transition(2);
                 }
-                if (state.dw || state.dx) {
+                if (state.inConfLeg1 || state.inConfLeg2) {
                   return Transition(0);
                 }
-                // dy alone decides here: when it is set the input is rejected, otherwise rule 11
-                // applies. No flag after dy is checked, so ec, ee and ef have no effect on this
+                // isSupervisor alone decides here: when it is set the input is rejected, otherwise rule 11
+                // applies. No flag after isSupervisor is checked, so peerMicOn, selfHold and selfMicOn have no effect on this
                 // result.
-                return state.dy ? Transition(0) : Transition(11);
+                return state.isSupervisor ? Transition(0) : Transition(11);
               }
-              if (state.du || state.dw || state.dx) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2) {
                 return Transition(0);
               }
-              return state.dy ? Transition(0) : Transition(11);
+              return state.isSupervisor ? Transition(0) : Transition(11);
             }
-            if (state.du || state.dw || state.dx) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2) {
               return Transition(0);
             }
-            return state.dy ? Transition(0) : Transition(11);
+            return state.isSupervisor ? Transition(0) : Transition(11);
           }
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  if (state.dx || state.dy || state.dz || state.ea) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold) {
                     return Transition(0);
                   }
-                  if (state.eb) {
-                    if (!state.ec || state.ed || state.ee) {
+                  if (state.peerConfHold) {
+                    if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(183);
+                    return state.selfMicOn ? Transition(0) : Transition(183);
                   }
-                  if (!state.ec || state.ed || state.ee) {
+                  if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(182);
+                  return state.selfMicOn ? Transition(0) : Transition(182);
                 }
-                if (state.dx) {
-                  if (state.dy || state.dz || state.ea) {
+                if (state.inConfLeg2) {
+                  if (state.isSupervisor || state.meConfHold || state.meTransferHold) {
                     return Transition(0);
                   }
-                  if (state.eb) {
-                    if (!state.ec || state.ed || state.ee) {
+                  if (state.peerConfHold) {
+                    if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(193);
+                    return state.selfMicOn ? Transition(0) : Transition(193);
                   }
-                  if (!state.ec || state.ed || state.ee) {
+                  if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(192);
+                  return state.selfMicOn ? Transition(0) : Transition(192);
                 }
-                if (state.dy || state.dz || state.ea) {
+                if (state.isSupervisor || state.meConfHold || state.meTransferHold) {
                   return Transition(0);
                 }
-                if (state.eb) {
-                  if (!state.ec || state.ed || state.ee) {
+                if (state.peerConfHold) {
+                  if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(3);
+                  return state.selfMicOn ? Transition(0) : Transition(3);
                 }
-                if (state.ec) {
-                  if (state.ed) {
-                    if (state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(4);
+                    return state.selfMicOn ? Transition(0) : Transition(4);
                   }
-                  // ds is read only deep inside this path. It picks rule 9 over rule 8 and, just
-                  // below, rejects the ec-clear case before rule 10.
-                  if (state.ds) {
-                    if (state.ee) {
+                  // gwConnected is read only deep inside this path. It picks rule 9 over rule 8 and, just
+                  // below, rejects the peerMicOn-clear case before rule 10.
+                  if (state.gwConnected) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(9);
+                    return state.selfMicOn ? Transition(0) : Transition(9);
                   }
-                  if (state.ee) {
+                  if (state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(8);
+                  return state.selfMicOn ? Transition(0) : Transition(8);
                 }
-                if (state.ds || state.ed || state.ee) {
+                if (state.gwConnected || state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(10);
+                return state.selfMicOn ? Transition(0) : Transition(10);
               }
-              if (state.dw || state.dx) {
+              if (state.inConfLeg1 || state.inConfLeg2) {
                 return Transition(0);
               }
-              return state.dy ? Transition(0) : Transition(11);
+              return state.isSupervisor ? Transition(0) : Transition(11);
             }
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(7);
+              return state.selfMicOn ? Transition(0) : Transition(7);
             }
-            if (state.dw || state.dx) {
+            if (state.inConfLeg1 || state.inConfLeg2) {
               return Transition(0);
             }
-            return state.dy ? Transition(0) : Transition(11);
+            return state.isSupervisor ? Transition(0) : Transition(11);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2) {
               return Transition(0);
             }
-            return state.dy ? Transition(0) : Transition(11);
+            return state.isSupervisor ? Transition(0) : Transition(11);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
               return Transition(0);
             }
-            if (state.ec) {
-              if (state.ed || state.ee) {
+            if (state.peerMicOn) {
+              if (state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(6);
+              return state.selfMicOn ? Transition(0) : Transition(6);
             }
-            if (state.ed || state.ee) {
+            if (state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(5);
+            return state.selfMicOn ? Transition(0) : Transition(5);
           }
-          if (state.dw || state.dx) {
+          if (state.inConfLeg1 || state.inConfLeg2) {
             return Transition(0);
           }
-          return state.dy ? Transition(0) : Transition(11);
+          return state.isSupervisor ? Transition(0) : Transition(11);
 
-        // Tag 14 reads only dr, dt, du, ec and ef. Apart from rule 30, every accepted rule needs
-        // ef false.
+        // Tag 14 reads only gwChannel, gwMicOn, hasFarEnd, peerMicOn and selfMicOn. Apart from rule 30, every accepted rule needs
+        // selfMicOn false.
         case 14:
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du || !state.ec) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(31);
+              return state.selfMicOn ? Transition(0) : Transition(31);
             }
-            if (state.du) {
-              if (!state.ec) {
+            if (state.hasFarEnd) {
+              if (!state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(29);
+              return state.selfMicOn ? Transition(0) : Transition(29);
             }
-            if (!state.ec) {
+            if (!state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(31);
+            return state.selfMicOn ? Transition(0) : Transition(31);
           }
-          if (state.dt) {
-            if (state.du || !state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(31);
+            return state.selfMicOn ? Transition(0) : Transition(31);
           }
-          if (state.du) {
-            // The only tag-14 leaf that accepts ef true is rule 30: ec set gives 30 or 27, and ec
-            // clear gives 28 only when ef is false.
-            if (state.ec) {
-              return state.ef ? Transition(30) : Transition(27);
+          if (state.hasFarEnd) {
+            // The only tag-14 leaf that accepts selfMicOn true is rule 30: peerMicOn set gives 30 or 27, and peerMicOn
+            // clear gives 28 only when selfMicOn is false.
+            if (state.peerMicOn) {
+              return state.selfMicOn ? Transition(30) : Transition(27);
             }
-            return state.ef ? Transition(0) : Transition(28);
+            return state.selfMicOn ? Transition(0) : Transition(28);
           }
-          if (!state.ec) {
+          if (!state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(31);
+          return state.selfMicOn ? Transition(0) : Transition(31);
 
-        // Tag 15 checks dn first, so dn set ignores dr, dt and ds entirely.
+        // Tag 15 checks allActivePeerNormalHold first, so allActivePeerNormalHold set ignores gwChannel, gwMicOn and gwConnected entirely.
         case 15:
-          if (state.dn) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+          if (state.allActivePeerNormalHold) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(49);
+            return state.selfMicOn ? Transition(0) : Transition(49);
           }
-          if (state.dr) {
-            if (state.dt) {
-              // With dr and dt set, ds picks between rule 43 and rule 47 for the du-and-ec case.
-              // Both share rule 48 when ec is clear.
-              if (state.ds) {
-                if (state.du) {
-                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              // With gwChannel and gwMicOn set, gwConnected picks between rule 43 and rule 47 for the hasFarEnd-and-peerMicOn case.
+              // Both share rule 48 when peerMicOn is clear.
+              if (state.gwConnected) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                     return Transition(0);
                   }
-                  if (state.ec) {
-                    if (state.ed || state.ee) {
+                  if (state.peerMicOn) {
+                    if (state.peerTransferHold || state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(43);
+                    return state.selfMicOn ? Transition(0) : Transition(43);
                   }
-                  if (state.ed || state.ee) {
+                  if (state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(48);
+                  return state.selfMicOn ? Transition(0) : Transition(48);
                 }
-                if (state.dw || state.dx || state.dy || !state.ec) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(49);
+                return state.selfMicOn ? Transition(0) : Transition(49);
               }
-              if (state.du) {
-                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed || state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(47);
+                  return state.selfMicOn ? Transition(0) : Transition(47);
                 }
-                if (state.ed || state.ee) {
+                if (state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(48);
+                return state.selfMicOn ? Transition(0) : Transition(48);
               }
-              if (state.dw || state.dx || state.dy || !state.ec) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(49);
+              return state.selfMicOn ? Transition(0) : Transition(49);
             }
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                 return Transition(0);
               }
-              if (state.ec) {
-                if (state.ed || state.ee) {
+              if (state.peerMicOn) {
+                if (state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(42);
+                return state.selfMicOn ? Transition(0) : Transition(42);
               }
-              if (state.ed || state.ee) {
+              if (state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(45);
+              return state.selfMicOn ? Transition(0) : Transition(45);
             }
-            if (state.dw || state.dx || state.dy || !state.ec) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(49);
+            return state.selfMicOn ? Transition(0) : Transition(49);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(49);
+            return state.selfMicOn ? Transition(0) : Transition(49);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
               return Transition(0);
             }
-            if (state.ec) {
-              if (state.ed || state.ee) {
+            if (state.peerMicOn) {
+              if (state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(46);
+              return state.selfMicOn ? Transition(0) : Transition(46);
             }
-            if (state.ed || state.ee) {
+            if (state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(44);
+            return state.selfMicOn ? Transition(0) : Transition(44);
           }
-          if (state.dw || state.dx || state.dy || !state.ec) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(49);
+          return state.selfMicOn ? Transition(0) : Transition(49);
 
         // Tag 16 follows the same layout as tag 15. It differs in the rules returned and in
-        // requiring ec on the ds-set du path.
+        // requiring peerMicOn on the gwConnected-set hasFarEnd path.
         case 16:
-          if (state.dn) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+          if (state.allActivePeerNormalHold) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(70);
+            return state.selfMicOn ? Transition(0) : Transition(70);
           }
-          if (state.dr) {
-            if (state.ds) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+          if (state.gwChannel) {
+            if (state.gwConnected) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(68);
+                  return state.selfMicOn ? Transition(0) : Transition(68);
                 }
-                if (state.dw || state.dx || state.dy || !state.ec) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(70);
+                return state.selfMicOn ? Transition(0) : Transition(70);
               }
-              if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(70);
+              return state.selfMicOn ? Transition(0) : Transition(70);
             }
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed || state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  // This is the one tag-16 leaf that accepts ef true: it gives rule 66, which
+                  // This is the one tag-16 leaf that accepts selfMicOn true: it gives rule 66, which
                   // starts a call reference.
-                  return state.ef ? Transition(66) : Transition(65);
+                  return state.selfMicOn ? Transition(66) : Transition(65);
                 }
-                if (state.ed || state.ee) {
+                if (state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(67);
+                return state.selfMicOn ? Transition(0) : Transition(67);
               }
-              if (state.dw || state.dx || state.dy || !state.ec) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(70);
+              return state.selfMicOn ? Transition(0) : Transition(70);
             }
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(70);
+            return state.selfMicOn ? Transition(0) : Transition(70);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(70);
+            return state.selfMicOn ? Transition(0) : Transition(70);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(69);
+            return state.selfMicOn ? Transition(0) : Transition(69);
           }
-          if (state.dw || state.dx || state.dy || !state.ec) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(70);
+          return state.selfMicOn ? Transition(0) : Transition(70);
 
-        // With dn set, tag 17 accepts the du path only when ef is false, and the fall-through
-        // paths only when ef is true.
+        // With allActivePeerNormalHold set, tag 17 accepts the hasFarEnd path only when selfMicOn is false, and the fall-through
+        // paths only when selfMicOn is true.
         case 17:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.ec || state.ee) {
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerMicOn || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(39);
+                  return state.selfMicOn ? Transition(0) : Transition(39);
                 }
-                if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(40);
               }
-              if (state.du || state.dw || state.dx || state.dy || state.ec || !state.ef) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(40);
             }
-            if (state.du || state.dw || state.dx || state.dy || state.ec || !state.ef) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(40);
           }
-          if (state.dr) {
-            if (state.dt) {
-              // The ds-set and ds-clear arms are identical except for the final ef-true rule (34
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              // The gwConnected-set and gwConnected-clear arms are identical except for the final selfMicOn-true rule (34
               // versus 38).
-              if (state.ds) {
-                if (state.du) {
-                  if (state.dw || state.dx || state.dy || state.dz || state.ea) {
+              if (state.gwConnected) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold) {
                     return Transition(0);
                   }
-                  if (state.eb) {
-                    if (state.ec || state.ee) {
+                  if (state.peerConfHold) {
+                    if (state.peerMicOn || state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(39);
+                    return state.selfMicOn ? Transition(0) : Transition(39);
                   }
-                  if (state.ec) {
+                  if (state.peerMicOn) {
                     return Transition(0);
                   }
-                  if (state.ed) {
-                    if (state.ee) {
+                  if (state.peerTransferHold) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(39);
+                    return state.selfMicOn ? Transition(0) : Transition(39);
                   }
-                  if (state.ee) {
+                  if (state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(34) : Transition(39);
+                  return state.selfMicOn ? Transition(34) : Transition(39);
                 }
-                if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
                   return Transition(0);
                 }
                 return Transition(40);
               }
-              if (state.du) {
-                if (state.dw || state.dx || state.dy || state.dz || state.ea) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold) {
                   return Transition(0);
                 }
-                if (state.eb) {
-                  if (state.ec || state.ee) {
+                if (state.peerConfHold) {
+                  if (state.peerMicOn || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(39);
+                  return state.selfMicOn ? Transition(0) : Transition(39);
                 }
-                if (state.ec) {
+                if (state.peerMicOn) {
                   return Transition(0);
                 }
-                if (state.ed) {
-                  if (state.ee) {
+                if (state.peerTransferHold) {
+                  if (state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(39);
+                  return state.selfMicOn ? Transition(0) : Transition(39);
                 }
-                if (state.ee) {
+                if (state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(38) : Transition(39);
+                return state.selfMicOn ? Transition(38) : Transition(39);
               }
-              if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
                 return Transition(0);
               }
               return Transition(40);
             }
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(33) : Transition(36);
+              return state.selfMicOn ? Transition(33) : Transition(36);
             }
-            if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(40);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || state.ec || !state.ef) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
               return Transition(0);
             }
             return Transition(40);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(37) : Transition(35);
+            return state.selfMicOn ? Transition(37) : Transition(35);
           }
-          if (state.dw || state.dx || state.dy || state.ec || !state.ef) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.peerMicOn || !state.selfMicOn) {
             return Transition(0);
           }
           return Transition(40);
 
-        // Under tag 18, every accepted rule except 98 needs ef false.
+        // Under tag 18, every accepted rule except 98 needs selfMicOn false.
         case 18:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(99);
+                  return state.selfMicOn ? Transition(0) : Transition(99);
                 }
-                if (state.dw || state.dx || state.dy || !state.ec) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(104);
+                return state.selfMicOn ? Transition(0) : Transition(104);
               }
-              if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(104);
+              return state.selfMicOn ? Transition(0) : Transition(104);
             }
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(104);
+            return state.selfMicOn ? Transition(0) : Transition(104);
           }
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
                   return Transition(0);
                 }
-                if (state.dx) {
-                  if (state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+                if (state.inConfLeg2) {
+                  if (state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(198);
+                  return state.selfMicOn ? Transition(0) : Transition(198);
                 }
-                if (state.dy || state.dz || state.ea) {
+                if (state.isSupervisor || state.meConfHold || state.meTransferHold) {
                   return Transition(0);
                 }
-                if (state.eb) {
-                  if (!state.ec || state.ed || state.ee) {
+                if (state.peerConfHold) {
+                  if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(100);
+                  return state.selfMicOn ? Transition(0) : Transition(100);
                 }
-                if (state.ec) {
-                  if (state.ed) {
-                    if (state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(101);
+                    return state.selfMicOn ? Transition(0) : Transition(101);
                   }
-                  if (state.ee) {
+                  if (state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(98) : Transition(97);
+                  return state.selfMicOn ? Transition(98) : Transition(97);
                 }
-                if (state.ed || state.ee) {
+                if (state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(102);
+                return state.selfMicOn ? Transition(0) : Transition(102);
               }
-              if (state.dw || state.dx || state.dy || !state.ec) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(104);
+              return state.selfMicOn ? Transition(0) : Transition(104);
             }
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(104);
+            return state.selfMicOn ? Transition(0) : Transition(104);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(104);
+            return state.selfMicOn ? Transition(0) : Transition(104);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(103);
+            return state.selfMicOn ? Transition(0) : Transition(103);
           }
-          if (state.dw || state.dx || state.dy || !state.ec) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(104);
+          return state.selfMicOn ? Transition(0) : Transition(104);
 
-        // Tag 19's fall-through guards require eb and ec both set, with everything else except ef
+        // Tag 19's fall-through guards require peerConfHold and peerMicOn both set, with everything else except selfMicOn
         // clear.
         case 19:
-          if (state.dn) {
-            if (state.dr) {
-              if (state.dt) {
-                if (state.du) {
-                  if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || state.ed || state.ee) {
+          if (state.allActivePeerNormalHold) {
+            if (state.gwChannel) {
+              if (state.gwMicOn) {
+                if (state.hasFarEnd) {
+                  if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(166);
+                  return state.selfMicOn ? Transition(0) : Transition(166);
                 }
-                if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(169);
+                return state.selfMicOn ? Transition(0) : Transition(169);
               }
-              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(169);
+              return state.selfMicOn ? Transition(0) : Transition(169);
             }
-            if (state.dt) {
-              if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(169);
+              return state.selfMicOn ? Transition(0) : Transition(169);
             }
-            if (state.du) {
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(168);
+              return state.selfMicOn ? Transition(0) : Transition(168);
             }
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(169);
+            return state.selfMicOn ? Transition(0) : Transition(169);
           }
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  if (state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(186);
+                  return state.selfMicOn ? Transition(0) : Transition(186);
                 }
-                if (state.dx) {
-                  if (state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+                if (state.inConfLeg2) {
+                  if (state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(200);
+                  return state.selfMicOn ? Transition(0) : Transition(200);
                 }
-                if (state.dy || state.dz || state.ea) {
+                if (state.isSupervisor || state.meConfHold || state.meTransferHold) {
                   return Transition(0);
                 }
-                if (state.eb) {
-                  if (!state.ec || state.ed || state.ee) {
+                if (state.peerConfHold) {
+                  if (!state.peerMicOn || state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(164);
+                  return state.selfMicOn ? Transition(0) : Transition(164);
                 }
-                if (state.ec) {
-                  if (state.ed || state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(165);
+                  return state.selfMicOn ? Transition(0) : Transition(165);
                 }
-                if (state.ed || state.ee) {
+                if (state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(167);
+                return state.selfMicOn ? Transition(0) : Transition(167);
               }
-              if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(169);
+              return state.selfMicOn ? Transition(0) : Transition(169);
             }
-            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(169);
+            return state.selfMicOn ? Transition(0) : Transition(169);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(169);
+            return state.selfMicOn ? Transition(0) : Transition(169);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(168);
+            return state.selfMicOn ? Transition(0) : Transition(168);
           }
-          if (state.dw || state.dx || state.dy || state.dz || state.ea || !state.eb || !state.ec || state.ed || state.ee) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || !state.peerConfHold || !state.peerMicOn || state.peerTransferHold || state.selfHold) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(169);
+          return state.selfMicOn ? Transition(0) : Transition(169);
 
-        // Tag 20 checks dn first. Under dr, dt is tested before ds, so with dt set the ds flag is
+        // Tag 20 checks allActivePeerNormalHold first. Under gwChannel, gwMicOn is tested before gwConnected, so with gwMicOn set the gwConnected flag is
         // never read.
         case 20:
-          if (state.dn) {
-            if (state.du || state.ec) {
+          if (state.allActivePeerNormalHold) {
+            if (state.hasFarEnd || state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(77);
+            return state.selfMicOn ? Transition(0) : Transition(77);
           }
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dz || state.ea || state.eb) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.meConfHold || state.meTransferHold || state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed || state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(76);
+                  return state.selfMicOn ? Transition(0) : Transition(76);
                 }
-                if (state.ed || state.ee) {
+                if (state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                // This is the only tag-20 leaf where ef true is accepted: it gives rule 75, which
+                // This is the only tag-20 leaf where selfMicOn true is accepted: it gives rule 75, which
                 // starts a call reference and creates the UCID.
-                return state.ef ? Transition(75) : Transition(72);
+                return state.selfMicOn ? Transition(75) : Transition(72);
               }
-              if (state.ec) {
+              if (state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(77);
+              return state.selfMicOn ? Transition(0) : Transition(77);
             }
-            if (state.ds) {
-              if (state.du || state.ec) {
+            if (state.gwConnected) {
+              if (state.hasFarEnd || state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(77);
+              return state.selfMicOn ? Transition(0) : Transition(77);
             }
-            if (state.du) {
-              if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+            if (state.hasFarEnd) {
+              if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(74);
+              return state.selfMicOn ? Transition(0) : Transition(74);
             }
-            if (state.ec) {
+            if (state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(77);
+            return state.selfMicOn ? Transition(0) : Transition(77);
           }
-          if (state.dt) {
-            if (state.du || state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(77);
+            return state.selfMicOn ? Transition(0) : Transition(77);
           }
-          if (state.du) {
-            if (state.dz || state.ea || state.eb || state.ec || state.ed || state.ee) {
+          if (state.hasFarEnd) {
+            if (state.meConfHold || state.meTransferHold || state.peerConfHold || state.peerMicOn || state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(73);
+            return state.selfMicOn ? Transition(0) : Transition(73);
           }
-          if (state.ec) {
+          if (state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(77);
+          return state.selfMicOn ? Transition(0) : Transition(77);
 
-        // Tag 21 never tests dn at the top. It is read only inside the dr, dt and du path and in
-        // the dw guard.
+        // Tag 21 never tests allActivePeerNormalHold at the top. It is read only inside the gwChannel, gwMicOn and hasFarEnd path and in
+        // the inConfLeg1 guard.
         case 21:
-          if (state.dr) {
-            if (state.dt) {
-              if (state.du) {
-                if (state.dw) {
-                  // Here dn must be clear and ed must be set, a pattern used only for rule 187.
-                  if (state.dn || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || !state.ed || state.ee) {
+          if (state.gwChannel) {
+            if (state.gwMicOn) {
+              if (state.hasFarEnd) {
+                if (state.inConfLeg1) {
+                  // Here allActivePeerNormalHold must be clear and peerTransferHold must be set, a pattern used only for rule 187.
+                  if (state.allActivePeerNormalHold || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || !state.peerTransferHold || state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(187);
+                  return state.selfMicOn ? Transition(0) : Transition(187);
                 }
-                if (state.dx || state.dy || state.dz || state.ea || state.eb) {
+                if (state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold) {
                   return Transition(0);
                 }
-                if (state.ec) {
-                  if (state.ed) {
-                    if (state.ee) {
+                if (state.peerMicOn) {
+                  if (state.peerTransferHold) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    // ec and ed set with ee clear accept both ef values, giving rule 143 or rule
+                    // peerMicOn and peerTransferHold set with selfHold clear accept both selfMicOn values, giving rule 143 or rule
                     // 144.
-                    return state.ef ? Transition(143) : Transition(144);
+                    return state.selfMicOn ? Transition(143) : Transition(144);
                   }
-                  if (state.dn) {
-                    if (state.ee) {
+                  if (state.allActivePeerNormalHold) {
+                    if (state.selfHold) {
                       return Transition(0);
                     }
-                    return state.ef ? Transition(0) : Transition(145);
+                    return state.selfMicOn ? Transition(0) : Transition(145);
                   }
-                  if (state.ee) {
+                  if (state.selfHold) {
                     return Transition(0);
                   }
-                  return state.ef ? Transition(0) : Transition(146);
+                  return state.selfMicOn ? Transition(0) : Transition(146);
                 }
-                if (state.dn || state.ed || state.ee) {
+                if (state.allActivePeerNormalHold || state.peerTransferHold || state.selfHold) {
                   return Transition(0);
                 }
-                return state.ef ? Transition(0) : Transition(148);
+                return state.selfMicOn ? Transition(0) : Transition(148);
               }
-              if (state.dw || state.dx || state.dy || !state.ec) {
+              if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
                 return Transition(0);
               }
-              return state.ef ? Transition(0) : Transition(149);
+              return state.selfMicOn ? Transition(0) : Transition(149);
             }
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(149);
+            return state.selfMicOn ? Transition(0) : Transition(149);
           }
-          if (state.dt) {
-            if (state.du || state.dw || state.dx || state.dy || !state.ec) {
+          if (state.gwMicOn) {
+            if (state.hasFarEnd || state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(149);
+            return state.selfMicOn ? Transition(0) : Transition(149);
           }
-          if (state.du) {
-            if (state.dw || state.dx || state.dy || state.dz || state.ea || state.eb || !state.ec || !state.ed || state.ee) {
+          if (state.hasFarEnd) {
+            if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || state.meConfHold || state.meTransferHold || state.peerConfHold || !state.peerMicOn || !state.peerTransferHold || state.selfHold) {
               return Transition(0);
             }
-            return state.ef ? Transition(0) : Transition(147);
+            return state.selfMicOn ? Transition(0) : Transition(147);
           }
-          if (state.dw || state.dx || state.dy || !state.ec) {
+          if (state.inConfLeg1 || state.inConfLeg2 || state.isSupervisor || !state.peerMicOn) {
             return Transition(0);
           }
-          return state.ef ? Transition(0) : Transition(149);
+          return state.selfMicOn ? Transition(0) : Transition(149);
 
         // Tags with no case return the same Invalid result as a rejected combination, so callers
         // cannot tell them apart from the value alone.
