@@ -208,8 +208,6 @@ namespace QuabeVia.Components.Authentication.SAMLSso
                     @"CefSharp\Cache"),
                 PersistSessionCookies = true
             };
-            settings.CefCommandLineArgs.Add("enable-media-stream");
-            settings.CefCommandLineArgs.Add("enable-usermedia-screen-capturing");
             settings.CefCommandLineArgs.Add("enable-javascript");
             if (!Cef.IsInitialized)
             {

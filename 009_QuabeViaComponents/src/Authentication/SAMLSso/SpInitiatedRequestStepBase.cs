@@ -192,9 +192,6 @@ namespace QuabeVia.Components.Authentication.SAMLSso
         /// </summary>
         public static void InitializeCefSharpBase(CefSettingsBase settings, ILogService logService, IApplicationSettingsCacheService applicationSettingsCacheService, string samlLoginPath)
         {
-            settings.CefCommandLineArgs.Add("enable-media-stream");
-            settings.CefCommandLineArgs.Add("use-fake-ui-for-media-stream");
-            settings.CefCommandLineArgs.Add("enable-usermedia-screen-capturing");
             settings.CefCommandLineArgs.Add("enable-javascript");
             settings.CefCommandLineArgs.Add("disable-gpu");
             settings.CefCommandLineArgs.Add("disable-gpu-compositing");

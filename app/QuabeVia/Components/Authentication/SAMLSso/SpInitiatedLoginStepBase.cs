@@ -363,9 +363,7 @@ namespace QuabeVia.Components.Authentication.SAMLSso
         /// <param name="applicationSettingsCacheService">The <see cref="IApplicationSettingsCacheService"/>  instance to use.</param>
         private static void AddBrowserArgumentsForSso(StringBuilder builder, IApplicationSettingsCacheService applicationSettingsCacheService)
         {
-            builder.Append(" --enable-media-stream")
-                .Append(" --enable-usermedia-screen-capturing")
-                .Append(" --enable-javascript")
+            builder.Append(" --enable-javascript")
                 .Append(" --disable-gpu")
                 .Append(" --disable-gpu-compositing");
 
