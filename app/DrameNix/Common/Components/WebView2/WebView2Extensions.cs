@@ -312,11 +312,12 @@ namespace DrameNix.Common.Components.WebView2
         /// <summary>
         /// Configures the WebView2 Component to automatically authenticate with the supplied Bearer Token.
         /// The token is refreshed if it has already expired when subsequent requests are made.
-        /// The header Authorization with value Bearer {authToken} is sent with every request.
+        /// The header Authorization with value Bearer {authToken} is sent only with requests to the host the token belongs to.
         /// </summary>
         /// <param name="webView2">The WebView2 Component instance to configure.</param>
         /// <param name="accessTokenManager">Used to manage tokens, provides the required token and stores an updated token on refresh.</param>
-        public static void AddAuthWithBearerToken(this WebView2 webView2, IAccessTokenManager accessTokenManager)
+        /// <param name="tokenHost">The host the token belongs to; requests to any other host are sent without it.</param>
+        public static void AddAuthWithBearerToken(this WebView2 webView2, IAccessTokenManager accessTokenManager, string tokenHost)
         {
             webView2.ExecuteAfterInitialization(
                 x =>
@@ -328,6 +329,10 @@ namespace DrameNix.Common.Components.WebView2
 
                     void OnWebResourceRequested(object sender, CoreWebView2WebResourceRequestedEventArgs eventArgs)
                     {
+                        if (!Uri.TryCreate(eventArgs.Request.Uri, UriKind.Absolute, out Uri requestUri) ||
+                            !string.Equals(requestUri.Host, tokenHost, StringComparison.OrdinalIgnoreCase))
+                            return;
+
                         AccessToken accessToken = accessTokenManager.GetAccessToken(System.Threading.CancellationToken.None);
                         eventArgs.Request.Headers.SetHeader("Authorization", $"Bearer {accessToken.Token}");
                     }
