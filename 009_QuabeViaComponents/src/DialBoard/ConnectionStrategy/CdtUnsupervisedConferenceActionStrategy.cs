@@ -28,7 +28,7 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
             _userPreferenceCacheService = userPreferenceCacheService;
         }
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.StandardSupervisedConference;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtUnsupervisedConferenceAction;
 
         public override CdtUnsupervisedConferenceActionResult Execute(CdtUnsupervisedConferenceActionRequest actionRequest)
         {
