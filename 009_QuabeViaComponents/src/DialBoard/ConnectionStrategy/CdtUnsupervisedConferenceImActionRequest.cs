@@ -14,7 +14,7 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
     {
         public InvokeSource InvokeSource { get; }
 
-        public ConnectionStrategyType StrategyType => ConnectionStrategyType.StandardSupervisedConferenceInstantMessage;
+        public ConnectionStrategyType StrategyType => ConnectionStrategyType.CdtImAction;
 
         public string MeetingId { get; }
 
