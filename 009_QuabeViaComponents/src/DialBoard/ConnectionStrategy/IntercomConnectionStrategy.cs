@@ -43,7 +43,7 @@ namespace QuabeVia.Components.DialBoard.ConnectionStrategy
 
         #region Properties
 
-        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.Intercom;
+        public override ConnectionStrategyType StrategyType => ConnectionStrategyType.IntercomConnectionStrategy;
 
         #endregion Properties
     }
