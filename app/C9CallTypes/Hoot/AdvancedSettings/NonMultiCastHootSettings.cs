@@ -135,6 +135,7 @@ namespace C9CallTypes.Hoot.AdvancedSettings
 
             // Reset so that later edits to Float, PopUp or IsLatching update CanSave.
             _isSetup = false;
+            UpdateCanSave();
         }
 
         private void UpdateCanSave()

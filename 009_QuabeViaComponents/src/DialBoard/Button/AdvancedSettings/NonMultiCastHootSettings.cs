@@ -131,6 +131,7 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
             }
 
             _isSetup = false;
+            UpdateCanSave();
         }
 
         private void UpdateCanSave()

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using C9CallTypes.Hoot;
+using C9CallTypes.Hoot.AdvancedSettings;
+using C9CloudHub.Contracts.Device;
+using C9CloudHub.Contracts.Services;
+using C9Logging.Contracts;
+using DrameNix.Common.Components.Gateway;
+using DrameNix.Common.Components.UserPreferences;
+using DrameNix.Common.Models;
+using DrameNix.Common.Models.Groups;
+using DrameNix.Tests.Components;
+using Prism.Events;
+using QuabeVia.Components.RequestInvitation;
+using Xunit;
+
+namespace DrameNix.Tests.Calls
+{
+    public class HootSettingsTests
+    {
+        // Float switched on while the hoot's user list is still being requested can be saved once
+        // the request has finished.
+        [Fact]
+        public async Task AFloatChangeMadeWhileTheUserListLoadsCanBeSaved()
+        {
+            var users = new TaskCompletionSource<StatusResponse<BtnInfo>>();
+            var invitations = Fake.Of<IInvitationService>((n, a) => n == "GetButtonInformationAsync" ? users.Task : null);
+            var cloudHub = Fake.Of<ICloudHubService>((n, a) => n == "GetDevices" ? new List<ICloudHubDeviceController>() : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : null);
+            var hoot = Fake.Build<NonMultiCastHootViewModel>(invitations, cloudHub, preferences, new EventAggregator());
+            hoot.Button = new ButtonArr { C9RefNum = "h1" };
+            var settings = new NonMultiCastHootSettings(hoot, cloudHub, Fake.Of<ILogService>());
+
+            var setup = settings.Setup();
+            settings.Float = true;
+            users.SetResult(new StatusResponse<BtnInfo> { Status = 500 });
+            await setup;
+
+            Assert.True(settings.CanSave);
+        }
+    }
+}
