@@ -158,7 +158,7 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
                 return;
             }
 
-            // Id identifies the button. Only the changed float and pop-up values are added.
+            // Id identifies the button. Only the changed float, pop-up and latching values are added.
             var settings = new userButtonArr
             {
                 Id = ViewModel.Button.Id
@@ -171,6 +171,10 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
             if (PopUp != ViewModel.AllowPopupNotification)
             {
                 settings.AllowPopUp = PopUp;
+            }
+            if (IsLatching != ViewModel.IsLatching)
+            {
+                settings.IsLatching = IsLatching;
             }
 
             var headers = new Dictionary<string, string>
