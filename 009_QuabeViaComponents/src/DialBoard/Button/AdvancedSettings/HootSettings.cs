@@ -115,13 +115,12 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings {
             ShowLatchingOption = _cloudHubService.GetDevices().Any() && ViewModel.Button.IsTalker;
             IsLatching = ViewModel.IsLatching;
             IsRecorded = ViewModel.InitiallyRecorded;
-            // While the flag is set, the setters skip UpdateCanSave; the call after it computes
-            // CanSave once from the copied values.
+            // While the flag is set, UpdateCanSave is skipped; CanSave is computed once the
+            // button details below have been fetched and the flag is cleared.
             _isSetup = true;
             UpdateCanSave();
 
-            // The button details are fetched only after CanSave is settled, so a slow or failed
-            // call leaves the copied flags usable.
+            // The button details are fetched after the flags are copied.
             var response = await ViewModel.InvitationService.GetButtonInformationAsync(ViewModel.Button.C9RefNum);
             // On failure or an empty result, Users stays the empty list from the constructor.
             if (response.IsSuccessStatusCode && response.Data.Any()) {
@@ -133,7 +132,7 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings {
             }
 
             _isSetup = false;
-
+            UpdateCanSave();
         }
 
         private void UpdateCanSave() {
