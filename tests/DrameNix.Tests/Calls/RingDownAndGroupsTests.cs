@@ -81,5 +81,17 @@ namespace DrameNix.Tests.Calls
 
             Assert.False(page.OnUnloaded());
         }
+
+        // Saving the groups page before the user info is known leaves saving allowed, so a later
+        // save can still persist the groups.
+        [Fact]
+        public void SavingTheGroupsPageWithoutUserInfoStillAllowsALaterSave()
+        {
+            var page = Fake.Build<GroupsViewModel>();
+
+            page.SaveCommand.Execute(null);
+
+            Assert.True(page.AllowSaving);
+        }
     }
 }

@@ -511,7 +511,6 @@ namespace QuabeVia.Components.Settings.Groups
         {
             if (!AllowSaving)
                 return;
-            AllowSaving = false;
 
             foreach (var group in Groups)
             {
@@ -528,6 +527,7 @@ namespace QuabeVia.Components.Settings.Groups
             var result = false;
             try
             {
+                AllowSaving = false;
                 var json = _userPreferenceCacheService.Gbtn.ToJson();
                 result = await _userPreferenceCacheService.PartialSaveAsync(json, _userPreferenceCacheService.Gbtn.GetReflectionPath(), saveTarget: SaveTarget.UserPreferences); 
             }

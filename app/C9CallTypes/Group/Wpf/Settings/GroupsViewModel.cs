@@ -597,7 +597,6 @@ namespace C9CallTypes.Group.Wpf.Settings
         {
             if (!this.AllowSaving)
                 return;
-            this.AllowSaving = false;
             // Every group is copied into the preference model before serialising, not just the
             // selected one.
             foreach (var g in this.Groups)
@@ -611,6 +610,7 @@ namespace C9CallTypes.Group.Wpf.Settings
                 var success = false;
                 try
                 {
+                    this.AllowSaving = false;
                     var diff = this._userPreferenceCacheService.Gbtn.ToJson();
                     // Only the group-button section is sent, at its reflection path, to the remote
                     // store.
