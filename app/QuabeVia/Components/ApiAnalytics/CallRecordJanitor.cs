@@ -66,8 +66,8 @@ namespace QuabeVia.Components.ApiAnalytics
 		}
 
 		/// <summary>
-		/// The loop never ends. An exception skips the sleep, so a Clean that keeps failing retries
-		/// immediately.
+		/// The loop never ends. A failed attempt is logged and still waits the sleep interval before
+		/// the next one.
 		/// </summary>
 		private void RepeatUntilCancelled(Action action, string startTime, string endTime)
 		{
@@ -79,12 +79,12 @@ namespace QuabeVia.Components.ApiAnalytics
 					{
 						action.Invoke();
 					}
-					Thread.Sleep(TimeSpan.FromMinutes(_sleepInterval));
 				}
 				catch (Exception ex)
 				{
 					_logService.Error(ex);
 				}
+				Thread.Sleep(TimeSpan.FromMinutes(_sleepInterval));
 			}
 		}
 
