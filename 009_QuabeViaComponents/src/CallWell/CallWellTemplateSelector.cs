@@ -96,7 +96,12 @@ namespace QuabeVia.Components.CallWell
             {
                 return CdtRequestLATemplate;
             }
-            
+
+            if (item is StaticWellItem)
+            {
+                return StaticTemplate;
+            }
+
 
             // A null template leaves the item without a template, so any new call-well item type
             // needs a branch here.

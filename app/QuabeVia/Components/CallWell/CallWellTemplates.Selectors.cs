@@ -11,6 +11,7 @@ using QuabeVia.Components.DialBoard.Button;
 using C9CallTypes.Pbx.Contracts;
 using C9CallTypes.Pbx.Contracts.Services.CallManager;
 using C9CallTypes.RingDown.CallWell;
+using C9CloudHub.Elements.CallWells;
 using DrameNix.Common.Community;
 using DrameNix.Common.DialPadState.CallConnections;
 
@@ -105,6 +106,9 @@ namespace QuabeVia.Components.CallWell
 
                 case CdtRequestCallWellItem _:
                     return CdtRequestLATemplate;
+
+                case StaticWellItem _:
+                    return StaticTemplate;
             }
 
             // Items of any other type, and a null item, get no template, which leaves WPF to
