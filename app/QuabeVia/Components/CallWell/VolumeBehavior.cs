@@ -30,12 +30,12 @@ namespace QuabeVia.Components.CallWell
         }
 
         /// <summary>
-        /// Binds only on the step from None to a valid device; switching between two valid
-        /// devices keeps the old binding path.
+        /// Binds again whenever the device changes to a valid one, so switching between two valid
+        /// devices follows the new device's volume.
         /// </summary>
         public void UpdateTargetDevice(AudioDeviceTarget eOldValue, AudioDeviceTarget eNewValue)
         {
-            if (eOldValue == AudioDeviceTarget.None && eNewValue != AudioDeviceTarget.None)
+            if (eNewValue != AudioDeviceTarget.None)
             {
                 SetupBinding();
             }

@@ -26,12 +26,12 @@ namespace QuabeVia.Components.CallWell
         }
 
         /// <summary>
-        /// The binding is set up only on the transition from None to a device. Later changes
-        /// between devices do not rebind.
+        /// The binding is set up again on every change to a device, so a change between devices
+        /// rebinds to the new device's volume.
         /// </summary>
         public void UpdateTargetDevice(AudioDeviceTarget eOldValue, AudioDeviceTarget eNewValue)
         {
-            if (eOldValue == AudioDeviceTarget.None && eNewValue != AudioDeviceTarget.None)
+            if (eNewValue != AudioDeviceTarget.None)
             {
                 SetupBinding();
             }
@@ -60,7 +60,7 @@ namespace QuabeVia.Components.CallWell
         }
 
         /// <summary>
-        /// Likewise, only the first non-null manager triggers setup; replacing one manager with
+        /// Only the first non-null manager triggers setup; replacing one manager with
         /// another keeps the old binding source.
         /// </summary>
         public void UpdateAudioDeviceManager(IAudioDeviceManager oldValue, IAudioDeviceManager newValue)
