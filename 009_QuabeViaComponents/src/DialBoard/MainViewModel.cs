@@ -1098,9 +1098,9 @@ namespace QuabeVia.Components.DialBoard
                 {
                     _rxTxActivityIndicatorService.Stop();
                     
-                    // Dispatcher.Invoke with an async lambda returns at its first await. The flag
-                    // reset and SetResult below can therefore run before the unsubscribe, the
-                    // delay and the disposal finish.
+                    // Dispatcher.Invoke with an async lambda returns at its first await, so the
+                    // flag reset and SetResult run at the end of the lambda, after the unsubscribe,
+                    // the delay and the disposal have finished.
                     _dispatcherProvider.Dispatcher.Invoke(async () =>
                     {
                         await _gatewayService.RunOnGatewayQueueAsync(gateway =>
@@ -1138,10 +1138,10 @@ namespace QuabeVia.Components.DialBoard
 
                             ButtonStore.Clear();
                         });
-                    });
 
-                    _isLoginCompleted = false;
-                    completionSource.SetResult(null);
+                        _isLoginCompleted = false;
+                        completionSource.SetResult(null);
+                    });
                 });
 
                 // DND log-off runs at once, before the queued teardown has finished.
