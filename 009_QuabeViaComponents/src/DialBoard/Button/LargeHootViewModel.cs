@@ -546,8 +546,8 @@ namespace QuabeVia.Components.DialBoard.Button
                 activeUsers = UserInfo.UserName + ";" + activeUsers;
             }
 
-            // Entering the active state from offline stamps the connect time. Later talk records
-            // use that stamp in their call record string.
+            // Entering the active state from offline stamps the connect time, which the call
+            // start record carries as its ts.
             if (oldState.IsOffline)
             {
                 if (newState.IsActive)
@@ -566,10 +566,7 @@ namespace QuabeVia.Components.DialBoard.Button
                     _pttEventTimeStamp = RefreshLoginService.GenerateTimeStampString();
                     _callRecordId = _dbActivityRecordStringService.GetGuid().ToString("N");
                     GatewayService.SetUiCallId(Button.C9RefNum, _callRecordId, _pttEventTimeStamp);
-                    // Self-talk builds the call record string from the connect time stamp, while
-                    // others-talk builds it from the new record id. The two branches are not
-                    // interchangeable.
-                    _callRecordString = GenerateCallRecordString(_connectTimeStamp);
+                    _callRecordString = GenerateCallRecordString(_callRecordId);
 
                     AddActivityRecordToDb(PUSH_TO_TALK, _ptt.ToString(), talkers, activeUsers, deviceType, deviceFailureFlag,
                         fileName, isMultiChannelRecording);
