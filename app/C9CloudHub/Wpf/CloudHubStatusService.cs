@@ -27,8 +27,8 @@ namespace C9CloudHub.Wpf
 
         /// <summary>
         /// When disable is true, all pages are hidden and CloudHub function keys are turned off.
-        /// Otherwise, the mismatch page is shown only when the versions differ, and CloudHub
-        /// function keys are enabled only when they match.
+        /// Otherwise, the mismatch page is shown only when the versions differ, and the main page
+        /// and CloudHub function keys are enabled only when they match.
         /// </summary>
         public void Setup(ICloudHubDeviceController controller, bool versionMatched, bool versionRetrieveError, string currentVersion, string targetVersion, bool disable = false)
         {
@@ -44,8 +44,8 @@ namespace C9CloudHub.Wpf
             }
             else
             {
-                _viewModel.Enabled = false;
-                _viewModel.Visible = false;
+                _viewModel.Enabled = versionMatched;
+                _viewModel.Visible = versionMatched;
 
                 _fkeyViewModel.CloudHubOn = versionMatched;
 
