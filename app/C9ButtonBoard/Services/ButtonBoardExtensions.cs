@@ -14,9 +14,9 @@ namespace C9ButtonBoard.Services {
                 case CategoryType.Intercom:
                 case CategoryType.Largehoot: return config.ConnectionId;
                 
-                case CategoryType.Function: 
                 case CategoryType.Goto: return config.ButtonLabel;
                 
+                case CategoryType.Function: 
                 case CategoryType.Group: return config.GroupRef;
                 
                 case CategoryType.Cdt:

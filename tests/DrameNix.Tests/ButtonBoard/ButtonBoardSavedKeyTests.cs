@@ -22,6 +22,7 @@ namespace DrameNix.Tests.ButtonBoard
         [InlineData(CategoryType.Intercom, "C9REF-12")]
         [InlineData(CategoryType.Goto, "GOTO PAGE-3")]
         [InlineData(CategoryType.Group, "G2")]
+        [InlineData(CategoryType.Function, "G2")]
         [InlineData(CategoryType.C2C, "4410")]
         public void ASavedKeyIsKnownByTheFieldItsKindKeeps(CategoryType category, string id)
         {

@@ -174,10 +174,10 @@ namespace QuabeVia.Components.Settings.ButtonBoard
                     return config.ConnectionId;
 
                 case CategoryType.Group:
+                case CategoryType.Function:
                     return config.GroupRef;
 
                 case CategoryType.GoToPage:
-                case CategoryType.Function:
                     return config.ButtonLabel;
 
                 case CategoryType.Extension:
