@@ -1,5 +1,10 @@
 using System.Collections.ObjectModel;
 using C9CallTypes.Composite.Contracts;
+using C9CallTypes.Pbx.CallWell;
+using C9CallTypes.Pbx.Connection;
+using C9CallTypes.Pbx.Contracts.Connection;
+using C9CallTypes.Pbx.Services.CallManager;
+using C9CallTypes.Pbx.Services.PbxServices;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Elements;
 using C9CloudHub.Contracts.Modes;
@@ -13,6 +18,7 @@ using DrameNix.Common.Concurrency;
 using DrameNix.Common.DialPadState;
 using DrameNix.Common.DialPadState.CallConnections;
 using DrameNix.Tests.Components;
+using MineTra.Contracts;
 using Xunit;
 using static C9CloudHub.Contracts.CloudHubSettings;
 
@@ -47,6 +53,31 @@ namespace DrameNix.Tests.CloudHub
             calls.RemoveAt(1);
             Assert.True(well.Sync(service).HasFlag(CloudHubCallWellSyncResult.RefreshUi));
             Assert.Equal((byte)Icon.BLANK, ((RowUsbPacket)well.ToCloudHubPacket(service, 1)).RightIcon);
+        }
+
+        [Fact]
+        public void TheHeldPbxLegAsksForItsRowAndNavigatorsWhenDiallingStarts()
+        {
+            var call = new CallModel(Pbx.CallManagerTests.Fake.Of<DrameNix.Common.Components.UserPreferences.IUserPreferenceCacheService>(), Fake.Of<ITaskFactory>(), null,
+                Fake.Of<C9CallTypes.Pbx.Contracts.Services.CallManager.ICallManager>(), Fake.Of<DrameNix.Common.Components.Audio.IAudioDeviceManager>(), 0,
+                Fake.Of<DrameNix.Common.Components.Extension.IExtensionInfoCacheService>(), Fake.Of<ILogService>());
+            var leg1 = new PbxConnection(call, AudioDeviceTarget.LeftHandset, PbxInvokeMode.Leg);
+            var item = new PbxTransferConferenceLeg1CallWellItem(Fake.Of<ILogService>(), leg1, AudioDeviceTarget.LeftHandset, Fake.Of<IPbxManager>(), Fake.Of<ICloudHubService>(), Fake.Of<ITaskFactory>());
+            var entry = "";
+            var storage = Fake.Of<ICloudHubStorage>((n, a) => n switch
+            {
+                "get_DialPadDevice" => AudioDeviceTarget.LeftHandset,
+                "get_DialPadEntry" => entry,
+                _ => null
+            });
+            var service = Fake.Of<ICloudHubService>((n, a) => n == "get_Storage" ? storage : null);
+            var well = new PbxCloudHubTransferConferenceLeg1CallWell(Fake.Of<ILogService>(), item, Fake.Of<ITaskFactory>());
+            well.Sync(service);
+
+            entry = "5";
+
+            var both = CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators;
+            Assert.Equal(both, well.Sync(service) & both);
         }
 
         [Fact]

@@ -68,9 +68,9 @@ namespace C9CloudHub.Elements.CallWells
             if (_isDialPad != isDialPad)
             {
                 _isDialPad = isDialPad;
-                // Switching dial pad mode only flags a colour update, but ToCloudHubPacket and
-                // GenerateNavigators read the new value on the next render.
-                retResult |= CloudHubCallWellSyncResult.RefreshTimer;
+                // Switching dial pad mode changes the packet layout, the backspace icon and the
+                // Send navigator, so both the row and its navigators are repainted.
+                retResult |= CloudHubCallWellSyncResult.RefreshUi | CloudHubCallWellSyncResult.RefreshNavigators;
             }
 
             return retResult;
