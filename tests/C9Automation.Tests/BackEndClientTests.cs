@@ -97,7 +97,7 @@ namespace C9AutomationTests
 
             var page = management.GetTraderLayout(ann).Pages.Single();
             Assert.Equal(("Main", "Bob"), (page.PageLabel, page.Buttons.Single().ButtonLabel));
-            Assert.NotNull(management.SearchUserButtons(ann));
+            Assert.Equal("Bob", management.SearchUserButtons(ann).Buttons.Single().ButtonLabel);
         }
 
         [Fact]

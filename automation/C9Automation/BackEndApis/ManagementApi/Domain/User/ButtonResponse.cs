@@ -13,10 +13,10 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.User
     public class ButtonResponse
     {
         [JsonProperty("version")]
-        private string Version { get; set; }
+        public string Version { get; set; }
 
         [JsonProperty("buttons")]
-        private List<UserMgtButtonAttr> Buttons { get; set; }
+        public List<UserMgtButtonAttr> Buttons { get; set; }
     }
 
 }
