@@ -36,6 +36,15 @@ namespace C9AutomationTests
         }
 
         [Fact]
+        public void A_dial_tone_connection_with_an_id_and_an_update_time_is_read()
+        {
+            var connection = (CloudDialToneConnection)JsonConvert.DeserializeObject<List<Connection>>(
+                "[{\"connectionType\":\"dialtone\",\"connectionId\":12,\"lastUpdated\":\"2024-05-01T10:00:00Z\",\"displayName\":\"Desk\"}]").Single();
+
+            Assert.Equal("Desk", connection.DisplayName);
+        }
+
+        [Fact]
         public void An_item_added_after_a_full_page_fills_the_next_page_empty_slot()
         {
             var full = new Page();

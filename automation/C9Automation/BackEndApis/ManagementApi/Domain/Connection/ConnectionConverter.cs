@@ -84,14 +84,13 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
                         if (result is VirtualCircuitConnection circuitResult)
                             circuitResult.ConnectionNumber = serializer.Deserialize<string>(reader);
                         break;
-                    // The as-casts below are not guarded, so a property that belongs to another
-                    // kind throws NullReferenceException; for example, a "lineId" inside a hoot
-                    // connection.
                     case "connectionId":
-                        (result as VirtualCircuitConnection).ConnectionId = serializer.Deserialize<long>(reader);
+                        if (result is VirtualCircuitConnection idResult)
+                            idResult.ConnectionId = serializer.Deserialize<long>(reader);
                         break;
                     case "lastUpdated":
-                        (result as VirtualCircuitConnection).LastUpdated = serializer.Deserialize<DateTime>(reader);
+                        if (result is VirtualCircuitConnection updatedResult)
+                            updatedResult.LastUpdated = serializer.Deserialize<DateTime>(reader);
                         break;
                     // NearEnd is declared separately on each subclass, so each type needs its own
                     // branch; a dialtone near end is ignored.
@@ -122,6 +121,9 @@ namespace C9Automation.BackEndApis.ManagementApi.Domain.Connection
                             serializer.Populate(reader, result_.FarEnd);
                         }
                         break;
+                    // The as-casts below are not guarded, so a property that belongs to another
+                    // kind throws NullReferenceException; for example, a "lineId" inside a hoot
+                    // connection.
                     case "legacyId":
                         (result as GroupConnection).LegacyId = serializer.Deserialize<string>(reader);
                         break;
