@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using C9Automation.BackEndApis.CallDataApi.Domain;
 using C9Automation.BackEndApis.ManagementApi.Domain.Connection;
 using C9Automation.Configuration;
 using C9Automation.ConfigurationManagement;
@@ -42,6 +43,15 @@ namespace C9AutomationTests
                 "[{\"connectionType\":\"dialtone\",\"connectionId\":12,\"lastUpdated\":\"2024-05-01T10:00:00Z\",\"displayName\":\"Desk\"}]").Single();
 
             Assert.Equal("Desk", connection.DisplayName);
+        }
+
+        [Fact]
+        public void A_v11_call_record_keeps_the_connected_numbers_of_its_far_end_active_users()
+        {
+            var page = JsonConvert.DeserializeObject<CallRecordsPageV11>(
+                "{\"version\":\"1.1\",\"callRecords\":[{\"farEnd\":{\"farEndActiveUsers\":[{\"farEndName\":\"Bob\",\"connectedNumbers\":\"+442079460000\"}]}}]}");
+
+            Assert.Equal("+442079460000", page.CallRecords.Single().FarEnd.FarEndActiveUsers.Single().ConnectedNumbers);
         }
 
         [Fact]

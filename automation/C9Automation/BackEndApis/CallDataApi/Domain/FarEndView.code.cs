@@ -31,12 +31,11 @@ namespace C9Automation.BackEndApis.CallDataApi.Domain
     }
 
     /// <summary>
-    /// Its active users are still typed FarEndUserViewV1, so ConnectedNumbers from
-    /// FarEndUserViewV11 is not read here.
+    /// Its active users are typed FarEndUserViewV11, so their ConnectedNumbers are read here.
     /// </summary>
     public class FarEndViewV11 : FarEndView
     {
         [JsonProperty]
-        public List<FarEndUserViewV1> FarEndActiveUsers { get; set; }
+        public List<FarEndUserViewV11> FarEndActiveUsers { get; set; }
     }
 }
