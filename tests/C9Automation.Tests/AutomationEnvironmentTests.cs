@@ -13,6 +13,7 @@ namespace C9AutomationTests
         [Theory]
         [InlineData("-a -r https://restdev300.tradevoice.example", AutomationEnvironment.Dev300)]
         [InlineData("-r https://restdev3.tradevoice.example", AutomationEnvironment.Dev3)]
+        [InlineData("-r https://restqa1.tradevoice.example", AutomationEnvironment.Qa1)]
         [InlineData("-r https://restqa2.tradevoice.example", AutomationEnvironment.Qa2)]
         [InlineData("-r https://rest.tradevoice.example", AutomationEnvironment.Prod)]
         public void The_environment_is_read_from_the_rest_url(string startArgs, AutomationEnvironment environment)

@@ -13,6 +13,8 @@ namespace C9Automation.ConfigurationManagement
 
         Dev4,
 
+        Qa1,
+
         Qa2,
 
         Qa3,

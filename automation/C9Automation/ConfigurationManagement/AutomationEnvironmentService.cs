@@ -197,6 +197,10 @@ namespace C9Automation.ConfigurationManagement
                     Environment = AutomationEnvironment.Dev4;
                     break;
 
+                case var contains when contains.Contains("qa1"):
+                    Environment = AutomationEnvironment.Qa1;
+                    break;
+
                 case var contains when contains.Contains("qa2"):
                     Environment = AutomationEnvironment.Qa2;
                     break;
