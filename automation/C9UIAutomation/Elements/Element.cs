@@ -1232,179 +1232,179 @@ namespace C9UIAutomation.Elements
             return ((TablePattern)AutomationElement.GetCurrentPattern(TablePattern.Pattern)).Current.GetRowHeaders();
         }
 
-        public AutomationTextAttribute AnimationStyleAttribute
+        public object AnimationStyleAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.AnimationStyleAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.AnimationStyleAttribute);
             }
         }
 
-        public AutomationTextAttribute BackgroundColorAttribute
+        public object BackgroundColorAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.BackgroundColorAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.BackgroundColorAttribute);
             }
         }
 
-        public AutomationTextAttribute BulletStyleAttribute
+        public object BulletStyleAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.BulletStyleAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.BulletStyleAttribute);
             }
         }
 
-        public AutomationTextAttribute CapStyleAttribute
+        public object CapStyleAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.CapStyleAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.CapStyleAttribute);
             }
         }
 
-        public AutomationTextAttribute CultureAttribute
+        public object CultureAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.CultureAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.CultureAttribute);
             }
         }
 
-        public AutomationTextAttribute FontNameAttribute
+        public object FontNameAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.FontNameAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.FontNameAttribute);
             }
         }
 
-        public AutomationTextAttribute FontSizeAttribute
+        public object FontSizeAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.FontSizeAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.FontSizeAttribute);
             }
         }
 
-        public AutomationTextAttribute FontWeightAttribute
+        public object FontWeightAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.FontWeightAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.FontWeightAttribute);
             }
         }
 
-        public AutomationTextAttribute ForegroundColorAttribute
+        public object ForegroundColorAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.ForegroundColorAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.ForegroundColorAttribute);
             }
         }
 
-        public AutomationTextAttribute HorizontalTextAlignmentAttribute
+        public object HorizontalTextAlignmentAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.HorizontalTextAlignmentAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.HorizontalTextAlignmentAttribute);
             }
         }
 
-        public AutomationTextAttribute IndentationFirstLineAttribute
+        public object IndentationFirstLineAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IndentationFirstLineAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IndentationFirstLineAttribute);
             }
         }
 
-        public AutomationTextAttribute IndentationLeadingAttribute
+        public object IndentationLeadingAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IndentationLeadingAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IndentationLeadingAttribute);
             }
         }
 
-        public AutomationTextAttribute IndentationTrailingAttribute
+        public object IndentationTrailingAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IndentationTrailingAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IndentationTrailingAttribute);
             }
         }
 
-        public AutomationTextAttribute IsHiddenAttribute
+        public object IsHiddenAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IsHiddenAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IsHiddenAttribute);
             }
         }
 
-        public AutomationTextAttribute IsItalicAttribute
+        public object IsItalicAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IsItalicAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IsItalicAttribute);
             }
         }
 
-        public AutomationTextAttribute IsReadOnlyAttribute
+        public object IsReadOnlyAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IsReadOnlyAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IsReadOnlyAttribute);
             }
         }
 
-        public AutomationTextAttribute IsSubscriptAttribute
+        public object IsSubscriptAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IsSubscriptAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IsSubscriptAttribute);
             }
         }
 
-        public AutomationTextAttribute IsSuperscriptAttribute
+        public object IsSuperscriptAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.IsSuperscriptAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.IsSuperscriptAttribute);
             }
         }
 
-        public AutomationTextAttribute MarginBottomAttribute
+        public object MarginBottomAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.MarginBottomAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.MarginBottomAttribute);
             }
         }
 
-        public AutomationTextAttribute MarginLeadingAttribute
+        public object MarginLeadingAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.MarginLeadingAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.MarginLeadingAttribute);
             }
         }
 
-        public AutomationTextAttribute MarginTopAttribute
+        public object MarginTopAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.MarginTopAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.MarginTopAttribute);
             }
         }
 
-        public AutomationTextAttribute MarginTrailingAttribute
+        public object MarginTrailingAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.MarginTrailingAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.MarginTrailingAttribute);
             }
         }
 
@@ -1420,77 +1420,77 @@ namespace C9UIAutomation.Elements
             }
         }
 
-        public AutomationTextAttribute OutlineStylesAttribute
+        public object OutlineStylesAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.OutlineStylesAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.OutlineStylesAttribute);
             }
         }
 
-        public AutomationTextAttribute OverlineColorAttribute
+        public object OverlineColorAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.OverlineColorAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.OverlineColorAttribute);
             }
         }
 
-        public AutomationTextAttribute OverlineStyleAttribute
+        public object OverlineStyleAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.OverlineStyleAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.OverlineStyleAttribute);
             }
         }
 
-        public AutomationTextAttribute StrikethroughColorAttribute
+        public object StrikethroughColorAttribute
         {
             get
             {
                 return
-                    DocumentRange.GetAttributeValue(TextPattern.StrikethroughColorAttribute) as AutomationTextAttribute;
+                    DocumentRange.GetAttributeValue(TextPattern.StrikethroughColorAttribute);
             }
         }
 
-        public AutomationTextAttribute StrikethroughStyleAttribute
+        public object StrikethroughStyleAttribute
         {
             get
             {
                 return
-                    DocumentRange.GetAttributeValue(TextPattern.StrikethroughStyleAttribute) as AutomationTextAttribute;
+                    DocumentRange.GetAttributeValue(TextPattern.StrikethroughStyleAttribute);
             }
         }
 
-        public AutomationTextAttribute TabsAttribute
+        public object TabsAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.TabsAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.TabsAttribute);
             }
         }
 
-        public AutomationTextAttribute TextFlowDirectionsAttribute
+        public object TextFlowDirectionsAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.TextFlowDirectionsAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.TextFlowDirectionsAttribute);
             }
         }
 
-        public AutomationTextAttribute UnderlineColorAttribute
+        public object UnderlineColorAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.UnderlineColorAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.UnderlineColorAttribute);
             }
         }
 
-        public AutomationTextAttribute UnderlineStyleAttribute
+        public object UnderlineStyleAttribute
         {
             get
             {
-                return DocumentRange.GetAttributeValue(TextPattern.UnderlineStyleAttribute) as AutomationTextAttribute;
+                return DocumentRange.GetAttributeValue(TextPattern.UnderlineStyleAttribute);
             }
         }
 

@@ -7,7 +7,7 @@ using System.Drawing;
 namespace C9UIAutomation.Elements
 {
     /// <summary>
-    /// Text pattern access: each attribute property is a key for querying text ranges.
+    /// Text pattern access: each attribute property is the value of that attribute over the whole text.
     /// </summary>
     public interface IElementHasTextPattern
     {
@@ -15,37 +15,37 @@ namespace C9UIAutomation.Elements
         /// Returned when a range mixes more than one value of an attribute.
         /// </summary>
         object MixedAttributeValue { get; }
-        AutomationTextAttribute AnimationStyleAttribute { get; }
-        AutomationTextAttribute BackgroundColorAttribute { get; }
-        AutomationTextAttribute BulletStyleAttribute { get; }
-        AutomationTextAttribute CapStyleAttribute { get; }
-        AutomationTextAttribute CultureAttribute { get; }
-        AutomationTextAttribute FontNameAttribute { get; }
-        AutomationTextAttribute FontSizeAttribute { get; }
-        AutomationTextAttribute FontWeightAttribute { get; }
-        AutomationTextAttribute ForegroundColorAttribute { get; }
-        AutomationTextAttribute HorizontalTextAlignmentAttribute { get; }
-        AutomationTextAttribute IndentationFirstLineAttribute { get; }
-        AutomationTextAttribute IndentationLeadingAttribute { get; }
-        AutomationTextAttribute IndentationTrailingAttribute { get; }
-        AutomationTextAttribute IsHiddenAttribute { get; }
-        AutomationTextAttribute IsItalicAttribute { get; }
-        AutomationTextAttribute IsReadOnlyAttribute { get; }
-        AutomationTextAttribute IsSubscriptAttribute { get; }
-        AutomationTextAttribute IsSuperscriptAttribute { get; }
-        AutomationTextAttribute MarginBottomAttribute { get; }
-        AutomationTextAttribute MarginLeadingAttribute { get; }
-        AutomationTextAttribute MarginTopAttribute { get; }
-        AutomationTextAttribute MarginTrailingAttribute { get; }
-        AutomationTextAttribute OutlineStylesAttribute { get; }
-        AutomationTextAttribute OverlineColorAttribute { get; }
-        AutomationTextAttribute OverlineStyleAttribute { get; }
-        AutomationTextAttribute StrikethroughColorAttribute { get; }
-        AutomationTextAttribute StrikethroughStyleAttribute { get; }
-        AutomationTextAttribute TabsAttribute { get; }
-        AutomationTextAttribute TextFlowDirectionsAttribute { get; }
-        AutomationTextAttribute UnderlineColorAttribute { get; }
-        AutomationTextAttribute UnderlineStyleAttribute { get; }
+        object AnimationStyleAttribute { get; }
+        object BackgroundColorAttribute { get; }
+        object BulletStyleAttribute { get; }
+        object CapStyleAttribute { get; }
+        object CultureAttribute { get; }
+        object FontNameAttribute { get; }
+        object FontSizeAttribute { get; }
+        object FontWeightAttribute { get; }
+        object ForegroundColorAttribute { get; }
+        object HorizontalTextAlignmentAttribute { get; }
+        object IndentationFirstLineAttribute { get; }
+        object IndentationLeadingAttribute { get; }
+        object IndentationTrailingAttribute { get; }
+        object IsHiddenAttribute { get; }
+        object IsItalicAttribute { get; }
+        object IsReadOnlyAttribute { get; }
+        object IsSubscriptAttribute { get; }
+        object IsSuperscriptAttribute { get; }
+        object MarginBottomAttribute { get; }
+        object MarginLeadingAttribute { get; }
+        object MarginTopAttribute { get; }
+        object MarginTrailingAttribute { get; }
+        object OutlineStylesAttribute { get; }
+        object OverlineColorAttribute { get; }
+        object OverlineStyleAttribute { get; }
+        object StrikethroughColorAttribute { get; }
+        object StrikethroughStyleAttribute { get; }
+        object TabsAttribute { get; }
+        object TextFlowDirectionsAttribute { get; }
+        object UnderlineColorAttribute { get; }
+        object UnderlineStyleAttribute { get; }
         /// <summary>
         /// The range that spans the whole text of the element.
         /// </summary>
