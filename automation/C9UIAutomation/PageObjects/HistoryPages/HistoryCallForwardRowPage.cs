@@ -125,9 +125,9 @@ namespace C9UIAutomation.PageObjects.HistoryPages
         {
             try
             {
-                // Returns the Name of the combo box element itself, or null when no combo box
-                // element is returned.
-                return GetComboBoxListElement(this.Element)?.Name;
+                // Returns the Name of the combo box's selected item, or null when no combo box
+                // element is returned or nothing is selected.
+                return GetComboBoxListElement(this.Element)?.GetSelectedItem()?.Name;
             }
             catch (InvalidOperationException)
             {
