@@ -535,7 +535,7 @@ namespace C9UIAutomation.PageObjects
 
         public bool IsLastNameInvalid()
         {
-            return !TryGetFirstNameValidationMessageText(out var validationElement);
+            return !TryGetLastNameValidationMessageText(out var validationElement);
         }
 
         public List<ICreateContactPhonePanelPage> GetPhoneNumberPageList()
