@@ -237,7 +237,7 @@ namespace C9UIAutomation.PageObjects
             ValidateWindowSize();
 
             //Whenever restoring the window to it's original size, make sure to shrink it if needed so it fits in the display.
-            FitInDisplay(GetWindowSize());
+            Window.SetWindowSize(WindowHandle, ScaleSizeForDpi(FitInDisplay(GetWindowSize())));
 
             Window.ShowWindow(WindowHandle, WindowShowMode.Restore);
         }
