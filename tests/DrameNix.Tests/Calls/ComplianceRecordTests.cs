@@ -90,6 +90,18 @@ namespace DrameNix.Tests.Calls
         }
 
         [Fact]
+        public void ARequestWithNoSocketObjectIsDroppedByItsSanityCheck()
+        {
+            var service = new ShoutDownComplianceService(Make<IConcurrentActionQueueFactory>());
+            var listener = new Listener();
+            service.LogOn();
+
+            service.Process(Request(So("off"), null, ShoutDownState.Active, ShoutDownState.IBusy, listener));
+
+            Assert.Empty(listener.Records);
+        }
+
+        [Fact]
         public void AFarEndMuteEndsTheCallRecordAndAnEndedOrEmptyRecordComesFirst()
         {
             var listener = new Listener();

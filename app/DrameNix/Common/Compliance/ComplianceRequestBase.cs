@@ -53,9 +53,8 @@ namespace DrameNix.Common.Compliance
             RefreshLoginService = refreshLoginService;
             Listener = listener;
             ButtonLabel = buttonLabel;
-            // This constructor dereferences currentSocketObject directly, so a null socket throws
-            // here before SanityCheckHasError can report it.
-            MeCurrentSession = currentSocketObject.Sessions.MatchUserSession(userName);
+            // A null socket leaves the session unset, so SanityCheckHasError can report it.
+            MeCurrentSession = currentSocketObject?.Sessions.MatchUserSession(userName);
 
             RecordingFileName = currentSocketObject.RecordingFileName();
             RecordingChannelizedMode = currentSocketObject.GetRecordingChannelizedMode();
