@@ -43,5 +43,24 @@ namespace DrameNix.Tests.Settings
             Assert.Equal(new (string, object)[] { ("set_Input", defaultInput), ("set_MicLevel", 80), ("set_BoostLevel", 3), ("set_Output", defaultOutput) }, sets);
             Assert.Contains(Fake.CallsOf(manager), c => c.Name == "DisplaySyncResultNotification" && (SyncResult)c.Args[0] == SyncResult.Mixed);
         }
+
+        /// <summary>
+        /// Log off ends exclusive mode, and the exclusivity service tells its listeners it is off
+        /// (the mode is set on directly, as turning it on runs on the WPF dispatcher).
+        /// </summary>
+        [Fact]
+        public void LoggingOffInExclusiveModeTellsListenersItIsOff()
+        {
+            var service = Fake.Build<DeviceExclusivityService>();
+            var profiles = Fake.Of<IAudioProfileService>((name, args) => name == "get_AudioProfileStore" ? Fake.Of<IAudioProfileStore>() : null);
+            service.RegisterAudioDeviceManager(Fake.Of<IAudioDeviceManager>((name, args) => name == "get_AudioProfileService" ? profiles : null));
+            typeof(DeviceExclusivityService).GetProperty(nameof(service.ExclusiveMode)).SetValue(service, true);
+            var heard = new List<bool>();
+            service.DeviceExclusivityChanged += e => heard.Add(e.ExclusiveModeOn);
+
+            service.OnLogOff();
+
+            Assert.Equal(new[] { false }, heard);
+        }
     }
 }

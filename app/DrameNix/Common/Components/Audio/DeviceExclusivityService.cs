@@ -201,6 +201,7 @@ namespace DrameNix.Common.Components.Audio
                 _logService.Info($"Exclusive mode {operation} to {ExclusiveMode}");
 
                 CheckExclusiveDevice();
+                DeviceExclusivityChanged?.Invoke(new DeviceExclusivityChangedEventArgs { ExclusiveModeOn = ExclusiveMode });
             }
         }
     }
