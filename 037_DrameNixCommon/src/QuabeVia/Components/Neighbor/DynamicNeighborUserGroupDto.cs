@@ -12,10 +12,10 @@ namespace QuabeVia.Components.Neighbor
         public string Description { get; set; }
         public string DocumentCreatorServiceName { get; set; }
         /// <summary>
-        /// This is an int while DocumentChangedEpochMillis is a long, so a current
-        /// epoch-milliseconds value will not fit here.
+        /// An epoch-millisecond value this large overflows int, so it is long, like
+        /// DocumentChangedEpochMillis.
         /// </summary>
-        public int DocumentUpsertIntoLocalESEpochMillis { get; set; }
+        public long DocumentUpsertIntoLocalESEpochMillis { get; set; }
         public IEnumerable<DynamicNeighborUserDto> Users { get; set; }
         public DateTime GroupLastUpdated { get; set; }
         public string DocumentCreatorServiceVersion { get; set; }
