@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 using C9CallTypes.Hoot;
 using C9CallTypes.Hoot.AdvancedSettings;
@@ -35,6 +36,27 @@ namespace DrameNix.Tests.Calls
             settings.Float = true;
             users.SetResult(new StatusResponse<BtnInfo> { Status = 500 });
             await setup;
+
+            Assert.True(settings.CanSave);
+        }
+
+        // A user list request that throws leaves the settings editable: a later Float change can
+        // be saved.
+        [Fact]
+        public async Task AFloatChangeAfterTheUserListRequestThrowsCanBeSaved()
+        {
+            var users = new TaskCompletionSource<StatusResponse<BtnInfo>>();
+            var invitations = Fake.Of<IInvitationService>((n, a) => n == "GetButtonInformationAsync" ? users.Task : null);
+            var cloudHub = Fake.Of<ICloudHubService>((n, a) => n == "GetDevices" ? new List<ICloudHubDeviceController>() : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : null);
+            var hoot = Fake.Build<NonMultiCastHootViewModel>(invitations, cloudHub, preferences, new EventAggregator());
+            hoot.Button = new ButtonArr { C9RefNum = "h1" };
+            var settings = new NonMultiCastHootSettings(hoot, cloudHub, Fake.Of<ILogService>());
+
+            var setup = settings.Setup();
+            users.SetException(new HttpRequestException());
+            await Assert.ThrowsAsync<HttpRequestException>(() => setup);
+            settings.Float = true;
 
             Assert.True(settings.CanSave);
         }

@@ -92,14 +92,14 @@ namespace C9CallTypes.Hoot.AdvancedSettings
         /// </summary>
         public async Task Setup()
         {
-            _isSetup = false;
+            _isSetup = true;
 
             Float = ViewModel.AllowFloat;
             PopUp = ViewModel.AllowPopupNotification;
             IsLatching = ViewModel.IsLatching;
             IsRecorded = ViewModel.InitiallyRecorded;
 
-            _isSetup = true;
+            _isSetup = false;
             UpdateCanSave();
 
             var userResponse = await ViewModel.InvitationService.GetButtonInformationAsync(      
@@ -135,7 +135,6 @@ namespace C9CallTypes.Hoot.AdvancedSettings
 
             // Reset so that later edits to Float, PopUp or IsLatching update CanSave.
             _isSetup = false;
-            UpdateCanSave();
         }
 
         private void UpdateCanSave()

@@ -105,12 +105,12 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
         /// </summary>
         public async Task Setup()
         {
-            _isSetup = false;
+            _isSetup = true;
             Float = ViewModel.AllowFloat;
             PopUp = ViewModel.AllowPopupNotification;
             IsLatching = ViewModel.IsLatching;
             IsRecorded = ViewModel.InitiallyRecorded;
-            _isSetup = true;
+            _isSetup = false;
             UpdateCanSave();
 
             var result = await ViewModel.InvitationService.GetButtonInformationAsync(ViewModel.Button.C9RefNum, null);
@@ -131,7 +131,6 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings
             }
 
             _isSetup = false;
-            UpdateCanSave();
         }
 
         private void UpdateCanSave()
