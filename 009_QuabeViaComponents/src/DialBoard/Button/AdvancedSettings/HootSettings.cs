@@ -107,20 +107,22 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings {
         public bool IsRecorded { get; private set; }
 
         public async Task Setup() {
-            // Setup starts by clearing the flag so the assignments below can raise their own
-            // change notifications before the single recompute.
-            _isSetup = false;
+            // Setup starts by setting the flag so the assignments below skip UpdateCanSave before
+            // the single recompute.
+            _isSetup = true;
             Float = ViewModel.AllowFloat;
             PopUp = ViewModel.AllowPopupNotification;
             ShowLatchingOption = _cloudHubService.GetDevices().Any() && ViewModel.Button.IsTalker;
             IsLatching = ViewModel.IsLatching;
             IsRecorded = ViewModel.InitiallyRecorded;
-            // While the flag is set, UpdateCanSave is skipped; CanSave is computed once the
-            // button details below have been fetched and the flag is cleared.
-            _isSetup = true;
+            // The flag is cleared and CanSave computed from the copied values before the button
+            // details below are fetched, so a change made while they load, or after the call
+            // throws, updates CanSave.
+            _isSetup = false;
             UpdateCanSave();
 
-            // The button details are fetched after the flags are copied.
+            // The button details are fetched only after CanSave is settled, so a slow or failed
+            // call leaves the copied flags usable.
             var response = await ViewModel.InvitationService.GetButtonInformationAsync(ViewModel.Button.C9RefNum);
             // On failure or an empty result, Users stays the empty list from the constructor.
             if (response.IsSuccessStatusCode && response.Data.Any()) {
@@ -132,7 +134,7 @@ namespace QuabeVia.Components.DialBoard.Button.AdvancedSettings {
             }
 
             _isSetup = false;
-            UpdateCanSave();
+
         }
 
         private void UpdateCanSave() {
