@@ -200,15 +200,14 @@ namespace QuabeVia.Components.VoiceRecording
 
             try
             {
-                // Doubling single quotes keeps the name inside the SQL literal.
-                var escapedFileName = justFileName?.Replace("'", "''");
-                // The surrounding % makes LIKE match any path containing the name, so a name
-                // inside a longer queued name also counts.
-                exists = _recordingQueueDatabaseManager.Query<int>($"SELECT Count(Id) FROM RecordingFileQueue WHERE Path LIKE '%{escapedFileName}%'").First() > 0;
+                // The name is passed as a parameter and matched as plain text, whole: a queued path
+                // counts only where its file name is this name plus an extension, so a name inside
+                // a longer queued name does not.
+                exists = _recordingQueueDatabaseManager.Query<int>("SELECT Count(Id) FROM RecordingFileQueue WHERE instr(Path, '\\' || @justFileName || '.') > 0", new { justFileName }).First() > 0;
                 if (!exists)
                 {
                     // The retry table is queried only when the file queue has no match.
-                    exists = _databaseQueueManager.Query<int>($"SELECT Count(Id) FROM Call_Record_Upload_Retries WHERE FileName LIKE '%{escapedFileName}%'").First() > 0;
+                    exists = _databaseQueueManager.Query<int>("SELECT Count(Id) FROM Call_Record_Upload_Retries WHERE instr(FileName, @justFileName || '.') = 1", new { justFileName }).First() > 0;
                 }
             }
             catch (Exception ex)
