@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using C9CallTypes.Intercom;
 using C9CallTypes.RingDown;
 using C9CloudHub.Contracts;
 using C9CloudHub.Contracts.Device;
@@ -14,10 +15,12 @@ using C9Logging.Contracts;
 using C9StateMachine;
 using C9UsbLibrary;
 using C9UsbLibrary.Events;
+using DrameNix.Common.Components.Gateway;
 using DrameNix.Common.Components.Notifications;
 using DrameNix.Common.DialPadState;
 using DrameNix.Tests.Components;
 using MineTra.Contracts;
+using MineTra.Contracts.Gateway.Models;
 using Xunit;
 
 namespace DrameNix.Tests.CloudHub
@@ -66,6 +69,19 @@ namespace DrameNix.Tests.CloudHub
 
             Assert.Equal(Constants.BannerBytesSize, bytes.Length);
             Assert.Equal(new byte[] { (byte)CloudHubSettings.DeviceComponent.COMPONENT_BANNER, 0, 0 }, bytes.Take(3));
+        }
+
+        [Fact]
+        public void AnIntercomKeyCachedDuringACallReportsItsParticipantsAtTheFirstSync()
+        {
+            var intercom = Fake.Build<IntercomViewModel>();
+            intercom.InitializeUserInterface(new UserInfo(), new ButtonArr { C9RefNum = "icm1" });
+            intercom.Participants.Add(new Session { Unamef = "bob", FirstName = "Bob", Uname = "Brown" });
+            var cache = new IntercomCloudHubButtonCache(intercom, null);
+
+            cache.Sync(null);
+
+            Assert.Equal("Bob", Assert.Single(cache.Participants).Value.FirstName);
         }
 
         [Fact]

@@ -48,8 +48,8 @@ namespace C9CloudHub.Elements.Buttons
         }
 
         /// <summary>
-        /// Starts empty and is swapped for a new list on each collection event, never changed in
-        /// place, so Sync always enumerates a stable copy.
+        /// Starts as a copy of the view model's collection and is swapped for a new list on each
+        /// collection event, never changed in place, so Sync always enumerates a stable copy.
         /// </summary>
         private List<Session> _participantsSnapshot = new List<Session>();
         private List<IDynamicGroupCallMember> _callMembersSnapshot = new List<IDynamicGroupCallMember>();
@@ -66,6 +66,7 @@ namespace C9CloudHub.Elements.Buttons
             {
                 _participantsSnapshot = underlying.Participants.ToList();
             };
+            _participantsSnapshot = underlying.Participants.ToList();
 
             if (underlying is DynamicGroupIntercomViewModel dynamicUnderlying)
             {
@@ -74,6 +75,7 @@ namespace C9CloudHub.Elements.Buttons
                     // Replaced as a whole list, for the same reason as the session snapshot.
                     _callMembersSnapshot = dynamicUnderlying.Members.ToList<IDynamicGroupCallMember>();
                 };
+                _callMembersSnapshot = dynamicUnderlying.Members.ToList<IDynamicGroupCallMember>();
             }
         }
 
@@ -388,9 +390,9 @@ namespace C9CloudHub.Elements.Buttons
 
             // Sync Participants
             Dictionary<string, Participant> participants = new Dictionary<string, Participant>();
-            // Reads the snapshot taken in the constructor, so until the first collection change
-            // this sees no sessions. Dictionary.Add throws on a repeated key, so two sessions with
-            // the same key abort the whole Sync.
+            // Reads the snapshot taken in the constructor or at the last collection change.
+            // Dictionary.Add throws on a repeated key, so two sessions with the same key abort the
+            // whole Sync.
             foreach (var item in _participantsSnapshot)
             {
                 Participant participant = new Participant()
