@@ -45,6 +45,14 @@ namespace DrameNix.Tests.VoiceRecording
             });
         }
 
+        // The same queue, whose count query fails as on a database error.
+        private static IBlockingFileCollection Uncountable(IBlockingFileCollection queue)
+        {
+            var on = ((Fake)(object)queue).On;
+            ((Fake)(object)queue).On = (name, args) => name == "Count" ? throw new InvalidOperationException("database is locked") : on(name, args);
+            return queue;
+        }
+
         private static readonly ISystemIOService Disk = Fake.Of<ISystemIOService>((name, args) => Path.GetFileName((string)args[0]));
         private static readonly IUserInfoCacheService User = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice" });
         private static readonly IDatabaseQueueManager Database = Fake.Of<IDatabaseQueueManager>((name, args) => name == "get_IsStarted" ? (object)true : null);
@@ -79,6 +87,16 @@ namespace DrameNix.Tests.VoiceRecording
             var reconciled = Assert.Single(Reconciled());
             Assert.Equal(Event.RecordingUploadCloud, reconciled[0]);
             Assert.Equal(DrariRia.Dto.RecordingStorage.CloudAndLocal, reconciled[3]);
+        }
+
+        [Fact]
+        public void TheUsersRecordingIsStillUploadedWhenTheQueueCannotBeCountedAtStart()
+        {
+            var queue = Uncountable(Queue(new RecordingFileQueueItem { Id = 1, Path = "r-alice-1.opus", FileBytes = new byte[] { 1 } }));
+
+            var calls = Run(queue, CallRecordUploadResult.Success, c => Fake.CallsOf(_reconciliation).Any());
+
+            Assert.Contains(calls, c => c.Name == "UpdateCloudUploadStatus");
         }
 
         [Fact]
@@ -129,6 +147,18 @@ namespace DrameNix.Tests.VoiceRecording
 
             Assert.Contains(calls, c => c.Name == "UpdateLocalUploadStatus" && c.Args[0] == missing);
             Assert.Contains(calls, c => c.Name == "UpdateQueueTimeStamp" && (long)c.Args[0] == 2 && (int)c.Args[1] == 86400);
+        }
+
+        [Fact]
+        public void TheLocalProcessorStillRunsWhenTheQueueCannotBeCountedAtStart()
+        {
+            var missing = new RecordingFileQueueItem { Id = 1, Path = Path.Combine(Path.GetTempPath(), "icm-alice-gone.opus") };
+            var queue = Uncountable(Queue(missing));
+
+            var calls = Wait(new LocalRecordingProcessor(Fake.Of<ILogService>(), null, Disk, User, Fake.Of<ILocalUploadService>(), Database, queue,
+                null, new TplTaskFactory(), _reconciliation), queue, c => c.Any(x => x.Name == "UpdateLocalUploadStatus"));
+
+            Assert.Contains(calls, c => c.Name == "UpdateLocalUploadStatus" && c.Args[0] == missing);
         }
     }
 }

@@ -68,20 +68,20 @@ namespace QuabeVia.Components.VoiceRecording
         }
 
         /// <summary>
-        /// A failure to count the queue is logged and swallowed. In that case base initialisation
-        /// is skipped as well, because it sits inside the same try.
+        /// A failure to count the queue is logged and swallowed, and base initialisation still
+        /// runs.
         /// </summary>
         public override void Initialize(string recordingDirectory)
         {
             try
             {
                 _logService.Info("Unprocessed sqlite recordings cloud count=" + _blockingFileCollection.Count(), Loggers.File, Loggers.Database);
-                base.Initialize(recordingDirectory);
             }
             catch (Exception e)
             {
                 _logService.Error(e, "Cannot query table=RecordingFileQueue");
             }
+            base.Initialize(recordingDirectory);
         }
 
         protected override void OnThread()

@@ -72,12 +72,12 @@ namespace QuabeVia.Components.VoiceRecording
             try
             {
                 _logService.Info("Unprocessed sqlite recordings local count=" + _blockingFileCollection.Count(), Loggers.File, Loggers.Database);
-                base.Initialize(recordingDirectory);
             }
             catch (Exception e)
             {
                 _logService.Error(e, "Cannot query table=RecordingFileQueue");
             }
+            base.Initialize(recordingDirectory);
         }
 
         //Performs call record uploads
