@@ -19,18 +19,24 @@ namespace DrameNix.Tests.Calls
 {
     public class HootSettingsTests
     {
+        // The settings of a hoot whose user list request answers with the given task.
+        private static NonMultiCastHootSettings Settings(Task<StatusResponse<BtnInfo>> users)
+        {
+            var invitations = Fake.Of<IInvitationService>((n, a) => n == "GetButtonInformationAsync" ? users : null);
+            var cloudHub = Fake.Of<ICloudHubService>((n, a) => n == "GetDevices" ? new List<ICloudHubDeviceController>() : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : null);
+            var hoot = Fake.Build<NonMultiCastHootViewModel>(invitations, cloudHub, preferences, new EventAggregator());
+            hoot.Button = new ButtonArr { C9RefNum = "h1" };
+            return new NonMultiCastHootSettings(hoot, cloudHub, Fake.Of<ILogService>());
+        }
+
         // Float switched on while the hoot's user list is still being requested can be saved once
         // the request has finished.
         [Fact]
         public async Task AFloatChangeMadeWhileTheUserListLoadsCanBeSaved()
         {
             var users = new TaskCompletionSource<StatusResponse<BtnInfo>>();
-            var invitations = Fake.Of<IInvitationService>((n, a) => n == "GetButtonInformationAsync" ? users.Task : null);
-            var cloudHub = Fake.Of<ICloudHubService>((n, a) => n == "GetDevices" ? new List<ICloudHubDeviceController>() : null);
-            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : null);
-            var hoot = Fake.Build<NonMultiCastHootViewModel>(invitations, cloudHub, preferences, new EventAggregator());
-            hoot.Button = new ButtonArr { C9RefNum = "h1" };
-            var settings = new NonMultiCastHootSettings(hoot, cloudHub, Fake.Of<ILogService>());
+            var settings = Settings(users.Task);
 
             var setup = settings.Setup();
             settings.Float = true;
@@ -46,12 +52,7 @@ namespace DrameNix.Tests.Calls
         public async Task AFloatChangeAfterTheUserListRequestThrowsCanBeSaved()
         {
             var users = new TaskCompletionSource<StatusResponse<BtnInfo>>();
-            var invitations = Fake.Of<IInvitationService>((n, a) => n == "GetButtonInformationAsync" ? users.Task : null);
-            var cloudHub = Fake.Of<ICloudHubService>((n, a) => n == "GetDevices" ? new List<ICloudHubDeviceController>() : null);
-            var preferences = Fake.Of<IUserPreferenceCacheService>((n, a) => n == "get_General" ? new General() : null);
-            var hoot = Fake.Build<NonMultiCastHootViewModel>(invitations, cloudHub, preferences, new EventAggregator());
-            hoot.Button = new ButtonArr { C9RefNum = "h1" };
-            var settings = new NonMultiCastHootSettings(hoot, cloudHub, Fake.Of<ILogService>());
+            var settings = Settings(users.Task);
 
             var setup = settings.Setup();
             users.SetException(new HttpRequestException());
