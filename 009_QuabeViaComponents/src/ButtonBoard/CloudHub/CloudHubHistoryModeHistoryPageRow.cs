@@ -217,7 +217,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 }
 
                 historyButtonUsbPacket.Icon = (byte) GetIconByCallType(item.CallType);
-                historyButtonUsbPacket.BackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+                historyButtonUsbPacket.BackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
                 historyButtonUsbPacket.BorderColor = CloudHubSettings.Colors[CloudHubSettings.Color.LightGray];
                 // Each field is a fixed-width byte block of the given length, for example 18 bytes
                 // for the label and 25 for the detail.

@@ -65,9 +65,9 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
                 PageNumber = 1,
                 InfoIcon = 0,
                 InfoText = new byte[4],
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
                 BackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.DarkBlue],
-                ContextTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White]
+                ContextTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE]
             };
 
             // Sets the top bit of the header, which starts at zero, so the result is 0x80.
@@ -101,7 +101,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             {
                 packet.LeftBadgeText = leftBadge.Badge.GetBytes(4);
                 packet.LeftBadgeBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Red];
-                packet.LeftBadgeTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+                packet.LeftBadgeTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
             }
             else
             {
@@ -112,7 +112,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             {
                 packet.MiddleBadgeText = middleBadge.Badge.GetBytes(4);
                 packet.MiddleBadgeBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Red];
-                packet.MiddleBadgeTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+                packet.MiddleBadgeTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
             }
             else
             {
@@ -123,7 +123,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub
             {
                 packet.RightBadgeText = rightBadge.Badge.GetBytes(4);
                 packet.RightBadgeBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Red];
-                packet.RightBadgeTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+                packet.RightBadgeTextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
             }
             else
             {

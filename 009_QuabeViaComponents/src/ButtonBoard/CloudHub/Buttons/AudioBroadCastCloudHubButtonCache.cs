@@ -44,7 +44,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
                 Header = 1,
                 PageNumber = 1,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
                 BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1,

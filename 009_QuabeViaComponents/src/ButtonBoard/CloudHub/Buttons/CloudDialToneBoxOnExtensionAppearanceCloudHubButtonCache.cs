@@ -40,7 +40,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
                 Header = 1,
                 PageNumber = 1,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
                 BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1,
@@ -337,7 +337,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
                 Header = 6,
                 PageNumber = 1,
                 Row = (byte)rowIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White]
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE]
             };
             packet.Header |= 128;
             // The volume row gives the label 36 bytes, double the 18 used on the button face.

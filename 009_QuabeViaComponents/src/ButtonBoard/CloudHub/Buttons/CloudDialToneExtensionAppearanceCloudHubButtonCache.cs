@@ -48,7 +48,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
                 Header = 1, //Not for button box, but for cloudhub
                 PageNumber = 0x01,  //Not for button box, but for identity
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = Colors[Color.White],
+                TextColor = Colors[Color.WHITE],
                 BlinkBackgroundColor = Colors[Color.Black],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1

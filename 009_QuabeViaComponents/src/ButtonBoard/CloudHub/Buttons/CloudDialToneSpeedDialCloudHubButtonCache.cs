@@ -91,8 +91,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 	            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
 	            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Grey];
 
-	            packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
-	            packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+	            packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
+	            packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
 
 	            leftPayload = string.Empty;
 	            // Index 0 is safe here because exactly one volume icon was always added above.
@@ -141,8 +141,8 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
 	            backgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Black];
 	            borderColor = CloudHubSettings.Colors[CloudHubSettings.Color.Grey];
 
-	            packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
-	            packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+	            packet.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
+	            packet.InfoLeft.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
 
 	            leftPayload = string.Empty;
 	            LeftInfoItems[0] = CloudHubSettings.Icon.NotRegistered;

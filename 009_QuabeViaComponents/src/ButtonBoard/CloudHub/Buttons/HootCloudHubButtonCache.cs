@@ -28,7 +28,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.Buttons
                 Header = 0x01,
                 PageNumber = 0x01,
                 ButtonNumber = (byte)buttonPageIndex,
-                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White],
+                TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE],
                 BlinkBackgroundColor = CloudHubSettings.Colors[CloudHubSettings.Color.Off],
                 BlinkDutyCycle = 100,
                 BlinkRateHz = 1

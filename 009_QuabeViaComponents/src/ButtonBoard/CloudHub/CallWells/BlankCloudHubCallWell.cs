@@ -72,7 +72,7 @@ namespace QuabeVia.Components.ButtonBoard.CloudHub.CallWells
                 usbPacket.Info2 = callWellDialToneDialPadItem?.DialPadButtonPad.SelectedExtension?.ExtensionNumber
                     .GetBytes(12, true) ?? new byte[0];
                 usbPacket.Info3 = DeviceTarget.ToShortString().GetBytes(12, true);
-                usbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.White];
+                usbPacket.TextColor = CloudHubSettings.Colors[CloudHubSettings.Color.WHITE];
                 // The right icon marks the right key as backspace, matching the Send navigator
                 // below.
                 usbPacket.RightIcon = 40;
