@@ -2,7 +2,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using C9Logging.Contracts;
+using DrameNix.Common.Components.Logging;
 using DrameNix.Common.Concurrency;
+using DrameNix.Tests.Components;
 using Xunit;
 
 namespace DrameNix.Tests.Concurrency
@@ -52,6 +55,22 @@ namespace DrameNix.Tests.Concurrency
 
             Assert.True(done.Wait(5000));
             Assert.Equal(new[] { "immediate", "last" }, ran);
+        }
+
+        [Fact]
+        public void AnAwaitedActionThatThrowsFailsItsTaskAndTheQueueRunsOn()
+        {
+            if (LogService.Instance == null)
+                typeof(LogService).GetProperty(nameof(LogService.Instance)).SetValue(null, Fake.Of<ILogService>());
+            IConcurrentActionPriorityQueue queue = new ConcurrentActionQueueFactory().Create();
+            queue.Start();
+
+            var failed = queue.TaskEnqueue(() => throw new System.InvalidOperationException("no line"));
+            var failedWithResult = queue.TaskEnqueue<int>(() => throw new System.InvalidOperationException("no line"));
+
+            Assert.IsType<System.InvalidOperationException>(Assert.Throws<System.AggregateException>(() => failed.Wait(5000)).InnerException);
+            Assert.IsType<System.InvalidOperationException>(Assert.Throws<System.AggregateException>(() => failedWithResult.Wait(5000)).InnerException);
+            Assert.Equal(7, queue.TaskEnqueue(() => 7).Result);
         }
 
         [Fact]

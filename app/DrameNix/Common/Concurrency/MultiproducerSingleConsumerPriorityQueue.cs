@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using C9Logging.Contracts;
 using DrameNix.Common.Components.Core;
@@ -73,12 +74,24 @@ namespace DrameNix.Common.Concurrency
         {
             // The task is created cold and only started on the consumer thread after the action
             // finishes, so awaiting it waits for the queued work itself. If the action throws,
-            // Start is not reached and the task stays unstarted.
-            System.Threading.Tasks.Task task = new System.Threading.Tasks.Task(() => { });
+            // the task is still started and rethrows the action's exception to its awaiter.
+            ExceptionDispatchInfo error = null;
+            System.Threading.Tasks.Task task = new System.Threading.Tasks.Task(() => error?.Throw());
             Enqueue(() =>
             {
-                action.Invoke();
-                task.Start();
+                try
+                {
+                    action.Invoke();
+                }
+                catch (Exception ex)
+                {
+                    error = ExceptionDispatchInfo.Capture(ex);
+                    throw;
+                }
+                finally
+                {
+                    task.Start();
+                }
             });
             return task;
         }
@@ -86,13 +99,29 @@ namespace DrameNix.Common.Concurrency
         public override System.Threading.Tasks.Task<T> TaskEnqueue<T>(Func<T> action)
         {
             // The closure captures result. The cold task returns it only after the consumer has
-            // assigned it and called Start.
+            // assigned it and called Start, or rethrows the action's exception.
             T result = default(T);
-            System.Threading.Tasks.Task<T> task = new System.Threading.Tasks.Task<T>(() => result);
+            ExceptionDispatchInfo error = null;
+            System.Threading.Tasks.Task<T> task = new System.Threading.Tasks.Task<T>(() =>
+            {
+                error?.Throw();
+                return result;
+            });
             Enqueue(() =>
             {
-                result = action.Invoke();
-                task.Start();
+                try
+                {
+                    result = action.Invoke();
+                }
+                catch (Exception ex)
+                {
+                    error = ExceptionDispatchInfo.Capture(ex);
+                    throw;
+                }
+                finally
+                {
+                    task.Start();
+                }
             });
             return task;
         }
