@@ -3,8 +3,8 @@ namespace C9UIAutomation.PageObjects
     using C9UIAutomation.Elements;
 
     /// <summary>
-    /// Search result row for a neighbour; only the name text lookup is added to the search result
-    /// base.
+    /// Search result row for a neighbour; the name and groups text lookups are added to the search
+    /// result base.
     /// </summary>
     public class NeighborSearchResultPageBase : SearchResultPageBase
     {
@@ -13,9 +13,14 @@ namespace C9UIAutomation.PageObjects
         {
         }
 
-        internal ITextElement GetText()
+        internal ITextElement GetNeighborNameText()
         {
             return WaitCreateElement<ITextElement>(Locate.ByAutomationId("SearchNeighborName", ReferenceType.Relative));
+        }
+
+        internal ITextElement GetNeighborGroupsText()
+        {
+            return WaitCreateElement<ITextElement>(Locate.ByAutomationId("SearchNeighborGroups", ReferenceType.Relative));
         }
     }
 }
