@@ -53,5 +53,27 @@ namespace DrameNix.Tests.Recording
             Assert.True(service.Process(item, new List<UniversalActivityRecord> { stop }, out var record));
             Assert.Null(record);
         }
+
+        // A ring-down call logged as several rows of one UcId and Ts gives one activity, holding
+        // the far-end users of every row.
+        [Fact]
+        public void ARingDownCallLoggedAsSeveralRowsGivesOneActivityWithTheFarEndUsersOfEach()
+        {
+            var rows = new List<UniversalActivityRecord>
+            {
+                new UniversalActivityRecord { Id = 1, CrType = "Ringdown", Cr = "start", CrEvent = "Initiated", UcId = "u", Ts = "1", TsNow = 10, File = "svc-alice-1", FarEndUsers = "[]" },
+                new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "connect", UcId = "u", Ts = "1", TsNow = 20, File = "svc-alice-1", FarEndUsers = "[{\"Name\":\"bob\"}]" },
+                new UniversalActivityRecord { Id = 3, CrType = "Ringdown", Cr = "stop", CrEvent = "PeerRelease", UcId = "u", Ts = "1", TsNow = 30, File = "svc-alice-1", FarEndUsers = "[]" },
+            };
+            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
+            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? rows : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { EnableEnhancedMetadata = 1 } : null);
+            var service = Fake.Build<ShoutRingDownCallRecordService>(user, records, preferences, new EventAggregator());
+            var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
+
+            Assert.True(service.Process(item, rows, out var record));
+            var activity = Assert.Single(record.ActivityRecords);
+            Assert.Equal("bob", Assert.Single(activity.FarEndUsers).Name);
+        }
     }
 }

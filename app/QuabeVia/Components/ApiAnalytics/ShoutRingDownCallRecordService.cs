@@ -70,8 +70,8 @@ namespace QuabeVia.Components.ApiAnalytics
             if (parents.Count == 1 && !audioStreamUARs.Any() && parents.FirstOrDefault() != null)
             {
                 // The full file list is passed here, not the grouped parents. ProcessRingDown then
-                // builds one activity record per row, so duplicate rows of the same call each add
-                // one.
+                // builds one activity record per (UcId, Ts), so repeat rows of the same call add
+                // none and only give their far-end users.
                 processedCallRecord = ProcessRingDown(item, uars, item.FileBytes);
                 return true;
             }
@@ -214,6 +214,10 @@ namespace QuabeVia.Components.ApiAnalytics
 
             foreach (var par in parentRecords) // this will generally contain multiple records for the same call. They differ by last seen timestamp rows.
             {
+                // One activity per (UcId, Ts): a repeat row of the same call only gives its far-end users.
+                if (activityRecords.Any(ar => ar.UcId == par.UcId && ar.Ts == par.Ts))
+                    continue;
+
                 // there are sometimes 3 rows instead of 2 due to dropped packet or late packet stuff. we just give it stop/start from the earliest ready row here. 
                 var uars = DbActivityRecordService.GetUAR(par.UcId, par.Ts).ToList();
                 var start = uars.FirstOrDefault(uar => string.Equals(uar.Cr, "start"));
@@ -249,7 +253,7 @@ namespace QuabeVia.Components.ApiAnalytics
                     StartTime = start.TsNow,
                     StopTime = end.TsNow,
                     Duration = (endTime - startTime),
-                    FarEndUsers = GetFarEndusers(par.FarEndUsers),
+                    FarEndUsers = parentRecords.Where(x => x.UcId == par.UcId && x.Ts == par.Ts).SelectMany(x => GetFarEndusers(x.FarEndUsers)).GroupBy(x => x.Name).Select(x => x.First()).ToList(),
                     Ts = start.Ts,
                 });
             }
