@@ -1295,7 +1295,7 @@ namespace QuabeVia.Components.Pagination
             pages.AddRange(ItemsToPages(broadcastItems, "Broadcast"));
 
             //Add Speeddials
-            pages.AddRange(MigrateSpeedDialsToPages());
+            pages.AddRange(MigrateSpeedDialsToPages(pages));
 
             //Add Favorites Page
             var favPage = QuabeVia.Components.Pagination.FavoritePage.CreateBlankFavoritePage(FavoritePageSpaces, _paginationLayoutEditService);
@@ -1306,7 +1306,7 @@ namespace QuabeVia.Components.Pagination
             UpdatePages(pages, null, favPage);
         }
 
-        private IEnumerable<IPage> MigrateSpeedDialsToPages()
+        private IEnumerable<IPage> MigrateSpeedDialsToPages(List<IPage> pages)
         {
             var resultPages = new List<IPage>();
 
@@ -1321,12 +1321,12 @@ namespace QuabeVia.Components.Pagination
             var speedDials = unmappedSpeedDials.ToList();
             for (int i = 0; i < requiredMaximumPages; i++)
             {
-                // Compares against _pages, which during migration still holds the service's
-                // current pages, not the pages being built.
-                if (resultPages.Count + _pages.Count >= ApplicationSizeService.MaximumPages)
+                // Counts the speed-dial pages with the pages already built for the migrated layout.
+                if (resultPages.Count + pages.Count >= ApplicationSizeService.MaximumPages)
                 {
                     // The number of speed dials are too many to fit on the maximum pages
-                    // supported break and the remaining speed dials are added to the first page.
+                    // supported break and the remaining speed dials are added to the first
+                    // available spot on the pages being built.
                     _logService.Info($"Migrating Speed dials. Pages reached maximum alowed");
                     break;
                 }
@@ -1356,9 +1356,9 @@ namespace QuabeVia.Components.Pagination
                 _logService.Info($"Migrating Speed dials. Unmapped speed dials. {unmappedSpeedDials.Count} speed dials to be added to first available page.");
                 foreach (var sd in unmappedSpeedDials)
                 {
-                    // Overflow speed dials go into the service's current pages; those that do not
-                    // fit are removed from AllItems and the factory.
-                    if (!TryAddItemToFirstAvailableSpot(_pages, sd))
+                    // Overflow speed dials go into the pages being built; those that do not fit are
+                    // removed from AllItems and the factory.
+                    if (!TryAddItemToFirstAvailableSpot(pages, sd))
                     {
                         _logService.Info($"Migrating Speed dials. Unmapped speed dial {sd.Item.C9RefNum}.");
                         AllItems.Remove(sd);

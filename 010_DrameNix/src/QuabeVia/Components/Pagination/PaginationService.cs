@@ -1387,7 +1387,7 @@ namespace QuabeVia.Components.Pagination
             _logService.Info($"Migrating Audio Broadcast. {channels.Count} channels.");
             pages.AddRange(ItemsToPages(channels, "Broadcast"));
 
-            pages.AddRange(MigrateSpeedDialsToPages());
+            pages.AddRange(MigrateSpeedDialsToPages(pages));
 
             //Blank Favorite Page
             var favPage = QuabeVia.Components.Pagination.FavoritePage.CreateBlankFavoritePage(FavoritePageSpaces, _paginationLayoutEditService);
@@ -1398,7 +1398,7 @@ namespace QuabeVia.Components.Pagination
             UpdatePages(pages, null, favPage);
         }
 
-        private IEnumerable<IPage> MigrateSpeedDialsToPages()
+        private IEnumerable<IPage> MigrateSpeedDialsToPages(List<IPage> pages)
         {
             var result = new List<IPage>();
             var unmappedSpeedDials = AllItems.Where(x => x.Item is ISpeedDialViewModel).ToList();
@@ -1409,8 +1409,9 @@ namespace QuabeVia.Components.Pagination
 
             for (int i = 0; i < requiredPages; i++)
             {
-                // Page creation stops at the maximum, counting both new and live pages.
-                if (result.Count + _pages.Count >= ApplicationSizeService.MaximumPages)
+                // Page creation stops at the maximum, counting both new pages and the pages
+                // already built for the migrated layout.
+                if (result.Count + pages.Count >= ApplicationSizeService.MaximumPages)
                 {
                     _logService.Info($"Migrating Speed dials. Pages reached maximum alowed");
                     break;
@@ -1442,9 +1443,9 @@ namespace QuabeVia.Components.Pagination
                 _logService.Info($"Migrating Speed dials. Unmapped speed dials. {unmappedSpeedDials.Count} speed dials to be added to first available page.");
                 foreach (var unmappedSpeedDial in unmappedSpeedDials)
                 {
-                    // Leftovers go to the live page list; any that still do not fit are deleted as
-                    // speed dials.
-                    if (!TryAddItemToFirstAvailableSpot(_pages, unmappedSpeedDial))
+                    // Leftovers go to the pages being built; any that still do not fit are deleted
+                    // as speed dials.
+                    if (!TryAddItemToFirstAvailableSpot(pages, unmappedSpeedDial))
                     {
                         _logService.Info($"Migrating Speed dials. Unmapped speed dial {unmappedSpeedDial.Item.C9RefNum}.");
                         AllItems.Remove(unmappedSpeedDial);
