@@ -1822,9 +1822,9 @@ namespace C9CallTypes.CloudDialTone
             if (_userPreferenceCacheService.General.EnableEntranceTone)
             {
                 const double gainInDecibels = -1.2f;
-                // This gain is 10^(-1.2), about 0.063, and differs from the one used in
+                // This gain is 10^(-1.2/10), about 0.76, the same as the one used in
                 // TransitionState.
-                var gain = (float)Math.Pow(10, gainInDecibels);
+                var gain = (float)Math.Pow(10, gainInDecibels / 10);
                 if (prevState.IsUBusy && State.IsAllBusy && activePeersFromMeeting.Any())
                 {
                     _cdtManager.PlayTone(this, $"barge_enter_tone.wav", gain);
