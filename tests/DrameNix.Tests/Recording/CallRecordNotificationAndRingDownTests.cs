@@ -75,5 +75,26 @@ namespace DrameNix.Tests.Recording
             var activity = Assert.Single(record.ActivityRecords);
             Assert.Equal("bob", Assert.Single(activity.FarEndUsers).Name);
         }
+
+        // Two direct-line calls recorded into one file are uploaded once, as one ring-down record.
+        [Fact]
+        public void TwoRingDownCallsInOneFileAreUploadedOnceAsARingDownRecord()
+        {
+            var rows = new List<UniversalActivityRecord>
+            {
+                new UniversalActivityRecord { Id = 1, CrType = "Ringdown", Cr = "start", UcId = "u1", Ts = "1", TsNow = 10, File = "svc-alice-1", FarEndUsers = "[]" },
+                new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "start", UcId = "u2", Ts = "2", TsNow = 20, File = "svc-alice-1", FarEndUsers = "[]" },
+            };
+            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
+            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? rows.Where(r => r.UcId == (string)args[0]).ToList() : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { EnableEnhancedMetadata = 1 } : null);
+            var http = Fake.Of<ICallRecordHttpClient>();
+            var service = Fake.Build<ShoutRingDownCallRecordService>(user, records, preferences, http, new EventAggregator());
+            var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
+
+            Assert.True(service.Process(item, rows, out var record));
+            var upload = Assert.Single(Fake.CallsOf(http), c => c.Name == "PostAsync");
+            Assert.Equal(2, Assert.IsType<RingDownCallRecord>(upload.Args[0]).ActivityRecords.Count());
+        }
     }
 }

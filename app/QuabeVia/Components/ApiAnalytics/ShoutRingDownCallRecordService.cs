@@ -66,8 +66,8 @@ namespace QuabeVia.Components.ApiAnalytics
             var parents = fileRecords.Where(ua => ua.CrType == CallRecordType.Ringdown.ToString()).GroupBy(ua => ua.UcId).ToList();
             var audioStreamUARs = fileRecords.Where(ua => ua.CrType == CallRecordType.ShoutDown.ToString()).ToList();
 
-            // If we only have one RD parent and no audio streams, its a RD only.
-            if (parents.Count == 1 && !audioStreamUARs.Any() && parents.FirstOrDefault() != null)
+            // If we have RD parents and no audio streams, its a RD only, one call or more.
+            if (parents.Any() && !audioStreamUARs.Any() && parents.FirstOrDefault() != null)
             {
                 // The full file list is passed here, not the grouped parents. ProcessRingDown then
                 // builds one activity record per (UcId, Ts), so repeat rows of the same call add
