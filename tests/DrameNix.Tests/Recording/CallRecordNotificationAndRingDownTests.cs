@@ -40,17 +40,24 @@ namespace DrameNix.Tests.Recording
             Assert.Equal(2, Fake.CallsOf(rest).Count(c => c.Name == "PostAsync"));
         }
 
+        private static RecordingFileQueueItem RingDownFile => new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
+
+        // The service for alice's recording "svc-alice-1", whose activity database holds the rows.
+        private static ShoutRingDownCallRecordService RingDown(List<UniversalActivityRecord> rows, params object[] given)
+        {
+            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
+            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? rows.Where(r => r.UcId == (string)args[0] && r.Ts == (string)args[1]).ToList() : null);
+            var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { EnableEnhancedMetadata = 1 } : null);
+            return Fake.Build<ShoutRingDownCallRecordService>(given.Concat(new object[] { user, records, preferences, new EventAggregator() }).ToArray());
+        }
+
         // A ring-down call whose start row is missing gives no record instead of throwing.
         [Fact]
         public void ARingDownCallWithAStopButNoStartGivesNoRecord()
         {
-            var stop = new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "stop", CrEvent = "UserRelease", UcId = "u", Ts = "1", File = "svc-alice-1" };
-            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
-            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? new[] { stop } : null);
-            var service = Fake.Build<ShoutRingDownCallRecordService>(user, records, new EventAggregator());
-            var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
+            var rows = new List<UniversalActivityRecord> { new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "stop", CrEvent = "UserRelease", UcId = "u", Ts = "1", File = "svc-alice-1" } };
 
-            Assert.True(service.Process(item, new List<UniversalActivityRecord> { stop }, out var record));
+            Assert.True(RingDown(rows).Process(RingDownFile, rows, out var record));
             Assert.Null(record);
         }
 
@@ -65,13 +72,8 @@ namespace DrameNix.Tests.Recording
                 new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "connect", UcId = "u", Ts = "1", TsNow = 20, File = "svc-alice-1", FarEndUsers = "[{\"Name\":\"bob\"}]" },
                 new UniversalActivityRecord { Id = 3, CrType = "Ringdown", Cr = "stop", CrEvent = "PeerRelease", UcId = "u", Ts = "1", TsNow = 30, File = "svc-alice-1", FarEndUsers = "[]" },
             };
-            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
-            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? rows : null);
-            var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { EnableEnhancedMetadata = 1 } : null);
-            var service = Fake.Build<ShoutRingDownCallRecordService>(user, records, preferences, new EventAggregator());
-            var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
 
-            Assert.True(service.Process(item, rows, out var record));
+            Assert.True(RingDown(rows).Process(RingDownFile, rows, out var record));
             var activity = Assert.Single(record.ActivityRecords);
             Assert.Equal("bob", Assert.Single(activity.FarEndUsers).Name);
         }
@@ -85,14 +87,9 @@ namespace DrameNix.Tests.Recording
                 new UniversalActivityRecord { Id = 1, CrType = "Ringdown", Cr = "start", UcId = "u1", Ts = "1", TsNow = 10, File = "svc-alice-1", FarEndUsers = "[]" },
                 new UniversalActivityRecord { Id = 2, CrType = "Ringdown", Cr = "start", UcId = "u2", Ts = "2", TsNow = 20, File = "svc-alice-1", FarEndUsers = "[]" },
             };
-            var user = Fake.Of<IUserInfoCacheService>((name, args) => new UserInfo { UserName = "alice", LoginInfo = new LoginInfo() });
-            var records = Fake.Of<IDbActivityRecordService>((name, args) => name == "GetUAR" ? rows.Where(r => r.UcId == (string)args[0]).ToList() : null);
-            var preferences = Fake.Of<IUserPreferenceCacheService>((name, args) => name == "get_CallAnalytics" ? new CallAnalytics { EnableEnhancedMetadata = 1 } : null);
             var http = Fake.Of<ICallRecordHttpClient>();
-            var service = Fake.Build<ShoutRingDownCallRecordService>(user, records, preferences, http, new EventAggregator());
-            var item = new RecordingFileQueueItem { Path = "svc-alice-1.opus", FileBytes = new byte[] { 1 } };
 
-            Assert.True(service.Process(item, rows, out var record));
+            Assert.True(RingDown(rows, http).Process(RingDownFile, rows, out var record));
             var upload = Assert.Single(Fake.CallsOf(http), c => c.Name == "PostAsync");
             Assert.Equal(2, Assert.IsType<RingDownCallRecord>(upload.Args[0]).ActivityRecords.Count());
         }
